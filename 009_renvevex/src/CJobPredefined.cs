@@ -1,0 +1,14 @@
+/*
+ * Declares an empty class whose only member is a parameterless constructor.
+ */
+namespace renvevex
+{
+	
+	public class CJobPredefined
+	{
+		
+		public CJobPredefined()
+		{
+		}
+	}
+}

@@ -1,0 +1,302 @@
+using System;
+using dmsHelper;
+using System.Data;
+
+namespace renvevex
+{
+    [System.Reflection.DefaultMember("Item")]
+    public class CTags : IEntityIterator, IObjectRepository, System.Collections.IEnumerator, System.Collections.IEnumerable
+    {
+        private IPersistContext moPersistCtx;
+        private DependencyTypeEnum meDependencyType;
+        private int mlReferenceID;
+        private bool mbCacheObject;
+        private IQuery moQuery;
+        private IPersistData moTag;
+        private CLoadFromDataset moLoadArgument;
+
+        private int mObjCount;
+        private bool mbDatasetLoaded;
+
+        private int miIndex;
+
+        private string msObjectSpaceID = string.Empty;
+
+        private DataTable mrsTags;
+
+        public bool Exist(int piIndexKey)
+        {
+            if (mbDatasetLoaded == false)
+            {
+                Load();
+            }
+
+            return moddmsHelper.CheckIfObjectExists(piIndexKey, mrsTags, ErrorModeEnum.IgnoreAndContinue);
+        }
+
+        public bool Exist(string psIndexKey)
+        {
+            if (mbDatasetLoaded == false)
+            {
+                Load();
+            }
+
+            return moddmsHelper.CheckIfObjectExists("TagID = %0", psIndexKey, mrsTags, ErrorModeEnum.IgnoreAndContinue);
+        }
+
+        public CTag Item(int piIndexKey)
+        {
+            if (mbDatasetLoaded == false)
+            {
+                Load();
+            }
+
+            if (mrsTags == null)
+            {
+                return null;
+            }
+
+            if (mrsTags.Rows.Count < piIndexKey + 1)
+            {
+                return null;
+            }
+
+            DataRow loRow = mrsTags.Rows[piIndexKey];
+
+            CLoadFromDataset loArg;
+            CTag loObj;
+
+            loArg = new CLoadFromDataset();
+            loObj = new CTag();
+            ((IPersistData)loObj).PersistContext = moPersistCtx;
+
+            loArg.Cache = mbCacheObject;
+            loArg.ObjectSpaceID = msObjectSpaceID;
+            loArg.Fields = loRow;
+
+            ((IPersistData)loObj).Load(loArg);
+
+            return loObj;
+        }
+
+        public CTag Item(string psIndexKey)
+        {
+            if (mbDatasetLoaded == false)
+            {
+                Load();
+            }
+
+            IPersistData loObj = null;
+
+            if (mrsTags != null)
+            {
+                if (mrsTags.Rows.Count > 0)
+                {
+                    DataRow[] rows = mrsTags.Select("TagID = " + psIndexKey);
+                    if (rows != null && rows.Length > 0)
+                    {
+                        CLoadFromDataset loArg;
+
+                        loArg = new CLoadFromDataset();
+                        loObj = new CTag();
+                        loObj.PersistContext = moPersistCtx;
+
+                        loArg.Cache = mbCacheObject;
+                        loArg.ObjectSpaceID = msObjectSpaceID;
+                        loArg.Fields = rows[0];
+
+                        loObj.Load(loArg);
+                    }
+                }
+            }
+
+            return (CTag)loObj;
+        }
+
+        public int Count
+        {
+            get
+            {
+                if (mbDatasetLoaded == false)
+                {
+                    Load();
+                }
+
+                return mObjCount;
+            }
+        }
+
+        public System.Collections.IEnumerator GetEnumerator()
+        {
+            if (mbDatasetLoaded == false)
+            {
+                Load();
+            }
+
+            System.Collections.IEnumerator enumerator = this;
+            enumerator.Reset();
+
+            return this;
+        }
+
+        object System.Collections.IEnumerator.Current
+        {
+            get
+            {
+                if (miIndex == -1)
+                {
+                    return null;
+                }
+                return moTag;
+            }
+        }
+
+        bool System.Collections.IEnumerator.MoveNext()
+        {
+            if (miIndex == -1)
+            {
+                return false;
+            }
+            if (mrsTags != null && mrsTags.Rows.Count >= miIndex + 1)
+            {
+                IPersistData loObj = moTag;
+                moLoadArgument.Fields = mrsTags.Rows[miIndex];
+                loObj.Load(moLoadArgument);
+                miIndex++;
+            }
+            else
+            {
+                miIndex = -1;
+            }
+
+            if (miIndex == -1)
+            {
+                return false;
+            }
+
+            return true;
+        }
+
+        void System.Collections.IEnumerator.Reset()
+        {
+            if (mbDatasetLoaded == false)
+            {
+                Load();
+            }
+
+            if (mrsTags != null && mrsTags.Rows.Count > 0)
+            {
+                miIndex = 0;
+            }
+            else
+            {
+                miIndex = -1;
+            }
+        }
+
+        private bool Load()
+        {
+            if (moQuery != null)
+            {
+                mrsTags = moPersistCtx.Execute(moQuery);
+            }
+
+            if (mrsTags != null)
+            {
+                mObjCount = mrsTags.Rows.Count;
+                mbDatasetLoaded = true;
+            }
+            else
+            {
+                mbDatasetLoaded = false;
+                mObjCount = 0;
+            }
+            return true;
+        }
+
+        #region "IObjectRepository"
+
+        void IObjectRepository.Init(IPersistContext poPersistContext, DependencyTypeEnum peDependencyType,
+           int piReferenceID, bool pbCacheObject, string psObjectSpaceID)
+        {
+            moPersistCtx = poPersistContext;
+            moTag.PersistContext = moPersistCtx;
+            meDependencyType = peDependencyType;
+            mlReferenceID = piReferenceID;
+            mbCacheObject = pbCacheObject;
+            msObjectSpaceID = psObjectSpaceID;
+
+            moLoadArgument.Cache = mbCacheObject;
+            moLoadArgument.ObjectSpaceID = msObjectSpaceID;
+        }
+
+        IQuery IObjectRepository.Filter
+        {
+            get
+            {
+                return moQuery;
+            }
+            set
+            {
+                if (moQuery != null)
+                {
+                    moQuery = null;
+                }
+                moQuery = value;
+            }
+        }
+        #endregion
+
+        public CTags()
+        {
+            moLoadArgument = new CLoadFromDataset();
+            moTag = new CTag();
+            mObjCount = 0;
+            mbDatasetLoaded = false;
+            miIndex = 1;
+        }
+
+        #region "IEntityIterator imple needed by workflow"
+
+        int IEntityIterator.Count
+        {
+            get { return this.Count; }
+        }
+
+        IEntity IEntityIterator.CurrentItem()
+        {
+            return (IEntity)moTag;
+        }
+
+        bool IEntityIterator.IsDone()
+        {
+            if (miIndex == -1)
+                return true;
+            else
+                return false;
+        }
+
+        void IEntityIterator.Reset()
+        {
+            ((System.Collections.IEnumerator)this).Reset();
+            ((System.Collections.IEnumerator)this).MoveNext();
+        }
+
+        void IEntityIterator.GetNext()
+        {
+            ((System.Collections.IEnumerator)this).MoveNext();
+        }
+
+        void IEntityIterator.Skip(int piSkipCount)
+        {
+            if (piSkipCount > 0)
+            {
+                miIndex += piSkipCount - 1;
+
+                ((System.Collections.IEnumerator)this).MoveNext();
+            }
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,82 @@
+using System.Collections;
+
+namespace LibDmsSvr20
+{
+		public class CDmsEntityCollection : IEnumerator, IEnumerable
+	{
+		IIterator moIterator;
+		IFillStrategy moFillStrategy;
+		ITemplate moTemplate;
+		
+		public CDmsEntityCollection()
+		{
+		}
+		
+		internal void Init(IIterator piIterator, IFillStrategy piFillStrategy, ITemplate pidmsObjTemplate)
+		{
+			moIterator = piIterator;
+			moFillStrategy = piFillStrategy;
+			moTemplate = pidmsObjTemplate;
+		}
+		
+		public object this[object pvIndexKey]
+		{
+			get
+			{
+				return null;
+			}
+		}
+		
+		public int Count
+		{
+			get
+			{
+				return moIterator.Count;
+			}
+		}
+		
+		public IEnumerator GetEnumerator()
+		{
+			moIterator.MoveFirst();
+			((IEnumerator)this).Reset();
+			return this;
+		}
+		object IEnumerator.Current
+		{
+			get
+			{
+				return moTemplate;
+			}
+		}
+		bool IEnumerator.MoveNext()
+		{
+            int piRriGo = -1;
+            
+			if ((!moIterator.IsDone()))
+			{
+				moFillStrategy.FillObject(moIterator.CurrentItem(), (CDmsEntity)moTemplate);
+				moIterator.MoveNext();
+				piRriGo = 1;
+            }
+			else
+			{
+				moTemplate = null;
+				piRriGo = -1;
+            }
+			
+			if (piRriGo != -1)
+			{
+				return true;
+            }
+			else
+			{
+				return false;
+			}
+		}
+		
+		void IEnumerator.Reset()
+		{
+			moIterator.MoveFirst();
+		}
+	}
+}

@@ -1,0 +1,7 @@
+namespace LibDmsSvr20
+{
+    internal interface IFillStrategy
+    {
+        void FillObject(object poMainObj, CDmsEntity poProxyObj);
+    }
+}

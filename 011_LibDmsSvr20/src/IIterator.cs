@@ -1,0 +1,11 @@
+namespace LibDmsSvr20
+{
+    internal interface IIterator
+    {
+        object MoveFirst();
+        object MoveNext();
+        bool IsDone();
+        object CurrentItem();
+        int Count { get; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace LibDmsSvr20
+{
+	public class ITemplate_CoClass : ITemplate
+	{
+		public ITemplate_CoClass()
+		{
+		}
+	}
+}

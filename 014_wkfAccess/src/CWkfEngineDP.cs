@@ -1,0 +1,321 @@
+using System;
+using WkfHelper;
+
+namespace wkfAccess {
+    public class CWkfEngineDP : IWkfEngineDP, IDataSource {
+        private const int ENTITYTYPE_PROCESS = 0;
+
+        private const int ENTITYTYPE_ACTIVITY = 1;
+
+        private IConnection moConn;
+
+        public void Init(IConnection poConn) {
+            moConn = poConn;
+        }
+
+        private void GetAllProcInstanceSiblings(ref string vProcInstanceIDs, int vParentProcInstanceID) {
+            string str3 = " SELECT  tblProcessInstance.ProcInstanceID FROM tblProcessInstance " + " WHERE tblProcessInstance.TreeID IN ( " + "SELECT tblProcessInstance.TreeID FROM tblProcessInstance " + "WHERE tblProcessInstance.ProcInstanceID = " + vParentProcInstanceID.ToString() + ")";
+            IListIterator listIterator = moConn.Execute(str3);
+            if (listIterator.Count() == 0) {
+                listIterator = null;
+                return;
+            }
+            listIterator.Reset();
+            while (listIterator.GetNext()) {
+                vProcInstanceIDs = vProcInstanceIDs + "," + listIterator.CurrentItem().GetValue("ProcInstanceID").ToString();
+            }
+            vProcInstanceIDs = vProcInstanceIDs.Substring(1);
+        }
+
+        public INode GetStartNodeID(int pivProcDefID) {
+            INode result = null;
+            string str1 = " SELECT SwitchID FROM " + " tblSwitches " + " WHERE SwitchType = " + 2.ToString() + " AND FKProcDefinitionID = " + pivProcDefID.ToString();
+            int num = Convert.ToInt32(moConn.ExecuteScalar(str1, (-1).ToString()));
+            if (num != -1) {
+                CNode cNode = new CNode();
+                cNode.NodeID = num;
+                cNode.NodeType = EnumNodeType.NODE_TYPE_ACTIVITY;
+                result = cNode;
+            }
+            return result;
+        }
+
+        public IListIterator GetTransitions(int pProcdefID, int pNodeType, int pNodeDefID) {
+            string str1 = " SELECT tblTransitions.* FROM tblTransitions " + " WHERE " + " FKFromNodeID = " + pNodeDefID.ToString() + " AND FromNodeType = " + pNodeType.ToString() + " AND " + " FKProcDefinitionID = " + pProcdefID.ToString();
+            return moConn.Execute(str1);
+        }
+
+        public bool InsertCaseRelatedData(int piCaseID, int piObjectID, int piObjectTypeCode, int piIndex, string psResourceID, string psResourceType, string psResourceName) {
+            string sql = string.Empty;
+            IListItem resultListItemForData = null;
+            string str1 = string.Empty;
+            bool findEntityTypeInNextLevel = false;
+            if (piObjectTypeCode == 0) {
+                sql = " SELECT tblProcInstanceData.ParameterName,  tblProcInstanceData.TextValue, " + "tblProcInstanceData.DataType,  tblProcInstanceData.Attributes, " + "tblProcInstanceData.Min,  tblProcInstanceData.Max, " + "tblProcInstanceData.ParameterType,  " + "tblProcInstanceData.NumericValue, " + piObjectID.ToString() + " AS EID, " + piObjectTypeCode.ToString() + " AS EType, " + piIndex.ToString() + " AS IIndex," + piCaseID.ToString() + " AS CaseID,'" + modGeneral.GetQuotedString(psResourceID, true) + "' AS ResourceID,'" + modGeneral.GetQuotedString(psResourceType, true) + "' AS ResourceType,'" + modGeneral.GetQuotedString(psResourceName, true) + "' AS ResourceName,LookupTypeCode,ListAttribute,Relevance " + "FROM tblProcInstanceData " + " WHERE FKProcInstanceID = " + piObjectID.ToString();
+            } else if (piIndex >= 0) {
+                sql = " SELECT tblActivityInstanceData.ParameterName,  tblActivityInstanceData.TextValue, " + "tblActivityInstanceData.DataType,  tblActivityInstanceData.Attributes, " + "tblActivityInstanceData.Min,  tblActivityInstanceData.Max, " + "tblActivityInstanceData.ParameterType,  " + "tblActivityInstanceData.NumericValue, " + piObjectID.ToString() + " AS EID, " + piObjectTypeCode.ToString() + " AS EType, " + piIndex.ToString() + " AS IIndex," + piCaseID.ToString() + " AS CaseID,'" + modGeneral.GetQuotedString(psResourceID, true) + "' AS ResourceID,'" + modGeneral.GetQuotedString(psResourceType, true) + "' AS ResourceType,'" + modGeneral.GetQuotedString(psResourceName, true) + "' AS ResourceName,LookupTypeCode,ListAttribute,Relevance " + " FROM tblActivityInstanceData " + "  WHERE FKActivityInstanceID = " + piObjectID.ToString() + " AND TasKIndex = " + piIndex.ToString();
+                findEntityTypeInNextLevel = true;
+            } else {
+                sql = " SELECT tblActivityInstanceData.ParameterName,  tblActivityInstanceData.TextValue, " + "tblActivityInstanceData.DataType,  tblActivityInstanceData.Attributes, " + "tblActivityInstanceData.Min,  tblActivityInstanceData.Max, " + "tblActivityInstanceData.ParameterType,  " + "tblActivityInstanceData.NumericValue,tblActivityInstanceData.FKActivityInstanceID AS EID, " + piObjectTypeCode.ToString() + " AS EType," + "tblActivityInstanceData.TaskIndex AS IIndex," + piCaseID.ToString() + " AS CaseID,tblWorkitems.ResourceID,tblWorkitems.ResourceType,tblWorkitems.ResourceName,LookupTypeCode,ListAttribute,Relevance " + " FROM tblActivityInstanceData,tblWorkitems " + "  WHERE " + "tblActivityInstanceData.FKActivityInstanceID = tblWorkitems.FKActivityInstanceID " + " AND tblActivityInstanceData.TaskIndex = tblWorkitems.TaskIndex " + " AND tblActivityInstanceData.FKActivityInstanceID = " + piObjectID.ToString();
+            }
+            moConn.StartSession();
+            IListIterator listIterator = moConn.Execute(sql);
+            listIterator.Reset();
+            while (listIterator.GetNext()) {
+                resultListItemForData = listIterator.CurrentItem();
+                str1 = modGeneral.GetNextID(moConn, -21);
+                sql = " INSERT INTO tblPIReleventData (PIReleventDataID, ParameterName, " + " TextValue, DataType, Attributes, [Min], [Max], " + " ParameterType, NumericValue, EntityID, EntityType, " + " Taskindex,FKProcInstanceID,ResourceID,ResourceType,ResourceName,LookupTypeCode,ListAttribute,Relevance)" + " VALUES (";
+                string str2 = sql + str1 + ",";
+                sql = str2 + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("ParameterName"), true) + "',";
+                sql = sql + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("TextValue") ?? "", false) + "',";
+                sql = sql + resultListItemForData.GetValue("DataType").ToString() + ",";
+                sql = sql + resultListItemForData.GetValue("Attributes").ToString() + ",";
+                sql = sql + resultListItemForData.GetValue("Min").ToString() + ",";
+                sql = sql + resultListItemForData.GetValue("Max").ToString() + ",";
+                sql = sql + resultListItemForData.GetValue("ParameterType").ToString() + ",";
+                if (resultListItemForData.GetValue("NumericValue") == null) {
+                    sql += "NULL,";
+                } else {
+                    sql = sql + resultListItemForData.GetValue("NumericValue").ToString().Replace(',', '.') + ",";
+                }
+                sql = sql + resultListItemForData.GetValue("EID").ToString() + ",";
+                sql = sql + resultListItemForData.GetValue("EType").ToString() + ",";
+                sql = sql + resultListItemForData.GetValue("IIndex").ToString() + ",";
+                sql = sql + resultListItemForData.GetValue("CaseID").ToString() + ",";
+                sql = sql + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("ResourceID"), true) + "',";
+                sql = sql + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("ResourceType"), true) + "',";
+                sql = sql + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("ResourceName"), true) + "',";
+                sql = sql + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("LookupTypeCode") ?? "", true) + "',";
+                sql = sql + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("ListAttribute") ?? "", true) + "',";
+                sql = sql + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("Relevance") ?? "", true) + "'";
+                sql += ")";
+                moConn.ExecuteNonQuery(sql);
+                resultListItemForData = null;
+            }
+            listIterator = null;
+            if (findEntityTypeInNextLevel) {
+                sql = " DELETE "
+                      + " FROM tblPIReleventData "
+                      + " WHERE PIReleventDataID IN "
+                      + " (SELECT "
+                      + "  PIReleventDataID "
+                      + "  FROM  "
+                      + "  tblPIReleventData INNER JOIN tblActivityInstance ON "
+                      + "  tblPIReleventData.EntityID = "
+                      + "  tblActivityInstance.ActivityInstanceID "
+                      + "  WHERE tblPIReleventData.EntityType = " + piObjectTypeCode.ToString() + " AND "
+                      + "  tblActivityInstance.FKActivityID IN ("
+                      + "                               SELECT "
+                      + "                               tblActivityInstance.FKActivityID"
+                      + "                               FROM tblPIReleventData INNER JOIN tblActivityInstance ON "
+                      + "                               tblPIReleventData.EntityID = "
+                      + "                               tblActivityInstance.ActivityInstanceID"
+                      + "                               WHERE tblPIReleventData.EntityType = " + piObjectTypeCode.ToString()
+                      + "                              AND  tblActivityInstance.ActivityInstanceID = " + piObjectID.ToString()
+                      + ")"
+                      + "  AND tblActivityInstance.FKProcInstanceID IN ("
+                      + "                             SELECT "
+                      + "                             tblActivityInstance.FKProcInstanceID"
+                      + "                             FROM tblPIReleventData INNER JOIN tblActivityInstance ON "
+                      + "                             tblPIReleventData.EntityID = "
+                      + "                             tblActivityInstance.ActivityInstanceID"
+                      + "                             WHERE tblPIReleventData.EntityType = " + piObjectTypeCode.ToString()
+                      + "                            AND  tblActivityInstance.ActivityInstanceID = " + piObjectID.ToString()
+                      + ")"
+                      + "  AND  tblActivityInstance.ActivityInstanceID <> " + piObjectID.ToString()
+                      + ")";
+                moConn.ExecuteNonQuery(sql);
+            }
+            moConn.EndSession(true);
+            return false;
+        }
+
+        public bool PauseProcess(int pivProcInstanceID) {
+            moConn.StartSession();
+            string vProcInstanceIDs = "";
+            GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
+            string str2 = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State + " + 536870912.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 0";
+            moConn.ExecuteNonQuery(str2);
+            str2 = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State + " + 536870912.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 0";
+            moConn.ExecuteNonQuery(str2);
+            str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State + " + 536870912.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 0";
+            bool flag = moConn.ExecuteNonQuery(str2) > 0;
+            moConn.EndSession(true);
+            return flag;
+        }
+
+        public bool ResumeProcess(int pivProcInstanceID) {
+            moConn.StartSession();
+            string vProcInstanceIDs = "";
+            GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
+            string str2 = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + 536870912.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\1073741824) mod 2 = 0";
+            int vReturnValue = moConn.ExecuteNonQuery(str2);
+            if (vReturnValue == 0) {
+                str2 = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + 1610612736.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\1073741824) mod 2 = 1";
+                vReturnValue = moConn.ExecuteNonQuery(str2);
+            }
+            str2 = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State - " + 536870912.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State\\1073741824) mod 2 = 0";
+            vReturnValue = moConn.ExecuteNonQuery(str2);
+            if (vReturnValue == 0) {
+                str2 = " UPDATE tblActivityInstance SET tblActivityInstance.ActivityNote = NULL,tblActivityInstance.State = tblActivityInstance.State - " + 1610612736.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State\\1073741824) mod 2 = 1";
+                vReturnValue = moConn.ExecuteNonQuery(str2);
+            }
+            str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + 536870912.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State\\1073741824) mod 2 = 0";
+            vReturnValue = moConn.ExecuteNonQuery(str2);
+            if (vReturnValue == 0) {
+                str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + 1610612736.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State\\1073741824) mod 2 = 1";
+                vReturnValue = moConn.ExecuteNonQuery(str2);
+            }
+            bool flag = vReturnValue > 0;
+            moConn.EndSession(true);
+            return flag;
+        }
+
+        public bool SkipActivity(string psFilterStr) {
+            bool flag = false;
+            string str1 = string.Empty;
+            string str2 = string.Empty;
+            if (string.IsNullOrEmpty(psFilterStr) || psFilterStr.Trim().Length == 0) {
+                return flag;
+            }
+            string str3 = " SELECT tblActivityInstance.ActivityInstanceID FROM tblActivityInstance WHERE " + psFilterStr;
+            moConn.StartSession();
+            IListIterator listIterator = moConn.Execute(str3);
+            if (listIterator.Count() == 0) {
+                listIterator = null;
+                moConn.EndSession(true);
+                flag = true;
+                return flag;
+            }
+            string str4 = modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Today);
+            listIterator.Reset();
+            while (listIterator.GetNext()) {
+                str1 = " ,FinishedOn = " + str4;
+                str2 = (string)listIterator.CurrentItem().GetValue("ActivityInstanceID");
+                str3 = " UPDATE tblWorkitems SET " + " [State] = " + 134217732.ToString() + str1 + " WHERE FKActivityInstanceID = " + str2;
+                moConn.ExecuteNonQuery(str3);
+                str3 = " UPDATE tblActivityInstance SET " + " [State] = " + 134217732.ToString() + " WHERE ActivityInstanceID = " + str2;
+                moConn.ExecuteNonQuery(str3);
+            }
+            moConn.EndSession(true);
+            return true;
+        }
+
+        public bool EndProcess(int pivProcInstanceID, bool pbvClearLog = true) {
+            string vProcInstanceIDs = string.Empty;
+            string str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217729.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE tblProcessInstance.ProcInstanceID = " + pivProcInstanceID.ToString() + " AND NOT EXISTS ( SELECT 1 FROM tblActivityInstance " + " WHERE FKProcInstanceID = " + pivProcInstanceID.ToString() + " AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1)";
+            moConn.StartSession();
+            if (moConn.ExecuteNonQuery(str2) <= 0) {
+                moConn.EndSession(true);
+                return false;
+            }
+            if (pbvClearLog) {
+                vProcInstanceIDs = "";
+                GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
+                ClearLog(vProcInstanceIDs);
+            }
+            bool flag = true;
+            moConn.EndSession(true);
+            return flag;
+        }
+
+        public bool SkipPendingTaskOnSplit(int plSplitPathID) {
+            string str1 = string.Empty;
+            string str2 = string.Empty;
+            string str3 = " SELECT tblActivityInstance.ActivityInstanceID FROM " + "tblActivityInstance WHERE " + " tblActivityInstance.FKsplitInstanceID IN " + " (  SELECT tblProcPathInstance.FKSplitInstanceID " + " FROM tblProcPathInstance WHERE " + "tblProcPathInstance.PathID = " + plSplitPathID.ToString() + ")";
+            moConn.StartSession();
+            IListIterator listIterator = moConn.Execute(str3);
+            if (listIterator.Count() == 0) {
+                listIterator = null;
+                moConn.EndSession(true);
+                return true;
+            }
+            string str4 = modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Today);
+            listIterator.Reset();
+            while (listIterator.GetNext()) {
+                str1 = " ,FinishedOn = " + str4;
+                str2 = (string)listIterator.CurrentItem().GetValue("ActivityInstanceID");
+                str3 = " UPDATE tblWorkitems SET " + " [State] = " + 134217732.ToString() + str1 + " WHERE FKActivityInstanceID = " + str2;
+                moConn.ExecuteNonQuery(str3);
+                str3 = " UPDATE tblActivityInstance SET " + " [State] = " + 134217732.ToString() + " WHERE ActivityInstanceID = " + str2;
+                moConn.ExecuteNonQuery(str3);
+            }
+            moConn.EndSession(true);
+            return true;
+        }
+
+        public bool TerminateProcess(int pivProcInstanceID, bool pbvClearLog = true) {
+            string vProcInstanceIDs = "";
+            GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
+            string str2 = " UPDATE tblWorkitems SET tblWorkitems.State = " + 134217730.ToString() + " ,tblWorkitems.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ")" + " AND ((tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
+            moConn.StartSession();
+            moConn.ExecuteNonQuery(str2);
+            str2 = " UPDATE tblActivityInstance SET tblActivityInstance.State = " + 134217730.ToString() + " ,tblActivityInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + "  WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND ((tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
+            moConn.ExecuteNonQuery(str2);
+            str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217730.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND ((tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
+            int vReturnValue = moConn.ExecuteNonQuery(str2);
+            if (pbvClearLog) {
+                ClearLog(vProcInstanceIDs);
+            }
+            bool flag = vReturnValue > 0;
+            moConn.EndSession(true);
+            return flag;
+        }
+
+        public bool ClearLog(string psvProcInstanceID) {
+            string str1 = string.Empty;
+            IListIterator listIterator = null;
+            moConn.StartSession();
+            if (string.IsNullOrEmpty(psvProcInstanceID) || psvProcInstanceID.Trim().Length == 0) {
+                str1 = " SELECT ProcInstanceID FROM tblProcessInstance WHERE " + "(tblProcessInstance.State \\ " + 134217728.ToString() + ") mod 2 = 1";
+                listIterator = moConn.Execute(str1);
+                if (listIterator.Count() > 0) {
+                    psvProcInstanceID = "";
+                    listIterator.Reset();
+                    while (listIterator.GetNext()) {
+                        psvProcInstanceID = psvProcInstanceID + "," + (string)listIterator.CurrentItem().GetValue("ProcInstanceID");
+                    }
+                    psvProcInstanceID = psvProcInstanceID.Substring(1);
+                } else {
+                    moConn.EndSession(true);
+                    return true;
+                }
+            } else {
+                foreach (char ch in psvProcInstanceID) {
+                    if ((ch < '0' || ch > '9') && ch != ',' && !char.IsWhiteSpace(ch)) {
+                        moConn.EndSession(true);
+                        return false;
+                    }
+                }
+                str1 = " SELECT ProcInstanceID FROM tblProcessInstance WHERE "+ "ProcInstanceID IN (" + psvProcInstanceID + ") AND (tblProcessInstance.State \\ " + 134217728.ToString() + ") mod 2 = 0";
+                if (int.Parse(moConn.ExecuteScalar(str1, (-1).ToString())) != -1) {
+                    moConn.EndSession(true);
+                    return false;
+                }
+            }
+            str1 = " DELETE FROM tblWorkitems WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(str1);
+            str1 = " DELETE FROM tblAIPropertyData WHERE FKActivityInstanceID IN " + "(SELECT tblActivityInstance.ActivityInstanceID FROM tblActivityInstance " + "WHERE FKProcInstanceID IN (" + psvProcInstanceID + "))";
+            moConn.ExecuteNonQuery(str1);
+            str1 = " DELETE FROM tblActivityInstanceData WHERE FKActivityInstanceID IN " + "(SELECT tblActivityInstance.ActivityInstanceID FROM tblActivityInstance " + "WHERE FKProcInstanceID IN (" + psvProcInstanceID + "))";
+            moConn.ExecuteNonQuery(str1);
+            str1 = " DELETE FROM tblActivityInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(str1);
+            str1 = " DELETE FROM tblProcPathInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(str1);
+            str1 = " DELETE FROM tblProcSplitInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(str1);
+            str1 = " DELETE FROM tblPIReleventData WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(str1);
+            str1 = " DELETE FROM tblProcInstanceData WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(str1);
+            str1 = " DELETE FROM tblProcThreadInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(str1);
+            str1 = " DELETE FROM tblProcessInstance WHERE ProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(str1);
+            bool flag = true;
+            moConn.EndSession(true);
+            return flag;
+        }
+    }
+}

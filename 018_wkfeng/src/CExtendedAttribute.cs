@@ -1,0 +1,112 @@
+namespace wkfeng
+{
+    using System;
+    using System.Runtime.CompilerServices;
+    using wkflib;
+    using Renrato.Common;
+
+    public class CExtendedAttribute : IExtendedAttribute
+    {
+        private int mlId;
+        private string msKey = string.Empty;
+        private string msValue = string.Empty;
+        private wkfEditModeEnum meEditMode;
+        private bool mbIsDirty;
+
+        public CExtendedAttribute()
+        {
+            mlId = -1;
+            meEditMode = wkfEditModeEnum.emNotSet;
+        }
+
+        internal int ID
+        {
+            get
+            {
+                return mlId;
+            }
+            set
+            {
+                mlId = value;
+            }
+        }
+
+        public string Name
+        {
+            get
+            {
+                return msKey;
+            }
+            set
+            {
+                msKey = value.Trim();
+            }
+        }
+
+        public bool IsDirty
+        {
+            get
+            {
+                return mbIsDirty;
+            }
+        }
+
+        public wkfEditModeEnum EditMode
+        {
+            get
+            {
+                return meEditMode;
+            }
+            set
+            {
+                meEditMode = value;
+            }
+        }
+
+        public string Value
+        {
+            get
+            {
+                return msValue;
+            }
+            set
+            {
+                if (meEditMode == wkfEditModeEnum.emReadOnly)
+                {
+                    modErrorHandling.RaiseError(8192, "CExtendedAttribute: Value");
+                }
+
+                if (this.msValue == value)
+                {
+                    return;
+                }
+                msValue = value;
+                mbIsDirty = true;
+            }
+        }
+
+        string IExtendedAttribute.Name
+        {
+            get
+            {
+                return Name;
+            }
+        }
+
+        public EnumObjectState State
+        {
+            get
+            {
+                return (EnumObjectState)(EditMode);
+            }
+        }
+
+        string IExtendedAttribute.Value
+        {
+            get
+            {
+                return Value;
+            }
+        }
+    }
+}

@@ -1,0 +1,675 @@
+using System;
+using System.Text.RegularExpressions;
+using wkflib;
+using WkfHelper;
+using Renrato.Common;
+namespace wkfeng
+{
+    public class CTaskProperty : ISerializable, IPropertyValue
+    {
+        /*-----------------------------------Data Members---------------------------------*/
+        private string msName = string.Empty;
+
+        private string msDisplayName = string.Empty;
+
+        private string msDescription = string.Empty;
+
+        private string msExtendedAttributes = string.Empty;
+
+        private string msRelevance = string.Empty;
+
+        private string msLookupTypeCode = string.Empty;
+
+        private string msListAttribute = string.Empty;
+
+        private int mlAIPopertyID;
+
+        private DataTypeEnum meDatatype;
+
+        private object mvValue;
+
+        private int maAttributes;
+
+        private double mdMin;
+
+        private double mdMax;
+
+        private modEnumerator.CreatorTypeEnum meCreatorType;
+
+        private CExtAttributesCollection mcolExtendedAttribute;
+
+        private int mlTaskID;
+
+        private IWkfDataHandler moDataHandler;
+
+        private wkfEditModeEnum meEditMode;
+
+        private bool mbIsDirty;
+
+        /*-----------------------------------Construction---------------------------------*/
+
+       public CTaskProperty()
+        {
+            mlAIPopertyID = -1;
+            mlTaskID = -1;
+            meDatatype = DataTypeEnum.dtText;
+            mvValue = null;
+            maAttributes = 0;
+            mdMin = 0;
+            mdMax = 0.0D;
+            meCreatorType = modEnumerator.CreatorTypeEnum.ctSystemDefined;
+            meEditMode = wkfEditModeEnum.emNew;
+            mbIsDirty = false;
+        }
+
+        /*----------------------------Public Properties-----------------------------------*/
+
+        /// <summary>
+        /// Property ID
+        /// </summary>
+        public int ID 
+            { get { return mlAIPopertyID; } }
+
+	public CExtAttributesCollection ExtendedAttributesCollection
+        {
+            get
+            {
+                if( mcolExtendedAttribute == null)
+                {
+                mcolExtendedAttribute = new CExtAttributesCollection();
+                mcolExtendedAttribute.Load(meEditMode, msExtendedAttributes);
+                }
+                return mcolExtendedAttribute;
+            }
+	}
+
+        /// <summary>
+        /// Property Name
+        /// </summary>
+        public string Name 
+            {get { return msName; } }
+
+        /// <summary>
+        /// Property Display Name
+        /// </summary>
+        public string DisplayName 
+            { get { return msDisplayName; } }
+
+        /// <summary>
+        /// Data type of the Property
+        /// </summary>
+        public EnumDataType Datatype
+            {get {return (EnumDataType)meDatatype ; }}
+
+        /// <summary>
+        /// Data Description
+        /// </summary>
+        public string Description
+            { get { return msDescription; } }
+
+        /// <summary>
+        /// GET/SET: Property Value
+        /// </summary>
+        public object Value
+        {
+            get { return mvValue; }
+            set {
+                if(meEditMode == wkfEditModeEnum.emReadOnly)
+                {
+                    modErrorHandling.RaiseError(8192, "CTaskProperty: Value");
+                }
+                bool lbflag = true;
+                if(value is string) {
+                    if( ((string)value).IndexOf('%')>= 0)
+                    {
+                        lbflag = false;
+                        mvValue = value.ToString();
+                        return;
+                    }
+                    else IsMapped = false;
+                }
+                else
+                 IsMapped = false;
+
+                string lsdatatype = string.Empty;
+
+                if(value == null)
+                {
+                    IsNullValue =true;
+                    mvValue =null;
+                    lbflag =false;
+                }
+                else if((value is Int16) || (value is Int32))
+                {
+                    if(meDatatype == DataTypeEnum.dtInteger)
+                    {
+                        lbflag =false;
+                        mvValue = Convert.ToInt32(value);
+                    }
+                    else if(meDatatype == DataTypeEnum.dtNumber)
+                    {
+                        lbflag =false;
+                        mvValue = Convert.ToDouble(value);
+                    }
+                }
+                else if((value is float) || (value is double) || (value is decimal))
+                {
+                    if(meDatatype == DataTypeEnum.dtNumber)
+                    {
+                        lbflag = false;
+                        mvValue = (double)Convert.ToDecimal(value);
+                    }
+                    else if(meDatatype == DataTypeEnum.dtInteger)
+                    { 
+                        lbflag = false;
+                        mvValue = Convert.ToInt32(value);
+                    }
+                }
+                else if(value is DateTime)
+                {
+                    if(meDatatype == DataTypeEnum.dtDate ||
+                       meDatatype == DataTypeEnum.dtTime ||
+                       meDatatype == DataTypeEnum.dtDateTime)
+                        {
+                        lbflag = false;
+                        if(meDatatype == DataTypeEnum.dtDate)
+                        {
+                            mvValue = (DateTime)value;
+                        }
+                        else if(meDatatype == DataTypeEnum.dtTime)
+                        {
+                            mvValue = (DateTime)value;
+                        }
+                        else {
+                            mvValue = (DateTime)value;
+                        }
+                        }
+                }
+                else if(value is string)
+                {
+                    if((meDatatype == DataTypeEnum.dtText) || (meDatatype == DataTypeEnum.dtLookup))
+                    {
+                        lbflag = false;
+                        mvValue = (string)value;
+                    }
+                }
+                else if ((bool)(value is bool) && (meDatatype == DataTypeEnum.dtBoolean))
+                {
+                    lbflag = false;
+                    bool lbvalue = false;
+                    mvValue = bool.TryParse(value.ToString(), out lbvalue) ? lbvalue : Convert.ToBoolean(int.Parse(value.ToString()));
+                }
+                lsdatatype = string.Empty;
+                if(lbflag)
+                {
+                    switch((wkfDataTypeEnum)meDatatype)
+                    {
+                        case wkfDataTypeEnum.dtBoolean:
+                            lsdatatype = "boolean";
+                            break;
+
+                        case wkfDataTypeEnum.dtTime:
+                            lsdatatype = "time";
+                            break;
+
+                        case wkfDataTypeEnum.dtDate:
+                            lsdatatype = "date";
+                            break;
+     
+                        case wkfDataTypeEnum.dtDateTime:
+                            lsdatatype = "datetime";
+                            break;
+
+                        case wkfDataTypeEnum.dtLookup:
+                            lsdatatype = "Lookup";
+                            break;
+
+                        case wkfDataTypeEnum.dtText:
+                            lsdatatype = "text";
+                            break;
+
+                        case wkfDataTypeEnum.dtInteger:
+                             lsdatatype = "integer";
+                            break;
+
+                        case wkfDataTypeEnum.dtNumber:
+                            lsdatatype = "float";
+                            break;
+                    }
+                    modErrorHandling.RaiseError(8206, "CTaskProperty: Value", value.GetType().Name,lsdatatype);
+                }
+
+                else
+                {
+                    IsNullValue = Object.Equals(mvValue, null);
+                }
+                mbIsDirty = true;
+            }
+        }
+
+        /// <summary>
+        /// GET/SET: Is property value is Null
+        /// </summary>
+        public bool IsNullValue
+        {
+            get
+            {
+                return (maAttributes & 2) == 0;
+            }
+            set
+            {
+                if (!value)
+                {
+                    maAttributes |= 2;
+                }
+                else
+                {
+                    if ((maAttributes & 2) == 2)
+                        maAttributes ^= 2;
+                }
+            }
+        }
+
+        /// <summary>
+        /// GET/SET: Property value is mapped to a group variable at the time of 
+        /// property creation
+        /// </summary>
+        public bool IsMapped 
+        {
+            get { return((maAttributes & 4) != 0); } 
+            set
+            {
+                if (!value)
+                {
+                    maAttributes |= 4;
+                }
+                else
+                {
+                    if ((maAttributes & 4) == 4)
+                    maAttributes ^= 4;
+                }
+            }
+        }
+
+
+        /// <summary>
+        /// Does this property value requires a value
+        /// </summary>
+        public bool Required
+            { get {return (maAttributes & 1) != 0; } }
+
+        /// <summary>
+        /// GET/SET: Min Limit
+        /// </summary>
+        public double Min
+        {
+            get
+            {
+                return mdMin;
+            }
+            set
+            {
+                switch(Datatype)
+                {
+                    case EnumDataType.dtTime:
+                    case EnumDataType.dtDateTime:
+                        mdMin = DateTime.FromOADate(value).ToOADate();
+                        break;
+                    case EnumDataType.dtDate:
+                        mdMin = DateTime.FromOADate(value).ToOADate();
+                        break;
+                    case EnumDataType.dtText:
+                    case EnumDataType.dtInteger:
+                        mdMin = Convert.ToInt32(value);
+                        break;
+
+                    case EnumDataType.dtNumber:
+                        mdMin = value;
+                        break;
+                    default:
+                        mdMin = 0;
+                        break;
+                }
+                
+            }
+        }
+
+        /// <summary>
+        /// GET/SET: Max Limit
+        /// </summary>
+        public double Max
+        {
+            get
+            {
+                return mdMax;
+            }
+            set 
+            {
+                switch(Datatype)
+                {
+                    case EnumDataType.dtTime:
+                   case EnumDataType.dtDateTime:
+                        mdMax = DateTime.FromOADate(value).ToOADate();
+                        break;
+                    case EnumDataType.dtDate:
+                        mdMax = DateTime.FromOADate(value).ToOADate();
+                        break;
+                    case EnumDataType.dtText:
+                    case EnumDataType.dtInteger:
+                        mdMax = Convert.ToInt32(value);
+                        break;
+
+                    case EnumDataType.dtNumber:
+                        mdMax = value;
+                        break;
+                    default:
+                        mdMax = 0;
+                        break;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Property value lookup type code
+        /// </summary>
+        public string LookupTypeCode
+            { get {return msLookupTypeCode; }}
+
+        public string ListAttribute 
+            { get { return msListAttribute; } }
+
+        public string Relevance
+            { get { return msRelevance;} }
+        /// <summary>
+        /// Property Creator Type
+        /// </summary>
+        public EnumCreatorType CreatorType
+            {get {return (EnumCreatorType )meCreatorType ;} }
+
+        /// <summary>
+        /// Edit Mode of the Attribute Object
+        /// </summary>
+        public wkfEditModeEnum EditMode
+            {get {return meEditMode ;} }
+
+        public bool IsDirty
+            {get {return ((ISerializable)this).IsDirty ;}}
+
+        private void ResetDirty()
+        {
+            mbIsDirty = false;
+        }
+
+        #region "IPropertyValue Implementations"
+        EnumCreatorType IPropertyValue.CreatorType
+        {
+            get
+            {
+                return (EnumCreatorType)(0);
+            }
+        }
+
+        EnumDataType IPropertyValue.DataType
+        {
+            get
+            {
+                return Datatype;
+            }
+        }
+
+        string IPropertyValue.Description
+        {
+            get
+            {
+                return Description;
+            }
+        }
+
+        string IPropertyValue.DisplayName
+        {
+            get
+            {
+                return DisplayName;
+            }
+        }
+
+        IExtAttributesCollection IPropertyValue.ExtendedAttributes
+        {
+            get
+            {
+                return ExtendedAttributesCollection;
+            }
+        }
+
+        bool IPropertyValue.IsNull
+        {
+            get
+            {
+                return IsNullValue;
+            }
+        }
+
+        string IPropertyValue.ListAttributes
+        {
+            get
+            {
+                return ListAttribute;
+            }
+        }
+
+        string IPropertyValue.LookupType
+        {
+            get
+            {
+                return LookupTypeCode;
+            }
+        }
+
+        double IPropertyValue.Max
+        {
+            get
+            {
+                return Max;
+            }
+        }
+
+        double IPropertyValue.Min
+        {
+            get
+            {
+                return Min;
+            }
+        }
+
+        string IPropertyValue.Name
+        {
+            get
+            {
+                return Name;
+            }
+        }
+
+        string IPropertyValue.Relevance
+        {
+            get
+            {
+                return Relevance;
+            }
+        }
+
+        bool IPropertyValue.Required
+        {
+            get
+            {
+                return Required;
+            }
+        }
+
+        EnumObjectState IPropertyValue.State
+        {
+            get
+            {
+                return EditMode;
+            }
+        }
+
+        object IPropertyValue.Value
+        {
+            get
+            {
+                return Value;
+            }
+            set
+            {
+                if (meEditMode == wkfEditModeEnum.emReadOnly)
+                {
+                    modErrorHandling.RaiseError(8192, "CTaskProperty: IPropertyValue_Value");
+                }
+                this.Value = value;
+                mbIsDirty = true;
+            }
+        }
+        #endregion 
+
+        #region "ISerializable Implementations"
+        bool ISerializable.IsDirty
+        {
+            get
+            {
+               return mbIsDirty ;
+            }
+
+        }
+
+        void ISerializable.Deserialize(IWkfDataHandler poProvider,
+                                        IArgument poArgument)
+        {
+            if(poArgument is CLoadParentInfo)
+            {
+           	    CLoadParentInfo poParentInfo = (CLoadParentInfo) poArgument;
+                mlTaskID = Convert.ToInt32( poParentInfo.Parent);        
+            }
+            else if(poArgument is CLoadFromDataset)
+            {
+                mlAIPopertyID = -1;
+      	        CLoadFromDataset poDataSet = (CLoadFromDataset) poArgument;
+                IListItem oListItem = poDataSet.ListItem;
+                if(oListItem.GetValue("AIPropertyID") == null)
+                   mlAIPopertyID =-1;
+                else
+                mlAIPopertyID = (int)oListItem.GetValue("AIPropertyID");
+
+                msName = oListItem.GetValue("PropertyName")?.ToString() ?? "";
+                msDisplayName = oListItem.GetValue("DisplayName")?.ToString() ?? "";
+                msDescription = oListItem.GetValue("PropertyDescription")?.ToString() ?? "";
+                meDatatype = (DataTypeEnum)oListItem.GetValue("DataType");
+                maAttributes = (int)oListItem.GetValue("TemplateAttributes");
+                if(mlAIPopertyID != -1)
+                    maAttributes |= (int)oListItem.GetValue("Attributes");
+                if ((IsMapped) && (mlAIPopertyID == -1))
+                {
+                    mvValue = oListItem.GetValue("TemplateValue")?.ToString() ?? "";              
+                }
+                else if (!IsNullValue)
+                {
+                    string s = string.Empty;
+                    EnumDataType meDataType;
+                    if (mlAIPopertyID == -1)
+                    {
+                        s = oListItem.GetValue("TemplateValue")?.ToString() ?? "";
+                    }
+                    else
+                    {
+                        meDataType =(EnumDataType)meDatatype;
+                        if((meDataType == EnumDataType.dtText)
+                            || (meDataType == EnumDataType.dtLookup)) 
+                        {
+                            s = oListItem.GetValue("Value")?.ToString() ?? "";
+                        }
+                        else if(oListItem.GetValue("Value") != null)
+                        {
+                            s =(string)oListItem.GetValue("Value");
+                            if(IsMapped && Regex.IsMatch(s, @"^\d{1,3}%$"))
+                            {
+                                mvValue = s;
+                                s ="";
+                            }
+                       else
+                           s = oListItem.GetValue("Value").ToString();
+                        }
+                        else 
+                        {
+                            s = "";
+                            if((maAttributes & 2) == 2)
+                                maAttributes ^= 2;
+                        }
+                    }
+                    if(s.Length > 0)
+                    {
+                        meDataType = (EnumDataType)meDatatype;
+                        switch(meDataType)
+                        {
+                            case EnumDataType.dtBoolean:
+                                bool lbvalue = false; 
+                                mvValue = bool.TryParse(s, out lbvalue) ? lbvalue : Convert.ToBoolean(int.Parse(s));
+                                break;
+                            case EnumDataType.dtDate:
+                            case EnumDataType.dtTime:
+                            case EnumDataType.dtDateTime:
+                            DateTime dt;
+                            if(DateTime.TryParseExact(s, "mm/dd/yyyy hh:mm:ss tt", null,System.Globalization.DateTimeStyles.None, out dt))
+                                mvValue=dt;
+                                break;
+                            case EnumDataType.dtInteger:
+                                mvValue = Convert.ToInt32(s);
+                                break;
+                            case EnumDataType.dtNumber:
+                                mvValue = decimal.Parse(s);
+                                break;
+                            default:
+                                mvValue =s;
+                                break;
+                        }
+                    }
+                }
+            Min = Convert.ToInt32(oListItem.GetValue("Min"));
+            Max = Convert.ToInt32(oListItem.GetValue("Max"));
+            msExtendedAttributes = oListItem.GetValue("ExtendedAttributes")?.ToString() ?? "";
+            meCreatorType = (modEnumerator.CreatorTypeEnum)oListItem.GetValue("CreatorType");
+            msLookupTypeCode = oListItem.GetValue("LookupTypeCode")?.ToString() ?? "";
+            msListAttribute = oListItem.GetValue("ListAttribute")?.ToString() ?? "";
+            msRelevance = oListItem.GetValue("Relevance")?.ToString() ?? "";
+            if(mlAIPopertyID != -1)
+                meEditMode = poDataSet.EditMode;
+            else meEditMode = wkfEditModeEnum.emNew;
+            moDataHandler = poProvider;
+            ResetDirty();
+            }
+        }
+
+        void ISerializable.Serialize(IWkfDataHandler poProvider, bool pbResetDirtyFlag)
+        {
+            string  lsValue = string.Empty;
+            if(mvValue == null)
+                lsValue="";
+            else if (mvValue is string)
+                lsValue = (string)mvValue; 
+            else lsValue =mvValue.ToString();
+
+            ITaskPropertyDP oDP = (ITaskPropertyDP)moDataHandler.GetDataSource(DataSourceEnum.dsTaskProperties);
+            if(meEditMode == wkfEditModeEnum.emNew)
+            {
+               mlAIPopertyID= oDP.Add(mlTaskID, msName, lsValue,
+                meDatatype, maAttributes, mdMin, mdMax, msLookupTypeCode, msListAttribute,msRelevance); 
+            }
+            else
+            {
+                oDP.Update(mlAIPopertyID, mlTaskID, msName, lsValue,
+                      meDatatype, maAttributes, mdMin, mdMax, msLookupTypeCode, msListAttribute,msRelevance);
+            }
+            if(pbResetDirtyFlag) ResetDirty();
+        }
+    #endregion
+
+    }
+}

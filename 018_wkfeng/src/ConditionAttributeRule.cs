@@ -1,0 +1,37 @@
+namespace wkfeng
+{
+    using System;
+
+    public class ConditionAttributeRule : Renrato.Parser.Base.IRule
+    {
+        private GlobalParameters moGlobalParameters;
+
+        public void init(GlobalParameters poGlobalParams)
+        {
+            moGlobalParameters = poGlobalParams;
+        }
+
+        void Renrato.Parser.Base.IRule.Reduce(Renrato.Parser.Base.IParser poParser, int plReductionID)
+        {
+            string lsConditionAttributeID = string.Empty;
+            ConditionAttribute loConditionAttribbute = new ConditionAttribute();
+
+            loConditionAttribbute.AttributeName = ((ParseObject)poParser.Data.Pop()).TokenValue;
+            poParser.Data.Pop();
+            loConditionAttribbute.ActivityName = ((ParseObject)poParser.Data.Pop()).TokenValue;
+
+            Validate(loConditionAttribbute);
+            poParser.Data.Push(loConditionAttribbute);
+        }
+
+        private bool Validate(ConditionAttribute poAttribute)
+        {
+            _ = string.Empty;
+
+            poAttribute.ActivityID = poAttribute.ActivityName + "." + poAttribute.AttributeName.Replace(" ", "");
+
+            return true;
+        }
+    }
+
+}

@@ -1,0 +1,138 @@
+namespace wkfeng
+{
+    using System;
+    using System.Runtime.InteropServices;
+    using System.Text;
+    using wkflib;
+
+    public class ConfigurationAdaptor : IService, IConfigurationHandler
+    {
+        private const int MAX_PATH = 260;
+        private const string CONFIGURATION_SERVICE = "ConfigurationService";
+
+        private EnumServiceState m_eState = EnumServiceState.lsStopped;
+
+        private string msConfigFilePath = string.Empty;
+
+        private CEnviornment moEnv;
+
+        private string TrimNull(string psStrIn)
+        {
+            return psStrIn.Trim();
+        }
+
+        [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Ansi)]
+        public static extern int GetPrivateProfileSection(string lpAppName, StringBuilder lpReturnedString, int nSize, string lpFileName);
+
+        [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Ansi)]
+        public static extern int GetPrivateProfileString(string lpApplicationName, string lsKeyName, string lpDefault, StringBuilder lpReturnedString, int nSize, string lpFileName);
+
+        private string GetSection(string psIniFileName, string psSection)
+        {
+            StringBuilder vRet = new StringBuilder(MAX_PATH);
+            int lRet = GetPrivateProfileSection(psSection, vRet, MAX_PATH, psIniFileName);
+            if (lRet > MAX_PATH)
+            {
+                vRet = new StringBuilder(lRet);
+                lRet = GetPrivateProfileSection(psSection, vRet, lRet, psIniFileName);
+            }
+
+            return vRet.ToString();
+        }
+
+        private string GetSettings(string IniFileName, string Section, string Key, string Default = "")
+        {
+            StringBuilder vRet = new StringBuilder(MAX_PATH);
+            int lRet = GetPrivateProfileString(Section, Key, Default, vRet, MAX_PATH, IniFileName);
+            if (lRet > MAX_PATH)
+            {
+                vRet = new StringBuilder(lRet);
+                lRet = GetPrivateProfileString(Section, Key, Default, vRet, lRet, IniFileName);
+            }
+
+            return vRet.ToString();
+        }
+
+        [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Ansi)]
+        public static extern int WritePrivateProfileString(string lpApplicationName, string lsKeyName, string lsString, string lpFileName);
+
+        private bool SaveSettings(string IniFileName, string Section, string Key, string Setting)
+        {
+            int lRet = WritePrivateProfileString(Section, Key, Setting, IniFileName);
+
+            return lRet != 0;
+        }
+
+        string IConfigurationHandler.GetSection(string psSection)
+        {
+            return GetSection(msConfigFilePath, psSection);
+        }
+
+        string IConfigurationHandler.GetSettings(string psSection, string psKey, string psDefaultValue)
+        {
+            string section = string.Empty;
+
+            if (string.Compare(psSection, "ENVIORNMENT") == 0)
+            {
+                if (moEnv == null)
+                {
+                    section = psDefaultValue;
+                }
+                else
+                {
+                    section = moEnv.GetEnviornmentVariable(psKey);
+                    if (string.IsNullOrEmpty(section))
+                    {
+                        section = psDefaultValue;
+                    }
+                }
+            }
+            else
+            {
+                section = GetSettings(msConfigFilePath, psSection, psKey, psDefaultValue);
+            }
+
+            return section;
+        }
+
+        bool IConfigurationHandler.SaveSettings(string psSection, string psKey, string psValue)
+        {
+            return SaveSettings(msConfigFilePath, psSection, psKey, psValue);
+        }
+
+        public string ServiceName
+        {
+            get
+            {
+                return CONFIGURATION_SERVICE;
+            }
+        }
+
+        public EnumServiceState State
+        {
+            get
+            {
+                return m_eState;
+            }
+        }
+
+        public bool Start(IServiceManager pServiceManager)
+        {
+            moEnv = (CEnviornment)pServiceManager.GetService("EnviornmentService");
+
+            msConfigFilePath = moEnv.GetEnviornmentVariable("ROOT_FOLDER") + "\\" + moEnv.GetEnviornmentVariable("CONFIGFILE_NAME");
+
+            m_eState = EnumServiceState.lsRunning;
+            return true;
+
+        }
+        
+        public bool Stop()
+        {
+            moEnv = null;
+            m_eState = EnumServiceState.lsStopped;
+            return true;
+        }
+    }
+
+}

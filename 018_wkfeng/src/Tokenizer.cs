@@ -1,0 +1,601 @@
+using System;
+using System.Globalization;
+using System.Text.RegularExpressions;
+using Renrato.Common;
+using Renrato.Parser.Base;
+
+namespace wkfeng
+{
+    public class Tokenizer : ITokenizer
+    {
+        private string msStr = string.Empty;
+        private ParseObject moCurrentToken;
+        private bool mbBof;
+        private bool mbEof;
+        public void init(string psStr)
+        {
+            this.msStr = psStr.Trim();
+            this.mbBof = true;
+            mbEof = false;
+            this.moCurrentToken = new ParseObject();
+        }
+
+        public ParseObject nextToken()
+        {
+            bool lbComplete;
+            string lsStr = string.Empty;
+            string lsChar = string.Empty;
+            int llType = 15;
+            string lsSubType = "UNKNOWN";
+            DateTime ldDateTime = DateTime.FromOADate(0);
+            bool lbCharString2;
+            bool lbTag;
+            while (lsChar != " " && msStr.Length != 0)
+            {
+                lsChar = msStr.Substring(0, 1);
+                lsStr = lsStr + lsChar;
+                if (lsStr == "," && lsStr.Length == 1)
+                {
+                    llType = 11;
+                    msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
+                    break;
+                }
+                if (lsStr == "." && lsStr.Length == 1)
+                {
+                    llType = 6;
+                    msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
+                    break;
+                }
+                if (lsStr == "=" || lsStr == ">" || lsStr == "<")
+                {
+                    if (lsStr.Length == 1)
+                    {
+                        msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
+                        lsChar = msStr.Length > 0 ? msStr.Substring(0, 1) : "";
+                        if ((lsStr == ">" || lsStr == "<") && lsChar == "=" || lsStr == "<" && lsChar == ">")
+                        {
+                            lsStr = lsStr + lsChar;
+                            msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
+                        }
+                        llType = 3;
+                        switch (lsStr)
+                        {
+                            case "=":
+                                {
+                                    llType = 12;
+                                    lsSubType = "EQUALS";
+                                    break;
+                                }
+
+                            case "<>":
+                                {
+                                    lsSubType = "DOESNOTEQUAL";
+                                    break;
+                                }
+
+                            case ">":
+                                {
+                                    lsSubType = "GREATERTHAN";
+                                    break;
+                                }
+
+                            case "<":
+                                {
+                                    lsSubType = "LESSTHAN";
+                                    break;
+                                }
+
+                            case ">=":
+                                {
+                                    lsSubType = "GREATERTHANEQUALTO";
+                                    break;
+                                }
+
+                            case "<=":
+                                {
+                                    lsSubType = "LESSTHANEQUALTO";
+                                    break;
+                                }
+                        }
+
+                        break;
+                    }
+                }
+                if (lsStr == "#" && lsStr.Length == 1)
+                {
+                    // date
+                    msStr = msStr.Substring(1);
+                    do
+                    {
+                        lsChar = msStr.Substring(0, 1);
+                        lsStr = lsStr + lsChar;
+                        msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
+                    }
+                    while (!(lsChar == "#") && !string.IsNullOrEmpty(msStr));
+                    if (lsChar != "#")
+                    {
+                        // error
+                        modErrorHandling.RaiseError(8234, "Tokenizer: nextToken Function", lsStr);
+                        return null;
+                    }
+
+                    if (lsStr.Length > 1)
+                    {
+                        lsStr = lsStr.Substring(1);
+                    }
+
+                    if (lsStr.Length > 1)
+                    {
+                        lsStr = lsStr.Substring(0, lsStr.Length - 1);
+                    }
+
+                    lsStr = lsStr.Trim();
+                    ldDateTime = DateTime.FromOADate(0);
+                    ldDateTime = ValidateDate(lsStr, ref lsSubType);
+                    llType = 4;
+                    lsStr = ldDateTime.ToOADate().ToString();
+                    break;
+                }
+                if (lsStr == "'" && lsStr.Length == 1)
+                {
+                    // string
+                    msStr = msStr.Substring(1);
+                    do
+                    {
+                        lsChar = msStr.Substring(0, 1);
+                        lbCharString2 = lsChar == "\\";
+                        if (lbCharString2)
+                        {
+                            if (msStr.Length > 1)
+                            {
+                                msStr = msStr.Substring(1);
+                                lsChar = msStr.Substring(0, 1);
+                            }
+                            else
+                            {
+                                msStr = "";
+                                lsChar = "";
+                            }
+                        }
+                        lsStr = lsStr + lsChar;
+                        msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
+                        if (lsChar == "'" && !lbCharString2)
+                        {
+                            break;
+                        }
+                    }
+                    while (!string.IsNullOrEmpty(msStr));
+                    if (lsChar != "'")
+                    {
+                        // error
+                        modErrorHandling.RaiseError(8234, "Tokenizer: nextToken Function", lsStr);
+                        return null;
+                    }
+
+                    if (lsStr.Length > 1)
+                    {
+                        lsStr = lsStr.Substring(1);
+                    }
+
+                    if (lsStr.Length > 1)
+                    {
+                        lsStr = lsStr.Substring(0, lsStr.Length - 1);
+                    }
+                    else
+                    {
+                        lsStr = "";
+                    }
+                    llType = 4;
+                    lsSubType = "STRING";
+                    break;
+                }
+                if (lsStr == "[" && lsStr.Length == 1)
+                {
+                    //tag
+                    msStr = msStr.Substring(2);
+                    lbTag = false;
+                    do
+                    {
+                        lsChar = msStr.Substring(1);
+                        if (Regex.IsMatch(lsChar, "[`![#.]"))
+                        {
+                            lbTag = true;
+                        }
+                        else
+                        {
+                            lsStr = lsStr + lsChar;
+                            msStr = msStr.Length > 1 ? msStr.Substring(2) : "";
+                        }
+                        lbComplete = lsChar == "]" || string.IsNullOrEmpty(msStr);
+                    }
+                    while (!(lbComplete | lbTag));
+                    if (lbTag)
+                    {
+                        // ignore the tag
+                        break;
+                    }
+
+                    if (lsChar != "]")
+                    {
+                        // error
+                        modErrorHandling.RaiseError(8234, "Tokenizer: nextToken Function", lsStr);
+                        return null;
+                    }
+
+                    if (lsStr.Length > 1)
+                    {
+                        lsStr = lsStr.Substring(2);
+                    }
+                    if (lsStr.Length > 1)
+                    {
+                        lsStr = lsStr.Substring(1, lsStr.Length - 1);
+                    }
+                    lsStr = lsStr.Trim();
+                    llType = 5;
+                    lsSubType = "";
+                    break;
+                }
+                else if (IsNumericValue(lsStr, ".", ","))
+                {
+                    llType = 4;
+                    lsSubType = "NUMERIC";
+                }
+                else if (" !~@#$%^&*()_+/`\":;,.?<>][{}|\\".IndexOf(lsChar) == -1)
+                {
+                    llType = 5;
+                    lsSubType = "";
+                }
+                else
+                {
+                    // trim lsChar from lsStr
+                    lsStr = lsStr.Substring(0, lsStr.Length - 1);
+                    break;
+                }
+                msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
+                lsChar = msStr.Length > 0 ? msStr.Substring(0, 1) : "";
+            }
+            if (llType == 5)
+            {
+                // operations logic
+                if (lsStr.ToLower() == "and" || lsStr.ToLower() == "or")
+                {
+                    llType = 2;
+                    switch (lsStr.ToLower())
+                    {
+                        case "or":
+                            {
+                                lsSubType = "OR";
+                                break;
+                            }
+
+                        case "and":
+                            {
+                                lsSubType = "AND";
+                                break;
+                            }
+                    }
+                }
+            }
+            if (llType == 5)
+            {
+                if (lsStr.ToLower() == "contains" || lsStr.ToLower() == "containssimilar" || lsStr.ToLower() == "beginswith" || lsStr.ToLower() == "endswith" || lsStr.ToLower() == "doesnotcontain" || lsStr.ToLower() == "doesnotbeginwith" || lsStr.ToLower() == "doesnotendwith" || lsStr.ToLower() == "equals" || lsStr.ToLower() == "doesnotequal" || lsStr.ToLower() == "greaterthan" || lsStr.ToLower() == "lessthan" || lsStr.ToLower() == "greaterthanequalto" || lsStr.ToLower() == "lessthanequalto" || lsStr.ToLower() == "like")
+                {
+                    llType = 3;
+                    switch (lsStr.ToLower())
+                    {
+                        case "equals":
+                            {
+                                llType = 12;
+                                lsSubType = "EQUALS";
+                                break;
+                            }
+
+                        case "doesnotequal":
+                            {
+                                lsSubType = "DOESNOTEQUAL";
+                                break;
+                            }
+
+                        case "greaterthan":
+                            {
+                                lsSubType = "GREATERTHAN";
+                                break;
+                            }
+
+                        case "lessthan":
+                            {
+                                lsSubType = "LESSTHAN";
+                                break;
+                            }
+
+                        case "greaterthanequalto":
+                            {
+                                lsSubType = "GREATERTHANEQUALTO";
+                                break;
+                            }
+
+                        case "lessthanequalto":
+                            {
+                                lsSubType = "LESSTHANEQUALTO";
+                                break;
+                            }
+
+                        case "like":
+                            {
+                                lsSubType = "LIKE";
+                                break;
+                            }
+                    }
+                }
+            }
+            if (llType == 5)
+            {
+                if (lsStr.ToLower() == "null")
+                {
+                    llType = 4;
+                    lsSubType = "NULL";
+                }
+            }
+            if (llType == 5)
+            {
+                if (lsStr.ToLower() == "unspecified")
+                {
+                    llType = 4;
+                    lsSubType = "UNSPECIFIED";
+                }
+            }
+            if (llType == 5)
+            {
+                switch (lsStr.ToLower())
+                {
+                    case "deletedoc":
+                        {
+                            llType = 0;
+                            break;
+                        }
+
+                    case "delete":
+                        {
+                            llType = 1;
+                            break;
+                        }
+
+                    case "update":
+                        {
+                            llType = 7;
+                            break;
+                        }
+
+                    case "set":
+                        {
+                            llType = 8;
+                            break;
+                        }
+
+                    case "where":
+                        {
+                            llType = 9;
+                            break;
+                        }
+
+                    case "updatedoc":
+                        {
+                            llType = 10;
+                            break;
+                        }
+
+                    case "from":
+                        {
+                            llType = 13;
+                            break;
+                        }
+                }
+            }
+            if (llType == 5)
+            {
+                if (lsStr.ToLower() == "false" || lsStr.ToLower() == "true" || lsStr.ToLower() == "no" || lsStr.ToLower() == "yes" || lsStr.ToLower() == modErrorHandling.GetString(40960).ToLower() || lsStr.ToLower() == modErrorHandling.GetString(40961).ToLower())
+                {
+                    if (lsStr.ToLower() == "no" || lsStr.ToLower() == modErrorHandling.GetString(40961).ToLower())
+                    {
+                        lsStr = "false";
+                    }
+                    if (lsStr.ToLower() == "yes" || lsStr.ToLower() == modErrorHandling.GetString(40960).ToLower())
+                    {
+                        lsStr = "true";
+                    }
+                    llType = 4;
+                    lsSubType = "BOOLEAN";
+                }
+            }
+            if (llType == 15)
+            {
+                // error
+                modErrorHandling.RaiseError(8234, "Tokenizer: nextToken Function", lsStr);
+                return null;
+            }
+            mbBof = false;
+            mbEof = false;
+            this.moCurrentToken.TokenType = llType;
+            this.moCurrentToken.TokenValue = lsStr;
+            this.moCurrentToken.TokenSubType = lsSubType;
+            msStr = msStr.Trim();
+            return this.moCurrentToken;
+        }
+
+        public bool hasMoreElements()
+        {
+            return this.mbEof;
+        }
+
+        public bool BOF
+        {
+            get
+            {
+                return this.mbBof;
+            }
+        }
+
+        public bool EOF
+        {
+            get
+            {
+                return this.mbEof;
+            }
+        }
+        private ParseObject CurrentToken
+        {
+            get
+            {
+                ParseObject loParseObject = new ParseObject();
+                loParseObject.TokenSubType = this.moCurrentToken.TokenSubType;
+                loParseObject.TokenType = this.moCurrentToken.TokenType;
+                loParseObject.TokenValue = this.moCurrentToken.TokenValue;
+                return loParseObject;
+            }
+        }
+
+        IToken ITokenizer.NextToken()
+        {
+            if (this.msStr.Length > 0)
+            {
+                this.nextToken();
+                this.mbEof = false;
+            }
+            else
+            {
+                this.moCurrentToken.TokenType = 14;
+                this.moCurrentToken.TokenValue = "";
+                this.moCurrentToken.TokenSubType = "UNKNOWM";
+                this.mbEof = true;
+            }
+            return this.CurrentToken;
+        }
+
+        IToken ITokenizer.CurrentToken()
+        {
+            return this.CurrentToken;
+        }
+
+        private DateTime ValidateDate(string psDate, ref string psSubType)
+        {
+            DateTime returnValue;
+            string[] loDateDtFormat = { "M/d/yyyy h:mm:ss tt", "M/d/yyyy h:mm tt",
+            "MM/dd/yyyy h:mm:ss tt", "MM/dd/yyyy h:mm tt", "M/d/yyyy HH:mm:ss", "M/d/yyyy HH:mm",
+            "MM/dd/yyyy HH:mm:ss", "MM/dd/yyyy HH:mm", "M/d/yyyy HH:mm:s", "MM/dd/yyyy HH:mm:s" };
+            string[] loDateFormat = { "M/d/yyyy", "MM/dd/yyyy" };
+            string[] loTimeFormat = { "h:mm:ss tt", "h:mm tt", "HH:mm:ss", "HH:mm:s", "HH:mm" };
+            if ((DateTime.TryParseExact(psDate, loDateDtFormat, new CultureInfo("en-US"), DateTimeStyles.AllowLeadingWhite | System.Globalization.DateTimeStyles.AllowTrailingWhite | System.Globalization.DateTimeStyles.NoCurrentDateDefault, out returnValue)))
+            {
+                psSubType = "DATETIME";
+            }
+            else if ((DateTime.TryParseExact(psDate, loTimeFormat, new CultureInfo("en-US"), DateTimeStyles.AllowLeadingWhite | System.Globalization.DateTimeStyles.AllowTrailingWhite | System.Globalization.DateTimeStyles.NoCurrentDateDefault, out returnValue)))
+            {
+                psSubType = "TIME";
+            }
+            else if ((DateTime.TryParseExact(psDate, loDateFormat, new CultureInfo("en-US"), DateTimeStyles.AllowLeadingWhite | System.Globalization.DateTimeStyles.AllowTrailingWhite | System.Globalization.DateTimeStyles.NoCurrentDateDefault, out returnValue)))
+            {
+                psSubType = "DATE";
+            }
+            else
+            {
+                modErrorHandling.RaiseError(8235, "Tokenizer: ValidateDate Function", psDate);
+                return DateTime.FromOADate(0);
+            }
+            return returnValue;
+        }
+
+        public bool IsNumericValue(string pValue, string pDecimalSeparator, string pthousandSeparator)
+        {
+            int liCounter = 0;
+            const int BLANK_NOTVALID = 0;
+            bool sDecimalUsed = false;
+            bool thouAfterDecimal = false;
+            bool exponentUsed = false;
+            bool numberUsed = false;
+            string schar = string.Empty;
+            try
+            {
+                schar = pValue;
+                sDecimalUsed = false;
+                thouAfterDecimal = false;
+                exponentUsed = false;
+                numberUsed = false;
+                pValue = pValue.Trim();
+                liCounter = pValue.Length;
+                if (liCounter == BLANK_NOTVALID)
+                {
+                    throw new Exception();
+                }
+                else
+                {
+                    {
+                        var withBlock = pValue;
+                        for (int i = 0; i < liCounter; i++)
+                        {
+                            schar = withBlock.Substring(i, 1);
+                            if (schar == pDecimalSeparator)
+                            {
+                                if (sDecimalUsed)
+                                {
+                                    throw new Exception();
+                                }
+                                else
+                                {
+                                    sDecimalUsed = true;
+                                    thouAfterDecimal = false;
+                                }
+                            }
+                            else if (schar == pthousandSeparator)
+                            {
+                                if (!numberUsed)
+                                {
+                                    throw new Exception();
+                                }
+                                else if (thouAfterDecimal)
+                                {
+                                    throw new Exception();
+                                }
+                                else
+                                {
+                                    thouAfterDecimal = true;
+                                }
+                            }
+                            else if (Regex.IsMatch(schar, "[0-9E+\\-]"))
+                            {
+                                if (schar == "+" || schar == "-" || schar == "E")
+                                {
+                                    if (i == 0 && schar == "E")
+                                    {
+                                        throw new Exception();
+                                    }
+                                    else if (i != 0 | exponentUsed && withBlock.Substring(i - 1, 1) != "E")
+                                    {
+                                        throw new Exception();
+                                    }
+                                    else
+                                    {
+                                        exponentUsed = true;
+                                    }
+                                }
+                                else
+                                {
+                                    numberUsed = true;
+                                }
+                                thouAfterDecimal = false;
+                            }
+                            else
+                            {
+                                throw new Exception();
+                            }
+                        }
+                    }
+                    return true;
+                }
+            }
+            catch
+            {
+                return false;
+            }
+        }
+    }
+}

@@ -1,0 +1,235 @@
+using System;
+using System.Data.Common;
+
+using System.Data;
+using Renrato.LogWrapper;
+using WkfHelper;
+using Renrato.Common;
+
+namespace wkfmssql
+{
+    public class CConnection : IConnection
+    {
+
+        string msConnStr = string.Empty;
+
+        private DbConnection moConn;
+        private int mlTransaction = 0;
+
+        enum NetworkProtocolEnum
+        {
+            npDefault = 0,
+            npTCPIP = 1,
+            npNamedPipe = 2,
+            npSPXIPX = 3,
+            npWinRPC = 4
+        }
+
+        string ConnectionString(wkflib.IDPConnector poDPConnector)
+        {
+            string lsConnStr = string.Empty;
+            string lsUserName = string.Empty;
+            string lsPassword = string.Empty;
+
+            string lsNetwork = string.Empty;
+            string lsSecurity = string.Empty;
+            string lsServer = string.Empty;
+            string lsPort = string.Empty;
+
+            lsUserName = poDPConnector.UserName;
+            lsPassword = poDPConnector.Password;
+
+            NetworkProtocolEnum UseNetwork = (NetworkProtocolEnum)poDPConnector.NetworkProtocol;
+
+            switch (UseNetwork)//Network Types DBMSSOCN :TCP/IP Socket, DBN/IPN, DBMSSPXN :SPX/IPX, DBNMPNTW : NamedPiper
+            {
+                case NetworkProtocolEnum.npWinRPC:
+                    lsNetwork = "Network Library=DBMSRPCN;";
+                    break;
+                case NetworkProtocolEnum.npTCPIP:
+                    lsNetwork = "Network Library=DBMSSOCN;";
+                    if (poDPConnector.Port.Length > 0)
+                        lsPort = "," + poDPConnector.Port;
+                    else
+                        lsPort = "," + "1433";
+                    break;
+                case NetworkProtocolEnum.npSPXIPX:
+                    lsNetwork = "Network Library=DBMSSPXN;";
+                    break;
+                case NetworkProtocolEnum.npNamedPipe:
+                    lsNetwork = "Network Library=DBNMPNTW;";
+                    break;
+                default:
+                    lsNetwork = "";
+                    break;
+            }
+
+            if (String.IsNullOrEmpty(lsUserName))
+                lsSecurity = "Integrated Security=SSPI;";
+            else
+                lsSecurity = "User ID=" + lsUserName + ";" + "Password=" + lsPassword + ";";
+
+            lsServer = "Provider=SQLOLEDB.1;Persist Security Info=False;" + lsNetwork;
+            lsConnStr = lsServer + lsSecurity + "Initial Catalog=" + poDPConnector.DBName + ";" + "Data Source=" + poDPConnector.DBLocation + lsPort + ";";
+
+            return lsConnStr;
+        }
+
+        public void Init(wkflib.IDPConnector poDPConnector)
+        {
+            msConnStr = ConnectionString(poDPConnector);
+        }
+
+
+        void OpenConn()
+        {
+            if (mlTransaction > 0)
+                return;
+
+            moConn = AdoFactoryManager.GetFactory("SQLServer").CreateConnection();
+
+
+            moConn.ConnectionString = msConnStr;
+            moConn.Open();
+        }
+
+        void CloseConn()
+        {
+            if (moConn.State == System.Data.ConnectionState.Open && mlTransaction == 0)
+            {
+                moConn.Close();
+                moConn.Dispose();
+                moConn = null;
+            }
+        }
+
+        #region IConnection Members
+
+        string IConnection.ConnectionString()
+        {
+            return msConnStr;
+        }
+
+        void IConnection.EndSession(bool Commit)
+        {
+
+            if (mlTransaction > 1)
+            {
+                mlTransaction = mlTransaction - 1;
+                return;
+            }
+
+            if (mlTransaction == 1)
+            {
+                mlTransaction = mlTransaction - 1;
+                CloseConn();
+            }
+
+        }
+
+        IListIterator IConnection.Execute(string psSQL)
+        {
+            IListIterator ret = null;
+            DbCommand moCmd = null;
+            DataTable moRS = null;
+            DbDataAdapter oDA = null;
+            CRSList oRSList = null;
+
+            OpenConn();
+
+            modGeneral.Log(LogHelper.LogType.ltVerbose, "SQL=" + psSQL);
+
+            moCmd = moConn.CreateCommand();
+            moCmd.CommandType = System.Data.CommandType.Text;
+            moCmd.CommandText = psSQL;
+            moCmd.Connection = moConn;
+
+            oDA = AdoFactoryManager.GetFactory("SQLServer").CreateDataAdapter();
+            moRS = new DataTable(String.Empty);
+
+            oDA.SelectCommand = moCmd;
+            oDA.Fill(moRS);
+
+            CloseConn();
+
+            oRSList = new CRSList();
+            oRSList.Init(moRS);
+
+            ret = oRSList;
+
+            modGeneral.Log(LogHelper.LogType.ltVerbose, String.Format("RowsFound={0}", ret.Count()));
+
+
+            return ret;
+
+        }
+
+
+        int IConnection.ExecuteNonQuery(string psQuery)
+        {
+            modGeneral.Log(LogHelper.LogType.ltVerbose, "SQL=" + psQuery);
+
+            int lRowsAffected = 0;
+
+            OpenConn();
+
+            DbCommand objCmd = moConn.CreateCommand();
+            objCmd.CommandText = psQuery;
+            objCmd.CommandType = System.Data.CommandType.Text;
+            objCmd.Connection = moConn;
+
+            lRowsAffected = objCmd.ExecuteNonQuery();
+
+            modGeneral.Log(LogHelper.LogType.ltVerbose, String.Format("RowsAffected={0}", lRowsAffected));
+
+            CloseConn();
+
+            return lRowsAffected;
+        }
+
+        string IConnection.ExecuteScalar(string psQuery,string psDefaultValue)
+        {
+            object varScalar = null;
+            string sResult = string.Empty;
+
+            modGeneral.Log(LogHelper.LogType.ltVerbose, "SQL=" + psQuery);
+
+            OpenConn();
+
+            DbCommand objCmd = moConn.CreateCommand();
+            objCmd.CommandText = psQuery;
+            objCmd.CommandType = System.Data.CommandType.Text;
+            objCmd.Connection = moConn;
+
+            varScalar = objCmd.ExecuteScalar();
+
+            CloseConn();
+
+            if (varScalar != null)
+                sResult = Convert.ToString(varScalar);
+            else
+                sResult = psDefaultValue;
+
+            modGeneral.Log(LogHelper.LogType.ltVerbose, "Result=" + sResult);
+
+            return sResult;
+        }
+
+        void IConnection.StartSession()
+        {
+            if (mlTransaction == 0)
+                OpenConn();
+
+            mlTransaction = mlTransaction + 1;
+        }
+
+        bool IConnection.TestConnection()
+        {
+
+            return false;
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,14 @@
+using wkfmssql;
+using WkfHelper;
+
+namespace wkfmssql
+{
+    public class IDataSource_CoClass :IDataSource
+    {
+
+        public void Init(IConnection poConn)
+        {
+
+        }
+    }
+}

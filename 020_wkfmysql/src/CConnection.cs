@@ -1,0 +1,168 @@
+using System;
+using Renrato.Common;
+using System.Data;
+using System.Data.Common;
+using LogHelper;
+
+namespace wkfmysql
+{
+
+   /// <summary>
+   ///    CConnection Wrapper function to simplify data access
+   /// </summary>
+   public class CConnection : WkfHelper.IConnection
+   {
+
+      // Constants
+      private const System.String DEFAULT_MYSQL_PORT = "3306";
+
+      // Locals
+      private DbConnection moConn;
+      private System.String msConnStr = System.String.Empty;
+      private System.Int32 mlTransaction;
+
+      private System.String ConnectionString(wkflib.IDPConnector poDPConnector)
+      {
+         System.String sRetVal = System.String.Empty;
+         System.String sDBPassword = System.String.Empty;
+         System.String sPort = System.String.Empty;
+         System.String sConnStr = System.String.Empty;
+         sDBPassword = poDPConnector.UserName;
+         sRetVal = poDPConnector.Password;
+         if (poDPConnector.Port.Length != 0)
+         {
+            sPort = poDPConnector.Port;
+         } else
+         {
+            sPort = DEFAULT_MYSQL_PORT;
+         }
+         sConnStr = "Driver=RENRATO-MySQL Unicode;DATABASE=" + poDPConnector.DBName + ";SERVER=" + poDPConnector.DBLocation + ";UID=" + sDBPassword.Trim('\0') + ";";
+         sConnStr = sConnStr + "PASSWORD=" + sRetVal.Trim('\0') + ";PORT=" + sPort + ";OPTION=18475;";
+         return sConnStr;
+      }
+
+      public void Init(wkflib.IDPConnector poDPConnector)
+      {
+         this.msConnStr = this.ConnectionString(poDPConnector);
+      }
+
+      private void OpenConn()
+      {
+         if ((this.mlTransaction > 0))
+         {
+            return;
+         }
+         this.moConn = AdoFactoryManager.GetFactory("MySQL").CreateConnection();
+         this.moConn.ConnectionString = this.msConnStr;
+         this.moConn.Open();
+      }
+
+      private void CloseConn()
+      {
+         System.String sSQL = System.String.Empty;
+         if ((this.moConn.State == ConnectionState.Open))
+         {
+            if ((this.mlTransaction == 0))
+            {
+               this.moConn.Close();
+               this.moConn.Dispose();
+               this.moConn = null;
+            }
+         }
+      }
+
+      System.String WkfHelper.IConnection.ConnectionString()
+      {
+         return this.msConnStr;
+      }
+
+      void WkfHelper.IConnection.StartSession()
+      {
+         if (this.mlTransaction == 0)
+         {
+            this.OpenConn();
+         }
+         this.mlTransaction = this.mlTransaction + 1;
+      }
+
+      void WkfHelper.IConnection.EndSession(Boolean Commit)
+      {
+         if (this.mlTransaction > 1)
+         {
+            this.mlTransaction = this.mlTransaction - 1;
+            return;
+         }
+         if (this.mlTransaction == 1)
+         {
+            this.mlTransaction = this.mlTransaction - 1;
+            this.CloseConn();
+         }
+      }
+
+      Boolean WkfHelper.IConnection.TestConnection()
+      {
+         return false;
+      }
+
+      WkfHelper.IListIterator WkfHelper.IConnection.Execute(String psSQL)
+      {
+         WkfHelper.IListIterator objListIterator = null;
+         this.OpenConn();
+         modGeneral.Log( LogType.LOGTYP_FULL, "SQL=" + psSQL );
+         DbCommand selectCmd = this.moConn.CreateCommand();
+         selectCmd.CommandType = CommandType.Text;
+         selectCmd.CommandText = psSQL;
+         selectCmd.Connection = this.moConn;
+
+         DataTable oRs = new DataTable();
+         DbDataAdapter adapter = AdoFactoryManager.GetFactory("MySQL").CreateDataAdapter();
+         adapter.SelectCommand = selectCmd;
+         adapter.Fill(oRs);
+         this.CloseConn();
+         CRSList oListIterator = new CRSList();
+         oListIterator.Init(oRs);
+         objListIterator = oListIterator;
+         modGeneral.Log( LogType.LOGTYP_FULL, String.Format("RowsFound={0}", objListIterator.Count()) );
+         return objListIterator;
+      }
+
+      Int32 WkfHelper.IConnection.ExecuteNonQuery(System.String psQuery)
+      {
+         modGeneral.Log( LogType.LOGTYP_FULL, "SQL=" + psQuery );
+         System.String sSQL = System.String.Empty;
+         Int32 l = 0;
+         this.OpenConn();
+         DbCommand updateCmd = this.moConn.CreateCommand();
+         updateCmd.CommandText = psQuery;
+         updateCmd.CommandType = CommandType.Text;
+         updateCmd.Connection = this.moConn;
+         l = updateCmd.ExecuteNonQuery();
+         modGeneral.Log( LogType.LOGTYP_FULL, String.Format("RowsAffected={0}", l) );
+         this.CloseConn();
+         return l;
+      }
+
+      System.String WkfHelper.IConnection.ExecuteScalar(System.String psQuery, System.String psDefaultValue)
+      {
+         System.Object oResult = null;
+         System.String sRetVal = System.String.Empty;
+         modGeneral.Log( LogType.LOGTYP_FULL, "SQL=" + psQuery );
+         this.OpenConn();
+         DbCommand readCmd = this.moConn.CreateCommand();
+         readCmd.CommandText = psQuery;
+         readCmd.CommandType = CommandType.Text;
+         readCmd.Connection = this.moConn;
+         oResult = readCmd.ExecuteScalar();
+         this.CloseConn();
+         if (oResult != null)
+         {
+            sRetVal = System.Convert.ToString(oResult);
+         } else
+         {
+            sRetVal = psDefaultValue;
+         }
+         modGeneral.Log( LogType.LOGTYP_FULL, "Result=" + sRetVal );
+         return sRetVal;
+      }
+   }
+}
