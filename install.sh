@@ -4,7 +4,7 @@
 set -e
 cd "$(dirname "$0")"
 export DEBIAN_FRONTEND=noninteractive
-PKGS="mono-complete libgdiplus mariadb-server mariadb-client unixodbc odbc-mariadb xvfb vsftpd gcc"
+PKGS="mono-complete libgdiplus mariadb-server mariadb-client unixodbc odbc-mariadb xvfb vsftpd gcc libreoffice-writer-nogui libreoffice-calc-nogui libreoffice-impress-nogui"
 if ! dpkg -s $PKGS >/dev/null 2>&1; then
   apt-get update -qq
   apt-get install -y -qq $PKGS >/dev/null

@@ -20,7 +20,7 @@ namespace ApiClientBase
         const string GETUSERID_URL = @"/api/users/all/identity/get.ashx?username={0}";
         const string GET_CHECKEDOUTFOLDERPATH_URI = @"/api/clientcache/all/full/get.ashx?itemid={0}&itemkey=checkoutfolder";
         const string CHECKINDOC_URL = @"/api/upload/document/{0}/{1}/put.ashx";
-        const string CHECKIN_AS_DRAFT_URL = @"/api/upload/document/{0}/{1}/put.ashx&checkinasdraft=1";
+        const string CHECKIN_AS_DRAFT_URL = @"/api/upload/document/{0}/{1}/put.ashx?checkinasdraft=1";
         const string CANCEL_CHECKOUTDOC_URL = @"/api/cancelcheckout/{0}/{1}/put.ashx";
         const string CHECKOUTDOC_URL = @"/api/checkout/{0}/{1}/put.ashx";
         const string HANDSHAKE_URL = @"/api/handshake/all/full/get.ashx";
@@ -180,7 +180,7 @@ namespace ApiClientBase
         public void DeleteDocument(string psDBID, string psDocOid)
         {
 	        string sUrl = string.Format(DELETE_ITEM, "document", psDBID, psDocOid);
-	        sUrl = sUrl + "&alt=" + this.msOutputFormat;
+	        sUrl = sUrl + "?alt=" + this.msOutputFormat;
 	        this.moServerBase.ProcessDeleteRequest(sUrl);
         }
         /// <summary>
@@ -1153,6 +1153,7 @@ namespace ApiClientBase
 	        string lsRtString = this.moServerBase.ProcessHandShakeRequest(sUri);
 
 	        this.msBaseUrl = psBaseUrl;
+	        ((ApiRemoteServer)this.moServerBase).BaseUrl = psBaseUrl;
 	        return lsRtString;
         }
 

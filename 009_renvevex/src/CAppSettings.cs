@@ -69,7 +69,7 @@ namespace renvevex
         /// and its master connector is cached for later reads. Assigning a value replaces the
         /// cache, and assigning null makes the next read rebuild it.
         /// </summary>
-        public dmsHelper.CDBConnector SecurityDBConnector
+        public CDBConnector SecurityDBConnector
         {
             get
             {
@@ -191,7 +191,7 @@ namespace renvevex
             {
                 UserAuthenticationModeEnum @enum = UserAuthenticationModeEnum.uaApplication;
 
-                dmsHelper.CPolicyManagementService oPMService = new dmsHelper.CPolicyManagementService();
+                CPolicyManagementService oPMService = new CPolicyManagementService();
                 oPMService.StartService(moddmsHelper.GetServiceTicket(ConfigFolder, SecurityDBConnector));
                 @enum = (UserAuthenticationModeEnum)Convert.ToInt32(oPMService.PolicyValue(PolicyEnum.pAuthenticationMode));
                 if (RegInfo.ExtendedInfo("activedirectory") == "0")
@@ -248,11 +248,11 @@ namespace renvevex
         public string CheckSecurityDBVersion()
         {
             string sSecurityDBVersion = string.Empty;
-            dmsHelper.CDBConnector moSecurityDBConnector = this.SecurityDBConnector;
+            CDBConnector moSecurityDBConnector = this.SecurityDBConnector;
 
             string serviceTicket = moddmsHelper.GetServiceTicket(this.ConfigFolder, this.SecurityDBConnector);
 
-            dmsHelper.CMasterDB moMasterDB = new dmsHelper.CMasterDB();
+            CMasterDB moMasterDB = new CMasterDB();
             moMasterDB.Mount(moSecurityDBConnector, moddmsHelper.NullSession(serviceTicket));
             string dbVersion = moMasterDB.DBVersion;
             moMasterDB.Unmount();
@@ -295,7 +295,7 @@ namespace renvevex
         /// </summary>
         public bool SecurityFileExist()
         {
-            dmsHelper.CRegistry regGEN = new dmsHelper.CRegistry();
+            CRegistry regGEN = new CRegistry();
 
             return regGEN.GetValueForKey(RegKeysEnum.drkMultiuserConfigFilePath, msConfigFolder).Length > 0;
         }
@@ -303,7 +303,7 @@ namespace renvevex
         #endregion
 
         #region Private Variables
-        private dmsHelper.CDBConnector moMasterDBConnector;
+        private CDBConnector moMasterDBConnector;
         private dmsHelper.LogOptions moLogOptions;
         private String msTenantName;
         private string msLocaleID = String.Empty;

@@ -8,7 +8,6 @@
  */
 using System.Collections.Generic;
 using dmsHelper;
-using idmsHelperLog;
 using System.Reflection;
 using System;
 using System.Collections;

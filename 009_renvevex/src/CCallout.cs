@@ -10,6 +10,7 @@
  */
 using System;
 using Renrato.Dms.CalloutBase;
+using dmsHelper;
 namespace renvevex
 {
 

@@ -6,6 +6,7 @@
  */
 using System;
 using System.Xml;
+using dmsHelper;
 
 
 namespace renvevex

@@ -8,7 +8,6 @@ using System;
 using System.Data;
 using dmsHelper;
 using renvevex;
-using LogWrapper;
 
 namespace renvevex
 {

@@ -11,7 +11,6 @@ using System.Data;
 using System.Reflection;
 using dmsHelper;
 using renvevex;
-using LogWrapper;
 
 namespace renvevex
 {

@@ -8,6 +8,7 @@
  * the value, then reapplies any stored default.
  */
 using System;
+using dmsHelper;
 
 namespace renvevex
 {

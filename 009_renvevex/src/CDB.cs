@@ -18,7 +18,6 @@ using System.Threading;
 using System.Timers;
 using dmsHelper;
 using Renrato.Common;
-using Renrato.Crypto;
 using Renrato.Dms.CalloutBase;
 using Renrato.Sdk.Base;
 using LogHelper;

@@ -13,7 +13,6 @@ using System.Data;
 using System.Data.OleDb;
 using System.Globalization;
 using dmsHelper;
-using Migrator;
 
 namespace renvevex
 {

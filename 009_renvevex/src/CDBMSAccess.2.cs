@@ -15,7 +15,6 @@ using System.Data.SqlClient;
 
 using dmsHelper;
 using renvevex;
-using Migrator;
 namespace renvevex
 {
 	internal partial class	CDBMSAccess : IDBAdaptor

@@ -8,9 +8,6 @@
  * as is.
  */
 using dmsHelper;
-using Renrato.Dms.Data;
-using Renrato.Dto;
-using LogWrapper;
 using System;
 using System.Data;
 using System.Data.SqlClient;

@@ -10,7 +10,6 @@
  * entity-type numbers taken from the EntityType enum. The closing templates add further tokens so
  * that document-type and custom views can be assembled around the same derived-table core.
  */
-using Renrato.Types;
 using Renrato.Sdk.Base;
 using dmsHelper;
 

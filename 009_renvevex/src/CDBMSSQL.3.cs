@@ -7,9 +7,6 @@
  * entity's view SQL in place of its placeholder.
  */
 using dmsHelper;
-using Renrato.UDMS;
-using LogWrapper;
-using Migrator;
 using Newtonsoft.Json;
 using System;
 using System.Data;

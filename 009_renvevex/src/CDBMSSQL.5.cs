@@ -14,7 +14,6 @@ using System.Data;
 using Sdk = Renrato.Sdk.Base;
 using Newtonsoft.Json;
 using dmsHelper;
-using language =dmsHelper.language;
 namespace renvevex
 {
 	internal partial class CDBMSSQL : IDBAdaptor

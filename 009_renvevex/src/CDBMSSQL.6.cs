@@ -20,17 +20,9 @@ using System.Reflection;
 using System.Reflection.Emit;
 
 using dmsHelper;
-using IdmObject;
-using IdmCrypto;
-using LogWrapper;
 using System.IO;
 using System.Security.Cryptography;
 using Amazon.Runtime;
-using renvevex.CDB.CDBCommon;
-using Migrator.CDB.CDBCommon;
-using Migrator.CDB;
-using Renrato.Sdk.ServiceBase.Entity.Entity;
-using CSBAdaptor = CSBAdaptor.CDBAdaptor;
 
 namespace renvevex
 {

@@ -9,7 +9,6 @@
  */
 using System;
 using dmsHelper;
-using LogWrapper;
 using Renrato.Sdk.Base;
 
 namespace renvevex

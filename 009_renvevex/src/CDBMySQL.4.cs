@@ -12,7 +12,6 @@
 using System;
 using System.Data;
 using dmsHelper;
-using dmsHelper.Cache;
 
 namespace renvevex
 {

@@ -18,7 +18,7 @@ namespace renvevex
     /// MySQL implementation of dmsHelper.IDBAdaptor; its join builder is private, so calls into it
     /// come from within this class.
     /// </summary>
-    internal class CDBMySQL : dmsHelper.IDBAdaptor
+    internal partial class CDBMySQL : dmsHelper.IDBAdaptor
     {
         /// <summary>
         /// Process linked entities collection.

@@ -9,6 +9,7 @@
 using System;
 using System.Linq;
 using System.Xml.XPath;
+using dmsHelper;
 
 namespace renvevex
 {

@@ -12,11 +12,9 @@ using System;
 using System.Data;
 using System.Data.OleDb;
 using dmsHelper;
-using LogWrapperLib;
 using System.Data.SqlClient;
 using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
-using Renrato.Dms.Callout.Interfaces;
 
 
 namespace renvevex
@@ -68,7 +66,7 @@ namespace renvevex
                 // Every privilege created in the loop below belongs to the group id returned here.
                 sPrivilegeGroupID = renvevex.modUpgradeHelper.AppendPrivilegeGroup((dmsHelper.IPersistContext)adoCon, "Unlink", "Unlink", 127.ToString(), 32768.ToString(), modDateTime.UTCNow());
 
-                var queryPassThrough = new dmsHelper.CPassThroughQuery();
+                var queryPassThrough = new CPassThroughQuery();
 
                 // Reads every role link of the privileges in group 40, sorted by SecureEntityID so
                 // that all rows for one secure entity arrive together. The loop relies on that
@@ -233,7 +231,7 @@ namespace renvevex
                 IPersistContext adoCon = poDB;
 
                 adoCon.BeginTrans();
-                var queryPassThrough = new dmsHelper.CPassThroughQuery();
+                var queryPassThrough = new CPassThroughQuery();
 
                 // Finds the secure entity of type 55 that has no DBGUID. The id it returns is
                 // pasted into the SQL below as text.
@@ -407,7 +405,7 @@ namespace renvevex
                 IPersistContext adoCon = poDB;
 
                 adoCon.BeginTrans();
-                var queryPassThrough = new dmsHelper.CPassThroughQuery();
+                var queryPassThrough = new CPassThroughQuery();
 
                 // Deletes two policies matched by their text. The text values are quoted through
                 // the adaptor's DBStringW rather than concatenated raw into the SQL.

@@ -11,14 +11,8 @@ using System;
 using System.IO;
 using Renrato.Dms.CalloutBase;
 using Renrato.Sdk.Base;
-using LogWrapper;
-using migrator;
-using CloudStorage.S3;
 
-using static iDMS.IDMSGlobal;
-using DMSApi;
 using dmsHelper;
-using util;
 
 namespace renvevex
 {
@@ -59,7 +53,7 @@ namespace renvevex
                 // One generator serves every table here; GetNextID is asked for a fresh ID for
                 // each inserted row, with the naming scheme telling it which sequence to use.
                 CAutoValueGenerator poAutoVal = new CAutoValueGenerator();
-                dmsHelper.CPassThroughQuery pPassThroughQuery = new CPassThroughQuery();
+                CPassThroughQuery pPassThroughQuery = new CPassThroughQuery();
 
                 // Migrate non-system Groups
                 pPassThroughQuery.SQL = " SELECT Groups.GroupID, Groups.GroupName, Groups.GroupDescription, Groups.Deleted, Groups.SystemGroup" +
@@ -71,7 +65,7 @@ namespace renvevex
                 tbl = (poPersist.Execute(pPassThroughQuery) as System.Data.DataTable);
                 // Maps each old Groups.GroupID to the new tblGroups ID, so membership rows written
                 // later can be pointed at the new group.
-                dmsHelper.CKeyValueList GroupsInsertedIDList = new dmsHelper.CKeyValueList();
+                CKeyValueList GroupsInsertedIDList = new CKeyValueList();
                 string strGroupDescription = string.Empty;
                 if ((tbl != null) && (tbl.Rows.Count > 0))
                 {
@@ -118,8 +112,8 @@ namespace renvevex
                 // UsersInsertedIDList maps old UserID to new ID, and defaultGroupLinkAddedList
                 // records, per new user ID, whether that user already has a link to the groupUsers
                 // group ("1") or not yet ("0").
-                dmsHelper.CKeyValueList UsersInsertedIDList = new dmsHelper.CKeyValueList();
-                dmsHelper.CKeyValueList defaultGroupLinkAddedList = new dmsHelper.CKeyValueList();
+                CKeyValueList UsersInsertedIDList = new CKeyValueList();
+                CKeyValueList defaultGroupLinkAddedList = new CKeyValueList();
                 if ((tbl != null) && (tbl.Rows.Count > 0))
                 {
                     foreach (System.Data.DataRow r in tbl.Rows)
@@ -320,7 +314,7 @@ namespace renvevex
                 {
                     poPersist.BeginTrans();
 
-                    dmsHelper.CPassThroughQuery pPassThroughQuery = new CPassThroughQuery();
+                    CPassThroughQuery pPassThroughQuery = new CPassThroughQuery();
 
                     modGeneral.Log(LogHelper.LogType.ltSDK, null, null, "UpgradeDataDB|Update Reports");
                     // Update Reports
@@ -431,7 +425,7 @@ namespace renvevex
                 {
                     poPersist.BeginTrans();
 
-                    dmsHelper.CPassThroughQuery pPassThroughQuery = new CPassThroughQuery();
+                    CPassThroughQuery pPassThroughQuery = new CPassThroughQuery();
 
                     modGeneral.Log(LogHelper.LogType.ltSDK, null, null, "UpgradeDataDB|Update Reports");
                     // Update Reports
@@ -542,7 +536,7 @@ namespace renvevex
                 {
                     poPersist.BeginTrans();
 
-                    dmsHelper.CPassThroughQuery pPassThroughQuery = new CPassThroughQuery();
+                    CPassThroughQuery pPassThroughQuery = new CPassThroughQuery();
 
                     modGeneral.Log(LogHelper.LogType.ltSDK, null, null, "UpgradeMasterDB|add new audit events");
 
@@ -660,7 +654,7 @@ namespace renvevex
                 {
                     poPersist.BeginTrans();
 
-                    dmsHelper.CPassThroughQuery pPassThroughQuery = new CPassThroughQuery();
+                    CPassThroughQuery pPassThroughQuery = new CPassThroughQuery();
 
                     modGeneral.Log(LogHelper.LogType.ltSDK, null, null, "UpgradeDataDB|3817|set default archive security label");
 

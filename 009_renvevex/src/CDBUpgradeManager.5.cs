@@ -12,7 +12,6 @@
 using dmsHelper;
 using Renrato.Dms.CalloutBase;
 using Renrato.Sdk.Base;
-using LogWrapper;
 using mrg;
 using Newtonsoft.Json;
 using System;

@@ -16,12 +16,9 @@ using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 
-using Renrato.Callout.Base;
 
 using dmsHelper;
 
-using mut = Migrator.MigratorUtility;
-using coh = Renrato.Callout.Helper;
 using sdkb = Renrato.Sdk.Base;
 
 namespace renvevex

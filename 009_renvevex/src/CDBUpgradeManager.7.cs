@@ -8,8 +8,7 @@ using System.IO.Compression;
 
 
 
-using System.Net.FtpClient;
-using LogWrapper;
+using FluentFTP;
 using Newtonsoft.Json;
 
 namespace renvevex
@@ -17,7 +16,7 @@ namespace renvevex
 	/// <summary>
 	///Upgrade Legacy database to newer version regarding schema changes and master/data db unification for migrator installation and version upgrades.
 	/// </summary>
-	public class CDBUpgradeManager
+	public partial class CDBUpgradeManager
 	{	
 
            

@@ -18,7 +18,6 @@ using System.Text.RegularExpressions;
 
 // DMS Modules
 using dmsHelper;
-using Dms.SDK;
 
 
 namespace renvevex

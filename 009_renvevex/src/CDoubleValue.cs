@@ -8,8 +8,6 @@
  */
 using System;
 using dmsHelper;
-using Migrator;
-using LogWrapper;
 using Newtonsoft.Json;
 
 namespace renvevex

@@ -8,6 +8,7 @@
  * the setter also hands the same context to the base.
  */
 using System;
+using dmsHelper;
 
 namespace renvevex {
     /// <summary>  Implements a bit mask field type  </summary>

@@ -8,6 +8,7 @@
  * limits.
  */
 using System;
+using dmsHelper;
 
 namespace renvevex {
     /// <summary>  Summary description for CFieldCurrency.  </summary>

@@ -11,7 +11,6 @@ using System;
 using System.Runtime.CompilerServices;
 
 using dmsHelper;
-using LogWrapper;
 namespace renvevex
 {
 	public class CFieldDate : IField, IPersistData, IEntity

@@ -8,6 +8,7 @@
  * with validation turned off. The persist context is handed on to the base so both objects use the
  * same one.
  */
+using dmsHelper;
 namespace renvevex {
     ///<revision>
     ///<rd>11.0</rd><number>1001</number><version>20.0</version>

@@ -12,7 +12,6 @@ using System.Runtime.InteropServices;
 using dmsHelper;
 using Newtonsoft.Json;
 using Renrato.Sdk.Base;
-using LogWrapper;
 
 namespace renvevex
 {
@@ -87,7 +86,7 @@ namespace renvevex
 		//substructure has add and remove methods, and Item property
 		//Item property is a read only property which returns 
 		//a collection of fieldgroups to which current field belongs to
-		public dmsHelper.CFieldGroups FieldGroups
+		public CFieldGroups FieldGroups
 		{
 			get
 			{

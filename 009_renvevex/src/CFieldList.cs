@@ -10,7 +10,6 @@ using System;
 using System.Collections.Generic;
 using dmsHelper;
 using System.Reflection;
-using idmsHelperLog;
 using System.Collections;
 using System.Data;
 

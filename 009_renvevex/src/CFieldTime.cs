@@ -9,6 +9,7 @@
  * saving, and IsDirty includes the switch change.
  */
 using System;
+using dmsHelper;
 
 namespace renvevex {
     /// <revision>

@@ -4,7 +4,6 @@
  */
 using System.Data.OleDb;
 
-using Migrator.Framework;
 
 using dmsHelper;
 

@@ -11,8 +11,6 @@
 using System;
 
 using dmsHelper;
-using Migrator;
-using LogWrapper;
 
 
 using Newtonsoft.Json;

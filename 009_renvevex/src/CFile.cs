@@ -11,8 +11,6 @@ using System;
 using System.Data.OleDb;
 using System.Data;
 
-using Migrator;
-using Migrator.Framework;
 using dmsHelper;
 
 namespace renvevex

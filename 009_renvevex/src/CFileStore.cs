@@ -10,8 +10,6 @@
  */
 using System;
 using dmsHelper;
-using dmsHelper.Category;
-using Migrator;
 using System.IO;
 using System.Data;
 using System.Collections.Generic;

@@ -9,7 +9,6 @@
 using System;
 using dmsHelper;
 using renvevex;
-using LogWrapper;
 
 namespace renvevex
 {

@@ -9,7 +9,6 @@ using System;
 using System.Collections;
 using System.Data.OleDb;
 using System.Data;
-using Migrator.Framework;
 
 using dmsHelper;
 

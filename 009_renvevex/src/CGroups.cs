@@ -9,8 +9,6 @@
 using System;
 using System.Reflection;
 using dmsHelper;
-using Migrator;
-using LogWrapper;
 using System.Collections;
 using System.Data;
 using System.Collections.Generic;

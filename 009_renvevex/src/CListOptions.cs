@@ -10,8 +10,6 @@
 using System;
 using System.Reflection;
 using dmsHelper;
-using Migrator;
-using LogWrapper;
 using System.Data;
 using System.Collections;
 using Newtonsoft.Json;

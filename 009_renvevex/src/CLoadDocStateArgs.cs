@@ -4,7 +4,6 @@
  */
 using System.Data.Common;
 
-using renvevex.Resources;
 
 namespace renvevex
 {

@@ -9,7 +9,6 @@
  */
 using System;
 
-using renvevex.Resources;
 
 namespace renvevex
 {

@@ -10,7 +10,6 @@ using System.Data;
 using System.IO;
 using System.Reflection;
 
-using renvevex.Resources;
 
 using Newtonsoft.Json;
 using Renrato.Sdk.Base;

@@ -10,8 +10,8 @@
 using System;
 using System.Data;
 using System.Text;
+using dmsHelper;
 
-using renvevex.Resources;
 
 
 namespace renvevex

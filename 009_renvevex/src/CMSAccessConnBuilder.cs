@@ -2,7 +2,6 @@
  * Builds a Jet OLE DB connection string for an Access file from a CDBConnector, picking the
  * password by login mode.
  */
-using dbAccessHelper;
 using dmsHelper;
 
 namespace renvevex

@@ -12,8 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using dmsHelper;
-using Migrator;
-using GCL;
 
 namespace renvevex
 {

@@ -13,8 +13,6 @@ using System;
 using System.Data;
 using dmsHelper;
 using Renrato.Dms.CalloutBase;
-using LogWrapper;
-using Migrator;
 
 namespace renvevex
 {

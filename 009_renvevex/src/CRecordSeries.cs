@@ -11,7 +11,6 @@ using System;
 using System.Data;
 
 using dmsHelper;
-using LogWrapper;
 
 #pragma warning disable CS1591
 

@@ -9,7 +9,6 @@ using System;
 using System.Collections;
 using System.Data;
 using dmsHelper;
-using LogWrapper;
 
 #pragma warning disable CS1591
 

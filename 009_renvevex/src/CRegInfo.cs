@@ -8,7 +8,6 @@
 using System;
 using System.IO;
 using System.Reflection;
-using static Migrator.modMigrator;
 
 
 namespace renvevex

@@ -79,7 +79,7 @@ namespace renvevex
 
 			CAuthorizationManager oAuth = new CAuthorizationManager();
 			//Check permission to do the operation
-			if (oAuth.AllowAccessEx(moDB.Session.WhoAmI, moEntityMetadata, dmsHelper.PrivilegeGroupEnum.pDelete) == dmsHelper.ThreeStateBool.tsbFalse) {
+			if (oAuth.AllowAccessEx(moDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pDelete) == dmsHelper.ThreeStateBool.tsbFalse) {
 				modAuditTrail.AuditEvent(moDB, ((int)idmsEventCodeEnum.idmsDelete).ToString(), EventGroupEnum.egDelete, 55, poReportList.EntityID, EventResultEnum.erPermissionDenied, "");
 				modErrorHandling.RaiseError((int)idmsErrorEnum.idmsPermissionDeniedDeleteError, "CReportManager:DeleteReport");
 				return functionReturnValue;
@@ -139,7 +139,7 @@ namespace renvevex
 
 			// Filters on the ReportID column of tblReports, so a match returns the first row and
 			// no match returns null.
-			oReportList.Filter = dmsHelper.moddmsHelper.QueryByIDEx(moDB, plReportID.ToString(), "tblReports", "ReportID");
+			oReportList.Filter = moddmsHelper.QueryByIDEx(moDB, plReportID.ToString(), "tblReports", "ReportID");
 
 			if (oReportList.Count > 0) {
 				functionReturnValue = oReportList.Item(0);

@@ -5,7 +5,6 @@
  * dirty flag set by the setters decides whether Update writes anything. Rows loaded from a replica
  * keep their own ID and dates on the next write, after which the object behaves like a local one.
  */
-using Migrator;
 using System;
 using System.Data;
 

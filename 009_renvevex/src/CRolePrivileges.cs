@@ -7,7 +7,6 @@
  * Current is overwritten by the next MoveNext. miIndex is the next row to read for both iterator
  * interfaces, with -1 meaning exhausted or empty.
  */
-using Migrator;
 using System;
 using System.Collections;
 using System.Data;

@@ -7,7 +7,6 @@
  * Both iterator interfaces share miIndex as the next row to read, with -1 meaning exhausted or
  * empty.
  */
-using Migrator;
 using System;
 using System.Data;
 using System.Collections;

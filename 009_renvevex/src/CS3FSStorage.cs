@@ -1,4 +1,3 @@
-using Migrator;
 using System;
 using System.Collections.Generic;
 using System.Data;

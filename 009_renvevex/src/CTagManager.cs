@@ -1,6 +1,5 @@
 using System;
 using dmsHelper;
-using DTIQueryExecutionPlan;
 
 namespace renvevex
 {

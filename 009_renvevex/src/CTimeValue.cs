@@ -8,7 +8,6 @@
 using System;
 using dmsHelper;
 using renvevex;
-using LogWrapper;
 
 namespace renvevex
 {

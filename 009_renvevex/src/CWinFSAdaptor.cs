@@ -12,7 +12,6 @@ using dmsHelper;
 using System.IO;
 using System.Xml;
 using System.Threading;
-using LogWrapper;
 using renvevex;
 
 

@@ -14,7 +14,7 @@ using System;
 using System.Data.Common;
 using System.Data.OleDb;
 using System.Data.SqlClient;
-using System.Net.FtpClient;
+using FluentFTP;
 using System.Text;
 
 

@@ -1,5 +1,5 @@
 /*
- * Wraps the System.Net.FtpClient library behind calls that return 1 on success and 0 on failure
+ * Wraps the FluentFTP library behind calls that return 1 on success and 0 on failure
  * instead of throwing. Host, port and connect timeout go straight to the library client, while the
  * user name and password are read when Connect builds credentials. Each operation catches
  * exceptions and stores the message, which GetErrorText returns. SendFile connects on demand
@@ -9,7 +9,7 @@
 using System;
 using System.IO;
 using System.Net;
-using System.Net.FtpClient;
+using FluentFTP;
 
 namespace renvevex
 {
@@ -21,7 +21,7 @@ namespace renvevex
 		/// <summary>
 		/// The underlying FTP client
 		/// </summary>
-		private System.Net.FtpClient.FtpClient moFtpClient;
+		private FluentFTP.FtpClient moFtpClient;
 
 		/// <summary>
 		/// Every public operation returns one of these result codes.
@@ -146,7 +146,7 @@ namespace renvevex
 		{
 			// One library client is created here and reused for every connection this instance
 			// makes.
-			moFtpClient = new System.Net.FtpClient.FtpClient();
+			moFtpClient = new FluentFTP.FtpClient();
 			msErrMessage = string.Empty;
 			LastErrorCode = 0;
 			// CurrentDir starts at the root and changes only when ChDir succeeds. It is never read

@@ -7,6 +7,7 @@
  * Values pass through GetEncodedValue and GetDecodedValue, which choose a conversion by
  * ParameterType.
  */
+using dmsHelper;
 namespace renvevex
 {
 	using System;

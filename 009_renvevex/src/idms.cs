@@ -13,11 +13,9 @@ using System;
 using System.Data;
 using System.Reflection;
 using System.Collections;
-using Renrato.Crypto;
-using System.Net.FtpClient;
+using FluentFTP;
 using Renrato.Sdk.Base;
 using SystemConfiguration = System.Configuration;
-using Renrato.Dms.Migrator;
 namespace renvevex
 {
 	/// <summary>

@@ -14,7 +14,6 @@ using System.Data;
 using System.Linq;
 using System.Text;
 
-using LogWrapper;
 using Newtonsoft.Json.Linq;
 
 using dmsHelper;

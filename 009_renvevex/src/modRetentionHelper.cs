@@ -289,16 +289,16 @@ namespace renvevex
             return true;
         }
 
-        internal static bool ReleaseDocumentPutOnHold(dmsHelper.IPersistContext poPersistCtx, dmsHelper.IEntity poDocument, int plInheritedMask)
+        internal static bool ReleaseDocumentPutOnHold(dmsHelper.IPersistContext poPersistCtx, IEntity poDocument, int plInheritedMask)
         {
             // flag is used to indicate that we were actually able to do anything....
             // thought this would help in some other area (did not)...but I have left this here
             // to play it safe....!
             bool lsResult = false;
-            dmsHelper.CPassThroughQuery lpQuery;
+            CPassThroughQuery lpQuery;
             CDB lpDB;
 
-            lpQuery = new dmsHelper.CPassThroughQuery();
+            lpQuery = new CPassThroughQuery();
             lpDB = (CDB)(poPersistCtx);
 
             lpQuery.SQL = " UPDATE tblDocument SET OnHold = " + poPersistCtx.Adaptor().DBBool(false)
@@ -329,16 +329,16 @@ namespace renvevex
             return lsResult;
         }
 
-        internal static bool DocumentPutOnHold(dmsHelper.IPersistContext poPersistCtx, dmsHelper.IEntity poDocument, int plInheritedMask)
+        internal static bool DocumentPutOnHold(dmsHelper.IPersistContext poPersistCtx, IEntity poDocument, int plInheritedMask)
         {
             // flag is used to indicate that we were actually able to do anything....
             // thought this would help in some other area (did not)...but I have left this here
             // to play it safe....!
             bool lsResult = false;
-            dmsHelper.CPassThroughQuery lpQuery;
+            CPassThroughQuery lpQuery;
             CDB lpDB;
 
-            lpQuery = new dmsHelper.CPassThroughQuery();
+            lpQuery = new CPassThroughQuery();
             lpDB = (CDB)(poPersistCtx);
 
             lpQuery.SQL = " UPDATE tblDocument SET RecordSeriesID = NULL"
@@ -372,16 +372,16 @@ namespace renvevex
             return lsResult;
         }
 
-        internal static bool UnmarkDocumentAsRecord(dmsHelper.IPersistContext poPersistCtx, dmsHelper.IEntity poDocument, int plInheritedMask, string psStatusLabel = "")
+        internal static bool UnmarkDocumentAsRecord(dmsHelper.IPersistContext poPersistCtx, IEntity poDocument, int plInheritedMask, string psStatusLabel = "")
         {
             bool lsResult = false;
-            dmsHelper.CPassThroughQuery lpQuery;
+            CPassThroughQuery lpQuery;
             dmsHelper.IPersistData lpDocData = null;
             CDB lpDB;
             bool lsWasVital = false;
             int liVitalBit;
 
-            lpQuery = new dmsHelper.CPassThroughQuery();
+            lpQuery = new CPassThroughQuery();
             lpDB = (CDB)(poPersistCtx);
 
             // test for record
@@ -431,16 +431,16 @@ namespace renvevex
             return lsResult;
         }
 
-        internal static bool UnmarkDocumentAsVital(dmsHelper.IPersistContext poPersistCtx, dmsHelper.IEntity poDocument, int plInheritedMask)
+        internal static bool UnmarkDocumentAsVital(dmsHelper.IPersistContext poPersistCtx, IEntity poDocument, int plInheritedMask)
         {
             // flag is used to indicate that we were actually able to do anything....
             // thought this would help in some other area (did not)...but I have left this here
             // to play it safe....!
             bool lsResult = false;
-            dmsHelper.CPassThroughQuery lpQuery;
+            CPassThroughQuery lpQuery;
             CDB lpDB;
 
-            lpQuery = new dmsHelper.CPassThroughQuery();
+            lpQuery = new CPassThroughQuery();
             lpDB = (CDB)(poPersistCtx);
 
             lpQuery.SQL = " UPDATE tblDocument SET InheritedMask = " + plInheritedMask.ToString()
@@ -474,16 +474,16 @@ namespace renvevex
             return lsResult;
         }
 
-        internal static bool MarkDocumentAsVital(dmsHelper.IPersistContext poPersistCtx, dmsHelper.IEntity poDocument, int plInheritedMask)
+        internal static bool MarkDocumentAsVital(dmsHelper.IPersistContext poPersistCtx, IEntity poDocument, int plInheritedMask)
         {
             // flag is used to indicate that we were actually able to do anything....
             // thought this would help in some other area (did not)...but I have left this here
             // to play it safe....!
             bool lsResult = false;
-            dmsHelper.CPassThroughQuery lpQuery;
+            CPassThroughQuery lpQuery;
             CDB lpDB;
 
-            lpQuery = new dmsHelper.CPassThroughQuery();
+            lpQuery = new CPassThroughQuery();
             lpDB = (CDB)(poPersistCtx);
 
             lpQuery.SQL = " UPDATE tblDocument SET RecordSeriesID = NULL"
@@ -519,16 +519,16 @@ namespace renvevex
             return lsResult;
         }
 
-        internal static bool MarkDocumentAsRecord(dmsHelper.IPersistContext poPersistCtx, dmsHelper.IEntity poDocument, int plInheritedMask, string psStatusLabel = "")
+        internal static bool MarkDocumentAsRecord(dmsHelper.IPersistContext poPersistCtx, IEntity poDocument, int plInheritedMask, string psStatusLabel = "")
         {
             // flag is used to indicate that we were actually able to do anything....
             // thought this would help in some other area (did not)...but I have left this here
             // to play it safe....!
             bool lsResult = false;
-            dmsHelper.CPassThroughQuery lpQuery;
+            CPassThroughQuery lpQuery;
             CDB lpDB;
 
-            lpQuery = new dmsHelper.CPassThroughQuery();
+            lpQuery = new CPassThroughQuery();
             lpDB = (CDB)(poPersistCtx);
 
             lpQuery.SQL = " UPDATE tblDocument SET DocState = " + ((int)DocumentStateEnum.csRecord).ToString()
@@ -563,16 +563,16 @@ namespace renvevex
             return lsResult;
         }
 
-        internal static bool MarkDocumentAsArchive(dmsHelper.IPersistContext poPersistCtx, dmsHelper.IEntity poDocument, int plInheritedMask, string psStatusLabel = "")
+        internal static bool MarkDocumentAsArchive(dmsHelper.IPersistContext poPersistCtx, IEntity poDocument, int plInheritedMask, string psStatusLabel = "")
         {
             // flag is used to indicate that we were actually able to do anything....
             // thought this would help in some other area (did not)...but I have left this here
             // to play it safe....!
             bool lsResult = false;
-            dmsHelper.CPassThroughQuery lpQuery;
+            CPassThroughQuery lpQuery;
             CDB lpDB;
 
-            lpQuery = new dmsHelper.CPassThroughQuery();
+            lpQuery = new CPassThroughQuery();
             lpDB = (CDB)(poPersistCtx);
 
             lpQuery.SQL = " UPDATE tblDocument SET DocState = " + ((int)DocumentStateEnum.csArchived).ToString()

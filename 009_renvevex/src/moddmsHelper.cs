@@ -13,7 +13,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Xml;
 using dmsHelper;
-using dmsPolicyManagementService;
 
 namespace renvevex
 {

@@ -9,7 +9,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 
 using dmsHelper;
-using LogWrapper;
 
 namespace renvevex
 {
@@ -422,7 +421,7 @@ public class CAttributeChange : dmsHelper.ILeaf, IXMLSerializer
 }
 
 
-public class CAttributeChangeExpression : dmsHelper.ICalloutEventFilter, dmsHelper.IXMLSerializer, dmsHelper.IComposite
+public class CAttributeChangeExpression : ICalloutEventFilter, IXMLSerializer, dmsHelper.IComposite
 {
 
     //the list of attributes to monitor for changes
@@ -487,8 +486,8 @@ public class CAttributeChangeExpression : dmsHelper.ICalloutEventFilter, dmsHelp
         if (mcolAttributeChangeList.Count > 0 | mcolAttributeChangeExps.Count > 0)
         {
             return "<attributechangeexpression" + " logicaloperator=\"" + Convert.ToInt32(meLogicalOperator).ToString() + "\">"
-                + ((dmsHelper.IXMLSerializer)mcolAttributeChangeExps).Serialize()
-                + ((dmsHelper.IXMLSerializer)mcolAttributeChangeList).Serialize()
+                + ((IXMLSerializer)mcolAttributeChangeExps).Serialize()
+                + ((IXMLSerializer)mcolAttributeChangeList).Serialize()
                 + "</attributechangeexpression>";
         }
         else

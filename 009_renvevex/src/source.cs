@@ -10,6 +10,7 @@
  */
 using System;
 using System.IO;
+using dmsHelper;
 namespace renvevex
 {
     public enum FileStoreTypeEnum

@@ -9,8 +9,8 @@
 using System;
 using System.Data;
 using System.IO;
+using dmsHelper;
 
-using renvevex.Resources;
 
 namespace renvevex
 {

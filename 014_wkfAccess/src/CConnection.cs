@@ -157,5 +157,61 @@ namespace wkfAccess {
 			modGeneral.Log(LogType.INFO, "Result=" + sRetVal);
 			return sRetVal;
 		}
+
+		// The values go to the command as positional OLE DB parameters, one per ? in the text; Jet
+		// takes date parameters in whole seconds.
+		private DbCommand CreateCommand(string psQuery, object[] paValues) {
+			DbCommand oCmd = moConn.CreateCommand();
+			oCmd.CommandText = psQuery;
+			oCmd.CommandType = CommandType.Text;
+			oCmd.Connection = moConn;
+			foreach (object oValue in paValues) {
+				DbParameter oParam = oCmd.CreateParameter();
+				if (oValue is DateTime) {
+					DateTime dtValue = (DateTime)oValue;
+					oParam.Value = new DateTime(dtValue.Ticks - dtValue.Ticks % TimeSpan.TicksPerSecond);
+				} else {
+					oParam.Value = oValue ?? DBNull.Value;
+				}
+				oCmd.Parameters.Add(oParam);
+			}
+			return oCmd;
+		}
+
+		internal IListIterator Execute(string psSQL, params object[] paValues) {
+			OpenConn();
+			modGeneral.Log(LogType.INFO, "SQL=" + psSQL);
+
+			DataTable oTable = new DataTable();
+			var da = AdoFactoryManager.GetFactory("Access").CreateDataAdapter();
+			da.SelectCommand = CreateCommand(psSQL, paValues);
+			da.Fill(oTable);
+
+			CloseConn();
+
+			var crsList = new CRSList();
+			crsList.Init(oTable);
+			modGeneral.Log(LogType.INFO, string.Format("RowsFound={0}", crsList.Count()));
+			return crsList;
+		}
+
+		internal int ExecuteNonQuery(string psQuery, params object[] paValues) {
+			modGeneral.Log(LogType.INFO, "SQL=" + psQuery);
+			OpenConn();
+			int lRetVal = CreateCommand(psQuery, paValues).ExecuteNonQuery();
+			modGeneral.Log(LogType.INFO, string.Format("RowsAffected={0}", lRetVal));
+			CloseConn();
+			return lRetVal;
+		}
+
+		internal string ExecuteScalar(string psQuery, string psDefaultValue, params object[] paValues) {
+			modGeneral.Log(LogType.INFO, "SQL=" + psQuery);
+			OpenConn();
+			object oRetVal = CreateCommand(psQuery, paValues).ExecuteScalar();
+			CloseConn();
+			string sRetVal = (oRetVal != null && oRetVal != DBNull.Value) ? Convert.ToString(oRetVal) : psDefaultValue;
+			modGeneral.Log(LogType.INFO, "Result=" + sRetVal);
+			return sRetVal;
+		}
 	}
 }

@@ -1,6 +1,5 @@
 using System;
 using Renrato.Common;
-using Renrato.Parser.ParserBase;
 using WkfHelper;
 
 namespace Wkfdesigner

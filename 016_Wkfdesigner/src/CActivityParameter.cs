@@ -2,6 +2,7 @@ using System;
 using WkfHelper;
 using System.Resources;
 using Renrato.Common;
+using modEnumerator = wkfeng.modEnumerator;
 
 namespace Wkfdesigner
 {

@@ -148,7 +148,7 @@ namespace Wkfdesigner
 		}
 
 
-		void ISerializable.Deserialize(IWkfDataHandler poProvider, IArgument poArgument)
+		public void Deserialize(IWkfDataHandler poProvider, IArgument poArgument)
 		{
 			if(poArgument is CLoadInitListArg)
 			{
@@ -180,7 +180,7 @@ namespace Wkfdesigner
 			}
 		}
 
-		void ISerializable.Serialize(IWkfDataHandler poProvider, bool pbResetDirtyFlag)
+		public void Serialize(IWkfDataHandler poProvider, bool pbResetDirtyFlag)
 		{
 			
 			if(msDeleted.Length>0)

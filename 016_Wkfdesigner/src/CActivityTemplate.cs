@@ -1,6 +1,5 @@
 using System;
 using Renrato.Common;
-using Renrato.Parsing;
 using WkfHelper;
 
 namespace Wkfdesigner

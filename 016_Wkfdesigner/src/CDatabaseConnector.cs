@@ -32,7 +32,7 @@ namespace Wkfdesigner
 			get { return msDBType; }
 		}
 		wkflib.EnumNetworkProtocol wkflib.IDPConnector.NetworkProtocol {
-			get { return meNetworkProtocol; }
+			get { return (wkflib.EnumNetworkProtocol)meNetworkProtocol; }
 		}
 		string wkflib.IDPConnector.Password {
 			get { return msPassword; }

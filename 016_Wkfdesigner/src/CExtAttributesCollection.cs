@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Specialized;
 using System.Text;
+using WkfHelper;
 
 namespace Wkfdesigner
 {

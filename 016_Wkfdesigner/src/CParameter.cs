@@ -5,6 +5,7 @@ using WkfHelper;
 
 using System.Data;
 using Renrato.Common;
+using modEnumerator = wkfeng.modEnumerator;
 
 
 namespace Wkfdesigner

@@ -3,6 +3,9 @@ using WkfHelper;
 using Renrato.Common;
 using Renrato.Parser.Core;
 using Renrato.Parser.Base;
+using ActionTable = wkfeng.ActionTable;
+using GoToTable = wkfeng.GoToTable;
+using Tokenizer = wkfeng.Tokenizer;
 
 namespace Wkfdesigner
 {

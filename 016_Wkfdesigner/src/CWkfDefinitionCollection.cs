@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.Collections;
+using WkfHelper;
 
 namespace Wkfdesigner
 {

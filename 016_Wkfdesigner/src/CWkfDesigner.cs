@@ -1,6 +1,7 @@
 using System;
 using Wkfdesigner;
 using wkflib;
+using WkfHelper;
 using System.Collections.Generic;
 using System.Xml;
 using System.Text.RegularExpressions;

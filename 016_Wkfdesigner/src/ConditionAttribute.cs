@@ -1,5 +1,4 @@
 using Renrato.Common;
-using Renrato.Parser.ParserBase;
 using WkfHelper;
 namespace Wkfdesigner
 {

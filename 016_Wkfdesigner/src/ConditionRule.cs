@@ -1,6 +1,8 @@
 using System;
 using Renrato.Parser.Base;
 using System.Globalization;
+using WkfHelper;
+using ParseObject = wkfeng.ParseObject;
 
 namespace Wkfdesigner
 {

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 using System.Globalization;
 using WkfHelper;
 using Renrato.Common;
+using modEnumerator = wkfeng.modEnumerator;
 
 
 namespace Wkfdesigner

@@ -1,10 +1,7 @@
 using System;
 using System.Data.OleDb;
 using Renrato.Common;
-using Renrato.Parsers;
-using Wkfdp;
 using System.Runtime.InteropServices;
-using Wkfdp.DataProvider;
 
 
 namespace Wkfdesigner

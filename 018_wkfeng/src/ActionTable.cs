@@ -1,5 +1,4 @@
 using System;
-using Renrato.Parser.Token;
 using Renrato.Parser.Base;
 
 namespace wkfeng

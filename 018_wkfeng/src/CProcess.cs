@@ -1,7 +1,4 @@
 using Renrato.Common;
-using Renrato.Compression;
-using Renrato.Xml;
-using LogWrapper;
 using System;
 using System.Data;
 using WkfHelper;
@@ -224,7 +221,7 @@ namespace wkfeng
 
 		public bool ChangeState(int peState, int peStatusReason)
 		{	
-			int eState = modPolicy.EnforceProcessStateChangePolicy(meProcessState, peStatusReason);
+			int eState = modPolicy.EnforceProcessStateChangePolicy(meProcessState, peState);
 			if (eState!=0)
 			{
 				meProcessState = eState;

@@ -449,7 +449,7 @@ namespace wkfeng
 		public bool ChangeState(int peState, int peStatusReason)
 		{
 			int liState;
-			liState = modPolicy.EnforceTaskStateChangePolicy((int)meTaskState, peStatusReason);
+			liState = modPolicy.EnforceTaskStateChangePolicy((int)meTaskState, peState);
 			if (liState != (int)EnumTaskState.aisUnknown)
 			{
 				meTaskState = (EnumTaskState)liState;

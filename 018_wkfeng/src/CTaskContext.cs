@@ -95,7 +95,7 @@ namespace wkfeng
 
         public bool ChangeState(int peState, int peStatusReason)
         {
-            int liToState = modPolicy.EnforceWorkitemStateChangePolicy((int)meWorkitemState, peStatusReason);
+            int liToState = modPolicy.EnforceWorkitemStateChangePolicy((int)meWorkitemState, peState);
             if (liToState != 0)
                 meWorkitemState = (EnumWorkitemState)liToState;
             else
@@ -265,7 +265,7 @@ namespace wkfeng
         int ITaskContext.TaskIndex { get => mlTaskIndex; }
         int ITaskContext.WorkitemState { get => (int)meWorkitemState; }
         int ITaskContext.ProcessID { get => mlProcessID; }
-        EnumActivityType ITaskContext.ActivityInstanceType { get => meAIType; }
+        wkflib.EnumActivityType ITaskContext.ActivityInstanceType { get => (wkflib.EnumActivityType)meAIType; }
 
         #endregion
     }

@@ -39,7 +39,7 @@ namespace wkfeng
             {
                 mColTaskCtx.RemoveAt(0);
             }
-            IProcInstanceDP odpProcInst = (IProcInstanceDP)poDP.GetDataSource(DataSourceEnum.dpWorkitemInstance);
+            IWorkitemsDP odpProcInst = (IWorkitemsDP)poDP.GetDataSource(DataSourceEnum.dpWorkitemInstance);
             IListIterator oList = odpProcInst.Load(psFilterXML);
             if (oList == null)
                 return true;

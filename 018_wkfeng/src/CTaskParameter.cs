@@ -482,17 +482,17 @@ namespace wkfeng
         /// <summary>
         /// Implements the IParameterValue CreatorType
         /// </summary>
-        EnumCreatorType wkflib.IParameterValue.CreatorType
+        wkflib.EnumCreatorType wkflib.IParameterValue.CreatorType
         {
-            get { return CreatorType; }
+            get { return (wkflib.EnumCreatorType)CreatorType; }
         }
 
         /// <summary>
         /// Implements the IParameterValue Datatype
         /// </summary>
-        EnumDataType wkflib.IParameterValue.DataType
+        wkflib.EnumDataType wkflib.IParameterValue.DataType
         {
-            get { return Datatype; }
+            get { return (wkflib.EnumDataType)Datatype; }
         }
 
         /// <summary>

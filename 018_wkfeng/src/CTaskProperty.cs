@@ -401,19 +401,19 @@ namespace wkfeng
         }
 
         #region "IPropertyValue Implementations"
-        EnumCreatorType IPropertyValue.CreatorType
+        wkflib.EnumCreatorType IPropertyValue.CreatorType
         {
             get
             {
-                return (EnumCreatorType)(0);
+                return (wkflib.EnumCreatorType)(0);
             }
         }
 
-        EnumDataType IPropertyValue.DataType
+        wkflib.EnumDataType IPropertyValue.DataType
         {
             get
             {
-                return Datatype;
+                return (wkflib.EnumDataType)Datatype;
             }
         }
 

@@ -4,7 +4,6 @@ using Renrato.Common;
 using WkfHelper;
 using wkflib;
 using wkfdp;
-using LogWrapper;
 
 namespace wkfeng
 {		
@@ -468,7 +467,7 @@ namespace wkfeng
 		///	<returns>Boolean-Status indicating whether the state change is successfull</returns>
 		public bool ChangeState(int peState, int peStatusReason)
 		{
-			int iNewState = modPolicy.EnforceWorkitemStateChangePolicy((int)meWIState, peStatusReason);
+			int iNewState = modPolicy.EnforceWorkitemStateChangePolicy((int)meWIState, peState);
 			if (iNewState != 0) 
 			{
 				meWIState = (EnumWorkitemState)iNewState;

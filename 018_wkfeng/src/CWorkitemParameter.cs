@@ -3,7 +3,6 @@ using Renrato.Common;
 using WkfHelper;
 using wkflib;
 using wkfdp;
-using LogWrapper;
 
 namespace wkfeng
 {		
@@ -343,14 +342,14 @@ namespace wkfeng
 
 		#region interface overrides
 
-		EnumCreatorType IParameterValue.CreatorType
+		wkflib.EnumCreatorType IParameterValue.CreatorType
 		{
-			get { return (EnumCreatorType)this.CreatorType; }
+			get { return (wkflib.EnumCreatorType)this.CreatorType; }
 		}
 
-		EnumDataType IParameterValue.DataType
+		wkflib.EnumDataType IParameterValue.DataType
 		{
-			get { return (EnumDataType)this.Datatype; }
+			get { return (wkflib.EnumDataType)this.Datatype; }
 		}
 
 		string IParameterValue.DisplayName
@@ -393,9 +392,9 @@ namespace wkfeng
 			get { return this.Name; }
 		}
 
-		EnumParameterType IParameterValue.ParameterType
+		wkflib.EnumParameterType IParameterValue.ParameterType
 		{
-			get { return (EnumParameterType)this.ParameterType; }
+			get { return (wkflib.EnumParameterType)this.ParameterType; }
 		}
 
 		string IParameterValue.Relevance

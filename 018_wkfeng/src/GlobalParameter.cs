@@ -46,7 +46,7 @@ namespace wkfeng
 			}
 		}
 
-		public object Value
+		public dynamic Value
 		{
 			get
 			{

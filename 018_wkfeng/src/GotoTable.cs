@@ -5,7 +5,7 @@ namespace wkfeng
 	/// <summary>
 	/// GoToTable class for LALR Parser compiled code
 	/// </summary>
-	internal class GoToTable : IGotoTable
+	public class GoToTable : IGotoTable
 	{
 		public GoToTable()
 		{

@@ -42,7 +42,8 @@ namespace wkfeng
         aisOpenSuspended = aisOpen + 8,
         aisCloseCompleted = aisClose + 1,
         aisCloseTerminated = aisClose + 2,
-        aisCloseSkipped = aisClose + 4
+        aisCloseSkipped = aisClose + 4,
+        aisUnknown = 0
     }
 
     public enum EnumWorkitemState
@@ -57,7 +58,10 @@ namespace wkfeng
         wsOpenSuspended = wsopen + 8,
         wsCloseCompleted = wsClose + 1,
         wsCloseTerminated = wsClose + 2,
-        wsCloseSkipped = wsClose + 4
+        wsCloseSkipped = wsClose + 4,
+        wsOpen = wsopen,
+        wsPause = wspause,
+        wsOpenEnabled = wsOpenAcknowledge
     }
 
     public enum EnumPathState
@@ -243,7 +247,8 @@ namespace wkfeng
     {
         tmNotset = -1,
         tmManual = 0,
-        tmAuto = 1
+        tmAuto = 1,
+        tmImmediate = tmAuto
     }
 
     public enum EnumResourceType
@@ -252,7 +257,7 @@ namespace wkfeng
         rtSystem = 2
     }
 
-    internal static class modEnumerator
+    public static class modEnumerator
     {
         internal enum AttributesEnum
         {
@@ -262,11 +267,18 @@ namespace wkfeng
             paIsMapped = 4
         }
 
-        internal enum CreatorTypeEnum
+        internal enum ParamAttributes
+        {
+            ctMandatory = 1,
+            ctHasValue = 2
+        }
+
+        public enum CreatorTypeEnum
         {
             ctCustom = 0,
             ctAppDefined = 1,
-            ctSystemDefined = 2
+            ctSystemDefined = 2,
+            ptSystemDefined = ctSystemDefined
         }
 
         internal enum EnumWkfState
@@ -360,7 +372,8 @@ namespace wkfeng
         dtTime = 5,
         dtLookup = 6,
         dtDateTime = 9,
-        dtInteger = 10
+        dtInteger = 10,
+        TypeString = dtText
     }
 
     public enum wkfEditModeEnum

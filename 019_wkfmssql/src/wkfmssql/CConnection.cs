@@ -2,7 +2,6 @@ using System;
 using System.Data.Common;
 
 using System.Data;
-using Renrato.LogWrapper;
 using WkfHelper;
 using Renrato.Common;
 
@@ -231,5 +230,63 @@ namespace wkfmssql
 
         #endregion
 
+        #region Parameterised commands
+
+        // The values go to the command as positional OLE DB parameters, one per ? in the text.
+        private DbCommand CreateCommand(string psQuery, object[] paValues)
+        {
+            DbCommand loCmd = moConn.CreateCommand();
+            loCmd.CommandText = psQuery;
+            loCmd.CommandType = System.Data.CommandType.Text;
+            loCmd.Connection = moConn;
+            foreach (object loValue in paValues)
+            {
+                DbParameter loParam = loCmd.CreateParameter();
+                loParam.Value = loValue ?? DBNull.Value;
+                loCmd.Parameters.Add(loParam);
+            }
+            return loCmd;
+        }
+
+        internal IListIterator Execute(string psSQL, params object[] paValues)
+        {
+            OpenConn();
+            modGeneral.Log(LogHelper.LogType.ltVerbose, "SQL=" + psSQL);
+
+            DbDataAdapter oDA = AdoFactoryManager.GetFactory("SQLServer").CreateDataAdapter();
+            DataTable moRS = new DataTable(String.Empty);
+            oDA.SelectCommand = CreateCommand(psSQL, paValues);
+            oDA.Fill(moRS);
+
+            CloseConn();
+
+            CRSList oRSList = new CRSList();
+            oRSList.Init(moRS);
+            modGeneral.Log(LogHelper.LogType.ltVerbose, String.Format("RowsFound={0}", oRSList.Count()));
+            return oRSList;
+        }
+
+        internal int ExecuteNonQuery(string psQuery, params object[] paValues)
+        {
+            modGeneral.Log(LogHelper.LogType.ltVerbose, "SQL=" + psQuery);
+            OpenConn();
+            int lRowsAffected = CreateCommand(psQuery, paValues).ExecuteNonQuery();
+            modGeneral.Log(LogHelper.LogType.ltVerbose, String.Format("RowsAffected={0}", lRowsAffected));
+            CloseConn();
+            return lRowsAffected;
+        }
+
+        internal string ExecuteScalar(string psQuery, string psDefaultValue, params object[] paValues)
+        {
+            modGeneral.Log(LogHelper.LogType.ltVerbose, "SQL=" + psQuery);
+            OpenConn();
+            object varScalar = CreateCommand(psQuery, paValues).ExecuteScalar();
+            CloseConn();
+            string sResult = (varScalar != null && varScalar != DBNull.Value) ? Convert.ToString(varScalar) : psDefaultValue;
+            modGeneral.Log(LogHelper.LogType.ltVerbose, "Result=" + sResult);
+            return sResult;
+        }
+
+        #endregion
     }
 }

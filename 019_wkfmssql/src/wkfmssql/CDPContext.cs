@@ -1,4 +1,3 @@
-using Renrato.LogWrapper;
 using WkfHelper;
 using Renrato.Common;
 

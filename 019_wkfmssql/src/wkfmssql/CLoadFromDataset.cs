@@ -1,5 +1,4 @@
 using System.Data;
-using Renrato.LogWrapper;
 using WkfHelper;
 using Renrato.Common;
 

@@ -1,5 +1,4 @@
 using System;
-using Renrato.LogWrapper;
 using WkfHelper;
 using wkflib;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using Renrato.LogWrapper;
 using System.Collections.Specialized;
 using WkfHelper;
 using Renrato.Common;

@@ -99,5 +99,8 @@ namespace Renrato.Workflow.Common
     {
         dsAscending,
         dsDescending,
+        /// <summary>The spellings the data providers compare with (EnumSortOrder).</summary>
+        soAscending = dsAscending,
+        ssAscending = dsAscending,
     }
 }

@@ -1,0 +1,1 @@
+global using EnumSortOrder = Renrato.Workflow.Common.SortOrderEnum;

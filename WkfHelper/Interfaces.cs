@@ -1,0 +1,1 @@
+namespace WkfHelper { internal class _Dummy { } }

@@ -1,0 +1,1 @@
+namespace wkflib { internal class _Dummy { } }
