@@ -32,8 +32,8 @@ namespace dmsHelper
         ObjectStatus Status { get; }
         void ResetDirty();
         void Load(IArguments poArgument);
-        void Insert(bool pbValidate);
-        void Update(bool pbValidate);
+        void Insert(bool pbValidate = true);
+        void Update(bool pbValidate = true);
         void Delete();
         bool Validate();
     }

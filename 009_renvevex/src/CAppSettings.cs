@@ -9,6 +9,7 @@
  */
 using System;
 using System.Reflection;
+using dmsHelper;
 
 namespace renvevex
 {

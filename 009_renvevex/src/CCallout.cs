@@ -10,7 +10,6 @@
  */
 using System;
 using Renrato.Dms.CalloutBase;
-using dmsHelper;
 namespace renvevex
 {
 
@@ -20,7 +19,7 @@ public class CCallout: IXMLSerializer
 		private string msCalloutID = String.Empty;
 		private int mlDBId;
 		private CalloutEventTypeEnum meCalloutEventType;
-		private EntityTypeEnum meEntityType;
+		private CalloutEntityTypeEnum meEntityType;
 		private CCalloutSubscribers moSubscribers;
 		/// <summary>
 		/// Subscriber count at the last HasGlobalSubscribers scan; when the current count differs,
@@ -61,7 +60,7 @@ public class CCallout: IXMLSerializer
 			set { meCalloutEventType = value; }
 		}
 
-		public EntityTypeEnum EntityType {
+		public CalloutEntityTypeEnum EntityType {
 			get { return meEntityType; }
 			set { meEntityType = value; }
 		}

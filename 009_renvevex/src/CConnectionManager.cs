@@ -71,7 +71,7 @@ namespace renvevex
         /// </summary>
         public int DisconnectInActiveUsers(string psAppName, int piTimeOutMinutes)
         {
-            return moddmsHelper.DisconnectInActiveUsers(this, psAppName, piTimeOutMinutes, moMasterDB);
+            return moddmsHelper.DisconnectInActiveUsers(this, psAppName, piTimeOutMinutes, moMasterDB, ErrorModeEnum.ThrowException);
         }
 
         public bool DisconnectUser(string psTicketID, string psReason)

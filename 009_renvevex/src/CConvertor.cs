@@ -4,6 +4,7 @@
  * unchanged.
  */
 using System;
+using dmsHelper;
 
 namespace renvevex
 {

@@ -202,7 +202,7 @@ namespace renvevex
 				if (moIndexer == null)
 				{
 					moIndexer = new CIndexingService();
-					moIndexer.DB = (IDB)(object)this;
+					moIndexer.DB = this;
 				}
 				return moIndexer;
 			}
@@ -228,7 +228,7 @@ namespace renvevex
 				if (moStorageMgr == null)
 				{
 					moStorageMgr = new CFileStoreManager();
-					moStorageMgr.DB = (IDB)(object)this;
+					moStorageMgr.DB = this;
 				}
 				return moStorageMgr;
 			}
@@ -736,6 +736,7 @@ namespace renvevex
 					dbCommand.CommandType = CommandType.Text;
 					dbCommand.CommandTimeout = miCommandTimeout;
 					dbCommand.CommandText = queryString;
+					modGeneral.BindParameters(dbCommand, poQuery, moConnector.DBType);
 					dbCommand.Connection = moDBConn;
 					dbDataReader = dbCommand.ExecuteReader();
 					dataTable.Load(dbDataReader);
@@ -861,6 +862,7 @@ namespace renvevex
 					modGeneral.Log(LogType.logDebug, null, null, $"User={moSessionCtx.WhoAmI.UserName}|Ticket={moSessionCtx.Ticket.TicketID}|CommandTimeout={miCommandTimeout}");
 					DbCommand dbCommand = moDBConn.CreateCommand();
 					dbCommand.CommandText = queryString;
+					modGeneral.BindParameters(dbCommand, poQuery, moConnector.DBType);
 					dbCommand.CommandTimeout = miCommandTimeout;
 					dbCommand.CommandType = CommandType.Text;
 					num = dbCommand.ExecuteNonQuery();
@@ -950,6 +952,7 @@ namespace renvevex
 					dbCommand.CommandType = CommandType.Text;
 					dbCommand.CommandTimeout = miCommandTimeout;
 					dbCommand.CommandText = queryString;
+					modGeneral.BindParameters(dbCommand, poQuery, moConnector.DBType);
 					dbCommand.Connection = moDBConn;
 					DbDataAdapter dbDataAdapter = AdoFactoryManager.GetFactory(modGeneral.GetFactoryName(moConnector.DBType)).CreateDataAdapter();
 					dbDataAdapter.SelectCommand = dbCommand;

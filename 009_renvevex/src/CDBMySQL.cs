@@ -9,6 +9,7 @@
  */
 using System;
 using System.Text;
+using dmsHelper;
 
 namespace renvevex
 {

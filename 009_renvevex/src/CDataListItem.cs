@@ -8,6 +8,7 @@
  * for later removal or removes it and clears everything that points at it.
  */
 using System;
+using dmsHelper;
 
 namespace renvevex
 {

@@ -302,7 +302,7 @@ namespace renvevex
 			}
 		}
 
-		public void FromArray(byte[] pData, string psFileName, string psMimeType)
+		public void FromArray(byte[] pData, string psFileName = "", string psMimeType = "")
 		{
 			FromArrayEx(pData, psFileName, psMimeType, DateTime.Now, DateTime.Now, DateTime.Now);
 		}
@@ -357,7 +357,7 @@ namespace renvevex
 			}
 		}
 
-		public void FromBase64(string psData, string psFileName, string psMimeType)
+		public void FromBase64(string psData, string psFileName = "", string psMimeType = "")
 		{
 			FromBase64Ex(psData, psFileName, psMimeType, DateTime.Now, DateTime.Now, DateTime.Now);
 		}
@@ -385,7 +385,7 @@ namespace renvevex
 			}
 		}
 
-		public void FromText(string psData, string psFileName, string psMimeType)
+		public void FromText(string psData, string psFileName = "", string psMimeType = "")
 		{
 			FromTextEx(psData, psFileName, psMimeType, DateTime.Now, DateTime.Now, DateTime.Now);
 		}

@@ -17,6 +17,8 @@ namespace renvevex
 		private int miEntityTypeCode;
 
 		private string msSQL = string.Empty;
+
+		private System.Collections.Generic.List<object> moParameters = new System.Collections.Generic.List<object>();
 		#endregion
 
 		#region " Public Properties "
@@ -38,6 +40,17 @@ namespace renvevex
 		/// <summary>
 		/// Gets or sets the maximium number of rows to be returned. Default is 500.
 		/// </summary>
+		/// <summary>
+		/// Values bound, in order, to the "?" markers of SQL when the statement runs.
+		/// </summary>
+		public System.Collections.Generic.List<object> Parameters
+		{
+			get
+			{
+				return moParameters;
+			}
+		}
+
 		public int MaxRows
 		{
 			get

@@ -54,7 +54,7 @@ namespace renvevex
             CAuthorizationManager lpoUserMgr = new CAuthorizationManager();
             // Only an explicit deny blocks the save: it writes a permission-denied audit entry,
             // raises an error and returns 0.
-            if (lpoUserMgr.AllowAccess(moMasterDB.Session.WhoAmI, PrivilegeGroupEnum.pChangePolicySettings) == PermissionEnum.deny)
+            if (lpoUserMgr.AllowAccess(moMasterDB.Session.WhoAmI, PrivilegeGroupEnum.pChangePolicySettings) == PrivilegeLevelEnum.plNone)
             {
                 modAuditTrail.AuditEvent(moMasterDB, ((int)AuditEventEnum.aeChangePolicySettingsFailed).ToString(), EventGroupEnum.egModify, (int)EntityTypeCodeEnum.gecPolicy, poPolicy.OID, EventResultEnum.erPermissionDenied, "", 0, 0);
                 modErrorHandling.RaiseError((int)StandardErrorsEnum.seChangePolicyPermissionDeny, "CPolicyManager:SavePolicy");

@@ -42,7 +42,7 @@ namespace renvevex
 			if (oPersist.Status == dmsHelper.ObjectStatus.AddnewStatus) {
 				// Only an explicit tsbFalse blocks the action, so any other state of the
 				// three-state result lets it go ahead.
-				if (oAuth.AllowAccessEx(moDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pAdd) == ThreeStateBool.tsbFalse) {
+				if (oAuth.AllowAccessEx(moDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pAdd) == PrivilegeLevelEnum.plNone) {
 					modErrorHandling.RaiseError((int)idmsErrorEnum.idmsPermissionDeniedAddError,"CReportManager:SaveReport");
 					return 0;
 				}
@@ -55,7 +55,7 @@ namespace renvevex
 			}
 			//Update operations
 			else {
-				if (oAuth.AllowAccessEx(moDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pModify) == ThreeStateBool.tsbFalse) {
+				if (oAuth.AllowAccessEx(moDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pModify) == PrivilegeLevelEnum.plNone) {
 					modAuditTrail.AuditEvent(moDB, ((int)idmsEventCodeEnum.idmsEdit).ToString(), EventGroupEnum.egModify, 55, poReportListItem.OID, EventResultEnum.erPermissionDenied, "");
 					modErrorHandling.RaiseError((int)idmsErrorEnum.idmsPermissionDeniedEditError, "CReportManager:SaveReport");
 					return 0;
@@ -79,7 +79,7 @@ namespace renvevex
 
 			CAuthorizationManager oAuth = new CAuthorizationManager();
 			//Check permission to do the operation
-			if (oAuth.AllowAccessEx(moDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pDelete) == dmsHelper.ThreeStateBool.tsbFalse) {
+			if (oAuth.AllowAccessEx(moDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pDelete) == PrivilegeLevelEnum.plNone) {
 				modAuditTrail.AuditEvent(moDB, ((int)idmsEventCodeEnum.idmsDelete).ToString(), EventGroupEnum.egDelete, 55, poReportList.EntityID, EventResultEnum.erPermissionDenied, "");
 				modErrorHandling.RaiseError((int)idmsErrorEnum.idmsPermissionDeniedDeleteError, "CReportManager:DeleteReport");
 				return functionReturnValue;
@@ -120,9 +120,9 @@ namespace renvevex
 
 			CReportList functionReturnValue = new CReportList();
 
-			functionReturnValue.Init(moDB);
+			((IObjectRepository)functionReturnValue).Init((IPersistContext)moDB);
 
-			functionReturnValue.Filter = poReport;
+			((IObjectRepository)functionReturnValue).Filter = poReport;
 
 
 
@@ -135,11 +135,11 @@ namespace renvevex
 			CReportListItem functionReturnValue = null;
 
 			CReportList oReportList = new CReportList();
-			oReportList.Init(moDB);
+			((IObjectRepository)oReportList).Init((IPersistContext)moDB);
 
 			// Filters on the ReportID column of tblReports, so a match returns the first row and
 			// no match returns null.
-			oReportList.Filter = moddmsHelper.QueryByIDEx(moDB, plReportID.ToString(), "tblReports", "ReportID");
+			((IObjectRepository)oReportList).Filter = moddmsHelper.QueryByIDEx(moDB, plReportID.ToString(), "tblReports", "ReportID");
 
 			if (oReportList.Count > 0) {
 				functionReturnValue = oReportList.Item(0);
@@ -152,9 +152,9 @@ namespace renvevex
 		{
 			CDataView functionReturnValue = new CDataView();
 
-			functionReturnValue.Init(moDB);
+			((IObjectRepository)functionReturnValue).Init((IPersistContext)moDB);
 
-			functionReturnValue.Filter = poReport;
+			((IObjectRepository)functionReturnValue).Filter = poReport;
 
 			return functionReturnValue;
 		}
@@ -163,9 +163,9 @@ namespace renvevex
 		{
 			CDataView functionReturnValue = new CDataView();
 
-			functionReturnValue.Init(moDB);
+			((IObjectRepository)functionReturnValue).Init((IPersistContext)moDB);
 
-			functionReturnValue.Filter = poReport;
+			((IObjectRepository)functionReturnValue).Filter = poReport;
 
 			return functionReturnValue;
 		}
@@ -174,9 +174,9 @@ namespace renvevex
 		{
 			CDataView functionReturnValue = new CDataView();
 
-			functionReturnValue.Init(moDB);
+			((IObjectRepository)functionReturnValue).Init((IPersistContext)moDB);
 
-			functionReturnValue.Filter = poReport;
+			((IObjectRepository)functionReturnValue).Filter = poReport;
 
 			return functionReturnValue;
 		}

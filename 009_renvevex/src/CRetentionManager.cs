@@ -9,6 +9,7 @@
  * flag with direct SQL updates, and publishing a schedule-based policy also creates the upcoming
  * disposal jobs.
  */
+using dmsHelper;
 namespace renvevex;
 
 using System;
@@ -291,22 +292,22 @@ public class CRetentionManager
         if (loRetentionLabel.DisposalPolicy.Trigger.TriggerType == TriggerBaseTypeEnum.tCalloutBased)
         {
             loQuery.SQL = @"UPDATE tblCalloutSubscription SET IsActive = "
-                 + moPersistCtx.Adaptor().DBBool(true)
+                 + ((IPersistContext)moPersistCtx).Adaptor().DBBool(true)
                  + @", ModifiedDate = "
-                 + moPersistCtx.Adaptor().DBDateTime(ldNow)
+                 + ((IPersistContext)moPersistCtx).Adaptor().DBDateTime(ldNow)
                  + @" WHERE CalloutSubscriptionID = "
                  + loRetentionLabel.DisposalPolicy.OID;
-            moPersistCtx.ExecuteNonQuery(loQuery);
+            ((IPersistContext)moPersistCtx).ExecuteNonQuery(loQuery);
         }
         else
         {
             loQuery.SQL = @"UPDATE tblSchedule SET IsActive = "
-                 + moPersistCtx.Adaptor().DBBool(true)
+                 + ((IPersistContext)moPersistCtx).Adaptor().DBBool(true)
                  + @", ModifiedDate = "
-                 + moPersistCtx.Adaptor().DBDateTime(ldNow)
+                 + ((IPersistContext)moPersistCtx).Adaptor().DBDateTime(ldNow)
                  + @" WHERE ScheduleID = "
                  + loRetentionLabel.DisposalPolicy.OID;
-            moPersistCtx.ExecuteNonQuery(loQuery);
+            ((IPersistContext)moPersistCtx).ExecuteNonQuery(loQuery);
 
             loSchedular = new CSchedular();
             loSchedular.MasterDB = moPersistCtx;
@@ -341,15 +342,15 @@ public class CRetentionManager
         // The same query object is reused with new SQL; its entity type code is still the
         // retention label's.
         loQuery.SQL = @"UPDATE tblRetentionLabel SET IsPublished = " +
-             moPersistCtx.Adaptor().DBBool(true) +
-             @", ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(ldNow) +
-             @", PublishedDate = " + moPersistCtx.Adaptor().DBDateTime(ldNow) +
+             ((IPersistContext)moPersistCtx).Adaptor().DBBool(true) +
+             @", ModifiedDate = " + ((IPersistContext)moPersistCtx).Adaptor().DBDateTime(ldNow) +
+             @", PublishedDate = " + ((IPersistContext)moPersistCtx).Adaptor().DBDateTime(ldNow) +
              @" WHERE RetentionLabelID = " + Convert.ToString(loRetentionLabel.OID);
 
         // Only when the label row was actually updated is success audited. A label object passed
         // in directly then has its in-memory published flag set through CLoadPublishArgs; the
         // label resolved from a proxy is not refreshed.
-        if (moPersistCtx.ExecuteNonQuery(loQuery) > 0)
+        if (((IPersistContext)moPersistCtx).ExecuteNonQuery(loQuery) > 0)
         {
             modAuditTrail.AuditEvent(moPersistCtx,
                 Convert.ToString((int)EventCodeEnum.ecPublishRetentionLabel), 
@@ -426,34 +427,34 @@ public class CRetentionManager
         if (loRetentionLabel.DisposalPolicy.Trigger.TriggerType == TriggerBaseTypeEnum.tCalloutBased)
         {
             loQuery.SQL = @"UPDATE tblCalloutSubscription SET IsActive = "
-                           + moPersistCtx.Adaptor().DBBool(false)
+                           + ((IPersistContext)moPersistCtx).Adaptor().DBBool(false)
                            + @", ModifiedDate = "
-                           + moPersistCtx.Adaptor().DBDateTime(ldtNow)
+                           + ((IPersistContext)moPersistCtx).Adaptor().DBDateTime(ldtNow)
                            + @" WHERE CalloutSubscriptionID = "
                            + loRetentionLabel.DisposalPolicy.OID;
         }
         else
         {
             loQuery.SQL = @"UPDATE tblSchedule SET IsActive = "
-                 + moPersistCtx.Adaptor().DBBool(false)
+                 + ((IPersistContext)moPersistCtx).Adaptor().DBBool(false)
                  + @", ModifiedDate = "
-                 + moPersistCtx.Adaptor().DBDateTime(ldtNow)
+                 + ((IPersistContext)moPersistCtx).Adaptor().DBDateTime(ldtNow)
                  + @" WHERE ScheduleID = "
                  + loRetentionLabel.DisposalPolicy.OID;
         }
 
-        moPersistCtx.ExecuteNonQuery(loQuery);
+        ((IPersistContext)moPersistCtx).ExecuteNonQuery(loQuery);
 
         // PublishedDate keeps its value; only IsPublished and ModifiedDate change.
         loQuery.SQL = @"UPDATE tblRetentionLabel SET IsPublished = " 
-                      + moPersistCtx.Adaptor().DBBool(false) +
+                      + ((IPersistContext)moPersistCtx).Adaptor().DBBool(false) +
                       @", ModifiedDate = " 
-                      + moPersistCtx.Adaptor().DBDateTime(ldtNow) +
+                      + ((IPersistContext)moPersistCtx).Adaptor().DBDateTime(ldtNow) +
                       @" WHERE RetentionLabelID = " + Convert.ToString(loRetentionLabel.OID);
 
         // As in publishing, success is audited and a directly passed label is refreshed only when
         // the label row changed; the method returns true either way.
-        if (moPersistCtx.ExecuteNonQuery(loQuery) > 0)
+        if (((IPersistContext)moPersistCtx).ExecuteNonQuery(loQuery) > 0)
         {
             modAuditTrail.AuditEvent(moPersistCtx,
                 Convert.ToString((int)EventCodeEnum.ecUnpublishRetentionLabel), 

@@ -83,8 +83,8 @@ namespace renvevex
 
             ////bind it to the repository
             CPrivileges oPrivileges = new CPrivileges();
-            oPrivileges.Init(this.moPersistCtx);
-            oPrivileges.Filter = oQuery;
+            ((IObjectRepository)oPrivileges).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oPrivileges).Filter = oQuery;
             return oPrivileges;
         }//eo SystemPrivileges
 
@@ -110,8 +110,8 @@ namespace renvevex
 
             ////bind it to the repository
             CPrivileges oPrivileges = new CPrivileges();
-            oPrivileges.Init(this.moPersistCtx);
-            oPrivileges.Filter = oQuery;
+            ((IObjectRepository)oPrivileges).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oPrivileges).Filter = oQuery;
             return oPrivileges;
         }//eo CoreEntityPrivileges
 
@@ -136,8 +136,8 @@ namespace renvevex
 
             ////bind it to the repository
             CPrivileges oPrivileges = new CPrivileges();
-            oPrivileges.Init(this.moPersistCtx);
-            oPrivileges.Filter = oQuery;
+            ((IObjectRepository)oPrivileges).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oPrivileges).Filter = oQuery;
             return oPrivileges;
         }//eo SecureEntityPrivileges
 
@@ -166,8 +166,8 @@ namespace renvevex
             }
 
             CSecureEntities oSecureEntities = new CSecureEntities();
-            oSecureEntities.Init(this.moPersistCtx);
-            oSecureEntities.Filter = oQuery;
+            ((IObjectRepository)oSecureEntities).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oSecureEntities).Filter = oQuery;
             return oSecureEntities;
         }//eo SecureCustomEntities
 
@@ -186,8 +186,8 @@ namespace renvevex
             
 
             CSecureEntities oSecureEntities = new CSecureEntities();
-            oSecureEntities.Init(this.moPersistCtx);
-            oSecureEntities.Filter = oQuery;
+            ((IObjectRepository)oSecureEntities).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oSecureEntities).Filter = oQuery;
             return oSecureEntities;
         }//eo SecureCoreEntities
 
@@ -199,10 +199,10 @@ namespace renvevex
         {
             CSecureEntity rObject = null;
             CSecureEntities oObjects = new CSecureEntities();
-            oObjects.Init(this.moPersistCtx);
+            ((IObjectRepository)oObjects).Init((IPersistContext)this.moPersistCtx);
             // QueryByIDEx builds the key filter from the ID text, the table name and the key
             // column; the other single-row lookups by ID use the same helper.
-            oObjects.Filter = moddmsHelper.QueryByIDEx((IDB)this.moPersistCtx, plSecureEntityID.ToString(), "tblSecureEntity", "SecureEntityID");
+            ((IObjectRepository)oObjects).Filter = moddmsHelper.QueryByIDEx((IDB)this.moPersistCtx, plSecureEntityID.ToString(), "tblSecureEntity", "SecureEntityID");
             // Only the first matching row is returned; an empty result leaves the null set above.
             if (oObjects.Count > 0)
             {
@@ -219,7 +219,7 @@ namespace renvevex
         {
             CSecureEntity rObject = null;
             CSecureEntities oObjects = new CSecureEntities();
-            oObjects.Init(this.moPersistCtx);
+            ((IObjectRepository)oObjects).Init((IPersistContext)this.moPersistCtx);
 
             CQuery myQuery = new CQuery();
             myQuery.EntityName = "tblSecureEntity";
@@ -230,7 +230,7 @@ namespace renvevex
             // marked ftInteger.
             myQuery.Criteria.Conditions.Add(moddmsHelper.AddCondition("EntityTypeCode", ConditionOperatorEnum.dcoEqualto, plEntityTypeCode.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftInteger));
 
-            oObjects.Filter = myQuery;
+            ((IObjectRepository)oObjects).Filter = myQuery;
 
 
             if (oObjects.Count > 0)
@@ -322,7 +322,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             
             //role prvileges is a security principal
-            if (oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pManageSecurityPrincipal) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pManageSecurityPrincipal) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 //privilege denied
                 if (loData.Status == ObjectStatus.osNew)
@@ -392,7 +392,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             // The privilege check comes after loading, so even a denied request loads the link
             // once.
-            if (oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pManageSecurityPrincipal) ==  Convert.ToInt32(dmsFalseTrueEnum.dmsFalse ))
+            if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pManageSecurityPrincipal) ==  Convert.ToInt32(dmsFalseTrueEnum.dmsFalse ))
             {
                 //privilege denied
                 if (loData.Status == ObjectStatus.osNew)
@@ -423,8 +423,8 @@ namespace renvevex
         {
             CRolePrivilege rObject = null;
             CRolePrivileges oObjects = new CRolePrivileges();
-            oObjects.Init(this.moPersistCtx);
-            oObjects.Filter = moddmsHelper.QueryByIDEx((IDB)this.moPersistCtx, plRolePrivilegeID.ToString(), "tblRolePrivilegeLink", "RolePrivilegeLinkID");
+            ((IObjectRepository)oObjects).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oObjects).Filter = moddmsHelper.QueryByIDEx((IDB)this.moPersistCtx, plRolePrivilegeID.ToString(), "tblRolePrivilegeLink", "RolePrivilegeLinkID");
             if (oObjects.Count > 0)
             {
                 rObject = oObjects.Item(0);
@@ -452,8 +452,8 @@ namespace renvevex
             oQuery.Criteria.Conditions.Add(moddmsHelper.AddCondition("RoleID", ConditionOperatorEnum.dcoEqualto, poRole.ID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftInteger));
 
             CRolePrivileges oRolePrivileges = new CRolePrivileges();
-            oRolePrivileges.Init(this.moPersistCtx);
-            oRolePrivileges.Filter = oQuery;
+            ((IObjectRepository)oRolePrivileges).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oRolePrivileges).Filter = oQuery;
             return oRolePrivileges;
 
         }//eo RolePrivileges
@@ -465,8 +465,8 @@ namespace renvevex
         {
             //bind it to the repository
             CSecurityLabels oSecurityLabels = new CSecurityLabels();
-            oSecurityLabels.Init(this.moPersistCtx);
-            oSecurityLabels.Filter = poQuery;
+            ((IObjectRepository)oSecurityLabels).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oSecurityLabels).Filter = poQuery;
             return oSecurityLabels;
         }//eo BulkRetriveSecurityLabels
 
@@ -477,8 +477,8 @@ namespace renvevex
         {
             CSecurityLabel rObject = null;
             CSecurityLabels oObjects = new CSecurityLabels();
-            oObjects.Init(this.moPersistCtx);
-            oObjects.Filter = moddmsHelper.QueryByIDEx((IDB)this.moPersistCtx, plSecurityLabelID.ToString(), "tblSecurityLabel", "SecurityLabelID");
+            ((IObjectRepository)oObjects).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oObjects).Filter = moddmsHelper.QueryByIDEx((IDB)this.moPersistCtx, plSecurityLabelID.ToString(), "tblSecurityLabel", "SecurityLabelID");
             if (oObjects.Count > 0)
             {
                 rObject = oObjects.Item(0);
@@ -499,7 +499,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             // The privilege is checked before the argument is validated, so a user without it gets
             // error 4121 even for a wrong entity type.
-            if (oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pDeleteSecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pDeleteSecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modErrorHandling.RaiseError(4121, "CSecurityManager:DeactivateSecurityLabel");
                 return false;
@@ -541,7 +541,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             // Reactivation needs the modify privilege, not the delete privilege that
             // DeactivateSecurityLabel checks.
-            if (oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modErrorHandling.RaiseError(4123, "CSecurityManager:ReactivateSecurityLabel");
                 return rResult;
@@ -606,7 +606,7 @@ namespace renvevex
 
                 // New labels need the add privilege; denial raises 4122 before the context is
                 // attached, so nothing is inserted.
-                if (oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pAddSecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+                if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pAddSecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
                 {
                     modErrorHandling.RaiseError(4122, "CSecurityManager:SaveSecurityLabel");
                     return 0;
@@ -622,7 +622,7 @@ namespace renvevex
 
                 // Existing labels need the modify privilege and raise 4123 on denial, the same
                 // code the label ACE methods use.
-                if (oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+                if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
                 {
                     modErrorHandling.RaiseError(4123, "CSecurityManager:SaveSecurityLabel");
                     return 0;
@@ -641,7 +641,7 @@ namespace renvevex
         {
             CAuthorizationManager oAM = new CAuthorizationManager();
 
-            if (oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modErrorHandling.RaiseError(4123, "CSecurityManager:SaveSecurityLabelAce");
                 return 0;
@@ -670,7 +670,7 @@ namespace renvevex
         public bool DeleteSecurityLabelAce(IEntity poSecurityLabelAce)
         {
             CAuthorizationManager oAM = new CAuthorizationManager();
-            if (oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modErrorHandling.RaiseError(4123, "CSecurityManager:DeleteSecurityLabelAce");
                 return false;
@@ -745,7 +745,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             // AllowAccessEx checks pSetLabel for the possibly switched entity using the master
             // session user, not poDB's session.
-            if (oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pSetLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pSetLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 // Denial is audited as LogicalName plus _setsecuritylabel through the master
                 // context before the error is raised.
@@ -884,7 +884,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             // Removing needs the same pSetLabel privilege as setting; denial here raises 4141
             // without an audit entry.
-            if (oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pSetLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pSetLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modErrorHandling.RaiseError(4141, "CSecurityManager:RemoveSecurityLabel", lsEntityName);
                 return false;
@@ -966,7 +966,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             // An ownership change needs pAssign; denial is audited as LogicalName plus _assign and
             // raises 4142.
-            if (oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pAssign) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pAssign) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_assign", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poEntity.EntityID, EventResultEnum.erPermissionDenied, "");
                 modErrorHandling.RaiseError(4142, "CSecurityManager:Assign", lsEntityName);
@@ -1115,7 +1115,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             // Removing a share needs pShare, the same privilege that creates one; denial raises
             // 4143 without an audit entry.
-            if (oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pShare) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pShare) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modErrorHandling.RaiseError(4143, "CSecurityManager:RemoveShare", lsEntityName);
                 return rResult;
@@ -1226,7 +1226,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             // Denial raises 4144 without an audit entry; only the workflow refusal below is
             // audited.
-            if (oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pRestrict) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pRestrict) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modErrorHandling.RaiseError(4144, "CSecurityManager:RemoveRestriction", lsEntityName);
                 return rResult;
@@ -1310,7 +1310,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             // pShare is checked against the master session; denial is audited as LogicalName plus
             // _share and raises 4143.
-            if (oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pShare) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pShare) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_share", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
                 modErrorHandling.RaiseError(4143, "CSecurityManager:Share", lsEntityName);
@@ -1425,7 +1425,7 @@ namespace renvevex
             //permission check
             CAuthorizationManager oAM = new CAuthorizationManager();
             // Denial is audited as LogicalName plus _restrict and raises 4144.
-            if (oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pRestrict) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pRestrict) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_restrict", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
                 modErrorHandling.RaiseError(4144, "CSecurityManager:Restrict", lsEntityName);
@@ -1519,7 +1519,7 @@ namespace renvevex
         {
             //bind it to the repository
             CEntityAccessAces loAces = new CEntityAccessAces();
-            loAces.Init(poDB);
+            ((IObjectRepository)loAces).Init((IPersistContext)poDB);
             CPassThroughQuery oQuery = new CPassThroughQuery();
             // The same column list is repeated in the other three ACE queries below, so a column
             // change has to be made in all four.
@@ -1536,7 +1536,7 @@ namespace renvevex
             oQuery.SQL = oQuery.SQL + " WHERE EntityObjectID = " + poEntity.EntityID.ToString();
             oQuery.SQL = oQuery.SQL + " AND BaseEntityTypeCode = " + moddmsHelper.GetBaseEntityTypeCode(poEntity.EntityTypeCode).ToString();
             oQuery.SQL = oQuery.SQL + " AND AceAccessTypeMask = " + 0.ToString();//only retrive the allows
-            loAces.Filter = oQuery;
+            ((IObjectRepository)loAces).Filter = oQuery;
             return loAces;
         }//eo BulkRetriveShareAce
 
@@ -1548,7 +1548,7 @@ namespace renvevex
         {
             //bind it to the repository
             CEntityAccessAces loAces = new CEntityAccessAces();
-            loAces.Init(poDB);
+            ((IObjectRepository)loAces).Init((IPersistContext)poDB);
             CPassThroughQuery oQuery = new CPassThroughQuery();
             oQuery.SQL = " SELECT tblExtLabelAce.ExtLabelAceID,tblExtLabelAce.AceAccessTypeMask,tblExtLabelAce.EntityObjectID,tblExtLabelAce.EntityTypeCode,"+
                        " tblExtLabelAce.PrincipalID,tblExtLabelAce.PrincipalIDName,tblExtLabelAce.PrincipalType,tblExtLabelAce.PermissionBitMask,tblExtLabelAce.CreatorID,"+
@@ -1559,7 +1559,7 @@ namespace renvevex
             oQuery.SQL = oQuery.SQL + " WHERE EntityObjectID = " + poEntity.EntityID.ToString();
             oQuery.SQL = oQuery.SQL + " AND BaseEntityTypeCode = " + moddmsHelper.GetBaseEntityTypeCode(poEntity.EntityTypeCode).ToString();
             oQuery.SQL = oQuery.SQL + " AND AceAccessTypeMask = " + 1.ToString();//only retrive the denies
-            loAces.Filter = oQuery;
+            ((IObjectRepository)loAces).Filter = oQuery;
             return loAces;
         }//eo BulkRetriveRestrictAce
 
@@ -1571,7 +1571,7 @@ namespace renvevex
         {
             CEntityAccessAce rObject = null;
             CEntityAccessAces oObjects = new CEntityAccessAces();
-            oObjects.Init(poDB);
+            ((IObjectRepository)oObjects).Init((IPersistContext)poDB);
 
 
             CPassThroughQuery oQuery = new CPassThroughQuery();
@@ -1583,7 +1583,7 @@ namespace renvevex
                           "INNER JOIN tblUserAudit AS ModifiedBy ON ModifiedBy.AuditID = tblExtLabelAce.ModifiedByUserID) ";
             oQuery.SQL = oQuery.SQL + " WHERE ExtLabelAceID = " + plAceID.ToString();
             oQuery.SQL = oQuery.SQL + " AND AceAccessTypeMask = " + 0.ToString();
-            oObjects.Filter = oQuery;
+            ((IObjectRepository)oObjects).Filter = oQuery;
             if (oObjects.Count > 0)
             {
                 rObject = oObjects.Item(0);
@@ -1598,7 +1598,7 @@ namespace renvevex
         {
             CEntityAccessAce rObject = null;
             CEntityAccessAces oObjects = new CEntityAccessAces();
-            oObjects.Init(poDB);
+            ((IObjectRepository)oObjects).Init((IPersistContext)poDB);
 
             CPassThroughQuery oQuery = new CPassThroughQuery();
             oQuery.SQL = " SELECT tblExtLabelAce.ExtLabelAceID,tblExtLabelAce.AceAccessTypeMask,tblExtLabelAce.EntityObjectID,tblExtLabelAce.EntityTypeCode," +
@@ -1607,7 +1607,7 @@ namespace renvevex
                        " tblExtLabelAce.ModifiedDate ";
             oQuery.SQL += " FROM ((tblExtLabelAce  INNER JOIN tblUserAudit AS Creator ON Creator.AuditID = tblExtLabelAce.CreatorID)  INNER JOIN tblUserAudit AS ModifiedBy ON ModifiedBy.AuditID = tblExtLabelAce.ModifiedByUserID) ";
             oQuery.SQL = oQuery.SQL + " WHERE ExtLabelAceID = " + plAceID.ToString();
-            oObjects.Filter = oQuery;
+            ((IObjectRepository)oObjects).Filter = oQuery;
             if (oObjects.Count > 0)
             {
                 rObject = oObjects.Item(0);
@@ -1623,7 +1623,7 @@ namespace renvevex
         {
             CEntityAccessAce rObject = null;
             CEntityAccessAces oObjects = new CEntityAccessAces();
-            oObjects.Init(poDB);
+            ((IObjectRepository)oObjects).Init((IPersistContext)poDB);
 
 
             CPassThroughQuery oQuery = new CPassThroughQuery();
@@ -1635,7 +1635,7 @@ namespace renvevex
                           " INNER JOIN tblUserAudit AS ModifiedBy ON ModifiedBy.AuditID = tblExtLabelAce.ModifiedByUserID) ";
             oQuery.SQL = oQuery.SQL + " WHERE ExtLabelAceID = " + plAceID.ToString();
             oQuery.SQL = oQuery.SQL + " AND AceAccessTypeMask = " + 1.ToString();
-            oObjects.Filter = oQuery;
+            ((IObjectRepository)oObjects).Filter = oQuery;
             if (oObjects.Count > 0)
             {
                 rObject = oObjects.Item(0);
@@ -1651,7 +1651,7 @@ namespace renvevex
         {
             CSecurityLabelAce rObject = null;
             CSecurityLabelAces oAces = new CSecurityLabelAces();
-            oAces.Init(this.moPersistCtx);
+            ((IObjectRepository)oAces).Init((IPersistContext)this.moPersistCtx);
 
             //build the query
             CPassThroughQuery oQuery = new CPassThroughQuery();
@@ -1663,7 +1663,7 @@ namespace renvevex
             oQuery.SQL += " FROM " + "" + "tblSecurityLabelAce" + "" + " INNER JOIN " + "" + "tblSecurityLabel" + "" + " ON " + "" + "tblSecurityLabelAce" + "" + "." + "SecurityLabelID" + "" + " = " + "tblSecurityLabel" + "" + "." + "SecurityLabelID" + "" + " ";
             oQuery.SQL = oQuery.SQL + " WHERE AceID = " + plAceID.ToString();
 
-            oAces.Filter = oQuery;
+            ((IObjectRepository)oAces).Filter = oQuery;
             if (oAces.Count > 0)
             {
                 rObject = oAces.Item(0);
@@ -1679,7 +1679,7 @@ namespace renvevex
         {
             //bind it to the repository
             CSecurityLabelAces oAces = new CSecurityLabelAces();
-            oAces.Init(this.moPersistCtx);
+            ((IObjectRepository)oAces).Init((IPersistContext)this.moPersistCtx);
 
             //build the query
             CPassThroughQuery oQuery = new CPassThroughQuery();
@@ -1689,7 +1689,7 @@ namespace renvevex
             oQuery.SQL += " FROM " + "" + "tblSecurityLabelAce" + "" + " INNER JOIN " + "" + "tblSecurityLabel" + "" + " ON " + "" + "tblSecurityLabelAce" + "" + "." + "SecurityLabelID" + "" + " = " + "tblSecurityLabel" + "" + "." + "SecurityLabelID" + "" + " ";
             oQuery.SQL = oQuery.SQL + " WHERE tblSecurityLabelAce.SecurityLabelID = " + poSecurityLabel.EntityID.ToString();
 
-            oAces.Filter = oQuery;
+            ((IObjectRepository)oAces).Filter = oQuery;
             return oAces;
         }//eo BulkRetriveSecurityLabelAce
 
@@ -1725,7 +1725,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             // pSetLabel is checked on the folder entity; denial is audited as LogicalName plus
             // _SetContentSecurityLabel and raises 4141.
-            if (oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pSetLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
+            if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pSetLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_SetContentSecurityLabel", EventGroupEnum.egOthers, (int)EntityTypeCodeEnum.ettFolder, poFolder.EntityID, EventResultEnum.erPermissionDenied, "");
                 modErrorHandling.RaiseError(4141, "CSecurityManager:SetContentSecurityLabel", lsEntityName);

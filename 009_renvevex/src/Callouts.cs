@@ -9,6 +9,7 @@
  * the persist context, tracking edits with bit flags. The remaining classes carry the arguments
  * handed to callouts for type-change, cancel-checkout and check-in events.
  */
+using dmsHelper;
 namespace renvevex
 {
     /// <summary>
@@ -261,7 +262,7 @@ namespace renvevex
                         // string.
                         loCallout.DBGUID = System.Convert.ToString(rsRow["DBGuid"]);
                         loCallout.CalloutEventType = (Renrato.Dms.CalloutBase.CalloutEventTypeEnum) System.Convert.ToInt32(rsRow["CalloutEvent"]);
-                        loCallout.EntityType = (EntityTypeEnum)System.Convert.ToInt32(rsRow["EntityType"]);
+                        loCallout.EntityType = (Renrato.Dms.CalloutBase.CalloutEntityTypeEnum)System.Convert.ToInt32(rsRow["EntityType"]);
                         // If an earlier row or an earlier Add produced the same CalloutID, the
                         // stored object is reused. Its subscriber query is then rebuilt below from
                         // that stored object's own values.

@@ -6,6 +6,7 @@
  */
 using System;
 using System.Globalization;
+using mrg;
 
 namespace renvevex{
     public class DbGenericDecoder{

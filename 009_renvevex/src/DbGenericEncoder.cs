@@ -80,5 +80,37 @@ namespace renvevex{
     {
         return pdValue.ToString().Replace(",", ".");
     }
+
+    /// <summary>
+    /// Writes a value in the form of its data type group (mrg.DataTypeGroupEnum), as a data row
+    /// does: strings and character blobs with psChar replaced by psEncodeTo, dates in the
+    /// EncodeDate layout, numbers with a period as decimal point, booleans as -1 or 0.
+    /// </summary>
+    public string Encode(object poValue, int plDataTypeGroup, string psChar, string psEncodeTo)
+    {
+        switch ((mrg.DataTypeGroupEnum)plDataTypeGroup)
+        {
+            case mrg.DataTypeGroupEnum.dtVarChar:
+                return EncodeString(Convert.ToString(poValue), psChar, psEncodeTo);
+            case mrg.DataTypeGroupEnum.dtCharBLOB:
+                return EncodeString(poValue is mrg.DbBlob ? ((mrg.DbBlob)poValue).text : Convert.ToString(poValue), psChar, psEncodeTo);
+            case mrg.DataTypeGroupEnum.dtDate:
+            case mrg.DataTypeGroupEnum.dtTime:
+            case mrg.DataTypeGroupEnum.dtDateTime:
+                return EncodeDate(Convert.ToDateTime(poValue));
+            case mrg.DataTypeGroupEnum.dtBoolean:
+                return EncodeBoolean(Convert.ToBoolean(poValue));
+            case mrg.DataTypeGroupEnum.dtDouble:
+                return EncodeDouble(Convert.ToDouble(poValue));
+            case mrg.DataTypeGroupEnum.dtSingle:
+                return EncodeSingle(Convert.ToSingle(poValue));
+            case mrg.DataTypeGroupEnum.dtDecimal:
+                return EncodeDecimal(Convert.ToDecimal(poValue));
+            case mrg.DataTypeGroupEnum.dtCurrency:
+                return EncodeCurrency(Convert.ToDecimal(poValue));
+            default:
+                return Convert.ToString(poValue);
+        }
+    }
 }
 }

@@ -39,6 +39,9 @@ namespace renvevex
         /// ArchiveDate property of a Record, Vital Record, or Non-Record.
         /// </summary>
         public const string ARCHIVE_DATE_FIELD_NAME = "Archive Date";
+        /// <summary>tblStringData.EnumTypeName of the entity type code and audit event lists.</summary>
+        internal const string msENTITY_TYPECODE_ENUM = "EntityTypeCodeEnum";
+        internal const string msAUDIT_EVENT_ENUM = "AuditEventEnum";
         #endregion
 
         /// <summary>
@@ -1265,7 +1268,7 @@ namespace renvevex
             oAuditEventInfo.EntityID = plEntityID;
             oAuditEventInfo.IsAudited = mbIsAudited;
             oAuditEventInfo.EventGroup = peEventGroup;
-            return oAuditMgr.SaveAuditEvent(oAuditEventInfo);
+            return poAuditMgr.SaveAuditEvent(oAuditEventInfo);
         }
 
         private static int SaveAuditEvent(CAuditManager poAuditMgr, string psEventSchemaName, string psEventDispalyName, int plEntityID)
@@ -1373,7 +1376,10 @@ namespace renvevex
             amFTSEnabled = 0x100,
             amIsVirtual = 0x200,
             amIsIndexed = 0x400,
-            amIsEditable = 0x800
+            amIsEditable = 0x800,
+            amIsSortable = 0x1000,
+            amAllowGrouping = 0x2000,
+            amDerivedFromLookupField = 0x4000
         }
 
         /// <summary>

@@ -116,6 +116,33 @@ namespace renvevex
 			return ptValue.ToString("yyyyMMddTHHmmss");
 		}
 
+		/// <summary>
+		/// Binds the Parameters of a pass-through query to the command, one per "?" marker in
+		/// order; SQL Server takes them as @p0, @p1, ... in place of the markers.
+		/// </summary>
+		internal static void BindParameters(System.Data.Common.DbCommand poCommand, dmsHelper.IQuery poQuery, DBTypeEnum peDBType)
+		{
+			CPassThroughQuery loQuery = poQuery as CPassThroughQuery;
+			if (loQuery == null || loQuery.Parameters.Count == 0)
+			{
+				return;
+			}
+			string lsSQL = poCommand.CommandText;
+			for (int i = 0; i < loQuery.Parameters.Count; i++)
+			{
+				System.Data.Common.DbParameter loParam = poCommand.CreateParameter();
+				loParam.ParameterName = "@p" + i.ToString();
+				loParam.Value = loQuery.Parameters[i] ?? DBNull.Value;
+				poCommand.Parameters.Add(loParam);
+				if (peDBType == DBTypeEnum.dbMSSQL)
+				{
+					int liPos = lsSQL.IndexOf('?');
+					lsSQL = lsSQL.Substring(0, liPos) + loParam.ParameterName + lsSQL.Substring(liPos + 1);
+				}
+			}
+			poCommand.CommandText = lsSQL;
+		}
+
 		internal static string GetFactoryName(DBTypeEnum peDBType)
 		{
 			string result = string.Empty;

@@ -1056,7 +1056,7 @@ namespace renvevex
                 return 0;
             }
 
-            int plResult = poMasterDB.Adaptor().ExecuteStoredProcedure(poMasterDB, (int)DMSSPEnum.RMSPDeleteInactiveUser, poSender, _deleteInactiveUserArg);
+            int plResult = ((IPersistContext)poMasterDB).Adaptor().ExecuteStoredProcedure(poMasterDB, (int)DMSSPEnum.RMSPDeleteInactiveUser, poSender, _deleteInactiveUserArg);
 
             modGeneral.Log(LogHelper.LogType.verbose, null, null, string.Format("User={0}|DisconnectInActiveUsers-Result={1}", poMasterDB.Session.WhoAmI.UserName, plResult.ToString()));
             modGeneral.Log(LogHelper.LogType.overview, null, null, "END");
@@ -1090,7 +1090,7 @@ namespace renvevex
             _deleteInactiveUserArg.miTimeoutLimit = piTimeOutMinutes;
             _deleteInactiveUserArg.msAppName = psAppName;
 
-            return poMasterDB.Adaptor().ExecuteStoredProcedure(poMasterDB, (int)DMSSPEnum.RMSPDeleteInactiveUser, poSender, _deleteInactiveUserArg);
+            return ((IPersistContext)poMasterDB).Adaptor().ExecuteStoredProcedure(poMasterDB, (int)DMSSPEnum.RMSPDeleteInactiveUser, poSender, _deleteInactiveUserArg);
         }
 
         /// <summary>

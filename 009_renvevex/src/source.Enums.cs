@@ -341,14 +341,14 @@ namespace renvevex
     public enum DocumentStateEnum
     {
         csUnknown = 0, csNone = csUnknown,
-        csCheckedIn = 1, csCurrent = csCheckedIn, deUnlocked = csCheckedIn,
+        csCheckedIn = 1, csCurrent = csCheckedIn, deUnlocked = csCheckedIn, dsPublished = csCheckedIn,
         csCheckedOut = 2, dsCheckedOut = csCheckedOut,
         csLocked = 3, deReadOnly = csLocked,
         csArchived = 4,
         csRecord = 5,
         csUnderReview = 6, dsReview = csUnderReview,
         csDraft = 7,
-        csFinal = 8, dsPublished = csFinal,
+        csFinal = 8,
         csOffLine = 9
     }
 

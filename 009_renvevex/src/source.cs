@@ -1065,7 +1065,10 @@ namespace renvevex
         lmDocTypeEntity = 3,
         lmDataListEntity = 4,
         lmCustomEntity = 5,
-        lmSystemEntity = 6
+        lmSystemEntity = 6,
+        lmEntityType = 7,
+        lmStepDefinition = 8,
+        lmStepDefinitionType = 9
     }
     public enum NetworkProtocolEnum
     {
@@ -1245,7 +1248,46 @@ namespace renvevex
         pAllowDocumentActionsDuringWorkflow = 87,
         pRestrictManualDocumentPublishing = 88,
         pManageExpiryDate = 89,
-        pCombineEditMetadataAndModifyPermissions = 90
+        pCombineEditMetadataAndModifyPermissions = 90,
+        pgViewFiles = pView,
+        pgAddNewFiles = pAdd,
+        pgModifyFiles = pModify,
+        pgDeleteFiles = pDelete,
+        pgViewRecords = pView,
+        pgAddNewRecords = pAdd,
+        pgModifyRecords = pModify,
+        pgDeleteRecords = pDelete,
+        pgViewDocType = pView,
+        pgModifyDocType = pModify,
+        pgDeletesDocType = pDelete,
+        pgModifyDocPropDocType = pEditMetadata,
+        pgExportDoctype = pExportData,
+        pgViewHistoryDocType = pViewAuditTrail,
+        pgViewDraftDocType = pView,
+        pgModifyDraftDocType = pModify,
+        pgDeleteDraftDocType = pDelete,
+        pgCreateDraftDocType = pAdd,
+        pgViewDocVirtFolderDocType = pView,
+        pgViewVirtFolderDocType = pView,
+        pgViewPropertiesDocVirtFolderDocType = pView,
+        pgViewDraftVirtFolderDocType = pView,
+        pgModifyVirtFolderDocType = pModify,
+        pgCreateNewDocVirtFolderDocType = pAdd,
+        pgDownloadFileDocVirtfolderDocType = pView,
+        pgAnnotatePermission = pAnnotate,
+        pgViewAnnotationPermission = pAnnotate,
+        pgModifyAnnotationPermission = pAnnotate,
+        pgDeleteAnnotationPermission = pAnnotate,
+        pgVoidAnnotationPermission = pAnnotate,
+        pgLockPermission = pOverrideLock,
+        pgTransferLockPermission = pOverrideLock,
+        pgSavePermission = pModify,
+        pgEnterDataPermission = pModify,
+        pgViewSensitiveInfoPermission = pView,
+        pMarkForDeletion = pDelete,
+        pEditDeleteAddRevise = pModify,
+        pAclRestrict = pRestrict,
+        pAclAlter = pAssign
     }
     /// <summary>
     /// Values rise from plNone at 0 to plOrganization at 70 with gaps. Each restricted level sits
@@ -1263,7 +1305,9 @@ namespace renvevex
         plRestrictedOrganizationUnit = 54,
         plOrganizationUnit = 55,
         plRestrictedOrganization = 60,
-        plOrganization = 70
+        plOrganization = 70,
+        plOrganizationUnitDMS = plOrganizationUnit,
+        plOrganizationUnitRestrictedDMS = plRestrictedOrganizationUnit
     }
     public enum PublishStateEnum
     {
@@ -1286,7 +1330,8 @@ namespace renvevex
         rsAwaitingAction = 0,
         rsMarkedAsRecord = 1,
         rsMarkedAsArchived = 2,
-        rsMarkedAsDeleted = 3
+        rsMarkedAsDeleted = 3,
+        rsActive = rsAwaitingAction
     }
     /// <summary>
     /// Values run without gaps from 0 to 9.
@@ -1302,7 +1347,9 @@ namespace renvevex
         drkIndexFileType = 6,
         drkIndexerErrorMode = 7,
         drkRootDataFolder = 8,
-        drkCommandTimeout = 9
+        drkCommandTimeout = 9,
+        drkXWTempFolder = 10,
+        drkSolutionFolder = 11
     }
     public enum RelationshipTypeEnum
     {
@@ -1333,7 +1380,8 @@ namespace renvevex
         sNone = 0,
         sPublished = 1,
         sArchive = 2,
-        sMarkedForDeletion = 3
+        sMarkedForDeletion = 3,
+        eFullPrivilege = 4
     }
     public enum SecurityPrincipalTypeEnum
     {
@@ -1362,14 +1410,19 @@ namespace renvevex
     {
         dsNotset = -1,
         dsAscending = 0,
-        dsDescending = 1
+        dsDescending = 1,
+        soAscending = dsAscending,
+        asAscending = dsAscending,
+        OrderASC = dsAscending
     }
     public enum StampTypeEnum
     {
         stGeneral = 0,
         stSignature = 1,
         stApproved = 2,
-        stRejected = 3
+        stRejected = 3,
+        Signature = stSignature,
+        RHStampType = stGeneral
     }
     /// <summary>
     /// Numbering starts at 2, so 0 and 1 have no name and default(StoredProceduresEnum) matches no
@@ -1405,7 +1458,8 @@ namespace renvevex
         spUnPublishDocument = 27,
         spPublishDraft = 28,
         spCreateDraftOfDocument = 29,
-        spInheritObjectLinks = 30
+        spInheritObjectLinks = 30,
+        spInserttblPrivileges = spInsertEntityPrivileges
     }
     public enum TimeUnitEnum
     {
@@ -1422,7 +1476,8 @@ namespace renvevex
     {
         tNotset = 0,
         tCalloutBased = 1,
-        tScheduleBased = 2
+        tScheduleBased = 2,
+        tTemporalBased = tScheduleBased
     }
     public enum UserAuthenticationModeEnum
     {
@@ -1433,7 +1488,8 @@ namespace renvevex
     public enum UserTypeEnum
     {
         utUser = 0,
-        utService = 1
+        utService = 1,
+        utBasic = utUser
     }
     /// <summary>
     /// The values follow the COM variant type numbering. Array, 0x2000, is a flag bit combined with
@@ -1466,7 +1522,9 @@ namespace renvevex
     {
         vaNotset = 0,
         vaOverrideSecurityOfNewLinkedEntity = 1,
-        vaNewChildFoldersInheritSecurity = 2
+        vaNewChildFoldersInheritSecurity = 2,
+        vaSubfolder = 4,
+        vaDocument = 8
     }
     /// <summary>
     /// The numbering matches System.DayOfWeek, where Sunday is 0 and Saturday is 6, so a numeric

@@ -10,7 +10,8 @@ namespace mrg
     /// </summary>
     public enum DataTypeGroupEnum { dtUnknown, dtVarChar, dtCharBLOB, dtInteger, 
         dtUnsignedInteger, dtDate, dtTime, dtDateTime, dtBoolean, dtDouble, 
-        dtBinaryBLOB, dtSingle, dtDecimal, dtCurrency };
+        dtBinaryBLOB, dtSingle, dtDecimal, dtCurrency,
+        dtgString = dtVarChar, dtText = dtVarChar, dtgNumber = dtInteger, dtgDateTime = dtDateTime, dtTimestamp = dtDateTime };
     
     /// <summary>
     /// Database query comparison operators
@@ -72,7 +73,10 @@ namespace mrg
         dcoAfter,
         //IN Operator
         dcoIn,
-        dcoNotIn
+        dcoNotIn,
+        dcoEqual = dcoEqualto,
+        dcoLessThanOrEqual = dcoLessThanEqualTo,
+        dcoGreaterThanOrEqual = dcoGreaterThanEqualTo
     };
 
     /// <summary>
@@ -81,7 +85,8 @@ namespace mrg
     public enum DbConditionValueTypeEnum
     {
         dcvtConstant,
-        dcvtUserDefined
+        dcvtUserDefined,
+        dcvLiteral = dcvtConstant
     }
 
     /// <summary>

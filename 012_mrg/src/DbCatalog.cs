@@ -7,7 +7,6 @@ using System.Data.Common;
 using System.Data.SqlClient;
 using Renrato.Common;
 using Renrato.Sdk.Base;
-using Renrato.Crypto;
 using System.Collections.Specialized;
 
 namespace mrg {
@@ -206,7 +205,7 @@ namespace mrg {
 			DbColumn loColumn = null;
 			DbColumn loMapColumn = null;
 			DbBlob loBlob = null;
-			DbParameter loParameter = null;
+			System.Data.Common.DbParameter loParameter = null;
 			StringBuilder lsValueLst = null;
 			int lParameterSize = 0,
 				liValueLen = 0,
@@ -224,7 +223,7 @@ namespace mrg {
 				loColumn = loMap.MapFrom;
 				lsColumnLst += "," + ((int)loColumn.DataTypeGroup).ToString("00") + loColumn.ColumnName;
 				switch (loMap.MapType) {
-				case DbMap.DbMapType.MT_COLUMN_MAP:
+				case DbMap.MapTypeEnum.mtColumn:
 					loMapColumn = (DbColumn)loMap.MapTo;
 					if (loColumn.DataTypeGroup == DbColumn.DataTypeGroups.DT_BINARY ||
 						loColumn.DataTypeGroup == DbColumn.DataTypeGroups.DT_MEMOTEXT) {
@@ -277,7 +276,7 @@ namespace mrg {
 							if (liMaxLength >= SQL_STATEMENT_LIMIT) {	// use parameters insert
 								lsValues = basUtility.MappedValueString(loRow, poColumnMap, ",", "?");
 								lsSQL = loSQLBuilder.InsertSql(psTableName, lsColumnLst, lsValues, "?");
-								foreach (DbParameter loPar in loParameters.Values) {
+								foreach (System.Data.Common.DbParameter loPar in loParameters.Values) {
 									lParameterSize = 0;
 									if (loRow.Isnullvalue(loPar.ParameterName)) {
 										lParameterSize = "NULL".Length;
@@ -329,7 +328,7 @@ namespace mrg {
 							 else { // has memotext values
 								lsValues = basUtility.MappedValueString(loRow, poColumnMap, ",", "?");
 								lsSQL = loSQLBuilder.InsertSql(psTableName, lsColumnLst, lsValues, "?");
-								foreach (DbParameter loPar in loParameters.Values) {
+								foreach (System.Data.Common.DbParameter loPar in loParameters.Values) {
 									lParameterSize = 0;
 									if (loRow.Isnullvalue(loPar.ParameterName)) {
 										lParameterSize = "NULL".Length;
@@ -366,7 +365,7 @@ namespace mrg {
 					lsValues = basUtility.MappedValueString(loRow, poColumnMap, ",", "?");
 					lsSQL = loSQLBuilder.InsertSql(psTableName, lsColumnLst, lsValues, "?");
 					// clear parameter values
-					foreach (DbParameter loPar in loParameters.Values) {
+					foreach (System.Data.Common.DbParameter loPar in loParameters.Values) {
 						lParameterSize = 0;
 						if (loRow.Isnullvalue(loPar.ParameterName)) {
 							lParameterSize = "NULL".Length;
@@ -403,7 +402,7 @@ namespace mrg {
 				   lsColumnLst = string.Empty,
 				   lsValues = string.Empty;
 			DbBlob loBlob = null;
-			DbParameter loParameter = null;
+			System.Data.Common.DbParameter loParameter = null;
 			StringBuilder lsValueLst = null;
 			int lParameterSize = 0,
 				liValueLen = 0,
@@ -465,7 +464,7 @@ namespace mrg {
 							if (liMaxLength >= SQL_STATEMENT_LIMIT) {	// use parameters insert
 								lsValues = loRow.GetString(",", "?");
 								lsSQL = loSQLBuilder.InsertSql(psTableName, lsColumnLst, lsValues, "?");
-								foreach (DbParameter loPar in loParameters.Values) {
+								foreach (System.Data.Common.DbParameter loPar in loParameters.Values) {
 									lParameterSize = 0;
 									if (loRow.Isnullvalue(loPar.ParameterName)) {
 										lParameterSize = "NULL".Length;
@@ -517,7 +516,7 @@ namespace mrg {
 							 else { // has memotext values
 								lsValues = loRow.GetString(",", "?");
 								lsSQL = loSQLBuilder.InsertSql(psTableName, lsColumnLst, lsValues, "?");
-								foreach (DbParameter loPar in loParameters.Values) {
+								foreach (System.Data.Common.DbParameter loPar in loParameters.Values) {
 									lParameterSize = 0;
 									if (loRow.Isnullvalue(loPar.ParameterName)) {
 										lParameterSize = "NULL".Length;
@@ -554,7 +553,7 @@ namespace mrg {
 					lsValues = loRow.GetString(",", "?");
 					lsSQL = loSQLBuilder.InsertSql(psTableName, lsColumnLst, lsValues, "?");
 					// clear parameter values
-					foreach (DbParameter loPar in loParameters.Values) {
+					foreach (System.Data.Common.DbParameter loPar in loParameters.Values) {
 						lParameterSize = 0;
 						if (loRow.Isnullvalue(loPar.ParameterName)) {
 							lParameterSize = "NULL".Length;
@@ -596,7 +595,7 @@ namespace mrg {
 			DbColumn loColumn = null;
 			DbDataColumn loDataColumn = null;
 			DbBlob loBlob = null;
-			DbParameter loParameter = null;
+			System.Data.Common.DbParameter loParameter = null;
 
 			// begin transaction
 			moDBSession.BeginTransaction();
@@ -643,7 +642,7 @@ namespace mrg {
 			} else {	// has parameterized values
 				lsSQL = loSQLBuilder.UpdateByAttributeSql(psTableName, columnLst, poDataRow.GetString(",", "?"), "?", lsAttributeLst, psAttributeValue);
 				// clear parameter values
-				foreach (DbParameter loPar in loParameters.Values) {
+				foreach (System.Data.Common.DbParameter loPar in loParameters.Values) {
 					if (poDataRow.Isnullvalue(loPar.ParameterName)) {
 						loPar.Size = "NULL".Length;
 						loPar.Value = null;
@@ -675,7 +674,7 @@ namespace mrg {
 		) {
 			string lsSQL = string.Empty;
 			DbBlob loBlob = null;
-			DbParameter loParameter = null;
+			System.Data.Common.DbParameter loParameter = null;
 
 			// create parameters
 			OrderedDictionary loParameters = new OrderedDictionary();
@@ -706,7 +705,7 @@ namespace mrg {
 			} else {	// has parameterized values
 				lsSQL = loSQLBuilder.InsertSql(psTableName, columnLst, poDataRow.GetString(",", "?"), "?");
 				// clear parameter values
-				foreach (DbParameter loPar in loParameters.Values) {
+				foreach (System.Data.Common.DbParameter loPar in loParameters.Values) {
 					if (poDataRow.Isnullvalue(loPar.ParameterName)) {
 						loPar.Size = "NULL".Length;
 						loPar.Value = null;

@@ -162,5 +162,18 @@ namespace mrg
 			mlCharLength = plCharLength;
 			mbIsNullable = pbIsNullable;
 		}
+
+		/// <summary>Data type groups of columns written through parameters (values of DataTypeGroupEnum).</summary>
+		public static class DataTypeGroups
+		{
+			public const int DT_MEMOTEXT = (int)DataTypeGroupEnum.dtCharBLOB;
+			public const int DT_BINARY = (int)DataTypeGroupEnum.dtBinaryBLOB;
+		}
+
+		/// <summary>Draft flag passed as the last field of a column detail.</summary>
+		public enum DraftTypes
+		{
+			dtNone = 0
+		}
 	}
 }

@@ -1,4 +1,5 @@
 using System;
+using dmsHelper;
 
 namespace mrg
 {

@@ -57,5 +57,11 @@ namespace mrg {
 			mbPrimaryKey = pbPrimaryKey;
 			mbUnique = pbUnique;
 		}
+
+		/// <summary>Flag bits of an index (the plFlagBitMask of the SQL builders).</summary>
+		public enum IndexPropertyOptions {
+			pmPrimaryKey = 1,
+			pmUnique = 2
+		}
 	}
 }

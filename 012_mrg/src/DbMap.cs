@@ -1,5 +1,3 @@
-using mrg.lib;
-using mrg.lib.data;
 
 namespace mrg
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Text.RegularExpressions;
 using System.Text;
-using mrg.lib;
-using mrg.lib.data;
 
 namespace mrg
 {

@@ -11,7 +11,7 @@ namespace mrg
 
         private DataTable moRSTables;
 
-        public void Init(DbMsSqlDB poSession)
+        public void Init(IDBSession poSession)
         {
             this.moDBSession = poSession;
         }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using renvevex;
 
 namespace mrg
 {
@@ -750,7 +751,7 @@ namespace mrg
 						lsRtnValue = moDecoder.DecodeSingle(psValue).ToString();
 						break;
 					case DataTypeGroupEnum.dtDecimal:
-						lsRtnValue = moDecoder.DecodeDecimal(psValue);
+						lsRtnValue = moDecoder.DecodeDecimal(psValue).ToString();
 						break;
 					case DataTypeGroupEnum.dtCurrency:
 						lsRtnValue = moDecoder.DecodeCurrency(psValue).ToString();
@@ -812,7 +813,7 @@ namespace mrg
 						lsRtnValue = DBNumber(moDecoder.DecodeSingle(psValue).ToString());
 						break;
 					case DataTypeGroupEnum.dtDecimal:
-						lsRtnValue = DBNumber(moDecoder.DecodeDecimal(psValue));
+						lsRtnValue = DBNumber(moDecoder.DecodeDecimal(psValue).ToString());
 						break;
 					case DataTypeGroupEnum.dtCurrency:
 						lsRtnValue = DBNumber(moDecoder.DecodeCurrency(psValue).ToString());

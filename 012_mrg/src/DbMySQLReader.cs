@@ -15,6 +15,20 @@ namespace mrg
     #region Constants
 
     private const string MYSQL_VERSION_4_1 = "4.1";
+    // The schema facts that OdbcConnection.GetSchema reports, read from information_schema under
+    // the same column names (GetSchema is not available with every ODBC runtime).
+    private const string SCHEMA_TABLES = "SELECT TABLE_NAME, CASE TABLE_TYPE WHEN 'BASE TABLE' THEN 'TABLE' ELSE TABLE_TYPE END AS TABLE_TYPE " +
+                                         "FROM information_schema.TABLES WHERE TABLE_SCHEMA = ?";
+    private const string SCHEMA_COLUMNS = "SELECT TABLE_NAME, COLUMN_NAME, ORDINAL_POSITION, " +
+                                          "LEAST(COALESCE(CHARACTER_MAXIMUM_LENGTH, NUMERIC_PRECISION, DATETIME_PRECISION), 2147483647) AS COLUMN_SIZE, " +
+                                          "NUMERIC_SCALE AS DECIMAL_DIGITS, DATA_TYPE AS TYPE_NAME, IS_NULLABLE " +
+                                          "FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = ? AND TABLE_NAME = ?";
+    private const string SCHEMA_FOREIGN_KEYS = "SELECT k.REFERENCED_TABLE_NAME AS PK_TABLE_NAME, k.REFERENCED_COLUMN_NAME AS PK_COLUMN_NAME, " +
+                                               "k.TABLE_NAME AS FK_TABLE_NAME, k.COLUMN_NAME AS FK_COLUMN_NAME, k.ORDINAL_POSITION AS ORDINAL, " +
+                                               "r.UPDATE_RULE, r.DELETE_RULE, r.UNIQUE_CONSTRAINT_NAME AS PK_NAME, k.CONSTRAINT_NAME AS FK_NAME " +
+                                               "FROM information_schema.KEY_COLUMN_USAGE k JOIN information_schema.REFERENTIAL_CONSTRAINTS r " +
+                                               "ON r.CONSTRAINT_SCHEMA = k.CONSTRAINT_SCHEMA AND r.CONSTRAINT_NAME = k.CONSTRAINT_NAME " +
+                                               "WHERE k.TABLE_SCHEMA = ? AND k.TABLE_NAME = ?";
 
     #endregion
 
@@ -60,7 +74,7 @@ namespace mrg
       }
       else
       {
-        string lsVersion = GetVersion().Substring(0, 1);
+        string lsVersion = GetVersion().Split('.')[0];
         DataRow[] loRows = null;
 
         //MySQL version has different "SHOW INDEX" parameter implementation
@@ -134,7 +148,7 @@ namespace mrg
       {
         DataTable loTR = null;
         bool bIsPrimaryKey = false;
-        string lsVersion = GetVersion().Substring(0, 1);
+        string lsVersion = GetVersion().Split('.')[0];
         DataRow[] loRows = null;
 
         //MySQL version has different "SHOW INDEX" parameter implementation
@@ -213,7 +227,7 @@ namespace mrg
         DbConnection moSchemaConnection = AdoFactoryManager.GetFactory(PEnum.AdoNetData.MySQL.ToString()).CreateConnection();
         modGeneral.OpenConnection_DB(moSchemaConnection, moDBSession);
 
-        DataTable loSchemaRS = ((OdbcConnection)moSchemaConnection).GetSchema("ForeignKeys", new string[] { moSchemaConnection.Database, psTableName, "" });
+        DataTable loSchemaRS = SchemaQuery(moSchemaConnection, SCHEMA_FOREIGN_KEYS, moDBSession.AttributeValue("dbname"), psTableName);
 
         modGeneral.CloseConnection(moSchemaConnection);
         moSchemaConnection.Dispose();
@@ -257,7 +271,7 @@ namespace mrg
 
       DataTable loTR = null;
       string lsPrimaryKey = string.Empty;
-      string lsVersion = GetVersion().Substring(0, 1);
+      string lsVersion = GetVersion().Split('.')[0];
       DataRow[] loRows = null;
 
       //MySQL version has different "SHOW INDEX" parameter implementation
@@ -348,14 +362,14 @@ namespace mrg
         DbConnection moSchemaConnection = AdoFactoryManager.GetFactory(PEnum.AdoNetData.MySQL.ToString()).CreateConnection();
         modGeneral.OpenConnection_DB(moSchemaConnection, moDBSession);
 
-        DataTable loSchemaRS = ((OdbcConnection)moSchemaConnection).GetSchema("Columns", new string[] { moSchemaConnection.Database, psTableName, "" });
+        DataTable loSchemaRS = SchemaQuery(moSchemaConnection, SCHEMA_COLUMNS, moDBSession.AttributeValue("dbname"), psTableName);
 
         modGeneral.CloseConnection(moSchemaConnection);
         moSchemaConnection.Dispose();
 
         DataRow[] loSchemaRows = loSchemaRS.Select("TABLE_NAME = '" + EscapeFilterValue(psTableName) + "'");
 
-        int ls = int.Parse((GetVersion().Substring(0, 1)));
+        int ls = int.Parse((GetVersion().Split('.')[0]));
 
         loRS = modGeneral.ColumnRS();
 
@@ -463,7 +477,7 @@ namespace mrg
           DbConnection moSchemaConnection = AdoFactoryManager.GetFactory(PEnum.AdoNetData.MySQL.ToString()).CreateConnection();
           modGeneral.OpenConnection_DB(moSchemaConnection, moDBSession);
 
-          DataTable loSchemaRS = ((OdbcConnection)moSchemaConnection).GetSchema("Tables", new string[] { moSchemaConnection.Database, "" });
+          DataTable loSchemaRS = SchemaQuery(moSchemaConnection, SCHEMA_TABLES, moDBSession.AttributeValue("dbname"));
 
           DataRow[] loSchemaRows = loSchemaRS.Select("TABLE_TYPE = 'TABLE'");
 
@@ -776,6 +790,23 @@ namespace mrg
       }
 
       return msVersion;
+    }
+
+    private DataTable SchemaQuery(DbConnection poConnection, string psSQL, params string[] psValues)
+    {
+      DataTable loRS = new DataTable();
+      DbCommand loCmd = poConnection.CreateCommand();
+      loCmd.CommandText = psSQL;
+      foreach (string lsValue in psValues)
+      {
+        System.Data.Common.DbParameter loParameter = loCmd.CreateParameter();
+        loParameter.Value = lsValue;
+        loCmd.Parameters.Add(loParameter);
+      }
+      DbDataAdapter loAdapter = AdoFactoryManager.GetFactory(PEnum.AdoNetData.MySQL.ToString()).CreateDataAdapter();
+      loAdapter.SelectCommand = loCmd;
+      loAdapter.Fill(loRS);
+      return loRS;
     }
 
     private String ByteArrayToString(Byte[] poByteArray)

@@ -308,7 +308,7 @@ namespace mrg
 
                     for (int i = 0; i < poParameters.Count; i++)
                     {
-                        DbParameter loDBAttributes = (DbParameter)poParameters[i];
+                        System.Data.Common.DbParameter loDBAttributes = (System.Data.Common.DbParameter)poParameters[i];
                         loCmd.Parameters.Add(new OdbcParameter());
                         loCmd.Parameters[i].DbType = loDBAttributes.DbType;
                         loCmd.Parameters[i].Size= loDBAttributes.Size;
@@ -489,7 +489,7 @@ namespace mrg
                         moDBConn.Open();
                 }
             }
-            catch (System.Data.SqlClient.SqlException ex)
+            catch (OdbcException ex)
             {
                 int llErrNumber = 0;
                 string lsErrDescription = string.Empty;
@@ -502,9 +502,9 @@ namespace mrg
                 {
                     if (ex.Errors.Count > 0)
                     {
-                        foreach (System.Data.SqlClient.SqlError loErr in ex.Errors)
+                        foreach (OdbcError loErr in ex.Errors)
                         {
-                            lsDetailedErrDescription = lsDetailedErrDescription + "[" + loErr.Server + "#"+ loErr.Number + "]["+loErr.Source+"]["+loErr.State+"] " + loErr.Message + Environment.NewLine;
+                            lsDetailedErrDescription = lsDetailedErrDescription + "[" + loErr.SQLState + "#"+ loErr.NativeError + "]["+loErr.Source+"] " + loErr.Message + Environment.NewLine;
                         }
                     }
                 }

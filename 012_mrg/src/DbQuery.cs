@@ -1,4 +1,3 @@
-using LogWrapper;
 using System;
 using System.Runtime.InteropServices;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.IO;
-using LogWrapper;
 using System.Data;
 using System.Data.OleDb;
 using Migrator;
@@ -18,6 +17,13 @@ namespace mrg
         {
             dctColumn = 0,
             dctColumnExpression = 1
+        }
+
+        /// <summary>Error numbers raised for a failed database call (resource ids of their messages).</summary>
+        internal enum ReturnValues
+        {
+            DB_REC_NOT_FOUND = 61443,
+            DB_NO_SESSION_AVAILABLE = 61444
         }
 
         // == Attribute Key Constants
@@ -288,18 +294,18 @@ namespace mrg
             return string.Empty;
         }
 
-        static LogWrapper.LogHelper.LogWrapper _logWrapper;
+        static LogHelper.LogWrapper _logWrapper;
 
         
         /// <summary>
         /// Writes into the log
         /// </summary>
-        public static void Log(LogWrapper.LogHelper.LogType pLogType,  IDictionary<object, object> pExtendedColumns, Exception pException, string pMessage, params object[] args)
+        public static void Log(LogHelper.LogType pLogType,  IDictionary<object, object> pExtendedColumns, Exception pException, string pMessage, params object[] args)
         {
 
             if (_logWrapper == null)
             {
-                _logWrapper = new LogWrapper.LogHelper.LogWrapper("000000", "DmsMrgSDK", string.Empty);
+                _logWrapper = new LogHelper.LogWrapper("000000", "DmsMrgSDK", string.Empty);
             }
             if (args != null)
             {

@@ -24,7 +24,7 @@ namespace wkfeng
 
 				//By default, setup basic enviornment variables
 
-				SetEnviornmentVariable("ROOT_FOLDER", Assembly.GetExecutingAssembly().Location);
+				SetEnviornmentVariable("ROOT_FOLDER", System.IO.Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
 				SetEnviornmentVariable("CONFIGFILE_NAME", "config.ini");
             }
 

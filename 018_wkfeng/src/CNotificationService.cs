@@ -93,7 +93,7 @@ namespace wkfeng
                     sendAttachment.MimeType = Attachment.MimeType;
                     sendAttachment.Body = Attachment.Body;
                     sendAttachment.FileName = Attachment.FileName;
-                    sendAttachment.FilePath = Attachment.FileName;
+                    sendAttachment.Stream = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(Attachment.Body));
                     SendMail.Attachments.Add(sendAttachment);
                 }
                 if (SendMail.Recipients.Length > 0)

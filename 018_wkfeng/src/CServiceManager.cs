@@ -47,7 +47,7 @@ namespace wkfeng
 		public IService GetService(string pServiceName)
 		{
 			IService oSvr = (IService)moServices[pServiceName.ToLower()];
-			if (oSvr.State == EnumServiceState.ssNew)
+			if (oSvr != null && oSvr.State == EnumServiceState.ssNew)
 			{
 				oSvr.Start(this);
 			}

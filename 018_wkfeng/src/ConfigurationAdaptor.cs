@@ -22,22 +22,22 @@ namespace wkfeng
         }
 
         [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Ansi)]
-        public static extern int GetPrivateProfileSection(string lpAppName, StringBuilder lpReturnedString, int nSize, string lpFileName);
+        public static extern int GetPrivateProfileSection(string lpAppName, byte[] lpReturnedString, int nSize, string lpFileName);
 
         [DllImport("kernel32.dll", SetLastError = true, CharSet = CharSet.Ansi)]
         public static extern int GetPrivateProfileString(string lpApplicationName, string lsKeyName, string lpDefault, StringBuilder lpReturnedString, int nSize, string lpFileName);
 
         private string GetSection(string psIniFileName, string psSection)
         {
-            StringBuilder vRet = new StringBuilder(MAX_PATH);
+            byte[] vRet = new byte[MAX_PATH];
             int lRet = GetPrivateProfileSection(psSection, vRet, MAX_PATH, psIniFileName);
             if (lRet > MAX_PATH)
             {
-                vRet = new StringBuilder(lRet);
+                vRet = new byte[lRet];
                 lRet = GetPrivateProfileSection(psSection, vRet, lRet, psIniFileName);
             }
 
-            return vRet.ToString();
+            return Encoding.Default.GetString(vRet, 0, lRet);
         }
 
         private string GetSettings(string IniFileName, string Section, string Key, string Default = "")

@@ -48,7 +48,7 @@ namespace ClientTests
             string lsConfig = Path.Combine(msDir, "extractors.xml");
             ExtractorInfo loInfo = new ExtractorInfo
             {
-                Id = "txt",
+                Id = "linecounter",
                 Name = "Line counter",
                 AssemblyName = typeof(LineCountExtractor).Assembly.Location,
                 ClassId = typeof(LineCountExtractor).FullName,
@@ -96,10 +96,10 @@ namespace ClientTests
         public void MetadataSchema_NamesAgentFieldsFromResources_AndHonoursFlags()
         {
             MetadataManager loManager = Manager();
-            SchemaInfo[] laAll = loManager.MetadataSchema("txt", MetadataSchemaFlag.Default);
+            SchemaInfo[] laAll = loManager.MetadataSchema("linecounter", MetadataSchemaFlag.Default);
             Assert.Contains(laAll, s => s.SchemaName == "linecount" && s.Type == AttributeType.Integer);
             Assert.Contains(laAll, s => s.SchemaName == "data_source_alias" && s.DisplayName == "Provider Alias");
-            SchemaInfo[] laOwn = loManager.MetadataSchema("txt", MetadataSchemaFlag.ExcludeGeneralSchema | MetadataSchemaFlag.ExcludeAgentSchema);
+            SchemaInfo[] laOwn = loManager.MetadataSchema("linecounter", MetadataSchemaFlag.ExcludeGeneralSchema | MetadataSchemaFlag.ExcludeAgentSchema);
             Assert.Equal("linecount", Assert.Single(laOwn).SchemaName);
             Assert.Empty(loManager.MetadataSchema("pdf", MetadataSchemaFlag.Default));
         }

@@ -242,7 +242,7 @@ namespace wkfmssql
         {
             string lsSQL = "SELECT WorkitemID,ResourceID,ResourceType,resourceName,Subject,Note,tblWorkitems.State,FKActivityInstanceID,WorkitemActivityInstanceType,tblWorkitems.FKProcInstanceID,AcknowledgedOn,tblWorkitems.FinishedOn,tblWorkitems.CreatedOn,tblWorkitems.StartedOn,TaskIndex,tblWorkitems.Priority,tblWorkitems.ScheduledStartTime,tblWorkitems.ScheduledEndTime,tblWorkitems.ScheduledTimeout,tblWorkitems.DisplayMask,tblActivityInstance.FKActivityID " +
                 "FROM tblWorkitems INNER JOIN tblActivityInstance ON tblWorkitems.FKActivityInstanceID = tblActivityInstance.ActivityInstanceID ";
-            lsSQL = lsSQL + " WHERE FKProcInstanceID = " + ProcessID.ToString();
+            lsSQL = lsSQL + " WHERE tblWorkitems.FKProcInstanceID = " + ProcessID.ToString();
             return this.moConn.Execute(lsSQL);
         }
 

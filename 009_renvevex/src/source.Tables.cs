@@ -1,0 +1,1221 @@
+/*
+ * Tables of constants the SDK names several ways: enumerations, the entity-type and
+ * stored-procedure tables of the adaptors (values routed as EntityTypeCodeEnum and
+ * StoredProceduresEnum), and the error tables, numbered in the free 20480 block with their
+ * texts in idms.Strings.
+ */
+using System;
+using dmsHelper;
+
+namespace renvevex
+{
+    public enum StackStatusEnum
+    {
+        spCurrent = DocumentStateEnum.csCurrent,
+        spCurrentFinal = DocumentStateEnum.csFinal,
+        spOffLine = DocumentStateEnum.csOffLine
+    }
+
+    /// <summary>Column names of the creator, modifier and owner section every entity table has.</summary>
+    internal static class EntitySectionSchemaNames
+    {
+        internal const string CreatorIDSchemaName = "CreatorID";
+        internal const string CreatorIDNameSchemaName = "CreatorIDName";
+        internal const string ModifiedByUserIDSchemaName = "ModifiedByUserID";
+        internal const string ModifiedByUserIDNameSchemaName = "ModifiedByUserIDName";
+        internal const string OwnerIDSchemaName = "OwnerID";
+        internal const string OwnerIDNameSchemaName = "OwnerIDName";
+        internal const string OwningGroupIDSchemaName = "OwningGroupID";
+        internal const string OwningGroupIDNameSchemaName = "OwningGroupIDName";
+    }
+
+    /// <summary>Principal kinds, numbered as SecurityPrincipalTypeEnum.</summary>
+    public enum PrincipalTypeEnum
+    {
+        ptGroup = SecurityPrincipalTypeEnum.Group,
+        ptUser = SecurityPrincipalTypeEnum.User, tUser = ptUser,
+        ptAttribute = 6,
+        ptSecurityRecordOwner = 7
+    }
+
+    public enum ACEPrincipalTypeEnum
+    {
+        aceGroup = SecurityPrincipalTypeEnum.Group, deGroup = aceGroup,
+        aceUser = SecurityPrincipalTypeEnum.User, deUser = aceUser,
+        aceEveryOne = SecurityPrincipalTypeEnum.SpecialGroup, deEveryone = aceEveryOne,
+        aceEveryOneGroupID = PrincipalIdEnum.piEveryone
+    }
+
+    public enum ACEPrincipalsEnum
+    {
+        deEveryone = ACEPrincipalTypeEnum.deEveryone
+    }
+
+    public enum AceAccessTypeMaskEnum
+    {
+        amAllow = 1,
+        amDeny = 2,
+        atInherit = 4,
+        atSpecific = 8,
+        deACEATMask_View = 16,
+        deACEATMask_Add = 32,
+        deACEATMask_Modify = 64,
+        deACEATMask_Sharing = 128
+    }
+
+    /// <summary>The system roles (tblRoles.RoleID); role 1 is the super-admin role.</summary>
+    public enum SystemRole
+    {
+        srAdministrators = 1,
+        srPowerUsers = 2,
+        srNormalUser = 3,
+        srLimitedAccessUsers = 4,
+        srRecordsManagementCurator = 5,
+        srRecordsManagementUsers = 6
+    }
+
+    /// <summary>IDs of the system-defined principals.</summary>
+    public enum PrincipalIdEnum
+    {
+        piGroupAdmin = 1,
+        piEveryone = 2,
+        piAnonymousUser = 3
+    }
+
+    internal static class SecondsLimit
+    {
+        internal const int SecondsInDay = 86400;
+    }
+
+    internal static class YearLimit
+    {
+        internal const int FirstDay = 1;
+        internal const int FirstMonth = 1;
+    }
+
+    internal static class MonthLimit
+    {
+        internal const int FirstDay = 1;
+    }
+
+    public enum MaximumStringLengths
+    {
+        mlMAX_SMALLTEXT_SIZE = 255
+    }
+
+    /// <summary>IPersistData.IsDirty values: -1 when changed, else 0.</summary>
+    public enum IsDirty
+    {
+        idNo = 0,
+        idYes = -1
+    }
+
+    public enum IsDirtyEnum
+    {
+        No = 0,
+        Yes = -1
+    }
+
+    public enum dmsFalseTrueEnum
+    {
+        dmsFalse = 0
+    }
+
+    public enum IntStateBoolEnum
+    {
+        istTrue = 1
+    }
+
+    public enum RecordCountEnum
+    {
+        rcZero = 0
+    }
+
+    /// <summary>Property types of a property bag, as FieldValueTypeEnum.</summary>
+    public enum DataType
+    {
+        ID = FieldValueTypeEnum.vtInteger,
+        Integer = FieldValueTypeEnum.vtInteger
+    }
+
+    [System.Flags]
+    public enum DocPropAttributes
+    {
+        Encrypted = 1
+    }
+
+    internal static class PropertyBagValueTypesEnum
+    {
+        internal const int clsPBString = 0;
+        internal const int clsPBEncryptedString = (int)DocPropAttributes.Encrypted;
+    }
+
+    /// <summary>
+    /// The answers the callers of CAuthorizationManager.AllowAccess/AllowAccessEx compare its
+    /// PrivilegeLevelEnum result with: each names "not allowed", which is plNone.
+    /// </summary>
+    internal static class AccessRightsEnum { internal const PrivilegeLevelEnum earDenyAccess = PrivilegeLevelEnum.plNone; }
+    internal static class AuthorizationResult { internal const PrivilegeLevelEnum arFalse = PrivilegeLevelEnum.plNone; }
+    internal static class BooleanEnum { internal const PrivilegeLevelEnum dbFalse = PrivilegeLevelEnum.plNone; }
+    internal static class ObjectOperationAccessEnum { internal const PrivilegeLevelEnum refused = PrivilegeLevelEnum.plNone; }
+    internal static class PrivilegeAccessEnum { internal const PrivilegeLevelEnum paDenied = PrivilegeLevelEnum.plNone; }
+    internal static class PrivilegeEnum { internal const PrivilegeLevelEnum NoPermission = PrivilegeLevelEnum.plNone; }
+    internal static class PrivilegeValueEnum { internal const PrivilegeLevelEnum pvDenied = PrivilegeLevelEnum.plNone; }
+    internal static class SecurityResultEnum { internal const PrivilegeLevelEnum srDeny = PrivilegeLevelEnum.plNone; }
+    internal static class modCommonAuthorization
+    {
+        internal static class ActionResult { internal const PrivilegeLevelEnum arFailed = PrivilegeLevelEnum.plNone; }
+    }
+
+    /// <summary>Stored procedure numbers, routed by the adaptors as StoredProceduresEnum.</summary>
+    public enum DMSSPEnum
+    {
+        RMSPDeleteInactiveUser = StoredProceduresEnum.spDeleteInactiveUsers
+    }
+
+    internal static class DBStoredProcedureEnum
+    {
+        internal const int spGetEntityTypeCode = (int)StoredProceduresEnum.spGetNewEntityTypeCode;
+        internal const int spCreateTable = (int)StoredProceduresEnum.spCreateTable;
+        internal const int spGetEntityID = (int)StoredProceduresEnum.spGetNewEntityID;
+        internal const int spTableInfo = (int)StoredProceduresEnum.spTableExist;
+    }
+
+    public enum StoredProcedureEnum
+    {
+        RemoveField = StoredProceduresEnum.spDropField,
+        AddField = StoredProceduresEnum.spCreateField,
+        UpdatePickListAttribute = StoredProceduresEnum.spFindAndReplaceValue
+    }
+
+    internal static class StoredProcedureType
+    {
+        internal const int spCreateFieldListView = (int)StoredProceduresEnum.spFieldListView;
+    }
+
+    public enum spEnum
+    {
+        spUpdatePathSeperatorInDir = StoredProceduresEnum.spFindAndReplacePathseperator
+    }
+
+    internal static class modSPInitEnterpriseSearch
+    {
+        internal const StoredProceduresEnum spGetEntityAttributes = StoredProceduresEnum.spEnableFullTextSearch;
+    }
+
+    internal static class modglobals
+    {
+        internal enum FieldAttributeEnum
+        {
+            dfaIndexed = 1,
+            dfaUnique = 2
+        }
+
+        internal enum StoredProcedures
+        {
+            spdDropColumn = StoredProceduresEnum.spDropField,
+            spdDropIndex = StoredProceduresEnum.spDropIndex,
+            spdCreateIndex = StoredProceduresEnum.spCreateIndex,
+            spdAddColumn = StoredProceduresEnum.spCreateField,
+            spdAddFTSTableMetaData = StoredProceduresEnum.spEnableFullTextSearch,
+            spdRemoveFTSTableMetaData = StoredProceduresEnum.spDisableFullTextSearch,
+            spdUpdatePrimaryNameField = StoredProceduresEnum.spUpdatePrimaryNameData,
+            spdAlterColumn = StoredProceduresEnum.spAlterField
+        }
+    }
+
+    internal static class CHelper
+    {
+        internal enum DBSupplementalStoredProcedures
+        {
+            apReplaceOptionInInstance = StoredProceduresEnum.spFindAndReplaceValue
+        }
+    }
+
+    internal static class DMSConstants
+    {
+        internal enum SecTypes
+        {
+            seGroup = SecurityPrincipalTypeEnum.Group,
+            sePrincipal = SecurityPrincipalTypeEnum.User
+        }
+
+        internal enum AceAccess
+        {
+            Allow = AceAccessTypeMaskEnum.amAllow,
+            Deny = AceAccessTypeMaskEnum.amDeny
+        }
+    }
+
+    internal static class modMain
+    {
+        internal enum ModificationType
+        {
+            dmlmtCreated = 1,
+            dmlmtUpdated = 2,
+            dmlmtDeleted = 3
+        }
+    }
+
+    internal static class modEnumerations
+    {
+        internal enum DMSEntityType
+        {
+            detReminder = EntityTypeCodeEnum.dmsReminder
+        }
+    }
+
+    internal static class modAppConstants
+    {
+        internal const string APP_NAME = "renvevex";
+    }
+
+    public class IDMException : Exception
+    {
+        public enum ErrorIDEnum
+        {
+            idmError_ObjectNotFound = 20579,
+            idmError_InvalidSecurityPrincipal = 20580,
+            idmError_UserAlreadyHasRole = 20581
+        }
+    }
+
+    public enum AccessPermissionBitMaskEnum
+    {
+        apAdd = 1,
+        apModify = 2,
+        apView = 4
+    }
+
+    public enum AccessPrivilegeEnum
+    {
+        DeleteIt = 0,
+        ModifyIt = 1
+    }
+
+    public enum AccessRequestTypeEnum
+    {
+        arTokenDelete = 0,
+        arTokenWrite = 1
+    }
+
+    public enum ActionCodeEnum
+    {
+        idmDelete = 0
+    }
+
+    internal static class agcCO
+    {
+        internal const int mERRPickListOptionDeleteOrUnsaved = 20480;
+    }
+
+    public enum AlterTableActionCodeEnum
+    {
+        atcChangeField = 0
+    }
+
+    public enum AssociatedEntityLinksMaskEnum
+    {
+        deAELT_Comments = 1
+    }
+
+    public enum AuditActionsEnum
+    {
+        aaAddAnnotation = 0,
+        aaApplyStamp = 1,
+        aaDeleteAnnotation = 2,
+        aaModifyAnnotation = 3,
+        aaStampCreated = 4,
+        aaStampDelete = 5,
+        aaStampDetailRDel = 6,
+        aaStampModified = 7
+    }
+
+    public enum AuditEventEx
+    {
+        auditAddTag = 0,
+        auditDeleteTag = 1,
+        auditMergeTag = 2,
+        auditModifyTag = 3,
+        auditTagEntity = 4,
+        auditUntagEntity = 5
+    }
+
+    public enum BaseEntityTypeEnum
+    {
+        btCompanion = 0,
+        btCustom = 1,
+        btUser = 2
+    }
+
+    public enum BaseObjectStateEnum
+    {
+        bsCheckOut = 0,
+        bsPublished = 1
+    }
+
+    public enum CDIMAGECTL
+    {
+        MII_IDOCUMENT_MARKASARCHIVE = 0,
+        MII_IDOCUMENT_MARKASRECORD = 1,
+        MII_IDOCUMENT_MARKASVITAL = 2,
+        MII_IDOCUMENT_PUTONHOLD = 3,
+        MII_IDOCUMENT_RELEASEONHOLD = 4,
+        MII_IDOCUMENT_UNMARKASRECORD = 5,
+        MII_IDOCUMENT_UNMARKASVITAL = 6,
+        MODULE_IMAGE_DOCU = 7
+    }
+
+    public enum CEntityTypes
+    {
+        etPickListField = 0,
+        etPickListOption = 1
+    }
+
+    public enum CIntegerValues
+    {
+        eiIntegerValues = 0
+    }
+
+    public enum ClassificationTypeEnum
+    {
+        ctFolderDMS = 0
+    }
+
+    public enum CommentObject
+    {
+        OTC_SYS_COMMENT = 0
+    }
+
+    public enum ConditionFieldEnum
+    {
+        dcfAttribute = 0
+    }
+
+    public enum CTaskErrors
+    {
+        teEntityReminderLinkDBGUIDNotSpecified = 20481,
+        teEntityReminderLinkEntityNotSpecified = 20482,
+        teEntityReminderLinkReminderNotSpecified = 20483,
+        teReportDetailViewCriteriaIsInvalid = 20484,
+        teReportMasterViewNotDefined = 20485,
+        teReportRelationNotDefined = 20486
+    }
+
+    public enum daEntityNames
+    {
+        etDirectory = 0,
+        etFileStore = 1
+    }
+
+    public enum DataEntityEnum
+    {
+        dtcEncryptionType = 0,
+        dtcFileStoreLink = 1,
+        dtcFolder = 2,
+        dtcRecordSeries = 3,
+        dtcSecurityLabel = 4,
+        dtcStorageLocation = 5
+    }
+
+    public enum DBAttributeTypeEnum
+    {
+        atEntity = 0,
+        atField = 1
+    }
+
+    public enum DBAuditEventEnum
+    {
+        aeAddAttribute = 0,
+        aeArchivalConfigurationModified = 1,
+        aeDeleteAttribute = 2,
+        aeModifyAttribute = 3
+    }
+
+    public enum DBEntityTypeCodeEnum
+    {
+        etDocument = 0,
+        etEntity = 1,
+        etFieldList = 2,
+        etGroup = 3,
+        etRetentionLabel = 4,
+        etSecurityLabel = 5,
+        etSeries = 6,
+        etUser = 7
+    }
+
+    public enum DBErrorEnum
+    {
+        deDeleteSystemObject = 20487,
+        deDuplicatedObject = 20488,
+        deMissingRequiredProps = 20489
+    }
+
+    public enum DBFieldAttributesEnum
+    {
+        dfaIndexed = 0,
+        dfaNotNull = 1,
+        dfaPrimaryKey = 2
+    }
+
+    public enum DBFieldTypeMask
+    {
+        ftmTimeConvertToUTC = 1
+    }
+
+    public enum DBFieldTypeMaskEnum
+    {
+        fmCreated = 1,
+        fmGroup = 2,
+        fmLookup = 4,
+        fmModified = 8,
+        fmOwner = 16,
+        fmPassive = 32
+    }
+
+    public enum DBMaskValue
+    {
+        Both = 0,
+        Dalrono = 1,
+        PriviZo = 2
+    }
+
+    public enum DBParmCrudRuleEnum
+    {
+        mpRead = 0
+    }
+
+    internal static class DBSchemaModViewEnum
+    {
+        internal const int vtAttributes = 0;
+        internal const int vtCreateSchema = 1;
+        internal const int vtDataRelationshipCreate = 2;
+        internal const int vtDocTypeDraftEntityInsert = 3;
+        internal const int vtDocTypeRelationshipInsert = 4;
+        internal const int vtDocTypeRelationshipUpdate = 5;
+        internal const int vtDropEntity = 6;
+        internal const int vtGetEntityID = 7;
+        internal const int vtGetEntityTypeCode = 8;
+        internal const int vtTableInfo = 9;
+        internal const int vtUpdatePicklist = 10;
+    }
+
+    public enum DBSearchDateTypeEnum
+    {
+        dstExpiryDate = 0
+    }
+
+    public enum DBSPTypeEnums
+    {
+        ALTERFIELD = 0,
+        APPENDFIELDWITHTYPE = 1
+    }
+
+    public enum DefaultPrivilegeEnum
+    {
+        Works_Execution = 0
+    }
+
+    public enum DMSEM
+    {
+        general_117 = 20490,
+        general_118 = 20491,
+        general_119 = 20492,
+        general_120 = 20493,
+        tag_0 = 20494,
+        tag_1 = 20495,
+        tag_11 = 20496,
+        tag_14 = 20497,
+        tag_17 = 20498,
+        tag_2 = 20499,
+        tag_24 = 20500
+    }
+
+    public enum DMSEntityType
+    {
+        detReminder = 0,
+        etJobQueue = 1,
+        etJobQueueMetadata = 2,
+        etJobSchedule = 3
+    }
+
+    public enum DMSEntityTypeCodes
+    {
+        ENTITYTYPE_ENTITY = 0,
+        ENTITYTYPE_FIELDGROUP = 1,
+        ENTITYTYPE_FIELDGROUPLINK = 2,
+        ENTITYTYPE_FIELDLIST = 3,
+        enAttributeSchemaDef = 4,
+        enReminder = 5,
+        enReminderLink = 6
+    }
+
+    public enum DMSErrCodeEnum
+    {
+        dmsErrCode_AccessTypeCannotBeEmpty = 20501,
+        dmsErrCode_CannotAssignDeactivatedGroup = 20502,
+        dmsErrCode_ObjectNameInUse = 20503,
+        dmsErrCode_PrimaryGroupCannotBeEmpty = 20504,
+        dmsErrCode_ReadOnlyObject = 20505,
+        dmsErrCode_UserNameCannotBeEmpty = 20506
+    }
+
+    public enum DMSEventCodes
+    {
+        EVENT_CODE_FIELDGROUP_ADD = 0,
+        EVENT_CODE_FIELDGROUP_DELETE = 1,
+        EVENT_CODE_FIELDGROUP_MODIFY = 2
+    }
+
+    public enum DMSFieldDataTypeEnum
+    {
+        dftEnumerationValuePair = 0
+    }
+
+    public enum DMSSDKErrors
+    {
+        DMS_SDK_ERR_APPNAME_FOR_INACTIVITY_TIMEOUT_CONFIG_NOT_FOUND = 20507,
+        DMS_SDK_ERR_APP_SPECIFIC_INACTIVITY_TIMEOUT_IS_LESS_THAN_5_MINUTES = 20508,
+        DMS_SDK_ERR_FATAL_EXCEPTION = 20509,
+        DMS_SDK_ERR_INACTIVITY_TIMEOUT_CONFIG_FILE_HAS_NO_CONTENTS = 20510,
+        DMS_SDK_ERR_MORE_THAN_35_APPS_CONFIGURED_FOR_INACTIVITY_TIMEOUT = 20511,
+        DMS_SDK_ERR_NO_KEY_FOUND_IN_REGISTRY = 20512
+    }
+
+    public enum DocumentSchemaFieldEnum
+    {
+        dsAuditTrailEntityObjectMajorVersion = 0,
+        dsAuditTrailEntityObjectMinorVersion = 1,
+        dsAuditTrailProjectID = 2,
+        dsDocVersionsCheckSum = 3,
+        dsDocVersionsDocumentID = 4,
+        dsDocVersionsPageCount = 5,
+        dsFolderMemberVirtualFolderID = 6,
+        dsVirtualFolderMemberVirtualFolderID = 7
+    }
+
+    public enum DocumentState
+    {
+        ACTIVE = 0
+    }
+
+    public enum eAssociatedEntityLinkType
+    {
+        aelPCRelationship = 0,
+        aelSTRelationship = 1
+    }
+
+    public enum eFieldAttribute
+    {
+        dmsIndexed = 0,
+        dmsNOTNULL = 1,
+        dmsPrimaryKey = 2
+    }
+
+    public enum EntityClassInfoEnum
+    {
+        eciUserDef = 0
+    }
+
+    public enum EntityFieldAttributeEnum
+    {
+        efaIndexField = 0,
+        efaKeyField = 1,
+        efaNotNull = 2
+    }
+
+    public enum EntityLinkMaskTypeEnum
+    {
+        elmtComment = 0,
+        elmtTransactionTrigger = 1
+    }
+
+    public enum EnumReplicationOperation
+    {
+        erpooInit = 0,
+        erpooInsert = 1
+    }
+
+    internal static class ErrorCodes
+    {
+        internal const int cnNoAccessAddDelta = 20513;
+        internal const int cnNoAccessModify = 20514;
+        internal const int cnPermissionDenied = 20515;
+        internal const int idmsERR_ATTRIBUTE_INVALID = 20516;
+        internal const int idmsERR_COMPARISON_VALUE_NOT_SET = 20517;
+        internal const int idmsERR_OPERATOR_INVALID_FOR_ATTRIBUTE = 20518;
+    }
+
+    public enum ErrorCodesEnum
+    {
+        cnDocumentAlreadyCheckedOut = 20519,
+        cnDocumentAlreadyRecord = 20520,
+        cnDocumentUnderReview = 20521,
+        cnDocumentVital = 20522,
+        cnInvalidInputs = 20523,
+        cnMarkedForDeletionRecordSeries = 20524,
+        cnMismatchRecordSeriesEntityCode = 20525,
+        cnNotActiveRecordSeries = 20526,
+        cnOnHold = 20527
+    }
+
+    internal static class ERRORENUM
+    {
+        internal const int E_PWD_NOTSET = 20528;
+        internal const int E_UNAME_NOTSET = 20529;
+    }
+
+    public enum ErrorMsgs
+    {
+        ErrGroupModificationDenied = 20530,
+        ErrGroupPermissionDenied = 20531,
+        ErrPasswordUpdateFailed = 20532,
+        ErrSetPasswordPermissionDenied = 20533,
+        ErreAddUserGrpLnkPermissionDenied = 20534,
+        ErreAddUserRoleLnkPermissionDenied = 20535,
+        ErreChangePasswordPermissionDenied = 20536,
+        ErreChangeUserStatusPermissionDenied = 20537,
+        ErreGrpCreatePermissionDenied = 20538,
+        ErrePermissionDenied = 20539,
+        ErrePolicyCheckAlphabetInPasswordLength = 20540,
+        ErrePolicyCheckMaxPasswordLength = 20541,
+        ErrePolicyCheckMinPasswordLength = 20542,
+        ErrePolicyCheckNumberInPasswordLength = 20543,
+        ErrePolicyCheckSymbolInPasswordLength = 20544,
+        ErrePolicyCheckUpperCaseInPasswordLength = 20545,
+        ErreRemoveUserGrpLnkPermissionDenied = 20546,
+        ErreRemoveUserRoleLnkPermissionDenied = 20547,
+        ErreRoleCreatePermissionDenied = 20548,
+        ErreRoleDeletePermissionDenied = 20549,
+        ErreRoleModifyPermissionDenied = 20550,
+        ErreUserAddPermissionDenied = 20551,
+        ErreUserModifyPermissionDenied = 20552,
+        Event2003 = 20553,
+        Event2004 = 20554,
+        Event2005 = 20555,
+        Event2006 = 20556,
+        Event2007 = 20557,
+        Event2008 = 20558,
+        Event2009 = 20559,
+        Event2014 = 20560,
+        Event2015 = 20561,
+        Event2016 = 20562,
+        Event2017 = 20563
+    }
+
+    public enum EventAuditScopeEnum
+    {
+        edbaInstanceOnly = 0
+    }
+
+    public enum EventCodeEnum
+    {
+        ecPublishRetentionLabel = 0,
+        ecRetentionLabelCreation = 1,
+        ecRetentionLabelMgtOperation = 2,
+        ecRetentionLabelModification = 3,
+        ecUnpublishRetentionLabel = 4
+    }
+
+    public enum EventEnum
+    {
+        eRecordSeriesCreated = 0,
+        eRecordSeriesDeleted = 1,
+        eRecordSeriesModified = 2
+    }
+
+    public enum FieldScopeEnum
+    {
+        fsNone = 0,
+        fseGlobal = 1
+    }
+
+    public enum FieldScopeTypeEnum
+    {
+        deScopeBottomUp = 0
+    }
+
+    public enum GroupIDEnum
+    {
+        groupUsers = 0
+    }
+
+    public enum idmsErrorEnum
+    {
+        idmsPermissionDeniedAddError = 20564,
+        idmsPermissionDeniedDeleteError = 20565,
+        idmsPermissionDeniedEditError = 20566
+    }
+
+    public enum IDMSErrorsEnum
+    {
+        idmsCompanionEntityNotAllwed = 20567
+    }
+
+    public enum idmsEventCodeEnum
+    {
+        idmsAdd = 0,
+        idmsDelete = 1,
+        idmsEdit = 2
+    }
+
+    public enum InheritedScopeEnum
+    {
+        isInheritable = 0
+    }
+
+    public enum ItaObjectTypeEnum
+    {
+        ecFileTemplate = 0
+    }
+
+    public enum LicenseEditionEnum
+    {
+        Ultimate = 0
+    }
+
+    public enum ModuleSEError
+    {
+        CAN_NOT_DELETE_IS_SYSTEM_DEFINED_GROUP = 20568,
+        CIRCULAR_GROUPS_FORBIDDEN = 20569,
+        GROUPNAME_EXIST = 20570,
+        GROUP_CAN_NOT_DELETE_WITH_REF = 20571,
+        GROUP_NAME_NOT_SPECIFIED = 20572
+    }
+
+    internal static class MosesEntityCodeEnum
+    {
+        internal const int ec06_DocumentImage = 0;
+        internal const int ec19_Annotation = 1;
+        internal const int ec30_Label = 2;
+    }
+
+    public enum MsgCode
+    {
+        errInvalidMaxDefDate = 20573,
+        errInvalidMaxDefValue = 20574,
+        errInvalidMaxMinValue = 20575,
+        errInvalidMinDefDate = 20576,
+        errInvalidMinDefValue = 20577
+    }
+
+    public enum NamedVolumeEnum
+    {
+        ecFileTemplate = 0
+    }
+
+    public enum NamingScheme
+    {
+        nsGroupUserLink = 0,
+        nsGroups = 1,
+        nsUsers = 2
+    }
+
+    public enum ObjectActionEnum
+    {
+        eaObjectCreated = 0,
+        eaObjectDeleted = 1,
+        eaObjectModified = 2
+    }
+
+    public enum ObjectTypeEnum
+    {
+        otGroup = 0,
+        otOther = 1,
+        otRole = 2,
+        otUser = 3
+    }
+
+    public enum OrderTypeEnum
+    {
+        otAsc = 0
+    }
+
+    public enum PermissionLevelEnum
+    {
+        plView = 0
+    }
+
+    public enum PolicySpecifierObjectEnum
+    {
+        etcDocVirtFolder = 0,
+        etcNone = 1,
+        etcShareAndDocVirtFolder = 2
+    }
+
+    public enum PrincipalIDAttributeEnum
+    {
+        ptaOwner = 0,
+        ptaOwningGroup = 1,
+        ptaWorld = 2
+    }
+
+    public enum PrivilegeEntityTypeEnum
+    {
+        petReports = 0
+    }
+
+    public enum PrivilegeLevelBitMaskEnum
+    {
+        NONE = 1,
+        ORGANIZATION = 2,
+        ORGANIZATIONUNIT = 4,
+        OWNER = 8,
+        OWNINGGROUP = 16,
+        RESTRICTED_ORGANIZATION = 32,
+        RESTRICTED_ORGANIZATIONUNIT = 64,
+        RESTRICTED_OWNER = 128,
+        RESTRICTED_OWNINGGROUP = 256,
+        SHARED = 512
+    }
+
+    public enum RecordStatusEnum
+    {
+        rsActive = 0
+    }
+
+    public enum RelationshipMaskEnum
+    {
+        cmChildCanDelete = 1,
+        rmBothWays = 2,
+        rmParentWhereReferencing = 4
+    }
+
+    public enum RelationshipSubType1
+    {
+        rst1Owner = 0,
+        rst1SecurityLabel = 1
+    }
+
+    public enum ReplicationLogActionEnum
+    {
+        TLA_UPDATE = 0
+    }
+
+    public enum RootEntityTypeEnum
+    {
+        rtBiznetEntity = 0
+    }
+
+    public enum SchemaEntities
+    {
+        GROUPMAP = 0,
+        GROUPS = 1
+    }
+
+    public enum SchemaEntityTypeEnum
+    {
+        etSecurityLabel = 0,
+        etStamp = 1,
+        setDocumentType = 2
+    }
+
+    public enum SchemaManagementEntityTypeEnum
+    {
+        setAnnotation = 0,
+        setContentSecurityLabel = 1,
+        setDocument = 2,
+        setField = 3,
+        setFlexListField = 4,
+        setQuery = 5,
+        setSecurityLabel = 6,
+        setStampObject = 7,
+        setVirtualFolder = 8
+    }
+
+    public enum SchemaManagementFieldListEnum
+    {
+        SecurityLabelID = 0
+    }
+
+    public enum SecGrpTypeEnum
+    {
+        secGrpTypeUser = 0
+    }
+
+    public enum SecureEntityEnum
+    {
+        seCompFolder = 0,
+        seDBList = 1,
+        seGroups = 2,
+        seRecordSeries = 3,
+        seSecurityLabels = 4,
+        seSubFolder = 5,
+        seUsers = 6,
+        seVirtualFolders = 7
+    }
+
+    public enum SecurityACETypeEnum
+    {
+        secShare = 0,
+        secSystem = 1
+    }
+
+    public enum SecurityEntityAceAccessTypeEnum
+    {
+        aatACEPermissionBits = 0,
+        aatAccessLabel = 1
+    }
+
+    public enum SecurityEntityBaseEntityTypeCodeEnum
+    {
+        etcFieldList = 0
+    }
+
+    public enum SecurityEntityPrincipalTypeEnum
+    {
+        stGroup = 0,
+        stUser = 1
+    }
+
+    public enum SecurityIDsEnum
+    {
+        siRootAuditUser = 0,
+        siRootGroup = 1
+    }
+
+    public enum SecurityLabelType
+    {
+        sltDocument = 0,
+        sltEntity = 1
+    }
+
+    public enum SecurityObjectEnum
+    {
+        SecObjRole = 0
+    }
+
+    public enum SecurityPrivilegeGroupTypeEnum
+    {
+        pgStampDelete = 0,
+        pgStampWrite = 1
+    }
+
+    public enum SessionStateEnum
+    {
+        emSessionCheckOut = 0
+    }
+
+    public enum StandardErrorsEnum
+    {
+        seChangePolicyPermissionDeny = 20578
+    }
+
+    public enum StandardPrivilegeEnum
+    {
+        spListFieldList = 0
+    }
+
+    public enum StringTableEnum
+    {
+        etStringData = 0
+    }
+
+    public enum SystemAttributeTypeCodeEnum
+    {
+        atGroup = 0,
+        atGroupMap = 1,
+        atGroupUserLink = 2,
+        atPrivilege = 3,
+        atPrivilegeGroup = 4,
+        atRetentionLabel = 5,
+        atRole = 6,
+        atRolePrivilegeLink = 7,
+        atSecurityLabel = 8,
+        atSecurityLabelAce = 9,
+        atUserAudit = 10,
+        atUserGroup = 11,
+        atUserRoleLink = 12
+    }
+
+    public enum SystemDataEntityID
+    {
+        DBList = 0,
+        Entity = 1
+    }
+
+    public enum SystemEntitySubTypeEnum
+    {
+        setApplicationDevelopmentEntityType = 0,
+        setDBAssignedEntityType = 1,
+        setEmail = 2,
+        setPerson = 3,
+        setQuery = 4,
+        setReport = 5
+    }
+
+    public enum SystemEntityTypeEnum
+    {
+        stetAnnotation = 0,
+        stetFieldList = 1,
+        stetFlexList = 2,
+        stetQuery = 3,
+        stetStamp = 4,
+        stetUser = 5
+    }
+
+    public enum TagObject
+    {
+        OTC_SYS_CUST_TAG = 0,
+        OTC_SYS_RES_FILETEMPLATE = 1
+    }
+
+    public enum TargetEnum
+    {
+        tItems = 0
+    }
+    /// <summary>Entity type codes as the MySQL adaptor names them (values of EntityTypeCodeEnum).</summary>
+    internal enum EntityTypeCodes
+    {
+        ETC_ANNOTATION = EntityTypeCodeEnum.dmsAnnotation,
+        ETC_ATTRIBUTEEMETADATA = EntityTypeCodeEnum.eAttributeMetaData,
+        ETC_AUDITEVENT = EntityTypeCodeEnum.dmsAuditEvent,
+        ETC_AUDITTRAIL = EntityTypeCodeEnum.eAuditTrail,
+        ETC_CALLOUTSUBSCRIPTION = EntityTypeCodeEnum.eCallOutSubscription,
+        ETC_CLIENTCACHE = EntityTypeCodeEnum.dmsClientCache,
+        ETC_COMMENT = EntityTypeCodeEnum.dmsComment,
+        ETC_DBLIST = EntityTypeCodeEnum.eDBList,
+        ETC_DIRECTORY = EntityTypeCodeEnum.eDirectory,
+        ETC_ENCRYPTION = EntityTypeCodeEnum.dmsEncryption,
+        ETC_ENTITYLINK = EntityTypeCodeEnum.dmsEntityLink,
+        ETC_ENTITYMETADATA = EntityTypeCodeEnum.eEntityMetaData,
+        ETC_ENTITYREMINDER = EntityTypeCodeEnum.eEntityReminder,
+        ETC_FIELDGROUP = EntityTypeCodeEnum.eFieldGroup,
+        ETC_FILE = EntityTypeCodeEnum.eFile,
+        ETC_FILESTORE = EntityTypeCodeEnum.FileStore,
+        ETC_FILETEMPLATES = EntityTypeCodeEnum.dmsFileTemplate,
+        ETC_FOLDER = EntityTypeCodeEnum.eFolder,
+        ETC_GROUP = EntityTypeCodeEnum.ENT_GROUP,
+        ETC_JOBMETADATA = EntityTypeCodeEnum.dmsJobMetadata,
+        ETC_JOBQUEUE = EntityTypeCodeEnum.eJobQueue,
+        ETC_LISTDATA = EntityTypeCodeEnum.eListData,
+        ETC_POLICY = EntityTypeCodeEnum.ENT_POLICY,
+        ETC_PROCESSLOG = EntityTypeCodeEnum.eProcessLog,
+        ETC_RECORDSERIES = EntityTypeCodeEnum.dmsRecordSeries,
+        ETC_REMINDER = EntityTypeCodeEnum.dmsReminder,
+        ETC_RETENTIONLABEL = EntityTypeCodeEnum.dmsRetentionLabel,
+        ETC_ROLE = EntityTypeCodeEnum.dmsRole,
+        ETC_ROLEPRIVILEGELINK = EntityTypeCodeEnum.eRolePrivilegeLink,
+        ETC_SAVEDQUERY = EntityTypeCodeEnum.eSavedQuery,
+        ETC_SAVEDREPORT = EntityTypeCodeEnum.eSavedReport,
+        ETC_SCHEDULE = EntityTypeCodeEnum.dmsSchedule,
+        ETC_SECUREENTITY = EntityTypeCodeEnum.dmsSecureEntity,
+        ETC_SECURITYLABEL = EntityTypeCodeEnum.dmsSecurityLabel,
+        ETC_SPECIALGROUPS = EntityTypeCodeEnum.dmsSpecialGroup,
+        ETC_STAMP = EntityTypeCodeEnum.dmsStamp,
+        ETC_STRINGDATA = EntityTypeCodeEnum.eStringData,
+        ETC_TAG = EntityTypeCodeEnum.dmsTag,
+        ETC_USER = EntityTypeCodeEnum.dmsUser,
+        ETC_USERAUDIT = EntityTypeCodeEnum.eUserAudit
+    }
+
+    /// <summary>Entity type codes as the Access adaptor names them (values of EntityTypeCodeEnum).</summary>
+    internal enum EntityType
+    {
+        ETC_ANNOTATION = EntityTypeCodeEnum.dmsAnnotation,
+        ETC_ATTRIBUTEMETADATA = EntityTypeCodeEnum.eAttributeMetaData,
+        ETC_AUDITEVENT = EntityTypeCodeEnum.dmsAuditEvent,
+        ETC_AUDITTRAIL = EntityTypeCodeEnum.eAuditTrail,
+        ETC_CALLOUTSUBSCRIPTION = EntityTypeCodeEnum.eCallOutSubscription,
+        ETC_CLIENTCACHE = EntityTypeCodeEnum.dmsClientCache,
+        ETC_COMMENTS = EntityTypeCodeEnum.dmsComment,
+        ETC_CONFIG_DB = EntityTypeCodeEnum.eDBList,
+        ETC_DIRECTORY = EntityTypeCodeEnum.eDirectory,
+        ETC_ENCRYPTION = EntityTypeCodeEnum.dmsEncryption,
+        ETC_ENTITYLINK = EntityTypeCodeEnum.dmsEntityLink,
+        ETC_ENTITYMETADATA = EntityTypeCodeEnum.eEntityMetaData,
+        ETC_ENTITYREMINDER = EntityTypeCodeEnum.eEntityReminder,
+        ETC_FIELDGROUP = EntityTypeCodeEnum.eFieldGroup,
+        ETC_FILE = EntityTypeCodeEnum.eFile,
+        ETC_FILESTORE = EntityTypeCodeEnum.FileStore,
+        ETC_FILETEMPLATE = EntityTypeCodeEnum.dmsFileTemplate,
+        ETC_FOLDER = EntityTypeCodeEnum.eFolder,
+        ETC_GROUP = EntityTypeCodeEnum.ENT_GROUP,
+        ETC_JOBMETADATA = EntityTypeCodeEnum.dmsJobMetadata,
+        ETC_JOBQUEUE = EntityTypeCodeEnum.eJobQueue,
+        ETC_LISTDATA = EntityTypeCodeEnum.eListData,
+        ETC_POLICIES = EntityTypeCodeEnum.ENT_POLICY,
+        ETC_PROCESSLOG = EntityTypeCodeEnum.eProcessLog,
+        ETC_RECORDSERIES = EntityTypeCodeEnum.dmsRecordSeries,
+        ETC_REMINDER = EntityTypeCodeEnum.dmsReminder,
+        ETC_RETENTIONLABEL = EntityTypeCodeEnum.dmsRetentionLabel,
+        ETC_ROLE = EntityTypeCodeEnum.dmsRole,
+        ETC_ROLEPRIVILEGELINK = EntityTypeCodeEnum.eRolePrivilegeLink,
+        ETC_SAVEDQUERY = EntityTypeCodeEnum.eSavedQuery,
+        ETC_SAVEDREPORT = EntityTypeCodeEnum.eSavedReport,
+        ETC_SCHEDULE = EntityTypeCodeEnum.dmsSchedule,
+        ETC_SECUREENTITIES = EntityTypeCodeEnum.dmsSecureEntity,
+        ETC_SECURITYLABEL = EntityTypeCodeEnum.dmsSecurityLabel,
+        ETC_SP_GROUP = EntityTypeCodeEnum.dmsSpecialGroup,
+        ETC_STAMP = EntityTypeCodeEnum.dmsStamp,
+        ETC_STRINGDATA = EntityTypeCodeEnum.eStringData,
+        ETC_TAG = EntityTypeCodeEnum.dmsTag,
+        ETC_USER = EntityTypeCodeEnum.dmsUser,
+        ETC_USERAUDIT = EntityTypeCodeEnum.eUserAudit
+    }
+
+    /// <summary>Entity type codes and document states as the SQL Server adaptor names them.</summary>
+    internal static class ICEnumerations
+    {
+        internal enum ENTITY_TYPE_CODES
+        {
+            EPC_JOB_METADATA = EntityTypeCodeEnum.dmsJobMetadata,
+            ETC_ANNOTATION = EntityTypeCodeEnum.dmsAnnotation,
+            ETC_ATTRIBUTEMETADATA = EntityTypeCodeEnum.eAttributeMetaData,
+            ETC_AUDITEVENT = EntityTypeCodeEnum.dmsAuditEvent,
+            ETC_AUDITTRAIL = EntityTypeCodeEnum.eAuditTrail,
+            ETC_CALLOUTSUBSCRIPTION = EntityTypeCodeEnum.eCallOutSubscription,
+            ETC_CLIENTCACHE = EntityTypeCodeEnum.dmsClientCache,
+            ETC_DBLIST = EntityTypeCodeEnum.eDBList,
+            ETC_DIRECTORY = EntityTypeCodeEnum.eDirectory,
+            ETC_ENCRYPTION = EntityTypeCodeEnum.dmsEncryption,
+            ETC_ENTITYLINK = EntityTypeCodeEnum.dmsEntityLink,
+            ETC_ENTITYMETADATA = EntityTypeCodeEnum.eEntityMetaData,
+            ETC_ENTITYREMINDER = EntityTypeCodeEnum.eEntityReminder,
+            ETC_FIELDGROUP = EntityTypeCodeEnum.eFieldGroup,
+            ETC_FILE = EntityTypeCodeEnum.eFile,
+            ETC_FILESTORE = EntityTypeCodeEnum.FileStore,
+            ETC_FOLDER = EntityTypeCodeEnum.eFolder,
+            ETC_GROUPS = EntityTypeCodeEnum.ENT_GROUP,
+            ETC_LISTDATA = EntityTypeCodeEnum.eListData,
+            ETC_POLICY = EntityTypeCodeEnum.ENT_POLICY,
+            ETC_PROCESSLOG = EntityTypeCodeEnum.eProcessLog,
+            ETC_QUERIES = EntityTypeCodeEnum.eSavedQuery,
+            ETC_RECORDSERIES = EntityTypeCodeEnum.dmsRecordSeries,
+            ETC_REMINDER = EntityTypeCodeEnum.dmsReminder,
+            ETC_REPORTS = EntityTypeCodeEnum.eSavedReport,
+            ETC_RETENTIONLABEL = EntityTypeCodeEnum.dmsRetentionLabel,
+            ETC_ROLEPRIVILEGELINK = EntityTypeCodeEnum.eRolePrivilegeLink,
+            ETC_ROLES = EntityTypeCodeEnum.dmsRole,
+            ETC_SCHEDULER = EntityTypeCodeEnum.dmsSchedule,
+            ETC_SECURE_ENTITY = EntityTypeCodeEnum.dmsSecureEntity,
+            ETC_SECURITYLABEL = EntityTypeCodeEnum.dmsSecurityLabel,
+            ETC_SPECIALGROUP = EntityTypeCodeEnum.dmsSpecialGroup,
+            ETC_STAMP = EntityTypeCodeEnum.dmsStamp,
+            ETC_SUPERTASK = EntityTypeCodeEnum.dmsJob,
+            ETC_SYSTEMCODES = EntityTypeCodeEnum.eStringData,
+            ETC_USERAUDIT = EntityTypeCodeEnum.eUserAudit,
+            ETC_USERS = EntityTypeCodeEnum.dmsUser
+        }
+
+        internal enum DOCUMENT_STATES
+        {
+            DocState_InDocStore = DocumentStateEnum.csCheckedIn
+        }
+    }
+}
+
+namespace Dms.SDK
+{
+    /// <summary>Sub-types of the privilege groups added by the 4009 master upgrade (block 4096).</summary>
+    public enum PrivilegeGroupSubType
+    {
+        pgs4096_009_OnHold = 4096 + 9,
+        pgs4096_010_ResetOnHold = 4096 + 10,
+        pgs4096_011_MarkAsArchived = 4096 + 11,
+        pgs4096_012_MarkAsVital = 4096 + 12,
+        pgs4096_013_UnmarkAsVital = 4096 + 13,
+        pgs4096_014_MarkAsRecord = 4096 + 14,
+        pgs4096_015_UnmarkAsRecord = 4096 + 15
+    }
+}

@@ -1,0 +1,182 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.Odbc;
+using mrg;
+using Xunit;
+
+namespace MrgTests
+{
+    /// <summary>
+    /// Two MariaDB databases made for the tests (source and target, same table layout), reached as
+    /// 009's CDataDBCompact reaches them: through DbCatalog on the ODBC driver "RENRATO-MySQL Unicode".
+    /// The server comes from MRG_TEST_DB_HOST (default 127.0.0.1), login renrato/renrato.
+    /// </summary>
+    public sealed class MariaDbFixture : IDisposable
+    {
+        public static readonly string Host = Environment.GetEnvironmentVariable("MRG_TEST_DB_HOST") ?? "127.0.0.1";
+        public readonly string Source = "mrgtest_src_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        public readonly string Target = "mrgtest_trg_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        public static readonly DateTime Since = new DateTime(2024, 1, 1);
+
+        const string TableDdl = "CREATE TABLE tblItem (ItemID INT NOT NULL, Name VARCHAR(50) NOT NULL, CreatedDate DATETIME NULL, " +
+                                "Notes LONGTEXT NULL, IsActive TINYINT(1) NOT NULL, PRIMARY KEY (ItemID), KEY IX_Name (Name))";
+
+        public MariaDbFixture()
+        {
+            foreach (string lsDb in new[] { Source, Target })
+            {
+                Run(null, "CREATE DATABASE " + lsDb);
+                Run(lsDb, TableDdl);
+            }
+            // rows older and newer than Since; values with a comma, a quote and a null
+            Insert(Source, 1, "alpha", new DateTime(2023, 6, 1, 8, 30, 0), "old row", true);
+            Insert(Source, 2, "beta, gamma", new DateTime(2024, 3, 2, 9, 15, 5), null, false);
+            Insert(Source, 3, "o'brien", new DateTime(2024, 5, 6, 23, 59, 59), "line one; line two", true);
+        }
+
+        public static string OdbcConnectionString(string psDb)
+        {
+            return "Driver=RENRATO-MySQL Unicode;SERVER=" + Host + ";DATABASE=" + (psDb ?? "mysql") + ";UID=renrato;PASSWORD=renrato;PORT=3306;OPTION=3;";
+        }
+
+        public string CatalogAttributes(string psDb)
+        {
+            return "dbtype=mysql;dblocation=" + Host + ";dbname=" + psDb + ";username=renrato;password=renrato;port=3306";
+        }
+
+        public static void Run(string psDb, string psSQL, params object[] paValues)
+        {
+            using (var loConn = new OdbcConnection(OdbcConnectionString(psDb)))
+            {
+                loConn.Open();
+                using (var loCmd = new OdbcCommand(psSQL, loConn))
+                {
+                    foreach (object loValue in paValues)
+                        loCmd.Parameters.Add(new OdbcParameter { Value = loValue ?? DBNull.Value });
+                    loCmd.ExecuteNonQuery();
+                }
+            }
+        }
+
+        public static DataTable Query(string psDb, string psSQL)
+        {
+            using (var loConn = new OdbcConnection(OdbcConnectionString(psDb)))
+            using (var loAdapter = new OdbcDataAdapter(psSQL, loConn))
+            {
+                var loRS = new DataTable();
+                loAdapter.Fill(loRS);
+                return loRS;
+            }
+        }
+
+        static void Insert(string psDb, int plId, string psName, DateTime ptCreated, string psNotes, bool pbActive)
+        {
+            Run(psDb, "INSERT INTO tblItem (ItemID, Name, CreatedDate, Notes, IsActive) VALUES (?, ?, ?, ?, ?)",
+                plId, psName, ptCreated, psNotes, pbActive ? 1 : 0);
+        }
+
+        public void Dispose()
+        {
+            foreach (string lsDb in new[] { Source, Target })
+            {
+                try { Run(null, "DROP DATABASE IF EXISTS " + lsDb); } catch (OdbcException) { }
+            }
+        }
+    }
+
+    public class DbCatalogTests : IClassFixture<MariaDbFixture>
+    {
+        readonly MariaDbFixture moDb;
+
+        public DbCatalogTests(MariaDbFixture poDb)
+        {
+            moDb = poDb;
+        }
+
+        DbCatalog Open(string psDb)
+        {
+            var loCatalog = new DbCatalog();
+            loCatalog.Init(moDb.CatalogAttributes(psDb));
+            return loCatalog;
+        }
+
+        [Fact]
+        public void Init_ReadsTablesColumnsAndIndexes()
+        {
+            DbCatalog loCatalog = Open(moDb.Source);
+
+            Assert.Equal(moDb.Source, loCatalog.Name);
+            Assert.True(loCatalog.Tables().Exist("tblItem"));
+            Assert.False(loCatalog.Tables().Exist("tblMissing"));
+
+            DbColumns loColumns = loCatalog.Tables().Item("tblItem").Columns;
+            Assert.Equal(5, loColumns.Count);
+            DbColumn loName = loColumns.Item("Name");
+            Assert.Equal((int)DataTypeGroupEnum.dtVarChar, loName.DataTypeGroup);
+            Assert.Equal(50, loName.MaxCharLength);
+            Assert.Equal(0, loName.IsNullable);
+            Assert.Equal((int)DataTypeGroupEnum.dtCharBLOB, loColumns.Item("Notes").DataTypeGroup);
+            Assert.Equal(-1, loColumns.Item("Notes").IsNullable);
+            Assert.Equal((int)DataTypeGroupEnum.dtDateTime, loColumns.Item("CreatedDate").DataTypeGroup);
+            Assert.Equal((int)DataTypeGroupEnum.dtBoolean, loColumns.Item("IsActive").DataTypeGroup);
+
+            var laIndexes = new Dictionary<string, DbIndex>();
+            foreach (DbIndex loIndex in loCatalog.Tables().Item("tblItem").Indexes)
+                laIndexes[loIndex.IndexName] = loIndex;
+            Assert.True(laIndexes["PRIMARY"].PrimaryKey);
+            Assert.False(laIndexes["IX_Name"].PrimaryKey);
+            Assert.False(laIndexes["IX_Name"].Unique);
+            var laColumns = new List<string>();
+            foreach (DbIdxColumn loColumn in laIndexes["IX_Name"].Columns)
+                laColumns.Add(loColumn.ColumnName + ":" + loColumn.SortOrder);
+            Assert.Equal(new[] { "Name:soAscending" }, laColumns);
+        }
+
+        [Fact]
+        public void ExportDataByQuery_ImportData_CopiesFilteredRowsToOtherDatabase()
+        {
+            DbCatalog loSource = Open(moDb.Source);
+            DbCatalog loTarget = Open(moDb.Target);
+
+            // as CDataDBCompact copies the rows created since a date
+            var loQuery = new DbQuery();
+            loQuery.TableName = "tblItem";
+            var loExpr = new DbConditionExpression();
+            var loCondition = new DbCondition();
+            loCondition.AttributeName = "CreatedDate";
+            loCondition.Operator = DbConditionOperatorEnum.dcoGreaterThan;
+            loCondition.AttributeDataType = DataTypeGroupEnum.dtgDateTime;
+            loCondition.ValueType = DbConditionValueTypeEnum.dcvLiteral;
+            loCondition.Value = MariaDbFixture.Since;
+            loExpr.Conditions.Add(loCondition);
+            loQuery.Criteria = loExpr;
+
+            DbDataSet loData = loSource.ExportDataByQuery(loQuery);
+            Assert.Equal(2, loData.Rows.Count);
+
+            loTarget.ClearData("tblItem");
+            Assert.True(loTarget.ImportData("tblItem", loData));
+
+            DataTable loRS = MariaDbFixture.Query(moDb.Target, "SELECT ItemID, Name, CreatedDate, Notes, IsActive FROM tblItem ORDER BY ItemID");
+            Assert.Equal(2, loRS.Rows.Count);
+            Assert.Equal(2, Convert.ToInt32(loRS.Rows[0]["ItemID"]));
+            Assert.Equal("beta, gamma", loRS.Rows[0]["Name"]);
+            Assert.Equal(new DateTime(2024, 3, 2, 9, 15, 5), Convert.ToDateTime(loRS.Rows[0]["CreatedDate"]));
+            Assert.Equal(DBNull.Value, loRS.Rows[0]["Notes"]);
+            Assert.Equal(0, Convert.ToInt32(loRS.Rows[0]["IsActive"]));
+            Assert.Equal("o'brien", loRS.Rows[1]["Name"]);
+            Assert.Equal("line one; line two", loRS.Rows[1]["Notes"]);
+            Assert.Equal(1, Convert.ToInt32(loRS.Rows[1]["IsActive"]));
+        }
+
+        [Fact]
+        public void ExportData_OfMissingTable_Throws()
+        {
+            DbCatalog loSource = Open(moDb.Source);
+
+            Assert.False(loSource.Tables().Exist("tblMissing"));
+            Assert.Throws<OdbcException>(() => loSource.ExportData("tblMissing"));
+        }
+    }
+}
