@@ -1,6 +1,6 @@
 /*
- * Base of the SDK's exceptions (idmsException, mrgException): an error number, a source and a
- * message; and the helper that keeps a caught exception's stack trace when it is thrown again.
+ * Base of the SDK's exceptions (idmsException, mrgException): an error number (the HResult), a
+ * source and a message; and the helper that keeps a caught exception's stack trace when it is thrown again.
  */
 using System;
 using System.Reflection;
@@ -9,18 +9,10 @@ namespace Renrato.Sdk.Base
 {
     public class SDKException : Exception
     {
-        private readonly int mlErrorNumber;
-
         public SDKException(int plErrorNumber, string psSource, string psMessage) : base(psMessage)
         {
-            mlErrorNumber = plErrorNumber;
             Source = psSource;
             HResult = plErrorNumber;
-        }
-
-        public int ErrorNumber
-        {
-            get { return mlErrorNumber; }
         }
 
         /// <summary>Keeps the stack trace gathered so far when the exception is rethrown with "throw ex".</summary>

@@ -5,22 +5,23 @@ namespace wkflib
     public interface IMessage
     {
         EnumMessageState State { get; }
-        EnumMsgDirection Direction { get; }
-        EnumMsgPriority Priority { get; }
+        EnumMsgDirection Direction { get; set; }
+        EnumMsgPriority Priority { get; set; }
         IAttachments Attachments { get; }
-        DateTime MessageDate { get; }
+        IReceipents Receipents { get; }
+        DateTime MessageDate { get; set; }
         bool HasAttachments { get; }
         bool IsDirty { get; }
         int MessageId { get; }
-        int MessageType { get; }
+        int MessageType { get; set; }
         int Status { get; }
-        string MessageBody { get; }
-        string MessageToken { get; }
-        string SenderEmailId { get; }
-        string SenderId { get; }
-        string SenderName { get; }
-        string SenderType { get; }
-        string Subject { get; }
+        string MessageBody { get; set; }
+        string MessageToken { get; set; }
+        string SenderEmailId { get; set; }
+        string SenderId { get; set; }
+        string SenderName { get; set; }
+        string SenderType { get; set; }
+        string Subject { get; set; }
         void AddAttachment(string psMimeType, string psPath, string psBody);
         void AddReceipents(string psRecipientID, string psRecipientType, string psRecipientName, string psRecipientEmailID);
         void RemoveAttachment(int piIndex);
@@ -36,9 +37,9 @@ namespace wkflib
         bool IsDirty { get; }
         int ID { get; }
         int MessageId { get; }
-        string Body { get; }
-        string FileName { get; }
-        string MimeType { get; }
+        string Body { get; set; }
+        string FileName { get; set; }
+        string MimeType { get; set; }
     }
 
     public interface IProcessInstanceContext
@@ -98,7 +99,7 @@ namespace wkflib
         bool Required { get; }
         double Max { get; }
         double Min { get; }
-        object Value { get; }
+        object Value { get; set; }
         string DisplayName { get; }
         string ListAttributes { get; }
         string LookupType { get; }
@@ -126,7 +127,7 @@ namespace wkflib
         bool Required { get; }
         double Max { get; }
         double Min { get; }
-        object Value { get; }
+        object Value { get; set; }
         string Description { get; }
         string DisplayName { get; }
         string ListAttributes { get; }
@@ -170,7 +171,7 @@ namespace wkflib
         void Remove(string psIndexKey);
     }
 
-    public interface IReceipents
+    public interface IReceipents : System.Collections.IEnumerable
     {
         IResource Item(int piIndexKey);
         IResource Item(string psIndexKey);
@@ -179,7 +180,7 @@ namespace wkflib
         int Count { get; }
     }
 
-    public interface IAttachments
+    public interface IAttachments : System.Collections.IEnumerable
     {
         IAttachment Item(int piIndexKey);
         IAttachment Item(string psIndexKey);
@@ -254,6 +255,7 @@ namespace wkflib
 
     public interface IServiceManager
     {
+        IService GetService(string pServiceName);
     }
 
     public interface IEventArg
@@ -274,6 +276,7 @@ namespace wkflib
 
     public interface IActivityHandler
     {
+        IActivityRuntime LoadHandler(IExtAttributesCollection vExtAttributes);
     }
 
     public interface IResourceManager

@@ -27,25 +27,25 @@ namespace wkflib
     {
     }
 
-    /// <summary>Data type of a parameter or property; the same numbers as WkfHelper.wkfDataTypeEnum.</summary>
+    /// <summary>Data type of a parameter or property; the engine's numbers (wkfeng.EnumDataType), cast both ways.</summary>
     public enum EnumDataType
     {
         dtText = 1,
         dtNumber = 2,
-        dtDate = 3,
-        dtTime = 4,
-        dtDateTime = 5,
+        dtBoolean = 3,
+        dtDate = 4,
+        dtTime = 5,
         dtLookup = 6,
-        dtBoolean = 7,
-        dtInteger = 8,
+        dtDateTime = 9,
+        dtInteger = 10,
     }
 
-    /// <summary>Who created a parameter value.</summary>
+    /// <summary>Who created a parameter value (the engine's numbers, cast from them).</summary>
     public enum EnumCreatorType
     {
     }
 
-    /// <summary>Direction of a parameter; the same numbers as WkfHelper.wkfParameterTypeEnum.</summary>
+    /// <summary>Direction of a parameter (the engine's numbers, cast from them).</summary>
     public enum EnumParameterType
     {
     }
@@ -53,8 +53,8 @@ namespace wkflib
     /// <summary>Kind of an activity.</summary>
     public enum EnumActivityType
     {
-        atAtomic = 0,
-        atComposite = 1,
+        atAtomic = 1,
+        atComposite = 2,
     }
 
     /// <summary>

@@ -29,9 +29,9 @@ namespace renvevex
                 {
                     return;
                 }
-                moAnnotationMetadata = moDB.Schema.Entities.GetEntityByTypeCode(EntityTypeEnum.etAnnotation);
+                moAnnotationMetadata = moDB.Schema.Entities.GetEntityByTypeCode((int)EntityTypeEnum.etAnnotation);
 
-                moStampMetadata = moDB.Schema.Entities.GetEntityByTypeCode(EntityTypeEnum.etStamp);
+                moStampMetadata = moDB.Schema.Entities.GetEntityByTypeCode((int)EntityTypeEnum.etStamp);
             }
         }
         private CEntity moAnnotationMetadata;
@@ -73,19 +73,19 @@ namespace renvevex
                 // object is expected to already carry one.
                 oPersist.PersistContext = moDB;
                 oPersist.Insert();
-                modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampCreated).ToString(), EventGroupEnum.egAdd, EntityTypeEnum.etStamp, poStamp.OID, EventResultEnum.erSuccess, "");
+                modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampCreated).ToString(), EventGroupEnum.egAdd, (int)EntityTypeEnum.etStamp, poStamp.OID, EventResultEnum.erSuccess, "");
             }
             else
             {
                 if ((oAuthMan.AllowAccessEx(moDB.Session.WhoAmI, moStampMetadata, PrivilegeGroupEnum.pModify) == modCommonAuthorization.ActionResult.arFailed))
                 {
-                    modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampModified).ToString(), EventGroupEnum.egModify, EntityTypeEnum.etStamp, poStamp.OID, EventResultEnum.erPermissionDenied, "");
+                    modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampModified).ToString(), EventGroupEnum.egModify, (int)EntityTypeEnum.etStamp, poStamp.OID, EventResultEnum.erPermissionDenied, "");
                     modErrorHandling.RaiseError(4156, "CAnnotationManager:SaveStamp");
 
                     return 0;
                 }
                 oPersist.Update();
-                modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampModified).ToString(), EventGroupEnum.egModify, EntityTypeEnum.etStamp, poStamp.OID, EventResultEnum.erSuccess, "");
+                modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampModified).ToString(), EventGroupEnum.egModify, (int)EntityTypeEnum.etStamp, poStamp.OID, EventResultEnum.erSuccess, "");
             }
 
             return Convert.ToInt32(oPersist.ID);       
@@ -125,7 +125,7 @@ namespace renvevex
             // Adds the current user's view-access condition for documents, built from the user,
             // primary group, OU groups, user groups and the document entity's view access level.
             // An empty condition leaves the query unrestricted by access.
-            string sDocumentAccessCondition = oPersistContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moDB.Session.WhoAmI.UserID), moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), Convert.ToInt32(moDB.Schema.Entities.GetEntityByTypeCode(EntityTypeEnum.etDocument).UserPrivileges.GetPrivilegeByGroup(PrivilegeGroupEnum.pView).AccessLevel), 4096, "tblDocument", "DocumentID", EntityTypeEnum.etDocument);
+            string sDocumentAccessCondition = oPersistContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moDB.Session.WhoAmI.UserID), moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), Convert.ToInt32(moDB.Schema.Entities.GetEntityByTypeCode((int)EntityTypeEnum.etDocument).UserPrivileges.GetPrivilegeByGroup(PrivilegeGroupEnum.pView).AccessLevel), 4096, "tblDocument", "DocumentID", (int)EntityTypeEnum.etDocument);
             if (sDocumentAccessCondition.Length > 0)
             {
                 oQuery.SQL = oQuery.SQL + " AND (" + sDocumentAccessCondition + ")";
@@ -174,7 +174,7 @@ namespace renvevex
             // Negative document IDs are loaded as generic objects and non-negative ones as
             // documents. The loaded entity is then used as an IDocument for the deletion and
             // workflow checks and supplies the version numbers written to the audit trail.
-            oProxy.EntityTypeCode = (lDocumentID<0) ? EntityTypeEnum.etObject : EntityTypeEnum.etDocument;
+            oProxy.EntityTypeCode = (lDocumentID<0) ? (int)EntityTypeEnum.etObject : (int)EntityTypeEnum.etDocument;
             IDocument moDocument = (IDocument)oProxy.GetEntity(moDB);
             if (moDocument.IsMarkedForDeletion)
             {
@@ -276,7 +276,7 @@ namespace renvevex
             {
                 throw new NullReferenceException(modErrorHandling.Sprintf(modErrorHandling.GetSystemErrorText((int)ErrorRegistrationEnum.erObjectReference), "DB"));
             }
-            if (poStamp.EntityTypeCode != EntityTypeEnum.etStamp)
+            if (poStamp.EntityTypeCode != (int)EntityTypeEnum.etStamp)
             {
                 throw new ArgumentException(modErrorHandling.Sprintf(modErrorHandling.GetSystemErrorText((int)ErrorRegistrationEnum.erInvalidArgument)));
             }
@@ -288,7 +288,7 @@ namespace renvevex
             if ((oAuthMan.AllowAccessEx(moDB.Session.WhoAmI, moStampMetadata, PrivilegeGroupEnum.pDelete) == modCommonAuthorization.ActionResult.arFailed))
             {
                 // Raise an AuditEvent
-                modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampDelete).ToString(), EventGroupEnum.egDelete, EntityTypeEnum.etStamp, poStamp.EntityID, EventResultEnum.erPermissionDenied, "");
+                modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampDelete).ToString(), EventGroupEnum.egDelete, (int)EntityTypeEnum.etStamp, poStamp.EntityID, EventResultEnum.erPermissionDenied, "");
                 modErrorHandling.RaiseError(4154, "CAnnotationManager:DeleteStamp");    // Permission denied. Raise an error.
 
                 return bRetVal;
@@ -320,7 +320,7 @@ namespace renvevex
             if (oPersist.Status == ObjectStatus.osDeleted)
             {
                 //Raise Audit Event for deletion of stamp
-                modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampDelete).ToString(), EventGroupEnum.egDelete, EntityTypeEnum.etStamp, Convert.ToInt32(sStampID), EventResultEnum.erSuccess, psReason);
+                modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampDelete).ToString(), EventGroupEnum.egDelete, (int)EntityTypeEnum.etStamp, Convert.ToInt32(sStampID), EventResultEnum.erSuccess, psReason);
                 bRetVal = true;
             }
 
@@ -337,7 +337,7 @@ namespace renvevex
             {
                 throw new NullReferenceException(modErrorHandling.Sprintf(modErrorHandling.GetSystemErrorText((int)ErrorRegistrationEnum.erObjectReference), "DB"));
             }
-            if (poAnnotation.EntityTypeCode != EntityTypeEnum.etAnnotation)
+            if (poAnnotation.EntityTypeCode != (int)EntityTypeEnum.etAnnotation)
             {
                 throw new ArgumentException(modErrorHandling.Sprintf(modErrorHandling.GetSystemErrorText((int)ErrorRegistrationEnum.erInvalidArgument)));
             }
@@ -380,7 +380,7 @@ namespace renvevex
                 // document's entity type and version numbers.
                 CEntityProxy oProxy = new CEntityProxy();
                 oProxy.EntityID = lDocumentID;
-                oProxy.EntityTypeCode = lDocumentID < 0 ? EntityTypeEnum.etObject : EntityTypeEnum.etDocument;
+                oProxy.EntityTypeCode = lDocumentID < 0 ? (int)EntityTypeEnum.etObject : (int)EntityTypeEnum.etDocument;
                 oProxy.GetEntity(moDB);
                 sAuditNotes = "Annotation Type: " + moddmsHelper.GetAnnotationTypeString(oAnnotation.AnnotationType, oAnnotation.Properties) + "; Position: (" + oAnnotation.Left.ToString() + "," + oAnnotation.Top.ToString() + "); Page: " + oAnnotation.PageNumber.ToString();
                 modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaDeleteAnnotation).ToString(), EventGroupEnum.egDelete, oProxy.EntityTypeCode, lDocumentID, EventResultEnum.erPermissionDenied, sAuditNotes, oProxy.MajorVersion, oProxy.MinorVersion);
@@ -403,7 +403,7 @@ namespace renvevex
             {
                 CEntityProxy oProxy = new CEntityProxy();
                 oProxy.EntityID = lDocumentID;
-                oProxy.EntityTypeCode = lDocumentID < 0 ? EntityTypeEnum.etObject : EntityTypeEnum.etDocument;
+                oProxy.EntityTypeCode = lDocumentID < 0 ? (int)EntityTypeEnum.etObject : (int)EntityTypeEnum.etDocument;
                 oProxy.GetEntity(moDB);
                 sAuditNotes = "Annotation Type: " + moddmsHelper.GetAnnotationTypeString(oAnnotation.AnnotationType, oAnnotation.Properties) + "; Position: (" + oAnnotation.Left.ToString() + "," + oAnnotation.Top.ToString() + "); Page: " + oAnnotation.PageNumber.ToString();
                 modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaDeleteAnnotation).ToString(), EventGroupEnum.egDelete, oProxy.EntityTypeCode, lDocumentID, EventResultEnum.erPermissionDenied, sAuditNotes, oProxy.MajorVersion, oProxy.MinorVersion);
@@ -421,7 +421,7 @@ namespace renvevex
             {
                 CEntityProxy oProxy = new CEntityProxy();
                 oProxy.EntityID = lDocumentID;
-                oProxy.EntityTypeCode = lDocumentID < 0 ? EntityTypeEnum.etObject : EntityTypeEnum.etDocument;
+                oProxy.EntityTypeCode = lDocumentID < 0 ? (int)EntityTypeEnum.etObject : (int)EntityTypeEnum.etDocument;
                 oProxy.GetEntity(moDB);
                 sAuditNotes = "Annotation Type: " + moddmsHelper.GetAnnotationTypeString(oAnnotation.AnnotationType, oAnnotation.Properties) + "; Position: (" + oAnnotation.Left.ToString() + "," + oAnnotation.Top.ToString() + "); Page: " + oAnnotation.PageNumber.ToString();
                 modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaDeleteAnnotation).ToString(), EventGroupEnum.egDelete, oProxy.EntityTypeCode, lDocumentID, EventResultEnum.erSuccess, sAuditNotes, oProxy.MajorVersion, oProxy.MinorVersion);

@@ -189,7 +189,7 @@ namespace renvevex
 				if (moDBRegistry == null)
 				{
 					moDBRegistry = new CDBRegistry();
-					moDBRegistry.DB = (IDB)(object)this;
+					moDBRegistry.DB = this;
 				}
 				return moDBRegistry;
 			}

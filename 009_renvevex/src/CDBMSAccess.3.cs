@@ -125,7 +125,7 @@ namespace renvevex
 
 
             CMSAccessConditionBuilder loConditionBuilder = new CMSAccessConditionBuilder();
-            string lsCondition = loConditionBuilder.ToStringHashCode(loDB, poQuery.Criteria, poQuery.Parameters, loEntity, poQuery.EntityName);
+            string lsCondition = loConditionBuilder.ToStringHashCode((IPersistContext)loDB, poQuery.Criteria, poQuery.Parameters, loEntity, poQuery.EntityName);
 
 
             // Secured entities other than relationships get a row-level access condition. It is

@@ -99,7 +99,7 @@ namespace renvevex
             }
 
             CMySQLConditionBuilder conditionBuilder = new CMySQLConditionBuilder();
-            whereClause = conditionBuilder.ToStringHashCode(idb, poQuery.Criteria, poQuery.Parameters, entity, poQuery.EntityName);
+            whereClause = conditionBuilder.ToStringHashCode((IPersistContext)idb, poQuery.Criteria, poQuery.Parameters, entity, poQuery.EntityName);
             // Secured entities other than type 28 get a row-level condition. It is built from the
             // user's ID, primary group, OU groups, user groups and the view access level that
             // AllowAccessEx returns.

@@ -634,7 +634,7 @@ namespace renvevex
             // and join conditions exist, they are ANDed with the join text in parentheses. Join
             // conditions alone form the WHERE by themselves, and with neither, oWhere stays empty
             // and no WHERE is emitted.
-            string oWhere = oBuilder.ToStringHashCode(oDBM, poQuery.Criteria, poQuery.Parameters, oEnt, sViewTableName);
+            string oWhere = oBuilder.ToStringHashCode((IPersistContext)oDBM, poQuery.Criteria, poQuery.Parameters, oEnt, sViewTableName);
             if (oWhere.Length != 0)
             {
                 oWhere = " WHERE " + oWhere;
@@ -819,7 +819,7 @@ namespace renvevex
             CMySQLConditionBuilder oBuilder = new CMySQLConditionBuilder();
             // Criteria here are rendered with an empty table qualifier, unlike the attribute
             // query.
-            string oWhere = oBuilder.ToStringHashCode(oDBM, poQuery.Criteria, poQuery.Parameters, oEnt, "");
+            string oWhere = oBuilder.ToStringHashCode((IPersistContext)oDBM, poQuery.Criteria, poQuery.Parameters, oEnt, "");
             string sAccessCheck = string.Empty;
 
             oMan = new CAuthorizationManager();

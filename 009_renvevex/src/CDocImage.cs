@@ -104,24 +104,42 @@ namespace renvevex
         }
 
         /// <summary>
-        /// A new, unsaved version with this version's file and comment, bound to the same document.
+        /// The stored content of this version, read from its file store, as a free-standing image
+        /// that the caller writes out (ToDisk, ToArray...) and disposes. An encrypted file comes
+        /// back decrypted, unless pbKeepEncryption asks for the stored (encrypted) form, as
+        /// CFileStoreManager.MoveFile keeps it. A file name or mime type given names the copy;
+        /// empty strings keep the stored file's own.
         /// </summary>
-        public CDocImage Copy()
+        public CImage Copy(bool pbKeepEncryption, string psFileName, string psMimeType)
         {
-            CDocImage loCopy = new CDocImage();
-            loCopy.moPersistCtx = moPersistCtx;
-            loCopy.moDocument = moDocument;
-            loCopy.moFile = moFile;
-            loCopy.msVersionComment = msVersionComment;
-            loCopy.mbIsDirty = true;
-            return loCopy;
+            CDB loDB = (CDB)moPersistCtx;
+            CFileStore loStore = (CFileStore)moFile.FileStore.GetEntity(loDB);
+            loStore.Mount();
+            CImage loImage = loStore.GetFile(moFile);
+
+            if (!string.IsNullOrEmpty(psFileName) || !string.IsNullOrEmpty(psMimeType))
+            {
+                CImage loNamed = new CImage();
+                loNamed.FromArrayEx(loImage.ToArray(), string.IsNullOrEmpty(psFileName) ? moFile.FileName : psFileName, string.IsNullOrEmpty(psMimeType) ? moFile.MimeType : psMimeType, moFile.CreatedDate, moFile.ModifiedDate, DateTime.Now);
+                loImage.Dispose();
+                loImage = loNamed;
+                if (pbKeepEncryption && moFile.EncryptionDetails != null)
+                {
+                    loImage.SetEncryptionCertificate(loDB, moFile.EncryptionDetails);
+                }
+            }
+            else if (pbKeepEncryption && loImage.DecryptionCertificate != null)
+            {
+                loImage.SetEncryptionCertificate(loDB, loImage.DecryptionCertificate);
+            }
+            return loImage;
         }
 
         #region "IEntity"
 
         int IEntity.EntityID { get { return mlOID; } }
         string IEntity.EntityIDName { get { return moFile == null ? string.Empty : moFile.FileName; } }
-        int IEntity.EntityTypeCode { get { return (int)EntityTypeCodeEnum.etDocImage; } }
+        int IEntity.EntityTypeCode { get { return (int)EntityTypeCodeEnum.dmsDocVersion; } }
         string IEntity.EntityTypeName { get { return string.Empty; } }
         int IEntity.MajorVersion { get { return mlMajorVersion; } }
         int IEntity.MinorVersion { get { return mlMinorVersion; } }
@@ -216,7 +234,7 @@ namespace renvevex
             }
 
             CAutoValueGenerator loFactory = new CAutoValueGenerator();
-            string lsKey = loFactory.GetNextID(moPersistCtx, (int)EntityTypeCodeEnum.etDocImage);
+            string lsKey = loFactory.GetNextID(moPersistCtx, (int)EntityTypeCodeEnum.dmsDocVersion);
             DateTime ldNow = modDateTime.UTCNow();
 
             CPassThroughQuery loCmd = new CPassThroughQuery();

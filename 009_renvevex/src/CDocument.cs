@@ -94,7 +94,14 @@ namespace renvevex
 
         int IEntity.EntityID { get { return moDocBase.OID; } }
         string IEntity.EntityIDName { get { return moDocBase.DocumentTitle; } }
-        int IEntity.EntityTypeCode { get { return moDocBase.DocumentTypeCode.Value; } }
+        /// <summary>
+        /// Drafts answer with the negated type code (-2 for a generic draft), as the draft
+        /// entities of the schema are numbered; the stored DocTypeCode stays positive.
+        /// </summary>
+        int IEntity.EntityTypeCode
+        {
+            get { return moDocBase.IsDraft ? -Math.Abs(moDocBase.DocumentTypeCode.Value) : moDocBase.DocumentTypeCode.Value; }
+        }
         string IEntity.EntityTypeName { get { return moDocBase.DocumentTypeCode.Label; } }
         int IEntity.MajorVersion { get { return moDocBase.MajorVersion; } }
         int IEntity.MinorVersion { get { return moDocBase.MinorVersion; } }

@@ -1067,7 +1067,7 @@ namespace renvevex
         /// Deletes one field of this entity, writes its audit events, and invalidates the loaded
         /// and cached field lists. Returns true once the field is gone.
         /// </summary>
-        public bool DeleteAttribute(int plAttributeID, string psReason)
+        public bool DeleteAttribute(int plAttributeID, string psReason = "")
         {
             bool lbRetVal = false;
             IField loAttribute;

@@ -268,13 +268,13 @@ namespace renvevex
                 }
                 else
                 {
-                    oEntity = (IEntity)moClassFactory.CreateObject(poDB, Convert.ToInt32(poDB.Schema.Entities.GetEntityBySchemaName(oCQuery.EntityName).EntityTypeCode));
+                    oEntity = (IEntity)moClassFactory.CreateObject((IPersistContext)poDB, Convert.ToInt32(poDB.Schema.Entities.GetEntityBySchemaName(oCQuery.EntityName).EntityTypeCode));
                 }
             }
 
             // Set ctx      
             if (oEntity is IPersistData)
-                ((IPersistData)oEntity).PersistContext = poDB;
+                ((IPersistData)oEntity).PersistContext = (IPersistContext)poDB;
 
             return oEntity;
         }

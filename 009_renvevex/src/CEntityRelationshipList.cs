@@ -219,7 +219,7 @@ namespace renvevex
             string psPrimaryAttributeSchemaName,
             string psRelatedEntitySchemaName,
             string psRelatedAttributeSchemaName,
-            string psPrimaryIntermediateAttributeSchemaName)
+            string psPrimaryIntermediateAttributeSchemaName = "")
         {
             if (!mbDatasetLoaded)
                 Load();
@@ -267,7 +267,7 @@ namespace renvevex
             string psPrimaryAttributeIDName,
             string psRelatedEntityIDName,
             string psRelatedAttributeIDName,
-            string psPrimaryIntermediateAttributeSchemaName)
+            string psPrimaryIntermediateAttributeSchemaName = "")
         {
             if (!mbDatasetLoaded)
                 Load();

@@ -26,7 +26,7 @@ namespace renvevex
         /// The single CFile handed out by enumeration; each MoveNext overwrites its state, so a
         /// reference kept from an earlier step shows the latest row.
         /// </summary>
-        IPersistData moFile = new CFile();
+        CFile moFile = new CFile();
         /// <summary>
         /// Load argument reused across MoveNext calls; Init sets its cache flag and object space
         /// ID, and each step sets its row.
@@ -76,7 +76,7 @@ namespace renvevex
         /// </summary>
         public CFile Item(int piIndexKey)
         {
-            IPersistData loFile;
+            CFile loFile;
             DataRow drFile;
             CLoadFromDataset loArgument = new CLoadFromDataset();
             if (!mbDatasetLoaded)
@@ -97,11 +97,10 @@ namespace renvevex
             drFile = mrsFile.Rows[piIndexKey];
 
             loFile = new CFile();
-            loFile.PersistContext = moPersistCtx;
             loArgument.Cache = mbCacheObject;
             loArgument.ObjectSpaceID = msObjectSpaceID;
             loArgument.Fields = drFile;
-            loFile.Load(loArgument);
+            ((ISerializable)loFile).Deserialize(loArgument);
             return (CFile)loFile;
         }
 
@@ -111,7 +110,7 @@ namespace renvevex
         /// </summary>
         public CFile Item(string psIndexKey)
         {
-            IPersistData loFile = null;
+            CFile loFile = null;
             DataRow[] lrgFiles;
 
             if (!mbDatasetLoaded)
@@ -126,11 +125,10 @@ namespace renvevex
                     CLoadFromDataset loArgument = new CLoadFromDataset();
 
                     loFile = new CFile();
-                    loFile.PersistContext = moPersistCtx;
-                    loArgument.Cache = mbCacheObject;
+                            loArgument.Cache = mbCacheObject;
                     loArgument.ObjectSpaceID = msObjectSpaceID;
                     loArgument.Fields = lrgFiles[0];
-                    loFile.Load(loArgument);
+                    ((ISerializable)loFile).Deserialize(loArgument);
                 }
             }
             return (CFile)loFile;
@@ -221,7 +219,6 @@ namespace renvevex
         void IObjectRepository.Init(IPersistContext poPersistContext, DependencyTypeEnum peDependencyType, int piReferenceID, bool pbCacheObject, string psObjectSpaceID)
         {
             moPersistCtx = poPersistContext;
-            moFile.PersistContext = moPersistCtx;
 
             meDependencyType = peDependencyType;
             mlReferenceID = piReferenceID;
@@ -262,9 +259,9 @@ namespace renvevex
             }
             if ((mrsFile != null) && (mrsFile.Rows.Count >= (miIndex + 1)))
             {
-                IPersistData loFile = moFile;
+                CFile loFile = moFile;
                 moLoadArgument.Fields = mrsFile.Rows[miIndex];
-                loFile.Load(moLoadArgument);
+                ((ISerializable)loFile).Deserialize(moLoadArgument);
                 miIndex += 1;
             }
             else

@@ -228,7 +228,7 @@ namespace renvevex
 			}
 			if ((poEncryptionCertificate as CEntityProxy) != null)
 			{
-				oPersistData = ((CEntityProxy)poEncryptionCertificate).GetEntity(poDB);
+				oPersistData = (IPersistData)((CEntityProxy)poEncryptionCertificate).GetEntity(poDB);
 			}
 			else
 			{
@@ -259,7 +259,7 @@ namespace renvevex
 			}
 			if ((poDecryptionCertificate as CEntityProxy) != null)
 			{
-				oPersistData = ((CEntityProxy)poDecryptionCertificate).GetEntity(poDB);
+				oPersistData = (IPersistData)((CEntityProxy)poDecryptionCertificate).GetEntity(poDB);
 			}
 			else
 			{

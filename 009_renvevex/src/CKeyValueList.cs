@@ -80,7 +80,7 @@ namespace renvevex
             return moKVList[psIndexKey.ToLower()].ToString();
         }
 
-        public string GetValue(string psKey, string psDefault)
+        public string GetValue(string psKey, string psDefault = "")
         {
             string lsValue = string.Empty;
 
@@ -109,6 +109,14 @@ namespace renvevex
                 // New keys are trimmed and lower-cased, the same form Load uses.
                 moKVList.Add(psKey.Trim().ToLower(), psValue);
             }
+        }
+
+        /// <summary>
+        /// Adds the pair, or sets the value of its key when the key is already there.
+        /// </summary>
+        public void Add(CKeyValuePair poKeyValuePair)
+        {
+            SetValue(poKeyValuePair.Key, poKeyValuePair.Value);
         }
 
         public IEnumerator GetEnumerator()

@@ -332,7 +332,7 @@ namespace renvevex
             ((ICache)loSessCtx).Remove("MDB_PRIVILEGE_CACHE");
             ((ICache)loSessCtx).Remove("MASTER_DB_CACHE");
             CGenericCache loCgenericcache = new CGenericCache();                       
-            loCgenericcache.Key = "MASTER_DB_CACHE";
+            ((ICacheItem)loCgenericcache).Key = "MASTER_DB_CACHE";
             ((ICache)loSessCtx).Add(loCgenericcache);
         }
 

@@ -74,7 +74,7 @@ namespace renvevex
             return ((CProperty)moProperties[psPropertyName]).Value;
         }
 
-        public Boolean SetValueEx(string psPropertyName, int pePropertyType, string pValue, int pAttribute)
+        public Boolean SetValueEx(string psPropertyName, int pePropertyType, string pValue, int pAttribute = 0)
         {
             // A new CProperty is created on every call but used only when the name is new; the
             // type is applied only then, so an existing property keeps its type.
@@ -99,7 +99,7 @@ namespace renvevex
         }
 
 
-        public Boolean SetValue(string psPropertyName, string psValue, int piAttribute)
+        public Boolean SetValue(string psPropertyName, string psValue, int piAttribute = 0)
         {
             CProperty loProperty = null;
 

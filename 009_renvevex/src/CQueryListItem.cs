@@ -445,7 +445,7 @@ namespace renvevex
 				// type code 1001 runs UPDATE ... WHERE QueryID <> 42 AND EntityTypeCode = 1001.
 				if (mbIsDefault)
 				{
-					loQuery.SQL = " UPDATE tblQueries SET IsDefault = " + moPersistCtx.Adaptor().DBBool(pbValue: false);
+					loQuery.SQL = " UPDATE tblQueries SET IsDefault = " + moPersistCtx.Adaptor().DBBool(false);
 					loQuery.SQL = loQuery.SQL + ",ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(dateTime);
 					loQuery.SQL = loQuery.SQL + " WHERE QueryID <> " + mlOID + " AND EntityTypeCode = " + mlEntityTypeCode;
 					moPersistCtx.ExecuteNonQuery((IQuery)loQuery);
@@ -498,7 +498,7 @@ namespace renvevex
 				// others alone.
 				if (mbIsDefault && (meEditFlag & QueryObjEditFlags.efDefaultChanged) == QueryObjEditFlags.efDefaultChanged)
 				{
-					loQuery.SQL = " UPDATE tblQueries SET IsDefault = " + moPersistCtx.Adaptor().DBBool(pbValue: false);
+					loQuery.SQL = " UPDATE tblQueries SET IsDefault = " + moPersistCtx.Adaptor().DBBool(false);
 					loQuery.SQL = loQuery.SQL + ",ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(dateTime);
 					loQuery.SQL = loQuery.SQL + " WHERE QueryID <> " + mlOID + " AND EntityTypeCode = " + mlEntityTypeCode;
 					moPersistCtx.ExecuteNonQuery((IQuery)loQuery);

@@ -154,7 +154,7 @@ namespace renvevex
 
 			((IObjectRepository)functionReturnValue).Init((IPersistContext)moDB);
 
-			((IObjectRepository)functionReturnValue).Filter = poReport;
+			((IObjectRepository)functionReturnValue).Filter = poReport.MasterView;
 
 			return functionReturnValue;
 		}
@@ -165,7 +165,7 @@ namespace renvevex
 
 			((IObjectRepository)functionReturnValue).Init((IPersistContext)moDB);
 
-			((IObjectRepository)functionReturnValue).Filter = poReport;
+			((IObjectRepository)functionReturnValue).Filter = DetailQuery(poReport, -1, psDetailQueryName);
 
 			return functionReturnValue;
 		}
@@ -176,9 +176,27 @@ namespace renvevex
 
 			((IObjectRepository)functionReturnValue).Init((IPersistContext)moDB);
 
-			((IObjectRepository)functionReturnValue).Filter = poReport;
+			((IObjectRepository)functionReturnValue).Filter = DetailQuery(poReport, psDetailQueryIndex, null);
 
 			return functionReturnValue;
+		}
+
+		/// <summary>
+		/// The query of the report's detail view at the index, or else of the one whose entity is
+		/// named; null when there is none.
+		/// </summary>
+		private static CQuery DetailQuery(CReport poReport, int piIndex, string psName)
+		{
+			int liIndex = 0;
+			foreach (CDetailView loView in poReport.DetailViews)
+			{
+				if (liIndex == piIndex || (psName != null && string.Compare(loView.Query.EntityName, psName, true) == 0))
+				{
+					return loView.Query;
+				}
+				liIndex++;
+			}
+			return null;
 		}
 	}
 }

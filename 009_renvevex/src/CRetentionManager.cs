@@ -123,7 +123,7 @@ public class CRetentionManager
             modAuditTrail.AuditEvent(moPersistCtx,
                                       Convert.ToString((int)EventCodeEnum.ecRetentionLabelMgtOperation),
                                       EventGroupEnum.egDelete,
-                                      EntityTypeEnum.enRetentionLabel,
+                                      (int)EntityTypeEnum.enRetentionLabel,
                                       poRetentionLabel.EntityID,
                                       EventResultEnum.erPermissionDenied);
             modErrorHandling.RaiseError(4224, "CRetentionManager:DeleteRetentionLabel");
@@ -140,7 +140,7 @@ public class CRetentionManager
             modAuditTrail.AuditEvent(moPersistCtx,
                                       Convert.ToString((int)EventCodeEnum.ecRetentionLabelMgtOperation),
                                       EventGroupEnum.egDelete,
-                                      EntityTypeEnum.enRetentionLabel,
+                                      (int)EntityTypeEnum.enRetentionLabel,
                                       poRetentionLabel.EntityID,
                                       EventResultEnum.erSuccess);
         }
@@ -164,7 +164,7 @@ public class CRetentionManager
                 modAuditTrail.AuditEvent(moPersistCtx,
                                           Convert.ToString((int)EventCodeEnum.ecRetentionLabelCreation),
                                           EventGroupEnum.egAdd,
-                                          EntityTypeEnum.enRetentionLabel,
+                                          (int)EntityTypeEnum.enRetentionLabel,
                                           poRetentionLabel.OID,
                                           EventResultEnum.erPermissionDenied);
                 modErrorHandling.RaiseError(4225, "CRetentionManager:SaveRetentionLabel");
@@ -179,7 +179,7 @@ public class CRetentionManager
             modAuditTrail.AuditEvent(moPersistCtx,
                 Convert.ToString((int)EventCodeEnum.ecRetentionLabelCreation),
                 EventGroupEnum.egAdd,
-                EntityTypeEnum.enRetentionLabel,
+                (int)EntityTypeEnum.enRetentionLabel,
                 poRetentionLabel.OID,
                 EventResultEnum.erSuccess);
         }
@@ -192,7 +192,7 @@ public class CRetentionManager
                 modAuditTrail.AuditEvent(moPersistCtx,
                                           Convert.ToString((int)EventCodeEnum.ecRetentionLabelModification),
                                           EventGroupEnum.egModify,
-                                          EntityTypeEnum.enRetentionLabel,
+                                          (int)EntityTypeEnum.enRetentionLabel,
                                           poRetentionLabel.OID,
                                           EventResultEnum.erFailure,
                                           "cannot modify published retention label.");
@@ -207,7 +207,7 @@ public class CRetentionManager
                 modAuditTrail.AuditEvent(moPersistCtx,
                                           Convert.ToString((int)EventCodeEnum.ecRetentionLabelModification),
                                           EventGroupEnum.egModify,
-                                          EntityTypeEnum.enRetentionLabel,
+                                          (int)EntityTypeEnum.enRetentionLabel,
                                           poRetentionLabel.OID,
                                           EventResultEnum.erPermissionDenied);
                 modErrorHandling.RaiseError(4226, "CRetentionManager:SaveRetentionLabel");
@@ -218,7 +218,7 @@ public class CRetentionManager
             modAuditTrail.AuditEvent(moPersistCtx,
                                       Convert.ToString((int)EventCodeEnum.ecRetentionLabelModification),
                                       EventGroupEnum.egModify,
-                                      EntityTypeEnum.enRetentionLabel,
+                                      (int)EntityTypeEnum.enRetentionLabel,
                                       poRetentionLabel.OID,
                                       EventResultEnum.erSuccess);
         }
@@ -265,7 +265,7 @@ public class CRetentionManager
             modAuditTrail.AuditEvent(moPersistCtx,
                                       Convert.ToString((int)EventCodeEnum.ecPublishRetentionLabel),
                                       EventGroupEnum.egModify,
-                                      EntityTypeEnum.enRetentionLabel,
+                                      (int)EntityTypeEnum.enRetentionLabel,
                                       poRetentionLabel.EntityID,
                                       EventResultEnum.erPermissionDenied);
             modErrorHandling.RaiseError(4227, "CRetentionManager:PublishRetentionLabel");
@@ -355,7 +355,7 @@ public class CRetentionManager
             modAuditTrail.AuditEvent(moPersistCtx,
                 Convert.ToString((int)EventCodeEnum.ecPublishRetentionLabel), 
                 EventGroupEnum.egModify, 
-                EntityTypeEnum.enRetentionLabel, 
+                (int)EntityTypeEnum.enRetentionLabel, 
                 poRetentionLabel.EntityID, 
                 EventResultEnum.erSuccess);
             if (poRetentionLabel is CRetentionLabel)
@@ -405,7 +405,7 @@ public class CRetentionManager
             modAuditTrail.AuditEvent(moPersistCtx,
                 Convert.ToString((int)EventCodeEnum.ecUnpublishRetentionLabel),
                 EventGroupEnum.egModify,
-                EntityTypeEnum.enRetentionLabel,
+                (int)EntityTypeEnum.enRetentionLabel,
                 poRetentionLabel.EntityID,
                 EventResultEnum.erPermissionDenied);
             modErrorHandling.RaiseError(4258, "CRetentionManager:UnPublishRetentionLabel");
@@ -459,7 +459,7 @@ public class CRetentionManager
             modAuditTrail.AuditEvent(moPersistCtx,
                 Convert.ToString((int)EventCodeEnum.ecUnpublishRetentionLabel), 
                 EventGroupEnum.egModify, 
-                EntityTypeEnum.enRetentionLabel, 
+                (int)EntityTypeEnum.enRetentionLabel, 
                 poRetentionLabel.EntityID, 
                 EventResultEnum.erSuccess);
             if (poRetentionLabel is CRetentionLabel)

@@ -51,7 +51,7 @@ namespace renvevex
 		public string AWSRegion
 		{
 			get { return moProperties.GetValue("region"); }
-			set { moProperties.SetValue("region", (object)value); }
+			set { moProperties.SetValue("region", value); }
 		}
 
 		/// <summary>
@@ -84,7 +84,7 @@ namespace renvevex
 				{
 					value = value.Substring(0);
 				}
-				moProperties.SetValue("rootdirectory", (object)value);
+				moProperties.SetValue("rootdirectory", value);
 			}
 		}
 		
@@ -94,7 +94,7 @@ namespace renvevex
 		public string UserName
 		{
 			get { return moProperties.GetValue("awsAccessKeyId"); }
-			set { moProperties.SetValue("awsAccessKeyId", (object)value); }
+			set { moProperties.SetValue("awsAccessKeyId", value); }
 		}
 
 		/// <summary>
@@ -103,7 +103,7 @@ namespace renvevex
 		public string Password
 		{
 			get { return moProperties.GetValue("awsSecretAccessKey"); }
-			set { moProperties.SetValue("awsSecretAccessKey", (object)value, 1); }
+			set { moProperties.SetValue("awsSecretAccessKey", value, 1); }
 		}
 		#endregion
 
@@ -349,8 +349,8 @@ namespace renvevex
 					s3Temp = s3Temp + "/" + vArray[i];
 				}
 			}
-			moProperties.SetValue("bucket", (object)s2Temp);
-			moProperties.SetValue("rootdirectory", (object)s3Temp);
+			moProperties.SetValue("bucket", s2Temp);
+			moProperties.SetValue("rootdirectory", s3Temp);
 		}
 		
 		/// <summary>

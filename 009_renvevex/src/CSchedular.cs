@@ -109,7 +109,7 @@ namespace renvevex
 			{
 					throw new Exception(modErrorHandling.GetString(13));
                 }
-            int llEntityID = loPersist.ID;
+            int llEntityID = Convert.ToInt32(loPersist.ID);
 			loPersist.PersistContext = (IPersistContext)moMasterDB;
 			loPersist.Delete();
 			if(loPersist.Status == ObjectStatus.cnStatusDeleted)
@@ -204,7 +204,7 @@ namespace renvevex
 			{
 					throw new Exception(modErrorHandling.GetString(13));
                 }
-            int llEntityID = loPersist.ID;
+            int llEntityID = Convert.ToInt32(loPersist.ID);
 			loPersist.PersistContext = (IPersistContext)moMasterDB;
 			loPersist.Delete();
 			if(loPersist.Status == ObjectStatus.cnStatusDeleted)
@@ -296,7 +296,7 @@ namespace renvevex
 			{
 					throw new Exception(modErrorHandling.GetString(13));
                 }
-            int llEntityID = loPersist.ID;
+            int llEntityID = Convert.ToInt32(loPersist.ID);
 			loPersist.PersistContext = (IPersistContext)moMasterDB;
 			loPersist.Delete();
 			if(loPersist.Status == ObjectStatus.cnStatusDeleted)

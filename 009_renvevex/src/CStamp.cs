@@ -408,8 +408,8 @@ namespace renvevex
 			loQuery.SQL = " DELETE FROM tblStamp WHERE StampID = " + miOID.ToString();
 			IDB loDB = (IDB) moPersistCtx;
 			CUserAccount loCurrentUser = loDB.Session.WhoAmI;
-			ISchemaEntity loEntity = loDB.Schema.Entities.GetEntityByTypeCode(Convert.ToInt32(SchemaEntityTypeEnum.etStamp));
-			ISecurityPrivilege loPrivilege = loEntity.UserPrivileges.GetPrivilegeByGroup(Convert.ToInt32(SecurityPrivilegeGroupTypeEnum.pgStampDelete));
+			CEntity loEntity = loDB.Schema.Entities.GetEntityByTypeCode(Convert.ToInt32(SchemaEntityTypeEnum.etStamp));
+			CUserPrivilege loPrivilege = loEntity.UserPrivileges.GetPrivilegeByGroup(Convert.ToInt32(SecurityPrivilegeGroupTypeEnum.pgStampDelete));
 			lsSQL = moPersistCtx.Adaptor().AccessCheckCondition(loCurrentUser.UserID, loCurrentUser.PrimaryGroup.ID, loCurrentUser.OUGroups.GetString(), loCurrentUser.UserGroups.GetString(), (int) loPrivilege.AccessLevel, Convert.ToInt32(AccessRequestTypeEnum.arTokenDelete), "tblStamp", "StampID", Convert.ToInt32(SchemaEntityTypeEnum.etStamp));
 			// An empty condition adds no restriction, and the DELETE matches on StampID alone.
 			if (lsSQL.Length != 0)
@@ -531,8 +531,8 @@ namespace renvevex
 			lsSQL = lsSQL + " WHERE StampID = " + miOID.ToString();
 			IDB loDB = (IDB) moPersistCtx;
 			CUserAccount loCurrentUser = loDB.Session.WhoAmI;
-			ISchemaEntity loEntity = loDB.Schema.Entities.GetEntityByTypeCode(Convert.ToInt32(SchemaEntityTypeEnum.etStamp));
-			ISecurityPrivilege loPrivilege = loEntity.UserPrivileges.GetPrivilegeByGroup(Convert.ToInt32(SecurityPrivilegeGroupTypeEnum.pgStampWrite));
+			CEntity loEntity = loDB.Schema.Entities.GetEntityByTypeCode(Convert.ToInt32(SchemaEntityTypeEnum.etStamp));
+			CUserPrivilege loPrivilege = loEntity.UserPrivileges.GetPrivilegeByGroup(Convert.ToInt32(SecurityPrivilegeGroupTypeEnum.pgStampWrite));
 			lsAccessCheckCondition = moPersistCtx.Adaptor().AccessCheckCondition(loCurrentUser.UserID, loCurrentUser.PrimaryGroup.ID, loCurrentUser.OUGroups.GetString(), loCurrentUser.UserGroups.GetString(), (int) loPrivilege.AccessLevel, Convert.ToInt32(AccessRequestTypeEnum.arTokenWrite), "tblStamp", "StampID", Convert.ToInt32(SchemaEntityTypeEnum.etStamp));
 			if (lsAccessCheckCondition.Length != 0)
 			{

@@ -124,51 +124,51 @@ public class CTicket : dmsHelper.ISerializable {
   /// only if RaiseError returns.
   /// </summary>
   public bool RenewTicket() {
-    modGeneral.LogTimeout(LogType.ltDebug, (CBaseClass) null, (Session) null, "BEGIN");
+    modGeneral.LogTimeout(LogType.ltDebug, null, null, "BEGIN");
     ++CTicket.miIterationCount;
     bool flag1 = false;
     if (this.mbNullTicket) {
-      modGeneral.LogTimeout(LogType.ltDebug, (CBaseClass) null, (Session) null, "mbNullTicket = true");
+      modGeneral.LogTimeout(LogType.ltDebug, null, null, "mbNullTicket = true");
       return true;
     }
     IPersistContext masterDb = (IPersistContext) this.MasterDB;
     CPassThroughQuery passThroughQuery = new CPassThroughQuery();
     // This UTC time is written to the row and, on success, kept as mtValidatedOn.
     DateTime dateTime1 = modDateTime.UTCNow();
-    modGeneral.LogTimeout(LogType.ltInformation, (CBaseClass) null, (Session) null, string.Format("User={0}|Ticket={1}|mlValidity={2}", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) this.mlValidity));
+    modGeneral.LogTimeout(LogType.ltInformation, null, null, string.Format("User={0}|Ticket={1}|mlValidity={2}", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) this.mlValidity));
     string str1 = masterDb.Adaptor().DBDateTime(dateTime1);
-    modGeneral.LogTimeout(LogType.ltInformation, (CBaseClass) null, (Session) null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|LastValidatedOn=" + str1);
+    modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|LastValidatedOn=" + str1);
     passThroughQuery.SQL = "UPDATE tblLogonSession SET LastAccessedDateTime = " + str1 + " WHERE TicketID = " + masterDb.Adaptor().DBStringW(this.msTicketID, false, 255 /*0xFF*/);
     // With a positive validity, only a row last accessed within the past mlValidity minutes is
     // updated. For example, validity 5 at 10:07 requires a last access at or after 10:02. Zero or
     // negative validity renews regardless of age.
     if (this.mlValidity > 0) {
       string str2 = masterDb.Adaptor().DBDateTime(DateTime.Now.AddMinutes((double) (-1 * this.mlValidity)));
-      modGeneral.LogTimeout(LogType.ltInformation, (CBaseClass) null, (Session) null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|ThresholdTime=" + str2);
+      modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|ThresholdTime=" + str2);
       passThroughQuery.SQL = passThroughQuery.SQL + " AND LastAccessedDateTime >= " + str2;
     }
-    modGeneral.LogTimeout(LogType.ltInformation, (CBaseClass) null, (Session) null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|UPDATE-SQL=" + this.HideTicket(passThroughQuery.SQL));
+    modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|UPDATE-SQL=" + this.HideTicket(passThroughQuery.SQL));
     int num1 = masterDb.ExecuteNonQuery((IQuery) passThroughQuery);
-    modGeneral.LogTimeout(LogType.ltInformation, (CBaseClass) null, (Session) null, string.Format("User={0}|Ticket={1}|RecordsAffected={2}", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) num1));
+    modGeneral.LogTimeout(LogType.ltInformation, null, null, string.Format("User={0}|Ticket={1}|RecordsAffected={2}", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) num1));
     // When nothing was updated, a SELECT with the same filters runs only to log whether the ticket
     // row exists. Its result does not change the outcome.
     if (num1 <= 0) {
       passThroughQuery.SQL = "SELECT TicketID FROM tblLogonSession WHERE TicketID = " + masterDb.Adaptor().DBStringW(this.msTicketID, false, 255 /*0xFF*/);
       if (this.mlValidity > 0) {
         string str3 = masterDb.Adaptor().DBDateTime(DateTime.Now.AddMinutes((double) (-1 * this.mlValidity)));
-        modGeneral.LogTimeout(LogType.ltInformation, (CBaseClass) null, (Session) null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-ThresholdTime=" + str3);
+        modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-ThresholdTime=" + str3);
         passThroughQuery.SQL = passThroughQuery.SQL + " AND LastAccessedDateTime >= " + str3;
-        modGeneral.LogTimeout(LogType.ltInformation, (CBaseClass) null, (Session) null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-SQL=" + this.HideTicket(passThroughQuery.SQL));
+        modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-SQL=" + this.HideTicket(passThroughQuery.SQL));
       }
       string str4 = masterDb.ExecuteScalar((IQuery) passThroughQuery, "");
-      modGeneral.LogTimeout(LogType.ltInformation, (CBaseClass) null, (Session) null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-RESULT=" + this.HideTicket(str4));
+      modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-RESULT=" + this.HideTicket(str4));
     }
     // The affected-row count alone decides the outcome: any updated row counts as a renewal.
     if (num1 > 0) {
       this.mtValidatedOn = dateTime1;
       flag1 = true;
     } else {
-      modGeneral.LogTimeout(LogType.ltInformation, (CBaseClass) null, (Session) null, string.Format("User={0}|Ticket={1}|ERROR={2}-DOQ_ERR_USER_SESSION_EXPIRED", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) 12291));
+      modGeneral.LogTimeout(LogType.ltInformation, null, null, string.Format("User={0}|Ticket={1}|ERROR={2}-DOQ_ERR_USER_SESSION_EXPIRED", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) 12291));
       modErrorHandling.RaiseError(12291, "CTicket:RenewTicket");
       return flag1;
     }

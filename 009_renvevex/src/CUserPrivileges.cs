@@ -141,6 +141,11 @@ namespace renvevex
         /// each group privlege to tabs, called whenever tabular function uses ACLPrivilege 
         /// function to evaluate Edit/Update privilege
         /// </summary>
+        public CUserPrivilege GetPrivilegeByGroup(PrivilegeGroupEnum pePrivilegeGroup)
+        {
+            return GetPrivilegeByGroup((int)pePrivilegeGroup);
+        }
+
         public CUserPrivilege GetPrivilegeByGroup(int plPrivilegeGroupID)
         {
 

@@ -20,7 +20,7 @@ namespace renvevex
         /// Example: template "@##", last value "A09", step 1. The units 9 becomes 0 with carry 1,
         /// the tens 0 becomes 1 with carry 0, and the letter stays A, giving "A10".
         /// </summary>
-        public string GenerateValue(string psTemplate, int plStep, string psLastValue)
+        public string GenerateValue(string psTemplate, int plStep, string psLastValue = "")
         {
             int A = 0, B = 0, R = 0, C = 0, Z = 0, y = 0;
             string oWildCard = string.Empty;

@@ -422,7 +422,7 @@ namespace renvevex
 		/// <summary>
 		/// Convenience overload that only tests and never reports a missing path.
 		/// </summary>
-		internal static bool CheckIfFileExists(string psFileName, FileAttribute peFileAttrib)
+		internal static bool CheckIfFileExists(string psFileName, FileAttribute peFileAttrib = FileAttribute.Normal)
 		{
 			return CheckIfFileExists(psFileName, peFileAttrib, ErrorModeEnum.IgnoreAndContinue);
 		}

@@ -458,7 +458,7 @@ namespace renvevex
 			{
 				// true asks the library to delete the directory's contents as well, and AllFiles
 				// is the listing option used to find them.
-				moFtpClient.DeleteDirectory(psDirectoryPath, true, FtpListOption.AllFiles);
+				moFtpClient.DeleteDirectory(psDirectoryPath, FtpListOption.AllFiles);
 				result = SUCCESSFUL;
 			}
 			catch (Exception ex)

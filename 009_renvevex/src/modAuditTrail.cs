@@ -115,7 +115,7 @@ namespace renvevex
 			int plEntityTypeCode,
 			int plEntityObjectID,
 			EventResultEnum peEventResult,
-			string psComment,int plMajorVersion=0,int plMinorVersion=0)
+			string psComment = "",int plMajorVersion=0,int plMinorVersion=0)
 		{
 			int lEventCode = poDB.IsEventAudited(pEventCode);
 			if(lEventCode == 0) // Event is not being audited

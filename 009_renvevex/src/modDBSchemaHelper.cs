@@ -268,7 +268,7 @@ namespace renvevex
         /// <param name="peFieldDataType">Sets the data type of the attribute</param>
         /// <param name="poLoadEntityInfo">Metadata object used to load Field data</param>
         internal static int AppendNumericField(dmsHelper.IPersistContext poPersistCtx, CLoadEntityInfo poLoadEntityInfo, int plOID, string psSchemaName, string psFieldName, string psDescription, DBFieldTypeEnum peFieldDataType,
-            int plFieldTypeMask, AttributeMetadataFlag peAttributeMetadataFlag, int plFieldSize, string psMinValue = "", string psMaxValue = "", string psDefaultValue = "", string psPrecisionValue = "",
+            int plFieldTypeMask, AttributeMetadataFlag peAttributeMetadataFlag, int plFieldSize = 4, string psMinValue = "", string psMaxValue = "", string psDefaultValue = "", string psPrecisionValue = "",
             int plFieldPosition = 0, int plAttributeOf = 0, int plScope = 0)
         {
             #region Create a Field Instance
@@ -1135,7 +1135,7 @@ namespace renvevex
         /// <summary>
         /// Adds a relationship between two entities and returns its ID.
         /// </summary>
-        internal static int AddRelationship(dmsHelper.IPersistContext poPersistCtx, string psRelationshipName, string psDisplayName, int plReferencingEID, int plReferencingAID, int plReferencedEID, int plReferencedAID, RelationshipTypeEnum plRelationshipType, int plRelationshipMask)
+        internal static int AddRelationship(dmsHelper.IPersistContext poPersistCtx, string psRelationshipName, string psDisplayName, int plReferencingEID, int plReferencingAID, int plReferencedEID, int plReferencedAID, RelationshipTypeEnum plRelationshipType, int plRelationshipMask = 0)
         {
             CPassThroughQuery oQuery = new CPassThroughQuery();
             // The new relationship ID is the current maximum plus one, read in a separate query
@@ -1219,7 +1219,7 @@ namespace renvevex
             return poPersistCtx.ExecuteNonQuery(oQuery);
         }
 
-        internal static int SaveSystemAuditEvent(dmsHelper.IPersistContext poPersistCtx, string psEventSchemaName, string psEventDispalyName, int plEntityID, AuditEventEnum peEventCode, EventGroupEnum peEventGroup, bool pbIsEventAudited)
+        internal static int SaveSystemAuditEvent(dmsHelper.IPersistContext poPersistCtx, string psEventSchemaName, string psEventDispalyName, int plEntityID, AuditEventEnum peEventCode, EventGroupEnum peEventGroup, bool pbIsEventAudited = false)
         {
             // Delegates with a DBMask of 0 and keeps the caller's group and audited flag.
             return SaveSystemAuditEvent(poPersistCtx, psEventSchemaName, psEventDispalyName, plEntityID, peEventCode, peEventGroup, 0, pbIsEventAudited);

@@ -113,7 +113,6 @@ namespace renvevex
 			}
 			return;
 		}
-
 		internal static string GetLocaleFromLCID(int plLCID)
 		{
 			string strLocale = string.Empty;

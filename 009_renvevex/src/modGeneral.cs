@@ -162,6 +162,14 @@ namespace renvevex
 			return result;
 		}
 
+		/// <summary>
+		/// Logs a message with no extended columns and no exception.
+		/// </summary>
+		public static void Log(LogType pLogType, string pMessage, params object[] args)
+		{
+			Log(pLogType, null, null, pMessage, args);
+		}
+
 		public static void Log(LogType pLogType, IDictionary<object, object> pExtendedColumns, Exception pException, string pMessage, params object[] args)
 		{
 			// The wrapper is built on the first call and then reused.

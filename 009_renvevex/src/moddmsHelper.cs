@@ -399,7 +399,7 @@ namespace renvevex
                     // The schema manager takes the IDB as it is, with no cast, so any database
                     // object works here.
                     _oSchemaMgr.DB = poDB;
-                    _result = _oSchemaMgr.RetriveAttribute(Convert.ToInt32(psEntityID));
+                    _result = (IEntity)_oSchemaMgr.RetriveAttribute(Convert.ToInt32(psEntityID));
                     break;
                 case (int)EntityTypeCodeEnum.dmsEntity:
                     _oSchemaMgr = new CDBSchemaManager();
@@ -2096,7 +2096,7 @@ namespace renvevex
 
             if(poDoc.IsInWorkflow == true)
             {
-                IPrivilege _priv = poDB.Session.WhoAmI.SystemPrivileges.GetPrivilegeByGroup((int)DefaultPrivilegeEnum.Works_Execution);
+                CUserPrivilege _priv = poDB.Session.WhoAmI.SystemPrivileges.GetPrivilegeByGroup((int)DefaultPrivilegeEnum.Works_Execution);
                 _result = (_priv.AccessLevel == PrivilegeLevelEnum.plNone);
             }
 

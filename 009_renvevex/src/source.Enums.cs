@@ -82,7 +82,7 @@ namespace renvevex
         document_expired = 18,
         document_markasrecord = 19,
         document_markasvital = 20,
-        document_markedfordeletion = 21,
+        document_markedfordeletion = 5152,
         document_modifyannotation = 22,
         document_publish = 23,
         document_putonhold = 24,
@@ -94,10 +94,10 @@ namespace renvevex
         document_review_response = 30,
         document_route = 31,
         document_setarchivedate = 32,
-        document_setexpirydate = 33,
+        document_setexpirydate = 5151,
         document_signature_request = 34,
         document_tag = 35,
-        document_undelete = 36,
+        document_undelete = 5153,
         document_unmarkasrecord = 37,
         document_unmarkasvital = 38,
         document_untag = 39,
@@ -253,10 +253,10 @@ namespace renvevex
     public enum DBFieldTypeEnum
     {
         ftUnknown = 0,
-        ftSmallText = 1, ftString = ftSmallText, ftText = ftSmallText, ftNormalText = ftSmallText, dftText = ftSmallText, idmsField_String = ftSmallText,
-        ftLargeText = 2, ftMemoText = ftLargeText, dftLongText = ftLargeText,
+        ftSmallText = 1, ftString = ftSmallText, dftText = ftSmallText, idmsField_String = ftSmallText,
+        ftLargeText = 2, dftLongText = ftLargeText,
         ftExtraLargeText = 3,
-        ftInteger = 4, dftInteger = ftInteger, dftNumeric = ftInteger, idmsField_Numeric = ftInteger, idmsField_Scalar = ftInteger,
+        ftInteger = 4, dftInteger = ftInteger, idmsField_Numeric = ftInteger,
         ftDouble = 5, idmsField_Double = ftDouble,
         ftCurrency = 6,
         ftDate = 7, dftDate = ftDate,
@@ -274,7 +274,15 @@ namespace renvevex
         ftFileBlob = 19, dftBinary = ftFileBlob,
         ftMemoBlob = 20,
         ftObjectLink = 21,
-        idmsField_FileExt = 22
+        idmsField_FileExt = 22,
+        /// <summary>Text types the parameter and condition encoders list beside ftSmallText and ftLargeText.</summary>
+        ftNormalText = 23,
+        ftMemoText = 24,
+        ftText = 25,
+        /// <summary>Listed beside dftInteger in the DMS service's attribute switches.</summary>
+        dftNumeric = 26,
+        /// <summary>Listed beside idmsField_Numeric in the report parameter switch.</summary>
+        idmsField_Scalar = 27
     }
 
     /// <summary>Physical column types of the data base adaptors.</summary>

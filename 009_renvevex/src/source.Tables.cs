@@ -200,7 +200,15 @@ namespace renvevex
 
     internal static class modSPInitEnterpriseSearch
     {
-        internal const StoredProceduresEnum spGetEntityAttributes = StoredProceduresEnum.spEnableFullTextSearch;
+        internal const int spGetEntityAttributes = (int)StoredProceduresEnum.spEnableFullTextSearch;
+    }
+
+    internal partial class CDBMSAccess
+    {
+        internal enum CallType
+        {
+            ctGetFieldListView = StoredProceduresEnum.spFieldListView
+        }
     }
 
     internal static class modglobals
@@ -372,9 +380,12 @@ namespace renvevex
         etPickListOption = 1
     }
 
-    public enum CIntegerValues
+    internal static class CIntegerValues
     {
-        eiIntegerValues = 0
+        internal enum eiIntegerValues
+        {
+            eiInteger_MinusOne = -1
+        }
     }
 
     public enum ClassificationTypeEnum
@@ -747,9 +758,9 @@ namespace renvevex
         idmsPermissionDeniedEditError = 20566
     }
 
-    public enum IDMSErrorsEnum
+    internal static class IDMSErrorsEnum
     {
-        idmsCompanionEntityNotAllwed = 20567
+        internal const int idmsCompanionEntityNotAllwed = 20567;
     }
 
     public enum idmsEventCodeEnum
@@ -826,9 +837,9 @@ namespace renvevex
         otUser = 3
     }
 
-    public enum OrderTypeEnum
+    internal static class OrderTypeEnum
     {
-        otAsc = 0
+        internal const SortOrderEnum otAsc = SortOrderEnum.dsAscending;
     }
 
     public enum PermissionLevelEnum
@@ -892,9 +903,9 @@ namespace renvevex
         TLA_UPDATE = 0
     }
 
-    public enum RootEntityTypeEnum
+    internal static class RootEntityTypeEnum
     {
-        rtBiznetEntity = 0
+        internal const EntityTypeEnum rtBiznetEntity = EntityTypeEnum.etCustomEntity;
     }
 
     public enum SchemaEntities
@@ -991,9 +1002,9 @@ namespace renvevex
         pgStampWrite = 1
     }
 
-    public enum SessionStateEnum
+    internal static class SessionStateEnum
     {
-        emSessionCheckOut = 0
+        internal const SessionstateEnum emSessionCheckOut = SessionstateEnum.Invalid;
     }
 
     public enum StandardErrorsEnum

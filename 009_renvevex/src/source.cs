@@ -1054,7 +1054,8 @@ namespace renvevex
         dloNotSet = 0,
         dloAnd = 1,
         dloOr = 2,
-        dloNot = 3
+        dloNot = 3,
+        AndOperator = dloAnd
     }
     /// <summary>
     /// Values start at 3, so 1 and 2 have no name here.
@@ -1116,7 +1117,22 @@ namespace renvevex
         pMarkAsVital = 1048576,
         pUnMarkAsVital = 2097152,
         pMarkAsRecord = 4194304,
-        pUnmarkAsRecord = 8388608
+        pUnmarkAsRecord = 8388608,
+        Read = pView,
+        Create = pAdd,
+        CreatePhysical = pAdd,
+        Modify = pModify,
+        Delete = pDelete,
+        MarkAsDestroyed = pDelete,
+        ChangeSecurityLabel = pSetLabel,
+        ChangeOwner = pAssign,
+        ChangeDACL = pShare,
+        MarkAsTransferred = pDistribute,
+        ChangeEntityState = pEditMetadata,
+        ChangeFrozenState = pPutOnHold,
+        MarkAsOnHold = pPutOnHold,
+        ChangeRetention = pMarkAsArchive,
+        CreateRecord = pMarkAsRecord
     }
     public enum PolicyCategoryEnum
     {
@@ -1287,7 +1303,10 @@ namespace renvevex
         pMarkForDeletion = pDelete,
         pEditDeleteAddRevise = pModify,
         pAclRestrict = pRestrict,
-        pAclAlter = pAssign
+        pAclAlter = pAssign,
+        pgAddDocType = pAdd,
+        pUpdateOwnerGroup = pAssign,
+        pModifyAndDelete = pModify
     }
     /// <summary>
     /// Values rise from plNone at 0 to plOrganization at 70 with gaps. Each restricted level sits
@@ -1390,7 +1409,9 @@ namespace renvevex
         User = 2,
         Role = 3,
         SpecialGroup = 4,
-        AuditUser = 5
+        AuditUser = 5,
+        sptGroup = Group,
+        sptUser = User
     }
     /// <summary>
     /// default(SessionstateEnum) is RevertToself (0), not Invalid (-1), so an uninitialised value
@@ -1422,7 +1443,11 @@ namespace renvevex
         stApproved = 2,
         stRejected = 3,
         Signature = stSignature,
-        RHStampType = stGeneral
+        RHStampType = stGeneral,
+        stmGeneral = stGeneral,
+        stmSignature = stSignature,
+        stmApproved = stApproved,
+        stmRejected = stRejected
     }
     /// <summary>
     /// Numbering starts at 2, so 0 and 1 have no name and default(StoredProceduresEnum) matches no

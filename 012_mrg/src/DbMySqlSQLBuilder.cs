@@ -639,7 +639,7 @@ namespace mrg
 
 	string DBTime(DateTime pdDateTime)
 	{
-		return pdDateTime.ToString("\\'1899-12-30  HH\\:mm\\:ss\\'");
+		return pdDateTime.ToString("\\'HH\\:mm\\:ss\\'");
 	}
 
 		string DBNumber(string psNumberstr)

@@ -1,3 +1,5 @@
+using DBNetworkProtocolEnum = wkfeng.DBNetworkProtocolEnum;
+
 namespace Wkfdesigner
 {
 	public class CDatabaseConnector : wkflib.IDPConnector

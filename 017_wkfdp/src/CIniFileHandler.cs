@@ -9,7 +9,8 @@ namespace wkfdp
 
         private string TrimNull(string StrIn)
         {
-            return StrIn.Trim();
+            int liNull = StrIn.IndexOf('\0');
+            return (liNull >= 0 ? StrIn.Substring(0, liNull) : StrIn).Trim();
         }
 
         private string GetSection(ref string psIniFileName, ref string psSection)

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Security.Policy;
 
 using Renrato.Common;
-using LogWrapper;
 
 using wkflib;
 

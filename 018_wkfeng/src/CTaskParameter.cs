@@ -566,7 +566,7 @@ namespace wkfeng
         /// </summary>
         wkflib.EnumParameterType wkflib.IParameterValue.ParameterType
         {
-            get { return ParameterType; }
+            get { return (wkflib.EnumParameterType)ParameterType; }
         }
 
         /// <summary>
@@ -591,7 +591,7 @@ namespace wkfeng
         public wkflib.EnumObjectState State
         {
             // The edit mode also serves as the object state reported through the interface.
-            get { return EditMode; }
+            get { return (wkflib.EnumObjectState)EditMode; }
         }
 
         /// <summary>

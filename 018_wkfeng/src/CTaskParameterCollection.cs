@@ -128,7 +128,7 @@ namespace wkfeng
         public wkflib.EnumObjectState State
         {
             // The edit mode also serves as the state reported through the interface.
-            get { return EditMode; }
+            get { return (wkflib.EnumObjectState)EditMode; }
         }
 
         /// <summary>

@@ -509,7 +509,7 @@ namespace wkfeng
         {
             get
             {
-                return EditMode;
+                return (EnumObjectState)EditMode;
             }
         }
 

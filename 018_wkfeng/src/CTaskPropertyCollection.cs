@@ -106,7 +106,7 @@ namespace wkfeng
         {
             get
             {
-                return EditMode;
+                return (EnumObjectState)EditMode;
             }
         }
 

@@ -201,12 +201,12 @@ namespace wkfeng
 		/// </summary>
 		public wkflib.EnumActivityType      TaskType
 		{ 
-			get { return meActivityInstanceType; }
+			get { return (wkflib.EnumActivityType)meActivityInstanceType; }
 			set
 			{
 				if (meEditMode == wkfEditModeEnum.emNew)
 				{
-					meActivityInstanceType = value;
+					meActivityInstanceType = (EnumActivityType)value;
 					mbIsDirty = true;
 				}
 			}

@@ -290,6 +290,19 @@ namespace wkfeng
         }
     }
 
+    internal enum wkfErrors
+    {
+        WKF_E_WRITE_ERROR = Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED,
+        WKF_E_INVALIDPARAMALUE = Renrato.Common.modErrorNumbers.CP_ERR_TYPE_MISSMATCH,
+        WKF_E_INVALIDWORKITEMSTATECHANGE = Renrato.Common.modErrorNumbers.ERR_INVALID_STATE_CHANGE
+    }
+
+    public enum EnumEntityType
+    {
+        etProcess = modEngineConstants.ENTITYTYPE_PROCESS,
+        etActivity = modEngineConstants.ENTITYTYPE_ACTIVITY
+    }
+
     internal static class modEngineConstants
     {
         public const int ENTITYTYPE_PROCESS = 0;

@@ -1,7 +1,6 @@
 using System;
 using System.Data;
 using System.Globalization;
-using Renrato.Workflow.MySQL;
 using Renrato.Workflow.Common;
 using WkfHelper;
 

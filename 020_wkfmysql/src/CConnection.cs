@@ -164,5 +164,54 @@ namespace wkfmysql
          modGeneral.Log( LogType.LOGTYP_FULL, "Result=" + sRetVal );
          return sRetVal;
       }
+
+      // Parameterized forms of Execute, ExecuteNonQuery and ExecuteScalar: the values are bound to
+      // the statement's ? markers in order.
+      private DbCommand CreateCommand(System.String psSQL, System.Object[] poParams)
+      {
+         DbCommand oCmd = this.moConn.CreateCommand();
+         oCmd.CommandType = CommandType.Text;
+         oCmd.CommandText = psSQL;
+         oCmd.Connection = this.moConn;
+         foreach (System.Object oValue in poParams)
+         {
+            DbParameter oParam = oCmd.CreateParameter();
+            oParam.Value = (oValue == null) ? System.DBNull.Value : oValue;
+            oCmd.Parameters.Add(oParam);
+         }
+         return oCmd;
+      }
+
+      public WkfHelper.IListIterator Execute(System.String psSQL, params System.Object[] poParams)
+      {
+         this.OpenConn();
+         modGeneral.Log( LogType.LOGTYP_FULL, "SQL=" + psSQL );
+         DataTable oRs = new DataTable();
+         DbDataAdapter adapter = AdoFactoryManager.GetFactory("MySQL").CreateDataAdapter();
+         adapter.SelectCommand = this.CreateCommand(psSQL, poParams);
+         adapter.Fill(oRs);
+         this.CloseConn();
+         CRSList oListIterator = new CRSList();
+         oListIterator.Init(oRs);
+         return oListIterator;
+      }
+
+      public Int32 ExecuteNonQuery(System.String psQuery, params System.Object[] poParams)
+      {
+         this.OpenConn();
+         modGeneral.Log( LogType.LOGTYP_FULL, "SQL=" + psQuery );
+         Int32 l = this.CreateCommand(psQuery, poParams).ExecuteNonQuery();
+         this.CloseConn();
+         return l;
+      }
+
+      public System.String ExecuteScalar(System.String psQuery, System.String psDefaultValue, params System.Object[] poParams)
+      {
+         this.OpenConn();
+         modGeneral.Log( LogType.LOGTYP_FULL, "SQL=" + psQuery );
+         System.Object oResult = this.CreateCommand(psQuery, poParams).ExecuteScalar();
+         this.CloseConn();
+         return (oResult != null && oResult != System.DBNull.Value) ? System.Convert.ToString(oResult) : psDefaultValue;
+      }
    }
 }

@@ -82,7 +82,7 @@ namespace wkfmysql
                             + " WHERE tblProcPathInstance.FKSplitInstanceID IN "
                             + " (SELECT FKSplitInstanceID"
                             + " FROM tblProcPathInstance WHERE "
-                            + " tblProcPathInstance.PathInstanceID = " + plPathID.ToString() + ")"
+                            + " tblProcPathInstance.PathID = " + plPathID.ToString() + ")"
                             + " AND NOT EXISTS "
                             + " ( SELECT * "
                             + " FROM tblProcPathInstance "

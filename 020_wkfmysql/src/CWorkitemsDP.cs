@@ -1,13 +1,11 @@
 using System;
 using WkfHelper;
 using Renrato.Workflow.Common;
-using LogWrapper;
-using Renrato.Workflow.Common.Util;
 using System.Data;
 
 namespace wkfmysql
 {
-    public class CWorkitemsDP: WkfHelper.IWorkitemsDP
+    public class CWorkitemsDP: WkfHelper.IWorkitemsDP, IDataSource
 	{
         private IConnection moConn;
         private Renrato.Workflow.Common.CAttributes moAttributes;
@@ -445,7 +443,7 @@ namespace wkfmysql
             this.moConn.StartSession();
 
             //get next instance ID
-            viWorkitemID = Int32.Parse(Renrato.Workflow.Common.modGeneral.GetNextID(moConn, (int)EnumResetPoint.rpOnNone));
+            viWorkitemID = Int32.Parse(modGeneral.GetNextID(moConn, (int)EnumResetPoint.rpOnNone));
 
             string sql = " INSERT INTO tblWorkitems "
                 + " (WorkitemID,`ResourceID`,`ResourceType`,`ResourceName`,`Subject`,`Note`,`State`,`FKActivityInstanceID`,WorkitemActivityInstanceType,`FKProcInstanceID`,`AcknowledgedOn`,`FinishedOn`,`Createdon`,`StartedOn`,`TaskIndex`,ScheduledStartTime,ScheduledEndTime,ScheduledTimeout,`Priority`,DisplayMask)"

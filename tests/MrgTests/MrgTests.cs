@@ -17,6 +17,7 @@ namespace MrgTests
         public static readonly string Host = Environment.GetEnvironmentVariable("MRG_TEST_DB_HOST") ?? "127.0.0.1";
         public readonly string Source = "mrgtest_src_" + Guid.NewGuid().ToString("N").Substring(0, 8);
         public readonly string Target = "mrgtest_trg_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        public readonly string Empty = "mrgtest_new_" + Guid.NewGuid().ToString("N").Substring(0, 8);
         public static readonly DateTime Since = new DateTime(2024, 1, 1);
 
         const string TableDdl = "CREATE TABLE tblItem (ItemID INT NOT NULL, Name VARCHAR(50) NOT NULL, CreatedDate DATETIME NULL, " +
@@ -29,6 +30,7 @@ namespace MrgTests
                 Run(null, "CREATE DATABASE " + lsDb);
                 Run(lsDb, TableDdl);
             }
+            Run(null, "CREATE DATABASE " + Empty);
             // rows older and newer than Since; values with a comma, a quote and a null
             Insert(Source, 1, "alpha", new DateTime(2023, 6, 1, 8, 30, 0), "old row", true);
             Insert(Source, 2, "beta, gamma", new DateTime(2024, 3, 2, 9, 15, 5), null, false);
@@ -78,7 +80,7 @@ namespace MrgTests
 
         public void Dispose()
         {
-            foreach (string lsDb in new[] { Source, Target })
+            foreach (string lsDb in new[] { Source, Target, Empty })
             {
                 try { Run(null, "DROP DATABASE IF EXISTS " + lsDb); } catch (OdbcException) { }
             }
@@ -134,6 +136,27 @@ namespace MrgTests
         }
 
         [Fact]
+        public void ImportTable_CreatesTableWithColumnsAndIndexes()
+        {
+            DbCatalog loSource = Open(moDb.Source);
+            DbCatalog loEmpty = Open(moDb.Empty);
+
+            loEmpty.ImportTable(loSource.Tables().Item("tblItem"));
+
+            Assert.True(loEmpty.Tables().Exist("tblItem"));
+            DbColumns loColumns = loEmpty.Tables().Item("tblItem").Columns;
+            Assert.Equal(5, loColumns.Count);
+            Assert.Equal(50, loColumns.Item("Name").MaxCharLength);
+            Assert.Equal((int)DataTypeGroupEnum.dtCharBLOB, loColumns.Item("Notes").DataTypeGroup);
+            Assert.Equal((int)DataTypeGroupEnum.dtBoolean, loColumns.Item("IsActive").DataTypeGroup);
+            var laIndexes = new List<string>();
+            foreach (DbIndex loIndex in loEmpty.Tables().Item("tblItem").Indexes)
+                laIndexes.Add(loIndex.IndexName + ":" + loIndex.PrimaryKey + ":" + loIndex.Unique);
+            laIndexes.Sort();
+            Assert.Equal(new[] { "IX_Name:False:False", "PRIMARY:True:True" }, laIndexes);
+        }
+
+        [Fact]
         public void ExportDataByQuery_ImportData_CopiesFilteredRowsToOtherDatabase()
         {
             DbCatalog loSource = Open(moDb.Source);
@@ -168,6 +191,49 @@ namespace MrgTests
             Assert.Equal("o'brien", loRS.Rows[1]["Name"]);
             Assert.Equal("line one; line two", loRS.Rows[1]["Notes"]);
             Assert.Equal(1, Convert.ToInt32(loRS.Rows[1]["IsActive"]));
+        }
+
+        [Fact]
+        public void UpdateDataByAttribute_WritesChangedRowByPrimaryKey()
+        {
+            DbCatalog loSource = Open(moDb.Source);
+            DbCatalog loTarget = Open(moDb.Target);
+            MariaDbFixture.Run(moDb.Target, "DELETE FROM tblItem WHERE ItemID = ?", 3);
+            MariaDbFixture.Run(moDb.Target, "INSERT INTO tblItem (ItemID, Name, CreatedDate, Notes, IsActive) VALUES (?, ?, ?, ?, ?)",
+                3, "stale", new DateTime(2020, 1, 1), "stale notes", 0);
+
+            // as CDataDBCompact writes each changed row to the target by its primary key
+            var loQuery = new DbQuery();
+            loQuery.TableName = "tblItem";
+            var loExpr = new DbConditionExpression();
+            var loCondition = new DbCondition();
+            loCondition.AttributeName = "ItemID";
+            loCondition.Operator = DbConditionOperatorEnum.dcoEqual;
+            loCondition.AttributeDataType = DataTypeGroupEnum.dtgNumber;
+            loCondition.ValueType = DbConditionValueTypeEnum.dcvLiteral;
+            loCondition.Value = 3;
+            loExpr.Conditions.Add(loCondition);
+            loQuery.Criteria = loExpr;
+            DbDataSet loData = loSource.ExportDataByQuery(loQuery);
+            foreach (DbDataRow loRow in loData.Rows)
+                Assert.True(loTarget.UpdateDataByAttribute("tblItem", loData, loRow, "ItemID", Convert.ToString(loRow["ItemID"])));
+
+            DataTable loRS = MariaDbFixture.Query(moDb.Target, "SELECT Name, CreatedDate, Notes, IsActive FROM tblItem WHERE ItemID = 3");
+            Assert.Equal("o'brien", loRS.Rows[0]["Name"]);
+            Assert.Equal(new DateTime(2024, 5, 6, 23, 59, 59), Convert.ToDateTime(loRS.Rows[0]["CreatedDate"]));
+            Assert.Equal("line one; line two", loRS.Rows[0]["Notes"]);
+            Assert.Equal(1, Convert.ToInt32(loRS.Rows[0]["IsActive"]));
+        }
+
+        [Fact]
+        public void ExportData_WithRefusedLogin_RaisesConnectionError()
+        {
+            var loCatalog = new DbCatalog();
+            loCatalog.Init(moDb.CatalogAttributes(moDb.Source).Replace("password=renrato", "password=wrong"));
+
+            var loError = Assert.Throws<mrgException>(() => loCatalog.ExportData("tblItem"));
+            Assert.Equal(unchecked((int)0x8004F001), loError.HResult);
+            Assert.False(string.IsNullOrEmpty(loError.Message));
         }
 
         [Fact]

@@ -81,7 +81,10 @@ namespace Renrato.Workflow.Common
         dtBool,
         dtBitMask,
         dtLookup,
-        dtEnumerator
+        dtEnumerator,
+        /// <summary>The text kinds the MySQL provider's parameter values add (after the others, so none renumbers).</summary>
+        dtFile,
+        dtRtfText
     }
 
     public enum LogicalOperatorEnum

@@ -1,0 +1,70 @@
+using System;
+using System.Linq;
+using WkfHelper;
+using Xunit;
+
+namespace WkfProviderTests
+{
+    /// <summary>
+    /// The SQL Server (019) and Access (014) providers turn a query's criteria into the WHERE clause
+    /// of their dialect; the statements are read from the recording ADO.NET stand-in.
+    /// </summary>
+    public class ConditionSqlTests
+    {
+        sealed class Connector : wkflib.IDPConnector
+        {
+            public wkflib.EnumNetworkProtocol NetworkProtocol => 0;
+            public string DBLocation => "dbhost";
+            public string DBName => "wkf";
+            public string DBType => "";
+            public string Password => "";
+            public string Port => "";
+            public string UserName => "";
+        }
+
+        // State contains bit 4, the name begins with O'Br, created today; newest first.
+        const string QUERY =
+            "<query entity=\"tblProcessInstance\" maxrows=\"0\" distinct=\"False\" columnset=\"0\"><columnset/>" +
+            "<criteria><conditionexpression logicaloperator=\"1\"><conditionexpressions/><conditions>" +
+            "<condition attributename=\"State\" operator=\"9\" valuetype=\"0\">4</condition>" +
+            "<condition attributename=\"ProcInstanceName\" operator=\"7\" valuetype=\"0\">O'Br</condition>" +
+            "<condition attributename=\"CreatedOn\" operator=\"17\" valuetype=\"0\"></condition>" +
+            "</conditions></conditionexpression></criteria><joins/>" +
+            "<orderby><sort attributename=\"CreatedOn\" sortorder=\"1\"/></orderby><parameters/></query>";
+
+        static string LoadProcessInstances(IWkfDataHandler poProvider)
+        {
+            poProvider.Init(new Connector());
+            var loDP = (IProcInstanceDP)poProvider.GetDataSource(DataSourceEnum.dsPROCESS_INSTANCES);
+            lock (CaptureFactory.Commands)
+            {
+                CaptureFactory.Commands.Clear();
+                Assert.Equal(0, loDP.Load(QUERY).Count());
+                return CaptureFactory.Commands.Single();
+            }
+        }
+
+        [Fact]
+        public void SqlServerProviderBuildsTSqlCriteria()
+        {
+            string lsSQL = LoadProcessInstances(new wkfmssql.CMSSqlDP());
+            string lsToday = DateTime.Today.ToString("yyyyMMdd");
+
+            Assert.StartsWith("SELECT ProcInstanceID", lsSQL);
+            Assert.Contains(" WHERE  (tblProcessInstance.[State] & 4 = 4 AND tblProcessInstance.[ProcInstanceName] LIKE 'O''Br%' AND " +
+                "tblProcessInstance.[CreatedOn] BETWEEN '" + lsToday + " 00:00:00' AND '" + lsToday + " 23:59:59') ", lsSQL);
+            Assert.EndsWith("ORDER BY  tblProcessInstance.CreatedOn DESC", lsSQL);
+        }
+
+        [Fact]
+        public void AccessProviderBuildsJetCriteria()
+        {
+            string lsSQL = LoadProcessInstances(new wkfAccess.CMSAccessDP());
+            string lsToday = DateTime.Today.ToString("MM/dd/yyyy");
+
+            Assert.Contains(" WHERE  ((tblProcessInstance.[State] BAND 4) = 4 AND tblProcessInstance.[ProcInstanceName] LIKE 'O''Br%' AND " +
+                "tblProcessInstance.[CreatedOn] BETWEEN #" + lsToday + " 00:00:00# AND #" + lsToday + " 23:59:59#) ", lsSQL);
+            Assert.EndsWith("ORDER BY  tblProcessInstance.CreatedOn DESC", lsSQL);
+        }
+    }
+}
