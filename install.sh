@@ -24,3 +24,52 @@ if ! mysqladmin --protocol=socket ping >/dev/null 2>&1; then
   for i in $(seq 1 60); do mysqladmin --protocol=socket ping >/dev/null 2>&1 && break; sleep 1; done
 fi
 mysql --protocol=socket -e "CREATE USER IF NOT EXISTS 'renrato'@'127.0.0.1' IDENTIFIED BY 'renrato'; GRANT ALL ON *.* TO 'renrato'@'127.0.0.1' WITH GRANT OPTION; FLUSH PRIVILEGES;"
+
+# the workflow database that the MySQL data provider (020) works on
+mysql --protocol=socket -e "CREATE DATABASE IF NOT EXISTS renrato_wkf"
+mysql --protocol=socket renrato_wkf < schema/workflow-mysql.sql
+
+# the DMS master and data databases (renvevex) and the DMS settings folder config/
+# (multi-user.gdx: the master DB's location, written as CLocationDXSReader reads it).
+DMS_DB_HOST=${DMS_DB_HOST:-127.0.0.1}
+DMS_DB_PORT=${DMS_DB_PORT:-3306}
+DMS_DB_USER=${DMS_DB_USER:-renrato}
+DMS_DB_PASSWORD=${DMS_DB_PASSWORD:-renrato}
+for DMSDB in renrato_dms_master renrato_dms_data; do
+  mysql --protocol=socket -e "CREATE DATABASE IF NOT EXISTS $DMSDB CHARACTER SET utf8mb4"
+  mysql --protocol=socket $DMSDB < schema/dms-tables-mysql.sql
+  mysql --protocol=socket $DMSDB < schema/seed-common-mysql.sql
+done
+mysql --protocol=socket renrato_dms_master < schema/dms-master-mysql.sql
+mysql --protocol=socket renrato_dms_data < schema/dms-data-mysql.sql
+# The encodings of location files and stored DB passwords (basRegEncrypt.EncryptLocationDQS,
+# modEncryptDecryptDocument.EncryptDocumentPassword: Base64 of the UTF-8 of modSecurity.EncryptDecrypt's
+# output) take their key pairs from those two source files.
+DMS_ENC=$(python3 - "$DMS_DB_HOST" "$DMS_DB_PORT" "$DMS_DB_USER" "$DMS_DB_PASSWORD" <<'PYEOF'
+import base64, re, sys
+def const(f, n):
+    return re.search(n + r'\s*=\s*"([^"]*)"', open('009_renvevex/src/' + f, encoding='utf-8').read()).group(1)
+def encrypt_decrypt(s, k1, k2):
+    a1 = [ord(c) for c in k1] + [0]
+    a2 = [ord(c) for c in k2] + [0]
+    i1 = i2 = 1
+    r = []
+    for ch in s:
+        r.append(chr(ord(ch) ^ a1[i1] ^ a2[i2]))
+        if i1 == len(k1): i1 = 0
+        if i2 == len(k2): i2 = 0
+        i1 += 1
+        i2 += 1
+    return ''.join(r)
+def b64(s, k1, k2):
+    return base64.b64encode(encrypt_decrypt(s, k1, k2).encode('utf-8')).decode('ascii')
+host, port, user, pwd = sys.argv[1:5]
+dbpwd = b64(pwd, const('modEncryptDecryptDocument.cs', 'PWD_KEY'), const('modEncryptDecryptDocument.cs', 'PWD_IV')) if pwd else ''
+lines = ['dbtype=2', 'dbusername=' + user, 'dbpassword=' + dbpwd, 'protocol=0', 'port=' + port, 'dblocation=' + host,
+         'dbname=renrato_dms_master', 'auth_mode=0', 'dbversion=4017', 'dbattributes=0', 'isassociated=0']
+with open('config/multi-user.gdx', 'w', encoding='ascii') as f:
+    f.write(b64('\n'.join(lines), const('basRegEncrypt.cs', 'DQS_KEY'), const('basRegEncrypt.cs', 'DQS_IV')))
+print(dbpwd)
+PYEOF
+)
+mysql --protocol=socket renrato_dms_master -e "UPDATE tblDBList SET DBLocation='$DMS_DB_HOST', DBServerPort='$DMS_DB_PORT', DBUserName='$DMS_DB_USER', DBPassword='$DMS_ENC' WHERE DBListID=1"

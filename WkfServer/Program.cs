@@ -63,6 +63,7 @@ namespace WkfServer
                 catch (Exception e)
                 {
                     Console.WriteLine("error " + e.GetType().Name + ": " + e.Message);
+                    Console.Error.WriteLine(e);
                 }
                 Console.Out.Flush();
             }
@@ -153,6 +154,8 @@ namespace WkfServer
             Message oMessage = (Message)oNotify.NewMessage();
             oMessage.Subject = pasWords[2];
             oMessage.MessageBody = pasWords[3];
+            oMessage.SenderId = "0";
+            oMessage.SenderType = "System";
             oMessage.SenderName = "Workflow";
             oMessage.SenderEmailId = "workflow@localhost";
             CResource oTo = new CResource();

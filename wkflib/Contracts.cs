@@ -80,6 +80,9 @@ namespace wkflib
     public interface ICompositeTaskContext
     {
         ITaskContextCollection TaskContextCollection { get; }
+        IPropertyValueCollection Properties { get; }
+        int MaxResources { get; }
+        int MinResponse { get; }
         int ProcessID { get; }
         int ScheduledEndTime { get; }
         int ScheduledStartTime { get; }
@@ -145,7 +148,7 @@ namespace wkflib
         int Count { get; }
     }
 
-    public interface ITaskContextCollection
+    public interface ITaskContextCollection : System.Collections.IEnumerable
     {
         ITaskContext Item(int piIndexKey);
         ITaskContext Item(string psIndexKey);
@@ -264,6 +267,10 @@ namespace wkflib
 
     public interface INotification
     {
+        IMessage NewMessage();
+        int SaveMessage(IMessage poMessage);
+        bool SendMessage(int plMessageID);
+        bool SendEmail(IMessage poMessage);
     }
 
     public interface IDataProvider
@@ -272,6 +279,8 @@ namespace wkflib
 
     public interface IRuntime
     {
+        IService GetService(string psServiceName);
+        IProcessInstanceContext GetProcessInstanceContext(int plProcessID);
     }
 
     public interface IActivityHandler
@@ -281,5 +290,6 @@ namespace wkflib
 
     public interface IResourceManager
     {
+        string AllocateResource(IProcessInstanceContext poPIContext, string psResourceProfile, string psRequiredResourceCount);
     }
 }

@@ -38,7 +38,7 @@ namespace renvevex
 			cKeyValueList = new CKeyValueList();
 			// The ticket must decrypt to text such as configfile=path|other=value; a missing
 			// configfile key gives an empty path to the existence check.
-			argPsKVPair = modSecurity.EncryptDecrypt(psServiceTicket, "<ENCRYPTION_KEY>", "<ENCRYPTION_SALT>");
+			argPsKVPair = modSecurity.EncryptDecrypt(psServiceTicket, "ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_IV_PLACEHOLDER");
 			cKeyValueList.Load(argPsKVPair, "|", "=");
 			psKVPair = cKeyValueList.GetValue("configfile", "");
 			if (!basFileManagement.CheckIfFileExists(psKVPair, FileAttribute.Normal, ErrorModeEnum.IgnoreAndContinue))

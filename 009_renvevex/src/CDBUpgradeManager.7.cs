@@ -648,7 +648,7 @@ namespace renvevex
 
 			CLocationDXSWriter oOFD = new CLocationDXSWriter();
 
-			oOFD.Mount(modSecurity.EncryptDecrypt(psConfigFolder, "<ENCRYPTION_KEY>", "<ENCRYPTION_SALT>"));
+			oOFD.Mount(modSecurity.EncryptDecrypt(psConfigFolder, "ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER"));
 
 			oOFD.Save(poDataDBConnector);
 

@@ -81,27 +81,43 @@ namespace renvevex
         }
 
         /// <summary>
-        /// The document as a generic document; an unknown ID yields null.
+        /// The document as a generic document (a negative ID names a draft); an unknown ID yields
+        /// null.
         /// </summary>
         public CDocument RetriveDocument(int plDocumentID)
         {
-            CQuery loQuery = moddmsHelper.QueryByIDEx(moDB, plDocumentID.ToString(), "tblDocument", "DocumentID");
-            loQuery.MaxRows = -1;
-            CDocumentList loList = BulkRetriveDocument(loQuery);
-            return loList.Count > 0 ? (CDocument)loList.Item(0) : null;
+            return RetriveByType(plDocumentID < 0 ? (int)EntityTypeCodeEnum.DraftDocument : (int)EntityTypeCodeEnum.GenericDocument, plDocumentID);
         }
 
         /// <summary>
-        /// The document with the columns of its document type; an unknown ID yields null.
+        /// The document with the columns of its document type (a negative code names the type's
+        /// drafts); a type the schema does not hold gives the generic document. An unknown ID
+        /// yields null.
         /// </summary>
         public CDocument RetriveTypedDocument(int plDocTypeCode, int plDocumentID)
         {
-            CEntity loEntity = moDB.Schema.Entities.GetEntityByTypeCode(plDocTypeCode);
-            if (loEntity == null || IsGenericType(plDocTypeCode))
+            if (IsGenericType(plDocTypeCode) || moDB.Schema.Entities.GetEntityByTypeCode(plDocTypeCode) == null)
             {
                 return RetriveDocument(plDocumentID);
             }
-            CQuery loQuery = moddmsHelper.QueryByIDEx(moDB, plDocumentID.ToString(), loEntity.SchemaName, loEntity.Attributes.PrimaryKey.SchemaName);
+            return RetriveByType(plDocTypeCode, plDocumentID);
+        }
+
+        /// <summary>
+        /// Reads the document through the schema entity of the type code (its view); CDocumentList
+        /// then builds the generic, draft or typed document that entity stands for.
+        /// </summary>
+        private CDocument RetriveByType(int plDocTypeCode, int plDocumentID)
+        {
+            CQuery loQuery;
+            if (moDB.Schema.Entities.GetEntityByTypeCode(plDocTypeCode) == null)
+            {
+                loQuery = moddmsHelper.QueryByIDEx(moDB, plDocumentID.ToString(), "tblDocument", "DocumentID");
+            }
+            else
+            {
+                loQuery = moddmsHelper.QueryByID(moDB, plDocumentID.ToString(), plDocTypeCode);
+            }
             loQuery.MaxRows = -1;
             CDocumentList loList = BulkRetriveDocument(loQuery);
             return loList.Count > 0 ? (CDocument)loList.Item(0) : null;
@@ -137,14 +153,18 @@ namespace renvevex
 
         /// <summary>
         /// The schema entity of the document's type; a type the schema does not hold falls back to
-        /// the generic document (or draft) entity.
+        /// the draft entity (for a draft), else the generic document entity.
         /// </summary>
         private CEntity DocEntity(int plDocTypeCode)
         {
             CEntity loEntity = moDB.Schema.Entities.GetEntityByTypeCode(plDocTypeCode);
+            if (loEntity == null && plDocTypeCode < 0)
+            {
+                loEntity = moDB.Schema.Entities.GetEntityByTypeCode((int)EntityTypeCodeEnum.DraftDocument);
+            }
             if (loEntity == null)
             {
-                loEntity = moDB.Schema.Entities.GetEntityByTypeCode(plDocTypeCode < 0 ? (int)EntityTypeCodeEnum.DraftDocument : (int)EntityTypeCodeEnum.GenericDocument);
+                loEntity = moDB.Schema.Entities.GetEntityByTypeCode((int)EntityTypeCodeEnum.GenericDocument);
             }
             return loEntity;
         }
@@ -296,8 +316,8 @@ namespace renvevex
         }
 
         /// <summary>
-        /// Stores the content in the given file store, or else in the default file store of the
-        /// database, and returns the registered file.
+        /// Stores the content in the given file store, or else in the database's default file store
+        /// (CFileStoreManager.DefaultFileStore), and returns the registered file.
         /// </summary>
         public CFile RegisterFile(CImage poImage, IEntity poFileStore = null)
         {
@@ -312,12 +332,11 @@ namespace renvevex
             }
             else
             {
-                int liStoreID = Convert.ToInt32(moDB.Registry.GetDBRegistryKey(DBRegKeysEnum.dbrkDefaultUserFileStore));
-                loStore = moDB.FileStorageManager.RetriveFileStore(liStoreID);
+                // The file store manager raises ERR_DEFAULT_FILESTORE_NOTSET when there is none.
+                loStore = moDB.FileStorageManager.DefaultFileStore;
             }
             if (loStore == null)
             {
-                modErrorHandling.RaiseError(modErrorNumbers.ERR_DEFAULT_FILESTORE_NOTSET, "CDocumentManager:RegisterFile");
                 return null;
             }
             loStore.Mount();
@@ -472,7 +491,7 @@ namespace renvevex
             loArgs.LastCheckedInDate = modDateTime.UTCNow();
             loArgs.DocStateLabel = DocumentStateEnum.csCheckedIn.ToString();
             bool lbDone = loCtx.Adaptor().ExecuteStoredProcedure(moDB, (int)StoredProceduresEnum.spUpdateDocVersionInfo, this, loArgs) != 0;
-            loCtx.EndTrans(lbDone ? TransactionEnum.traCommit : TransactionEnum.traRollback);
+            loCtx.EndTrans(lbDone ? TransactionEnum.traCommit : TransactionEnum.Rollback);
             if (lbDone)
             {
                 CUnlockDocumentArgs loUnlock = new CUnlockDocumentArgs();

@@ -39,7 +39,7 @@ namespace renvevex
 
             // split up parameters in tag=value form using "|" separator
             CKeyValueList loParameters = new CKeyValueList();
-            string lsServiceTickettagvalue = modSecurity.EncryptDecrypt(psServiceTicket, "ENCRYPT_WORD1_PLACEHOLDER", "ENCRYPT_WORD2_PLACEHOLDER");
+            string lsServiceTickettagvalue = modSecurity.EncryptDecrypt(psServiceTicket, "ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_IV_PLACEHOLDER");
             string lsSeparator = "|";
             string lsKeyValueSeparator = "=";
             loParameters.Load(lsServiceTickettagvalue, lsSeparator, lsKeyValueSeparator);

@@ -49,7 +49,7 @@ namespace renvevex
 
             // The whole decrypted ticket is the folder path here, unlike CLocationDXSReader.Read,
             // which parses tag=value pairs out of its ticket.
-            msConfigFolder = modSecurity.EncryptDecrypt(psServiceTicket, "ENCRYPT_WORD1_PLACEHOLDER", "ENCRYPT_WORD2_PLACEHOLDER");
+            msConfigFolder = modSecurity.EncryptDecrypt(psServiceTicket, "ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_SALT_PLACEHOLDER");
 
             if (!basFileManagement.CheckIfFileExists(msConfigFolder, FileAttribute.Directory, ErrorModeEnum.IgnoreAndContinue))
             {

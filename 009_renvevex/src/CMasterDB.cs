@@ -661,6 +661,7 @@ namespace renvevex
                     loQuery.CommandType = CommandType.Text;
                     loQuery.CommandTimeout = miCommandTimeout;
                     loQuery.CommandText = lsSQL;
+                    modGeneral.BindParameters(loQuery, poQuery, moDBConnector.DBType);
                     loQuery.Connection = moDBConn;
                     loReader = loQuery.ExecuteReader();
                     loTable.Load(loReader);
@@ -786,6 +787,7 @@ namespace renvevex
                     modGeneral.Log(LogType.TQuery, null, null, string.Format("User={0}|Ticket={1}|CommandTimeout={2}", moSessionCtx.WhoAmI.UserName, moSessionCtx.Ticket.TicketID, miCommandTimeout));
                     DbCommand loQuery = moDBConn.CreateCommand();
                     loQuery.CommandText = lsSQL;
+                    modGeneral.BindParameters(loQuery, poQuery, moDBConnector.DBType);
                     loQuery.CommandTimeout = miCommandTimeout;
                     loQuery.CommandType = CommandType.Text;
                                         
@@ -878,6 +880,7 @@ namespace renvevex
                     loCmd.CommandType = CommandType.Text;
                     loCmd.CommandTimeout = miCommandTimeout;
                     loCmd.CommandText = lsSQL;
+                    modGeneral.BindParameters(loCmd, poQuery, moDBConnector.DBType);
                     loCmd.Connection = moDBConn;
                     // A provider data adapter fills the table through the command. The retry and
                     // reconnect rules are the same as in ExecuteNonQuery.

@@ -40,7 +40,7 @@ namespace renvevex
 
             // The decrypted text is a list of key=value pairs separated by "|", which the next
             // line parses.
-            string lsTicketInfo = modSecurity.EncryptDecrypt(psServiceTicket, "PRODUCT_CODE_PLACEHOLDER", "COMPANY_CODE_PLACEHOLDER");
+            string lsTicketInfo = modSecurity.EncryptDecrypt(psServiceTicket, "ENCRYPTION_KEY_PLACEHOLDER", "ENCRYPTION_IV_PLACEHOLDER");
 
             oTicket.Load(lsTicketInfo, "|", "=");
             // A missing "configfile" key yields an empty path, so this fails too; on failure the

@@ -480,6 +480,7 @@ namespace renvevex
             DbDataAdapter loDataAdapter = AdoFactoryManager.GetFactory(GetFactoryName(moConnector.DBType)).CreateDataAdapter();
 			loDataAdapter.SelectCommand = loCommand;
 			loCommand.CommandText = lsSQLString;
+			modGeneral.BindParameters(loCommand, poQuery, moConnector.DBType);
 			loDataAdapter.Fill(loDataTable);
 
 			((IPersistContext)this).Close();
@@ -501,6 +502,7 @@ namespace renvevex
 			((IPersistContext)this).Open();
 			DbCommand loCommand = moDBConn.CreateCommand();
 			loCommand.CommandText = lsSQLString;
+			modGeneral.BindParameters(loCommand, poQuery, moConnector.DBType);
 			int llRecords = loCommand.ExecuteNonQuery();
 			((IPersistContext)this).Close();
 
@@ -524,6 +526,7 @@ namespace renvevex
 			DbCommand loCommand = moDBConn.CreateCommand();
 			loCommand.CommandType = System.Data.CommandType.Text;
 			loCommand.CommandText = lsSQLString;
+			modGeneral.BindParameters(loCommand, poQuery, moConnector.DBType);
 
             DbDataAdapter loAdapter = AdoFactoryManager.GetFactory(GetFactoryName(moConnector.DBType)).CreateDataAdapter();
 			loAdapter.SelectCommand = loCommand;

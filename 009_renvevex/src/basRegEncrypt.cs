@@ -16,8 +16,8 @@ namespace renvevex
 {
 	internal static class basRegEncrypt
 	{
-		private const string DQS_KEY = "RENRATO-DMS-DQS";
-		private const string DQS_IV = "RENRATO-DMS-LOC";
+		private const string DQS_KEY = "LocationFile";
+		private const string DQS_IV = "dqs#Key9";
 		private const string EVAL_KEY = "<RSAKeyValue><Modulus>EVALUATION_PUBLIC_KEY_MODULUS_PLACEHOLDER</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
 
 		internal static void EncryptLocationDQS(string psText, string psFileName)

@@ -1376,7 +1376,7 @@ namespace LibDmsSvr20
 
             var dmsEntity = this.CreateDataEntityTemplate(this.moDB, (this.moDB.Schema.Entities.GetEntityBySchemaName(oQry.EntityName)).EntityTypeCode.ToString());
             itr = new CVbEnumIterator();
-            itr.Init(oManager.BulkRetriveDataListItem((IQuery)oQry).GetEnumerator());
+            itr.Init(oManager.BulkRetriveDataListItem((IQuery)oQry));
             oQry = null;
             var strategy = new CFillDataEntityStrategy();
             CDmsEntityCollection funcRetVal = new CDmsEntityCollection();
@@ -1395,7 +1395,7 @@ namespace LibDmsSvr20
             oQry = new CQuery();
             oQry.EntityName = "tblFileStore";
             var itr = new CVbEnumIterator();
-            itr.Init(oManager.BulkRetriveFileStore((IQuery)oQry).GetEnumerator());
+            itr.Init(oManager.BulkRetriveFileStore((IQuery)oQry));
             oQry = null;
             var strategy = new CFillStoreEntityStrategy();
             CDmsEntityCollection funcRetVal = new CDmsEntityCollection();
@@ -1441,7 +1441,7 @@ namespace LibDmsSvr20
             var entity = this.moDB.Schema.Entities.GetEntityByTypeCode(plEntityTypeCode);
 
             var itr = new CVbEnumIterator();
-            itr.Init(entity.Attributes.GetEnumerator());
+            itr.Init(entity.Attributes);
             var dmsEntity = this.CreateAttributeEntityTemplate();
             var strategy = new CFillAttrEntityStrategy();
             CDmsEntityCollection funcRetVal = new CDmsEntityCollection();
@@ -1677,7 +1677,7 @@ namespace LibDmsSvr20
         public CDmsEntityCollection GetMultipleDBEntities()
         {
             var itr = new CVbEnumIterator();
-            itr.Init(this.moDB.Schema.Entities.GetEnumerator());
+            itr.Init(this.moDB.Schema.Entities);
             var dmsEntity = this.CreateEntityMetadataTemplate();
             var strategy = new CFillStoreEntityStrategy();
             CDmsEntityCollection funcRetVal = new CDmsEntityCollection();

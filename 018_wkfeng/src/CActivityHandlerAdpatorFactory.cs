@@ -51,9 +51,9 @@ namespace wkfeng
 
                 string dllName = "wkfAHAdpators.WkfComActivityHandler";
 
-                // CodeBase is a file URI, so its directory part is turned back into a local path.
-                // If that path does not exist, the entry assembly's folder is searched instead.
-                Uri uri = new Uri(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().GetName().CodeBase));
+                // The folder of this assembly, as a local path; if that path does not exist, the
+                // entry assembly's folder is searched instead.
+                Uri uri = new Uri(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location));
                 string sPath = uri.LocalPath;
                 if (!Directory.Exists(sPath))
                 {

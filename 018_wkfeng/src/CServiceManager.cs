@@ -92,7 +92,7 @@ namespace wkfeng
 			}
 			else
 			{
-				Uri tvUri = new Uri(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase));
+				Uri tvUri = new Uri(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
 				sServiceFolder = Path.Combine(tvUri.LocalPath, "Services");
 				if (!Directory.Exists(sServiceFolder))
 				{

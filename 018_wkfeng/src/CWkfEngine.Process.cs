@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Xml;
 
 using Renrato.Parser.Base;
+using LogHelper;
 using WkfHelper;
 using wkflib;
 
@@ -120,7 +121,7 @@ namespace wkfeng
 
         public bool TerminateProcess(int plProcessID)
         {
-            return EngineDP.TerminateProcess(plProcessID, true);
+            return EngineDP.TerminateProcess(plProcessID, false);
         }
 
         /// <summary>Skips an activity instance that is still open and goes on from its activity.</summary>
@@ -144,7 +145,7 @@ namespace wkfeng
         private void EndProcess(CProcess poProcess)
         {
             Publish(basAppconstants.PROCESS_BEFOREEND, poProcess.ID);
-            EngineDP.EndProcess(poProcess.ID, true);
+            EngineDP.EndProcess(poProcess.ID, false);
             Publish(basAppconstants.PROCESS_AFTEREND, poProcess.ID);
         }
 

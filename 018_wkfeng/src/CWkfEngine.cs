@@ -161,8 +161,7 @@ namespace wkfeng
                 if (sProgID.Length == 0)
                     continue;
 
-                Uri oAssemblyUri = new Uri(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase));
-                string sAssemblyPath = oAssemblyUri.LocalPath;
+                string sAssemblyPath = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
                 if (!Directory.Exists(sAssemblyPath))
                 {
                     sAssemblyPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);

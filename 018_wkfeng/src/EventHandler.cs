@@ -152,7 +152,7 @@ namespace wkfeng
 					//to your special configuration, modify it just if you have 
 					//experience enough 
                     Uri oAssemblyUri =
-                        new Uri(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase));
+                        new Uri(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
 
                     string sAssemblyPath = oAssemblyUri.LocalPath;
 

@@ -261,7 +261,7 @@ namespace wkfmysql
         {
             string sql = "SELECT WorkitemID,ResourceID,ResourceType,resourceName,Subject,Note,tblWorkitems.State,FKActivityInstanceID,WorkitemActivityInstanceType,tblWorkitems.FKProcInstanceID,AcknowledgedOn,tblWorkitems.FinishedOn,tblWorkitems.CreatedOn,tblWorkitems.StartedOn,TaskIndex,tblWorkitems.Priority,tblWorkitems.ScheduledStartTime,tblWorkitems.ScheduledEndTime,tblWorkitems.ScheduledTimeout,tblWorkitems.DisplayMask,tblActivityInstance.FKActivityID " +
                         " FROM tblWorkitems INNER JOIN tblActivityInstance ON tblWorkitems.FKActivityInstanceID = tblActivityInstance.ActivityInstanceID ";
-            sql = sql + " WHERE FKProcInstanceID = " + piProcessID.ToString();
+            sql = sql + " WHERE tblWorkitems.FKProcInstanceID = " + piProcessID.ToString();
             return this.moConn.Execute(sql);
         }
 

@@ -26,7 +26,7 @@ namespace wkfxml
 			string sQuerySQL = string.Empty;
 			string sTypeString = string.Empty;
 
-			string sName = modGeneral.GetQuotedString((string)Params[1],true);
+			string sName = modGeneral.GetQuotedString((string)Params[0],true);
 			string sClassID = modGeneral.GetQuotedString((string)Params[1],true);;
 			string sCategoryID = modGeneral.GetQuotedString((string)Params[2],true);
 			string sTypeInt = modGeneral.GetQuotedString((string)(Params[3]),true);

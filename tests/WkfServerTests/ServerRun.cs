@@ -5,29 +5,21 @@ using System.Reflection;
 
 namespace WkfServerTests
 {
-    /// <summary>Runs bin/WkfServer.exe under Mono with an ini and typed commands; keeps its output.</summary>
+    /// <summary>Runs WkfServer.exe under Mono with an ini and typed commands; keeps its output.</summary>
     public sealed class ServerRun
     {
         public int ExitCode;
         public string Output = "";
         public string Error = "";
 
-        /// <summary>The folder WkfServer.exe and the engine were built into (the program's output folder).</summary>
-        public static string ServerFolder
-        {
-            get
-            {
-                string sFolder = Environment.GetEnvironmentVariable("BUILD_SANDBOX");
-                sFolder = string.IsNullOrEmpty(sFolder) ? Path.Combine(RepoRoot, "bin") : Path.Combine(sFolder, "bin");
-                return sFolder;
-            }
-        }
+        /// <summary>The folder of the tests, where WkfServer.exe and the engine are copied beside them.</summary>
+        public static readonly string ServerFolder = Path.GetDirectoryName(new Uri(typeof(ServerRun).Assembly.CodeBase).LocalPath);
 
         public static string RepoRoot
         {
             get
             {
-                string sDir = Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location);
+                string sDir = ServerFolder;
                 while (sDir != null && !File.Exists(Path.Combine(sDir, "DMS.slnx")))
                     sDir = Path.GetDirectoryName(sDir);
                 return sDir;

@@ -1,0 +1,6 @@
+namespace LibDmsSvr20
+{
+    public interface ITemplate
+    {
+    }
+}

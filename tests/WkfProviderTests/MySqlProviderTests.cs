@@ -1,0 +1,104 @@
+using System;
+using System.IO;
+using WkfHelper;
+using wkfdp;
+using Xunit;
+
+namespace WkfProviderTests
+{
+    /// <summary>
+    /// The MySQL data provider (020) mounted the way a workflow host does it: the ini read by
+    /// CIniFileHandler, CGenericDPConnector over it, CDataProvideClassFactory choosing the provider
+    /// by dbtype; process instances and workitems written to and read from MariaDB.
+    /// </summary>
+    public class MySqlProviderTests
+    {
+        static IWkfDataHandler OpenProvider()
+        {
+            CIniFileHandler loIni = new CIniFileHandler();
+            loIni.Mount(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "wkfprovider-mysql.ini"));
+            CGenericDPConnector loConnector = new CGenericDPConnector();
+            loConnector.Init(loIni);
+            return (IWkfDataHandler)new CDataProvideClassFactory().GetDataProvider(loConnector);
+        }
+
+        static DateTime Now()
+        {
+            DateTime ldNow = DateTime.Now;
+            return new DateTime(ldNow.Year, ldNow.Month, ldNow.Day, ldNow.Hour, ldNow.Minute, ldNow.Second);
+        }
+
+        static int AddProcessInstance(IProcInstanceDP poDP, string psName, DateTime pdNow)
+        {
+            return poDP.Add(psName, 7, pdNow, "u1", pdNow.AddDays(1), (int)EnumWorkItemState.WSACTIVE, 0,
+                pdNow.AddDays(2), Guid.NewGuid().ToString(), 0, "User", "Administrator", pdNow, pdNow, pdNow, "started by the test");
+        }
+
+        [Fact]
+        public void ProcessInstance_IsAddedLoadedAndUpdated()
+        {
+            IWkfDataHandler loProvider = OpenProvider();
+            Assert.Equal("MYSQL", loProvider.Type);
+            IProcInstanceDP loDP = (IProcInstanceDP)loProvider.GetDataSource(DataSourceEnum.dsProcessInstance);
+            DateTime ldNow = Now();
+
+            int liID = AddProcessInstance(loDP, "Review of O'Brien's contract", ldNow);
+            Assert.True(liID > 0);
+
+            IListIterator loList = loDP.GetProcessByID(liID);
+            loList.Reset();
+            Assert.True(loList.GetNext());
+            IListItem loItem = loList.CurrentItem();
+            Assert.Equal("Review of O'Brien's contract", loItem.GetValue("ProcInstanceName"));
+            Assert.Equal(7, loItem.GetValue("FKProcDefID"));
+            Assert.Equal(ldNow, loItem.GetValue("ScheduledStartTime"));
+            Assert.Equal((int)EnumWorkItemState.WSACTIVE, loItem.GetValue("State"));
+
+            Assert.True(loDP.Update(liID, "Renamed", 7, ldNow, "u1", ldNow.AddDays(1), (int)EnumWorkItemState.WSCOMPLETED, 2,
+                ldNow.AddDays(2), Guid.NewGuid().ToString(), 0, "User", "Administrator", ldNow, ldNow, ldNow.AddHours(1), ""));
+            Assert.Equal((int)EnumWorkItemState.WSCOMPLETED, loDP.GetCurrentState(liID));
+            loList = loDP.GetProcessByID(liID);
+            loList.Reset();
+            loList.GetNext();
+            Assert.Equal("Renamed", loList.CurrentItem().GetValue("ProcInstanceName"));
+            Assert.Null(loList.CurrentItem().GetValue("Note"));
+        }
+
+        [Fact]
+        public void Workitem_IsAddedLoadedAndUpdated()
+        {
+            IWkfDataHandler loProvider = OpenProvider();
+            DateTime ldNow = Now();
+            int liProcessID = AddProcessInstance((IProcInstanceDP)loProvider.GetDataSource(DataSourceEnum.DS_PROCINST), "Approval", ldNow);
+
+            IActivityInstanceDP loTaskDP = (IActivityInstanceDP)loProvider.GetDataSource(DataSourceEnum.dsActivityInstance);
+            int liTaskID = loTaskDP.Add((int)EnumWorkItemState.WSACTIVE, ldNow, ldNow.AddDays(3), "Approve", 11, liProcessID, 4, 1,
+                "1", "1", "", 0, "", Guid.NewGuid().ToString(), "", 0, 0, Guid.NewGuid().ToString(), Guid.NewGuid().ToString(),
+                ldNow.AddDays(2), ldNow, ldNow, ldNow, 0, "");
+            Assert.True(liTaskID > 0);
+
+            IWorkitemsDP loDP = (IWorkitemsDP)loProvider.GetDataSource(DataSourceEnum.dpWorkitemInstance);
+            int liWorkitemID = loDP.Add((int)EnumWorkItemState.WSACTIVE, ldNow, ldNow, ldNow, "u7", "User", "Jane Roe", "Please approve",
+                "", liTaskID, liProcessID, 0, ldNow, 1, ldNow, ldNow.AddDays(2), ldNow.AddDays(3), 0, 0);
+            Assert.True(liWorkitemID > 0);
+
+            IListIterator loList = loDP.GetWorkItemByID(liWorkitemID);
+            Assert.Equal(1, loList.Count());
+            loList.Reset();
+            loList.GetNext();
+            Assert.Equal("Jane Roe", loList.CurrentItem().GetValue("ResourceName"));
+            Assert.Equal(11, loList.CurrentItem().GetValue("FKActivityID"));
+
+            Assert.True(loDP.Update(liWorkitemID, (int)EnumWorkItemState.WSCOMPLETED, ldNow, ldNow.AddHours(2), ldNow, "u8", "User", "John Doe",
+                "Please approve", "done", liTaskID, liProcessID, 0, ldNow, 1, ldNow, ldNow.AddDays(2), ldNow.AddDays(3), 0, 0));
+            Assert.Equal((int)EnumWorkItemState.WSCOMPLETED, loDP.GetCurrentState(liWorkitemID));
+
+            loList = loDP.GetWorkItemsForAProcess(liProcessID);
+            Assert.Equal(1, loList.Count());
+            loList.Reset();
+            loList.GetNext();
+            Assert.Equal("John Doe", loList.CurrentItem().GetValue("ResourceName"));
+            Assert.Equal("done", loList.CurrentItem().GetValue("Note"));
+        }
+    }
+}

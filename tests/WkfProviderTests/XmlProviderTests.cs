@@ -1,0 +1,56 @@
+using System;
+using System.IO;
+using WkfHelper;
+using wkfdp;
+using Xunit;
+
+namespace WkfProviderTests
+{
+    /// <summary>
+    /// The XML data provider (022) over the activity catalogue at.xml, mounted through the ini
+    /// (written with CIniFileHandler) and the data provider factory.
+    /// </summary>
+    public class XmlProviderTests
+    {
+        [Fact]
+        public void ActivityCatalogue_IsLoadedAndExtended()
+        {
+            string lsFolder = Path.Combine(Path.GetTempPath(), "wkfxml-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(lsFolder);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "at.xml"), Path.Combine(lsFolder, "at.xml"));
+
+            CIniFileHandler loIni = new CIniFileHandler();
+            loIni.Mount(Path.Combine(lsFolder, "wkfxml.ini"));
+            wkflib.IConfigurationHandler loSettings = loIni;
+            Assert.True(loSettings.SaveSettings("general", "dbtype", "XML"));
+            Assert.True(loSettings.SaveSettings("general", "dblocation", lsFolder));
+            Assert.True(loSettings.SaveSettings("general", "dbname", "at.xml"));
+            CGenericDPConnector loConnector = new CGenericDPConnector();
+            loConnector.Init(loIni);
+            IWkfDataHandler loProvider = (IWkfDataHandler)new CDataProvideClassFactory().GetDataProvider(loConnector);
+            Assert.Equal("XML", loProvider.Type);
+
+            IActivityTemplateDP loTemplates = (IActivityTemplateDP)loProvider.GetDataSource(DataSourceEnum.dsActivityTemplate);
+            Assert.Equal(2, loTemplates.Load().Count());
+            IListIterator loList = loTemplates.GetTemplateByCategory("Notification");
+            loList.Reset();
+            Assert.True(loList.GetNext());
+            Assert.Equal("Activities.Notify", loList.CurrentItem().GetValue("classid"));
+
+            IActivityCategoryDP loCategories = (IActivityCategoryDP)loProvider.GetDataSource(DataSourceEnum.wchActCategories);
+            Assert.Equal("Records", loCategories.Add("Records", "Records management"));
+            Assert.Equal("Activities.MarkAsRecord", loTemplates.Add("Mark as record", "Activities.MarkAsRecord", "Records", "1"));
+
+            // a second provider reads what the first one saved
+            IWkfDataHandler loReopened = (IWkfDataHandler)new CDataProvideClassFactory().GetDataProvider(loConnector);
+            loTemplates = (IActivityTemplateDP)loReopened.GetDataSource(DataSourceEnum.ACTIVITYTEMPLATEDP);
+            Assert.True(loTemplates.TemplateExist("Activities.MarkAsRecord"));
+            loList = loTemplates.GetTemplateByID("Activities.MarkAsRecord");
+            loList.Reset();
+            loList.GetNext();
+            Assert.Equal("Mark as record", loList.CurrentItem().GetValue("name"));
+            Assert.Equal("Records", loList.CurrentItem().GetValue("category"));
+            Assert.True(((IActivityCategoryDP)loReopened.GetDataSource(DataSourceEnum.CATEGORYDP)).IsLinkedToActivity("Records"));
+        }
+    }
+}
