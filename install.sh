@@ -4,7 +4,7 @@
 set -e
 cd "$(dirname "$0")"
 export DEBIAN_FRONTEND=noninteractive
-PKGS="mono-complete libgdiplus mariadb-server mariadb-client unixodbc odbc-mariadb xvfb vsftpd gcc libreoffice-writer-nogui libreoffice-calc-nogui libreoffice-impress-nogui"
+PKGS="mono-complete libgdiplus mariadb-server mariadb-client unixodbc odbc-mariadb xvfb vsftpd gcc python3 libreoffice-writer-nogui libreoffice-calc-nogui libreoffice-impress-nogui"
 if ! dpkg -s $PKGS >/dev/null 2>&1; then
   apt-get update -qq
   apt-get install -y -qq $PKGS >/dev/null
@@ -73,3 +73,10 @@ print(dbpwd)
 PYEOF
 )
 mysql --protocol=socket renrato_dms_master -e "UPDATE tblDBList SET DBLocation='$DMS_DB_HOST', DBServerPort='$DMS_DB_PORT', DBUserName='$DMS_DB_USER', DBPassword='$DMS_ENC' WHERE DBListID=1"
+
+# The workflow designer's activity catalogue (022_wkfxml/at.xml) where its CATConnector opens it:
+# CommonProgramFiles\RENRATO\Common\at.xml; under Mono CommonProgramFiles is empty, so the path is
+# \RENRATO\Common\at.xml, i.e. /RENRATO/Common/at.xml with MONO_IOMAP=all. A catalogue already there is kept.
+if [ ! -f /RENRATO/Common/at.xml ]; then
+  install -D -m 666 022_wkfxml/at.xml /RENRATO/Common/at.xml
+fi

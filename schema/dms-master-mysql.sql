@@ -11,6 +11,7 @@ INSERT IGNORE INTO tblRegistry (RegistryItemID,RegistryKey,RegistryValue,UserID,
 -- Policies (PolicyEnum IDs, PolicyCategoryEnum categories). PolicyType is the DBFieldTypeEnum of
 -- the value (4 integer, 10 yes/no). Values: no password age/length/attempt limits, application
 -- authentication (UserAuthenticationModeEnum.uaApplication = 0), inactivity timeout 30 minutes.
+-- Policy 9 as the 4003 master upgrade inserts it.
 INSERT IGNORE INTO tblPoliCat (PoliCatID,PolicyName,CreatedDate,ModifiedDate) VALUES
 (1,'Password',NOW(),NOW()),
 (2,'Security',NOW(),NOW());
@@ -21,7 +22,7 @@ INSERT IGNORE INTO tblPolicy (PolicyID,PoliCatID,PolicyText,PolicyDescription,Po
 (6,2,'Allow normal licence as view only','Yes/no',10,'0','0',NULL,NULL,NOW(),NOW()),
 (7,2,'Authentication mode','0 application, 1 active directory, 2 mixed',4,'0','0',0,2,NOW(),NOW()),
 (8,2,'Inactivity timeout','Minutes of inactivity before a session expires',4,'30','30',0,9999,NOW(),NOW()),
-(9,2,'Allow automatic logon','Yes/no',10,'0','0',NULL,NULL,NOW(),NOW()),
+(9,2,'Allow Remember Password and Auto Login','Allow Remember Password and Auto Login',11,'1','1',0,1,NOW(),NOW()),
 (10,1,'Password requires a number','Yes/no',10,'0','0',NULL,NULL,NOW(),NOW()),
 (11,1,'Password requires an upper-case letter','Yes/no',10,'0','0',NULL,NULL,NOW(),NOW()),
 (12,1,'Password requires a symbol','Yes/no',10,'0','0',NULL,NULL,NOW(),NOW()),

@@ -3,6 +3,22 @@
 -- security tables, CDataDBCompact). Keys come from tblKeyGen (CAutoValueGenerator), so no
 -- AUTO_INCREMENT. Yes/no columns are TINYINT (the adaptor writes 1/0).
 
+CREATE TABLE IF NOT EXISTS `tblAddress` (
+  `AddressID` INT NOT NULL,
+  `AddressNumber` INT NULL,
+  `City` VARCHAR(255) NULL,
+  `Country` VARCHAR(255) NULL,
+  `CreatedDate` DATETIME NULL,
+  `Line1` VARCHAR(255) NULL,
+  `Line2` VARCHAR(255) NULL,
+  `Line3` VARCHAR(255) NULL,
+  `ModifiedDate` DATETIME NULL,
+  `State` INT NULL,
+  `UserID` INT NULL,
+  `ZipCode` INT NULL,
+  PRIMARY KEY (`AddressID`)
+) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
+
 CREATE TABLE IF NOT EXISTS `tblAnnotation` (
   `AnnotationID` INT NOT NULL,
   `AnnotatedText` LONGTEXT NULL,
@@ -577,6 +593,7 @@ CREATE TABLE IF NOT EXISTS `tblJobQueue` (
   `ObjectEntityIDName` VARCHAR(255) NULL,
   `ObjectEntityTypeCode` INT NULL,
   `Priority` INT NULL,
+  `RetentionLabelID` INT NULL,
   `ScheduleIDMask` INT NULL,
   `StartDate` DATETIME NULL,
   PRIMARY KEY (`JobQueueID`)
@@ -606,12 +623,14 @@ CREATE TABLE IF NOT EXISTS `tblListData` (
 
 CREATE TABLE IF NOT EXISTS `tblLogonSession` (
   `TicketID` VARCHAR(255) NOT NULL,
+  `ActivationCount` INT NULL,
   `AppName` VARCHAR(255) NULL,
   `AppType` INT NULL,
   `LastAccessedDateTime` DATETIME NULL,
   `LicenseType` INT NULL,
   `LogonDateTime` DATETIME NULL,
   `MachineName` VARCHAR(255) NULL,
+  `SessionPointer` VARCHAR(255) NULL,
   `UserID` INT NULL,
   PRIMARY KEY (`TicketID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;
@@ -930,7 +949,9 @@ CREATE TABLE IF NOT EXISTS `tblStringData` (
   `DataLabel` VARCHAR(255) NULL,
   `DataValue` INT NULL,
   `Deleted` TINYINT NULL,
+  `EntityTypeCode` INT NULL,
   `EnumTypeName` VARCHAR(255) NULL,
+  `FieldSchemaName` VARCHAR(255) NULL,
   `ModifiedDate` DATETIME NULL,
   PRIMARY KEY (`StringDataID`)
 ) ENGINE=InnoDB DEFAULT CHARSET=utf8mb4;

@@ -125,7 +125,6 @@ CREATE TABLE IF NOT EXISTS tblActivityPropertyBag (
     `relevance` VARCHAR(255) NULL,
     `LookupTypeCode` VARCHAR(255) NULL,
     `ListAttribute` VARCHAR(255) NULL,
-    `FKActivityInstanceID` INT NULL,
     PRIMARY KEY (`ActivityPropertyID`)
 );
 

@@ -47,7 +47,7 @@ namespace Activities
 
             bool exportDocument = false;
             bool exportData = false;
-            CKeyValueList exportedDocumentResult = null;
+            renvevex.CKeyValueList exportedDocumentResult = null;
 
             CLookup oLooktype = null;
             string strDestinationFolder = string.Empty;
@@ -59,7 +59,7 @@ namespace Activities
                 Log(LogHelper.LogType.Info, null, null, "Process Name {0} started on {1} by {2}", pOutputPIC.ProcessName, pOutputPIC.StartedOn, pOutputPIC.InitiatorName);
                 if (pOutputPIC.Parameters.Count > 0)
                 {
-                    pPV = pOutputPIC.Parameters.get_Item(0);
+                    pPV = pOutputPIC.Parameters.Item(0);
                     if (pPV.LookupType.ToLower() == "dms.object" && pPV.IsNull == false)
                     {
                         oDmsService = (CDmsService)oService;
@@ -78,9 +78,9 @@ namespace Activities
                             oCredentials = null;
 
                             oLooktype = GetEntityLookupType(oXMLDoc, oDmsService, vTaskContext, strEntityType);
-                            exportDocument = Convert.ToBoolean(vTaskContext.Properties.get_Item("EXPORT_DOCUMENT").Value);
-                            exportData = Convert.ToBoolean(vTaskContext.Properties.get_Item("EXPORT_DATA").Value);
-                            strDestinationFolder = Convert.ToString(vTaskContext.Properties.get_Item("FOLDER").Value?.ToString() ?? "");
+                            exportDocument = Convert.ToBoolean(vTaskContext.Properties.Item("EXPORT_DOCUMENT").Value);
+                            exportData = Convert.ToBoolean(vTaskContext.Properties.Item("EXPORT_DATA").Value);
+                            strDestinationFolder = Convert.ToString(vTaskContext.Properties.Item("FOLDER").Value?.ToString() ?? "");
 
                             Log(LogHelper.LogType.Info, null, null, "Export Entity ID: {0} | TypeCode: {1}", oLooktype.EntityID, oLooktype.EntityTypeCode);
                             Log(LogHelper.LogType.Info, null, null, "Export Document: {0} | Export Data: {1} | Destination Folder {2}", exportDocument, exportData, strDestinationFolder);

@@ -132,7 +132,7 @@ namespace Activities
                 {
                     param = context.Parameters.Item(Convert.ToInt32(poTaskContext.Properties.Item("FIELDNAME").Value));
 
-                    switch (param.DataType)
+                    switch ((EnumParameterDataType)param.DataType)
                     {
                         case EnumParameterDataType.dtText:
                             poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(param.Value);

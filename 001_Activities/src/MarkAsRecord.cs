@@ -53,7 +53,7 @@ namespace Activities
                 Log(LogHelper.LogType.Info, null, null, "Process Name {0} started on {1} by {2}", pOutputPIC.ProcessName, pOutputPIC.StartedOn, pOutputPIC.InitiatorName);
                 if (pOutputPIC.Parameters.Count > 0)
                 {
-                    pPV = pOutputPIC.Parameters.get_Item(0);
+                    pPV = pOutputPIC.Parameters.Item(0);
                     if (pPV.LookupType.ToLower() == "dms.object" && pPV.IsNull == false)
                     {
                         oDmsService = (CDmsService)oService;
@@ -80,8 +80,8 @@ namespace Activities
                 }
             }
 
-            vTaskContext.ParameterValues.get_Item("MARKEDASRECORDON").Value = DateTime.Now;
-            vTaskContext.ParameterValues.get_Item("ISRECORD").Value = isSuccess;
+            vTaskContext.ParameterValues.Item("MARKEDASRECORDON").Value = DateTime.Now;
+            vTaskContext.ParameterValues.Item("ISRECORD").Value = isSuccess;
 
             Log(LogHelper.LogType.Info, null, null, "Result: {0}", EnumTaskStatus.TASK_FINISHED);
             Log(LogHelper.LogType.Debug, null, null, "END");
@@ -159,7 +159,7 @@ namespace Activities
                     oLooktype.EntityTypeCode = typecode;
 
                     Log(LogHelper.LogType.Info, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", oLooktype.EntityType, oLooktype.EntityID, oLooktype.EntityTypeCode);
-                    poDmsService.MarkAsRecord(oLooktype, Convert.ToString(poTaskContext.Properties.get_Item("REASON").Value) ?? "");
+                    poDmsService.MarkAsRecord(oLooktype, Convert.ToString(poTaskContext.Properties.Item("REASON").Value) ?? "");
                     Log(LogHelper.LogType.Info, null, null, "Marked as record");
                 }
             }

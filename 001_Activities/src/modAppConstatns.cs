@@ -1,4 +1,5 @@
 using System.Resources;
+using wkflib;
 
 namespace Activities
 {
@@ -17,5 +18,44 @@ namespace Activities
         public const int ETC_USER = 18;
         public const int ETC_GROUP = 31;
         public const int ETC_ROLE = 33;
+    }
+
+    /// <summary>Entity type code of a document's lookup: a negative document id is a draft.</summary>
+    internal enum EntityTypeCodeEnum
+    {
+        Document = modAppConstatns.ETC_DOCUMENT,
+        Version = modAppConstatns.ETC_DRAFT
+    }
+
+    /// <summary>Entity type code of a document's lookup: a negative document id is a draft.</summary>
+    internal enum EnumEntityType
+    {
+        ETYPE_ELECTRONIC = modAppConstatns.ETC_DOCUMENT,
+        ETYPE_PHYSICAL = modAppConstatns.ETC_DRAFT
+    }
+
+    /// <summary>Entity type code of a document's lookup: a negative document id is a draft.</summary>
+    internal enum EntityObjectTypes
+    {
+        DocOnly = modAppConstatns.ETC_DOCUMENT,
+        DocStackOnly = modAppConstatns.ETC_DRAFT
+    }
+
+    /// <summary>
+    /// The results DocApproval gives: an approval task ends when its approver has answered; the
+    /// approval as a whole goes on (Continue) until enough answers are in (Approve).
+    /// </summary>
+    internal static class Wokflow
+    {
+        internal static class CompositeTaskStatus
+        {
+            public const EnumCompositeTaskStatus Approve = EnumCompositeTaskStatus.Completed;
+            public const EnumCompositeTaskStatus Continue = EnumCompositeTaskStatus.Intermediate;
+        }
+
+        internal static class TaskStatus
+        {
+            public const EnumTaskStatus Continue = EnumTaskStatus.Completed;
+        }
     }
 }

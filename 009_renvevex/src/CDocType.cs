@@ -77,10 +77,17 @@ namespace renvevex
         }
 
         /// <summary>
-        /// The stored form of a value: null, a lookup's entity ID, a date, or the value's text.
+        /// The stored form of a value, as CDataListItem stores the same field types: null, a
+        /// lookup's entity ID, a date, a yes/no flag, a bit mask (0 when empty), a pick list as
+        /// "|a|b|", else the value's text.
         /// </summary>
         private static object DBValue(IFieldValue poValue)
         {
+            switch (poValue.FieldType)
+            {
+                case DBFieldTypeEnum.ftBitMask: return poValue.IsNullValue ? "0" : poValue.ToString;
+                case DBFieldTypeEnum.ftYesNo: return ((CYesNoValue)poValue).Value;
+            }
             if (poValue.IsNullValue)
             {
                 return null;
@@ -91,6 +98,7 @@ namespace renvevex
                 case DBFieldTypeEnum.ftDate: return ((CDateValue)poValue).Value;
                 case DBFieldTypeEnum.ftTime: return ((CTimeValue)poValue).Value;
                 case DBFieldTypeEnum.ftDateTime: return ((CDateTimeValue)poValue).Value;
+                case DBFieldTypeEnum.ftPicklist: return "|" + poValue.ToString.Replace(";", "|") + "|";
             }
             return poValue.ToString;
         }

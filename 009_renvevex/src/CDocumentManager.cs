@@ -14,6 +14,10 @@ using System;
 using dmsHelper;
 using Renrato.Dms.CalloutBase;
 
+// The document and encryption tests load these objects from rows with the SDK's internal load
+// arguments (tests/RenvevexDocTests).
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("RenvevexDocTests")]
+
 namespace renvevex
 {
     public class CDocumentManager
@@ -910,17 +914,13 @@ namespace renvevex
         #region Drafts
 
         /// <summary>
-        /// Publishes a draft over its document (or as a new document), through spPublishDraft. As a
-        /// revision the document's current version is kept as a history version.
+        /// Publishes a draft over its document (or as a new document), through spPublishDraft, which
+        /// refuses anything but a draft. As a revision the document's current version is kept as a
+        /// history version.
         /// </summary>
         public bool PublishDraft(IDocument poDraft, bool pbPublishAsRevision)
         {
             const string SOURCE = "CDocumentManager:PublishDraft";
-            if (!poDraft.IsDraft)
-            {
-                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST, SOURCE);
-                return false;
-            }
             if (!AllowDocAction((IEntity)poDraft, PrivilegeGroupEnum.pModify, PermissionEnum.pModify, "publish", EventGroupEnum.egModify, modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_DOCUMENT, SOURCE))
             {
                 return false;

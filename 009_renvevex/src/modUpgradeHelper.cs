@@ -10,7 +10,7 @@ using dmsHelper;
 
 namespace renvevex
 {
-	internal static class modUpgradeHelper
+	internal static partial class modUpgradeHelper
 	{
 		/// <summary>ID generators of tblPrivileges, tblRolePrivilegeLink and tblSecureEntity, as their classes use them.</summary>
 		private const int AUTOID_PRIVILEGE = 39;

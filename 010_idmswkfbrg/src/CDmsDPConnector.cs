@@ -41,7 +41,7 @@ namespace idmswkfbrg {
 
 		public wkflib.EnumNetworkProtocol NetworkProtocol {
 			get {
-				return moDBConnector.NetworkProtocol;
+				return (wkflib.EnumNetworkProtocol)moDBConnector.NetworkProtocol;
 			}
 		}
 

@@ -1,7 +1,7 @@
 /*
  * A session on an MS Access (Jet) database file reached through the "Access" ADO.NET factory
- * (OLE DB): connection and transaction handling as the other sessions, the OLE DB schema reader,
- * and the Access-dialect SQL builder.
+ * (OLE DB): connection and transaction handling as the other sessions, the OLE DB schema reader
+ * (DbMsSQLReader), and DbMsXMLSQLBuilder, whose DML and criteria are the Access dialect.
  */
 using System;
 using System.Collections.Generic;

@@ -109,9 +109,9 @@ namespace wkfAccess
 
 			string sFilter = ParseFilter(psQueryXML);
 			if (string.IsNullOrEmpty(sFilter)) {
-				sSQL += " WHERE  (tblActivityInstance.ActivityInstanceID=tblActivityPropertyBag.FKActivityInstanceID)";
+				sSQL += " WHERE  (tblActivityInstance.ActivityInstanceID=tblAIPropertyData.FKActivityInstanceID)";
 			} else {
-				sSQL = sSQL + " " + sFilter + " AND (tblActivityInstance.ActivityInstanceID=tblActivityPropertyBag.FKActivityInstanceID)";
+				sSQL = sSQL + " " + sFilter + " AND (tblActivityInstance.ActivityInstanceID=tblAIPropertyData.FKActivityInstanceID)";
 			}
 			return moConn.Execute(sSQL);
 		}

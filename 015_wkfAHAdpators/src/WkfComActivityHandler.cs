@@ -27,7 +27,7 @@ namespace wkfAHAdpators
             Log(LogHelper.LogType.DIAGNOSIS, null, null, "ProgID: {0}", psClassId);
             
             // Where are activity dlls?
-            Uri localDllFolder = new Uri(Path.GetDirectoryName(Assembly.GetExecutingAssembly().GetName().CodeBase));
+            Uri localDllFolder = new Uri(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location));
             String inetDllFolder = localDllFolder.LocalPath;
 
             // If executed within AppDomain use App domain folder for referential

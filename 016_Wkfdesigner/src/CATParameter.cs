@@ -391,7 +391,7 @@ namespace Wkfdesigner
 					}
 					else if ((meDataType == wkfDataTypeEnum.dtDate) || (meDataType == wkfDataTypeEnum.dtDateTime) || (meDataType == wkfDataTypeEnum.dtTime))
 					{
-						mvValue = (DateTime)loListItem.GetValue("defaultvalue");
+						mvValue = Convert.ToDateTime(loListItem.GetValue("defaultvalue"));
 					}
 					else if (meDataType == wkfDataTypeEnum.dtBoolean)
 					{
@@ -400,15 +400,15 @@ namespace Wkfdesigner
 					}
 					else
 					{
-						mvValue = (double)loListItem.GetValue("defaultvalue");
+						mvValue = Convert.ToDouble(loListItem.GetValue("defaultvalue"));
 					}
 				}
 				else
 				{
 					mvValue = null;
 				}
-				mdMin = (double)loListItem.GetValue("min");
-				mdMax = (double)loListItem.GetValue("max");
+				mdMin = Convert.ToDouble(loListItem.GetValue("min"));
+				mdMax = Convert.ToDouble(loListItem.GetValue("max"));
 				meEditMode = loados.EditMode;
 				loados = null;
 

@@ -564,7 +564,7 @@ namespace Wkfdesigner
                     }
                     else if (meDataType == wkfDataTypeEnum.dtDate || meDataType == wkfDataTypeEnum.dtDateTime || meDataType == wkfDataTypeEnum.dtTime)
                     {
-                        mvValue = (DateTime)listItem.GetValue("value");
+                        mvValue = Convert.ToDateTime(listItem.GetValue("value"));
                     }
                     else if (meDataType == wkfDataTypeEnum.dtBoolean)
                     {
@@ -573,7 +573,7 @@ namespace Wkfdesigner
                     }
                     else
                     {
-                        mvValue = sValue == "integer" ? (Int32)listItem.GetValue("value") : (Double)listItem.GetValue("value");
+                        mvValue = sValue == "integer" ? Convert.ToInt32(listItem.GetValue("value")) : Convert.ToDouble(listItem.GetValue("value"));
                     }
                 }
                 else
@@ -581,8 +581,8 @@ namespace Wkfdesigner
                     mvValue = null;
                 }
 
-                mdMin = (Double)listItem.GetValue("min");
-                mdMax = (Double)listItem.GetValue("max");              
+                mdMin = Convert.ToDouble(listItem.GetValue("min"));
+                mdMax = Convert.ToDouble(listItem.GetValue("max"));              
                 meEditMode = loLoadFromDataset.EditMode;
 
                 loLoadFromDataset = null;

@@ -65,15 +65,15 @@ namespace Wkfdesigner {
                 {
                     if (meEditMode == wkfEditModeEnum.emNew)
                     {
-                        loActivityCatelogDP.Add(msName);
+                        loActivityCatelogDP.Add(msName, msDisplayName);
                         meEditMode = wkfEditModeEnum.emEdit;
                     }
                     else
                     {
                         if (mbNameChanged == true)
-                            loActivityCatelogDP.Update(msOldName, msName);
+                            loActivityCatelogDP.Update(msOldName, msName, msDisplayName);
                         else
-                            loActivityCatelogDP.Update(msName, msName );
+                            loActivityCatelogDP.Update(msName, msName, msDisplayName);
                     }
                 }
                 loActivityCatelogDP = null;

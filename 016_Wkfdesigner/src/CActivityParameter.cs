@@ -432,7 +432,7 @@ namespace Wkfdesigner
 					// get the object from code
 				else if(meDataType == wkfDataTypeEnum.dtDate | meDataType == wkfDataTypeEnum.dtDateTime | meDataType == wkfDataTypeEnum.dtTime)
 				{
-					Value = (System.DateTime)loItem.GetValue("Value");
+					Value = System.Convert.ToDateTime(loItem.GetValue("Value"));
 				}
 					// BOOLEAN
 				else if (meDataType == wkfDataTypeEnum.dtBoolean)
@@ -450,7 +450,7 @@ namespace Wkfdesigner
 					// else it's a number
 				else
 				{
-					Value = (double)loItem.GetValue("Value");
+					Value = System.Convert.ToDouble(loItem.GetValue("Value"));
 				}
 
 				Min = (double)loItem.GetValue("Min");
@@ -546,7 +546,7 @@ namespace Wkfdesigner
 					// get the object from code
 				else if(meDataType == wkfDataTypeEnum.dtDate | meDataType == wkfDataTypeEnum.dtDateTime | meDataType == wkfDataTypeEnum.dtTime)
 				{
-					Value = (System.DateTime)loItem1.GetValue("defaultvalue");
+					Value = System.Convert.ToDateTime(loItem1.GetValue("defaultvalue"));
 				}
 					// BOOLEAN
 				else if (meDataType == wkfDataTypeEnum.dtBoolean)
@@ -564,10 +564,10 @@ namespace Wkfdesigner
 					// else it's a number
 				else
 				{
-					Value= (double)loItem1.GetValue("defaultvalue");
+					Value= System.Convert.ToDouble(loItem1.GetValue("defaultvalue"));
 				}
-				Min = (double)loItem1.GetValue("min");
-				Max = (double)loItem1.GetValue("max");
+				Min = System.Convert.ToDouble(loItem1.GetValue("min"));
+				Max = System.Convert.ToDouble(loItem1.GetValue("max"));
 				mCreatorType = modEnumerator.CreatorTypeEnum.ptSystemDefined;
 
 				msExtendedAttributes = "";

@@ -57,7 +57,7 @@ namespace Wkfdesigner
 				{
 					this.mcolParameters = new CParameterCollection();
 
-					IATParametersDP objParamDP = (IATParametersDP)this.moDataHandler.GetDataSource(DataSourceEnum.dsATPropertyData);
+					IATParametersDP objParamDP = (IATParametersDP)this.moDataHandler.GetDataSource(DataSourceEnum.dsATParameter);
 					CLoadFromList objArgument = new CLoadFromList();
 					objArgument.List = objParamDP.GetParameterForActivity(this.msClassID);
 					((ISerializable)this.mcolParameters).Deserialize(this.moDataHandler, objArgument);
@@ -243,7 +243,7 @@ namespace Wkfdesigner
 				CLoadFromDataset objArgument = (CLoadFromDataset)poArgument;
 				IListItem objListItem = objArgument.ListItem;
 
-				this.msName = (objListItem.GetValue("displayname") ?? "").ToString();
+				this.msName = (objListItem.GetValue("name") ?? "").ToString();
 				this.msClassID = (objListItem.GetValue("classid") ?? "").ToString();
 				this.msCategory = (objListItem.GetValue("category") ?? "").ToString();
 				switch (((string)objListItem.GetValue("type") ?? "").ToLower())

@@ -39,7 +39,7 @@ namespace Wkfdesigner {
         private Boolean Load(IWkfDataHandler poDP, string psFilterXML) {
             while (mcolATProperties.Count != 0)
                 mcolATProperties.RemoveAt(0);
-            IATParametersDP loDataProvider = (IATParametersDP)poDP.GetDataSource(DataSourceEnum.dsATProperties);
+            IATPropertiesDP loDataProvider = (IATPropertiesDP)poDP.GetDataSource(DataSourceEnum.dsATProperties);
             IListIterator loList = loDataProvider.Load(psFilterXML);
 
             if (loList != null)

@@ -620,7 +620,7 @@ namespace Wkfdesigner
 	        otmp = null;
             if (oColl.Count > 0)
             {
-                oTemplate = (oColl.Item(1));
+                oTemplate = (oColl.Item(0));
             }
 	        return (oTemplate);
         }

@@ -563,7 +563,7 @@ namespace wkfeng
                             default:
                                 if (oItem.GetValue("NumericValue") != null)
                                 {
-                                    tmpValue = (String)oItem.GetValue("NumericValue");
+                                    tmpValue = Convert.ToString(oItem.GetValue("NumericValue"));
                                 }
                                 else
                                 {

@@ -34,6 +34,7 @@ namespace wkfeng
         private const int SWITCH_NULLJOIN = 11;
 
         private const string PROP_ROLE = "ROLE";
+        private const string PROP_MAXRESOURCES = "MAX_RESOURCE_TO_BE_ALLOCATED";
 
         #region Process
 
@@ -133,7 +134,16 @@ namespace wkfeng
                 msLastError = "No activity instance " + plTaskID.ToString();
                 return false;
             }
+            if ((oTask.TaskState & (int)EnumTaskState.aisOpen) != (int)EnumTaskState.aisOpen)
+            {
+                msLastError = "Activity instance " + plTaskID.ToString() + " is not open";
+                return false;
+            }
             if (!EngineDP.SkipActivity("ActivityInstanceID = " + plTaskID.ToString()))
+                return false;
+
+            oTask = (CTask)modUtility.RetriveTask(moDataHandler, plTaskID);
+            if (modPolicy.EnforceTaskActionPolicy(oTask.TaskState, modPolicy.ACTION_EXECUTETASK) != modPolicy.SKIP_ACTION)
                 return false;
 
             CProcess oProcess = GetProcessByID(oTask.ProcessID);
@@ -154,12 +164,12 @@ namespace wkfeng
         #region Navigation
 
         /// <summary>
-        /// Follows the transitions that leave a node: every transition whose condition holds, or
-        /// only the first one when pbFirstOnly.
+        /// The nodes (node type, node ID) that the transitions leaving a node lead to: every transition
+        /// whose condition holds, or only the first one when pbFirstOnly.
         /// </summary>
-        private List<IListItem> ChooseTransitions(CProcess poProcess, int plFromNodeType, int plFromNodeID, bool pbFirstOnly)
+        private List<int[]> ChooseTransitions(CProcess poProcess, int plFromNodeType, int plFromNodeID, bool pbFirstOnly)
         {
-            List<IListItem> colChosen = new List<IListItem>();
+            List<int[]> colChosen = new List<int[]>();
             IListIterator oList = EngineDP.GetTransitions(poProcess.Context.WkfDefinitionID, plFromNodeType, plFromNodeID);
             GlobalParameters oGlobals = null;
             oList.Reset();
@@ -177,7 +187,8 @@ namespace wkfeng
                     if (!EvaluateCondition(sCondition, oGlobals))
                         continue;
                 }
-                colChosen.Add(oItem);
+                // the iterator hands out one row object that the next row overwrites
+                colChosen.Add(new int[] { Convert.ToInt32(oItem.GetValue("ToNodeType")), Convert.ToInt32(oItem.GetValue("FKToNodeID")) });
                 if (pbFirstOnly)
                     break;
             }
@@ -187,10 +198,9 @@ namespace wkfeng
         private void FollowTransitions(CProcess poProcess, int plFromNodeType, int plFromNodeID, int plSplitID, int plPathID,
             string psThreadID, bool pbFirstOnly)
         {
-            foreach (IListItem oItem in ChooseTransitions(poProcess, plFromNodeType, plFromNodeID, pbFirstOnly))
+            foreach (int[] alNode in ChooseTransitions(poProcess, plFromNodeType, plFromNodeID, pbFirstOnly))
             {
-                EnterNode(poProcess, Convert.ToInt32(oItem.GetValue("ToNodeType")), Convert.ToInt32(oItem.GetValue("FKToNodeID")),
-                    plSplitID, plPathID, psThreadID);
+                EnterNode(poProcess, alNode[0], alNode[1], plSplitID, plPathID, psThreadID);
             }
         }
 
@@ -239,7 +249,7 @@ namespace wkfeng
         private void Split(CProcess poProcess, int plNodeType, int plNodeID, int plSplitType, int plParentSplitID,
             int plPathID, string psThreadID)
         {
-            List<IListItem> colChosen = ChooseTransitions(poProcess, plNodeType, plNodeID, plSplitType == SWITCH_XORSPLIT);
+            List<int[]> colChosen = ChooseTransitions(poProcess, plNodeType, plNodeID, plSplitType == SWITCH_XORSPLIT);
 
             CSplitInstance oSplit = new CSplitInstance();
             oSplit.SplitType = plSplitType;
@@ -251,7 +261,7 @@ namespace wkfeng
 
             // all paths are saved open before the first one runs, so that a join reached early waits
             List<CPathInstance> colPaths = new List<CPathInstance>();
-            foreach (IListItem oItem in colChosen)
+            foreach (int[] alNode in colChosen)
             {
                 CPathInstance oPath = new CPathInstance();
                 oPath.ParentSplitID = oSplit.ID;
@@ -261,8 +271,7 @@ namespace wkfeng
             }
             for (int i = 0; i < colChosen.Count; i++)
             {
-                EnterNode(poProcess, Convert.ToInt32(colChosen[i].GetValue("ToNodeType")),
-                    Convert.ToInt32(colChosen[i].GetValue("FKToNodeID")), oSplit.ID, colPaths[i].ID, psThreadID);
+                EnterNode(poProcess, colChosen[i][0], colChosen[i][1], oSplit.ID, colPaths[i].ID, psThreadID);
             }
         }
 
@@ -369,21 +378,25 @@ namespace wkfeng
 
             bool bHuman = oTask.ActivityType == EnumActivityType.atComposite || oTask.Trigger == EnumTriggerType.tmManual;
             string sResourceSet = basAppconstants.DEFAULT_SYSTEM_RESOURCESET;
+            IResourceManager oResourceMgr = null;
             if (bHuman)
             {
-                IResourceManager oResourceMgr = moSrvMgr.GetService(basAppconstants.DEFAULT_DMS_RESOURCE_MANAGER) as IResourceManager;
-                if (oResourceMgr == null)
+                oResourceMgr = moSrvMgr.GetService(basAppconstants.DEFAULT_DMS_RESOURCE_MANAGER) as IResourceManager;
+                if (oResourceMgr != null)
                 {
-                    msLastError = "No resource manager service (" + basAppconstants.DEFAULT_DMS_RESOURCE_MANAGER + ")";
-                    Log(LogType.Error, null, null, msLastError);
-                    return;
+                    string sCount = oTask.ActivityType == EnumActivityType.atComposite
+                        ? Convert.ToString(oTask.Properties.Item(PROP_MAXRESOURCES).Value) : "1";
+                    sResourceSet = oResourceMgr.AllocateResource(poProcess, Convert.ToString(oTask.Properties.Item(PROP_ROLE).Value), sCount);
                 }
-                string sCount = oTask.ActivityType == EnumActivityType.atComposite ? oTask.Max.ToString() : "1";
-                sResourceSet = oResourceMgr.AllocateResource(poProcess, Convert.ToString(oTask.Properties.Item(PROP_ROLE).Value), sCount);
             }
             oTask.ResourceSet = sResourceSet;
             ((ISerializable)oTask).Serialize(moDataHandler, true);
             ((ISerializable)oTask.Parameters).Serialize(moDataHandler, true);
+            if (bHuman && oResourceMgr == null)
+            {
+                SetTaskError(oTask.ID, "No resource manager service (" + basAppconstants.DEFAULT_DMS_RESOURCE_MANAGER + ")");
+                return;
+            }
 
             if (modPolicy.EnforceTaskActionPolicy(oTask.TaskState, modPolicy.ACTION_ALLOCATERESOURCE) != modPolicy.VALID_ACTION)
                 return;

@@ -875,21 +875,21 @@ namespace wkfmysql
                     sRetVal = msAlias + ".`" + poAttribute.SchemaName + "` IS NULL ";
                     break;
                 case ConditionOperatorEnum.dcoYesterday:
-                    oStartDate = DateTime.Now.AddDays(-1);
+                    oStartDate = DateTime.Today.AddDays(-1);
                     oEndDate = oStartDate.AddSeconds(SECONDS_IN_24_HOURS_MINUS_1_SECOND);
                     sStartDate = modGeneral.ConvertDateTimeIntoSQLFormat(oStartDate);
                     sEndDate = modGeneral.ConvertDateTimeIntoSQLFormat(oEndDate);
                     sRetVal = msAlias + ".`" + poAttribute.SchemaName + "` BETWEEN " + sStartDate + " AND " + sEndDate;
                     break;
                 case ConditionOperatorEnum.dcoToday:
-                    oStartDate = DateTime.Now;
+                    oStartDate = DateTime.Today;
                     oEndDate = oStartDate.AddSeconds(SECONDS_IN_24_HOURS_MINUS_1_SECOND);
                     sStartDate = modGeneral.ConvertDateTimeIntoSQLFormat(oStartDate);
                     sEndDate = modGeneral.ConvertDateTimeIntoSQLFormat(oEndDate);
                     sRetVal = msAlias + ".`" + poAttribute.SchemaName + "` BETWEEN " + sStartDate + " AND " + sEndDate;
                     break;
                 case ConditionOperatorEnum.dcoTomorrow:
-                    oStartDate = DateTime.Now.AddDays(1);
+                    oStartDate = DateTime.Today.AddDays(1);
                     oEndDate = oStartDate.AddSeconds(SECONDS_IN_24_HOURS_MINUS_1_SECOND);
                     sStartDate = modGeneral.ConvertDateTimeIntoSQLFormat(oStartDate);
                     sEndDate = modGeneral.ConvertDateTimeIntoSQLFormat(oEndDate);

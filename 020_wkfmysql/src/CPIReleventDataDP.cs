@@ -302,9 +302,9 @@ namespace wkfmysql
             String lsFilter = ParseFilter(psQueryXML);
 
             if (string.IsNullOrEmpty(lsFilter))
-                lsSQL += " WHERE  (tblActivityInstance.ActivityInstanceID=tblActivityPropertyBag.FKActivityInstanceID)";
+                lsSQL += " WHERE  (tblActivityInstance.ActivityInstanceID=tblAIPropertyData.FKActivityInstanceID)";
             else
-                lsSQL = lsSQL + " " + lsFilter + " AND (tblActivityInstance.ActivityInstanceID=tblActivityPropertyBag.FKActivityInstanceID)";
+                lsSQL = lsSQL + " " + lsFilter + " AND (tblActivityInstance.ActivityInstanceID=tblAIPropertyData.FKActivityInstanceID)";
             return moConn.Execute(lsSQL);
         }
 

@@ -51,7 +51,7 @@ namespace wkfmysql
 					" WHERE PathID = " + piPathInstanceID.ToString() +
 					" AND NOT EXISTS (SELECT 1 FROM tblActivityInstance WHERE FKPathInstanceID = " + 
 					piPathInstanceID.ToString() +
-					" AND tblActivityInstance.State NOT IN (256,512,1024,2048)) ";
+					" AND (tblActivityInstance.State & 134217728) = 0) ";
 			}
 			else
 			{

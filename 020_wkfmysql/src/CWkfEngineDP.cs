@@ -536,7 +536,7 @@ namespace wkfmysql
             {
                 psUpdatePart = " ,FinishedOn = " + lsCurrentDateTime;
 
-                psActivityInstanceID = (string)loListIterator.CurrentItem().GetValue("ActivityInstanceID");
+                psActivityInstanceID = Convert.ToString(loListIterator.CurrentItem().GetValue("ActivityInstanceID"));
 
                 psSQLStatement = " UPDATE tblWorkitems SET " +
                                         " `State` = " +
@@ -632,7 +632,7 @@ namespace wkfmysql
             {
                 psUpdatePart = " ,FinishedOn = " + lsCurrentDateTime;
 
-                psActivityInstanceID = (string)loListIterator.CurrentItem().GetValue("ActivityInstanceID");
+                psActivityInstanceID = Convert.ToString(loListIterator.CurrentItem().GetValue("ActivityInstanceID"));
 
                 psSQLStatement = " UPDATE tblWorkitems SET " +
                                         " `State` = " +
@@ -748,7 +748,7 @@ namespace wkfmysql
                     loListIterator.Reset();
                     while (loListIterator.GetNext())
                     {
-                        psProcInstanceID = psProcInstanceID + "," + (string)loListIterator.CurrentItem().GetValue("ProcInstanceID");
+                        psProcInstanceID = psProcInstanceID + "," + Convert.ToString(loListIterator.CurrentItem().GetValue("ProcInstanceID"));
                     }
                     psProcInstanceID = psProcInstanceID.Substring(1);
                 }

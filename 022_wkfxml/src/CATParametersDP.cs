@@ -16,18 +16,20 @@ namespace wkfxml
 			string sActivityID = modGeneral.GetQuotedString((string)Params[0],true);
 			string sName = modGeneral.GetQuotedString((string)Params[1],true);;
 			string sDisplayName	= modGeneral.GetQuotedString(((string)Params[2]),true);
-			int iDataType = Convert.ToInt32(  modGeneral.GetQuotedString(((string)Params[3]),true) ) ;
-			int iParameterType = Convert.ToInt32(  modGeneral.GetQuotedString(((string)Params[4]),true) );
-			bool bRequired = ((int)Params[5]!=0);
-			bool bIsNull = ((int)Params[6]!=0);
-			string sValue = modGeneral.GetQuotedString(((string)Params[7]),true);
-			double dbMin = ((int)Params[8]);
-			double dbMax = ((int)Params[9]);
-			string LookupType = modGeneral.GetQuotedString(((string)Params[10]),true);
+			string sDescription = modGeneral.GetQuotedString(((string)Params[3]),true);
+			string iDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
+			string iParameterType = modGeneral.GetQuotedString(((string)Params[5]),true);
+			bool bRequired = (bool)Params[6];
+			bool bIsNull = (bool)Params[7];
+			string sValue = modGeneral.GetQuotedString(((string)Params[8]),true);
+			double dbMin = ((double)Params[9]);
+			double dbMax = ((double)Params[10]);
+			string LookupType = modGeneral.GetQuotedString(((string)Params[11]),true);
 
 			XmlElement oNewElement = (XmlElement)moXml.CreateNode(CConnection.NodeTypeEnum.NODE_ELEMENT,"parameter");
 			oNewElement.SetAttribute("name", sName);
 			oNewElement.SetAttribute("displayname", sDisplayName);
+			oNewElement.SetAttribute("description", sDescription);
 			oNewElement.SetAttribute("datatype", Convert.ToString(iDataType));
 			oNewElement.SetAttribute("parametertype", Convert.ToString(iParameterType));
 			oNewElement.SetAttribute("required", Convert.ToString(bRequired));
@@ -114,14 +116,15 @@ namespace wkfxml
 			string sActivityID = modGeneral.GetQuotedString((string)Params[0],true);
 			string sName = modGeneral.GetQuotedString((string)Params[1],true);;
 			string sDisplayName	= modGeneral.GetQuotedString(((string)Params[2]),true);
-			int iDataType = Convert.ToInt32(  modGeneral.GetQuotedString(((string)Params[3]),true) );
-			int iParameterType = Convert.ToInt32(  modGeneral.GetQuotedString(((string)Params[4]),true) );
-			bool bRequired = ((int)Params[5]!=0);
-			bool bIsNull = ((int)Params[6]!=0);
-			string sValue = modGeneral.GetQuotedString(((string)Params[7]),true);
-			double dbMin = ((int)Params[8]);
-			double dbMax = ((int)Params[9]);
-			string LookupType = modGeneral.GetQuotedString(((string)Params[10]),true);
+			string sDescription = modGeneral.GetQuotedString(((string)Params[3]),true);
+			string iDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
+			string iParameterType = modGeneral.GetQuotedString(((string)Params[5]),true);
+			bool bRequired = (bool)Params[6];
+			bool bIsNull = (bool)Params[7];
+			string sValue = modGeneral.GetQuotedString(((string)Params[8]),true);
+			double dbMin = ((double)Params[9]);
+			double dbMax = ((double)Params[10]);
+			string LookupType = modGeneral.GetQuotedString(((string)Params[11]),true);
 
 
 
@@ -138,6 +141,7 @@ namespace wkfxml
 			}
 			oNewElement.SetAttribute("name", sName);
 			oNewElement.SetAttribute("displayname", sDisplayName);
+			oNewElement.SetAttribute("description", sDescription);
 			oNewElement.SetAttribute("datatype", Convert.ToString(iDataType));
 			oNewElement.SetAttribute("parametertype", Convert.ToString(iParameterType));
 			oNewElement.SetAttribute("required", Convert.ToString(bRequired));

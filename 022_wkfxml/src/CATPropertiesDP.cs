@@ -20,14 +20,14 @@ namespace wkfxml
 			string sName = modGeneral.GetQuotedString((string)Params[1],true);;
 			string sDisplayName	= modGeneral.GetQuotedString(((string)Params[2]),true);
 			string sDescription = modGeneral.GetQuotedString(((string)Params[3]),true);
-			int iDataType = Convert.ToInt32(     modGeneral.GetQuotedString(((string)Params[4]),true) );
-			bool bRequired = ((int)Params[5]!=0);
-			bool bIsNull = ((int)Params[6]!=0);
+			string iDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
+			bool bRequired = (bool)Params[5];
+			bool bIsNull = (bool)Params[6];
 			string sValue = modGeneral.GetQuotedString(((string)Params[7]),true);
-			double dbMin = ((int)Params[8]);
-			double dbMax = ((int)Params[9]);
+			double dbMin = ((double)Params[8]);
+			double dbMax = ((double)Params[9]);
 			string LookupType = modGeneral.GetQuotedString(((string)Params[10]),true);
-			bool bIsHidden = ((int)Params[11]!=0);
+			bool bIsHidden = (bool)Params[11];
 
 			XmlElement oNewElement = (XmlElement)moXml.CreateNode(CConnection.NodeTypeEnum.NODE_ELEMENT,"property");
 			oNewElement.SetAttribute("name", sName);
@@ -121,12 +121,12 @@ namespace wkfxml
 			string sName = modGeneral.GetQuotedString((string)Params[1],true);;
 			string sDisplayName	= modGeneral.GetQuotedString(((string)Params[2]),true);
 			string sDescription = modGeneral.GetQuotedString(((string)Params[3]),true);
-			int iDataType = Convert.ToInt32(     modGeneral.GetQuotedString(((string)Params[4]),true) );
-			bool bRequired = ((int)Params[5]!=0);
-			bool bIsNull = ((int)Params[6]!=0);
+			string iDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
+			bool bRequired = (bool)Params[5];
+			bool bIsNull = (bool)Params[6];
 			string sValue = modGeneral.GetQuotedString(((string)Params[7]),true);
-			double dbMin = ((int)Params[8]);
-			double dbMax = ((int)Params[9]);
+			double dbMin = ((double)Params[8]);
+			double dbMax = ((double)Params[9]);
 			string LookupType = modGeneral.GetQuotedString(((string)Params[10]),true);
 
 

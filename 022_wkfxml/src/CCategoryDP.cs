@@ -48,7 +48,7 @@ namespace wkfxml
 		
 		public bool NameExist(string psName)
 		{
-			string sXPath = @"/template/activities/activity[@category='" + psName + "']";
+			string sXPath = @"/template/categories/category[@name='" + psName + "']";
 			return !(moXml.RetriveNode(sXPath) == null) ;
 		}
 		

@@ -31,9 +31,9 @@ namespace wkfxml
                 return String.Empty;
             }
             String sNewString = psQuotedString.Replace("&", "&amp;");
-            sNewString = psQuotedString.Replace("'", "&apos;");
-            sNewString = psQuotedString.Replace(">", "&gt;");
-            sNewString = psQuotedString.Replace("<", "&lt;");
+            sNewString = sNewString.Replace("'", "&apos;");
+            sNewString = sNewString.Replace(">", "&gt;");
+            sNewString = sNewString.Replace("<", "&lt;");
             if (pbIsSmallText && sNewString.Length > 255)
             {
                 sNewString = sNewString.Substring(0, Math.Min(255, sNewString.Length));

@@ -100,5 +100,67 @@ namespace WkfProviderTests
             Assert.Equal("John Doe", loList.CurrentItem().GetValue("ResourceName"));
             Assert.Equal("done", loList.CurrentItem().GetValue("Note"));
         }
+
+        [Fact]
+        public void PauseProcess_SuspendsTheWholeTree_AndResumeProcessReleasesIt()
+        {
+            IWkfDataHandler loProvider = OpenProvider();
+            DateTime ldNow = Now();
+            IProcInstanceDP loProcessDP = (IProcInstanceDP)loProvider.GetDataSource(DataSourceEnum.DS_PROCINST);
+            int liParentID = AddProcessInstance(loProcessDP, "Parent", ldNow);
+            // a sub process takes its parent's tree
+            int liChildID = loProcessDP.Add("Child", 7, ldNow, "u1", ldNow.AddDays(1), (int)EnumWorkItemState.WSACTIVE, 0,
+                ldNow.AddDays(2), Guid.NewGuid().ToString(), liParentID, "User", "Administrator", ldNow, ldNow, ldNow, "");
+            IActivityInstanceDP loTaskDP = (IActivityInstanceDP)loProvider.GetDataSource(DataSourceEnum.DS_ACTINSTANCE);
+            int liTaskID = loTaskDP.Add((int)EnumWorkItemState.WSACTIVE, ldNow, ldNow.AddDays(3), "Approve", 11, liChildID, 4, 1,
+                "1", "1", "", 0, "", Guid.NewGuid().ToString(), "", 0, 0, Guid.NewGuid().ToString(), Guid.NewGuid().ToString(),
+                ldNow.AddDays(2), ldNow, ldNow, ldNow, 0, "");
+            IWorkitemsDP loWorkitemDP = (IWorkitemsDP)loProvider.GetDataSource(DataSourceEnum.DS_WORKITEMS);
+            int liWorkitemID = loWorkitemDP.Add((int)EnumWorkItemState.WSACTIVE, ldNow, ldNow, ldNow, "u7", "User", "Jane Roe", "Please approve",
+                "", liTaskID, liChildID, 0, ldNow, 1, ldNow, ldNow.AddDays(2), ldNow.AddDays(3), 0, 0);
+
+            IWkfEngineDP loEngineDP = (IWkfEngineDP)loProvider.GetDataSource(DataSourceEnum.DS_WKFENGINE);
+            Assert.True(loEngineDP.PauseProcess(liParentID));
+            int liSuspended = (int)(EnumWorkItemState.WSACTIVE | EnumWorkItemState.WSSUSPEND);
+            Assert.Equal(liSuspended, loProcessDP.GetCurrentState(liParentID));
+            Assert.Equal(liSuspended, loProcessDP.GetCurrentState(liChildID));
+            Assert.Equal(liSuspended, loTaskDP.GetCurrentState(liTaskID));
+            Assert.Equal(liSuspended, loWorkitemDP.GetCurrentState(liWorkitemID));
+
+            Assert.True(loEngineDP.ResumeProcess(liChildID));
+            Assert.Equal((int)EnumWorkItemState.WSACTIVE, loProcessDP.GetCurrentState(liParentID));
+            Assert.Equal((int)EnumWorkItemState.WSACTIVE, loTaskDP.GetCurrentState(liTaskID));
+            Assert.Equal((int)EnumWorkItemState.WSACTIVE, loWorkitemDP.GetCurrentState(liWorkitemID));
+        }
+
+        [Fact]
+        public void ProcessInstanceQuery_SelectsByStateBitNameAndDay()
+        {
+            IWkfDataHandler loProvider = OpenProvider();
+            IProcInstanceDP loDP = (IProcInstanceDP)loProvider.GetDataSource(DataSourceEnum.seProcessInstance);
+            DateTime ldNow = Now();
+            string lsPrefix = "O'Br-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            int liActiveID = AddProcessInstance(loDP, lsPrefix + " active", ldNow);
+            int liClosedID = loDP.Add(lsPrefix + " closed", 7, ldNow, "u1", ldNow, (int)EnumWorkItemState.WSCOMPLETED, 0,
+                ldNow, Guid.NewGuid().ToString(), 0, "User", "Administrator", ldNow, ldNow, ldNow, "");
+            AddProcessInstance(loDP, "Other " + lsPrefix, ldNow);
+
+            // State contains the open bit, the name begins with the prefix, created today
+            string lsQuery =
+                "<query entity=\"tblProcessInstance\" maxrows=\"0\" distinct=\"False\" columnset=\"0\"><columnset/>" +
+                "<criteria><conditionexpression logicaloperator=\"1\"><conditionexpressions/><conditions>" +
+                "<condition attributename=\"State\" operator=\"9\" valuetype=\"0\">" + (int)EnumWorkItemState.WSACTIVE + "</condition>" +
+                "<condition attributename=\"ProcInstanceName\" operator=\"7\" valuetype=\"0\">" + lsPrefix + "</condition>" +
+                "<condition attributename=\"CreatedOn\" operator=\"17\" valuetype=\"0\"></condition>" +
+                "</conditions></conditionexpression></criteria><joins/>" +
+                "<orderby><sort attributename=\"CreatedOn\" sortorder=\"1\"/></orderby><parameters/></query>";
+            IListIterator loList = loDP.Load(lsQuery);
+
+            Assert.Equal(1, loList.Count());
+            loList.Reset();
+            loList.GetNext();
+            Assert.Equal(liActiveID, loList.CurrentItem().GetValue("ProcInstanceID"));
+            Assert.NotEqual(liClosedID, liActiveID);
+        }
     }
 }

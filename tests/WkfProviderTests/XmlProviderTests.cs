@@ -30,27 +30,30 @@ namespace WkfProviderTests
             IWkfDataHandler loProvider = (IWkfDataHandler)new CDataProvideClassFactory().GetDataProvider(loConnector);
             Assert.Equal("XML", loProvider.Type);
 
+            System.Xml.XmlDocument loCatalogue = new System.Xml.XmlDocument();
+            loCatalogue.Load(Path.Combine(lsFolder, "at.xml"));
             IActivityTemplateDP loTemplates = (IActivityTemplateDP)loProvider.GetDataSource(DataSourceEnum.dsActivityTemplate);
-            Assert.Equal(2, loTemplates.Load().Count());
+            Assert.Equal(loCatalogue.SelectNodes("/template/activities/activity").Count, loTemplates.Load().Count());
             IListIterator loList = loTemplates.GetTemplateByCategory("Notification");
             loList.Reset();
             Assert.True(loList.GetNext());
             Assert.Equal("Activities.Notify", loList.CurrentItem().GetValue("classid"));
 
             IActivityCategoryDP loCategories = (IActivityCategoryDP)loProvider.GetDataSource(DataSourceEnum.wchActCategories);
-            Assert.Equal("Records", loCategories.Add("Records", "Records management"));
-            Assert.Equal("Activities.MarkAsRecord", loTemplates.Add("Mark as record", "Activities.MarkAsRecord", "Records", "1"));
+            Assert.Equal("Archive", loCategories.Add("Archive", "Archive"));
+            Assert.Equal("", loCategories.Add("Archive", "Archive again"));
+            Assert.Equal("Activities.ArchiveToTape", loTemplates.Add("Archive to tape", "Activities.ArchiveToTape", "Archive", "atomic"));
 
             // a second provider reads what the first one saved
             IWkfDataHandler loReopened = (IWkfDataHandler)new CDataProvideClassFactory().GetDataProvider(loConnector);
             loTemplates = (IActivityTemplateDP)loReopened.GetDataSource(DataSourceEnum.ACTIVITYTEMPLATEDP);
-            Assert.True(loTemplates.TemplateExist("Activities.MarkAsRecord"));
-            loList = loTemplates.GetTemplateByID("Activities.MarkAsRecord");
+            Assert.True(loTemplates.TemplateExist("Activities.ArchiveToTape"));
+            loList = loTemplates.GetTemplateByID("Activities.ArchiveToTape");
             loList.Reset();
             loList.GetNext();
-            Assert.Equal("Mark as record", loList.CurrentItem().GetValue("name"));
-            Assert.Equal("Records", loList.CurrentItem().GetValue("category"));
-            Assert.True(((IActivityCategoryDP)loReopened.GetDataSource(DataSourceEnum.CATEGORYDP)).IsLinkedToActivity("Records"));
+            Assert.Equal("Archive to tape", loList.CurrentItem().GetValue("name"));
+            Assert.Equal("Archive", loList.CurrentItem().GetValue("category"));
+            Assert.True(((IActivityCategoryDP)loReopened.GetDataSource(DataSourceEnum.CATEGORYDP)).IsLinkedToActivity("Archive"));
         }
     }
 }

@@ -30,7 +30,7 @@ namespace WkfServerTests
         public static string WriteIni(string psDBName, string psDBType = "MYSQL", string psSmtpHost = "127.0.0.1", int plSmtpPort = 25)
         {
             string sText = File.ReadAllText(Path.Combine(RepoRoot, "WkfServer", "WkfServer.ini"))
-                .Replace("dbname=renrato_workflow", "dbname=" + psDBName)
+                .Replace("dbname=renrato_wkf", "dbname=" + psDBName)
                 .Replace("dbtype=MYSQL", "dbtype=" + psDBType)
                 .Replace("ServerName=127.0.0.1", "ServerName=" + psSmtpHost)
                 .Replace("ServerPort=25", "ServerPort=" + plSmtpPort);

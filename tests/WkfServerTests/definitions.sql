@@ -7,8 +7,8 @@
 -- 1: start -> Check -> (Check.Amount > 100) Archive -> end, (Check.Amount <= 100) end
 INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (1, 'Two steps', 2, 0, 1, 0);
 INSERT INTO tblProcessParams (ParameterID, FKProcDefID, ParameterName, DisplayName, DataType, DefaultValue, Attributes, ParameterType, `Min`, `Max`, CreatorType) VALUES
-    (1, 1, 'Amount', 'Amount', 2, NULL, 0, 1, 0, 0, 0),
-    (2, 1, 'Requester', 'Requester', 1, NULL, 0, 1, 0, 0, 0);
+    (1, 1, 'Amount', 'Amount', 2, NULL, 1, 1, 0, 0, 0),
+    (2, 1, 'Requester', 'Requester', 1, NULL, 1, 1, 0, 0, 0);
 INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES
     (1, 101, 2, 'Start', 'S101'), (1, 102, 3, 'End', 'S102');
 INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, ActivityType, Priority, ActivityProcDefID, ActivityTypeMask, ClassID) VALUES
@@ -26,3 +26,55 @@ INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefI
     (1, 2, 'T2', 1, 11, 1, 12, 'Check.Amount > 100'),
     (1, 3, 'T3', 1, 11, 2, 102, 'Check.Amount <= 100'),
     (1, 4, 'T4', 1, 12, 2, 102, NULL);
+
+-- 2: start -> Check -> XOR split -> (Check.Amount > 100) High / (Check.Amount <= 100) Low -> XOR join -> end
+INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (2, 'Exclusive choice', 2, 0, 1, 0);
+INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES
+    (2, 201, 2, 'Start', 'S201'), (2, 202, 3, 'End', 'S202'), (2, 203, 6, 'Choose', 'S203'), (2, 204, 10, 'Merge', 'S204');
+INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, ActivityType, Priority, ActivityProcDefID, ActivityTypeMask, ClassID) VALUES
+    (21, 2, 'Check', 1, 0, 'A21', 0, 'Activities.EndWorkflow'),
+    (22, 2, 'High', 1, 0, 'A22', 0, 'Activities.EndWorkflow'),
+    (23, 2, 'Low', 1, 0, 'A23', 0, 'Activities.EndWorkflow');
+INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
+    (21, 21, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (22, 22, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0),
+    (23, 23, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0);
+INSERT INTO tblActivityParamBag (FKActivityID, ActivityParameterID, ParameterName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, ParameterType, CreatorType) VALUES
+    (21, 21, 'Amount', 'Amount', '150', 2, 2, 0, 0, 3, 0);
+INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
+    (2, 21, 'T21', 2, 201, 1, 21, NULL),
+    (2, 22, 'T22', 1, 21, 2, 203, NULL),
+    (2, 23, 'T23', 2, 203, 1, 22, 'Check.Amount > 100'),
+    (2, 24, 'T24', 2, 203, 1, 23, 'Check.Amount <= 100'),
+    (2, 25, 'T25', 1, 22, 2, 204, NULL),
+    (2, 26, 'T26', 1, 23, 2, 204, NULL),
+    (2, 27, 'T27', 2, 204, 2, 202, NULL);
+
+-- 3: start -> AND split -> Left, Right -> AND join -> end
+INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (3, 'Parallel', 2, 0, 1, 0);
+INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES
+    (3, 301, 2, 'Start', 'S301'), (3, 302, 3, 'End', 'S302'), (3, 303, 4, 'Fork', 'S303'), (3, 304, 8, 'Join', 'S304');
+INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, ActivityType, Priority, ActivityProcDefID, ActivityTypeMask, ClassID) VALUES
+    (31, 3, 'Left', 1, 0, 'A31', 0, 'Activities.EndWorkflow'),
+    (32, 3, 'Right', 1, 0, 'A32', 0, 'Activities.EndWorkflow');
+INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
+    (31, 31, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (32, 32, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0);
+INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
+    (3, 31, 'T31', 2, 301, 2, 303, NULL),
+    (3, 32, 'T32', 2, 303, 1, 31, NULL),
+    (3, 33, 'T33', 2, 303, 1, 32, NULL),
+    (3, 34, 'T34', 1, 31, 2, 304, NULL),
+    (3, 35, 'T35', 1, 32, 2, 304, NULL),
+    (3, 36, 'T36', 2, 304, 2, 302, NULL);
+
+-- 4: start -> Approve (a human task: TRIGGER 0, ROLE names the resources) -> end
+INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (4, 'Approval', 2, 0, 1, 0);
+INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES
+    (4, 401, 2, 'Start', 'S401'), (4, 402, 3, 'End', 'S402');
+INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, ActivityType, Priority, ActivityProcDefID, ActivityTypeMask, ClassID) VALUES
+    (41, 4, 'Approve', 1, 0, 'A41', 0, 'Activities.ToDo');
+INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
+    (41, 41, 'TRIGGER', 'Trigger', '0', 2, 2, 0, 0, 0),
+    (42, 41, 'ROLE', 'Role', '<resourceset><resource><id>5</id><name>ann</name><email>ann@example.org</email><type>dms.user</type></resource></resourceset>', 1, 2, 0, 0, 0);
+INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
+    (4, 41, 'T41', 2, 401, 1, 41, NULL),
+    (4, 42, 'T42', 1, 41, 2, 402, NULL);

@@ -70,11 +70,11 @@ namespace wkfmssql
 			string where = ParseFilter(psQueryXML);
 			if (string.IsNullOrEmpty(where))
 			{
-				sSQL += " WHERE  (tblActivityInstance.ActivityInstanceID=tblActivityPropertyBag.FKActivityInstanceID)";
+				sSQL += " WHERE  (tblActivityInstance.ActivityInstanceID=tblAIPropertyData.FKActivityInstanceID)";
 			}
 			else
 			{
-				sSQL += " " + where + " AND (tblActivityInstance.ActivityInstanceID=tblActivityPropertyBag.FKActivityInstanceID)";
+				sSQL += " " + where + " AND (tblActivityInstance.ActivityInstanceID=tblAIPropertyData.FKActivityInstanceID)";
 			}
 			
 			return moConn.Execute(sSQL);

@@ -1,0 +1,291 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using Wkfdesigner;
+using WkfHelper;
+using wkfdp;
+using WkfServerTests;
+using Xunit;
+
+namespace DesignerTests
+{
+    /// <summary>
+    /// The workflow designer (016) mounted on its own workflow database on MariaDB (made afresh from
+    /// schema/workflow-mysql.sql) and on the activity catalogue at.xml where the designer opens it.
+    /// What a test adds to the catalogue it deletes again.
+    /// </summary>
+    [Collection("designer")]
+    public class DesignerTests
+    {
+        private const string DB_NAME = "wkfdesigner_tests";
+        private static bool mbDBMade;
+
+        private static CWkfDesigner Mount()
+        {
+            lock (typeof(DesignerTests))
+            {
+                if (!mbDBMade)
+                {
+                    ServerRun.NewWorkflowDB(DB_NAME);
+                    mbDBMade = true;
+                }
+            }
+            CIniFileHandler loIni = new CIniFileHandler();
+            loIni.Mount(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "designer-tests.ini"));
+            CGenericDPConnector loConnector = new CGenericDPConnector();
+            loConnector.Init(loIni);
+            CWkfDesigner loDesigner = new CWkfDesigner();
+            loDesigner.Mount(loConnector);
+            return loDesigner;
+        }
+
+        private static string NewName(string psPrefix)
+        {
+            return psPrefix + Guid.NewGuid().ToString("N").Substring(0, 8);
+        }
+
+        private static CActivity AddActivity(CWkfDesigner poDesigner, CWkfDefinition poDef, string psClassID, string psName)
+        {
+            CActivity loActivity = poDesigner.CreateActivity(psClassID);
+            loActivity.DisplayName = psName;
+            poDef.Activities.Add(loActivity);
+            return loActivity;
+        }
+
+        private static CSwitch AddSwitch(CWkfDefinition poDef, CSwitch.EnumSwitchType peType, string psName)
+        {
+            CSwitch loSwitch = new CSwitch();
+            loSwitch.SwitchType = peType;
+            loSwitch.DisplayName = psName;
+            poDef.Switches.Add(loSwitch);
+            return loSwitch;
+        }
+
+        private static CTransition Connect(CWkfDefinition poDef, string psFrom, EnumNodeType peFrom, string psTo, EnumNodeType peTo, string psCondition = "")
+        {
+            CTransition loTransition = new CTransition();
+            loTransition.SetFromNode(psFrom, peFrom);
+            loTransition.SetToNode(psTo, peTo);
+            poDef.Transitions.Add(loTransition);
+            loTransition.Condition = psCondition;
+            return loTransition;
+        }
+
+        /// <summary>
+        /// start -> Check (reads the Amount field) -> XOR split: Check.VALUE > 100 -> Approve (people of
+        /// the role Managers), else -> Archive (mark as record) -> XOR join -> end; process parameter
+        /// Document, activity property and parameter values set.
+        /// </summary>
+        private static CWkfDefinition NewDefinition(CWkfDesigner poDesigner, string psName)
+        {
+            CWkfDefinition loDef = new CWkfDefinition();
+            loDef.Name = psName;
+            loDef.Description = "Approval of large amounts";
+            loDef.CreatorName = "designer tests";
+
+            CParameter loParam = new CParameter();
+            loParam.Name = "Document";
+            loParam.DisplayName = "Document";
+            loParam.Datatype = wkfDataTypeEnum.dtText;
+            loParam.ParameterType = wkfParameterTypeEnum.ptIn;
+            loDef.Parameters.Add(loParam);
+
+            CSwitch loStart = AddSwitch(loDef, CSwitch.EnumSwitchType.stStartSwitch, "Start");
+            CSwitch loEnd = AddSwitch(loDef, CSwitch.EnumSwitchType.stEndSwitch, "End");
+            CSwitch loSplit = AddSwitch(loDef, CSwitch.EnumSwitchType.stXorSplit, "Choose");
+            CSwitch loJoin = AddSwitch(loDef, CSwitch.EnumSwitchType.stXorJoin, "Merge");
+            CActivity loCheck = AddActivity(poDesigner, loDef, "Activities.GetNumericFieldValue", "Check");
+            loCheck.Properties.Item("FIELDNAME").Value = "Amount";
+            loCheck.Parameters.Item("VALUE").Value = 0.0;
+            CActivity loApprove = AddActivity(poDesigner, loDef, "Activities.DocApproval", "Approve");
+            loApprove.Properties.Item("ROLE").Value = "Managers";
+            CActivity loArchive = AddActivity(poDesigner, loDef, "Activities.MarkAsRecord", "Archive");
+            loArchive.Properties.Item("REASON").Value = "small amount";
+
+            Connect(loDef, loStart.GUID, EnumNodeType.nodeSwitch, loCheck.GUID, EnumNodeType.nodeActivity);
+            Connect(loDef, loCheck.GUID, EnumNodeType.nodeActivity, loSplit.GUID, EnumNodeType.nodeSwitch);
+            Connect(loDef, loSplit.GUID, EnumNodeType.nodeSwitch, loApprove.GUID, EnumNodeType.nodeActivity, "Check.VALUE > 100");
+            Connect(loDef, loSplit.GUID, EnumNodeType.nodeSwitch, loArchive.GUID, EnumNodeType.nodeActivity, "Check.VALUE <= 100");
+            Connect(loDef, loApprove.GUID, EnumNodeType.nodeActivity, loJoin.GUID, EnumNodeType.nodeSwitch);
+            Connect(loDef, loArchive.GUID, EnumNodeType.nodeActivity, loJoin.GUID, EnumNodeType.nodeSwitch);
+            Connect(loDef, loJoin.GUID, EnumNodeType.nodeSwitch, loEnd.GUID, EnumNodeType.nodeSwitch);
+            return loDef;
+        }
+
+        private static CActivity ActivityNamed(CWkfDefinition poDef, string psName)
+        {
+            foreach (CActivity loActivity in poDef.Activities)
+                if (loActivity.DisplayName == psName)
+                    return loActivity;
+            return null;
+        }
+
+        // Job 1: the catalogue lists its categories and templates; a category and a template are added,
+        // changed and deleted.
+        [Fact]
+        public void CatalogueCategoriesAndTemplatesAreListedAddedChangedAndDeleted()
+        {
+            CWkfDesigner loDesigner = Mount();
+            Assert.Equal("Notification", loDesigner.ActivityCategories().Item("Notification").DisplayName);
+            Assert.Equal("Activities.Notify", loDesigner.ActivityTemplates("Notification").Item("Notify").ClassID);
+
+            string sCategory = NewName("Tests");
+            CActivityCategory loCategory = new CActivityCategory();
+            loCategory.Name = sCategory;
+            loCategory.DisplayName = "Test steps";
+            loDesigner.SaveActivityCategory(loCategory);
+            loCategory = loDesigner.ActivityCategories().Item(sCategory);
+            Assert.Equal("Test steps", loCategory.DisplayName);
+
+            string sClassID = NewName("Activities.Test");
+            CActivityTemplate loTemplate = new CActivityTemplate();
+            loTemplate.Name = "Test step";
+            loTemplate.ClassID = sClassID;
+            loTemplate.Category = sCategory;
+            loTemplate.ActivityType = wkfActivityTypeEnum.atComposite;
+            loDesigner.SaveActivityTemplate(loTemplate);
+
+            loTemplate = loDesigner.ActivityTemplateByID(sClassID);
+            CATParameter loParam = new CATParameter();
+            loParam.Name = "RESULT";
+            loParam.DisplayName = "Result";
+            loParam.ParameterType = wkfParameterTypeEnum.ptOut;
+            loTemplate.Parameters.Add(loParam);
+            loTemplate.Name = "Checked step";
+            loDesigner.SaveActivityTemplate(loTemplate);
+
+            // a category renamed takes its templates with it
+            loCategory.Name = sCategory + "b";
+            loCategory.DisplayName = "Checked steps";
+            loDesigner.SaveActivityCategory(loCategory);
+            Assert.False(loDesigner.ActivityCategories().Exist(sCategory));
+            Assert.Equal("Checked steps", loDesigner.ActivityCategories().Item(sCategory + "b").DisplayName);
+
+            loTemplate = loDesigner.ActivityTemplates(sCategory + "b").Item("Checked step");
+            Assert.Equal(sClassID, loTemplate.ClassID);
+            Assert.Equal(wkfActivityTypeEnum.atComposite, loTemplate.ActivityType);
+            Assert.Equal(wkfParameterTypeEnum.ptOut, loTemplate.Parameters.Item("RESULT").ParameterType);
+            Assert.Equal("Result", loTemplate.Parameters.Item("RESULT").DisplayName);
+
+            Assert.True(loDesigner.DeleteActivityTemplate(sClassID));
+            Assert.True(loDesigner.DeleteActivityCategory(sCategory + "b"));
+            Assert.Null(loDesigner.ActivityTemplateByID(sClassID));
+            Assert.False(loDesigner.ActivityCategories().Exist(sCategory + "b"));
+        }
+
+        // Job 2: a definition with activities, switches, conditions, process and activity parameters and
+        // properties is saved, loaded back by a second designer and deleted.
+        [Fact]
+        public void DefinitionIsSavedLoadedAndDeleted()
+        {
+            CWkfDesigner loDesigner = Mount();
+            string sName = NewName("Approval ");
+            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, sName));
+            Assert.True(loDef.ID > 0);
+            Assert.False(loDef.IsDirty);
+
+            CWkfDefinition loLoaded = Mount().WorkflowDefinitions().Item(loDef.ID.ToString());
+            Assert.Equal(sName, loLoaded.Name);
+            Assert.Equal(wkfWorkflowStateEnum.wsUnderReview, loLoaded.State);
+            Assert.Equal(3, loLoaded.Activities.Count);
+            Assert.Equal(4, loLoaded.Switches.Count);
+            Assert.Equal(7, loLoaded.Transitions.Count);
+            Assert.Equal(wkfDataTypeEnum.dtText, loLoaded.Parameters.Item("Document").Datatype);
+            CActivity loCheck = ActivityNamed(loLoaded, "Check");
+            Assert.Equal("Activities.GetNumericFieldValue", loCheck.ClassID);
+            Assert.Equal("Amount", loCheck.Properties.Item("FIELDNAME").Value);
+            Assert.Equal("Managers", ActivityNamed(loLoaded, "Approve").Properties.Item("ROLE").Value);
+            Assert.Equal(wkfActivityTypeEnum.atComposite, ActivityNamed(loLoaded, "Approve").ActivityType);
+            int lCount = 0;
+            foreach (CTransition loTransition in loLoaded.Transitions)
+                if (loTransition.Condition.Length > 0)
+                {
+                    Assert.Equal(loCheck.GUID, loTransition.Condition.Contains("Check") ? loCheck.GUID : "");
+                    lCount++;
+                }
+            Assert.Equal(2, lCount);
+
+            Assert.True(loDesigner.DeleteWorkflowDefinition(loDef.ID));
+            Assert.False(Mount().WorkflowDefinitions().Exist(loDef.ID.ToString()));
+        }
+
+        // Job 3: publishing checks the composite activities' THRESHOLD / MAX_RESOURCE_TO_BE_ALLOCATED /
+        // MIN_RESPONSE_TO_RECEIVE / ROLE and the ROLE of manual atomic ones (TRIGGER 0).
+        [Fact]
+        public void PublishChecksTheActivities()
+        {
+            CWkfDesigner loDesigner = Mount();
+            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, NewName("Publish ")));
+            Assert.True(loDesigner.PublishWkfDefinition(loDef));
+            Assert.Equal(wkfWorkflowStateEnum.wsPublish, Mount().WorkflowDefinitions().Item(loDef.ID.ToString()).State);
+
+            // fewer responses allowed than asked for
+            CWkfDefinition loBad = NewDefinition(loDesigner, NewName("Unpublishable "));
+            CActivity loApprove = ActivityNamed(loBad, "Approve");
+            loApprove.Properties.Item("MIN_RESPONSE_TO_RECEIVE").Value = 3;
+            loApprove.Properties.Item("MAX_RESOURCE_TO_BE_ALLOCATED").Value = 2;
+            loBad = loDesigner.SaveWorkflowDefinition(loBad);
+            Assert.False(loDesigner.PublishWkfDefinition(loBad));
+
+            // a manual atomic activity without a role
+            CWkfDefinition loManual = NewDefinition(loDesigner, NewName("Manual "));
+            ActivityNamed(loManual, "Archive").Properties.Item("TRIGGER").Value = 0;
+            loManual = loDesigner.SaveWorkflowDefinition(loManual);
+            Assert.False(loDesigner.PublishWkfDefinition(loManual));
+
+            CWkfDefinitionCollection loAll = Mount().WorkflowDefinitions();
+            Assert.Equal(wkfWorkflowStateEnum.wsUnderReview, loAll.Item(loBad.ID.ToString()).State);
+            Assert.Equal(wkfWorkflowStateEnum.wsUnderReview, loAll.Item(loManual.ID.ToString()).State);
+            foreach (CWkfDefinition loOne in new[] { loDef, loBad, loManual })
+                loDesigner.DeleteWorkflowDefinition(loOne.ID);
+        }
+
+        // Job 4: a saved definition exported to XML and imported back is the same definition.
+        [Fact]
+        public void DefinitionIsExportedAndImported()
+        {
+            CWkfDesigner loDesigner = Mount();
+            string sName = NewName("Export ");
+            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, sName));
+            string sXml = loDesigner.ExportWorkflowDefinition(Mount().WorkflowDefinitions().Item(loDef.ID.ToString()));
+            Assert.Contains("<name><![CDATA[" + sName + "]]></name>", sXml);
+
+            CWkfDefinition loImported = loDesigner.ImportWorkflowDefinition(sXml);
+            loImported.Name = sName + " copy";
+            loImported = loDesigner.SaveWorkflowDefinition(loImported);
+            Assert.NotEqual(loDef.ID, loImported.ID);
+
+            CWkfDefinition loCopy = Mount().WorkflowDefinitions().Item(loImported.ID.ToString());
+            Assert.Equal(3, loCopy.Activities.Count);
+            Assert.Equal(4, loCopy.Switches.Count);
+            Assert.Equal(7, loCopy.Transitions.Count);
+            Assert.Equal("Amount", ActivityNamed(loCopy, "Check").Properties.Item("FIELDNAME").Value);
+            Assert.Equal("Managers", ActivityNamed(loCopy, "Approve").Properties.Item("ROLE").Value);
+            Assert.Equal(sXml.Replace(loDef.Name, "").Length > 0, true);
+            loDesigner.DeleteWorkflowDefinition(loDef.ID);
+            loDesigner.DeleteWorkflowDefinition(loImported.ID);
+        }
+        // A definition saved and published here is one the workflow server runs: the instance starts at
+        // Check, and once Check is done (skipped, with VALUE 0) the XOR split takes "Check.VALUE <= 100".
+        [Fact]
+        public void SavedDefinitionRunsOnTheWorkflowServer()
+        {
+            CWkfDesigner loDesigner = Mount();
+            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, NewName("Run ")));
+            Assert.True(loDesigner.PublishWkfDefinition(loDef));
+
+            string sIni = ServerRun.WriteIni(DB_NAME);
+            ServerRun loRun = ServerRun.Run(sIni, "start " + loDef.ID + " Order Document=contract");
+            Match loProcess = Regex.Match(loRun.Output, "^process ([0-9]+)$", RegexOptions.Multiline);
+            Assert.True(loProcess.Success, loRun.Output + loRun.Error);
+            string sTasks = ServerRun.Run(sIni, "tasks " + loProcess.Groups[1].Value).Output;
+            Match loCheck = Regex.Match(sTasks, "^task ([0-9]+) activity=Check ", RegexOptions.Multiline);
+            Assert.True(loCheck.Success, sTasks);
+
+            Assert.Contains("ok", ServerRun.Run(sIni, "skip " + loCheck.Groups[1].Value).Output);
+            sTasks = ServerRun.Run(sIni, "tasks " + loProcess.Groups[1].Value).Output;
+            Assert.Contains("activity=Archive ", sTasks);
+            Assert.DoesNotContain("activity=Approve ", sTasks);
+        }
+    }
+}
