@@ -472,7 +472,7 @@ namespace renvevex
 			DateTime ldtNow = modDateTime.UTCNow();
 			CPassThroughQuery loQuery = new CPassThroughQuery();
 			loQuery.SQL = " INSERT INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,CreatedDate,ModifiedDate,Deleted) VALUES (?,?,?,?,?,?,?)";
-			loQuery.Parameters.Add(Convert.ToInt32(new CAutoValueGenerator().GetNextID(poPersistCtx, (int)StringTableEnum.etStringData)));
+			loQuery.Parameters.Add(Convert.ToInt32(new CAutoValueGenerator().GetNextID(poPersistCtx, AUTOID_STRINGDATA)));
 			loQuery.Parameters.Add(psEnumTypeName);
 			loQuery.Parameters.Add(plValue);
 			loQuery.Parameters.Add(psLabel);

@@ -16,6 +16,8 @@ namespace renvevex
 		private const int AUTOID_PRIVILEGE = 39;
 		private const int AUTOID_ROLEPRIVILEGELINK = 41;
 		private const int AUTOID_SECUREENTITY = 44;
+		/// <summary>ID generator of tblStringData, as CMySQLSPManager uses it.</summary>
+		private const int AUTOID_STRINGDATA = 13;
 
 		/// <summary>
 		/// Appends a privilege group after the highest existing ID (the groups are numbered in the
@@ -120,7 +122,7 @@ namespace renvevex
 			{
 				CPassThroughQuery loQuery = new CPassThroughQuery();
 				loQuery.SQL = " INSERT INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,CreatedDate,ModifiedDate,Deleted) VALUES (?,?,?,?,?,?,?)";
-				loQuery.Parameters.Add(Convert.ToInt32(loGenerator.GetNextID(poPersistCtx, (int)StringTableEnum.etStringData)));
+				loQuery.Parameters.Add(Convert.ToInt32(loGenerator.GetNextID(poPersistCtx, AUTOID_STRINGDATA)));
 				loQuery.Parameters.Add(psEnumTypeName);
 				loQuery.Parameters.Add(Convert.ToInt32(lsValues[i].Trim()));
 				loQuery.Parameters.Add(lsLabels[i].Trim());

@@ -486,6 +486,11 @@ namespace wkfeng
             {
                 foreach (KeyValuePair<string, object> oPair in pcolParameters)
                 {
+                    if (!oContext.Parameters.Exist(oPair.Key))
+                    {
+                        msLastError = "Unknown workitem parameter " + oPair.Key;
+                        return false;
+                    }
                     oContext.Parameters.Item(oPair.Key).Value = TypedValue(oContext.Parameters.Item(oPair.Key).Datatype, oPair.Value);
                 }
             }

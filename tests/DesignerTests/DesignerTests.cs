@@ -120,6 +120,16 @@ namespace DesignerTests
             return null;
         }
 
+        private static string[] Conditions(CWkfDefinition poDef)
+        {
+            System.Collections.Generic.List<string> laConditions = new System.Collections.Generic.List<string>();
+            foreach (CTransition loTransition in poDef.Transitions)
+                if (loTransition.Condition.Trim().Length > 0)
+                    laConditions.Add(loTransition.Condition.Trim());
+            laConditions.Sort(StringComparer.Ordinal);
+            return laConditions.ToArray();
+        }
+
         // Job 1: the catalogue lists its categories and templates; a category and a template are added,
         // changed and deleted.
         [Fact]
@@ -196,14 +206,7 @@ namespace DesignerTests
             Assert.Equal("Amount", loCheck.Properties.Item("FIELDNAME").Value);
             Assert.Equal("Managers", ActivityNamed(loLoaded, "Approve").Properties.Item("ROLE").Value);
             Assert.Equal(wkfActivityTypeEnum.atComposite, ActivityNamed(loLoaded, "Approve").ActivityType);
-            int lCount = 0;
-            foreach (CTransition loTransition in loLoaded.Transitions)
-                if (loTransition.Condition.Length > 0)
-                {
-                    Assert.Equal(loCheck.GUID, loTransition.Condition.Contains("Check") ? loCheck.GUID : "");
-                    lCount++;
-                }
-            Assert.Equal(2, lCount);
+            Assert.Equal(new[] { "Check.Value <= 100", "Check.Value > 100" }, Conditions(loLoaded));
 
             Assert.True(loDesigner.DeleteWorkflowDefinition(loDef.ID));
             Assert.False(Mount().WorkflowDefinitions().Exist(loDef.ID.ToString()));
@@ -261,10 +264,29 @@ namespace DesignerTests
             Assert.Equal(7, loCopy.Transitions.Count);
             Assert.Equal("Amount", ActivityNamed(loCopy, "Check").Properties.Item("FIELDNAME").Value);
             Assert.Equal("Managers", ActivityNamed(loCopy, "Approve").Properties.Item("ROLE").Value);
-            Assert.Equal(sXml.Replace(loDef.Name, "").Length > 0, true);
+            Assert.Equal(wkfDataTypeEnum.dtText, loCopy.Parameters.Item("Document").Datatype);
+            Assert.Equal(new[] { "Check.Value <= 100", "Check.Value > 100" }, Conditions(loCopy));
             loDesigner.DeleteWorkflowDefinition(loDef.ID);
             loDesigner.DeleteWorkflowDefinition(loImported.ID);
         }
+
+        // A definition without its creator, or named like another one, is not saved.
+        [Fact]
+        public void DefinitionWithoutCreatorOrWithATakenNameIsNotSaved()
+        {
+            CWkfDesigner loDesigner = Mount();
+            string sName = NewName("Taken ");
+            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, sName));
+
+            CWkfDefinition loSameName = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, sName));
+            Assert.Equal(-1, loSameName.ID);
+            CWkfDefinition loNoCreator = NewDefinition(loDesigner, NewName("Nobody's "));
+            loNoCreator.CreatorName = "";
+            Assert.Equal(-1, loDesigner.SaveWorkflowDefinition(loNoCreator).ID);
+
+            loDesigner.DeleteWorkflowDefinition(loDef.ID);
+        }
+
         // A definition saved and published here is one the workflow server runs: the instance starts at
         // Check, and once Check is done (skipped, with VALUE 0) the XOR split takes "Check.VALUE <= 100".
         [Fact]
