@@ -80,3 +80,49 @@ mysql --protocol=socket renrato_dms_master -e "UPDATE tblDBList SET DBLocation='
 if [ ! -f /RENRATO/Common/at.xml ]; then
   install -D -m 666 022_wkfxml/at.xml /RENRATO/Common/at.xml
 fi
+
+# The FTP file store (009 CFTPAdaptor): vsftpd on 127.0.0.1 with a local user whose home is the write
+# area and its FTP root "/" (passive ports 30000-30100), own config file so the system's vsftpd.conf stays as it is.
+DMS_FTP_PORT=${DMS_FTP_PORT:-2121}
+id dmsftp >/dev/null 2>&1 || useradd -m -d /srv/dmsftp -s /bin/bash dmsftp
+echo 'dmsftp:dmsftp' | chpasswd
+mkdir -p /var/run/vsftpd/empty
+cat > /etc/vsftpd-renrato.conf <<VSEOF
+listen=YES
+listen_ipv6=NO
+listen_address=127.0.0.1
+listen_port=$DMS_FTP_PORT
+anonymous_enable=NO
+local_enable=YES
+write_enable=YES
+local_umask=022
+chroot_local_user=YES
+allow_writeable_chroot=YES
+pasv_enable=YES
+pasv_min_port=30000
+pasv_max_port=30100
+pasv_address=127.0.0.1
+seccomp_sandbox=NO
+secure_chroot_dir=/var/run/vsftpd/empty
+pam_service_name=vsftpd
+background=YES
+VSEOF
+if ! (exec 3<>/dev/tcp/127.0.0.1/$DMS_FTP_PORT) 2>/dev/null; then
+  vsftpd /etc/vsftpd-renrato.conf
+  for i in $(seq 1 20); do (exec 3<>/dev/tcp/127.0.0.1/$DMS_FTP_PORT) 2>/dev/null && break; sleep 0.5; done
+fi
+
+# The S3 file store (009 CAWSS3Adaptor): moto's server on 127.0.0.1; the store's "serviceurl" setting
+# (PropertyBagXML) points it there. moto comes with the machine image (pip); it is not on Debian.
+DMS_S3_PORT=${DMS_S3_PORT:-5000}
+if ! command -v moto_server >/dev/null 2>&1 && ! python3 -c "import moto.server" >/dev/null 2>&1; then
+  python3 -m pip install -q 'moto[server]' || echo "install.sh: moto is not on this machine and could not be installed; the S3 store tests will fail" >&2
+fi
+if ! (exec 3<>/dev/tcp/127.0.0.1/$DMS_S3_PORT) 2>/dev/null; then
+  if command -v moto_server >/dev/null 2>&1; then
+    (nohup moto_server -H 127.0.0.1 -p $DMS_S3_PORT >/tmp/moto-server.log 2>&1 &)
+  else
+    (nohup python3 -m moto.server -H 127.0.0.1 -p $DMS_S3_PORT >/tmp/moto-server.log 2>&1 &)
+  fi
+  for i in $(seq 1 40); do (exec 3<>/dev/tcp/127.0.0.1/$DMS_S3_PORT) 2>/dev/null && break; sleep 0.5; done
+fi

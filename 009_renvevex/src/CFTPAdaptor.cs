@@ -301,7 +301,7 @@ namespace renvevex
 		int IFileStoreAdaptor.MoveFile(string poSrcFile, string psDestFile)
 		{
 			// The move is carried out with the client's rename command.
-			if(moFtpClient.RenameFile(msRootDirectory + poSrcFile, msFTPServer + psDestFile) != SUCCESSFUL)
+			if(moFtpClient.RenameFile(msRootDirectory + poSrcFile, msRootDirectory + psDestFile) != SUCCESSFUL)
 			{
 				modErrorHandling.RaiseError(12320, "CFTPAdaptor:MoveFile", moFtpClient.GetErrorText());
 			}
@@ -310,14 +310,14 @@ namespace renvevex
 		}
 		int IFileStoreAdaptor.MoveFolder(string psSrcFolder, string psDestFolder)
 		{
-			if(moFtpClient.RenameFile(msRootDirectory + psSrcFolder, msFTPServer + psDestFolder) != SUCCESSFUL)
+			if(moFtpClient.RenameFile(msRootDirectory + psSrcFolder, msRootDirectory + psDestFolder) != SUCCESSFUL)
 			{
 				modErrorHandling.RaiseError(12320, "CFTPAdaptor:MoveFolder", moFtpClient.GetErrorText());
 			}
 
 			return SUCCESSFUL;
 		}
-		int IFileStoreAdaptor.GetFileStream(string psFile, Stream poStream)
+		int IFileStoreAdaptor.GetFileStream(string psFile, ref Stream poStream)
 		{
 			poStream = FileToStream(msRootDirectory + psFile);
 			return SUCCESSFUL;
@@ -383,7 +383,7 @@ namespace renvevex
 		}
 		int IFileStoreAdaptor.RenameFile(string psOldName, string psNewName)
 		{
-			if(moFtpClient.RenameFile(msFTPServer + psOldName, msFTPServer + psNewName) != SUCCESSFUL)
+			if(moFtpClient.RenameFile(msRootDirectory + psOldName, msRootDirectory + psNewName) != SUCCESSFUL)
 			{
 				modErrorHandling.RaiseError(12320, "CFTPAdaptor:RenameFile", moFtpClient.GetErrorText());
 			}

@@ -650,6 +650,7 @@ namespace renvevex
                     sPath = sPath.ToLower().Replace(sConfigPath.ToLower(), @"..\");
                     CLoadIDArg Arg = new CLoadIDArg();
                     Arg.ID = sPath;
+                    ((ISerializable)this.moNewStorageLocation).Deserialize(Arg);
                 }
             }
             else
@@ -696,14 +697,63 @@ namespace renvevex
             return false;
         }
 
+        /// <summary>
+        /// Creates the folder under the parent through the adaptor and records it in tblDirectory
+        /// as AutoCreateDirectory does, but not as the active directory. Returns the new directory
+        /// loaded from the database, or null on a read-only store.
+        /// </summary>
         public CDirectory CreateDirectory(CDirectory poParentDirectory, string psDirectoryName)
         {
             CDirectory NewDir = null;
+            if (this.IsReadonly)
+            {
+                modErrorHandling.RaiseError(8230, "CFileStore:CreateDirectory");
+                return NewDir;
+            }
+
+            string sPath = poParentDirectory.RelativePath + moStorageLocation.PathSeperator + psDirectoryName;
+            int lStatus = this.moFSAdaptor.CreateFolder(sPath);
+
+            CAutoValueGenerator UIDGen = new CAutoValueGenerator();
+            string sDirID = UIDGen.GetNextID(moPersistCtx, (int)daEntityNames.etDirectory);
+            DateTime crdt = modDateTime.UTCNow();
+            CPassThroughQuery PTQ = new CPassThroughQuery();
+            PTQ.SQL = " INSERT INTO tblDirectory (DirectoryID,DirectoryPath,DirectoryName,IsReadOnly,ParentDirectoryID,IsActiveDirectory,RootDirectoryID," +
+                "FileStoreID,Depth,CreatedDate,ModifiedDate,IsUploaded,DirectoryTypeMask) VALUES (?,?,?,?,?,?,?,?,?,?,?,?,0)";
+            PTQ.Parameters.Add(Convert.ToInt32(sDirID));
+            PTQ.Parameters.Add(sPath);
+            PTQ.Parameters.Add(psDirectoryName);
+            PTQ.Parameters.Add(this.IsReadonly);
+            PTQ.Parameters.Add(poParentDirectory.OID);
+            PTQ.Parameters.Add(false);
+            PTQ.Parameters.Add(this.RootDirectory.OID);
+            PTQ.Parameters.Add(mlOID);
+            PTQ.Parameters.Add(poParentDirectory.Depth + 1);
+            PTQ.Parameters.Add(crdt);
+            PTQ.Parameters.Add(crdt);
+            PTQ.Parameters.Add(lStatus == TOBEUPLOADED);
+
+            if (moPersistCtx.ExecuteNonQuery(PTQ) > 0)
+            {
+                moDirectories = null;
+                NewDir = this.Directories.Item(sDirID);
+            }
             return NewDir;
         }
+        /// <summary>
+        /// Raises an error and returns false on a read-only store; otherwise it passes both folder
+        /// paths to the adaptor unchanged, as RenameFile does for files.
+        /// </summary>
         public bool RenameDirectory(string psOldName, string psNewName)
         {
-            return false;
+            if (this.IsReadonly)
+            {
+                modErrorHandling.RaiseError(8230, "CFileStore:RenameDirectory");
+                return false;
+            }
+
+            moFSAdaptor.RenameFolder(psOldName, psNewName);
+            return true;
         }
         /// <summary>
         /// Raises an error and returns false on a read-only store; otherwise it passes both names
@@ -911,7 +961,7 @@ namespace renvevex
             }
             else if (moStorageLocation.IsFeatureSupported(FileStoreFeatureEnum.stFileStreaming))
             {
-                if (moFSAdaptor.GetFileStream(poFile.RelativeFilePath + moStorageLocation.PathSeperator + poFile.FileName, stream) == BOOL_TRUE)
+                if (moFSAdaptor.GetFileStream(poFile.RelativeFilePath + moStorageLocation.PathSeperator + poFile.FileName, ref stream) == BOOL_TRUE)
                 {
                     afile.FromStream(stream, poFile.FileType , poFile.MimeType);
                     return afile;

@@ -47,11 +47,12 @@ namespace renvevex
             var loRowEnumerator = psKeyValueBlock.Split(new string[] { psRowDelimiter }, System.StringSplitOptions.None).GetEnumerator();
             while (loRowEnumerator.MoveNext())
             {
-                laKeyValues = ((string)loRowEnumerator.Current).Split(new string[] { psKeyValueDelimiter }, StringSplitOptions.None);
+                laKeyValues = ((string)loRowEnumerator.Current).Split(new string[] { psKeyValueDelimiter }, 2, StringSplitOptions.None);
                 if (laKeyValues.Length > 1)
                 {
-                    // Only the first two parts count, so a=b=c stores b under a. The value is not
-                    // trimmed, and a key that is already present makes Add throw.
+                    // The value is everything after the first delimiter, so a=b=c stores b=c under a
+                    // (Base64 values keep their = padding). The value is not trimmed, and a key that
+                    // is already present makes Add throw.
                     moKVList.Add(laKeyValues[0].Trim().ToLower(), laKeyValues[1]);
                 }
             }

@@ -233,7 +233,9 @@ namespace renvevex
 			// The client is built from the stored region, access key and secret on each call, so
 			// the check uses the bag's current values.
 			RegionEndpoint oRegion = RegionEndpoint.GetBySystemName(AWSRegion);
-			AmazonS3Client oS3Client = new AmazonS3Client(UserName, Password, oRegion);
+			AmazonS3Client oS3Client = (moProperties.Exist("serviceurl") && moProperties.GetValue("serviceurl").Length > 0) ?
+				new AmazonS3Client(UserName, Password, new AmazonS3Config { ServiceURL = moProperties.GetValue("serviceurl"), ForcePathStyle = true }) :
+				new AmazonS3Client(UserName, Password, oRegion);
 			
 			S3DirectoryInfo oS3BucketObj = new S3DirectoryInfo(oS3Client, ServerName, "");
 			

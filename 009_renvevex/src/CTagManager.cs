@@ -104,8 +104,8 @@ namespace renvevex
                 return null;
             }
 
-            IDocument loDocument = (IDocument)loEntity;
-            if (moddmsHelper.RestrictDocumentActionWhenInWorkflow(moDB, loDocument))
+            IDocument loDocument = loEntity as IDocument;
+            if (loDocument != null && moddmsHelper.RestrictDocumentActionWhenInWorkflow(moDB, loDocument))
             {
                 modErrorHandling.RaiseError((int)DMSEM.tag_17, "CTagManager:AddEntityTagLink ", "Tag", loEntityDef.Name);
                 return null;
@@ -167,8 +167,8 @@ namespace renvevex
                 return true;
             }
 
-            loDocument = (IDocument)((CEntityProxy)poEntity).GetEntity(moDB);
-            if (moddmsHelper.RestrictDocumentActionWhenInWorkflow(moDB, loDocument))
+            loDocument = ((poEntity is CEntityProxy) ? ((CEntityProxy)poEntity).GetEntity(moDB) : poEntity) as IDocument;
+            if (loDocument != null && moddmsHelper.RestrictDocumentActionWhenInWorkflow(moDB, loDocument))
             {
                 modErrorHandling.RaiseError((int)DMSEM.tag_24, "CTagManager:RemoveEntityTagLink ", "Tag");
                 return false;

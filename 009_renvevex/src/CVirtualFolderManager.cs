@@ -56,8 +56,7 @@ namespace renvevex
                 }
                 return flag;
             }
-            // poDocument must be a CEntityProxy here; any other IEntity fails this cast.
-            IDocument document = (IDocument) ((CEntityProxy) poDocument).GetEntity(this.moDB);
+            IDocument document = (IDocument) ((poDocument is CEntityProxy) ? ((CEntityProxy) poDocument).GetEntity(this.moDB) : poDocument);
             if (moddmsHelper.RestrictDocumentActionWhenInWorkflow(this.moDB, document))
             {
                 modErrorHandling.RaiseError(0x10BA, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
@@ -170,7 +169,7 @@ namespace renvevex
                 }
                 return num;
             }
-            IDocument document = (IDocument) ((CEntityProxy) poDocument).GetEntity(this.moDB);
+            IDocument document = (IDocument) ((poDocument is CEntityProxy) ? ((CEntityProxy) poDocument).GetEntity(this.moDB) : poDocument);
             // A document marked for deletion is refused with the same error code as a document
             // blocked by workflow.
             if (document.IsMarkedForDeletion)

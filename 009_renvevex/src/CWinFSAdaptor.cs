@@ -231,7 +231,7 @@ namespace renvevex
             return SUCCESSFUL;
         }
 
-        int IFileStoreAdaptor.GetFileStream(string psFile, Stream poStream)
+        int IFileStoreAdaptor.GetFileStream(string psFile, ref Stream poStream)
         {
             poStream = this.FileToStream(msBaseFolderPath + psFile);
             return SUCCESSFUL;

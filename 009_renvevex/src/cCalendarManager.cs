@@ -43,7 +43,7 @@ namespace renvevex
             }
             CPassThroughQuery poPassThrough = new CPassThroughQuery();
 
-            poPassThrough.SQL = " UPDATE tblReminder SET IsAcknowledged = "
+            poPassThrough.SQL = " UPDATE tblReminder SET IsAcknowledeged = "
                                 + moPersistCtx.Adaptor().DBBool(true)
                                 + ", ModifiedDate = "
                                 + moPersistCtx.Adaptor().DBDateTime(modDateTime.UTCNow())

@@ -634,7 +634,7 @@ namespace renvevex
             // example, if the highest KeyGenID is 50, the new row gets 51. Because the SELECT is a
             // single aggregate over tblKeyGen, it produces exactly one row per call. Created and
             // modified dates both come from separate UTCNow calls formatted by the adaptor.
-            oQuery.SQL = " INSERT INTO tblKeyGen (KeyGenID,LastAllocatedKey,EntityTypeCode,Seed,Increment,Offset,CreatedDate,ModifiedDate) " +
+            oQuery.SQL = " INSERT INTO tblKeyGen (KeyGenID,LastAllocatedKey,EntityTypeCode,Seed,Increment,tblKeyGen.Offset,CreatedDate,ModifiedDate) " +
                 " SELECT MAX(KeyGenID) + 1 AS ProposedID,0," + plEntityTypeCode.ToString() + ",0,1,1, " +
                 poPersistCtx.Adaptor().DBDateTime(modDateTime.UTCNow()) + "," + poPersistCtx.Adaptor().DBDateTime(modDateTime.UTCNow()) +
                 " FROM tblKeyGen ";

@@ -358,7 +358,7 @@ namespace renvevex
             int leExistingKey = 0;
             CPassThroughQuery loQuery = new CPassThroughQuery();
 
-            loQuery.SQL = " SELECT LastAllocatedKey,Seed,Increment,Offset FROM tblKeyGen WHERE EntityTypeCode = " + plEntityTypeCode;
+            loQuery.SQL = " SELECT LastAllocatedKey,Seed,Increment,tblKeyGen.Offset FROM tblKeyGen WHERE EntityTypeCode = " + plEntityTypeCode;
             System.Data.DataTable rstKey = poPersistCtx.Execute(loQuery);
 
             int iCounter = 0;
@@ -444,7 +444,7 @@ namespace renvevex
             int leReturnKey = 0;
             CPassThroughQuery loQuery = new CPassThroughQuery();
 
-            loQuery.SQL = " SELECT LastAllocatedKey,Seed,Increment,Offset FROM tblKeyGen WHERE EntityTypeCode = " + plEntityTypeCode;
+            loQuery.SQL = " SELECT LastAllocatedKey,Seed,Increment,tblKeyGen.Offset FROM tblKeyGen WHERE EntityTypeCode = " + plEntityTypeCode;
             System.Data.DataTable rstKey = poPersistCtx.Execute(loQuery);
 
             int iCounter = 0;
@@ -689,8 +689,8 @@ namespace renvevex
 
         /// <summary>
         /// Reads the region, the credentials, the bucket and the root directory from a property bag
-        /// deserialised from XML. It then builds the S3 client for that region by its system name
-        /// and marks the adaptor ready.
+        /// deserialised from XML. It then builds the S3 client for that region by its system name,
+        /// or for the endpoint a "serviceurl" setting names, and marks the adaptor ready.
         /// </summary>
         void IFileStoreAdaptor.Mount(string psStorageXML)
         {
@@ -700,7 +700,10 @@ namespace renvevex
             RegionEndpoint endpoint = RegionEndpoint.GetBySystemName(loPropertyBag.GetValue("region"));
             string sAwsAccessKeyId = loPropertyBag.GetValue("awsAccessKeyId");
             string sAwsSecretAccessKey = loPropertyBag.GetValue("awsSecretAccessKey");
-            _s3client = new Amazon.S3.AmazonS3Client(sAwsAccessKeyId, sAwsSecretAccessKey, endpoint);
+            if (loPropertyBag.Exist("serviceurl") && loPropertyBag.GetValue("serviceurl").Length > 0)
+                _s3client = new Amazon.S3.AmazonS3Client(sAwsAccessKeyId, sAwsSecretAccessKey, new AmazonS3Config { ServiceURL = loPropertyBag.GetValue("serviceurl"), ForcePathStyle = true });
+            else
+                _s3client = new Amazon.S3.AmazonS3Client(sAwsAccessKeyId, sAwsSecretAccessKey, endpoint);
             _s3BucketName = loPropertyBag.GetValue("bucket");
             _rootDirectory = loPropertyBag.GetValue("rootdirectory");
             _s3RootDirectoryInfo = new S3DirectoryInfo(_s3client, _s3BucketName, _rootDirectory);
@@ -752,12 +755,12 @@ namespace renvevex
         }
 
         /// <summary>
-        /// Looks only at files in the top level of the root directory: any file gives FAILED and
-        /// none gives SUCCESSFUL.
+        /// Looks only at files in the top level of the given folder under the root directory: any
+        /// file gives FAILED and none gives SUCCESSFUL.
         /// </summary>
         int IFileStoreAdaptor.IsFolderEmpty(string psFolderPath)
         {
-            if (_s3RootDirectoryInfo.GetFiles("*.*", SearchOption.TopDirectoryOnly).Count() > 0)
+            if (new S3DirectoryInfo(_s3client, _s3BucketName, _rootDirectory + psFolderPath).GetFiles("*.*", SearchOption.TopDirectoryOnly).Count() > 0)
                 return FAILED;
             else
                 return SUCCESSFUL;
@@ -796,7 +799,7 @@ namespace renvevex
         }
         int IFileStoreAdaptor.FolderExists(string psFolderPath)
         {
-            string fileName = string.Empty;
+            string fileName = _rootDirectory + psFolderPath;
             S3DirectoryInfo fInfo = new S3DirectoryInfo(_s3client, _s3BucketName, fileName);
             
             if (fInfo.Exists)
@@ -807,21 +810,18 @@ namespace renvevex
         int IFileStoreAdaptor.MoveFile(string poSrcFile, string psDestFile)
         {
             S3FileInfo sourceFileInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + poSrcFile);
-            // Only the source is prefixed with the root directory, and the destination key is used
-            // as given.
-            S3FileInfo destFileInfo = new S3FileInfo(_s3client, _s3BucketName, psDestFile);
+            S3FileInfo destFileInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psDestFile);
             sourceFileInfo.MoveTo(destFileInfo);
             return SUCCESSFUL;
         }
         int IFileStoreAdaptor.MoveFolder(string psSrcFolder, string psDestFolder)
         {
             S3DirectoryInfo sourceFileInfo = new S3DirectoryInfo(_s3client, _s3BucketName, _rootDirectory + psSrcFolder);
-            // As in MoveFile, only the source is prefixed with the root directory.
-            S3DirectoryInfo destFileInfo = new S3DirectoryInfo(_s3client, _s3BucketName, psDestFolder);
+            S3DirectoryInfo destFileInfo = new S3DirectoryInfo(_s3client, _s3BucketName, _rootDirectory + psDestFolder);
             sourceFileInfo.MoveTo(destFileInfo);
             return SUCCESSFUL;
         }
-        int IFileStoreAdaptor.GetFileStream(string psFile, System.IO.Stream poStream)
+        int IFileStoreAdaptor.GetFileStream(string psFile, ref System.IO.Stream poStream)
         {
             S3FileInfo fInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psFile);
             
@@ -899,9 +899,9 @@ namespace renvevex
         int IFileStoreAdaptor.RenameFile(string psOldName, string psNewName)
         {
 
-            // Neither name is prefixed with the root directory, unlike in RenameFolder.
-            S3FileInfo s3files3FileInfoSource = new S3FileInfo(_s3client, _s3BucketName, psOldName);
-            S3FileInfo s3files3FileInfoDest3 = new S3FileInfo(_s3client, _s3BucketName, psNewName);
+            // Both names are joined to the root directory, as in RenameFolder.
+            S3FileInfo s3files3FileInfoSource = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psOldName);
+            S3FileInfo s3files3FileInfoDest3 = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psNewName);
             s3files3FileInfoSource.MoveTo(s3files3FileInfoDest3);
 
             return SUCCESSFUL;

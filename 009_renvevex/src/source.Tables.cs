@@ -415,8 +415,8 @@ namespace renvevex
 
     public enum daEntityNames
     {
-        etDirectory = 0,
-        etFileStore = 1
+        etDirectory = (int)EntityTypeCodeEnum.eDirectory,
+        etFileStore = (int)EntityTypeCodeEnum.FileStore
     }
 
     public enum DataEntityEnum

@@ -653,10 +653,10 @@ namespace renvevex
         int PutFileEx(CImage poUnmanagedFile, string psDestFile);
         int GetFile(string psFile, string psDestFile);
         /// <summary>
-        /// The caller supplies the stream, so the caller also owns it and is responsible for
-        /// positioning and closing it.
+        /// The adaptor opens the stream and hands it back through poStream; the caller owns it and
+        /// is responsible for positioning and closing it.
         /// </summary>
-        int GetFileStream(string psFile, System.IO.Stream poStream);
+        int GetFileStream(string psFile, ref System.IO.Stream poStream);
         int MoveFile(string poSrcFile, string psDestFile);
         int MoveFolder(string psSrcFolder, string psDestFolder);
         /// <summary>

@@ -425,7 +425,7 @@ namespace Wkfdesigner
 			if (mvValue == null)
 				vlDefaultvalue = "";
 			else
-				vlDefaultvalue = (string)mvValue;
+				vlDefaultvalue = Convert.ToString(mvValue);
 
 			if (string.IsNullOrEmpty(vlDefaultvalue))
 				mbIsNull = true;

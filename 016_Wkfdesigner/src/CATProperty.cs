@@ -609,7 +609,7 @@ namespace Wkfdesigner
             }
             else
             {
-                sValue = (String) mvValue;
+                sValue = Convert.ToString(mvValue);
                 
             }
 

@@ -32,8 +32,8 @@ namespace wkfxml
 			oNewElement.SetAttribute("description", sDescription);
 			oNewElement.SetAttribute("datatype", Convert.ToString(iDataType));
 			oNewElement.SetAttribute("parametertype", Convert.ToString(iParameterType));
-			oNewElement.SetAttribute("required", Convert.ToString(bRequired));
-			oNewElement.SetAttribute("isnull", Convert.ToString(bIsNull));
+			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
+			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)
 			{
 				oNewElement.SetAttribute("defaultvalue", "");
@@ -144,8 +144,8 @@ namespace wkfxml
 			oNewElement.SetAttribute("description", sDescription);
 			oNewElement.SetAttribute("datatype", Convert.ToString(iDataType));
 			oNewElement.SetAttribute("parametertype", Convert.ToString(iParameterType));
-			oNewElement.SetAttribute("required", Convert.ToString(bRequired));
-			oNewElement.SetAttribute("isnull", Convert.ToString(bIsNull));
+			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
+			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)
 			{
 				oNewElement.SetAttribute("defaultvalue", "");

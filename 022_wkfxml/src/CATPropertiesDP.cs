@@ -34,8 +34,8 @@ namespace wkfxml
 			oNewElement.SetAttribute("displayname", sDisplayName);
 			oNewElement.SetAttribute("description", sDescription);
 			oNewElement.SetAttribute("datatype", Convert.ToString(iDataType));
-			oNewElement.SetAttribute("required", Convert.ToString(bRequired));
-			oNewElement.SetAttribute("isnull", Convert.ToString(bIsNull));
+			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
+			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)
 			{
 				oNewElement.SetAttribute("value", "");
@@ -47,7 +47,7 @@ namespace wkfxml
 			oNewElement.SetAttribute("min", Convert.ToString(dbMin));
 			oNewElement.SetAttribute("max", Convert.ToString(dbMax));
 			oNewElement.SetAttribute("lookuptype", LookupType);
-			oNewElement.SetAttribute("IsHidden", Convert.ToString(bIsHidden));
+			oNewElement.SetAttribute("IsHidden", Convert.ToString(Convert.ToInt32(bIsHidden)));
 
 
 			// create the parent node if it's the first one.
@@ -144,8 +144,8 @@ namespace wkfxml
 			oNewElement.SetAttribute("displayname", sDisplayName);
 			oNewElement.SetAttribute("description", sDescription);
 			oNewElement.SetAttribute("datatype", Convert.ToString(iDataType));
-			oNewElement.SetAttribute("required", Convert.ToString(bRequired));
-			oNewElement.SetAttribute("isnull", Convert.ToString(bIsNull));
+			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
+			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)
 			{
 				oNewElement.SetAttribute("value", "");

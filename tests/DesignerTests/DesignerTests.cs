@@ -176,11 +176,31 @@ namespace DesignerTests
             Assert.Equal(wkfActivityTypeEnum.atComposite, loTemplate.ActivityType);
             Assert.Equal(wkfParameterTypeEnum.ptOut, loTemplate.Parameters.Item("RESULT").ParameterType);
             Assert.Equal("Result", loTemplate.Parameters.Item("RESULT").DisplayName);
+            Assert.Equal(wkfParameterTypeEnum.ptOut, loDesigner.CreateActivity(sClassID).Parameters.Item("RESULT").ParameterType);
 
             Assert.True(loDesigner.DeleteActivityTemplate(sClassID));
             Assert.True(loDesigner.DeleteActivityCategory(sCategory + "b"));
             Assert.Null(loDesigner.ActivityTemplateByID(sClassID));
             Assert.False(loDesigner.ActivityCategories().Exist(sCategory + "b"));
+
+            // a property of a shipped template is changed, and changed back
+            CActivityTemplate loWait = loDesigner.ActivityTemplateByID("Activities.Wait");
+            loWait.Properties.Item("OFFSET").DisplayName = "Offset in hours";
+            loDesigner.SaveActivityTemplate(loWait);
+            try
+            {
+                CATProperty loOffset = loDesigner.ActivityTemplateByID("Activities.Wait").Properties.Item("OFFSET");
+                Assert.Equal("Offset in hours", loOffset.DisplayName);
+                Assert.Equal(wkfDataTypeEnum.dtInteger, loOffset.Datatype);
+                Assert.Equal(0, loOffset.Value);
+                Assert.Equal(0, loDesigner.CreateActivity("Activities.Wait").Properties.Item("OFFSET").Value);
+            }
+            finally
+            {
+                loWait = loDesigner.ActivityTemplateByID("Activities.Wait");
+                loWait.Properties.Item("OFFSET").DisplayName = "Offset";
+                loDesigner.SaveActivityTemplate(loWait);
+            }
         }
 
         // Job 2: a definition with activities, switches, conditions, process and activity parameters and
