@@ -37,7 +37,7 @@ INSERT IGNORE INTO tblEntity (EntityID,EntityName,Alias,EntityType,SchemaName,Co
 (31,'tblFieldGroup','FieldGroup',0,'tblFieldGroup','tblFieldGroup','fieldgroup','tblFieldGroup',0,0,NOW(),NOW(),1,0,0,0,1,1,144,0,0,0,0,2,NULL,NULL,0,0),
 (32,'tblFileTemplates','FileTemplates',0,'tblFileTemplates','tblFileTemplates','filetemplates','tblFileTemplates',0,0,NOW(),NOW(),1,0,0,0,1,1,147,0,0,0,0,0,NULL,NULL,0,0),
 (33,'tblFolderDocLink','FolderDocLink',0,'tblFolderDocLink','tblFolderDocLink','folderdoclink','tblFolderDocLink',0,0,NOW(),NOW(),1,0,0,0,1,1,148,0,0,0,0,0,NULL,NULL,0,0),
-(34,'tblGroups','Groups',0,'tblGroups','tblGroups','groups','tblGroups',0,0,NOW(),NOW(),1,0,0,0,1,1,149,0,0,0,0,2,NULL,NULL,0,0),
+(34,'tblGroups','Groups',0,'tblGroups','tblGroups','groups','tblGroups',0,0,NOW(),NOW(),1,0,0,0,1,1,31,0,0,0,0,2,NULL,NULL,0,0),
 (35,'tblJobQueue','JobQueue',0,'tblJobQueue','tblJobQueue','jobqueue','tblJobQueue',0,0,NOW(),NOW(),1,0,0,0,1,1,155,0,0,0,0,1,NULL,NULL,0,0),
 (36,'tblPolicy','Policy',0,'tblPolicy','tblPolicy','policy','tblPolicy',0,0,NOW(),NOW(),1,0,0,0,1,1,158,0,0,0,0,1,NULL,NULL,0,0),
 (37,'tblPrivileges','Privileges',0,'tblPrivileges','tblPrivileges','privileges','tblPrivileges',0,0,NOW(),NOW(),1,0,0,0,1,1,159,0,0,0,0,2,NULL,NULL,0,0),
@@ -52,7 +52,7 @@ INSERT IGNORE INTO tblEntity (EntityID,EntityName,Alias,EntityType,SchemaName,Co
 (46,'tblStringData','StringData',0,'tblStringData','tblStringData','stringdata','tblStringData',0,0,NOW(),NOW(),1,0,0,0,1,1,176,0,0,0,0,2,NULL,NULL,0,0),
 (47,'tblTag','Tag',0,'tblTag','tblTag','tag','tblTag',0,0,NOW(),NOW(),1,0,0,0,1,1,179,0,0,0,0,0,NULL,NULL,0,0),
 (48,'tblUserAudit','UserAudit',0,'tblUserAudit','tblUserAudit','useraudit','tblUserAudit',0,0,NOW(),NOW(),1,0,0,0,1,1,181,0,0,0,0,2,NULL,NULL,0,0),
-(49,'tblGroupUserLink','GroupUserLink',0,'tblGroupUserLink','tblGroupUserLink','groupuserlink','tblGroupUserLink',0,0,NOW(),NOW(),1,0,0,0,1,1,183,0,0,0,0,2,NULL,NULL,0,0),
+(49,'tblGroupUserLink','GroupUserLink',0,'tblGroupUserLink','tblGroupUserLink','groupuserlink','tblGroupUserLink',0,0,NOW(),NOW(),1,0,0,0,1,1,32,0,0,0,0,2,NULL,NULL,0,0),
 (50,'tblUserRoleLink','UserRoleLink',0,'tblUserRoleLink','tblUserRoleLink','userrolelink','tblUserRoleLink',0,0,NOW(),NOW(),1,0,0,0,1,1,184,0,0,0,0,2,NULL,NULL,0,0);
 
 INSERT IGNORE INTO tblFieldList (FieldListID,EntityID,SchemaName,FieldName,FieldDataType,FieldPosition,FieldSize,AllowNull,IsPrimaryKey,UniqueValues,IsPrimaryNameField,PublishState,IsValidForQuery,IsEditable,IsVirtual,IsCustomField,HasListData,AutoGenerate,AutoGenerateConst,IsIndexed,FTSEnabled,IsHidden,IsReadOnly,IsRecommended,AllowMultipleSelection,DisplayMask,FieldTypeMask,CreatedDate,ModifiedDate,CreatorID,OwnerID,OwningGroupID,ModifiedByUserID,Scope) VALUES
@@ -812,7 +812,7 @@ INSERT IGNORE INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,
 (31,'EntityTypeCodeEnum',144,'FieldGroup',0,NOW(),NOW()),
 (32,'EntityTypeCodeEnum',147,'FileTemplates',0,NOW(),NOW()),
 (33,'EntityTypeCodeEnum',148,'FolderDocLink',0,NOW(),NOW()),
-(34,'EntityTypeCodeEnum',149,'Groups',0,NOW(),NOW()),
+(34,'EntityTypeCodeEnum',31,'Groups',0,NOW(),NOW()),
 (35,'EntityTypeCodeEnum',155,'JobQueue',0,NOW(),NOW()),
 (36,'EntityTypeCodeEnum',158,'Policy',0,NOW(),NOW()),
 (37,'EntityTypeCodeEnum',159,'Privileges',0,NOW(),NOW()),
@@ -827,7 +827,7 @@ INSERT IGNORE INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,
 (46,'EntityTypeCodeEnum',176,'StringData',0,NOW(),NOW()),
 (47,'EntityTypeCodeEnum',179,'Tag',0,NOW(),NOW()),
 (48,'EntityTypeCodeEnum',181,'UserAudit',0,NOW(),NOW()),
-(49,'EntityTypeCodeEnum',183,'GroupUserLink',0,NOW(),NOW()),
+(49,'EntityTypeCodeEnum',32,'GroupUserLink',0,NOW(),NOW()),
 (50,'EntityTypeCodeEnum',184,'UserRoleLink',0,NOW(),NOW());
 
 -- One key generator per entity type code 0..199 (CAutoValueGenerator.GetNextID raises 8395 for a
@@ -1140,3 +1140,11 @@ INSERT IGNORE INTO tblRolePrivilegeLink (RolePrivilegeLinkID,RoleID,PrivilegeID,
 (88,1,88,70,NOW(),NOW()),
 (89,1,89,70,NOW(),NOW()),
 (90,1,90,70,NOW(),NOW());
+
+-- admQ: membership relationships (system, both ways through the link tables), so that CGroup.Members,
+-- CUser.MemberOf and CUser.Roles join users to groups/roles through tblGroupUserLink/tblUserRoleLink.
+INSERT IGNORE INTO tblRelationship (RelationshipID,RelationshipName,DisplayName,ReferencingEntityID,ReferencingAttributeID,ReferencedEntityID,ReferencedAttributeID,RelationshipType,RelationshipMask,CreatedDate,ModifiedDate) VALUES
+(1,'groupuserlink_users','Users (Group membership)',49,663,9,135,1,2,NOW(),NOW()),
+(2,'groupuserlink_groups','Groups (Group membership)',49,660,34,533,1,2,NOW(),NOW()),
+(3,'userrolelink_users','Users (Role membership)',50,668,9,135,1,2,NOW(),NOW()),
+(4,'userrolelink_roles','Roles (Role membership)',50,667,40,594,1,2,NOW(),NOW());

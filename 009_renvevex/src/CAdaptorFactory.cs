@@ -6,6 +6,8 @@
  */
 using dmsHelper;
 
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("DmsDocumentTests")]
+
 namespace renvevex
 {
     internal class CAdaptorFactory

@@ -11,15 +11,16 @@ namespace renvevex
 	{
 		internal static DateTime UTCNow()
 		{
-			return DateTime.Now;
+			return DateTime.UtcNow;
 		}
 		internal static DateTime tzLocalToUTC(DateTime pttzLocalTime, tzTimezone poTZ)
 		{
-			return pttzLocalTime;
+			// Without a session time zone the machine's own zone applies.
+			return (poTZ ?? new tzTimezone()).LocalToUTC(pttzLocalTime);
 		}
 		internal static DateTime tzUTCToLocal(DateTime ptUTCTime, tzTimezone poTZ)
 		{
-			return DateTime.FromOADate(0);
+			return (poTZ ?? new tzTimezone()).UTCToLocal(ptUTCTime);
 		}
 		internal static DateTime NthDOWOfMonth(DateTime dteDate, DayOfWeek vbDay, int nthWeek)
 		{

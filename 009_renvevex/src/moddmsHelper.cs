@@ -1074,8 +1074,8 @@ namespace renvevex
 
         /// <summary>
         /// Sweeps for a single application with an explicit timeout. A timeout of zero or less
-        /// returns 0 without a database call. Otherwise the procedure receives only this
-        /// application name and limit, and no per-application timeout list.
+        /// returns 0 without a database call. Otherwise the procedure receives this application
+        /// name and limit as its only per-application timeout.
         /// </summary>
         internal static int DisconnectInActiveUsers(object poSender, string psAppName, int piTimeOutMinutes, CMasterDB poMasterDB, ErrorModeEnum peErrorMode)
         {
@@ -1089,6 +1089,7 @@ namespace renvevex
             _deleteInactiveUserArg = new CDeleteInactiveUserArg();
             _deleteInactiveUserArg.miTimeoutLimit = piTimeOutMinutes;
             _deleteInactiveUserArg.msAppName = psAppName;
+            _deleteInactiveUserArg.InactivityTimeouts = new Dictionary<string, int> { { psAppName, piTimeOutMinutes } };
 
             return ((IPersistContext)poMasterDB).Adaptor().ExecuteStoredProcedure(poMasterDB, (int)DMSSPEnum.RMSPDeleteInactiveUser, poSender, _deleteInactiveUserArg);
         }

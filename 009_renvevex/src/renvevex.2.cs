@@ -767,8 +767,8 @@ namespace renvevex
         }
         int IFileStoreAdaptor.CreateFolder(string psFolderPath)
         {
-            // The folder is created relative to the root directory handle.
-            _s3RootDirectoryInfo.CreateSubdirectory(psFolderPath);
+            // The folder key is the root directory plus the given path, as in DeleteFolder.
+            new S3DirectoryInfo(_s3client, _s3BucketName, _rootDirectory + psFolderPath).Create();
             return SUCCESSFUL;
         }
         int IFileStoreAdaptor.DeleteFile(string psFile)

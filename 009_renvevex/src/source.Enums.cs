@@ -152,7 +152,7 @@ namespace renvevex
     public enum CreateFieldAttributeEnum
     {
         aNone = 0,
-        aPrimaryKey = 1
+        aPrimaryKey = 2
     }
 
     /// <summary>Which columns a query returns.</summary>

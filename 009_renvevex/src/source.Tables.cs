@@ -200,7 +200,7 @@ namespace renvevex
 
     internal static class modSPInitEnterpriseSearch
     {
-        internal const int spGetEntityAttributes = (int)StoredProceduresEnum.spEnableFullTextSearch;
+        internal const int spGetEntityAttributes = (int)StoredProceduresEnum.spFieldListView;
     }
 
     internal partial class CDBMSAccess
@@ -464,8 +464,8 @@ namespace renvevex
 
     public enum DBFieldAttributesEnum
     {
-        dfaIndexed = 0,
-        dfaNotNull = 1,
+        dfaIndexed = 1,
+        dfaNotNull = 4,
         dfaPrimaryKey = 2
     }
 
@@ -630,9 +630,9 @@ namespace renvevex
 
     public enum EntityFieldAttributeEnum
     {
-        efaIndexField = 0,
-        efaKeyField = 1,
-        efaNotNull = 2
+        efaIndexField = 1,
+        efaKeyField = 2,
+        efaNotNull = 4
     }
 
     public enum EntityLinkMaskTypeEnum

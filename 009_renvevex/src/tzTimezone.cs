@@ -94,24 +94,32 @@ namespace renvevex
         }
 
 
+        /// <summary>
+        /// The zone named by TZName (a system time-zone id); the machine's own zone when none is set.
+        /// </summary>
+        private TimeZoneInfo Zone()
+        {
+            return String.IsNullOrEmpty(msTZName) ? TimeZoneInfo.Local : TimeZoneInfo.FindSystemTimeZoneById(msTZName);
+        }
+
         public DateTime LocalToUTC(DateTime ptLocal)
         {
-            return DateTime.FromOADate(0d);
+            return TimeZoneInfo.ConvertTimeToUtc(DateTime.SpecifyKind(ptLocal, DateTimeKind.Unspecified), Zone());
         }
 
         public DateTime UTCToLocal(DateTime ptUTC)
         {
-            return DateTime.FromOADate(0d);
+            return DateTime.SpecifyKind(TimeZoneInfo.ConvertTimeFromUtc(DateTime.SpecifyKind(ptUTC, DateTimeKind.Utc), Zone()), DateTimeKind.Unspecified);
         }
 
         public DateTime Now()
         {
-            return DateTime.FromOADate(0d);
+            return UTCToLocal(DateTime.UtcNow);
         }
 
         public DateTime UTCNow()
         {
-            return DateTime.FromOADate(0d);
+            return DateTime.UtcNow;
         }
 
     }

@@ -573,7 +573,7 @@ namespace Wkfdesigner
                     }
                     else
                     {
-                        mvValue = sValue == "integer" ? Convert.ToInt32(listItem.GetValue("value")) : Convert.ToDouble(listItem.GetValue("value"));
+                        mvValue = sValue == "integer" ? (object)Convert.ToInt32(listItem.GetValue("value")) : Convert.ToDouble(listItem.GetValue("value"));
                     }
                 }
                 else

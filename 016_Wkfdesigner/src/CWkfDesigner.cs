@@ -209,7 +209,7 @@ namespace Wkfdesigner
 						        oActivity.SetDuration(Convert.ToInt32(childNode.InnerText), (wkfDurationUnitsEnum)(Convert.ToInt32(childNode.Attributes.GetNamedItem("durationtype").InnerText)));
 						        break;
 					        case "starttime":
-						        oActivity.SetDuration(Convert.ToInt32(childNode.InnerText), (wkfDurationUnitsEnum)(Convert.ToInt32(childNode.Attributes.GetNamedItem("starttimetype").InnerText)));
+						        oActivity.SetStartTime(Convert.ToInt32(childNode.InnerText), (wkfDurationUnitsEnum)(Convert.ToInt32(childNode.Attributes.GetNamedItem("starttimetype").InnerText)));
 						        break;
     				        case "timeout":
 						        oActivity.SetTimeout(Convert.ToInt32(childNode.InnerText), (wkfDurationUnitsEnum)(Convert.ToInt32(childNode.Attributes.GetNamedItem("timeouttype").InnerText)));

@@ -17,8 +17,8 @@ namespace wkfxml
 			string sName = modGeneral.GetQuotedString((string)Params[1],true);;
 			string sDisplayName	= modGeneral.GetQuotedString(((string)Params[2]),true);
 			string sDescription = modGeneral.GetQuotedString(((string)Params[3]),true);
-			string iDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
-			string iParameterType = modGeneral.GetQuotedString(((string)Params[5]),true);
+			string sDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
+			string sParameterType = modGeneral.GetQuotedString(((string)Params[5]),true);
 			bool bRequired = (bool)Params[6];
 			bool bIsNull = (bool)Params[7];
 			string sValue = modGeneral.GetQuotedString(((string)Params[8]),true);
@@ -30,8 +30,8 @@ namespace wkfxml
 			oNewElement.SetAttribute("name", sName);
 			oNewElement.SetAttribute("displayname", sDisplayName);
 			oNewElement.SetAttribute("description", sDescription);
-			oNewElement.SetAttribute("datatype", Convert.ToString(iDataType));
-			oNewElement.SetAttribute("parametertype", Convert.ToString(iParameterType));
+			oNewElement.SetAttribute("datatype", Convert.ToString(sDataType));
+			oNewElement.SetAttribute("parametertype", Convert.ToString(sParameterType));
 			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
 			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)
@@ -117,8 +117,8 @@ namespace wkfxml
 			string sName = modGeneral.GetQuotedString((string)Params[1],true);;
 			string sDisplayName	= modGeneral.GetQuotedString(((string)Params[2]),true);
 			string sDescription = modGeneral.GetQuotedString(((string)Params[3]),true);
-			string iDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
-			string iParameterType = modGeneral.GetQuotedString(((string)Params[5]),true);
+			string sDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
+			string sParameterType = modGeneral.GetQuotedString(((string)Params[5]),true);
 			bool bRequired = (bool)Params[6];
 			bool bIsNull = (bool)Params[7];
 			string sValue = modGeneral.GetQuotedString(((string)Params[8]),true);
@@ -142,8 +142,8 @@ namespace wkfxml
 			oNewElement.SetAttribute("name", sName);
 			oNewElement.SetAttribute("displayname", sDisplayName);
 			oNewElement.SetAttribute("description", sDescription);
-			oNewElement.SetAttribute("datatype", Convert.ToString(iDataType));
-			oNewElement.SetAttribute("parametertype", Convert.ToString(iParameterType));
+			oNewElement.SetAttribute("datatype", Convert.ToString(sDataType));
+			oNewElement.SetAttribute("parametertype", Convert.ToString(sParameterType));
 			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
 			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)

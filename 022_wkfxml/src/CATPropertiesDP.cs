@@ -20,7 +20,7 @@ namespace wkfxml
 			string sName = modGeneral.GetQuotedString((string)Params[1],true);;
 			string sDisplayName	= modGeneral.GetQuotedString(((string)Params[2]),true);
 			string sDescription = modGeneral.GetQuotedString(((string)Params[3]),true);
-			string iDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
+			string sDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
 			bool bRequired = (bool)Params[5];
 			bool bIsNull = (bool)Params[6];
 			string sValue = modGeneral.GetQuotedString(((string)Params[7]),true);
@@ -33,7 +33,7 @@ namespace wkfxml
 			oNewElement.SetAttribute("name", sName);
 			oNewElement.SetAttribute("displayname", sDisplayName);
 			oNewElement.SetAttribute("description", sDescription);
-			oNewElement.SetAttribute("datatype", Convert.ToString(iDataType));
+			oNewElement.SetAttribute("datatype", Convert.ToString(sDataType));
 			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
 			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)
@@ -121,7 +121,7 @@ namespace wkfxml
 			string sName = modGeneral.GetQuotedString((string)Params[1],true);;
 			string sDisplayName	= modGeneral.GetQuotedString(((string)Params[2]),true);
 			string sDescription = modGeneral.GetQuotedString(((string)Params[3]),true);
-			string iDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
+			string sDataType = modGeneral.GetQuotedString(((string)Params[4]),true);
 			bool bRequired = (bool)Params[5];
 			bool bIsNull = (bool)Params[6];
 			string sValue = modGeneral.GetQuotedString(((string)Params[7]),true);
@@ -143,7 +143,7 @@ namespace wkfxml
 			oNewElement.SetAttribute("name", sName);
 			oNewElement.SetAttribute("displayname", sDisplayName);
 			oNewElement.SetAttribute("description", sDescription);
-			oNewElement.SetAttribute("datatype", Convert.ToString(iDataType));
+			oNewElement.SetAttribute("datatype", Convert.ToString(sDataType));
 			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
 			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)

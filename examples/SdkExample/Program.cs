@@ -1,10 +1,18 @@
 /*
- * Example of the DMS SDK (renvevex): logs in with the settings of a config folder (multi-user.gdx
- * names the master DB), lists the connected users and the registered data DBs, opens (mounts) a
- * data DB, lists the entities (tables) in it with their row counts, closes it and logs out.
- *   mono SdkExample.exe [config folder] [user] [password] [DB ID]
+ * Example of the DMS SDK (renvevex). Logs in with the settings of a config folder (its
+ * multi-user.gdx names the master DB), runs one command and logs out.
+ *   mono SdkExample.exe [-c config folder] [-u user] [-p password] [command]
+ * Commands:
+ *   list (default)                 connected users, registered data DBs; opens data DB 1 (or -d ID),
+ *                                  lists the entities in it and closes it
+ *   disconnect TICKET              ends one user's session
+ *   disconnect-inactive MINUTES    ends the sessions of this application idle longer than that
+ *   register NAME DBNAME [HOST [PORT [USER PASSWORD]]]   tests the connection, registers the data DB
+ *   hold ID | release ID           puts a registered data DB on hold / releases it
+ *   registry ID KEY [VALUE]        opens data DB ID, reads (and sets) a registry key (DBRegKeysEnum)
  */
 using System;
+using dmsHelper;
 using renvevex;
 
 namespace SdkExample
@@ -13,17 +21,38 @@ namespace SdkExample
     {
         private static int Main(string[] args)
         {
-            string lsConfigFolder = args.Length > 0 ? args[0] : System.IO.Path.GetFullPath("config");
-            string lsUser = args.Length > 1 ? args[1] : "admin";
-            string lsPassword = args.Length > 2 ? args[2] : "admin";
-            int llDBID = args.Length > 3 ? int.Parse(args[3]) : 1;
+            string lsConfigFolder = System.IO.Path.GetFullPath("config");
+            string lsUser = "admin", lsPassword = "admin";
+            int llDBID = 1, i = 0;
+            for (; i + 1 < args.Length && args[i].StartsWith("-"); i += 2)
+            {
+                switch (args[i])
+                {
+                    case "-c": lsConfigFolder = System.IO.Path.GetFullPath(args[i + 1]); break;
+                    case "-u": lsUser = args[i + 1]; break;
+                    case "-p": lsPassword = args[i + 1]; break;
+                    case "-d": llDBID = int.Parse(args[i + 1]); break;
+                }
+            }
+            string[] laCmd = new string[args.Length - i];
+            Array.Copy(args, i, laCmd, 0, laCmd.Length);
+            string lsCommand = laCmd.Length > 0 ? laCmd[0] : "list";
 
             CAuthenticationManager loAuthMgr = new CAuthenticationManager();
             loAuthMgr.AppSettings.ConfigFolder = lsConfigFolder;
             CCredentials loCredentials = new CCredentials();
             loCredentials.UserName = lsUser;
             loCredentials.Password = lsPassword;
-            CSessionContext loSession = loAuthMgr.Login(loCredentials, AccessModeEnum.amFullAccess);
+            CSessionContext loSession;
+            try
+            {
+                loSession = loAuthMgr.Login(loCredentials, AccessModeEnum.amFullAccess);
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine("login refused: " + ex.Message);
+                return 1;
+            }
             if (loSession == null)
             {
                 Console.WriteLine("login refused");
@@ -33,27 +62,57 @@ namespace SdkExample
 
             CConnectionManager loConnMgr = new CConnectionManager();
             loConnMgr.MasterDB = loSession.MasterDB;
-            foreach (CConnectedUser loUser in loConnMgr.ConnectedUsers)
-            {
-                Console.WriteLine("connected: " + loUser.OID + " " + loUser.AppName + " " + loUser.MachineName + " since " + loUser.SessionStartedOn);
-            }
-
             CDBManager loDBMgr = new CDBManager();
             loDBMgr.MasterDB = loSession.MasterDB;
-            foreach (CDBConnector loConnector in loDBMgr.DBConnectors)
+            switch (lsCommand)
             {
-                Console.WriteLine("data DB " + loConnector.OID + ": " + loConnector.DisplayName + " (" + loConnector.DBName + " on " + loConnector.DBLocation + ")" + (loConnector.OnHold ? " on hold" : ""));
+                case "list":
+                    foreach (CConnectedUser loUser in loConnMgr.ConnectedUsers)
+                        Console.WriteLine("connected: " + loUser.OID + " " + ((ISecurityPrincipal)loUser.LogonUser).Name + " " + loUser.AppName + " on " + loUser.MachineName + " since " + loUser.SessionStartedOn);
+                    foreach (CDBConnector loConnector in loDBMgr.DBConnectors)
+                        Console.WriteLine("data DB " + loConnector.OID + ": " + loConnector.DisplayName + " (" + loConnector.DBName + " on " + loConnector.DBLocation + ")" + (loConnector.OnHold ? " on hold" : ""));
+                    CDB loDB = new CDB();
+                    loDB.Mount(loDBMgr.Retrive(llDBID), loSession);
+                    Console.WriteLine("opened " + loDB.DisplayName + ", version " + loDB.DBVersion + (loDB.IsReadonly ? ", read-only" : ""));
+                    foreach (CEntity loEntity in loDB.Schema.Entities)
+                        Console.WriteLine("  " + loEntity.SchemaName + " (type code " + loEntity.EntityTypeCode + ")");
+                    loDB.Unmount();
+                    Console.WriteLine("closed");
+                    break;
+                case "disconnect":
+                    Console.WriteLine("disconnected: " + loConnMgr.DisconnectUser(laCmd[1], "SdkExample"));
+                    break;
+                case "disconnect-inactive":
+                    Console.WriteLine("disconnected inactive: " + loConnMgr.DisconnectInActiveUsers(loAuthMgr.AppSettings.AppName, int.Parse(laCmd[1])));
+                    break;
+                case "register":
+                    CDBConnector loNew = new CDBConnector();
+                    loNew.DBType = DBTypeEnum.dbMySQL;
+                    loNew.DisplayName = laCmd[1];
+                    loNew.DBName = laCmd[2];
+                    loNew.DBLocation = laCmd.Length > 3 ? laCmd[3] : "127.0.0.1";
+                    loNew.Port = laCmd.Length > 4 ? laCmd[4] : "3306";
+                    loNew.UserName = laCmd.Length > 5 ? laCmd[5] : loSession.MasterDB.DBConnector.UserName;
+                    loNew.Password = laCmd.Length > 6 ? laCmd[6] : loSession.MasterDB.DBConnector.Password;
+                    Console.WriteLine("connection test: " + ((IDBConnector)loNew).TestConnection());
+                    Console.WriteLine("registered as data DB " + loDBMgr.SaveConnector(loNew));
+                    break;
+                case "hold":
+                    Console.WriteLine("on hold: " + loDBMgr.DBPutOnHold(loDBMgr.Retrive(int.Parse(laCmd[1])), "SdkExample"));
+                    break;
+                case "release":
+                    Console.WriteLine("released: " + loDBMgr.ReleaseDBOnHold(loDBMgr.Retrive(int.Parse(laCmd[1])), "SdkExample"));
+                    break;
+                case "registry":
+                    CDB loRegDB = new CDB();
+                    loRegDB.Mount(loDBMgr.Retrive(int.Parse(laCmd[1])), loSession);
+                    DBRegKeysEnum leKey = (DBRegKeysEnum)Enum.Parse(typeof(DBRegKeysEnum), laCmd[2]);
+                    if (laCmd.Length > 3)
+                        Console.WriteLine("set: " + loRegDB.Registry.SetDBRegistryKey(leKey, laCmd[3]));
+                    Console.WriteLine(laCmd[2] + " = " + loRegDB.Registry.GetDBRegistryKey(leKey));
+                    loRegDB.Unmount();
+                    break;
             }
-
-            CDB loDB = new CDB();
-            loDB.Mount(loDBMgr.Retrive(llDBID), loSession);
-            Console.WriteLine("opened " + loDB.DisplayName + ", version " + loDB.DBVersion + (loDB.IsReadonly ? ", read-only" : ""));
-            foreach (CEntity loEntity in loDB.Schema.Entities)
-            {
-                Console.WriteLine("  " + loEntity.SchemaName + " (" + loEntity.Name + ", type code " + loEntity.EntityTypeCode + ")");
-            }
-            loDB.Unmount();
-            Console.WriteLine("closed");
 
             loAuthMgr.Logout(loSession);
             Console.WriteLine("logged out");

@@ -95,6 +95,8 @@ namespace DesignerTests
             CSwitch loSplit = AddSwitch(loDef, CSwitch.EnumSwitchType.stXorSplit, "Choose");
             CSwitch loJoin = AddSwitch(loDef, CSwitch.EnumSwitchType.stXorJoin, "Merge");
             CActivity loCheck = AddActivity(poDesigner, loDef, "Activities.GetNumericFieldValue", "Check");
+            loCheck.SetStartTime(5, wkfDurationUnitsEnum.duMinutes);
+            loCheck.SetDuration(2, wkfDurationUnitsEnum.duHours);
             loCheck.Properties.Item("FIELDNAME").Value = "Amount";
             loCheck.Parameters.Item("VALUE").Value = 0.0;
             CActivity loApprove = AddActivity(poDesigner, loDef, "Activities.DocApproval", "Approve");
@@ -282,7 +284,12 @@ namespace DesignerTests
             Assert.Equal(3, loCopy.Activities.Count);
             Assert.Equal(4, loCopy.Switches.Count);
             Assert.Equal(7, loCopy.Transitions.Count);
-            Assert.Equal("Amount", ActivityNamed(loCopy, "Check").Properties.Item("FIELDNAME").Value);
+            CActivity loCheck = ActivityNamed(loCopy, "Check");
+            Assert.Equal("Amount", loCheck.Properties.Item("FIELDNAME").Value);
+            Assert.Equal(5, loCheck.StartTime);
+            Assert.Equal(wkfDurationUnitsEnum.duMinutes, loCheck.StartTimeUnit);
+            Assert.Equal(2, loCheck.Duration);
+            Assert.Equal(wkfDurationUnitsEnum.duHours, loCheck.DurationUnit);
             Assert.Equal("Managers", ActivityNamed(loCopy, "Approve").Properties.Item("ROLE").Value);
             Assert.Equal(wkfDataTypeEnum.dtText, loCopy.Parameters.Item("Document").Datatype);
             Assert.Equal(new[] { "Check.Value <= 100", "Check.Value > 100" }, Conditions(loCopy));
