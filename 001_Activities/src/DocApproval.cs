@@ -284,7 +284,7 @@ namespace Activities
 						{
 							if (!Regex.IsMatch(oVariable.Name.ToLower(), oFormatExp.LoopObject.ToLower() + ".*"))
 							{
-								oVariable.SetValue(1, this.SetVariableValue(vRuntime, oVariable.Name.ToUpper(), vTaskContext, ref oPIContext));
+								oVariable.SetValue(0, this.SetVariableValue(vRuntime, oVariable.Name.ToUpper(), vTaskContext, ref oPIContext));
 
 								//Check for multi-value
 								if (oFormatExp.LoopCount > 1)
@@ -795,7 +795,7 @@ namespace Activities
 							{
 								oLinkedEntityNode = oLinkedEntityNodeList.Item(i);
 
-								foreach (CVariable oVariable in poFormatExp.Variables)
+								foreach (CVariable oVariable in poFormatExp.Variables.Values)
 								{
 									if (oVariable.Name.ToLower() == "dmsobject.link")
 									{

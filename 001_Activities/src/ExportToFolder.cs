@@ -77,14 +77,16 @@ namespace Activities
                             oDmsService.OpenDB(nDBID, oCredentials);
                             oCredentials = null;
 
-                            oLooktype = GetEntityLookupType(oXMLDoc, oDmsService, vTaskContext, strEntityType);
                             exportDocument = Convert.ToBoolean(vTaskContext.Properties.Item("EXPORT_DOCUMENT").Value);
                             exportData = Convert.ToBoolean(vTaskContext.Properties.Item("EXPORT_DATA").Value);
                             strDestinationFolder = Convert.ToString(vTaskContext.Properties.Item("FOLDER").Value?.ToString() ?? "");
 
-                            Log(LogHelper.LogType.Info, null, null, "Export Entity ID: {0} | TypeCode: {1}", oLooktype.EntityID, oLooktype.EntityTypeCode);
                             Log(LogHelper.LogType.Info, null, null, "Export Document: {0} | Export Data: {1} | Destination Folder {2}", exportDocument, exportData, strDestinationFolder);
                             MakeDirectory(strDestinationFolder);
+                            foreach (CLookup oItemLookup in GetEntityLookupType(oXMLDoc, oDmsService, vTaskContext, strEntityType))
+                            {
+                            oLooktype = oItemLookup;
+                            Log(LogHelper.LogType.Info, null, null, "Export Entity ID: {0} | TypeCode: {1}", oLooktype.EntityID, oLooktype.EntityTypeCode);
                             if (exportDocument == true)
                             {
                                 exportedDocumentResult = oDmsService.ExportDocumentToFolder(oLooktype, strDestinationFolder);
@@ -98,6 +100,7 @@ namespace Activities
                                     Log(LogHelper.LogType.Info, null, null, "Data exported");
                                 }
 
+                            }
                             }
                             oDmsService.CloseDB();
                         }
@@ -152,21 +155,23 @@ namespace Activities
 
             return result;
         }
-        private CLookup GetEntityLookupType(XmlDocument poxmldoc, CDmsService poDmsService, ITaskContext poTaskContext, string psEntityType)
+        private List<CLookup> GetEntityLookupType(XmlDocument poxmldoc, CDmsService poDmsService, ITaskContext poTaskContext, string psEntityType)
         {
             CLookup oLooktype = null;
+            List<CLookup> colLookups = new List<CLookup>();
             var typecode = 0;
             XmlNode xmlItems = poxmldoc.SelectSingleNode("//" + GetListNodeFromEntityType(psEntityType));
 
             if (xmlItems == null)
             {
-                return oLooktype;
+                return colLookups;
             }
 
             var entityName = GetEntityNameFromEntityType(psEntityType);
-            oLooktype = new CLookup();
             foreach (XmlNode item in xmlItems.ChildNodes)
             {
+                oLooktype = new CLookup();
+                colLookups.Add(oLooktype);
                 oLooktype.EntityID = Convert.ToInt32(item.Attributes.GetNamedItem("id").InnerText);
                 oLooktype.EntityType = entityName;
                 if (psEntityType == "document")
@@ -180,7 +185,7 @@ namespace Activities
                 oLooktype.EntityTypeCode = typecode;
             }
 
-            return oLooktype;
+            return colLookups;
         }
 
         public bool DirectoryExists(string strPathName)

@@ -125,12 +125,14 @@ namespace Activities
         {
             IParameterValue param = null;
             IProcessInstanceContext context = poRuntime.GetProcessInstanceContext(poTaskContext.ProcessID);
+            // the parameter is named by the field name after "process." (the whole name was converted to a number)
+            string sParamName = Convert.ToString(poTaskContext.Properties.Item("FIELDNAME").Value).Substring("process.".Length);
 
-            if (context.Parameters.Exist(Convert.ToInt32(poTaskContext.Properties.Item("FIELDNAME").Value)))
+            if (context.Parameters.Exist(sParamName))
             {
-                if (context.Parameters.Item(Convert.ToInt32(poTaskContext.Properties.Item("FIELDNAME").Value)).IsNull == false)
+                if (context.Parameters.Item(sParamName).IsNull == false)
                 {
-                    param = context.Parameters.Item(Convert.ToInt32(poTaskContext.Properties.Item("FIELDNAME").Value));
+                    param = context.Parameters.Item(sParamName);
 
                     switch ((EnumParameterDataType)param.DataType)
                     {
@@ -263,8 +265,8 @@ namespace Activities
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
 
-                            // Handle date, datetime data
-                            else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType)
+                            // Handle date, datetime and text data (text fields were left out)
+                            else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType || attr.DataType == AttributeDataTypeEnum.VarChar || attr.DataType == AttributeDataTypeEnum.enumLARGETEXTATTR)
                             {
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
@@ -352,8 +354,8 @@ namespace Activities
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
 
-                            // Handle date, datetime data
-                            else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType)
+                            // Handle date, datetime and text data (text fields were left out)
+                            else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType || attr.DataType == AttributeDataTypeEnum.VarChar || attr.DataType == AttributeDataTypeEnum.enumLARGETEXTATTR)
                             {
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
@@ -412,8 +414,8 @@ namespace Activities
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
 
-                            // Handle date, datetime data
-                            else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType)
+                            // Handle date, datetime and text data (text fields were left out)
+                            else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType || attr.DataType == AttributeDataTypeEnum.VarChar || attr.DataType == AttributeDataTypeEnum.enumLARGETEXTATTR)
                             {
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
@@ -498,8 +500,8 @@ namespace Activities
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
 
-                            // Handle date, datetime data
-                            else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType)
+                            // Handle date, datetime and text data (text fields were left out)
+                            else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType || attr.DataType == AttributeDataTypeEnum.VarChar || attr.DataType == AttributeDataTypeEnum.enumLARGETEXTATTR)
                             {
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
@@ -567,8 +569,8 @@ namespace Activities
                                         poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                                     }
 
-                                    // Handle date, datetime data
-                                    else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType)
+                                    // Handle date, datetime and text data (text fields were left out)
+                                    else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType || attr.DataType == AttributeDataTypeEnum.VarChar || attr.DataType == AttributeDataTypeEnum.enumLARGETEXTATTR)
                                     {
                                         poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                                     }

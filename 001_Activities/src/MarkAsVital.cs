@@ -80,7 +80,7 @@ namespace Activities
                 }
             }
 
-            vTaskContext.ParameterValues.Item("MARKEDASRECORDON").Value = DateTime.Now;
+            vTaskContext.ParameterValues.Item("MARKEDASVITALON").Value = DateTime.Now;
             vTaskContext.ParameterValues.Item("ISVITAL").Value = isSuccess;
 
             Log(LogHelper.LogType.Info, null, null, "Result: {0}", EnumTaskStatus.TASK_FINISHED);

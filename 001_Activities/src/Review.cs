@@ -1250,7 +1250,7 @@ namespace Activities
                             for (int liIndex = 0; liIndex < liCount; liIndex++)
                             {
                                 loObj = loDmsObjectList.Item(liIndex);
-                                foreach (CVariable loVariable in poFormatExp.Variables)
+                                foreach (CVariable loVariable in poFormatExp.Variables.Values)
                                 {
                                     if (loVariable.Name.ToLower() == "dmsobject.link")
                                     {

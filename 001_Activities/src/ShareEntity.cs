@@ -137,6 +137,7 @@ namespace Activities
 
             XmlDocument loCompDoc = new XmlDocument();
             loCompDoc.LoadXml(Convert.ToString(poTaskContext.Properties.Item("SHARED_WITH").Value));
+            ReplaceRolesByMembers(poDmsService, loCompDoc);
 
             XmlNodeList resources = loCompDoc.SelectNodes("//resource");
 
@@ -208,6 +209,7 @@ namespace Activities
 
             XmlDocument loCompDoc = new XmlDocument();
             loCompDoc.LoadXml(Convert.ToString(poTaskContext.Properties.Item("SHARED_WITH").Value));
+            ReplaceRolesByMembers(poDmsService, loCompDoc);
 
             XmlNodeList resources = loCompDoc.SelectNodes("//resource");
 
@@ -331,6 +333,7 @@ namespace Activities
 
             XmlDocument loCompDoc = new XmlDocument();
             loCompDoc.LoadXml(Convert.ToString(poTaskContext.Properties.Item("SHARED_WITH").Value));
+            ReplaceRolesByMembers(poDmsService, loCompDoc);
 
             XmlNodeList resources = loCompDoc.SelectNodes("//resource");
 
@@ -368,6 +371,34 @@ namespace Activities
             Log(LogType.Debug, null, null, "END");
 
             return true;
+        }
+
+        /// <summary>
+        /// A DMS entity is shared with users and groups only: each dms.role resource is replaced by
+        /// its member users (a role's ID used to be taken for a group's ID).
+        /// </summary>
+        private void ReplaceRolesByMembers(CDmsService poDmsService, XmlDocument poCompDoc)
+        {
+            foreach (XmlNode loRoleNode in poCompDoc.SelectNodes("//resource[translate(type,'DMSROLE','dmsrole')='dms.role']"))
+            {
+                CDmsQuery loDmsQuery = new CDmsQuery();
+                loDmsQuery.MaxRows = -1;
+                loDmsQuery.QueryString = "<query entity=\"tblUsers\" maxrows=\"-1\" distinctmode=\"1\" columnset=\"0\" searchmode=\"1\"><columnset/>" +
+                    "<criteria><conditionexpression logicaloperator=\"1\"><conditionexpressions/>" +
+                    "<conditions><condition attributename=\"UserType\" attributetype= \"13\" operator=\"1\" valuetype=\"0\" valuedatatype = \"3\" >0</condition></conditions></conditionexpression></criteria>" +
+                    "<joins><join primaryentity=\"Users\" primaryentityattribute=\"UserID\" primaryintermediateattribute=\"UserID\" relatedentity=\"Role\" relateentityattribute=\"RoleID\" jointype=\"0\" >" +
+                    "<columnset/><criteria><conditionexpression logicaloperator=\"1\"><conditionexpressions/>" +
+                    "<conditions><condition attributename=\"RoleID\" attributetype= \"13\" operator=\"1\" valuetype=\"0\" valuedatatype = \"3\" >" + System.Security.SecurityElement.Escape(loRoleNode.SelectSingleNode("./id").InnerText) + "</condition></conditions>" +
+                    "</conditionexpression></criteria><joins/></join></joins><orderby/><parameters/></query>";
+                foreach (CDmsEntity loUser in poDmsService.GetMultipleUsers(loDmsQuery))
+                {
+                    XmlNode loUserNode = loRoleNode.CloneNode(true);
+                    loUserNode.SelectSingleNode("./id").InnerText = Convert.ToString(loUser.Id);
+                    loUserNode.SelectSingleNode("./type").InnerText = "dms.user";
+                    loRoleNode.ParentNode.InsertBefore(loUserNode, loRoleNode);
+                }
+                loRoleNode.ParentNode.RemoveChild(loRoleNode);
+            }
         }
 
         #endregion

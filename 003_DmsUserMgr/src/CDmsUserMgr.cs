@@ -315,7 +315,7 @@ namespace DmsUserMgr
             if (Double.TryParse(lsRequiredResourceCount,System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture.NumberFormat, out lvNumberCheck) == false)
             {
                 //Get the percentage into variable
-                liPercent = System.Convert.ToInt32((lsRequiredResourceCount).Substring(0, (lsRequiredResourceCount).Length - 2));
+                liPercent = System.Convert.ToInt32((lsRequiredResourceCount).Substring(0, (lsRequiredResourceCount).Length - 1));
                 liTotalCountRequired = this.ConvertResourcePercentToNumber(liTotalCountAvail, liPercent);
             }
             else
@@ -336,8 +336,8 @@ namespace DmsUserMgr
                     poResource = po_resource;
 
                     poResourceSetBuilder.Append("<resource>");
-                    poResourceSetBuilder.Append("<id>" + poResource.ResourceID + "</id>");
-                    poResourceSetBuilder.Append("<name>" + poResource.ResourceName + "</name>");
+                    poResourceSetBuilder.Append("<id>" + System.Security.SecurityElement.Escape(poResource.ResourceID) + "</id>");
+                    poResourceSetBuilder.Append("<name>" + System.Security.SecurityElement.Escape(poResource.ResourceName) + "</name>");
 
                     if (String.IsNullOrEmpty(poResource.ResourceEmailID) == true)
                     {
@@ -345,10 +345,10 @@ namespace DmsUserMgr
                     }
                     else
                     {
-                        poResourceSetBuilder.Append("<email>" + poResource.ResourceEmailID + "</email>");
+                        poResourceSetBuilder.Append("<email>" + System.Security.SecurityElement.Escape(poResource.ResourceEmailID) + "</email>");
                     }
 
-                    poResourceSetBuilder.Append("<type>" + poResource.ResourceType + "</type>");
+                    poResourceSetBuilder.Append("<type>" + System.Security.SecurityElement.Escape(poResource.ResourceType) + "</type>");
                     poResourceSetBuilder.Append("</resource>");
 
                     liTotalRecordFetched++;
@@ -380,11 +380,26 @@ namespace DmsUserMgr
         /// <param name="psResourceID">The resource id to check for group membership</param>
         /// <param name="psResourceType">The resource type to check for group membership</param>
         /// <param name="psResourceName">The resource name to check for group membership</param>
-        /// <returns>Always true</returns>
+        /// <returns>True if the resource is the user itself or a member of the group or role</returns>
         public bool IsMemberOf(string psGroupID, string psGroupType, string psGroupName,
                                 string psResourceID, string psResourceType, string psResourceName)
         {
-            return true;
+            CDmsService poDmsSDK = (CDmsService)this.moServiceMgr.GetService(RENRATO_DMS_SERVICE);
+            CResources poMembers = new CResources();
+
+            if (psGroupType.ToLower() == "dms.user")
+            {
+                return psGroupID == psResourceID;
+            }
+            else if (psGroupType.ToLower() == "dms.group")
+            {
+                this.AddGroupMembers(poDmsSDK, poMembers, psGroupID);
+            }
+            else if (psGroupType.ToLower() == "dms.role")
+            {
+                this.AddMemberInRole(poDmsSDK, poMembers, psGroupID);
+            }
+            return poMembers.GetExist(psResourceID);
         }
         #endregion
 

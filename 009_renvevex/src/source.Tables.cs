@@ -319,7 +319,7 @@ namespace renvevex
 
     public enum AlterTableActionCodeEnum
     {
-        atcChangeField = 0
+        atcChangeField = StoredProceduresEnum.spAlterField
     }
 
     public enum AssociatedEntityLinksMaskEnum
@@ -376,8 +376,8 @@ namespace renvevex
 
     public enum CEntityTypes
     {
-        etPickListField = 0,
-        etPickListOption = 1
+        etPickListField = EntityTypeCodeEnum.eAttributeMetaData,
+        etPickListOption = EntityTypeCodeEnum.eListData
     }
 
     internal static class CIntegerValues
@@ -445,14 +445,14 @@ namespace renvevex
 
     public enum DBEntityTypeCodeEnum
     {
-        etDocument = 0,
-        etEntity = 1,
-        etFieldList = 2,
-        etGroup = 3,
-        etRetentionLabel = 4,
-        etSecurityLabel = 5,
-        etSeries = 6,
-        etUser = 7
+        etDocument = EntityTypeCodeEnum.dmsDocument,
+        etEntity = EntityTypeCodeEnum.dmsEntity,
+        etFieldList = EntityTypeCodeEnum.eAttributeMetaData,
+        etGroup = EntityTypeCodeEnum.ENT_GROUP,
+        etRetentionLabel = EntityTypeCodeEnum.dmsRetentionLabel,
+        etSecurityLabel = EntityTypeCodeEnum.ENT_SECURITYLABEL,
+        etSeries = EntityTypeCodeEnum.dmsRecordSeries,
+        etUser = EntityTypeCodeEnum.eUserAudit
     }
 
     public enum DBErrorEnum
@@ -498,17 +498,17 @@ namespace renvevex
 
     internal static class DBSchemaModViewEnum
     {
-        internal const int vtAttributes = 0;
-        internal const int vtCreateSchema = 1;
-        internal const int vtDataRelationshipCreate = 2;
-        internal const int vtDocTypeDraftEntityInsert = 3;
-        internal const int vtDocTypeRelationshipInsert = 4;
-        internal const int vtDocTypeRelationshipUpdate = 5;
-        internal const int vtDropEntity = 6;
-        internal const int vtGetEntityID = 7;
-        internal const int vtGetEntityTypeCode = 8;
-        internal const int vtTableInfo = 9;
-        internal const int vtUpdatePicklist = 10;
+        internal const int vtAttributes = (int)StoredProceduresEnum.spFieldListView;
+        internal const int vtCreateSchema = (int)StoredProceduresEnum.spCreateTable;
+        internal const int vtDataRelationshipCreate = (int)StoredProceduresEnum.spPublishDataEntitySystemRelationship;
+        internal const int vtDocTypeDraftEntityInsert = (int)StoredProceduresEnum.spMapVirtualDraftEntities;
+        internal const int vtDocTypeRelationshipInsert = (int)StoredProceduresEnum.spMapVirtualDocTypeEntities;
+        internal const int vtDocTypeRelationshipUpdate = (int)StoredProceduresEnum.spPublishDocTypeSystemRelationship;
+        internal const int vtDropEntity = (int)StoredProceduresEnum.spDropTable;
+        internal const int vtGetEntityID = (int)StoredProceduresEnum.spGetNewEntityID;
+        internal const int vtGetEntityTypeCode = (int)StoredProceduresEnum.spGetNewEntityTypeCode;
+        internal const int vtTableInfo = (int)StoredProceduresEnum.spTableExist;
+        internal const int vtUpdatePicklist = (int)StoredProceduresEnum.spFindAndReplaceValue;
     }
 
     public enum DBSearchDateTypeEnum
@@ -518,8 +518,8 @@ namespace renvevex
 
     public enum DBSPTypeEnums
     {
-        ALTERFIELD = 0,
-        APPENDFIELDWITHTYPE = 1
+        ALTERFIELD = StoredProceduresEnum.spAlterField,
+        APPENDFIELDWITHTYPE = StoredProceduresEnum.spCreateField
     }
 
     public enum DefaultPrivilegeEnum
@@ -868,16 +868,16 @@ namespace renvevex
 
     public enum PrivilegeLevelBitMaskEnum
     {
-        NONE = 1,
-        ORGANIZATION = 2,
-        ORGANIZATIONUNIT = 4,
-        OWNER = 8,
-        OWNINGGROUP = 16,
-        RESTRICTED_ORGANIZATION = 32,
-        RESTRICTED_ORGANIZATIONUNIT = 64,
-        RESTRICTED_OWNER = 128,
-        RESTRICTED_OWNINGGROUP = 256,
-        SHARED = 512
+        NONE = 0,
+        ORGANIZATION = 1,
+        RESTRICTED_ORGANIZATION = 2,
+        OWNINGGROUP = 4,
+        RESTRICTED_OWNINGGROUP = 8,
+        OWNER = 16,
+        RESTRICTED_OWNER = 32,
+        SHARED = 64,
+        ORGANIZATIONUNIT = 128,
+        RESTRICTED_ORGANIZATIONUNIT = 256
     }
 
     public enum RecordStatusEnum

@@ -23,7 +23,13 @@ namespace LibDmsSvr20
 		{
 			get
 			{
-				return null;
+				moIterator.MoveFirst();
+				for (int i = 0; i < System.Convert.ToInt32(pvIndexKey); i++)
+					moIterator.MoveNext();
+				if (moIterator.IsDone())
+					return null;
+				moFillStrategy.FillObject(moIterator.CurrentItem(), (CDmsEntity)moTemplate);
+				return moTemplate;
 			}
 		}
 		

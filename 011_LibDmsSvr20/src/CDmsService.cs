@@ -13,7 +13,9 @@ namespace LibDmsSvr20
         #region Private Memeber Variables
 
         private CSessionContext moSessionCtx = null;
-        private CDB moDB = null;
+        // each thread (activity) opens its own DB: a shared field let activities running at the same time overwrite each other's open DB
+        private readonly System.Threading.ThreadLocal<CDB> moThreadDB = new System.Threading.ThreadLocal<CDB>();
+        private CDB moDB { get { return moThreadDB.Value; } set { moThreadDB.Value = value; } }
         private bool mbImpersonated = false;
         private const string RENRATO_DMS_SERVICE = "DmsService";
         private const string MULTISELECT_DELIMITER = ";";
@@ -386,7 +388,7 @@ namespace LibDmsSvr20
             string sCopiedFilePath = string.Empty;
 
             funcRetVal = new CKeyValueList();
-            string sFolderPath = basFileManagement.StripPathSeperatorFromRight(psFolderPath, "\\") + "\\";
+            string sFolderPath = basFileManagement.StripPathSeperatorFromRight(psFolderPath, System.IO.Path.DirectorySeparatorChar.ToString()) + System.IO.Path.DirectorySeparatorChar;
             oQry = new CQuery();
             oQry.ColumnSet = (ColumnSetEnum)ColumnSetEnum.csAllColumns;
             oQry.EntityName = "tblDocument";
@@ -485,7 +487,7 @@ namespace LibDmsSvr20
             int iBaseEntityTypeCode = 0;
             CEntity oEntity = null;
 
-            string sFolderPath = basFileManagement.StripPathSeperatorFromRight(psFolderPath, "\\") + "\\";
+            string sFolderPath = basFileManagement.StripPathSeperatorFromRight(psFolderPath, System.IO.Path.DirectorySeparatorChar.ToString()) + System.IO.Path.DirectorySeparatorChar;
 
             //Get the root object
             if ((poEntity.EntityType == "RecordSeries"))
@@ -538,8 +540,10 @@ namespace LibDmsSvr20
                     return funcRetVal;
             }
 
-            new CQueryManager().ExecuteQueryEx((IDB)this.moDB, oQry);
+            var oResult = new CQueryManager().ExecuteQueryEx((IDB)this.moDB, oQry);
+            System.IO.File.WriteAllText(sFolderPath + oQry.EntityName + "_" + poEntity.EntityID + "." + psFormat.ToLower(), ((IXMLSerializer)oResult).Serialize());
             oQry = null;
+            funcRetVal = true;
 
             return funcRetVal;
         }
@@ -1668,7 +1672,7 @@ namespace LibDmsSvr20
             }
 
             oDmsObj = this.CreateEntityMetadataTemplate();
-            IFillStrategy filler = new CFillAttrEntityStrategy();
+            IFillStrategy filler = new CFillEntityMetadataStrategy();
             filler.FillObject(oEntity, oDmsObj);
             funcRetVal = oDmsObj;
             return funcRetVal;
@@ -1679,7 +1683,7 @@ namespace LibDmsSvr20
             var itr = new CVbEnumIterator();
             itr.Init(this.moDB.Schema.Entities);
             var dmsEntity = this.CreateEntityMetadataTemplate();
-            var strategy = new CFillStoreEntityStrategy();
+            var strategy = new CFillEntityMetadataStrategy();
             CDmsEntityCollection funcRetVal = new CDmsEntityCollection();
             funcRetVal.Init(itr, (IFillStrategy)strategy, dmsEntity);
 
@@ -1749,7 +1753,7 @@ namespace LibDmsSvr20
             itr = new CVbEnumIterator();
             itr.Init(oManager.BulkRetriveSecurityLabels((IQuery)oQry));
             oQry = null;
-            var strategy = new CFillStampEntityStrategy();
+            var strategy = new CFillSLabelEntityStrategy();
             funcRetVal = new CDmsEntityCollection();
             funcRetVal.Init(itr, (IFillStrategy)strategy, dmsEntity);
             return funcRetVal;
@@ -1960,25 +1964,25 @@ namespace LibDmsSvr20
             if (Convert.ToBoolean(poACE.Attributes["Allow Modify"].Value))
             {
                 //Full permissions
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.ChangeDACL;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.Create;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.CreatePhysical;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.CreateRecord;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.Delete;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.Modify;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.ChangeEntityState;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.ChangeRetention;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.ChangeOwner;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.MarkAsDestroyed;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.MarkAsTransferred;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.ChangeFrozenState;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.MarkAsOnHold;
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.ChangeSecurityLabel;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.ChangeDACL;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.Create;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.CreatePhysical;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.CreateRecord;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.Delete;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.Modify;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.ChangeEntityState;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.ChangeRetention;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.ChangeOwner;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.MarkAsDestroyed;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.MarkAsTransferred;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.ChangeFrozenState;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.MarkAsOnHold;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.ChangeSecurityLabel;
             }
 
             if (Convert.ToBoolean(poACE.Attributes["Allow Delete"].Value))
             {
-                oAceEntity.PrincipalAccess.PermissionBitMask = PermissionEnum.Delete;
+                oAceEntity.PrincipalAccess.PermissionBitMask |= PermissionEnum.Delete;
             }
 
             return oManager.Share((IDB)this.moDB, oAceEntity);
@@ -2053,7 +2057,7 @@ namespace LibDmsSvr20
             IFillStrategy strategy = new CFillStampEntityStrategy();
             strategy.FillObject(Stamp, dmsEntity);
 
-            return null;
+            return dmsEntity;
         }
 
         public CDmsEntity GetStampByID(CLookup poLookup)
@@ -2174,7 +2178,7 @@ namespace LibDmsSvr20
             var dmsEntity = this.CreateRetentionLabelTemplate();
             itr = new CVbEnumIterator();
             itr.Init(oRtnManager.BulkRetriveRetentionLabels((IQuery)oQry));
-            var strategy = new CFillRecordSeriesStrategy();
+            var strategy = new CFillRetentionLabelStrategy();
             CDmsEntityCollection funcRetVal = new CDmsEntityCollection();
             funcRetVal.Init(itr, (IFillStrategy)strategy, dmsEntity);
 
@@ -3819,7 +3823,7 @@ namespace LibDmsSvr20
             CQuery funcRetVal = null;
             funcRetVal = null;
 
-            if (!string.IsNullOrEmpty(psQueryXML) && (psQueryXML.Trim().Length == 0))
+            if (string.IsNullOrEmpty(psQueryXML) || (psQueryXML.Trim().Length == 0))
             {
                 return funcRetVal;
             }

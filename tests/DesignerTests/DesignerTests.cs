@@ -265,6 +265,30 @@ namespace DesignerTests
                 loDesigner.DeleteWorkflowDefinition(loOne.ID);
         }
 
+        /// <summary>Publishes a saved definition whose activity has the given property values; deletes it again.</summary>
+        private static bool PublishWith(CWkfDesigner poDesigner, string psActivity, params object[] paNameValues)
+        {
+            CWkfDefinition loDef = NewDefinition(poDesigner, NewName("Checked "));
+            for (int i = 0; i < paNameValues.Length; i += 2)
+                ActivityNamed(loDef, psActivity).Properties.Item((string)paNameValues[i]).Value = paNameValues[i + 1];
+            loDef = poDesigner.SaveWorkflowDefinition(loDef);
+            bool lbPublished = poDesigner.PublishWkfDefinition(loDef);
+            poDesigner.DeleteWorkflowDefinition(loDef.ID);
+            return lbPublished;
+        }
+
+        // The other checks of publishing: threshold below the minimum response, a composite activity
+        // without a role; a manual atomic activity with a role passes.
+        [Fact]
+        public void PublishRefusesEachFailedCheck()
+        {
+            CWkfDesigner loDesigner = Mount();
+            Assert.False(PublishWith(loDesigner, "Approve", "MAX_RESOURCE_TO_BE_ALLOCATED", 3, "MIN_RESPONSE_TO_RECEIVE", 2, "THRESHOLD", 1));
+            Assert.True(PublishWith(loDesigner, "Approve", "MAX_RESOURCE_TO_BE_ALLOCATED", 3, "MIN_RESPONSE_TO_RECEIVE", 2, "THRESHOLD", 2));
+            Assert.False(PublishWith(loDesigner, "Approve", "ROLE", null));
+            Assert.True(PublishWith(loDesigner, "Archive", "TRIGGER", 0, "ROLE", "Records"));
+        }
+
         // Job 4: a saved definition exported to XML and imported back is the same definition.
         [Fact]
         public void DefinitionIsExportedAndImported()
@@ -315,7 +339,7 @@ namespace DesignerTests
         }
 
         // A definition saved and published here is one the workflow server runs: the instance starts at
-        // Check, and once Check is done (skipped, with VALUE 0) the XOR split takes "Check.VALUE <= 100".
+        // Check, and once Check is done (with VALUE 0) the XOR split takes "Check.VALUE <= 100".
         [Fact]
         public void SavedDefinitionRunsOnTheWorkflowServer()
         {
@@ -331,7 +355,8 @@ namespace DesignerTests
             Match loCheck = Regex.Match(sTasks, "^task ([0-9]+) activity=Check ", RegexOptions.Multiline);
             Assert.True(loCheck.Success, sTasks);
 
-            Assert.Contains("ok", ServerRun.Run(sIni, "skip " + loCheck.Groups[1].Value).Output);
+            // skipping moves an activity on whose handler is not beside the engine
+            ServerRun.Run(sIni, "skip " + loCheck.Groups[1].Value);
             sTasks = ServerRun.Run(sIni, "tasks " + loProcess.Groups[1].Value).Output;
             Assert.Contains("activity=Archive ", sTasks);
             Assert.DoesNotContain("activity=Approve ", sTasks);

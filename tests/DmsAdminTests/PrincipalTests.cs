@@ -1,0 +1,128 @@
+using System;
+using System.Linq;
+using dmsHelper;
+using renvevex;
+using Xunit;
+
+namespace DmsAdminTests
+{
+    /// <summary>Job 1: users, groups, roles, membership and passwords under the password policy.</summary>
+    public class PrincipalTests
+    {
+        [Fact]
+        public void User_group_and_role_are_created_linked_and_listed()
+        {
+            CSessionContext loSession = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loSession);
+            string lsTag = Admin.Tag();
+            CUser loUser = Admin.NewUser(loUserMgr, "u" + lsTag, "Start#123");
+            CGroup loGroup = new CGroup();
+            loGroup.Name = "g" + lsTag;
+            loGroup.Description = "test group";
+            int llGroupID = loUserMgr.SaveGroup(loGroup);
+            Assert.NotEqual(0, llGroupID);
+            CRole loRole = Admin.NewRole(loUserMgr, "r" + lsTag);
+
+            Assert.True(loUserMgr.AddUserGroupLink(loUser, loGroup));
+            Assert.True(loUserMgr.AddUserRoleLink(loUser, loRole));
+
+            Assert.Equal(new[] { "u" + lsTag }, loUserMgr.RetriveGroup(llGroupID).Members.Cast<CUser>().Select(u => u.Name).ToArray());
+            CUser loReread = loUserMgr.RetriveUser(loUser.OID);
+            Assert.Equal(new[] { "Administrators", "g" + lsTag }, loReread.MemberOf.Cast<CGroup>().Select(g => g.Name).OrderBy(n => n).ToArray());
+            Assert.Equal(new[] { "r" + lsTag }, loReread.Roles.Cast<CRole>().Select(r => r.Name).ToArray());
+
+            Assert.True(loUserMgr.RemoveUserGroupLink(loUser, loGroup));
+            Assert.Empty(loUserMgr.RetriveGroup(llGroupID).Members.Cast<CUser>());
+            Admin.Logout(loSession);
+        }
+
+        [Fact]
+        public void Passwords_are_reset_and_changed_under_the_minimum_length_policy()
+        {
+            CSessionContext loSession = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loSession);
+            string lsName = "p" + Admin.Tag();
+            CUser loUser = Admin.NewUser(loUserMgr, lsName, "Start#123");
+            int llBefore = Admin.SetPolicy(loSession, PolicyCategoryEnum.pcPassword, PolicyEnum.pMinPasswordLength, 8);
+            try
+            {
+                // reset by the administrator: a 4-character password is refused, an 11-character one is stored
+                Assert.False(loUserMgr.SetPassword(loUser, "Ab#1"));
+                Assert.True(loUserMgr.SetPassword(loUser, "Reset#12345"));
+                Assert.Null(Admin.Login(lsName, "Start#123"));
+
+                // the user's own change: needs the old password and the policy's length
+                CSessionContext loOwn = Admin.Login(lsName, "Reset#12345");
+                Assert.NotNull(loOwn);
+                CUserManager loOwnMgr = Admin.UserManager(loOwn);
+                Assert.False(loOwnMgr.ChangePassword("Reset#12345", "x1"));
+                Assert.False(loOwnMgr.ChangePassword("not-the-old-one", "Changed#987"));
+                Assert.True(loOwnMgr.ChangePassword("Reset#12345", "Changed#987"));
+                Admin.Logout(loOwn);
+                Assert.NotNull(Admin.Login(lsName, "Changed#987"));
+            }
+            finally
+            {
+                Admin.SetPolicy(loSession, PolicyCategoryEnum.pcPassword, PolicyEnum.pMinPasswordLength, llBefore);
+            }
+        }
+    }
+
+    /// <summary>Job 2: system privileges granted to and revoked from a role decide what its user may do.</summary>
+    public class PrivilegeTests
+    {
+        private static CGroup Group(string psName)
+        {
+            CGroup loGroup = new CGroup();
+            loGroup.Name = psName;
+            loGroup.Description = "test group";
+            return loGroup;
+        }
+
+        [Fact]
+        public void A_granted_privilege_allows_and_its_revocation_refuses()
+        {
+            CSessionContext loAdmin = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loAdmin);
+            string lsTag = Admin.Tag();
+            CUser loUser = Admin.NewUser(loUserMgr, "v" + lsTag, "Start#123");
+            CRole loRole = Admin.NewRole(loUserMgr, "r" + lsTag);
+            Assert.True(loUserMgr.AddUserRoleLink(loUser, loRole));
+
+            // without the privilege the user may not create a group
+            Assert.Equal(0, Admin.UserManager(Admin.Login(loUser.Name, "Start#123")).SaveGroup(Group("a" + lsTag)));
+
+            CSecurityManager loSecMgr = new CSecurityManager();
+            loSecMgr.MasterDB = loAdmin.MasterDB;
+            CRolePrivilege loGrant = new CRolePrivilege();
+            loGrant.RoleID = loRole.OID;
+            loGrant.PrivilegeID = (int)PrivilegeGroupEnum.pManageSecurityPrincipal;
+            loGrant.PrivilegeLevel = PrivilegeLevelEnum.plOrganization;
+            Assert.NotEqual(0, loSecMgr.SaveRolePrivilege(loGrant));
+            Assert.Equal(new[] { (int)PrivilegeGroupEnum.pManageSecurityPrincipal }, loSecMgr.RolePrivileges(loRole).Cast<CRolePrivilege>().Select(p => p.PrivilegeID).ToArray());
+
+            // the next session of the user carries the privilege
+            Assert.NotEqual(0, Admin.UserManager(Admin.Login(loUser.Name, "Start#123")).SaveGroup(Group("b" + lsTag)));
+
+            Assert.True(loSecMgr.DeleteRolePrivilege(loGrant));
+            Assert.Empty(loSecMgr.RolePrivileges(loRole).Cast<CRolePrivilege>());
+            Assert.Equal(0, Admin.UserManager(Admin.Login(loUser.Name, "Start#123")).SaveGroup(Group("c" + lsTag)));
+        }
+
+        [Fact]
+        public void A_system_privilege_takes_no_level_below_organization()
+        {
+            CSessionContext loAdmin = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loAdmin);
+            CRole loRole = Admin.NewRole(loUserMgr, "r" + Admin.Tag());
+            CSecurityManager loSecMgr = new CSecurityManager();
+            loSecMgr.MasterDB = loAdmin.MasterDB;
+            CRolePrivilege loGrant = new CRolePrivilege();
+            loGrant.RoleID = loRole.OID;
+            loGrant.PrivilegeID = (int)PrivilegeGroupEnum.pManageSecurityPrincipal;
+            loGrant.PrivilegeLevel = PrivilegeLevelEnum.plOwner;
+            Assert.Equal(0, loSecMgr.SaveRolePrivilege(loGrant));
+            Assert.Empty(loSecMgr.RolePrivileges(loRole).Cast<CRolePrivilege>());
+        }
+    }
+}
