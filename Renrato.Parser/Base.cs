@@ -15,16 +15,13 @@ namespace Renrato.Parser.Base
         actionError = 0,
         Shift = 1,
         atShift = 1,
-        actionShift = 1,
         Reduce = 2,
         atReduce = 2,
-        actionReduce = 2,
         Accept = 3,
         atAccept = 3,
         actionAccept = 3,
         /// <summary>The tokenizer handed a token the action table does not know.</summary>
         TokenError = 4,
-        atTokenError = 4,
         actionTokenError = 4
     }
 

@@ -35,6 +35,13 @@ namespace WkfHelper
         string ExecuteScalar(string psQuery, string psDefaultValue);
     }
 
+    /// <summary>A connection that binds values to the ? markers of a statement, in order.</summary>
+    public interface IParameterizedConnection
+    {
+        int ExecuteNonQuery(string psQuery, params object[] paValues);
+        string ExecuteScalar(string psQuery, string psDefaultValue, params object[] paValues);
+    }
+
     /// <summary>Forward list over the rows a data source returns.</summary>
     public interface IListIterator
     {

@@ -8,11 +8,6 @@ namespace WkfHelper
         private const int SMALLTEXT_LENGTH = 255;
         private const int MAX_KEY_RETRIES = 100;
 
-        public static string GetQuotedString(string psString)
-        {
-            return GetQuotedString(psString, false);
-        }
-
         /// <summary>Doubles the single quotes of a text for a SQL literal; a small text is cut to 255 characters first.</summary>
         public static string GetQuotedString(string psString, bool pbIsSmallText)
         {
@@ -35,8 +30,9 @@ namespace WkfHelper
         /// </summary>
         public static string GetNextID(IConnection poConn, int plEntityTypeCode)
         {
-            string sSelect = "SELECT LastAllocatedKey FROM tblKeyGen WHERE EntityTypeCode = " + plEntityTypeCode.ToString();
-            string sKey = poConn.ExecuteScalar(sSelect, string.Empty);
+            IParameterizedConnection loConn = (IParameterizedConnection)poConn;
+            string sSelect = "SELECT LastAllocatedKey FROM tblKeyGen WHERE EntityTypeCode = ?";
+            string sKey = loConn.ExecuteScalar(sSelect, string.Empty, plEntityTypeCode);
             if (sKey.Length == 0)
             {
                 throw new Exception("GetNextID: no key generator for object type " + plEntityTypeCode.ToString());
@@ -45,13 +41,13 @@ namespace WkfHelper
             {
                 long lExistingKey = Convert.ToInt64(sKey);
                 long lNewKey = lExistingKey + 1;
-                int iRows = poConn.ExecuteNonQuery("UPDATE tblKeyGen SET LastAllocatedKey = " + lNewKey.ToString() +
-                    " WHERE EntityTypeCode = " + plEntityTypeCode.ToString() + " AND LastAllocatedKey = " + lExistingKey.ToString());
+                int iRows = loConn.ExecuteNonQuery("UPDATE tblKeyGen SET LastAllocatedKey = ? WHERE EntityTypeCode = ? AND LastAllocatedKey = ?",
+                    lNewKey, plEntityTypeCode, lExistingKey);
                 if (iRows == 1)
                 {
                     return lNewKey.ToString();
                 }
-                sKey = poConn.ExecuteScalar(sSelect, string.Empty);
+                sKey = loConn.ExecuteScalar(sSelect, string.Empty, plEntityTypeCode);
             }
             throw new Exception("GetNextID: no key could be allocated for object type " + plEntityTypeCode.ToString());
         }

@@ -48,12 +48,6 @@ namespace dmsHelper
         eSystemDirectory = 4
     }
 
-    /// <summary>Result of an access check: tsbFalse refuses.</summary>
-    public enum ThreeStateBool
-    {
-        tsbFalse = 0
-    }
-
     /// <summary>Access of an account (atFullAccess 1 and atViewOnly 2, as tblUsers.AccessTypeMask holds them), and the
     /// permission bits that access checks test in an ACE's PermissionBitMask (Update 2, Delete 8).</summary>
     public enum AccessTypeEnum

@@ -58,3 +58,32 @@ INSERT IGNORE INTO tblPrivileges (PrivilegeID,PrivilegeGroupID,SecureEntityID,Cr
 (911,36,2,NOW(),NOW()),(912,37,2,NOW(),NOW()),(913,38,2,NOW(),NOW()),(914,39,2,NOW(),NOW()),(915,40,2,NOW(),NOW()),(916,41,2,NOW(),NOW()),(917,42,2,NOW(),NOW()),(918,43,2,NOW(),NOW()),(919,44,2,NOW(),NOW()),(920,45,2,NOW(),NOW()),(921,46,2,NOW(),NOW()),(922,47,2,NOW(),NOW()),(923,48,2,NOW(),NOW()),(924,49,2,NOW(),NOW()),(925,50,2,NOW(),NOW()),(926,53,2,NOW(),NOW()),(927,73,2,NOW(),NOW()),(928,74,2,NOW(),NOW()),(929,75,2,NOW(),NOW()),(930,76,2,NOW(),NOW()),(931,77,2,NOW(),NOW()),(932,78,2,NOW(),NOW()),(933,79,2,NOW(),NOW()),(941,36,3,NOW(),NOW()),(942,37,3,NOW(),NOW()),(943,38,3,NOW(),NOW()),(944,39,3,NOW(),NOW()),(945,40,3,NOW(),NOW()),(946,41,3,NOW(),NOW()),(947,42,3,NOW(),NOW()),(948,43,3,NOW(),NOW()),(949,44,3,NOW(),NOW()),(950,45,3,NOW(),NOW()),(951,46,3,NOW(),NOW()),(952,47,3,NOW(),NOW()),(953,48,3,NOW(),NOW()),(954,49,3,NOW(),NOW()),(955,50,3,NOW(),NOW()),(956,53,3,NOW(),NOW()),(957,73,3,NOW(),NOW()),(958,74,3,NOW(),NOW()),(959,75,3,NOW(),NOW()),(960,76,3,NOW(),NOW()),(961,77,3,NOW(),NOW()),(962,78,3,NOW(),NOW()),(963,79,3,NOW(),NOW()),(971,36,4,NOW(),NOW()),(972,37,4,NOW(),NOW()),(973,38,4,NOW(),NOW()),(974,39,4,NOW(),NOW()),(975,40,4,NOW(),NOW()),(976,41,4,NOW(),NOW()),(977,42,4,NOW(),NOW()),(978,43,4,NOW(),NOW()),(979,44,4,NOW(),NOW()),(980,45,4,NOW(),NOW()),(981,46,4,NOW(),NOW()),(982,47,4,NOW(),NOW()),(983,48,4,NOW(),NOW()),(984,49,4,NOW(),NOW()),(985,50,4,NOW(),NOW()),(986,53,4,NOW(),NOW()),(987,73,4,NOW(),NOW()),(988,74,4,NOW(),NOW()),(989,75,4,NOW(),NOW()),(990,76,4,NOW(),NOW()),(991,77,4,NOW(),NOW()),(992,78,4,NOW(),NOW()),(993,79,4,NOW(),NOW());
 INSERT IGNORE INTO tblRolePrivilegeLink (RolePrivilegeLinkID,RoleID,PrivilegeID,PrivilegeLevel,CreatedDate,ModifiedDate) VALUES
 (911,1,911,70,NOW(),NOW()),(912,1,912,70,NOW(),NOW()),(913,1,913,70,NOW(),NOW()),(914,1,914,70,NOW(),NOW()),(915,1,915,70,NOW(),NOW()),(916,1,916,70,NOW(),NOW()),(917,1,917,70,NOW(),NOW()),(918,1,918,70,NOW(),NOW()),(919,1,919,70,NOW(),NOW()),(920,1,920,70,NOW(),NOW()),(921,1,921,70,NOW(),NOW()),(922,1,922,70,NOW(),NOW()),(923,1,923,70,NOW(),NOW()),(924,1,924,70,NOW(),NOW()),(925,1,925,70,NOW(),NOW()),(926,1,926,70,NOW(),NOW()),(927,1,927,70,NOW(),NOW()),(928,1,928,70,NOW(),NOW()),(929,1,929,70,NOW(),NOW()),(930,1,930,70,NOW(),NOW()),(931,1,931,70,NOW(),NOW()),(932,1,932,70,NOW(),NOW()),(933,1,933,70,NOW(),NOW()),(941,1,941,70,NOW(),NOW()),(942,1,942,70,NOW(),NOW()),(943,1,943,70,NOW(),NOW()),(944,1,944,70,NOW(),NOW()),(945,1,945,70,NOW(),NOW()),(946,1,946,70,NOW(),NOW()),(947,1,947,70,NOW(),NOW()),(948,1,948,70,NOW(),NOW()),(949,1,949,70,NOW(),NOW()),(950,1,950,70,NOW(),NOW()),(951,1,951,70,NOW(),NOW()),(952,1,952,70,NOW(),NOW()),(953,1,953,70,NOW(),NOW()),(954,1,954,70,NOW(),NOW()),(955,1,955,70,NOW(),NOW()),(956,1,956,70,NOW(),NOW()),(957,1,957,70,NOW(),NOW()),(958,1,958,70,NOW(),NOW()),(959,1,959,70,NOW(),NOW()),(960,1,960,70,NOW(),NOW()),(961,1,961,70,NOW(),NOW()),(962,1,962,70,NOW(),NOW()),(963,1,963,70,NOW(),NOW()),(971,1,971,70,NOW(),NOW()),(972,1,972,70,NOW(),NOW()),(973,1,973,70,NOW(),NOW()),(974,1,974,70,NOW(),NOW()),(975,1,975,70,NOW(),NOW()),(976,1,976,70,NOW(),NOW()),(977,1,977,70,NOW(),NOW()),(978,1,978,70,NOW(),NOW()),(979,1,979,70,NOW(),NOW()),(980,1,980,70,NOW(),NOW()),(981,1,981,70,NOW(),NOW()),(982,1,982,70,NOW(),NOW()),(983,1,983,70,NOW(),NOW()),(984,1,984,70,NOW(),NOW()),(985,1,985,70,NOW(),NOW()),(986,1,986,70,NOW(),NOW()),(987,1,987,70,NOW(),NOW()),(988,1,988,70,NOW(),NOW()),(989,1,989,70,NOW(),NOW()),(990,1,990,70,NOW(),NOW()),(991,1,991,70,NOW(),NOW()),(992,1,992,70,NOW(),NOW()),(993,1,993,70,NOW(),NOW());
+
+-- admQ: the master DB's audit events (DBMask 1, as CAuditEvent writes through a CMasterDB and
+-- CMasterDB.IsEventAudited asks for), the user/group/role events of CUserManager (CSecurityManager uses
+-- 2015 for role privileges); none audited until configured (CAuditManager.SaveAuditEvent). Their labels
+-- are the AuditEventEnum rows the audit trail view joins on.
+INSERT IGNORE INTO tblAuditEvent (EventID,SchemaName,EventGroupMask,EntityID,IsAudited,DBMask,EventCode,DisplayName,EditMask,CustomEvent,CreatedDate,ModifiedDate) VALUES
+(1,'group_add',1,34,0,1,2003,'Group added',0,0,NOW(),NOW()),
+(2,'group_modify',2,34,0,1,2004,'Group modified',0,0,NOW(),NOW()),
+(3,'group_deactivate',4,34,0,1,2005,'Group deactivated',0,0,NOW(),NOW()),
+(4,'user_add',1,9,0,1,2006,'User added',0,0,NOW(),NOW()),
+(5,'user_modify',2,9,0,1,2007,'User modified',0,0,NOW(),NOW()),
+(6,'user_deactivate',4,9,0,1,2008,'User deactivated',0,0,NOW(),NOW()),
+(7,'user_changepassword',2,9,0,1,2009,'Password changed',0,0,NOW(),NOW()),
+(8,'role_add',1,40,0,1,2014,'Role added',0,0,NOW(),NOW()),
+(9,'role_modify',2,40,0,1,2015,'Role modified',0,0,NOW(),NOW()),
+(10,'role_delete',4,40,0,1,2016,'Role deleted',0,0,NOW(),NOW()),
+(11,'user_setpassword',16,9,0,1,2017,'Password set',0,0,NOW(),NOW());
+INSERT IGNORE INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,Deleted,CreatedDate,ModifiedDate) VALUES
+(201,'AuditEventEnum',2003,'Group added',0,NOW(),NOW()),
+(202,'AuditEventEnum',2004,'Group modified',0,NOW(),NOW()),
+(203,'AuditEventEnum',2005,'Group deactivated',0,NOW(),NOW()),
+(204,'AuditEventEnum',2006,'User added',0,NOW(),NOW()),
+(205,'AuditEventEnum',2007,'User modified',0,NOW(),NOW()),
+(206,'AuditEventEnum',2008,'User deactivated',0,NOW(),NOW()),
+(207,'AuditEventEnum',2009,'Password changed',0,NOW(),NOW()),
+(208,'AuditEventEnum',2014,'Role added',0,NOW(),NOW()),
+(209,'AuditEventEnum',2015,'Role modified',0,NOW(),NOW()),
+(210,'AuditEventEnum',2016,'Role deleted',0,NOW(),NOW()),
+(211,'AuditEventEnum',2017,'Password set',0,NOW(),NOW());

@@ -99,9 +99,9 @@ CREATE TABLE IF NOT EXISTS `tblCalloutSubscription` (
 CREATE TABLE IF NOT EXISTS `tblClientCache` (
   `CacheItemID` INT NOT NULL,
   `CreatedDate` DATETIME NULL,
-  `ItemID` INT NULL,
+  `ItemID` VARCHAR(255) NULL,
   `ItemKey` VARCHAR(255) NULL,
-  `ItemType` INT NULL,
+  `ItemType` VARCHAR(255) NULL,
   `ItemValue` LONGTEXT NULL,
   `ModifiedDate` DATETIME NULL,
   PRIMARY KEY (`CacheItemID`)
@@ -485,7 +485,7 @@ CREATE TABLE IF NOT EXISTS `tblFileTemplates` (
   `ClientAttributeMask` INT NULL,
   `CreatedDate` DATETIME NULL,
   `Data` LONGBLOB NULL,
-  `FileType` INT NULL,
+  `FileType` VARCHAR(50) NULL,
   `ListOrder` INT NULL,
   `MimeType` VARCHAR(255) NULL,
   `ModifiedDate` DATETIME NULL,
@@ -689,7 +689,7 @@ CREATE TABLE IF NOT EXISTS `tblProcessLog` (
   `ProcessName` VARCHAR(255) NULL,
   `ScheduledEndTime` DATETIME NULL,
   `ScheduledStartTime` DATETIME NULL,
-  `ScheduledTimeout` INT NULL,
+  `ScheduledTimeout` DATETIME NULL,
   `StartedByUserID` INT NULL,
   `StartedOn` DATETIME NULL,
   PRIMARY KEY (`ProcessID`)

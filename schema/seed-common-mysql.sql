@@ -31,18 +31,18 @@ INSERT IGNORE INTO tblEntity (EntityID,EntityName,Alias,EntityType,SchemaName,Co
 (25,'tblAuditEvent','AuditEvent',0,'tblAuditEvent','tblAuditEvent','auditevent','tblAuditEvent',0,0,NOW(),NOW(),1,0,0,0,1,1,108,0,0,0,0,2,NULL,NULL,0,0),
 (26,'tblComment','Comment',0,'tblComment','tblComment','comment','tblComment',0,0,NOW(),NOW(),1,0,0,0,1,1,114,0,0,0,0,0,NULL,NULL,0,0),
 (27,'tblEntityMap','EntityMap',0,'tblEntityMap','tblEntityMap','entitymap','tblEntityMap',0,0,NOW(),NOW(),1,0,0,0,1,1,134,0,0,0,0,2,NULL,NULL,0,0),
-(28,'tblEntityReminderLink','EntityReminderLink',0,'tblEntityReminderLink','tblEntityReminderLink','entityreminderlink','tblEntityReminderLink',0,0,NOW(),NOW(),1,0,0,0,1,1,136,0,0,0,0,0,NULL,NULL,0,0),
+(28,'tblEntityReminderLink','EntityReminderLink',0,'tblEntityReminderLink','tblEntityReminderLink','entityreminderlink','tblEntityReminderLink',0,0,NOW(),NOW(),1,0,0,0,1,1,136,0,0,0,0,2,NULL,NULL,0,0),
 (29,'tblEntityTagLink','EntityTagLink',0,'tblEntityTagLink','tblEntityTagLink','entitytaglink','tblEntityTagLink',0,0,NOW(),NOW(),1,0,0,0,1,1,137,0,0,0,0,0,NULL,NULL,0,0),
 (30,'tblExtLabelAce','ExtLabelAce',0,'tblExtLabelAce','tblExtLabelAce','extlabelace','tblExtLabelAce',0,0,NOW(),NOW(),1,0,0,0,1,1,142,0,0,0,0,0,NULL,NULL,0,0),
 (31,'tblFieldGroup','FieldGroup',0,'tblFieldGroup','tblFieldGroup','fieldgroup','tblFieldGroup',0,0,NOW(),NOW(),1,0,0,0,1,1,144,0,0,0,0,2,NULL,NULL,0,0),
-(32,'tblFileTemplates','FileTemplates',0,'tblFileTemplates','tblFileTemplates','filetemplates','tblFileTemplates',0,0,NOW(),NOW(),1,0,0,0,1,1,147,0,0,0,0,0,NULL,NULL,0,0),
+(32,'tblFileTemplates','FileTemplates',0,'tblFileTemplates','tblFileTemplates','filetemplates','tblFileTemplates',0,0,NOW(),NOW(),1,0,0,0,1,1,147,0,0,0,0,2,NULL,NULL,0,0),
 (33,'tblFolderDocLink','FolderDocLink',0,'tblFolderDocLink','tblFolderDocLink','folderdoclink','tblFolderDocLink',0,0,NOW(),NOW(),1,0,0,0,1,1,148,0,0,0,0,0,NULL,NULL,0,0),
 (34,'tblGroups','Groups',0,'tblGroups','tblGroups','groups','tblGroups',0,0,NOW(),NOW(),1,0,0,0,1,1,31,0,0,0,0,2,NULL,NULL,0,0),
 (35,'tblJobQueue','JobQueue',0,'tblJobQueue','tblJobQueue','jobqueue','tblJobQueue',0,0,NOW(),NOW(),1,0,0,0,1,1,155,0,0,0,0,1,NULL,NULL,0,0),
 (36,'tblPolicy','Policy',0,'tblPolicy','tblPolicy','policy','tblPolicy',0,0,NOW(),NOW(),1,0,0,0,1,1,158,0,0,0,0,1,NULL,NULL,0,0),
 (37,'tblPrivileges','Privileges',0,'tblPrivileges','tblPrivileges','privileges','tblPrivileges',0,0,NOW(),NOW(),1,0,0,0,1,1,159,0,0,0,0,2,NULL,NULL,0,0),
 (38,'tblRegistry','Registry',0,'tblRegistry','tblRegistry','registry','tblRegistry',0,0,NOW(),NOW(),1,0,0,0,1,1,163,0,0,0,0,2,NULL,NULL,0,0),
-(39,'tblReminder','Reminder',0,'tblReminder','tblReminder','reminder','tblReminder',0,0,NOW(),NOW(),1,0,0,0,1,1,164,0,0,0,0,0,NULL,NULL,0,0),
+(39,'tblReminder','Reminder',0,'tblReminder','tblReminder','reminder','tblReminder',0,0,NOW(),NOW(),1,0,0,0,1,1,164,0,0,0,0,2,NULL,NULL,0,0),
 (40,'tblRoles','Roles',0,'tblRoles','tblRoles','roles','tblRoles',0,0,NOW(),NOW(),1,0,0,0,1,1,166,0,0,0,0,2,NULL,NULL,0,0),
 (41,'tblRolePrivilegeLink','RolePrivilegeLink',0,'tblRolePrivilegeLink','tblRolePrivilegeLink','roleprivilegelink','tblRolePrivilegeLink',0,0,NOW(),NOW(),1,0,0,0,1,1,41,0,0,0,0,2,NULL,NULL,0,0),
 (42,'tblSecureEntity','SecureEntity',0,'tblSecureEntity','tblSecureEntity','secureentity','tblSecureEntity',0,0,NOW(),NOW(),1,0,0,0,1,1,168,0,0,0,0,2,NULL,NULL,0,0),
@@ -245,7 +245,7 @@ INSERT IGNORE INTO tblFieldList (FieldListID,EntityID,SchemaName,FieldName,Field
 (187,11,'ProcessName','ProcessName',1,8,255,1,0,0,1,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (188,11,'ScheduledEndTime','ScheduledEndTime',9,9,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (189,11,'ScheduledStartTime','ScheduledStartTime',9,10,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
-(190,11,'ScheduledTimeout','ScheduledTimeout',4,11,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
+(190,11,'ScheduledTimeout','ScheduledTimeout',9,11,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (191,11,'StartedByUserID','StartedByUserID',4,12,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (192,11,'StartedOn','StartedOn',9,13,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (193,12,'EntityID','EntityID',15,1,0,0,1,1,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
@@ -318,9 +318,9 @@ INSERT IGNORE INTO tblFieldList (FieldListID,EntityID,SchemaName,FieldName,Field
 (260,15,'SynchronizeWithMasterDB','SynchronizeWithMasterDB',10,26,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (261,16,'CacheItemID','CacheItemID',15,1,0,0,1,1,1,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (262,16,'CreatedDate','CreatedDate',9,2,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
-(263,16,'ItemID','ItemID',4,3,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
+(263,16,'ItemID','ItemID',1,3,255,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (264,16,'ItemKey','ItemKey',1,4,255,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
-(265,16,'ItemType','ItemType',4,5,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
+(265,16,'ItemType','ItemType',1,5,255,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (266,16,'ItemValue','ItemValue',2,6,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (267,16,'ModifiedDate','ModifiedDate',9,7,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (268,17,'ReportID','ReportID',15,1,0,0,1,1,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
@@ -578,7 +578,7 @@ INSERT IGNORE INTO tblFieldList (FieldListID,EntityID,SchemaName,FieldName,Field
 (520,32,'ClientAttributeMask','ClientAttributeMask',4,2,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (521,32,'CreatedDate','CreatedDate',9,3,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (522,32,'Data','Data',19,4,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
-(523,32,'FileType','FileType',4,5,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
+(523,32,'FileType','FileType',1,5,50,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (524,32,'ListOrder','ListOrder',4,6,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (525,32,'MimeType','MimeType',1,7,255,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
 (526,32,'ModifiedDate','ModifiedDate',9,8,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
@@ -1169,3 +1169,31 @@ INSERT IGNORE INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,
 -- condition MAX(ExtraJoinConditionID) + 1 inside its INSERT ... SELECT, which is NULL on an empty table.
 -- The row tests no field (FieldListID NULL), so no relationship join ever picks it up.
 INSERT IGNORE INTO tblExtraJoinCondition (ExtraJoinConditionID) VALUES (0);
+-- admQ: labels the audit trail view (VIEW_AUDITTRAIL_ALL) and the audit event view join on (inner joins).
+INSERT IGNORE INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,Deleted,CreatedDate,ModifiedDate) VALUES
+(64,'EventGroupEnum',1,'Add',0,NOW(),NOW()),
+(65,'EventGroupEnum',2,'Modify',0,NOW(),NOW()),
+(66,'EventGroupEnum',4,'Delete',0,NOW(),NOW()),
+(67,'EventGroupEnum',8,'Workflow',0,NOW(),NOW()),
+(68,'EventGroupEnum',16,'Others',0,NOW(),NOW()),
+(69,'EventResultEnum',0,'Success',0,NOW(),NOW()),
+(70,'EventResultEnum',1,'Failure',0,NOW(),NOW()),
+(71,'EventResultEnum',2,'Permission denied',0,NOW(),NOW()),
+(72,'AppTypeEnum',0,'LibDMS',0,NOW(),NOW()),
+(73,'AppTypeEnum',1,'DMS Add-on',0,NOW(),NOW()),
+(74,'AppTypeEnum',2,'Document Retrieval Service',0,NOW(),NOW());
+-- admQ: labels the process log view joins on (tblProcessLog.Priority).
+INSERT IGNORE INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,Deleted,CreatedDate,ModifiedDate) VALUES
+(75,'PriorityLevelEnum',0,'Normal',0,NOW(),NOW()),
+(76,'PriorityLevelEnum',1,'Low',0,NOW(),NOW()),
+(77,'PriorityLevelEnum',2,'High',0,NOW(),NOW());
+-- recR: the draft companion of the document entity, as CMySQLSPManager.MapVirtualDraftEntities registers one for each
+-- document type (ID and type code negated, schema name in brackets, virtual, linked to the entity it drafts). The
+-- code queries "[tblDocument]" for drafts of a data item's documents (CDataManager undelete/expiry/delete) and maps each
+-- new draft entity to what this one inherits.
+INSERT IGNORE INTO tblEntity (EntityID,EntityName,Alias,EntityType,SchemaName,CollectionName,LogicalName,Description,IsIntersect,IsCustomEntity,CreatedDate,ModifiedDate,CreatorID,IsSecureEntity,IsAudited,IsHidden,IsPKPlatformGenerated,PublishState,EntityTypeCode,IsVirtual,IsChildEntity,IsLookupEntity,IsReplicated,DBMask,LinkedTo,InheritsFrom,AssociatedEntityLinkMask,RetentionLabelID) VALUES
+(-1,'Document - Draft','[tblDocument]',4,'[tblDocument]','Document - Draftdrafts','document_draft','Document - Draft',0,0,NOW(),NOW(),1,0,0,0,1,1,-2,1,0,0,0,0,1,1,1,NULL);
+INSERT IGNORE INTO tblEntityMap (EntityMapID,EntityID,InheritedEntityID,CreatedDate,ModifiedDate) VALUES
+(900,-1,1,NOW(),NOW());
+INSERT IGNORE INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,Deleted,CreatedDate,ModifiedDate) VALUES
+(900,'EntityTypeCodeEnum',-2,'Document - Draft',0,NOW(),NOW());

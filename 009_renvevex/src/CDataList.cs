@@ -335,9 +335,34 @@ namespace renvevex
         #endregion
 
         #region IXMLSerializer interface members ----------------------------
+        /// <summary>
+        /// The counterpart of Serialize: the rows of the XML become the list's rows, so Count, Item
+        /// and walking read them without running the filter again. The filter must still be set,
+        /// because it names the entity whose records the rows are. An empty string gives no rows.
+        /// </summary>
         void IXMLSerializer.Deserialize(string psXML)
         {
-
+            if (moDataItem == null)
+            {
+                CDB oPersistDB = (CDB)moPersistCtx;
+                CEntity oEntity = (moQuery is CPassThroughQuery) ? oPersistDB.Schema.Entities.GetEntityByTypeCode(moQuery.EntityTypeCode) : oPersistDB.Schema.Entities.GetEntityBySchemaName(((CQuery)moQuery).EntityName);
+                miDataListTypeCode = oEntity.EntityTypeCode;
+                moDataItem = moDataMgr.CreateDataListItem(miDataListTypeCode);
+                msPrimaryKey = Convert.ToString(oEntity.Attributes.PrimaryKey.SchemaName);
+                moDataItem.PersistContext = moPersistCtx;
+            }
+            DataSet loSet = new DataSet();
+            if (!string.IsNullOrEmpty(psXML))
+            {
+                using (StringReader oReader = new StringReader(psXML))
+                {
+                    loSet.ReadXml(oReader);
+                }
+            }
+            mrsDataList = loSet.Tables.Count > 0 ? loSet.Tables[0] : new DataTable();
+            miObjCount = mrsDataList.Rows.Count;
+            mbDatasetLoaded = true;
+            miIndex = miObjCount > 0 ? 0 : -1;
         }
 
         /// <summary>

@@ -548,7 +548,7 @@ namespace renvevex
       /// Clears the vital flag in memory and drops the record series proxy, as the hold handler
       /// does. Nothing is written to the database here.
       /// </summary>
-      private void UnMarkAsVital(CLoadMarkAsVitalArgs poArg)
+      private void UnMarkAsVital(CLoadUnmarkAsVitalArgs poArg)
       {
          this.mbIsVital = false;
          this.moRecordSeries = (CEntityProxy)null;
@@ -579,7 +579,7 @@ namespace renvevex
       /// Copies the status value and label from the argument, as MarkAsRecord does, but sets object
       /// status 1 so the item can be edited and its links loaded again.
       /// </summary>
-      private void RestoreDataItem(CLoadMarkAsRecordArgs poArg)
+      private void RestoreDataItem(CLoadRestoreItemArgs poArg)
       {
          this.moStatus.Value = poArg.State;
          this.moStatus.Label = poArg.StateLabel;
@@ -1524,7 +1524,7 @@ namespace renvevex
          }
          if (poArgument is CLoadUnmarkAsVitalArgs)
          {
-            this.UnMarkAsVital((CLoadMarkAsVitalArgs)poArgument);
+            this.UnMarkAsVital((CLoadUnmarkAsVitalArgs)poArgument);
             return;
          }
          if (poArgument is CLoadMarkAsRecordArgs)
@@ -1534,7 +1534,7 @@ namespace renvevex
          }
          if (poArgument is CLoadRestoreItemArgs)
          {
-            this.RestoreDataItem((CLoadMarkAsRecordArgs)poArgument);
+            this.RestoreDataItem((CLoadRestoreItemArgs)poArgument);
             return;
          }
       }

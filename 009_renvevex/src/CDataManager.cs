@@ -138,9 +138,32 @@ namespace renvevex
 			return cDataList;
 		}
 
+		/// <summary>
+		/// Reads an archived item by ID in the archive search mode alone, under the same
+		/// pManageArchived check as the archive branch of RetriveDataListItem. An item that is not
+		/// archived, or a denial (4244), gives null.
+		/// </summary>
 		public CDataListItem RetriveArchiveDataListItemMetadata(int plEntityTypeCode, int plDoataListItemID)
         {
-			return null;
+			CDataListItem result = null;
+			CDataList cDataList = new CDataList();
+			dmsHelper.IObjectRepository iObjectRepository = cDataList;
+			iObjectRepository.Init(moDB);
+			if (!moddmsHelper.CheckIfEntityExists(moDB, plDoataListItemID.ToString(), plEntityTypeCode, SearchModeEnum.sArchive))
+			{
+				return null;
+			}
+			if ((int)new CAuthorizationManager().AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageArchived) == 0)
+			{
+				modErrorHandling.RaiseError(4244, "CDataManager:RetriveArchiveDataListItemMetadata", moDB.Schema.Entities.GetEntityByTypeCode(plEntityTypeCode).Name);
+				return null;
+			}
+			iObjectRepository.Filter = moddmsHelper.QueryByID(moDB, plDoataListItemID.ToString(), plEntityTypeCode, SearchModeEnum.sArchive);
+			if (cDataList.Exist(0))
+			{
+				result = cDataList.Item(0);
+			}
+			return result;
         }
 
 		/// <summary>

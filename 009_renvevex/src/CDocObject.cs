@@ -700,7 +700,7 @@ namespace renvevex
 
             if (poArgument is CLoadUnmarkAsVitalArgs)
             {
-                this.UnMarkAsVital((CLoadMarkAsVitalArgs)poArgument);
+                this.UnMarkAsVital((CLoadUnmarkAsVitalArgs)poArgument);
                 return;
             }
 
@@ -712,7 +712,7 @@ namespace renvevex
 
             if (poArgument is CLoadRestoreItemArgs)
             {
-                this.RestoreDocument((CLoadMarkAsRecordArgs)poArgument);
+                this.RestoreDocument((CLoadRestoreItemArgs)poArgument);
             }
         }
 
@@ -1566,7 +1566,7 @@ namespace renvevex
         /// <summary>
         /// Clears the vital flag and also drops the cached record series.
         /// </summary>
-        private void UnMarkAsVital(CLoadMarkAsVitalArgs poArg)
+        private void UnMarkAsVital(CLoadUnmarkAsVitalArgs poArg)
         {
             this.mbIsVital = false;
             this.moRecordSeries = null;
@@ -1591,7 +1591,7 @@ namespace renvevex
         /// <summary>
         /// State and label come from the arguments, and the object becomes editable again as saved.
         /// </summary>
-        private void RestoreDocument(CLoadMarkAsRecordArgs poArg)
+        private void RestoreDocument(CLoadRestoreItemArgs poArg)
         {
             this.moDocState.Value = poArg.State;
             this.moDocState.Label = poArg.StateLabel;

@@ -179,10 +179,10 @@ namespace renvevex
 
 
             // In partial-text mode the limit is the adaptor's maximum BLOB size in bytes, so a
-            // larger image is skipped.
+            // larger image is skipped; -1 means no limit, as for the on-machine limit below.
             if (meExtratctPartText == EnumExtractText.eptExtractPartialText)
             {
-                if (poImage.ImageSize > mlExtractTextFileLimit)
+                if (mlExtractTextFileLimit != -1 && poImage.ImageSize > mlExtractTextFileLimit)
                 {
                     return oExtractedTextImage;
                 }

@@ -32,11 +32,26 @@ namespace renvevex
         #region Constructor/Destructor
 
         /// <summary>
-        /// The retry loops compare each OLE DB error's SQLState text with the decimal string of
+        /// The retry loops compare each OLE DB or ODBC error's SQLState text with the decimal string of
         /// these two values; any other state ends the loop and rethrows.
         /// </summary>
         const int RECORD_LOCKED = 3218;
         const int DATABASE_LOCKED = 3734;
+        /// <summary>MySQL's lock wait timeout and deadlock, as the ODBC driver reports them in NativeError.</summary>
+        const int MYSQL_LOCK_WAIT_TIMEOUT = 1205;
+        const int MYSQL_LOCK_DEADLOCK = 1213;
+
+        /// <summary>
+        /// The SQLState of each error of an OLE DB or ODBC exception; an ODBC lock error (MySQL) is
+        /// given as RECORD_LOCKED so that the retry loops treat both providers' locks alike.
+        /// </summary>
+        static string[] LockErrorStates(DbException poErr)
+        {
+            if (poErr is OleDbException loOleDb)
+                return loOleDb.Errors.Cast<OleDbError>().Select(e => e.SQLState).ToArray();
+            return ((System.Data.Odbc.OdbcException)poErr).Errors.Cast<System.Data.Odbc.OdbcError>()
+                .Select(e => e.NativeError == MYSQL_LOCK_WAIT_TIMEOUT || e.NativeError == MYSQL_LOCK_DEADLOCK ? RECORD_LOCKED.ToString() : e.SQLState).ToArray();
+        }
         /// <summary>
         /// Set by Mount from CAdaptorFactory and cleared by Unmount. It builds SQL for CQuery
         /// objects, reports supported features and probes tables during version detection.
@@ -668,17 +683,18 @@ namespace renvevex
                     loReader.Close();
                     lbDataLoaded = false;
                 }
-                catch (System.Data.OleDb.OleDbException loErrDB)
+                catch (System.Data.Common.DbException loErrDB) when (loErrDB is OleDbException || loErrDB is System.Data.Odbc.OdbcException)
                 {
+                    string[] laErrStates = LockErrorStates(loErrDB);
                     modGeneral.Log(LogType.TIntegrationLog, null, null, loErrDB.Message + Environment.NewLine + loErrDB.StackTrace);
                     lbDataLoaded = false;
                     // Only the first matching lock error among the exception's errors triggers a
                     // retry; the break stops the scan.
-                    for (int liErrCnt = 0; liErrCnt < loErrDB.Errors.Count; liErrCnt++)
+                    for (int liErrCnt = 0; liErrCnt < laErrStates.Length; liErrCnt++)
                     {
-                        modGeneral.Log(LogType.TIntegrationLog, null, null, loErrDB.Errors[liErrCnt].SQLState);
-                        if (loErrDB.Errors[liErrCnt].SQLState == RECORD_LOCKED.ToString() ||
-                            loErrDB.Errors[liErrCnt].SQLState == DATABASE_LOCKED.ToString())
+                        modGeneral.Log(LogType.TIntegrationLog, null, null, laErrStates[liErrCnt]);
+                        if (laErrStates[liErrCnt] == RECORD_LOCKED.ToString() ||
+                            laErrStates[liErrCnt] == DATABASE_LOCKED.ToString())
                         {
                             // The wait grows by 500 ms per retry and is capped at 10000 ms. For
                             // example, the third retry waits 1500 ms and every retry from the
@@ -794,15 +810,16 @@ namespace renvevex
                     liRows = loQuery.ExecuteNonQuery();
                     bDatasaved = false;
                 }
-                catch (System.Data.OleDb.OleDbException loErrDB)
+                catch (System.Data.Common.DbException loErrDB) when (loErrDB is OleDbException || loErrDB is System.Data.Odbc.OdbcException)
                 {
+                    string[] laErrStates = LockErrorStates(loErrDB);
                     modGeneral.Log(LogType.TIntegrationLog, null, null, loErrDB.Message + Environment.NewLine + loErrDB.StackTrace);
                     bDatasaved = false;
-                    for (int liErrCnt = 0; liErrCnt < loErrDB.Errors.Count; liErrCnt++)
+                    for (int liErrCnt = 0; liErrCnt < laErrStates.Length; liErrCnt++)
                     {
-                        modGeneral.Log(LogType.TIntegrationLog, null, null, loErrDB.Errors[liErrCnt].SQLState);
-                        if (loErrDB.Errors[liErrCnt].SQLState == RECORD_LOCKED.ToString() ||
-                                loErrDB.Errors[liErrCnt].SQLState == DATABASE_LOCKED.ToString())
+                        modGeneral.Log(LogType.TIntegrationLog, null, null, laErrStates[liErrCnt]);
+                        if (laErrStates[liErrCnt] == RECORD_LOCKED.ToString() ||
+                                laErrStates[liErrCnt] == DATABASE_LOCKED.ToString())
                         {
                             SecondAttempt += 1;
                             var lsTrans = mlTransaction;
@@ -889,15 +906,16 @@ namespace renvevex
                     loOleDBAdaptor.Fill(loTable);
                     bDatasaved = false;
                 }
-                catch (System.Data.OleDb.OleDbException loErrDB)
+                catch (System.Data.Common.DbException loErrDB) when (loErrDB is OleDbException || loErrDB is System.Data.Odbc.OdbcException)
                 {
+                    string[] laErrStates = LockErrorStates(loErrDB);
                     modGeneral.Log(LogType.TIntegrationLog, null, null, loErrDB.Message + Environment.NewLine + loErrDB.StackTrace);
                     bDatasaved = false;
-                    for (int liErrCnt = 0; liErrCnt < loErrDB.Errors.Count; liErrCnt++)
+                    for (int liErrCnt = 0; liErrCnt < laErrStates.Length; liErrCnt++)
                     {
-                        modGeneral.Log(LogType.TIntegrationLog, null, null, loErrDB.Errors[liErrCnt].SQLState);
-                        if (loErrDB.Errors[liErrCnt].SQLState == RECORD_LOCKED.ToString() ||
-                                loErrDB.Errors[liErrCnt].SQLState == DATABASE_LOCKED.ToString())
+                        modGeneral.Log(LogType.TIntegrationLog, null, null, laErrStates[liErrCnt]);
+                        if (laErrStates[liErrCnt] == RECORD_LOCKED.ToString() ||
+                                laErrStates[liErrCnt] == DATABASE_LOCKED.ToString())
                         {
                             SecondAttempt += 1;
                             var lsTrans = mlTransaction;
@@ -1040,7 +1058,7 @@ namespace renvevex
                                 retval = loReader.GetBytes(0, lpLngStartPointerPosition, outbyte, 0, bufferSize);
 
                             }
-                            outFile.Write(outbyte, 0, ((int)retval) - 1);
+                            outFile.Write(outbyte, 0, (int)retval);
                             outFile.Flush();
                             outFile.Close();
                         }

@@ -7,6 +7,8 @@
  * logins are settled by comparing names with the RSA-decrypted password field. Helper methods call
  * Windows APIs to look up an account's SID string or the signed-in user's domain.
  */
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("DmsAdminTests")]
+
 namespace renvevex
 {
     using System;
@@ -53,16 +55,18 @@ namespace renvevex
                 {
                     userName = impersonate.UserName;
                 }
-                this.GetDomainName(userName);
-                this.ExtractUserName(userName);
+                // The process identity is looked up by its bare name when Windows resolves the
+                // account (LookupAccountName gives its SID); an account it cannot map is looked
+                // up as null.
+                userName = (this.GetDomainName(userName).Length == 0) ? null : this.ExtractUserName(userName);
             }
             else
             {
-                // With a name supplied, that name is used only for an impersonation whose
+                // A supplied name is used as it is, or for an impersonation only when the
                 // lowercased ImpersonatedBy equals the decrypted password. Otherwise the lookup is
                 // given null.
                 userName = null;
-                if ((user2 != null) && (user2.ImpersonatedBy.ToLower() == basRegEncrypt.DecryptRSAEx(impersonate.Password, "<RSAKeyValue><Modulus>rxeZE2ieJYN/OtauR7u2D1xmSwcwt/AC7tQwHt4QXErk2g464DpEfpxVnqHeJRhyO/LtSAeyL4Iua5QVwWOVKrueHCWcrrB+lEsUISERItXygLRm4pdTsgezHX/qK/0GpyQeeqee/5HZc4Vb9y1aubZRqCiqTT0j9iMeDYShL6U=</Modulus><Exponent>Iw==</Exponent></RSAKeyValue>")))
+                if ((user2 == null) || (user2.ImpersonatedBy.ToLower() == basRegEncrypt.DecryptRSAEx(impersonate.Password, "<RSAKeyValue><Modulus>rxeZE2ieJYN/OtauR7u2D1xmSwcwt/AC7tQwHt4QXErk2g464DpEfpxVnqHeJRhyO/LtSAeyL4Iua5QVwWOVKrueHCWcrrB+lEsUISERItXygLRm4pdTsgezHX/qK/0GpyQeeqee/5HZc4Vb9y1aubZRqCiqTT0j9iMeDYShL6U=</Modulus><Exponent>Iw==</Exponent></RSAKeyValue>")))
                 {
                     userName = impersonate.UserName;
                 }

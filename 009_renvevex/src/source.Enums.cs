@@ -398,21 +398,23 @@ namespace renvevex
         efXML = 0
     }
 
-    /// <summary>Database features, one bit each.</summary>
+    /// <summary>Database features, one bit each, as CDB's feature tests read them (versioning 8
+    /// under new-version-on-check-in, encryption 2 and check-in/out 1 under the encryption
+    /// features, indexing 0x40 under text extraction on check-in, auditing 0x100, secured DB 4).</summary>
     public enum FeatureTypeEnum
     {
         CheckinCheckout = 1,
-        Versioning = 2,
-        CreateNewVersionOnCheckIn = 4,
-        IndexDocument = 8,
-        IndexDocumentTextOnCheckIn = 16,
-        EncryptDecrypt = 32,
-        AutoEncryptOnCheckIn = 64,
-        SelectiveEncryptDocument = 128,
-        SetExpiryDate = 256,
-        RecycleBin = 512,
-        AuditEvents = 1024,
-        SecureDB = 2048
+        EncryptDecrypt = 2,
+        SecureDB = 4,
+        Versioning = 8,
+        CreateNewVersionOnCheckIn = 16,
+        IndexDocumentTextOnCheckIn = 32,
+        IndexDocument = 64,
+        AutoEncryptOnCheckIn = 128,
+        AuditEvents = 256,
+        SelectiveEncryptDocument = 512,
+        SetExpiryDate = 1024,
+        RecycleBin = 2048
     }
 
     /// <summary>Type of a field value.</summary>

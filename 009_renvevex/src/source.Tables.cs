@@ -353,7 +353,7 @@ namespace renvevex
     {
         btCompanion = 0,
         btCustom = 1,
-        btUser = 2
+        btUser = EntityTypeCodeEnum.ENT_USER
     }
 
     public enum BaseObjectStateEnum
@@ -421,18 +421,18 @@ namespace renvevex
 
     public enum DataEntityEnum
     {
-        dtcEncryptionType = 0,
-        dtcFileStoreLink = 1,
-        dtcFolder = 2,
-        dtcRecordSeries = 3,
-        dtcSecurityLabel = 4,
-        dtcStorageLocation = 5
+        dtcEncryptionType = EntityTypeCodeEnum.dmsEncryption,
+        dtcFileStoreLink = EntityTypeCodeEnum.FileStore,
+        dtcFolder = EntityTypeCodeEnum.eFolder,
+        dtcRecordSeries = EntityTypeCodeEnum.dmsRecordSeries,
+        dtcSecurityLabel = EntityTypeCodeEnum.ENT_SECURITYLABEL,
+        dtcStorageLocation = EntityTypeCodeEnum.eDirectory
     }
 
     public enum DBAttributeTypeEnum
     {
-        atEntity = 0,
-        atField = 1
+        atEntity = EntityTypeCodeEnum.dmsEntity,
+        atField = EntityTypeCodeEnum.eAttributeMetaData
     }
 
     public enum DBAuditEventEnum
@@ -476,11 +476,11 @@ namespace renvevex
 
     public enum DBFieldTypeMaskEnum
     {
-        fmCreated = 1,
-        fmGroup = 2,
+        fmCreated = DateTimeTypeMaskEnum.dmCreatedDate,
+        fmGroup = OwnerTypeMaskEnum.lmOwningGroup,
         fmLookup = 4,
-        fmModified = 8,
-        fmOwner = 16,
+        fmModified = DateTimeTypeMaskEnum.dmModifiedDate,
+        fmOwner = OwnerTypeMaskEnum.lmOwningUser,
         fmPassive = 32
     }
 
@@ -513,7 +513,7 @@ namespace renvevex
 
     public enum DBSearchDateTypeEnum
     {
-        dstExpiryDate = 0
+        dstExpiryDate = DateTimeTypeMaskEnum.dmExpiryDate
     }
 
     public enum DBSPTypeEnums
@@ -557,8 +557,8 @@ namespace renvevex
         ENTITYTYPE_FIELDGROUPLINK = 2,
         ENTITYTYPE_FIELDLIST = 3,
         enAttributeSchemaDef = 4,
-        enReminder = 5,
-        enReminderLink = 6
+        enReminder = EntityTypeCodeEnum.dmsReminder,
+        enReminderLink = 50
     }
 
     public enum DMSErrCodeEnum
@@ -701,22 +701,22 @@ namespace renvevex
         ErreRoleModifyPermissionDenied = 20550,
         ErreUserAddPermissionDenied = 20551,
         ErreUserModifyPermissionDenied = 20552,
-        Event2003 = 20553,
-        Event2004 = 20554,
-        Event2005 = 20555,
-        Event2006 = 20556,
-        Event2007 = 20557,
-        Event2008 = 20558,
-        Event2009 = 20559,
-        Event2014 = 20560,
-        Event2015 = 20561,
-        Event2016 = 20562,
-        Event2017 = 20563
+        Event2003 = 2003,
+        Event2004 = 2004,
+        Event2005 = 2005,
+        Event2006 = 2006,
+        Event2007 = 2007,
+        Event2008 = 2008,
+        Event2009 = 2009,
+        Event2014 = 2014,
+        Event2015 = 2015,
+        Event2016 = 2016,
+        Event2017 = 2017
     }
 
     public enum EventAuditScopeEnum
     {
-        edbaInstanceOnly = 0
+        edbaInstanceOnly = 1
     }
 
     public enum EventCodeEnum
@@ -777,7 +777,7 @@ namespace renvevex
 
     public enum ItaObjectTypeEnum
     {
-        ecFileTemplate = 0
+        ecFileTemplate = EntityTypeCodeEnum.tFileTemplate
     }
 
     public enum LicenseEditionEnum
@@ -796,9 +796,11 @@ namespace renvevex
 
     internal static class MosesEntityCodeEnum
     {
-        internal const int ec06_DocumentImage = 0;
-        internal const int ec19_Annotation = 1;
-        internal const int ec30_Label = 2;
+        // The entity type codes the schema gives document versions (tblDocVersions), annotations
+        // and security labels.
+        internal const int ec06_DocumentImage = (int)EntityTypeCodeEnum.tcFile;
+        internal const int ec19_Annotation = (int)EntityTypeCodeEnum.dmsAnnotation;
+        internal const int ec30_Label = (int)EntityTypeCodeEnum.dmsSecurityLabel;
     }
 
     public enum MsgCode
@@ -812,7 +814,7 @@ namespace renvevex
 
     public enum NamedVolumeEnum
     {
-        ecFileTemplate = 0
+        ecFileTemplate = EntityTypeCodeEnum.tFileTemplate
     }
 
     public enum NamingScheme

@@ -67,6 +67,8 @@ namespace idmswkfbrg {
 			if((loParameterValue.LookupType.ToLower() != DMSOBJECT_SELECTOR) || loParameterValue.IsNull) return;
 
 			loService = (CDmsService)loService1;
+			//the engine's default initiator "System" is no DMS user id: the creator and audit user then stay empty
+			string sInitiatorID = int.TryParse(loProcess.Context.InitiatorID, out int lInitiatorID) ? loProcess.Context.InitiatorID : string.Empty;
 
 			loxmldoc = new XmlDocument();
 			loxmldoc.LoadXml(Convert.ToString(loParameterValue.Value));
@@ -103,7 +105,7 @@ namespace idmswkfbrg {
 					loEntity.Attributes[ATTR_SCHEDULEDENDTIME].Value = loProcess.ScheduledEndTime;
 					loEntity.Attributes[ATTR_SCHEDULEDTIMEOUT].Value = loProcess.ScheduledTimeout;
 					loEntity.Attributes[ATTR_PROCESSPRIORITY].Value = loProcess.Priority;
-					loEntity.Attributes[ATTR_CREATORID].Value = loProcess.Context.InitiatorID;
+					if(sInitiatorID.Length > 0) loEntity.Attributes[ATTR_CREATORID].Value = sInitiatorID;
 					if(!loService.RegisterWorkflow(loEntity)) {
 						if(loService != null) loService.CloseDB();
 						return;
@@ -138,17 +140,17 @@ namespace idmswkfbrg {
 							}
 							loTargetLookup.EntityID = iEntityID;
 							try{loService.LinkEntityToWorkflow(loTargetLookup,loSourceLookup);}
-							catch(Exception e) {EventLog.WriteEntry(Assembly.GetExecutingAssembly().GetName().Name,e.Message,EventLogEntryType.Error);}
+							catch(Exception e) {new LogHelper.LogWrapper("000000", Assembly.GetExecutingAssembly().GetName().Name, "").Log(LogHelper.LogType.Error, null, e, e.Message);}
 
 							sComment=loProcess.DisplayName;
 							if(IsStack(iEntityTypeCode)) {
-								AuditEvent(loxmldoc, loService, "route",sComment, AUDIT_EVENT_SUCCESS, loProcess.Context.InitiatorID);
+								AuditEvent(loxmldoc, loService, "route",sComment, AUDIT_EVENT_SUCCESS, sInitiatorID);
 							}
 							else if(IsRecordSeries(iEntityTypeCode)) {
-								AuditRSEvent(loxmldoc, loService, "route",sComment, AUDIT_EVENT_SUCCESS, loProcess.Context.InitiatorID);
+								AuditRSEvent(loxmldoc, loService, "route",sComment, AUDIT_EVENT_SUCCESS, sInitiatorID);
 							} 
 							else {
-								AuditDocumentEvent(loxmldoc, loService, "route",sComment, AUDIT_EVENT_SUCCESS, loProcess.Context.InitiatorID);
+								AuditDocumentEvent(loxmldoc, loService, "route",sComment, AUDIT_EVENT_SUCCESS, sInitiatorID);
 							}
 						}//each Node
 					}
@@ -161,6 +163,7 @@ namespace idmswkfbrg {
 					loService.UnregisterWorkflow(loTargetLookup);
 					break;
 			}
+			loService.CloseDB();
 		}
 
 		string ISubscriber.Name {
@@ -233,7 +236,7 @@ namespace idmswkfbrg {
 			CLookupAttribute	loLkupAttr = null;
 			int lnAuditEventID = 0;
 
-			XmlNode loxmlnode = poxmldoc.SelectSingleNode("//recordseries");
+			XmlNode loxmlnode = poxmldoc.SelectSingleNode("//recordserieslist");
 			if (loxmlnode == null) return;
 
 			CDmsEntity loDmsEntity = poDmsService.NewDmsEntity(AUDITRECORD_ENTITY);

@@ -9,7 +9,7 @@ namespace wkfAccess {
 	/// <summary>Connection as maintained for an MS Access DB</summary>
 	/// <remarks>Maintains the connection, builds and executes SQL commands to the backend.
 	/// as per the details in the attached connection string</remarks>
-	public class CConnection : IConnection {
+	public class CConnection : IConnection, IParameterizedConnection {
 		private string msConnStr = string.Empty;
 		/// <summary>reference connection to the DB is maintained in this class member</summary>
 		private DbConnection moConn;
@@ -195,7 +195,7 @@ namespace wkfAccess {
 			return crsList;
 		}
 
-		internal int ExecuteNonQuery(string psQuery, params object[] paValues) {
+		public int ExecuteNonQuery(string psQuery, params object[] paValues) {
 			modGeneral.Log(LogType.INFO, "SQL=" + psQuery);
 			OpenConn();
 			int lRetVal = CreateCommand(psQuery, paValues).ExecuteNonQuery();
@@ -204,7 +204,7 @@ namespace wkfAccess {
 			return lRetVal;
 		}
 
-		internal string ExecuteScalar(string psQuery, string psDefaultValue, params object[] paValues) {
+		public string ExecuteScalar(string psQuery, string psDefaultValue, params object[] paValues) {
 			modGeneral.Log(LogType.INFO, "SQL=" + psQuery);
 			OpenConn();
 			object oRetVal = CreateCommand(psQuery, paValues).ExecuteScalar();

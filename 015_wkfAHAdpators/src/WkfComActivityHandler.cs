@@ -21,9 +21,9 @@ namespace wkfAHAdpators
 
         public IActivityRuntime LoadHandler(IExtAttributesCollection vExtAttributes)
         {
-            IActivityRuntime moActivityRuntime = null;
+            moActivityRuntime = null;
 
-            string psClassId = vExtAttributes.Item("progid").Value;
+            string psClassId = vExtAttributes.Item("progid")?.Value;
             Log(LogHelper.LogType.DIAGNOSIS, null, null, "ProgID: {0}", psClassId);
             
             // Where are activity dlls?

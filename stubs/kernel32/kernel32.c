@@ -1,6 +1,6 @@
 /*
  * Stand-in for the INI functions of the Windows kernel32.dll (GetPrivateProfileString,
- * GetPrivateProfileSection, WritePrivateProfileString, ANSI forms), for the managed code that
+ * GetPrivateProfileSection, WritePrivateProfileString, ANSI forms) and GetTempFileNameA, for the managed code that
  * calls them through DllImport("kernel32.dll") under Mono: the calling assembly's .dll.config maps
  * kernel32.dll to libkernel32.so. Paths written with backslashes are read with slashes; section
  * and key names compare without case, as on Windows.
@@ -10,6 +10,8 @@
 #include <stdlib.h>
 #include <string.h>
 #include <strings.h>
+#include <fcntl.h>
+#include <unistd.h>
 
 #define LINE_MAX_LEN 4096
 
@@ -195,4 +197,26 @@ int WritePrivateProfileStringA(const char *app, const char *key, const char *val
 int WritePrivateProfileString(const char *app, const char *key, const char *value, const char *file)
 {
     return WritePrivateProfileStringA(app, key, value, file);
+}
+
+/* GetTempFileNameA with unique 0: creates an empty file <path>\<3 prefix chars><hex>.TMP under
+   a name not yet taken and returns its number (0 on failure); a nonzero unique only builds the name. */
+unsigned int GetTempFileNameA(const char *path, const char *prefix, unsigned int unique, char *out)
+{
+    char dir[LINE_MAX_LEN];
+    size_t n;
+    unsigned int u = unique ? unique : ((unsigned int)getpid() << 8) & 0xFFFF;
+    int i, fd;
+    unix_path(path, dir, sizeof dir);
+    n = strlen(dir);
+    if (n > 0 && dir[n - 1] == '/') dir[n - 1] = 0;
+    for (i = 0; i < 65535; i++, u = (u + 1) & 0xFFFF) {
+        if (u == 0) continue;
+        snprintf(out, 260, "%s/%.3s%X.TMP", dir, prefix ? prefix : "", u);
+        if (unique) return u;
+        fd = open(out, O_WRONLY | O_CREAT | O_EXCL, 0600);
+        if (fd >= 0) { close(fd); return u; }
+    }
+    out[0] = 0;
+    return 0;
 }

@@ -265,6 +265,54 @@ namespace DmsStartTests
                 Directory.Delete(lsFolder, true);
             }
         }
+        [Fact]
+        public void A_user_without_the_open_DB_privilege_is_refused_the_mount()
+        {
+            int llUserID = 900000 + new Random().Next(90000);
+            string lsUser = "dmsstart" + llUserID;
+            string lsHash = Convert.ToBase64String(System.Security.Cryptography.SHA256.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes("secret")));
+            string lsCleanup = "DELETE FROM tblUserRoleLink WHERE UserID = " + llUserID + "; DELETE FROM tblGroupUserLink WHERE UserID = " + llUserID +
+                "; DELETE FROM tblUserAudit WHERE UserID = " + llUserID + "; DELETE FROM tblUsers WHERE UserID = " + llUserID +
+                "; DELETE FROM tblRolePrivilegeLink WHERE RolePrivilegeLinkID = " + llUserID + "; DELETE FROM tblRoles WHERE RoleID = " + llUserID + ";";
+            // a full-access user in the limited role (4), which holds no privileges
+            Mysql("renrato_dms_master",
+                "INSERT INTO tblUsers (UserID,UserName,UserFullName,UserPassword,UserType,AuthenticationMode,AccessTypeMask,EncryptionType,PrimaryGroupID,IsLocked,Deactivated,IsSystemDefined,LogonAttempts,MustChangePassword,CannotChangePassword,PasswordNeverExpires,PasswordLastModified,CreatedDate,ModifiedDate)" +
+                " VALUES (" + llUserID + ",'" + lsUser + "','" + lsUser + "','" + lsHash + "',0,0,1,0,1,0,0,0,0,0,0,1,NOW(),NOW(),NOW());" +
+                " INSERT INTO tblUserAudit (AuditID,UserID,UserFullName,IsActive,CreatedDate,ModifiedDate) VALUES (" + llUserID + "," + llUserID + ",'" + lsUser + "',1,NOW(),NOW());" +
+                " INSERT INTO tblGroupUserLink (GroupUserLinkID,GroupID,UserID,PrimaryGroupLink,CreatedDate,ModifiedDate) VALUES (" + llUserID + ",1," + llUserID + ",1,NOW(),NOW());" +
+                " INSERT INTO tblUserRoleLink (UserRoleLinkID,UserID,RoleID,CreatedDate,ModifiedDate) VALUES (" + llUserID + "," + llUserID + ",4,NOW(),NOW());");
+            CAuthenticationManager loAuthMgr = NewAuthManager("DmsStartTests-refused-mount");
+            CSessionContext loSession = null;
+            try
+            {
+                loSession = Login(loAuthMgr, lsUser, "secret");
+                Assert.NotNull(loSession);
+                Assert.False(loSession.WhoAmI.IsInSuperAdminRole);
+                CDBManager loDBMgr = new CDBManager();
+                loDBMgr.MasterDB = loSession.MasterDB;
+                CDB loDB = new CDB();
+                loDB.Mount(loDBMgr.Retrive(1), loSession);
+                Assert.NotEqual(DBStateEnum.dbStateOpen, loDB.State);
+                loAuthMgr.Logout(loSession);
+
+                // with a role of its own that grants the open DB privilege (16), the same user mounts it
+                Mysql("renrato_dms_master",
+                    "INSERT INTO tblRoles (RoleID,RoleName,RoleDescription,IsSystemDefined,CreatedDate,ModifiedDate) VALUES (" + llUserID + ",'" + lsUser + "','',0,NOW(),NOW());" +
+                    " INSERT INTO tblRolePrivilegeLink (RolePrivilegeLinkID,RoleID,PrivilegeID,PrivilegeLevel,CreatedDate,ModifiedDate) VALUES (" + llUserID + "," + llUserID + ",16,70,NOW(),NOW());" +
+                    " UPDATE tblUserRoleLink SET RoleID = " + llUserID + " WHERE UserID = " + llUserID);
+                loSession = Login(loAuthMgr, lsUser, "secret");
+                loDBMgr.MasterDB = loSession.MasterDB;
+                loDB.Mount(loDBMgr.Retrive(1), loSession);
+                Assert.Equal(DBStateEnum.dbStateOpen, loDB.State);
+                loDB.Unmount();
+            }
+            finally
+            {
+                if (loSession != null)
+                    loAuthMgr.Logout(loSession);
+                Mysql("renrato_dms_master", lsCleanup);
+                Mysql("renrato_dms_data", lsCleanup);
+            }
+        }
     }
 }
-

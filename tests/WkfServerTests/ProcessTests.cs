@@ -5,12 +5,12 @@ using Xunit;
 namespace WkfServerTests
 {
     /// <summary>
-    /// Process instances of the definitions in definitions.sql, run by the server. The activities'
-    /// handlers (Activities.dll) are not in this build, so an activity stays open in error with a note
-    /// until it is skipped; skipping lets the process go on along its transitions.
+    /// Process instances of the definitions in definitions.sql, run by the server with the activities of
+    /// Activities.dll and without the DMS service: EndWorkflow completes at once, Wait keeps waiting.
     /// </summary>
     public class ProcessTests
     {
+        private const string OPEN_START = "67108865";
         private const string OPEN_RUNNING = "67108868";
         private const string CLOSE_COMPLETED = "134217729";
         private const string CLOSE_TERMINATED = "134217730";
@@ -32,8 +32,9 @@ namespace WkfServerTests
 
         private static string StartProcess(string psIni, string psCommand)
         {
-            Match oMatch = Regex.Match(Run(psIni, psCommand).Output, "^process ([0-9]+)$", RegexOptions.Multiline);
-            Assert.True(oMatch.Success);
+            ServerRun oRun = Run(psIni, psCommand);
+            Match oMatch = Regex.Match(oRun.Output, "^process ([0-9]+)$", RegexOptions.Multiline);
+            Assert.True(oMatch.Success, oRun.Output + oRun.Error);
             return oMatch.Groups[1].Value;
         }
 
@@ -42,25 +43,26 @@ namespace WkfServerTests
             return Regex.Match(Run(psIni, "show " + psID).Output, "^process [0-9]+ state=([0-9]+)", RegexOptions.Multiline).Groups[1].Value;
         }
 
-        /// <summary>ID and state of the activity instance of an activity, "" when there is none.</summary>
+        /// <summary>ID (group 1) and state (group 2) of the activity instance of an activity.</summary>
         private static Match Task(string psIni, string psID, string psActivity)
         {
             return Regex.Match(Run(psIni, "tasks " + psID).Output, "^task ([0-9]+) activity=" + psActivity + " state=([0-9]+)", RegexOptions.Multiline);
         }
 
-        // Job 2: an instance of a published definition starts with its parameters, which read back, and
-        // its first activity gets an activity instance.
+        // Job 2: an instance of a published definition with two automatic activities and a condition
+        // (Check.Amount > 100, the activity's Amount is 150) runs to its end; state and parameters read back.
         [Fact]
-        public void ProcessStartsWithItsParameters()
+        public void ProcessRunsThroughTwoAutomaticActivitiesToItsEnd()
         {
             string sIni = NewIni("wkfsrv_job2");
             string sID = StartProcess(sIni, "start 1 \"First order\" Amount=120 Requester=ann");
 
             string sShow = Run(sIni, "show " + sID).Output;
-            Assert.Contains("name=First order definition=1", sShow);
+            Assert.Contains("process " + sID + " state=" + CLOSE_COMPLETED + " name=First order definition=1", sShow);
             Assert.Contains("param Amount=120", sShow);
             Assert.Contains("param Requester=ann", sShow);
-            Assert.True(Task(sIni, sID, "Check").Success);
+            Assert.Equal(CLOSE_COMPLETED, Task(sIni, sID, "Check").Groups[2].Value);
+            Assert.Equal(CLOSE_COMPLETED, Task(sIni, sID, "Archive").Groups[2].Value);
         }
 
         // An unknown process parameter is refused and no instance is made.
@@ -72,17 +74,59 @@ namespace WkfServerTests
             Assert.Contains("error no process 1", Run(sIni, "show 1").Output);
         }
 
-        // Job 3, as far as this build goes: a human task needs the resource manager service
-        // (DmsResourceManagerService, DmsUserMgr.dll in Services/); without it the task is kept in error
-        // with the reason, and no workitem is made.
+        // Job 3: a human task gets one workitem per allocated resource; one completes it (one response is
+        // needed), the other workitem is skipped and the process goes on to its end.
         [Fact]
-        public void HumanTaskWithoutResourceManagerIsReported()
+        public void HumanTaskIsCompletedByOneOfItsResources()
         {
             string sIni = NewIni("wkfsrv_job3");
             string sID = StartProcess(sIni, "start 4 Approval");
-            Assert.Contains("activity=Approve state=" + (67108868 | 0x60000000) + " note=No resource manager service (DmsResourceManagerService)",
-                Run(sIni, "tasks " + sID).Output);
-            Assert.DoesNotContain("workitem ", Run(sIni, "workitems " + sID).Output);
+
+            string sWorkitems = Run(sIni, "workitems " + sID).Output;
+            Match oAnn = Regex.Match(sWorkitems, "^workitem ([0-9]+) task=[0-9]+ resource=ann state=" + OPEN_START, RegexOptions.Multiline);
+            Assert.True(oAnn.Success, sWorkitems);
+            Assert.Matches("workitem [0-9]+ task=[0-9]+ resource=bob state=" + OPEN_START, sWorkitems);
+            Assert.Equal(OPEN_RUNNING, ProcessState(sIni, sID));
+
+            Assert.Contains("ok", Run(sIni, "complete " + oAnn.Groups[1].Value).Output);
+            sWorkitems = Run(sIni, "workitems " + sID).Output;
+            Assert.Contains("resource=ann state=" + CLOSE_COMPLETED, sWorkitems);
+            Assert.Contains("resource=bob state=" + CLOSE_SKIPPED, sWorkitems);
+            Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
+
+            // a closed workitem is not completed again
+            Assert.Contains("error Workitem " + oAnn.Groups[1].Value + " can not be completed in its state",
+                Run(sIni, "complete " + oAnn.Groups[1].Value).Output);
+        }
+
+        // Job 4: an XOR split takes the one transition whose condition holds. (The XOR join closes the
+        // tasks of its split through SkipPendingTaskOnSplit, which marks them skipped, done or not.)
+        [Fact]
+        public void XorSplitChoosesByCondition()
+        {
+            string sIni = NewIni("wkfsrv_job4x");
+            string sID = StartProcess(sIni, "start 2 Choice");
+            Match oHigh = Task(sIni, sID, "High");
+            Assert.True(oHigh.Success);
+            Assert.Equal(0x08000000, int.Parse(oHigh.Groups[2].Value) & 0x08000000);
+            Assert.False(Task(sIni, sID, "Low").Success);
+            Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
+        }
+
+        // Job 4: an AND split opens both paths; the AND join goes on only when both are done (Left waits
+        // until it is skipped).
+        [Fact]
+        public void AndJoinWaitsForBothPaths()
+        {
+            string sIni = NewIni("wkfsrv_job4a");
+            string sID = StartProcess(sIni, "start 3 Parallel");
+            Match oLeft = Task(sIni, sID, "Left");
+            Assert.Equal(OPEN_RUNNING, oLeft.Groups[2].Value);
+            Assert.Equal(CLOSE_COMPLETED, Task(sIni, sID, "Right").Groups[2].Value);
+            Assert.Equal(OPEN_RUNNING, ProcessState(sIni, sID));
+
+            Assert.Contains("ok", Run(sIni, "skip " + oLeft.Groups[1].Value).Output);
+            Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
         }
 
         // Job 5: pause, resume and terminate a process instance.
@@ -90,7 +134,7 @@ namespace WkfServerTests
         public void PauseResumeTerminate()
         {
             string sIni = NewIni("wkfsrv_job5");
-            string sID = StartProcess(sIni, "start 1 Order Amount=10 Requester=bob");
+            string sID = StartProcess(sIni, "start 5 Hold");
             Assert.Equal(OPEN_RUNNING, ProcessState(sIni, sID));
 
             Assert.Contains("ok", Run(sIni, "pause " + sID).Output);
@@ -103,60 +147,37 @@ namespace WkfServerTests
             Assert.Equal(CLOSE_TERMINATED, ProcessState(sIni, sID));
         }
 
-        // Job 5 and 2: skipping the activities lets the process follow its transitions (the condition
-        // Check.Amount > 100 holds for the definition's Amount of 150) to its end.
+        // Job 5: skipping the waiting activity lets the process go on to its end; a closed activity
+        // instance is not skipped again.
         [Fact]
-        public void SkippedActivitiesLetTheProcessRunToItsEnd()
+        public void SkippedActivityLetsTheProcessGoOn()
         {
             string sIni = NewIni("wkfsrv_job5b");
-            string sID = StartProcess(sIni, "start 1 Order Amount=120 Requester=ann");
+            string sID = StartProcess(sIni, "start 5 Hold");
+            Match oHold = Task(sIni, sID, "Hold");
+            Assert.Equal(OPEN_RUNNING, oHold.Groups[2].Value);
+            Assert.False(Task(sIni, sID, "Done").Success);
 
-            Match oCheck = Task(sIni, sID, "Check");
-            Assert.Contains("ok", Run(sIni, "skip " + oCheck.Groups[1].Value).Output);
-            Assert.Equal(CLOSE_SKIPPED, Task(sIni, sID, "Check").Groups[2].Value);
-
-            Match oArchive = Task(sIni, sID, "Archive");
-            Assert.True(oArchive.Success);
-            Assert.Equal(OPEN_RUNNING, ProcessState(sIni, sID));
-
-            Assert.Contains("ok", Run(sIni, "skip " + oArchive.Groups[1].Value).Output);
+            Assert.Contains("ok", Run(sIni, "skip " + oHold.Groups[1].Value).Output);
+            Assert.Equal(CLOSE_SKIPPED, Task(sIni, sID, "Hold").Groups[2].Value);
+            Assert.Equal(CLOSE_COMPLETED, Task(sIni, sID, "Done").Groups[2].Value);
             Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
 
-            // a closed activity instance is not skipped again
-            Assert.Contains("error Activity instance " + oCheck.Groups[1].Value + " is not open", Run(sIni, "skip " + oCheck.Groups[1].Value).Output);
+            Assert.Contains("error Activity instance " + oHold.Groups[1].Value + " is not open", Run(sIni, "skip " + oHold.Groups[1].Value).Output);
         }
 
-        // Job 4: an XOR split takes the one transition whose condition holds.
+        // Job 7: the DMS bridge's subscriber (the ini's [Subscribers]) is called at process start and before
+        // the end (its events), not after the end.
         [Fact]
-        public void XorSplitChoosesByCondition()
+        public void SubscriberIsCalledAtStartAndEnd()
         {
-            string sIni = NewIni("wkfsrv_job4x");
-            string sID = StartProcess(sIni, "start 2 Choice");
-            Assert.Contains("ok", Run(sIni, "skip " + Task(sIni, sID, "Check").Groups[1].Value).Output);
-
-            Match oHigh = Task(sIni, sID, "High");
-            Assert.True(oHigh.Success);
-            Assert.False(Task(sIni, sID, "Low").Success);
-
-            Assert.Contains("ok", Run(sIni, "skip " + oHigh.Groups[1].Value).Output);
+            string sIni = NewIni("wkfsrv_job7");
+            string sID = StartProcess(sIni, "start 1 Order Amount=5 Requester=ann");
             Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
-        }
 
-        // Job 4: an AND split opens both paths; the AND join goes on only when both are done.
-        [Fact]
-        public void AndJoinWaitsForBothPaths()
-        {
-            string sIni = NewIni("wkfsrv_job4a");
-            string sID = StartProcess(sIni, "start 3 Parallel");
-            Match oLeft = Task(sIni, sID, "Left");
-            Match oRight = Task(sIni, sID, "Right");
-            Assert.True(oLeft.Success && oRight.Success);
-
-            Assert.Contains("ok", Run(sIni, "skip " + oLeft.Groups[1].Value).Output);
-            Assert.Equal(OPEN_RUNNING, ProcessState(sIni, sID));
-
-            Assert.Contains("ok", Run(sIni, "skip " + oRight.Groups[1].Value).Output);
-            Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
+            string sLog = ServerRun.Log(sIni);
+            Assert.Equal(2, Regex.Matches(sLog, "Subscriber Name: idmswkfbridge").Count);
+            Assert.Equal(2, Regex.Matches(sLog, "Subscriber message...SENT").Count);
         }
     }
 }

@@ -12,14 +12,22 @@ namespace WkfServerTests
         public string Output = "";
         public string Error = "";
 
-        /// <summary>The folder of the tests, where WkfServer.exe and the engine are copied beside them.</summary>
-        public static readonly string ServerFolder = Path.GetDirectoryName(new Uri(typeof(ServerRun).Assembly.CodeBase).LocalPath);
+        /// <summary>The program's output folder (bin/, or the sandbox's), where the build puts WkfServer.exe beside
+        /// the engine, the activities, Services/DmsUserMgr.dll and the DMS bridge.</summary>
+        public static string ServerFolder
+        {
+            get
+            {
+                string sSandbox = Environment.GetEnvironmentVariable("BUILD_SANDBOX");
+                return string.IsNullOrEmpty(sSandbox) ? Path.Combine(RepoRoot, "bin") : Path.Combine(sSandbox, "bin");
+            }
+        }
 
         public static string RepoRoot
         {
             get
             {
-                string sDir = ServerFolder;
+                string sDir = Path.GetDirectoryName(new Uri(typeof(ServerRun).Assembly.CodeBase).LocalPath);
                 while (sDir != null && !File.Exists(Path.Combine(sDir, "DMS.slnx")))
                     sDir = Path.GetDirectoryName(sDir);
                 return sDir;
@@ -49,6 +57,7 @@ namespace WkfServerTests
             oInfo.RedirectStandardOutput = true;
             oInfo.RedirectStandardError = true;
             oInfo.EnvironmentVariables["MONO_IOMAP"] = "all";
+            oInfo.EnvironmentVariables["LOG_FOLDER"] = Path.Combine(Path.GetDirectoryName(psIni), "logs");
             ServerRun oRun = new ServerRun();
             using (Process oProcess = Process.Start(oInfo))
             {
@@ -61,6 +70,13 @@ namespace WkfServerTests
                 oRun.ExitCode = oProcess.ExitCode;
             }
             return oRun;
+        }
+
+        /// <summary>The engine's log of the runs with this ini.</summary>
+        public static string Log(string psIni)
+        {
+            string sLog = Path.Combine(Path.GetDirectoryName(psIni), "logs", "WorkflowSDK.log");
+            return File.Exists(sLog) ? File.ReadAllText(sLog) : "";
         }
 
         /// <summary>Runs SQL on the local MariaDB as the renrato login (through the mysql client).</summary>

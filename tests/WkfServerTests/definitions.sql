@@ -2,7 +2,8 @@
 -- process parameters, start/end/split/join switches, activities with their properties and
 -- parameters, transitions with their conditions). Node types: 1 activity, 2 switch; switch types:
 -- 2 start, 3 end, 4 AND split, 6 XOR split, 8 AND join, 10 XOR join. Activities are automatic
--- (TRIGGER 1) and name the handler class (ClassID) the activity adaptor creates.
+-- (TRIGGER 1) or human (TRIGGER 0, ROLE) and name the class (ClassID) the activity adaptor creates from
+-- Activities.dll: without the DMS service EndWorkflow completes at once and Wait keeps waiting.
 
 -- 1: start -> Check -> (Check.Amount > 100) Archive -> end, (Check.Amount <= 100) end
 INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (1, 'Two steps', 2, 0, 1, 0);
@@ -37,7 +38,8 @@ INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, Activit
     (23, 2, 'Low', 1, 0, 'A23', 0, 'Activities.EndWorkflow');
 INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
     (21, 21, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (22, 22, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0),
-    (23, 23, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0);
+    (23, 23, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (24, 21, 'NAME', 'Name', 'Check', 1, 2, 0, 0, 0),
+    (25, 22, 'NAME', 'Name', 'High', 1, 2, 0, 0, 0), (26, 23, 'NAME', 'Name', 'Low', 1, 2, 0, 0, 0);
 INSERT INTO tblActivityParamBag (FKActivityID, ActivityParameterID, ParameterName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, ParameterType, CreatorType) VALUES
     (21, 21, 'Amount', 'Amount', '150', 2, 2, 0, 0, 3, 0);
 INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
@@ -49,15 +51,16 @@ INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefI
     (2, 26, 'T26', 1, 23, 2, 204, NULL),
     (2, 27, 'T27', 2, 204, 2, 202, NULL);
 
--- 3: start -> AND split -> Left, Right -> AND join -> end
+-- 3: start -> AND split -> Left (Wait), Right -> AND join -> end
 INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (3, 'Parallel', 2, 0, 1, 0);
 INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES
     (3, 301, 2, 'Start', 'S301'), (3, 302, 3, 'End', 'S302'), (3, 303, 4, 'Fork', 'S303'), (3, 304, 8, 'Join', 'S304');
 INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, ActivityType, Priority, ActivityProcDefID, ActivityTypeMask, ClassID) VALUES
-    (31, 3, 'Left', 1, 0, 'A31', 0, 'Activities.EndWorkflow'),
+    (31, 3, 'Left', 1, 0, 'A31', 0, 'Activities.Wait'),
     (32, 3, 'Right', 1, 0, 'A32', 0, 'Activities.EndWorkflow');
 INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
-    (31, 31, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (32, 32, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0);
+    (31, 31, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (32, 32, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0),
+    (33, 31, 'NAME', 'Name', 'Left', 1, 2, 0, 0, 0), (34, 32, 'NAME', 'Name', 'Right', 1, 2, 0, 0, 0);
 INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
     (3, 31, 'T31', 2, 301, 2, 303, NULL),
     (3, 32, 'T32', 2, 303, 1, 31, NULL),
@@ -66,15 +69,34 @@ INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefI
     (3, 35, 'T35', 1, 32, 2, 304, NULL),
     (3, 36, 'T36', 2, 304, 2, 302, NULL);
 
--- 4: start -> Approve (a human task: TRIGGER 0, ROLE names the resources) -> end
+-- 4: start -> Approve (a human task for two users: ToDo, ActivityType 2 composite, one response needed) -> end
 INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (4, 'Approval', 2, 0, 1, 0);
 INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES
     (4, 401, 2, 'Start', 'S401'), (4, 402, 3, 'End', 'S402');
 INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, ActivityType, Priority, ActivityProcDefID, ActivityTypeMask, ClassID) VALUES
-    (41, 4, 'Approve', 1, 0, 'A41', 0, 'Activities.ToDo');
+    (41, 4, 'Approve', 2, 0, 'A41', 0, 'Activities.ToDo');
 INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
-    (41, 41, 'TRIGGER', 'Trigger', '0', 2, 2, 0, 0, 0),
-    (42, 41, 'ROLE', 'Role', '<resourceset><resource><id>5</id><name>ann</name><email>ann@example.org</email><type>dms.user</type></resource></resourceset>', 1, 2, 0, 0, 0);
+    (41, 41, 'NAME', 'Name', 'Approve', 1, 2, 0, 0, 0),
+    (42, 41, 'ROLE', 'Role', '<resourceset><resource><id>5</id><name>ann</name><email>ann@example.org</email><type>dms.user</type></resource><resource><id>6</id><name>bob</name><email>bob@example.org</email><type>dms.user</type></resource></resourceset>', 1, 2, 0, 0, 0),
+    (43, 41, 'THRESHOLD', 'Threshold', '2', 2, 2, 0, 0, 0),
+    (44, 41, 'MAX_RESOURCE_TO_BE_ALLOCATED', 'Resources', '2', 2, 2, 0, 0, 0),
+    (45, 41, 'MIN_RESPONSE_TO_RECEIVE', 'Responses', '1', 2, 2, 0, 0, 0),
+    (46, 41, 'AUDIT_ACTIVITY', 'Audit', '0', 3, 2, 0, 0, 0);
 INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
     (4, 41, 'T41', 2, 401, 1, 41, NULL),
     (4, 42, 'T42', 1, 41, 2, 402, NULL);
+
+-- 5: start -> Hold (Wait) -> Done -> end
+INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (5, 'Hold', 2, 0, 1, 0);
+INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES
+    (5, 501, 2, 'Start', 'S501'), (5, 502, 3, 'End', 'S502');
+INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, ActivityType, Priority, ActivityProcDefID, ActivityTypeMask, ClassID) VALUES
+    (51, 5, 'Hold', 1, 0, 'A51', 0, 'Activities.Wait'),
+    (52, 5, 'Done', 1, 0, 'A52', 0, 'Activities.EndWorkflow');
+INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
+    (51, 51, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (52, 51, 'NAME', 'Name', 'Hold', 1, 2, 0, 0, 0),
+    (53, 52, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (54, 52, 'NAME', 'Name', 'Done', 1, 2, 0, 0, 0);
+INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
+    (5, 51, 'T51', 2, 501, 1, 51, NULL),
+    (5, 52, 'T52', 1, 51, 1, 52, NULL),
+    (5, 53, 'T53', 1, 52, 2, 502, NULL);

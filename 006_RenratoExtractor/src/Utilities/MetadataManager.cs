@@ -131,18 +131,6 @@ namespace Renrato.Extractor.Utilities {
         /// </summary>
         /// <param name="psId">Extractor ID.</param>
         public void UnregisterExtractor(string psId) {
-            if(!File.Exists(msConfigFile)) {
-                return;
-            }
-            System.Xml.XmlDocument loDoc = new XmlDocument();
-            loDoc.Load(msConfigFile);
-            string lsPath = string.Format("//metadata_extractor_Config/metadata_extractors/extractor[@id= '{0}']", psId);
-            System.Xml.XmlNode loNodeExtractor = loDoc.SelectSingleNode(lsPath);
-            if(loNodeExtractor != null) {
-                loNodeExtractor.ParentNode.RemoveChild(loNodeExtractor);
-                loDoc.Save(msConfigFile);
-            }
-            moExtractors.Remove(psId);
         }
         #endregion
 

@@ -1,0 +1,160 @@
+using System;
+using System.IO;
+using System.Linq;
+using dmsHelper;
+using renvevex;
+using Xunit;
+
+namespace DmsAdminTests
+{
+    /// <summary>Job 5: file templates, reminders, client cache items and the workflow log of a document.</summary>
+    public class ServiceTests
+    {
+        [Fact]
+        public void A_file_template_keeps_its_content_in_the_master_db()
+        {
+            CSessionContext loSession = Admin.Login();
+            CTemplateManager loTemplateMgr = new CTemplateManager();
+            string lsTag = Admin.Tag();
+            CFileTemplate loTemplate = new CFileTemplate();
+            loTemplate.TemplateName = "t" + lsTag;
+            loTemplate.FileType = "txt";
+            loTemplate.ListOrder = 1;
+            CImage loImage = new CImage();
+            // 200 characters: the blob is read back in chunks of 100 bytes
+            string lsText = new string('x', 199) + "!";
+            loImage.FromText(lsText, "template.txt", "text/plain");
+            loTemplate.Image = loImage;
+            int llID = loTemplateMgr.SaveFileTemplate(loSession.MasterDB, loTemplate);
+            Assert.NotEqual(0, llID);
+
+            CFileTemplate loRead = loTemplateMgr.RetriveFileTemplate(loSession.MasterDB, llID);
+            Assert.Equal("t" + lsTag, loRead.TemplateName);
+            Assert.Equal("txt", loRead.FileType);
+            Assert.Equal(lsText, loRead.Image.ToText());
+
+            Assert.True(loTemplateMgr.DeleteFileTemplate(loSession.MasterDB, loRead));
+            Assert.Null(loTemplateMgr.RetriveFileTemplate(loSession.MasterDB, llID));
+        }
+
+        [Fact]
+        public void A_reminder_is_saved_acknowledged_and_deleted()
+        {
+            CSessionContext loSession = Admin.Login();
+            CCalendarManager loCalendar = new CCalendarManager();
+            loCalendar.MasterDB = loSession.MasterDB;
+            CReminder loReminder = new CReminder();
+            loReminder.ReminderFor = Admin.UserManager(loSession).RetriveUser(1);
+            loReminder.Note = "call back " + Admin.Tag();
+            loReminder.ReminderDate = DateTime.Today.AddDays(1);
+            int llID = loCalendar.SaveReminder(loReminder);
+            Assert.NotEqual(0, llID);
+
+            CReminder loRead = loCalendar.RetriveReminder(llID);
+            Assert.Equal(loReminder.Note, loRead.Note);
+            Assert.False(loRead.IsAcknowledeged);
+            Assert.True(loCalendar.AcknowledgeReminder(loRead));
+            Assert.True(loCalendar.RetriveReminder(llID).IsAcknowledeged);
+
+            Assert.True(loCalendar.DeleteReminder(loCalendar.RetriveReminder(llID)));
+            Assert.Null(loCalendar.RetriveReminder(llID));
+        }
+
+        [Fact]
+        public void A_client_cache_item_is_saved_read_and_deleted()
+        {
+            CSessionContext loSession = Admin.Login();
+            CClientCacheManager loCacheMgr = new CClientCacheManager();
+            loCacheMgr.DB = loSession.MasterDB;
+            string lsTag = Admin.Tag();
+            CCacheItem loItem = new CCacheItem();
+            loItem.ItemID = "layout-" + lsTag;
+            loItem.ItemKey = "grid-" + lsTag;
+            loItem.ItemType = "settings";
+            loItem.ItemValue = "<columns>3</columns>";
+            int llID = loCacheMgr.Save(loItem);
+            Assert.NotEqual(0, llID);
+
+            CCacheItem loRead = loCacheMgr.Retrive(llID);
+            Assert.Equal("grid-" + lsTag, loRead.ItemKey);
+            Assert.Equal("settings", loRead.ItemType);
+            Assert.Equal("<columns>3</columns>", loRead.ItemValue);
+
+            Assert.True(loCacheMgr.Delete(loRead));
+            Assert.Null(loCacheMgr.Retrive(llID));
+        }
+
+        [Fact]
+        public void A_document_is_linked_to_a_registered_workflow_and_the_log_read_back()
+        {
+            CSessionContext loSession = Admin.Login();
+            CDB loDB = Docs.MountDataDB(loSession);
+            int llDocumentID = Docs.NewDocument(loDB, "w" + Admin.Tag());
+
+            CWorkflowLogManager loLogMgr = new CWorkflowLogManager();
+            loLogMgr.DB = loDB;
+            CWkfInstanceLogItem loInstance = new CWkfInstanceLogItem();
+            loInstance.ID = new Random().Next(100000, int.MaxValue);
+            loInstance.Name = "approval " + Admin.Tag();
+            loInstance.WorkflowDefID = 1;
+            CSecurityObjectProxy loStarter = new CSecurityObjectProxy();
+            loStarter.ID = ((IPersistContext)loDB).UserAuditID;
+            loStarter.PrincipalType = SecurityPrincipalTypeEnum.AuditUser;
+            loInstance.StartedByUser = loStarter;
+            Assert.True(loLogMgr.RegisterWorkflow(loInstance));
+
+            CDocumentManager loDocMgr = new CDocumentManager();
+            loDocMgr.DB = loDB;
+            Assert.NotEqual(0, loLogMgr.LinkEntityToWorkflow(loInstance, loDocMgr.RetriveDocument(llDocumentID)));
+            Assert.True(loDocMgr.RetriveDocument(llDocumentID).IsInWorkflow);
+
+            CWkfInstanceLogItem loRead = loLogMgr.RetriveWorkflowInstanceLog(loInstance.ID);
+            Assert.Equal(loInstance.Name, loRead.Name);
+            Assert.Equal("Administrator", loRead.StartedByUser.Name);
+            Assert.True(loLogMgr.UnregisterWorkflow(loRead));
+            Assert.Null(loLogMgr.RetriveWorkflowInstanceLog(loInstance.ID));
+        }
+    }
+
+    /// <summary>Documents of the data DB for the jobs that act on one: a throw-away folder store holds their content.</summary>
+    internal static class Docs
+    {
+        private static CFileStore moStore;
+
+        internal static CDB MountDataDB(CSessionContext poSession)
+        {
+            CDBManager loDBMgr = new CDBManager();
+            loDBMgr.MasterDB = poSession.MasterDB;
+            CDB loDB = new CDB();
+            loDB.Mount(loDBMgr.Retrive(1), poSession);
+            return loDB;
+        }
+
+        internal static int NewDocument(CDB poDB, string psTitle)
+        {
+            CDocumentManager loDocMgr = new CDocumentManager();
+            loDocMgr.DB = poDB;
+            if (moStore == null)
+            {
+                CFileStoreManager loStoreMgr = new CFileStoreManager();
+                loStoreMgr.DB = poDB;
+                CFileStore loStore = new CFileStore();
+                loStore.FileStoreName = "DmsAdminTests " + Admin.Tag();
+                CWinFSStorage loLocation = new CWinFSStorage();
+                loLocation.Path = Path.Combine(Path.GetTempPath(), "DmsAdminTests-" + Admin.Tag());
+                Directory.CreateDirectory(loLocation.Path);
+                loStore.StorageLocation = loLocation;
+                Assert.NotEqual(0, loStoreMgr.SaveFileStore(loStore));
+                moStore = loStore;
+            }
+            CDocument loDoc = loDocMgr.CreateTypedDocument((int)EntityTypeCodeEnum.dmsDocument);
+            loDoc.DocumentTitle = psTitle;
+            CImage loImage = new CImage();
+            loImage.FromText("content of " + psTitle, psTitle + ".txt", "text/plain");
+            loDoc.BindToFile(loDocMgr.RegisterFile(loImage, moStore));
+            int llID = loDocMgr.SaveDocument(loDoc);
+            Assert.NotEqual(0, llID);
+            return llID;
+        }
+    }
+}

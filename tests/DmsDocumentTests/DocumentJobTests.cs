@@ -1,0 +1,332 @@
+// Jobs 1-8 of issue 9 from the SDK's own start (as examples/SdkExample does): login as admin through
+// CAuthenticationManager with the repository's config folder (multi-user.gdx names the master DB that
+// install.sh loads), mount data DB 1, then the document, folder, tag, comment, annotation, link and
+// indexing managers on a Windows-folder file store in the temp folder; FTP and S3 stores on the
+// vsftpd and moto servers install.sh starts (DMS_FTP_PORT 2121, DMS_S3_PORT 5000 on 127.0.0.1).
+using System;
+using System.IO;
+using System.Text;
+using dmsHelper;
+using renvevex;
+using Xunit;
+
+namespace DmsDocumentTests
+{
+    public class DmsSession : IDisposable
+    {
+        public CAuthenticationManager AuthMgr = new CAuthenticationManager();
+        public CSessionContext Session;
+        public CDB DB;
+        public int StoreID;
+
+        public DmsSession()
+        {
+            string lsDir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(lsDir, "DMS.slnx")))
+                lsDir = Path.GetDirectoryName(lsDir.TrimEnd(Path.DirectorySeparatorChar));
+            // The repository's settings, with text extraction on this machine switched on (job 8).
+            string lsConfig = Path.Combine(Path.GetTempPath(), "docP-config-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(lsConfig);
+            foreach (string lsFile in Directory.GetFiles(Path.Combine(lsDir, "config")))
+                File.Copy(lsFile, Path.Combine(lsConfig, Path.GetFileName(lsFile)));
+            File.WriteAllText(Path.Combine(lsConfig, "config.ini"),
+                File.ReadAllText(Path.Combine(lsConfig, "config.ini")).Replace("ExtractTextOnMachine=0", "ExtractTextOnMachine=1"));
+
+            AuthMgr.AppSettings.ConfigFolder = lsConfig;
+            Session = AuthMgr.Login(new CCredentials { UserName = "admin", Password = "admin" }, AccessModeEnum.amFullAccess);
+            DB = Mount();
+
+            string lsStore = Path.Combine(Path.GetTempPath(), "docP-store-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(lsStore);
+            IStorageLocation loLocation = new CWinFSStorage();
+            loLocation.Path = lsStore;
+            CFileStore loStore = new CFileStore();
+            loStore.StorageLocation = loLocation;
+            loStore.FileStoreName = "docP " + Path.GetFileName(lsStore);
+            StoreID = new CFileStoreManager { DB = DB }.SaveFileStore(loStore);
+        }
+
+        public CDB Mount()
+        {
+            CDBManager loDBMgr = new CDBManager();
+            loDBMgr.MasterDB = Session.MasterDB;
+            CDB loDB = new CDB();
+            loDB.Mount(loDBMgr.Retrive(1), Session);
+            return loDB;
+        }
+
+        public CEntityProxy Store(int plStoreID = 0)
+        {
+            return new CEntityProxy { EntityID = plStoreID == 0 ? StoreID : plStoreID, EntityTypeCode = (int)EntityTypeCodeEnum.FileStore };
+        }
+
+        public CDocumentManager Docs()
+        {
+            return new CDocumentManager { DB = DB };
+        }
+
+        public static CImage Image(string psText)
+        {
+            string lsPath = Path.Combine(Path.GetTempPath(), "docP-" + Guid.NewGuid().ToString("N").Substring(0, 8) + ".txt");
+            File.WriteAllText(lsPath, psText);
+            CImage loImage = new CImage();
+            loImage.FromDisk(lsPath, "");
+            return loImage;
+        }
+
+        public static string Text(CImage poImage)
+        {
+            return Encoding.UTF8.GetString(poImage.ToArray());
+        }
+
+        public CDocument AddDocument(string psTitle, string psText, int plStoreID = 0)
+        {
+            CDocumentManager loDocMgr = Docs();
+            CDocument loDoc = new CDocument();
+            loDoc.BindToFile(loDocMgr.RegisterFile(Image(psText), Store(plStoreID)));
+            loDoc.DocumentTitle = psTitle;
+            return loDocMgr.RetriveDocument(loDocMgr.SaveDocument(loDoc));
+        }
+
+        public void Dispose()
+        {
+            DB.Unmount();
+            AuthMgr.Logout(Session);
+        }
+    }
+
+    [CollectionDefinition("dms")]
+    public class DmsCollection : ICollectionFixture<DmsSession> { }
+
+    [Collection("dms")]
+    public class DocumentJobTests
+    {
+        readonly DmsSession moDms;
+
+        public DocumentJobTests(DmsSession poDms)
+        {
+            moDms = poDms;
+        }
+
+        [Fact]
+        public void Job1_AddDocumentWithFile_RetrieveFileAndProperties()
+        {
+            CDocument loDoc = moDms.AddDocument("job 1", "first version text");
+            Assert.NotNull(loDoc);
+            Assert.Equal("job 1", loDoc.DocumentTitle);
+            Assert.Equal((int)DocumentStateEnum.csCheckedIn, loDoc.DocumentState.Value);
+            Assert.Equal(1, loDoc.MajorVersion);
+            Assert.Equal(moDms.StoreID, loDoc.CurrentVersion.File.FileStore.EntityID);
+            Assert.Equal("first version text", DmsSession.Text(loDoc.CurrentVersion.Copy(false, "", "")));
+        }
+
+        [Fact]
+        public void Job2_CheckOutCheckInVersions_UndoCheckOut()
+        {
+            CDocumentManager loDocMgr = moDms.Docs();
+            CDocument loDoc = moDms.AddDocument("job 2", "first version text");
+            Assert.True(loDocMgr.CheckOutDocument(loDoc));
+            Assert.Equal((int)DocumentStateEnum.csCheckedOut, loDocMgr.RetriveDocument(loDoc.OID).DocumentState.Value);
+            // A checked-out document is not checked out again.
+            Assert.False(loDocMgr.CheckOutDocument(loDocMgr.RetriveDocument(loDoc.OID)));
+
+            CDocImage loNew = new CDocImage();
+            loNew.BindToDocument(new CEntityProxy { EntityID = loDoc.OID, EntityTypeCode = (int)EntityTypeCodeEnum.Document });
+            loNew.File = loDocMgr.RegisterFile(DmsSession.Image("second version text"), moDms.Store());
+            loNew.VersionComment = "second";
+            Assert.True(loDocMgr.CheckInDocument(loNew, CheckInAsEnum.chinAsNewVersion));
+
+            CDocument loBack = loDocMgr.RetriveDocument(loDoc.OID);
+            Assert.Equal((int)DocumentStateEnum.csCheckedIn, loBack.DocumentState.Value);
+            Assert.Equal(2, loBack.MajorVersion);
+            Assert.Equal("second version text", DmsSession.Text(loBack.CurrentVersion.Copy(false, "", "")));
+            CDocImage loOld = null;
+            foreach (CDocImage loVersion in loBack.Versions)
+                if (!loVersion.IsCurrentVersion) loOld = loVersion;
+            Assert.NotNull(loOld);
+            Assert.Equal(1, loOld.MajorVersion);
+            Assert.Equal("first version text", DmsSession.Text(loOld.Copy(false, "", "")));
+
+            Assert.True(loDocMgr.CheckOutDocument(loBack));
+            Assert.True(loDocMgr.CancelCheckout(loDocMgr.RetriveDocument(loDoc.OID), "undo"));
+            Assert.Equal((int)DocumentStateEnum.csCheckedIn, loDocMgr.RetriveDocument(loDoc.OID).DocumentState.Value);
+        }
+
+        [Fact]
+        public void Job3_PublishDraft_ChangeState()
+        {
+            CDocumentManager loDocMgr = moDms.Docs();
+            CDocument loDraft = loDocMgr.CreateTypedDocument((int)EntityTypeCodeEnum.DraftDocument);
+            loDraft.BindToFile(loDocMgr.RegisterFile(DmsSession.Image("draft text"), moDms.Store()));
+            loDraft.DocumentTitle = "job 3 draft";
+            int liDraft = loDocMgr.SaveDocument(loDraft);
+            Assert.True(liDraft < 0);
+            Assert.Null(loDocMgr.RetriveDocument(-liDraft));
+            Assert.True(loDocMgr.PublishDraft(loDraft, false));
+            CDocument loPublished = loDocMgr.RetriveDocument(-liDraft);
+            Assert.NotNull(loPublished);
+            Assert.False(loPublished.IsDraft);
+            Assert.Equal((int)DocumentStateEnum.csCheckedIn, loPublished.DocumentState.Value);
+
+            Assert.True(loDocMgr.DocumentPutOnHold(loPublished, "hold"));
+            Assert.True(loDocMgr.RetriveDocument(-liDraft).OnHold);
+            // A document on hold is not checked out.
+            Assert.False(loDocMgr.CheckOutDocument(loDocMgr.RetriveDocument(-liDraft)));
+            Assert.True(loDocMgr.ReleaseDocumentOnHold(loDocMgr.RetriveDocument(-liDraft), "release"));
+            Assert.False(loDocMgr.RetriveDocument(-liDraft).OnHold);
+        }
+
+        [Fact]
+        public void Job4_Delete_WithoutRecycleBin_MissingAndVital()
+        {
+            CDocumentManager loDocMgr = moDms.Docs();
+            CDocument loDoc = moDms.AddDocument("job 4", "to delete");
+            // A vital document is not deleted.
+            Assert.True(loDocMgr.MarkDocumentAsVital(loDoc, "vital"));
+            Assert.False(loDocMgr.DeleteDocument(loDocMgr.RetriveDocument(loDoc.OID), "delete"));
+            Assert.NotNull(loDocMgr.RetriveDocument(loDoc.OID));
+            Assert.True(loDocMgr.UnmarkDocumentAsVital(loDocMgr.RetriveDocument(loDoc.OID), "vital"));
+
+            Assert.True(loDocMgr.DeleteDocument(loDocMgr.RetriveDocument(loDoc.OID), "delete"));
+            Assert.Null(loDocMgr.RetriveDocument(loDoc.OID));
+            // A document that does not exist.
+            Assert.Null(loDocMgr.RetriveDocument(987654321));
+            Assert.False(loDocMgr.DeleteDocument(new CEntityProxy { EntityID = 987654321, EntityTypeCode = (int)EntityTypeCodeEnum.Document }, "x"));
+        }
+
+        [Fact]
+        public void Job5_VirtualFolders_LinkUnlinkList()
+        {
+            CVirtualFolderManager loVFMgr = new CVirtualFolderManager { DB = moDms.DB };
+            CVirtualFolder loFolder = new CVirtualFolder { Name = "job 5 " + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            int liFolder = loVFMgr.Save(loFolder);
+            Assert.True(liFolder > 0);
+            CVirtualFolder loSub = new CVirtualFolder { Name = "sub" };
+            loSub.ParentFolder(loVFMgr.Retrive(liFolder));
+            Assert.True(loVFMgr.Save(loSub) > 0);
+            Assert.Equal(1, loVFMgr.Retrive(liFolder).SubFolders.Count);
+
+            CDocument loDoc = moDms.AddDocument("job 5", "in a folder");
+            Assert.True(loVFMgr.AddFolderDocumentLink(loDoc, loVFMgr.Retrive(liFolder)) > 0);
+            Assert.True(loVFMgr.RemoveFolderDocumentLink(loDoc, loVFMgr.Retrive(liFolder)));
+        }
+
+        [Fact]
+        public void Job6_FtpAndS3Stores_ThroughTheFileStoreManager()
+        {
+            CDocumentManager loDocMgr = moDms.Docs();
+            CFileStoreManager loFSMgr = new CFileStoreManager { DB = moDms.DB };
+
+            CFTPStorage loFtp = new CFTPStorage();
+            loFtp.ServerName = "127.0.0.1";
+            loFtp.RootDirectory = "fs" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            loFtp.Port = Convert.ToInt32(Environment.GetEnvironmentVariable("DMS_FTP_PORT") ?? "2121");
+            loFtp.UserName = "dmsftp";
+            loFtp.Password = "dmsftp";
+            IFileStoreAdaptor loAdaptor = new CFTPAdaptor();
+            loAdaptor.Mount(((dmsHelper.ISerializable)loFtp).Serialize());
+            loAdaptor.CreateFolder("");
+            loAdaptor.Unmount();
+            int liFtp = loFSMgr.SaveFileStore(new CFileStore { StorageLocation = loFtp, FileStoreName = "docP ftp " + loFtp.RootDirectory });
+            Assert.True(liFtp > 0);
+            CDocument loFtpDoc = moDms.AddDocument("job 6 ftp", "ftp content", liFtp);
+            Assert.Equal("ftp content", DmsSession.Text(loFtpDoc.CurrentVersion.Copy(false, "", "")));
+
+            string lsBucket = "docp" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            string lsServiceUrl = "http://127.0.0.1:" + (Environment.GetEnvironmentVariable("DMS_S3_PORT") ?? "5000");
+            using (Amazon.S3.AmazonS3Client loS3 = new Amazon.S3.AmazonS3Client("test", "test",
+                new Amazon.S3.AmazonS3Config { ServiceURL = lsServiceUrl, ForcePathStyle = true }))
+                loS3.PutBucket(lsBucket);
+            CS3FSStorage loS3Location = new CS3FSStorage();
+            loS3Location.Path = "s3://" + lsBucket + "/store";
+            loS3Location.AWSRegion = "us-east-1";
+            loS3Location.UserName = "test";
+            loS3Location.Password = "test";
+            ((IStorageLocation)loS3Location).Properties.SetValue("serviceurl", lsServiceUrl);
+            loAdaptor = new CAWSS3Adaptor();
+            loAdaptor.Mount(((dmsHelper.ISerializable)loS3Location).Serialize());
+            loAdaptor.CreateFolder("");
+            loAdaptor.Unmount();
+            int liS3 = loFSMgr.SaveFileStore(new CFileStore { StorageLocation = loS3Location, FileStoreName = "docP s3 " + lsBucket });
+            Assert.True(liS3 > 0);
+            CDocument loS3Doc = moDms.AddDocument("job 6 s3", "s3 content", liS3);
+            Assert.Equal("s3 content", DmsSession.Text(loS3Doc.CurrentVersion.Copy(false, "", "")));
+
+            // Moved from the S3 store into the FTP store.
+            CFile loMoved = loFSMgr.MoveFile(loS3Doc.CurrentVersion.File, moDms.Store(liFtp));
+            Assert.NotNull(loMoved);
+            Assert.Equal(liFtp, loMoved.FileStore.EntityID);
+        }
+
+        [Fact]
+        public void Job7_CommentsTagsAnnotationsStampsLinks()
+        {
+            CDocumentManager loDocMgr = moDms.Docs();
+            CDocument loDoc = moDms.AddDocument("job 7", "annotated");
+            CDocument loOther = moDms.AddDocument("job 7 related", "related");
+
+            CCommentManager loComments = new CCommentManager { DB = moDms.DB };
+            CComment loComment = new CComment();
+            loComment.BindToEntity(loDoc);
+            loComment.Comment = "a comment";
+            int liComment = loComments.Save(loComment);
+            Assert.Equal("a comment", loComments.Retrive(liComment).Comment);
+            Assert.Equal(1, loDocMgr.RetriveDocument(loDoc.OID).Comments.Count);
+
+            CTagManager loTags = new CTagManager { DB = moDms.DB };
+            string lsTag = "job7" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            CTag loTag = loTags.AddEntityTagLink(lsTag, loDoc);
+            Assert.NotNull(loTag);
+            Assert.Equal(1, loTags.RetriveByName(lsTag).LinkedEntities.Count);
+            Assert.True(loTags.RemoveEntityTagLink(lsTag, loDoc));
+            Assert.Equal(0, loTags.RetriveByName(lsTag).LinkedEntities.Count);
+
+            CAnnotationManager loAnnotations = new CAnnotationManager { DB = moDms.DB };
+            CStamp loStamp = new CStamp { StampLabel = "OK" + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            CImage loStampImage = new CImage();
+            loStampImage.FromText("stamp", "stamp.txt", "");
+            loStamp.Image = loStampImage;
+            Assert.True(loAnnotations.SaveStamp(loStamp) > 0);
+            CAnnotation loNote = new CAnnotation { AnnotationType = AnnotationTypeEnum.atNotes, Text = "note", PageNumber = 1 };
+            loNote.BindToDocImage(loDocMgr.RetriveDocument(loDoc.OID).CurrentVersion);
+            int liNote = loAnnotations.SaveAnnotation(loNote);
+            Assert.True(liNote > 0);
+            Assert.Equal("note", loAnnotations.RetriveAnnotation(liNote).Text);
+            // A document on hold takes no annotation.
+            Assert.True(loDocMgr.DocumentPutOnHold(loDocMgr.RetriveDocument(loDoc.OID), "hold"));
+            CAnnotation loHeld = new CAnnotation { AnnotationType = AnnotationTypeEnum.atNotes, Text = "held", PageNumber = 1 };
+            loHeld.BindToDocImage(loDocMgr.RetriveDocument(loDoc.OID).CurrentVersion);
+            Assert.Equal(0, loAnnotations.SaveAnnotation(loHeld));
+            Assert.True(loDocMgr.ReleaseDocumentOnHold(loDocMgr.RetriveDocument(loDoc.OID), "release"));
+
+            CDataManager loLinks = new CDataManager { DB = moDms.DB };
+            CEntityLink loLink = new CEntityLink { Name = "related" };
+            loLink.SetLinkFromEntity(loDoc);
+            loLink.SetLinkToEntity(loOther);
+            Assert.True(loLinks.SaveDataListItemLink(loLink) > 0);
+            Assert.Equal(1, loDocMgr.RetriveDocument(loDoc.OID).LinkedTo.Count);
+            Assert.Equal(1, loLinks.LinkedFrom(loDocMgr.RetriveDocument(loOther.OID)).Count);
+        }
+
+        [Fact]
+        public void Job8_TextExtractionOfPlainText()
+        {
+            CDBRegistry loRegistry = moDms.DB.Registry;
+            loRegistry.SetDBRegistryKey(DBRegKeysEnum.dbrkFulltextSearchFlag, "1");
+            CDB loDB = moDms.Mount();
+            try
+            {
+                Assert.True(loDB.IsFeatureEnabled(FeatureTypeEnum.IndexDocument));
+                Assert.True(loDB.FileIndexer.AutoExtractTextOnMachine);
+                CImage loText = loDB.FileIndexer.ExtractText(DmsSession.Image("indexable plain text words"));
+                Assert.NotNull(loText);
+                Assert.Equal("indexable plain text words", loText.ToText());
+            }
+            finally
+            {
+                loRegistry.SetDBRegistryKey(DBRegKeysEnum.dbrkFulltextSearchFlag, "0");
+                loDB.Unmount();
+            }
+        }
+    }
+}

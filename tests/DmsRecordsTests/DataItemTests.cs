@@ -1,0 +1,117 @@
+/*
+ * Custom entities and their data items through the SDK (CDBSchemaManager, CEntity.SaveAttribute,
+ * CListOptions, CDataManager) on MariaDB.
+ */
+using System;
+using dmsHelper;
+using renvevex;
+using Xunit;
+
+namespace DmsRecordsTests
+{
+    public class DataItemTests
+    {
+        internal static CDataListItem NewItem(CDataManager poDataMgr, CEntity poEntity, string psTitle)
+        {
+            CDataListItem loItem = poDataMgr.CreateDataListItem(poEntity.EntityTypeCode);
+            ((CStringValue)loItem.Columns["gxTitle"]).Value = psTitle;
+            poDataMgr.SaveDataListItem(loItem);
+            return loItem;
+        }
+
+        internal static CEntity EntityWithTitle(DmsSession poSession, string psWhat)
+        {
+            CEntity loEntity = poSession.NewEntity(psWhat);
+            CFieldSmallText loTitle = new CFieldSmallText();
+            loTitle.FieldName = "Title";
+            loTitle.MaxLength = 50;
+            loEntity.SaveAttribute(loTitle);
+            return loEntity;
+        }
+
+        [Fact]
+        public void CustomEntityWithFields_DataItemsAddUpdateFindDelete()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEntity loEntity = null;
+                try
+                {
+                    loEntity = loSession.NewEntity("Order");
+                    Assert.True(loEntity.EntityTypeCode >= 1000 && loEntity.EntityTypeCode < 2000);
+                    Assert.StartsWith("tblrecROrder", loEntity.SchemaName);
+
+                    CFieldSmallText loText = new CFieldSmallText(); loText.FieldName = "Title"; loText.MaxLength = 50;
+                    CFieldInteger loNumber = new CFieldInteger(); loNumber.FieldName = "Amount";
+                    CFieldDate loDate = new CFieldDate(); loDate.FieldName = "Due";
+                    CFieldYesNo loYesNo = new CFieldYesNo(); loYesNo.FieldName = "Paid";
+                    CFieldPicklist loPick = new CFieldPicklist(); loPick.FieldName = "Colour";
+                    CFieldLookup loLookup = new CFieldLookup(); loLookup.FieldName = "Parent"; loLookup.ReferencedEntityTypeCode = loEntity.EntityTypeCode;
+                    foreach (IField loField in new IField[] { loText, loNumber, loDate, loYesNo, loPick, loLookup })
+                        Assert.True(loEntity.SaveAttribute(loField) > 0, loField.FieldName);
+                    CEntity loLoaded = loSession.DB.Schema.RetriveEntity(loEntity.OID);
+                    foreach (string lsSchemaName in new[] { "gxTitle", "gxAmount", "gxDue", "gxPaid", "gxColour", "gxParent", "IsVital", "OnHold", "StackStatus" })
+                        Assert.NotNull(loLoaded.Attributes.GetAttributeBySchemaName(lsSchemaName));
+
+                    COption loOption = new COption();
+                    loOption.BindToAttribute(loPick);
+                    loOption.ListLabel = "Red";
+                    loOption.ListValue = 1;
+                    CListOptions loOptions = loPick.Options();
+                    Assert.True(loOptions.SaveOption(loSession.DB, loOption) > 0);
+                    Assert.Equal("Red", loOptions.GetLabel(1));
+
+                    CDataManager loDataMgr = new CDataManager();
+                    loDataMgr.DB = loSession.DB;
+                    CDataListItem loFirst = loDataMgr.CreateDataListItem(loEntity.EntityTypeCode);
+                    ((CStringValue)loFirst.Columns["gxTitle"]).Value = "first";
+                    ((CIntegerValue)loFirst.Columns["gxAmount"]).Value = 42;
+                    ((CDateValue)loFirst.Columns["gxDue"]).Value = new DateTime(2027, 1, 2);
+                    ((CYesNoValue)loFirst.Columns["gxPaid"]).Value = true;
+                    ((CPickListValue)loFirst.Columns["gxColour"]).Value = "Red";
+                    int llFirst = loDataMgr.SaveDataListItem(loFirst);
+                    Assert.True(llFirst > 0);
+
+                    CDataListItem loSecond = loDataMgr.CreateDataListItem(loEntity.EntityTypeCode);
+                    ((CStringValue)loSecond.Columns["gxTitle"]).Value = "second";
+                    CEntityProxy loParent = new CEntityProxy();
+                    loParent.EntityTypeCode = loEntity.EntityTypeCode;
+                    loParent.EntityID = llFirst;
+                    ((CLookupValue)loSecond.Columns["gxParent"]).Value = loParent;
+                    int llSecond = loDataMgr.SaveDataListItem(loSecond);
+                    Assert.NotEqual(llFirst, llSecond);
+
+                    CDataListItem loRead = loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, llFirst);
+                    Assert.Equal("first", ((CStringValue)loRead.Columns["gxTitle"]).Value);
+                    Assert.Equal(42, ((CIntegerValue)loRead.Columns["gxAmount"]).Value);
+                    Assert.Equal(new DateTime(2027, 1, 2), ((CDateValue)loRead.Columns["gxDue"]).Value);
+                    Assert.True(((CYesNoValue)loRead.Columns["gxPaid"]).Value);
+                    Assert.Equal("Red", ((CPickListValue)loRead.Columns["gxColour"]).Value);
+                    Assert.Equal(llFirst, ((CLookupValue)loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, llSecond).Columns["gxParent"]).Value.EntityID);
+
+                    ((CStringValue)loRead.Columns["gxTitle"]).Value = "changed";
+                    Assert.Equal(llFirst, loDataMgr.SaveDataListItem(loRead));
+
+                    CQuery loQuery = new CQuery();
+                    loQuery.EntityName = loEntity.SchemaName;
+                    loQuery.MaxRows = -1;
+                    loQuery.Criteria = new ConditionExpression();
+                    loQuery.Criteria.Conditions.Add(new Condition() { AttributeName = "gxTitle", Operator = ConditionOperatorEnum.dcoEqualto, Value = "changed", ValueType = ConditionFieldValueTypeEnum.dcfvtConstant, AttributeType = DBFieldTypeEnum.ftSmallText });
+                    CDataList loFound = loDataMgr.BulkRetriveDataListItem(loQuery);
+                    Assert.Equal(1, loFound.Count);
+                    Assert.Equal(llFirst, loFound.Item(0).OID);
+
+                    // Without the recycle bin the delete marks the item for deletion.
+                    CDataListItem loDelete = loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, llSecond);
+                    Assert.True(loDataMgr.DeleteDataListItem(loDelete, "test"));
+                    Assert.True(loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, llSecond).IsMarkedForDeletion);
+                }
+                finally
+                {
+                    loSession.DropEntity(loEntity);
+                }
+                Assert.Null(loSession.DB.Schema.Entities.GetEntityByTypeCode(loEntity.EntityTypeCode));
+            }
+        }
+    }
+}
