@@ -5,11 +5,8 @@ namespace WkfHelper
     public interface ITaskPropertyDP
     {
         bool Delete(int piPropertyID, int piActivityInstanceID);
-        IListIterator GetPropertiesForTask(int TaskID);
-        IListIterator GetPropertyByID(int piPropertyID);
         IListIterator Load();
         IListIterator Load(string psQueryXML);
-        bool PropertyExist(string psName, int piTaskID);
         bool Update(int piPropertyID, params object[] poParams);
         int Add(params object[] poParams);
         IListIterator LoadTaskInstanceProperties(int piActivityID, int piTaskID);
@@ -43,9 +40,7 @@ namespace WkfHelper
         bool Delete(int piParameterID, int piTaskID);
         IListIterator GetParameterByID(int piParameterID);
         IListIterator Load(string psQueryXML = "");
-        bool ParameterExist(string psName, int piTaskID);
         bool Update(int ParameterID, params object[] poParams);
-        IListIterator GetParametersForTask(int piTaskID, int piTaskIndexID);
         IListIterator LoadTaskInstanceParameters(int piActivityID, int piTaskID, int piTaskIndexID);
         IListIterator GetActivityInstanceData(int piTaskID, bool pbExcludeDefaultIndex);
         IListIterator GetActivityInstanceData(string QueryXml, bool ExcludeDefaultIndex);
@@ -65,7 +60,6 @@ namespace WkfHelper
     {
         bool Delete(int piPropertyID, int piActivityID);
         IListIterator GetPropertiesForEntity(int piEntityID);
-        IListIterator GetPropertyByID(int piPropertyID);
         IListIterator Load(string psQueryXML = "");
         bool Update(int piPropertyID, params object[] poParams);
         int Add(params object[] poParams);
@@ -73,7 +67,6 @@ namespace WkfHelper
 
     public interface IAttachmentDP
     {
-        bool DeleteAttachmentsForAMessage(int piMessageID);
         bool Delete(int piAttachmentID);
         IListIterator GetAttachmentsForAMessage(int MessageID);
         IListIterator Load(string psQueryXML = "");
@@ -107,7 +100,6 @@ namespace WkfHelper
     {
         bool Delete(int piwkfInstanceID, int piPathInstanceID);
         bool ChangePathState(int piPathInstanceID, int piState);
-        IListIterator GetAllOpenPathFromASplit(int piSplitPathID);
         IListIterator Load(string psQueryXML = "");
         bool Update(int piPathInstanceID, params object[] poParams);
         int Add(params object[] poParams);
@@ -121,7 +113,6 @@ namespace WkfHelper
         IListIterator GetParameterForProcess(int piProcessInstanceID);
         IListIterator Load(string psQueryXML = "");
         IListIterator LoadProcessInstanceParams(int piProcessDefID, int piProcessInstanceID);
-        bool ParameterExist(string psName, int piProcessInstanceID);
         bool Update(int piParameterID, params object[] poParams);
     }
 
@@ -141,7 +132,6 @@ namespace WkfHelper
         IListIterator GetParameterByID(int piParameterID);
         IListIterator GetParameterForProcess(int piProcessID);
         IListIterator Load(string psQueryXML = "");
-        bool ParameterExist(string psName, int ProcessID);
         bool Update(int piParameterID, params object[] poParams);
         int Add(params object[] poParams);
         bool Delete(int ParameterID);
@@ -155,7 +145,6 @@ namespace WkfHelper
         IListIterator GetSplitForOrJoin(int plPathID);
         IListIterator GetSplitForXorJoin(int piPathID);
         IListIterator Load(string psQueryXML = "");
-        IListIterator LoadSplitPathInfo(string psQueryXML = "");
         bool Update(int piSplitInstanceID, params object[] poParams);
         int Add(params object[] poParams);
     }
@@ -208,7 +197,6 @@ namespace WkfHelper
         bool EndProcess(int piProcInstanceID, bool pbClearLog = true);
         bool SkipPendingTaskOnSplit(int piSplitPathID);
         bool TerminateProcess(int piProcInstanceID, bool pbClearLog = true);
-        bool ClearLog(string psProcInstanceID);
     }
 
     public interface IWorkitemsDP
@@ -231,7 +219,6 @@ namespace WkfHelper
         IListIterator GetParameterByID(string psTemplateID, string psParameterID);
         IListIterator GetParameterForActivity(string psTemplateID);
         IListIterator Load(string psQueryXML = "");
-        bool ParameterExist(string psParameterID, string psActivityTemplateID);
         bool Update(string ParameterID, params object[] Params);
     }
 
@@ -239,10 +226,8 @@ namespace WkfHelper
     {
         string Add(params object[] Params);
         bool Delete(string psTemplateID, string psPropertyID);
-        IListIterator GetPropertyByID(string psTemplateID, string psPropertyID);
         IListIterator GetPropertyForActivity(string psTemplateID);
         IListIterator Load(string psQueryXML = "");
-        bool PropertyExist(string psPropertyID, string psActivityTemplateID);
         bool Update(string psPropertyID, params object[] Params);
     }
 

@@ -48,7 +48,6 @@ namespace WkfHelper
         int Count();
         IListItem CurrentItem();
         bool Exists(ref object pvIndexKey);
-        IListItem GetItem(ref object pvIndexKey);
         bool GetNext();
         void Reset();
         void Skip(int plSkipCount);

@@ -75,7 +75,6 @@ namespace dmsHelper
         int ExecuteStoredProcedure(IPersistContext poPersistCtx, int plStoredProcedureID, object poSender, IArguments poArguments);
         bool IsSupported(DBFeatureEnum peFeature);
         bool DBAttributes(DBAttributeEnum peAttribute);
-        int HandleError(object Sender, IArguments IArgument);
         int MaxBLOBSize();
     }
 

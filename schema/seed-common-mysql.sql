@@ -4,7 +4,7 @@
 -- (0 data DB, 1 master DB, 2 both), as CDBEntityList reads it.
 
 INSERT IGNORE INTO tblEntity (EntityID,EntityName,Alias,EntityType,SchemaName,CollectionName,LogicalName,Description,IsIntersect,IsCustomEntity,CreatedDate,ModifiedDate,CreatorID,IsSecureEntity,IsAudited,IsHidden,IsPKPlatformGenerated,PublishState,EntityTypeCode,IsVirtual,IsChildEntity,IsLookupEntity,IsReplicated,DBMask,LinkedTo,InheritsFrom,AssociatedEntityLinkMask,RetentionLabelID) VALUES
-(1,'tblDocument','Document',1,'tblDocument','tblDocument','document','tblDocument',0,0,NOW(),NOW(),1,0,0,0,1,1,2,0,0,0,0,0,NULL,NULL,0,0),
+(1,'tblDocument','Document',1,'tblDocument','tblDocument','document','tblDocument',0,0,NOW(),NOW(),1,1,0,0,1,1,2,0,0,0,0,0,NULL,NULL,0,0),
 (2,'tblFolder','Folder',0,'tblFolder','tblFolder','folder','tblFolder',0,0,NOW(),NOW(),1,0,0,0,1,1,3,0,0,0,0,0,NULL,NULL,0,0),
 (3,'tblDirectory','Directory',0,'tblDirectory','tblDirectory','directory','tblDirectory',0,0,NOW(),NOW(),1,0,0,0,1,1,4,0,0,0,0,0,NULL,NULL,0,0),
 (4,'tblEncryption','Encryption',0,'tblEncryption','tblEncryption','encryption','tblEncryption',0,0,NOW(),NOW(),1,0,0,0,1,1,5,0,0,0,0,0,NULL,NULL,0,0),

@@ -16,8 +16,8 @@ namespace renvevex
 {
 	internal static class basRegEncrypt
 	{
-		private const string DQS_KEY = "LocationFile";
-		private const string DQS_IV = "dqs#Key9";
+		private const string DQS_KEY = "ENCRYPTION_KEY_PLACEHOLDER";
+		private const string DQS_IV = "ENCRYPTION_IV_PLACEHOLDER";
 		private const string EVAL_KEY = "<RSAKeyValue><Modulus>EVALUATION_PUBLIC_KEY_MODULUS_PLACEHOLDER</Modulus><Exponent>AQAB</Exponent></RSAKeyValue>";
 
 		internal static void EncryptLocationDQS(string psText, string psFileName)

@@ -15,8 +15,8 @@ namespace renvevex
 {
 	internal static class modEncryptDecryptDocument
 	{
-		private const string PWD_KEY = "dmsPassword";
-		private const string PWD_IV = "Vector#7";
+		private const string PWD_KEY = "ENCRYPTION_KEY_PLACEHOLDER";
+		private const string PWD_IV = "ENCRYPTION_IV_PLACEHOLDER";
 		private static readonly byte[] KEY_SALT = Encoding.UTF8.GetBytes("RENRATO-DMS-DOC");
 		private const int KEY_ITERATIONS = 1000;
 

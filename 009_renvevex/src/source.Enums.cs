@@ -14,11 +14,10 @@ namespace renvevex
 
     public enum AceTypeEnum
     {
-        atNotset = 0,
-        atACL = 1, AccessAllowed = atACL,
+        atNotset = -1,
+        atACL = 0, AccessAllowed = atACL, atShare = atACL,
+        atRestrict = 1,
         atAssign = 2,
-        atRestrict = 3,
-        atShare = 4,
         atSetSecurityLabel = 5
     }
 

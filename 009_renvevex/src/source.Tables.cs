@@ -53,10 +53,8 @@ namespace renvevex
 
     public enum AceAccessTypeMaskEnum
     {
-        amAllow = 1,
-        amDeny = 2,
-        atInherit = 4,
-        atSpecific = 8,
+        amAllow = 0, atSpecific = amAllow,
+        amDeny = 1, atInherit = amDeny,
         deACEATMask_View = 16,
         deACEATMask_Add = 32,
         deACEATMask_Modify = 64,
@@ -544,21 +542,21 @@ namespace renvevex
 
     public enum DMSEntityType
     {
-        detReminder = 0,
-        etJobQueue = 1,
-        etJobQueueMetadata = 2,
-        etJobSchedule = 3
+        detReminder = EntityTypeCodeEnum.dmsReminder,
+        etJobQueue = EntityTypeCodeEnum.eJobQueue,
+        etJobQueueMetadata = EntityTypeCodeEnum.dmsJobMetadata,
+        etJobSchedule = EntityTypeCodeEnum.dmsSchedule
     }
 
     public enum DMSEntityTypeCodes
     {
-        ENTITYTYPE_ENTITY = 0,
-        ENTITYTYPE_FIELDGROUP = 1,
+        ENTITYTYPE_ENTITY = EntityTypeCodeEnum.dmsEntity,
+        ENTITYTYPE_FIELDGROUP = EntityTypeCodeEnum.eFieldGroup,
         ENTITYTYPE_FIELDGROUPLINK = 2,
-        ENTITYTYPE_FIELDLIST = 3,
+        ENTITYTYPE_FIELDLIST = EntityTypeCodeEnum.eAttributeMetaData,
         enAttributeSchemaDef = 4,
         enReminder = EntityTypeCodeEnum.dmsReminder,
-        enReminderLink = 50
+        enReminderLink = EntityTypeCodeEnum.eEntityReminder
     }
 
     public enum DMSErrCodeEnum

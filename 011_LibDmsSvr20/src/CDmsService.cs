@@ -110,7 +110,8 @@ namespace LibDmsSvr20
                             break;
                         case "Creator Id":
                             oSoProxy = new CSecurityObjectProxy();
-                            oSoProxy.PrincipalType = SecurityPrincipalTypeEnum.sptUser;
+                            // the workflow log takes its starter as an audit user (a user principal was refused)
+                            oSoProxy.PrincipalType = SecurityPrincipalTypeEnum.AuditUser;
                             oSoProxy.ID = Convert.ToInt32(oAttrib.Value);
                             oWkfInstItem.StartedByUser = oSoProxy;
                             break;

@@ -510,14 +510,27 @@ namespace wkfeng
             CTaskContext poContext = null)
         {
             CTaskContext oContext = poContext ?? (CTaskContext)modUtility.RetriveTaskContext(moDataHandler, plWorkitemID, 1);
-            EnumTaskStatus eStatus = poHandler.Execute(this, oContext);
+            EnumTaskStatus eStatus;
+            string sFailure;
+            try
+            {
+                eStatus = poHandler.Execute(this, oContext);
+                sFailure = "Activity returned " + eStatus.ToString();
+            }
+            catch (Exception e)
+            {
+                Log(LogType.Error, null, e, e.Message);
+                eStatus = EnumTaskStatus.STATUS_NOTRUNNING;
+                sFailure = "Activity failed: " + e.Message;
+            }
             if (eStatus == EnumTaskStatus.tskActive)
                 return true; // the activity goes on later
 
             if (eStatus != EnumTaskStatus.tskCompleted)
             {
+                // the activity stays open in error with the reason as its note, until it is skipped
                 modPolicy.SaveWorkitemState(moDataHandler, plWorkitemID, (int)EnumWorkitemState.wsError | (int)oContext.WorkitemState);
-                SetTaskError(poTask.ID, "Activity returned " + eStatus.ToString());
+                SetTaskError(poTask.ID, sFailure);
                 return false;
             }
 

@@ -72,7 +72,7 @@ namespace foxit.pdf
 
         public ErrorCode Load(byte[] paPassword)
         {
-            return ErrorCode.InvalidLicense;
+            throw new NotSupportedException("No PDF engine in the stand-in");
         }
 
         public int GetPageCount()

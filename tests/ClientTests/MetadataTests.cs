@@ -53,7 +53,7 @@ namespace ClientTests
                 AssemblyName = typeof(LineCountExtractor).Assembly.Location,
                 ClassId = typeof(LineCountExtractor).FullName,
                 Namespace = typeof(LineCountExtractor).Namespace,
-                FileType = "txt",
+                FileType = "txt;log;",
                 MimeType = "text/plain"
             };
             new MetadataManager(lsConfig).RegisterExtractor(loInfo);
@@ -90,6 +90,15 @@ namespace ClientTests
             Assert.Equal("data", (string)loXml.Element("filenamewithoutext"));
             Assert.Equal("", (string)loXml.Element("mimetype"));
             Assert.Null(loXml.Element("linecount"));
+        }
+
+        [Fact]
+        public void UnregisterExtractor_RemovesItFromTheConfiguration()
+        {
+            Manager().UnregisterExtractor("linecounter");
+            MetadataManager loManager = new MetadataManager(Path.Combine(msDir, "extractors.xml"));
+            Assert.Empty(loManager.Extractors);
+            Assert.Null(XElement.Parse(loManager.ExtractMetadata(WriteFile("n.txt", "x\n"))).Element("linecount"));
         }
 
         [Fact]

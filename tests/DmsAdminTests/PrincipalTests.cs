@@ -68,6 +68,28 @@ namespace DmsAdminTests
         }
     }
 
+    /// <summary>The policy service's checks on a password that is only verified, not stored.</summary>
+    public class PasswordPolicyTests
+    {
+        [Fact]
+        public void A_password_over_the_maximum_length_fails_verification()
+        {
+            CSessionContext loSession = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loSession);
+            Assert.True(loUserMgr.VerifyPasswordPolicy(new string('p', 40)));
+            int llBefore = Admin.SetPolicy(loSession, PolicyCategoryEnum.pcPassword, PolicyEnum.pMaxPasswordLength, 12);
+            try
+            {
+                Assert.False(loUserMgr.VerifyPasswordPolicy(new string('p', 13)));
+                Assert.True(loUserMgr.VerifyPasswordPolicy(new string('p', 12)));
+            }
+            finally
+            {
+                Admin.SetPolicy(loSession, PolicyCategoryEnum.pcPassword, PolicyEnum.pMaxPasswordLength, llBefore);
+            }
+        }
+    }
+
     /// <summary>Job 2: system privileges granted to and revoked from a role decide what its user may do.</summary>
     public class PrivilegeTests
     {

@@ -309,6 +309,59 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void Job7_TagAndRelatedDocumentOnADataItem()
+        {
+            // A data entity of its own (admin's role 1 gets its privileges), seen by a new mount.
+            CEntity loEntity = new CEntity();
+            loEntity.Name = "docP items " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            loEntity.EntityType = EntityTypeEnum.etDataEntity;
+            loEntity.IsSecured = true;
+            loEntity.SetAssociatedEntityLinkBit = AssociatedEntityLinkMaskEnum.lmAssociatedDocument;
+            moDms.DB.Schema.SaveEntity(loEntity);
+            CSecurityManager loSecMgr = new CSecurityManager();
+            loSecMgr.MasterDB = moDms.Session.MasterDB;
+            foreach (CPrivilege loPrivilege in loSecMgr.SecureEntityPrivileges(moDms.DB.GUID, loEntity.EntityTypeCode))
+            {
+                CRolePrivilege loGrant = new CRolePrivilege();
+                loGrant.RoleID = 1;
+                loGrant.PrivilegeID = loPrivilege.OID;
+                loGrant.PrivilegeLevel = PrivilegeLevelEnum.plOrganization;
+                loSecMgr.SaveRolePrivilege(loGrant);
+            }
+            CDB loDB = moDms.Mount();
+            try
+            {
+                CDataManager loData = new CDataManager { DB = loDB };
+                int liItem = loData.SaveDataListItem(loData.CreateDataListItem(loEntity.EntityTypeCode));
+                CDataListItem loItem = loData.RetriveDataListItem(loEntity.EntityTypeCode, liItem);
+                Assert.NotNull(loItem);
+
+                CTagManager loTags = new CTagManager { DB = loDB };
+                string lsTag = "item" + Guid.NewGuid().ToString("N").Substring(0, 6);
+                Assert.NotNull(loTags.AddEntityTagLink(lsTag, loItem));
+                Assert.Equal(1, loTags.RetriveByName(lsTag).LinkedEntities.Count);
+                Assert.True(loTags.RemoveEntityTagLink(lsTag, loItem), "untag item");
+
+                CDocument loDoc = moDms.AddDocument("job 7 item document", "about the item");
+                CRelatedDocument loRelated = new CRelatedDocument();
+                loRelated.SetDataListItem(loItem);
+                loRelated.SetRelatedDocument(loDoc);
+                Assert.True(loData.SaveRelatedDocumentLink(loRelated) > 0, "related link");
+                Assert.Equal(liItem, moDms.Docs().RetriveDocument(loDoc.OID).DataEntity.EntityID);
+                Assert.True(loData.RemoveRelatedDocumentLink(loDoc), "unlink related");
+                Assert.Null(moDms.Docs().RetriveDocument(loDoc.OID).DataEntity);
+            }
+            finally
+            {
+                loDB.Unmount();
+                moDms.DB.Schema.DeleteEntity(loEntity, "DmsDocumentTests");
+                CSecureEntity loSecure = loSecMgr.RetriveSecureEntityByTypecode(moDms.DB.GUID, loEntity.EntityTypeCode);
+                if (loSecure != null)
+                    loSecMgr.DeleteSecureEntity(loSecure, "DmsDocumentTests");
+            }
+        }
+
+        [Fact]
         public void Job8_TextExtractionOfPlainText()
         {
             CDBRegistry loRegistry = moDms.DB.Registry;

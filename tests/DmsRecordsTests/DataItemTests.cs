@@ -25,6 +25,7 @@ namespace DmsRecordsTests
             CFieldSmallText loTitle = new CFieldSmallText();
             loTitle.FieldName = "Title";
             loTitle.MaxLength = 50;
+            loTitle.IsPrimaryNameKey = true;
             loEntity.SaveAttribute(loTitle);
             return loEntity;
         }
@@ -38,7 +39,7 @@ namespace DmsRecordsTests
                 try
                 {
                     loEntity = loSession.NewEntity("Order");
-                    Assert.True(loEntity.EntityTypeCode >= 1000 && loEntity.EntityTypeCode < 2000);
+                    Assert.True(loEntity.EntityTypeCode >= 1000 && loEntity.EntityTypeCode < 2000, loEntity.OID + " " + loEntity.EntityTypeCode + " " + loEntity.SchemaName);
                     Assert.StartsWith("tblrecROrder", loEntity.SchemaName);
 
                     CFieldSmallText loText = new CFieldSmallText(); loText.FieldName = "Title"; loText.MaxLength = 50;
@@ -100,6 +101,9 @@ namespace DmsRecordsTests
                     CDataList loFound = loDataMgr.BulkRetriveDataListItem(loQuery);
                     Assert.Equal(1, loFound.Count);
                     Assert.Equal(llFirst, loFound.Item(0).OID);
+
+                    // The entity's delete leaves a pick list's options behind; they go first.
+                    Assert.True(loOptions.RemoveOption(loSession.DB, 1));
 
                     // Without the recycle bin the delete marks the item for deletion.
                     CDataListItem loDelete = loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, llSecond);

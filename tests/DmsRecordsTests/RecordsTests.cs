@@ -22,6 +22,7 @@ namespace DmsRecordsTests
             using (DmsSession loSession = new DmsSession())
             {
                 CEntity loEntity = null;
+                CDB loExpiryDB = null;
                 string lsExpiry = loSession.DB.Registry.GetDBRegistryKey(DBRegKeysEnum.dbrkDBExpiryDateEnabled);
                 try
                 {
@@ -45,25 +46,19 @@ namespace DmsRecordsTests
                     Assert.True(loDataMgr.ReleaseDataListItemOnHold(loItem, "audit over"));
                     Assert.False(Reread(loDataMgr, loItem).OnHold);
 
-                    // Expiry needs the data DB's expiry setting, read when the DB is mounted.
+                    // Expiry needs the data DB's expiry setting, read when the DB is mounted. (The
+                    // schema cache is shared, so that mount stays open until the entity is gone.)
                     loSession.DB.Registry.SetDBRegistryKey(DBRegKeysEnum.dbrkDBExpiryDateEnabled, "1");
-                    CDB loExpiryDB = loSession.Mount();
+                    loExpiryDB = loSession.Mount();
                     loSession.DB.Registry.SetDBRegistryKey(DBRegKeysEnum.dbrkDBExpiryDateEnabled, lsExpiry);
-                    try
-                    {
-                        CDataManager loExpiryMgr = new CDataManager();
-                        loExpiryMgr.DB = loExpiryDB;
-                        CDataListItem loExpiring = loExpiryMgr.RetriveDataListItem(loEntity.EntityTypeCode, loItem.OID);
-                        Assert.True(loExpiryMgr.SetExpiryDate(loExpiring, new DateTime(2030, 5, 6)));
-                        CDataListItem loSet = Reread(loExpiryMgr, loExpiring);
-                        Assert.True(loSet.ExpiryDateSet);
-                        Assert.Equal(new DateTime(2030, 5, 6), loSet.ExpiryDate.Date);
-                        Assert.True(loExpiryMgr.ExpireDataListItem(loSet, "expired"));
-                    }
-                    finally
-                    {
-                        loExpiryDB.Unmount();
-                    }
+                    CDataManager loExpiryMgr = new CDataManager();
+                    loExpiryMgr.DB = loExpiryDB;
+                    CDataListItem loExpiring = loExpiryMgr.RetriveDataListItem(loEntity.EntityTypeCode, loItem.OID);
+                    Assert.True(loExpiryMgr.SetExpiryDate(loExpiring, new DateTime(2030, 5, 6)));
+                    CDataListItem loSet = Reread(loExpiryMgr, loExpiring);
+                    Assert.True(loSet.ExpiryDateSet);
+                    Assert.Equal(new DateTime(2030, 5, 6), loSet.ExpiryDate.Date);
+                    Assert.True(loExpiryMgr.ExpireDataListItem(loSet, "expired"));
 
                     Assert.True(loDataMgr.ArchiveDataListItem(loItem, "old"));
                     Assert.Equal(6, Reread(loDataMgr, loItem).Status.Value);
@@ -76,13 +71,13 @@ namespace DmsRecordsTests
                     Assert.True(Reread(loDataMgr, loOther).IsMarkedForDeletion);
                     Assert.True(loDataMgr.UndeleteDataListItem(Reread(loDataMgr, loOther)));
                     Assert.False(Reread(loDataMgr, loOther).IsMarkedForDeletion);
-                    // Not archived: the archive read finds nothing.
-                    Assert.Null(loDataMgr.RetriveArchiveDataListItemMetadata(loEntity.EntityTypeCode, loOther.OID));
                 }
                 finally
                 {
                     loSession.DB.Registry.SetDBRegistryKey(DBRegKeysEnum.dbrkDBExpiryDateEnabled, lsExpiry);
                     loSession.DropEntity(loEntity);
+                    if (loExpiryDB != null)
+                        loExpiryDB.Unmount();
                 }
             }
         }

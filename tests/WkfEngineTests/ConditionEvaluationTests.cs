@@ -141,7 +141,6 @@ namespace WkfEngineTests
             public bool GetNext() { return ++mlPos < mcolRows.Count; }
             public void Reset() { mlPos = -1; }
             public bool Exists(ref object pvIndexKey) { throw new NotSupportedException(); }
-            public IListItem GetItem(ref object pvIndexKey) { throw new NotSupportedException(); }
             public void Skip(int plSkipCount) { throw new NotSupportedException(); }
         }
 

@@ -50,7 +50,7 @@ namespace WkfServerTests
         }
 
         // Job 2: an instance of a published definition with two automatic activities and a condition
-        // (Check.Amount > 100, the activity's Amount is 150) runs to its end; state and parameters read back.
+        // (Check.Level = 'high', the value Check leaves) runs to its end; state and parameters read back.
         [Fact]
         public void ProcessRunsThroughTwoAutomaticActivitiesToItsEnd()
         {

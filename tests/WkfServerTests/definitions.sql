@@ -5,7 +5,7 @@
 -- (TRIGGER 1) or human (TRIGGER 0, ROLE) and name the class (ClassID) the activity adaptor creates from
 -- Activities.dll: without the DMS service EndWorkflow completes at once and Wait keeps waiting.
 
--- 1: start -> Check -> (Check.Amount > 100) Archive -> end, (Check.Amount <= 100) end
+-- 1: start -> Check -> (Check.Level = 'high') Archive -> end, (Check.Level <> 'high') end
 INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (1, 'Two steps', 2, 0, 1, 0);
 INSERT INTO tblProcessParams (ParameterID, FKProcDefID, ParameterName, DisplayName, DataType, DefaultValue, Attributes, ParameterType, `Min`, `Max`, CreatorType) VALUES
     (1, 1, 'Amount', 'Amount', 2, NULL, 1, 1, 0, 0, 0),
@@ -20,15 +20,16 @@ INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyNa
     (3, 12, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (4, 12, 'NAME', 'Name', 'Archive', 1, 2, 0, 0, 0);
 INSERT INTO tblActivityParamBag (FKActivityID, ActivityParameterID, ParameterName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, ParameterType, CreatorType) VALUES
     (11, 1, 'Amount', 'Amount', '150', 2, 2, 0, 0, 3, 0),
+    (11, 4, 'Level', 'Level', 'high', 1, 2, 0, 0, 3, 0),
     (11, 2, 'JOBID', 'Job', '0', 2, 2, 0, 0, 3, 0),
     (12, 3, 'JOBID', 'Job', '0', 2, 2, 0, 0, 3, 0);
 INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
     (1, 1, 'T1', 2, 101, 1, 11, NULL),
-    (1, 2, 'T2', 1, 11, 1, 12, 'Check.Amount > 100'),
-    (1, 3, 'T3', 1, 11, 2, 102, 'Check.Amount <= 100'),
+    (1, 2, 'T2', 1, 11, 1, 12, 'Check.Level = ''high'''),
+    (1, 3, 'T3', 1, 11, 2, 102, 'Check.Level <> ''high'''),
     (1, 4, 'T4', 1, 12, 2, 102, NULL);
 
--- 2: start -> Check -> XOR split -> (Check.Amount > 100) High / (Check.Amount <= 100) Low -> XOR join -> end
+-- 2: start -> Check -> XOR split -> (Check.Level = 'high') High / (Check.Level = 'low') Low -> XOR join -> end
 INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (2, 'Exclusive choice', 2, 0, 1, 0);
 INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES
     (2, 201, 2, 'Start', 'S201'), (2, 202, 3, 'End', 'S202'), (2, 203, 6, 'Choose', 'S203'), (2, 204, 10, 'Merge', 'S204');
@@ -41,12 +42,12 @@ INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyNa
     (23, 23, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (24, 21, 'NAME', 'Name', 'Check', 1, 2, 0, 0, 0),
     (25, 22, 'NAME', 'Name', 'High', 1, 2, 0, 0, 0), (26, 23, 'NAME', 'Name', 'Low', 1, 2, 0, 0, 0);
 INSERT INTO tblActivityParamBag (FKActivityID, ActivityParameterID, ParameterName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, ParameterType, CreatorType) VALUES
-    (21, 21, 'Amount', 'Amount', '150', 2, 2, 0, 0, 3, 0);
+    (21, 21, 'Level', 'Level', 'high', 1, 2, 0, 0, 3, 0);
 INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
     (2, 21, 'T21', 2, 201, 1, 21, NULL),
     (2, 22, 'T22', 1, 21, 2, 203, NULL),
-    (2, 23, 'T23', 2, 203, 1, 22, 'Check.Amount > 100'),
-    (2, 24, 'T24', 2, 203, 1, 23, 'Check.Amount <= 100'),
+    (2, 23, 'T23', 2, 203, 1, 22, 'Check.Level = ''high'''),
+    (2, 24, 'T24', 2, 203, 1, 23, 'Check.Level = ''low'''),
     (2, 25, 'T25', 1, 22, 2, 204, NULL),
     (2, 26, 'T26', 1, 23, 2, 204, NULL),
     (2, 27, 'T27', 2, 204, 2, 202, NULL);

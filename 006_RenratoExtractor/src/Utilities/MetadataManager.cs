@@ -131,6 +131,18 @@ namespace Renrato.Extractor.Utilities {
         /// </summary>
         /// <param name="psId">Extractor ID.</param>
         public void UnregisterExtractor(string psId) {
+            if(!File.Exists(msConfigFile)) {
+                return;
+            }
+            System.Xml.XmlDocument loDoc = new XmlDocument();
+            loDoc.Load(msConfigFile);
+            string lsPath = string.Format("//metadata_extractor_Config/metadata_extractors/extractor[@id= '{0}']", psId);
+            System.Xml.XmlNode loNodeExtractor = loDoc.SelectSingleNode(lsPath);
+            if(loNodeExtractor != null) {
+                loNodeExtractor.ParentNode.RemoveChild(loNodeExtractor);
+                loDoc.Save(msConfigFile);
+            }
+            moExtractors.Remove(psId);
         }
         #endregion
 
@@ -206,7 +218,7 @@ namespace Renrato.Extractor.Utilities {
                 lsFileExtention = lsFileExtention.Substring(1);
             }
             foreach(ExtractorInfo loInfo in moExtractors.Values) {
-                if(string.Compare(loInfo.FileType, lsFileExtention, true) == 0) {
+                if(lsFileExtention.Length > 0 && (";" + loInfo.FileType + ";").IndexOf(";" + lsFileExtention + ";", StringComparison.OrdinalIgnoreCase) >= 0) {
                     return ExtractMetadata(loInfo.Id, psFileName, pAgentInfo);
                 }
             }

@@ -1,0 +1,48 @@
+using System.Collections.Generic;
+using DmsTests;
+using wkfeng;
+using Xunit;
+
+namespace ActivityTests
+{
+    public class NotifyTests
+    {
+        private const string DEFINITION =
+            "INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (70, 'Notice', 2, 0, 1, 0);" +
+            "INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES (70, 701, 2, 'Start', 'S701'), (70, 702, 3, 'End', 'S702');" +
+            "INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, ActivityType, Priority, ActivityProcDefID, ActivityTypeMask, ClassID) VALUES (71, 70, 'Tell', 1, 0, 'A71', 0, 'Activities.Notify');" +
+            "INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES " +
+            "(71, 71, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (72, 71, 'NAME', 'Name', 'Tell', 1, 2, 0, 0, 0), (73, 71, 'MODE', 'Mode', 'email', 1, 2, 0, 0, 0)," +
+            "(74, 71, 'SUBJECT', 'Subject', 'Order arrived', 1, 2, 0, 0, 0), (75, 71, 'MESSAGE_BODY', 'Message', 'Please look at the order', 1, 2, 0, 0, 0)," +
+            "(76, 71, 'SENDER_LIST', 'Users', '<users><resource><id>5</id><type>dms.user</type><name>ann</name><email>ann@example.org</email></resource></users>', 1, 2, 0, 0, 0);" +
+            "INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES " +
+            "(70, 71, 'T71', 2, 701, 1, 71, NULL), (70, 72, 'T72', 1, 71, 2, 702, NULL);";
+
+        // Job 7: the Notify activity of a process run by the server saves and sends an internal message to
+        // the listed user and e-mails it to the SMTP sink.
+        [Fact]
+        public void A_user_gets_an_internal_message_and_an_email()
+        {
+            using (SmtpSink oSink = new SmtpSink())
+            {
+                string sIni = BridgeTests.NewServer("acts_wkf_notify", DEFINITION,
+                    "[Smtp]\nServerName=" + oSink.Host + "\nServerPort=" + oSink.Port + "\nUserName=\nPassword=\n");
+                CWkfEngine oEngine = BridgeTests.StartServer(sIni, false);
+                try
+                {
+                    int lProcess = oEngine.StartProcess(70, "notice", "1", "admin", "dms.user", new Dictionary<string, object>());
+                    Assert.True(lProcess > 0, oEngine.LastError);
+                }
+                finally
+                {
+                    oEngine.Stop();
+                }
+
+                Assert.Equal("Order arrived\tPlease look at the order\tann", Dms.Sql("SELECT Subject, Message, RecepientName FROM tblMessages INNER JOIN tblMsgReceipent ON FKMessageID = MessageID", "acts_wkf_notify"));
+                Assert.Single(oSink.Messages);
+                Assert.Contains("Subject: Order arrived", oSink.Messages[0]);
+                Assert.Contains("ann@example.org", oSink.Messages[0]);
+            }
+        }
+    }
+}

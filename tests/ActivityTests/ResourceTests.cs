@@ -1,0 +1,48 @@
+using System.Xml;
+using DmsUserMgr;
+using wkflib;
+using Xunit;
+
+namespace ActivityTests
+{
+    /// <summary>The resource manager (003) as the server hands it out, here without the DMS service.</summary>
+    public class ResourceTests
+    {
+        private static CDmsUserMgr NewManager()
+        {
+            CDmsUserMgr oMgr = new CDmsUserMgr();
+            ((IService)oMgr).Start(new Runtime());
+            return oMgr;
+        }
+
+        private static string User(int plID, string psName)
+        {
+            return "<resource><id>" + plID + "</id><type>dms.user</type><name>" + System.Security.SecurityElement.Escape(psName) + "</name><email>u" + plID + "@example.org</email></resource>";
+        }
+
+        // A share in percent ("50%") allocates that part of the resources, and names are escaped in the result.
+        [Fact]
+        public void A_percentage_allocates_that_part_and_the_result_is_well_formed()
+        {
+            string sProfile = "<resources>" + User(11, "Smith & Sons") + User(12, "b") + User(13, "c") + User(14, "d") + "</resources>";
+
+            string sResult = NewManager().AllocateResource(new ProcessContext(), sProfile, "50%");
+
+            XmlDocument oDoc = new XmlDocument();
+            oDoc.LoadXml(sResult);
+            Assert.Equal("2", oDoc.DocumentElement.GetAttribute("requested"));
+            Assert.Equal(2, oDoc.SelectNodes("//resource").Count);
+            Assert.Equal("Smith & Sons", oDoc.SelectSingleNode("//resource[id='11']/name").InnerText);
+        }
+
+        // A user is a member of itself only; a group whose members can't be read has none.
+        [Fact]
+        public void Membership_is_checked_not_assumed()
+        {
+            CDmsUserMgr oMgr = NewManager();
+            Assert.True(oMgr.IsMemberOf("5", "dms.user", "e", "5", "dms.user", "e"));
+            Assert.False(oMgr.IsMemberOf("5", "dms.user", "e", "6", "dms.user", "f"));
+            Assert.False(oMgr.IsMemberOf("1", "dms.group", "Administrators", "6", "dms.user", "f"));
+        }
+    }
+}

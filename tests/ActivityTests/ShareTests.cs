@@ -1,0 +1,44 @@
+using Activities;
+using renvevex;
+using wkflib;
+using Xunit;
+
+namespace ActivityTests
+{
+    public class ShareTests
+    {
+        private static void Share(int plDocumentID, string psType, int plPrincipalID, bool pbModify, bool pbDelete)
+        {
+            Runtime oRuntime = Dms.NewRuntime(Dms.DocumentObject(plDocumentID));
+            string sWith = "<resources><resource><id>" + plPrincipalID + "</id><type>" + psType + "</type><name>p" + plPrincipalID + "</name></resource></resources>";
+            TaskContext oTask = Dms.NewTask(new object[] { "NAME", "share step", "SHARED_WITH", sWith, "ALLOW_MODIFY", pbModify, "ALLOW_DELETE", pbDelete, "CHILD_INHERITS", false });
+            ((IActivityRuntime)new ShareEntity()).Execute(oRuntime, oTask);
+        }
+
+        /// <summary>"principal type:id mask" of each share entry of a document.</summary>
+        private static string Aces(int plDocumentID)
+        {
+            return Dms.Sql("SELECT CONCAT(PrincipalType, ':', PrincipalID, ' ', PermissionBitMask) FROM tblExtLabelAce WHERE EntityObjectID = " + plDocumentID +
+                " AND EntityTypeCode = 2 ORDER BY PrincipalType, PrincipalID").Replace("\n", ";");
+        }
+
+        // Job 4: a document shared with a user (modify: every permission together) and a group (read and delete).
+        // (A role's members are looked up with the join query of 003's AddMemberInRole, which the DMS can't
+        // run yet: the seed's entity names are not the "Users"/"Role" the query names.)
+        [Fact]
+        public void Documents_are_shared_with_a_user_and_a_group()
+        {
+            int lFull = (int)(PermissionEnum.Read | PermissionEnum.ChangeDACL | PermissionEnum.Create | PermissionEnum.CreatePhysical | PermissionEnum.CreateRecord |
+                PermissionEnum.Delete | PermissionEnum.Modify | PermissionEnum.ChangeEntityState | PermissionEnum.ChangeRetention | PermissionEnum.ChangeOwner |
+                PermissionEnum.MarkAsDestroyed | PermissionEnum.MarkAsTransferred | PermissionEnum.ChangeFrozenState | PermissionEnum.MarkAsOnHold | PermissionEnum.ChangeSecurityLabel);
+
+            int lDoc1 = Dms.NewDocument("actS share user");
+            Share(lDoc1, "dms.user", 1, true, false);
+            Assert.Equal("2:1 " + lFull, Aces(lDoc1));
+
+            int lDoc2 = Dms.NewDocument("actS share group");
+            Share(lDoc2, "dms.group", 1, false, true);
+            Assert.Equal("1:1 " + (int)(PermissionEnum.Read | PermissionEnum.Delete), Aces(lDoc2));
+        }
+    }
+}

@@ -1,0 +1,137 @@
+using System;
+using dmsHelper;
+using renvevex;
+using Xunit;
+
+namespace DmsAdminTests
+{
+    /// <summary>
+    /// Job 3: who may see a document. The test user's role opens the data DB and views documents at
+    /// the "shared" level only, so the user sees a document of the administrator once it is shared
+    /// with the user or labelled with a label whose entries grant the user the view permission, and
+    /// no longer once it is restricted for the user.
+    /// </summary>
+    public class DocumentSecurityTests
+    {
+        private const int DB_VIEW_PRIVILEGE = 902;         // view of the "Database" secure entity (dms-master-mysql.sql)
+        private const int DOCUMENT_VIEW_PRIVILEGE = 912;   // view of the "Document" secure entity
+
+        private static void Grant(CSecurityManager poSecMgr, CRole poRole, int plPrivilegeID, PrivilegeLevelEnum peLevel)
+        {
+            CRolePrivilege loGrant = new CRolePrivilege();
+            loGrant.RoleID = poRole.OID;
+            loGrant.PrivilegeID = plPrivilegeID;
+            loGrant.PrivilegeLevel = peLevel;
+            Assert.NotEqual(0, poSecMgr.SaveRolePrivilege(loGrant));
+        }
+
+        private static CSecurityObjectProxy Principal(CUser poUser)
+        {
+            CSecurityObjectProxy loProxy = new CSecurityObjectProxy();
+            loProxy.ID = poUser.OID;
+            loProxy.Name = poUser.Name;
+            loProxy.PrincipalType = SecurityPrincipalTypeEnum.User;
+            return loProxy;
+        }
+
+        private static CEntityAccessAce Ace(CDocumentManager poDocMgr, int plDocumentID, AceTypeEnum peType, CUser poUser)
+        {
+            CEntityAccessAce loAce = new CEntityAccessAce();
+            loAce.AceTypeMask = peType;
+            loAce.BindToTarget(poDocMgr.RetriveDocument(plDocumentID));
+            loAce.PrincipalAccess.SecurityPrincipal = Principal(poUser);
+            loAce.PrincipalAccess.PermissionBitMask = PermissionEnum.pView;
+            return loAce;
+        }
+
+        /// <summary>Whether a new session of the user finds the document.</summary>
+        private static bool Sees(CUser poUser, int plDocumentID)
+        {
+            CDocumentManager loDocMgr = new CDocumentManager();
+            loDocMgr.DB = Docs.MountDataDB(Admin.Login(poUser.Name, "Start#123"));
+            return loDocMgr.RetriveDocument(plDocumentID) != null;
+        }
+
+        [Fact]
+        public void Shares_restrictions_and_labels_decide_what_a_user_sees()
+        {
+            CSessionContext loAdmin = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loAdmin);
+            CSecurityManager loSecMgr = new CSecurityManager();
+            loSecMgr.MasterDB = loAdmin.MasterDB;
+            string lsTag = Admin.Tag();
+            CUser loUser = Admin.NewUser(loUserMgr, "s" + lsTag, "Start#123");
+            CRole loRole = Admin.NewRole(loUserMgr, "r" + lsTag);
+            Assert.True(loUserMgr.AddUserRoleLink(loUser, loRole));
+            Grant(loSecMgr, loRole, (int)PrivilegeGroupEnum.pOpenDB, PrivilegeLevelEnum.plOrganization);
+            Grant(loSecMgr, loRole, DB_VIEW_PRIVILEGE, PrivilegeLevelEnum.plOrganization);
+            Grant(loSecMgr, loRole, DOCUMENT_VIEW_PRIVILEGE, PrivilegeLevelEnum.plShared);
+
+            CDB loDB = Docs.MountDataDB(loAdmin);
+            CDocumentManager loDocMgr = new CDocumentManager();
+            loDocMgr.DB = loDB;
+            int llShared = Docs.NewDocument(loDB, "shared " + lsTag);
+            int llLabelled = Docs.NewDocument(loDB, "labelled " + lsTag);
+            Assert.False(Sees(loUser, llShared));
+            Assert.False(Sees(loUser, llLabelled));
+
+            // share: the user now sees the document, the administrator lists the entry
+            Assert.NotEqual(0, loSecMgr.Share(loDB, Ace(loDocMgr, llShared, AceTypeEnum.atShare, loUser)));
+            Assert.True(Sees(loUser, llShared));
+            Assert.Equal(1, loSecMgr.BulkRetriveShareAce(loDB, loDocMgr.RetriveDocument(llShared)).Count);
+
+            // restriction beats the share
+            Assert.True(loSecMgr.Restrict(loDB, Ace(loDocMgr, llShared, AceTypeEnum.atRestrict, loUser)));
+            Assert.False(Sees(loUser, llShared));
+            Assert.Equal(1, loSecMgr.BulkRetriveRestrictAce(loDB, loDocMgr.RetriveDocument(llShared)).Count);
+
+            // a label whose entry grants the user the view permission
+            CSecurityLabel loLabel = new CSecurityLabel();
+            loLabel.Name = "l" + lsTag;
+            loLabel.Description = "test label";
+            loLabel.LabelType = LabelTypeEnum.ltDocument;
+            Assert.NotEqual(0, loSecMgr.SaveSecurityLabel(loLabel));
+            CSecurityLabelAce loLabelAce = new CSecurityLabelAce();
+            loLabelAce.BindToSecurityLabel(loLabel);
+            loLabelAce.PrincipalAccess.SecurityPrincipal = Principal(loUser);
+            loLabelAce.PrincipalAccess.PermissionBitMask = PermissionEnum.pView;
+            Assert.NotEqual(0, loSecMgr.SaveSecurityLabelAce(loLabelAce));
+            Assert.True(loSecMgr.SetSecurityLabel(loDB, loDocMgr.RetriveDocument(llLabelled), loLabel));
+            Assert.True(Sees(loUser, llLabelled));
+
+            // the administrator sees both throughout
+            Assert.NotNull(loDocMgr.RetriveDocument(llShared));
+            Assert.NotNull(loDocMgr.RetriveDocument(llLabelled));
+        }
+
+        [Fact]
+        public void A_user_without_the_share_privilege_may_not_share()
+        {
+            CSessionContext loAdmin = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loAdmin);
+            CSecurityManager loAdminSec = new CSecurityManager();
+            loAdminSec.MasterDB = loAdmin.MasterDB;
+            string lsTag = Admin.Tag();
+            CUser loUser = Admin.NewUser(loUserMgr, "q" + lsTag, "Start#123");
+            CUser loOther = Admin.NewUser(loUserMgr, "o" + lsTag, "Start#123");
+            CRole loRole = Admin.NewRole(loUserMgr, "r" + lsTag);
+            Assert.True(loUserMgr.AddUserRoleLink(loUser, loRole));
+            Grant(loAdminSec, loRole, (int)PrivilegeGroupEnum.pOpenDB, PrivilegeLevelEnum.plOrganization);
+            Grant(loAdminSec, loRole, DB_VIEW_PRIVILEGE, PrivilegeLevelEnum.plOrganization);
+            Grant(loAdminSec, loRole, DOCUMENT_VIEW_PRIVILEGE, PrivilegeLevelEnum.plOrganization);
+            int llDocumentID = Docs.NewDocument(Docs.MountDataDB(loAdmin), "d" + lsTag);
+
+            CSessionContext loSession = Admin.Login(loUser.Name, "Start#123");
+            CDB loDB = Docs.MountDataDB(loSession);
+            CDocumentManager loDocMgr = new CDocumentManager();
+            loDocMgr.DB = loDB;
+            Assert.NotNull(loDocMgr.RetriveDocument(llDocumentID));
+            CSecurityManager loSecMgr = new CSecurityManager();
+            loSecMgr.MasterDB = loSession.MasterDB;
+            Assert.Equal(0, loSecMgr.Share(loDB, Ace(loDocMgr, llDocumentID, AceTypeEnum.atShare, loOther)));
+            CDocumentManager loAdminDocs = new CDocumentManager();
+            loAdminDocs.DB = Docs.MountDataDB(loAdmin);
+            Assert.Equal(0, loAdminSec.BulkRetriveShareAce(loAdminDocs.DB, loAdminDocs.RetriveDocument(llDocumentID)).Count);
+        }
+    }
+}
