@@ -411,12 +411,12 @@ namespace wkfeng
                 return;
             }
 
+            List<int> colWorkitems = CreateWorkitems(poProcess, oTask, sResourceSet, bHuman);
             if (oTask.ActivityType == EnumActivityType.atComposite)
             {
+                // the composite activity is handed its workitems (the requests)
                 oHandler.Initialize(this, RetriveCompositeContext(oTask.ID));
             }
-
-            List<int> colWorkitems = CreateWorkitems(poProcess, oTask, sResourceSet, bHuman);
             if (!bHuman)
             {
                 ExecuteWorkitem(oHandler, poProcess, oTask, colWorkitems[0]);

@@ -29,5 +29,21 @@ namespace ActivityTests
             ((IActivityRuntime)new EndWorkflow()).Execute(oRuntime, oTask);
             Assert.Equal("1", Dms.Sql("SELECT COUNT(*) FROM tblJobMetadata WHERE DisplayName = '" + sMeta + "'", "renrato_dms_master"));
         }
+    
+        // Job 9: Wait queues the DMS job that ends its wait (a day after the task's start) and keeps waiting.
+        [Fact]
+        public void Wait_queues_the_job_that_ends_it_and_keeps_waiting()
+        {
+            Runtime oRuntime = Dms.NewRuntime(Dms.DocumentObject(1));
+            TaskContext oTask = Dms.NewTask(new object[] { "NAME", "pause", "INTERVAL", 1, "INTERVAL_TYPE", "4", "OFFSET", 0, "STARTING_FROM", null }, "JOBID");
+            oTask.ProcessID = 700000 + new Random().Next(99999);
+            oTask.TaskID = 8;
+            oTask.ScheduledStartTime = (int)DateTime.Now.ToOADate();
+
+            Assert.Equal(EnumTaskStatus.tskActive, ((IActivityRuntime)new Wait()).Execute(oRuntime, oTask));
+
+            Assert.True(Convert.ToInt32(Dms.Output(oTask, "JOBID")) > 0);
+            Assert.Equal("1", Dms.Sql("SELECT COUNT(*) FROM tblJobMetadata WHERE DisplayName = 'W" + oTask.ProcessID + "-T8'", "renrato_dms_master"));
+        }
     }
 }

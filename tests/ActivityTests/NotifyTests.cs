@@ -38,7 +38,10 @@ namespace ActivityTests
                     oEngine.Stop();
                 }
 
-                Assert.Equal("Order arrived\tPlease look at the order\tann", Dms.Sql("SELECT Subject, Message, RecepientName FROM tblMessages INNER JOIN tblMsgReceipent ON FKMessageID = MessageID", "acts_wkf_notify"));
+                // the message saved (outgoing, 1) and the one delivered to ann's inbox (incoming, 0)
+                Assert.Equal("0 Order arrived: Please look at the order to ann\n1 Order arrived: Please look at the order to ann",
+                    Dms.Sql("SELECT CONCAT(Direction, ' ', Subject, ': ', Message, ' to ', RecepientName) FROM tblMessages " +
+                        "INNER JOIN tblMsgReceipent ON FKMessageID = MessageID ORDER BY Direction", "acts_wkf_notify"));
                 Assert.Single(oSink.Messages);
                 Assert.Contains("Subject: Order arrived", oSink.Messages[0]);
                 Assert.Contains("ann@example.org", oSink.Messages[0]);

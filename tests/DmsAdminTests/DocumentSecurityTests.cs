@@ -85,6 +85,12 @@ namespace DmsAdminTests
             Assert.False(Sees(loUser, llShared));
             Assert.Equal(1, loSecMgr.BulkRetriveRestrictAce(loDB, loDocMgr.RetriveDocument(llShared)).Count);
 
+            // the restriction removed, the share counts again; the share removed, nothing is left
+            Assert.True(loSecMgr.RemoveRestriction(loDB, loSecMgr.BulkRetriveRestrictAce(loDB, loDocMgr.RetriveDocument(llShared)).Item(0)));
+            Assert.True(Sees(loUser, llShared));
+            Assert.True(loSecMgr.RemoveShare(loDB, loSecMgr.BulkRetriveShareAce(loDB, loDocMgr.RetriveDocument(llShared)).Item(0)));
+            Assert.False(Sees(loUser, llShared));
+
             // a label whose entry grants the user the view permission
             CSecurityLabel loLabel = new CSecurityLabel();
             loLabel.Name = "l" + lsTag;
@@ -98,6 +104,12 @@ namespace DmsAdminTests
             Assert.NotEqual(0, loSecMgr.SaveSecurityLabelAce(loLabelAce));
             Assert.True(loSecMgr.SetSecurityLabel(loDB, loDocMgr.RetriveDocument(llLabelled), loLabel));
             Assert.True(Sees(loUser, llLabelled));
+
+            // assigned to the user, the document is the user's own; the owner level then shows it
+            int llAssigned = Docs.NewDocument(loDB, "assigned " + lsTag);
+            Assert.False(Sees(loUser, llAssigned));
+            Assert.True(loSecMgr.Assign(loDB, loDocMgr.RetriveDocument(llAssigned), Principal(loUser)));
+            Assert.Equal(loUser.OID, loDocMgr.RetriveDocument(llAssigned).Owner.ID);
 
             // the administrator sees both throughout
             Assert.NotNull(loDocMgr.RetriveDocument(llShared));

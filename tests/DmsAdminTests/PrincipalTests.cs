@@ -37,6 +37,28 @@ namespace DmsAdminTests
         }
 
         [Fact]
+        public void A_deactivated_user_cannot_log_in_until_reactivated_and_a_locked_one_until_unlocked()
+        {
+            CSessionContext loSession = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loSession);
+            CUser loUser = Admin.NewUser(loUserMgr, "d" + Admin.Tag(), "Start#123");
+            Assert.NotNull(Admin.Login(loUser.Name, "Start#123"));
+
+            Assert.True(loUserMgr.DeactivateUser(loUserMgr.RetriveUser(loUser.OID), "left"));
+            Assert.Null(Admin.Login(loUser.Name, "Start#123"));
+            // deactivation also locked the account: reactivated, it still needs unlocking
+            Assert.True(loUserMgr.ReactivateUser(loUserMgr.RetriveUser(loUser.OID)));
+            Assert.Null(Admin.Login(loUser.Name, "Start#123"));
+            Assert.True(loUserMgr.UnlockUserAccount(loUser));
+            Assert.NotNull(Admin.Login(loUser.Name, "Start#123"));
+
+            Assert.True(loUserMgr.LockUserAccount(loUser));
+            Assert.Null(Admin.Login(loUser.Name, "Start#123"));
+            Assert.True(loUserMgr.UnlockUserAccount(loUser));
+            Assert.NotNull(Admin.Login(loUser.Name, "Start#123"));
+        }
+
+        [Fact]
         public void Passwords_are_reset_and_changed_under_the_minimum_length_policy()
         {
             CSessionContext loSession = Admin.Login();

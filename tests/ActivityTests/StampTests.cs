@@ -1,0 +1,68 @@
+using System;
+using Activities;
+using wkflib;
+using Xunit;
+
+namespace ActivityTests
+{
+    public class StampTests
+    {
+        private static int NewStamp(string psLabel, int plTypeMask)
+        {
+            int lID = 700000 + new Random().Next(99999);
+            Dms.Sql("INSERT INTO tblStamp (StampID, CreatedDate, CreatorID, EditMask, IsSystemDefined, ModifiedByUserID, ModifiedDate, OwnerID, OwningGroupID, SDID, StampLabel, StampTypeMask) " +
+                "VALUES (" + lID + ", NOW(), 1, 0, 0, 1, NOW(), 1, 1, 0, '" + psLabel + "', " + plTypeMask + ");");
+            return lID;
+        }
+
+        private static string Annotations(int plDocumentID)
+        {
+            return Dms.Sql("SELECT CONCAT(PageNumber, ' ', StampIDMask) FROM tblAnnotation WHERE DocVersionID = " + plDocumentID).Replace("\n", ";");
+        }
+
+        private static object[] Place(params object[] paMore)
+        {
+            object[] aPlace = { "LEFT", 1.0, "TOP", 1.0, "WIDTH", 2.0, "HEIGHT", 1.0, "PAGE_NUMBER", 1 };
+            object[] aAll = new object[aPlace.Length + paMore.Length];
+            aPlace.CopyTo(aAll, 0);
+            paMore.CopyTo(aAll, aPlace.Length);
+            return aAll;
+        }
+
+        // Job 5: Autostamp puts the named stamp on page 1 of the listed document.
+        [Fact]
+        public void The_named_stamp_is_put_on_the_document()
+        {
+            string sLabel = "actS approved " + Guid.NewGuid().ToString("N").Substring(0, 6);
+            int lStamp = NewStamp(sLabel, 0);
+            int lDoc = Dms.NewDocument("actS stamped");
+            TaskContext oTask = Dms.NewTask(Place("NAME", "stamp", "STAMP_NAME", sLabel), "STAMPEDON", "STAMPNAME");
+
+            ((IActivityRuntime)new Autostamp()).Execute(Dms.NewRuntime(Dms.DocumentObject(lDoc)), oTask);
+
+            Assert.Equal(sLabel, Dms.Output(oTask, "STAMPNAME"));
+            Assert.Equal("1 " + lStamp, Annotations(lDoc));
+        }
+
+        // Job 5: Signature signs the document with the signing user's signature stamp; a rejection signs nothing.
+        [Fact]
+        public void A_signature_is_applied_when_signed_and_not_when_rejected()
+        {
+            NewStamp("actS signature", 1);
+            int lDoc = Dms.NewDocument("actS signed"), lRejected = Dms.NewDocument("actS rejected");
+
+            TaskContext oTask = Dms.NewTask(Place("NAME", "sign"), "SIGN", "SIGNEDBY", "SIGNEDON");
+            ((Values)oTask.ParameterValues)["SIGN"].Value = true;
+            ((IActivityRuntime)new Signature()).Execute(Dms.NewRuntime(Dms.DocumentObject(lDoc)), oTask);
+            Assert.Equal("admin", Dms.Output(oTask, "SIGNEDBY"));
+            Assert.Equal("1", Dms.Sql("SELECT COUNT(*) FROM tblAnnotation WHERE DocVersionID = " + lDoc +
+                " AND StampIDMask IN (SELECT StampID FROM tblStamp WHERE OwnerID = 1 AND StampTypeMask = 1)"));
+
+            oTask = Dms.NewTask(Place("NAME", "sign"), "SIGN", "SIGNEDBY", "SIGNEDON");
+            ((Values)oTask.ParameterValues)["SIGN"].Value = false;
+            ((IActivityRuntime)new Signature()).Execute(Dms.NewRuntime(Dms.DocumentObject(lRejected)), oTask);
+            Assert.Null(Dms.Output(oTask, "SIGNEDBY"));
+            Assert.Equal("", Annotations(lRejected));
+        }
+    }
+}
