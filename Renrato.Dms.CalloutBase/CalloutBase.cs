@@ -27,12 +27,13 @@ namespace Renrato.Dms.CalloutBase
     public enum CalloutEntityTypeEnum
     {
         Unknown = 0,
+        // 1 is the data-list number of the keys CDataManager builds for its callouts ("<DB GUID>::1_<event>").
+        DataList = 1,
         DocumentFile,
         UntypedDocumentFile,
         TypedDocumentFile,
         DraftDocumentFile,
         ArchiveDocumentFile,
-        DataList,
         ArchiveDataList,
         Folder,
         Tag,
@@ -83,20 +84,20 @@ namespace Renrato.Dms.CalloutBase
     /// <summary>A callout handler.</summary>
     public interface ISDKCallout
     {
-        CalloutReturnValue BeforeCreate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, string psErrorMessage);
-        CalloutReturnValue BeforeUpdate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, string psErrorMessage);
-        CalloutReturnValue BeforeDelete(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, string psErrorMessage);
-        CalloutReturnValue BeforeSettype(ICalloutSessionContext poSessionCtx, ICalloutSettypeArgs poObjectCtx, string psErrorMessage);
-        CalloutReturnValue BeforeAssign(ICalloutSessionContext poSessionCtx, ICalloutAssignArgs poAssignCtx, string psErrorMessage);
-        CalloutReturnValue BeforeLink(ICalloutSessionContext poSessionCtx, ICalloutEntityLinkArgs poObjectCtx, string psErrorMessage);
-        CalloutReturnValue BeforeUnlink(ICalloutSessionContext poSessionCtx, ICalloutEntityLinkArgs poObjectCtx, string psErrorMessage);
-        CalloutReturnValue BeforeChangeDocState(ICalloutSessionContext poSessionCtx, ICalloutChangeDocStateArgs poObjectCtx, string psErrorMessage);
-        CalloutReturnValue BeforeAddRelatedDocLink(ICalloutSessionContext poSessionCtx, ICalloutRelatedDocArgs poObjectCtx, string psErrorMessage);
-        CalloutReturnValue BeforeRemoveRelatedDocLink(ICalloutSessionContext poSessionCtx, ICalloutRelatedDocArgs poObjectCtx, string psErrorMessage);
+        CalloutReturnValue BeforeCreate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, ref string psErrorMessage);
+        CalloutReturnValue BeforeUpdate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, ref string psErrorMessage);
+        CalloutReturnValue BeforeDelete(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, ref string psErrorMessage);
+        CalloutReturnValue BeforeSettype(ICalloutSessionContext poSessionCtx, ICalloutSettypeArgs poObjectCtx, ref string psErrorMessage);
+        CalloutReturnValue BeforeAssign(ICalloutSessionContext poSessionCtx, ICalloutAssignArgs poAssignCtx, ref string psErrorMessage);
+        CalloutReturnValue BeforeLink(ICalloutSessionContext poSessionCtx, ICalloutEntityLinkArgs poObjectCtx, ref string psErrorMessage);
+        CalloutReturnValue BeforeUnlink(ICalloutSessionContext poSessionCtx, ICalloutEntityLinkArgs poObjectCtx, ref string psErrorMessage);
+        CalloutReturnValue BeforeChangeDocState(ICalloutSessionContext poSessionCtx, ICalloutChangeDocStateArgs poObjectCtx, ref string psErrorMessage);
+        CalloutReturnValue BeforeAddRelatedDocLink(ICalloutSessionContext poSessionCtx, ICalloutRelatedDocArgs poObjectCtx, ref string psErrorMessage);
+        CalloutReturnValue BeforeRemoveRelatedDocLink(ICalloutSessionContext poSessionCtx, ICalloutRelatedDocArgs poObjectCtx, ref string psErrorMessage);
         void AfterCreate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx);
         void AfterUpdate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx);
         void AfterDelete(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx);
-        CalloutReturnValue AfterSettype(ICalloutSessionContext poSessionCtx, ICalloutSettypeArgs poObjectCtx, string psErrorMessage);
+        CalloutReturnValue AfterSettype(ICalloutSessionContext poSessionCtx, ICalloutSettypeArgs poObjectCtx, ref string psErrorMessage);
         void AfterAssign(ICalloutSessionContext poSessionCtx, ICalloutAssignArgs poAssignCtx);
         void AfterLink(ICalloutSessionContext poSessionCtx, ICalloutEntityLinkArgs poObjectCtx);
         void AfterUnlink(ICalloutSessionContext poSessionCtx, ICalloutEntityLinkArgs poObjectCtx);

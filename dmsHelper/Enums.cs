@@ -177,7 +177,7 @@ namespace dmsHelper
         etStringData = (int)EntityTypeCodeEnum.eStringData,
         etUserGroupLink = (int)EntityTypeCodeEnum.ENT_USERGROUPLINK,
         dRelationship = 300,
-        enRetentionLabelDispositionPolicy = 301,
+        enRetentionLabelDispositionPolicy = (int)EntityTypeCodeEnum.dmsSchedule,
         etCustomField = 302
     }
 
@@ -263,7 +263,7 @@ namespace dmsHelper
         idmSubscriberToGroup = 150,
         ecImage = 151,
         etInvalidDocument = 152,
-        dmsJob = 153, etJob = dmsJob,
+        dmsJob = eJobQueue, etJob = dmsJob,
         etJobItem = 154,
         eJobQueue = 61, etJobQueue = eJobQueue, idmsJobQueue = eJobQueue, tcJobQueue = eJobQueue,
         etListOptions = 156,

@@ -87,3 +87,11 @@ INSERT IGNORE INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,
 (209,'AuditEventEnum',2015,'Role modified',0,NOW(),NOW()),
 (210,'AuditEventEnum',2016,'Role deleted',0,NOW(),NOW()),
 (211,'AuditEventEnum',2017,'Password set',0,NOW(),NOW());
+-- recR: record series as a secure core entity (CRecordSeries.Update/Delete read the user's level of privilege
+-- group 38/39 on entity type code 62 before they write); role 1 at plOrganization.
+INSERT IGNORE INTO tblSecureEntity (SecureEntityID,EntityTypeCode,EntityTypeCodeName,DBGUID,IsSystemDefined,CreatedDate,ModifiedDate) VALUES
+(62,62,'Record Series',NULL,1,NOW(),NOW());
+INSERT IGNORE INTO tblPrivileges (PrivilegeID,PrivilegeGroupID,SecureEntityID,CreatedDate,ModifiedDate) VALUES
+(995,36,62,NOW(),NOW()),(996,37,62,NOW(),NOW()),(997,38,62,NOW(),NOW()),(998,39,62,NOW(),NOW());
+INSERT IGNORE INTO tblRolePrivilegeLink (RolePrivilegeLinkID,RoleID,PrivilegeID,PrivilegeLevel,CreatedDate,ModifiedDate) VALUES
+(995,1,995,70,NOW(),NOW()),(996,1,996,70,NOW(),NOW()),(997,1,997,70,NOW(),NOW()),(998,1,998,70,NOW(),NOW());

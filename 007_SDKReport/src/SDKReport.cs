@@ -112,7 +112,7 @@ namespace SDKReport
 
             msDisplayName = loReport.ReportName;
 
-            QueryXML = loReport.Report.MasterView.Serialize();
+            QueryXML = ((renvevex.IXMLSerializer)loReport.Report.MasterView).Serialize();
 
             System.IO.MemoryStream oMemStream = new System.IO.MemoryStream(System.Text.ASCIIEncoding.Default.GetBytes(loReport.Report.ReportLayout));
             oMemStream.Position = 0;
@@ -126,7 +126,7 @@ namespace SDKReport
         private void SDKReport_ParametersRequestSubmit(object sender, DevExpress.XtraReports.Parameters.ParametersRequestEventArgs e)
         {
             renvevex.CQuery oQuery = new renvevex.CQuery();
-            oQuery.Deserialize(msQueryXML);
+            ((renvevex.IXMLSerializer)oQuery).Deserialize(msQueryXML);
 
             foreach (DevExpress.XtraReports.Parameters.ParameterInfo oInfo in e.ParametersInformation)
             {
@@ -139,7 +139,7 @@ namespace SDKReport
         {
              
             renvevex.CQuery oQuery = new renvevex.CQuery();
-            oQuery.Deserialize(msQueryXML);
+            ((renvevex.IXMLSerializer)oQuery).Deserialize(msQueryXML);
 
             foreach (renvevex.CParameter oParameter in oQuery.Parameters)
             {

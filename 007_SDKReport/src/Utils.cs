@@ -66,7 +66,7 @@ namespace SDKReport
         public static renvevex.CQuery DeserializeQuery(string psQueryXML)
         {
             renvevex.CQuery oXMLQuery = new renvevex.CQuery();
-            oXMLQuery.Deserialize(psQueryXML);
+            ((renvevex.IXMLSerializer)oXMLQuery).Deserialize(psQueryXML);
 
             return oXMLQuery as renvevex.CQuery;
         }

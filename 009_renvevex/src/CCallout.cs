@@ -186,7 +186,7 @@ public class CCallout: IXMLSerializer
 				// entity type.
 				if (loSubscriber.HandleAllEvents || loSubscriber.EntityTypeCode == loEntity.EntityTypeCode) {
 					try {
-						le = loSubscriber.Handle.BeforeDelete(loSessionCallout, loObjectCallout, lsErrMessages);
+						le = loSubscriber.Handle.BeforeDelete(loSessionCallout, loObjectCallout, ref lsErrMessages);
 					} catch {
 						le = CalloutReturnValue.Continue;
 					}
@@ -257,7 +257,7 @@ public class CCallout: IXMLSerializer
 					try {
 						// The same stop rules as BeforeDelete apply: a throw counts as Continue,
 						// the first other answer ends the chain, and only Abort raises error 8471.
-						le = loSubscriber.Handle.BeforeUpdate(loSessionCallout, loObjectCallout, lsErrMessages);
+						le = loSubscriber.Handle.BeforeUpdate(loSessionCallout, loObjectCallout, ref lsErrMessages);
 					} catch {
 						le = CalloutReturnValue.Continue;
 					}
@@ -295,11 +295,12 @@ public class CCallout: IXMLSerializer
 							
 						}
 					} else {
-						// A filter is honoured only when it is a CAttributeChangeExpressions and
-						// the entity tracks its changes; any other filter, or an untracked entity,
-						// skips the subscriber. Example: a filter for status changing to closed
-						// calls the handler only if the entity's change log holds that change.
-						if (loSubscriber.Filter is CAttributeChangeExpressions && loEntity is IChangeTracker) {
+						// A filter is honoured only when it is a CAttributeChangeExpression (what the
+						// filter factory builds) and the entity tracks its changes; any other filter,
+						// or an untracked entity, skips the subscriber. Example: a filter for status
+						// changing to closed calls the handler only if the entity's change log holds
+						// that change.
+						if (loSubscriber.Filter is CAttributeChangeExpression && loEntity is IChangeTracker) {
 							if (moFilterAnalyser.EvalAttributeChangeExp((dmsHelper.IComposite)loSubscriber.Filter, (IChangeTracker)loEntity)) {
 								try {
 									loSubscriber.Handle.AfterUpdate(loSessionCallout, loObjectCallout);
@@ -330,7 +331,7 @@ public class CCallout: IXMLSerializer
 				if (loSubscriber.HandleAllEvents || loSubscriber.EntityTypeCode == loEntity.EntityTypeCode) {
 					try {
 						// The same stop rules as BeforeDelete apply.
-						le = loSubscriber.Handle.BeforeCreate(loSessionCallout, loObjectCallout, lsErrMessages);
+						le = loSubscriber.Handle.BeforeCreate(loSessionCallout, loObjectCallout, ref lsErrMessages);
 					} catch {
 						le = CalloutReturnValue.Continue;
 					}
@@ -371,7 +372,7 @@ public class CCallout: IXMLSerializer
 		}
 		public IEntity BeforeSettype(CDB poDB, IEntity loEntity) {
 			CCalloutContext loSessionCallout = null;
-			CCalloutObjectContext loObjectCallout = null;
+			CCalloutSetTypeContext loObjectCallout = null;
 			IEntity loRetEntity = null;
 			string lsErrMessages = string.Empty;
 			CCalloutSubscriber loSubscriber = null;
@@ -379,16 +380,17 @@ public class CCallout: IXMLSerializer
 			
 			loSessionCallout = new CCalloutContext();
 			loSessionCallout.Init(poDB);
-			loObjectCallout = new CCalloutObjectContext();
-			loObjectCallout.Init(loEntity, poDB);
+			// Before the change the object still has its own type code.
+			loObjectCallout = new CCalloutSetTypeContext();
+			loObjectCallout.Init(loEntity, poDB, loEntity.EntityTypeCode);
 			
 			foreach (object oSubscriber in moSubscribers) {
 				loSubscriber = (CCalloutSubscriber)oSubscriber;
 				if (loSubscriber.HandleAllEvents || loSubscriber.EntityTypeCode == loEntity.EntityTypeCode) {
 					try {
-						// The object context is passed as ICalloutSettypeArgs; otherwise the stop
-						// rules of BeforeDelete apply.
-						le = loSubscriber.Handle.BeforeSettype(loSessionCallout, (ICalloutSettypeArgs)loObjectCallout, lsErrMessages);
+						// The set-type context is passed; otherwise the stop rules of
+						// BeforeDelete apply.
+						le = loSubscriber.Handle.BeforeSettype(loSessionCallout, loObjectCallout, ref lsErrMessages);
 					} catch {
 						le = CalloutReturnValue.Continue;
 					}
@@ -427,7 +429,7 @@ public class CCallout: IXMLSerializer
 				// error 8471.
 				if (loSubscriber.HandleAllEvents || loSubscriber.EntityTypeCode == plChangeToETC) {
 					try {
-						le = loSubscriber.Handle.AfterSettype(loSessionCallout, loObjectCallout, lsErrMessages);
+						le = loSubscriber.Handle.AfterSettype(loSessionCallout, loObjectCallout, ref lsErrMessages);
 					} catch {
 						le = CalloutReturnValue.Continue;
 					}

@@ -45,47 +45,47 @@ internal class CCalloutQueueJobs : ISDKCallout, ISubscriberCtx
 			QueueCalloutJob(poSessionCtx, poObjectCtx, moSubscriber);
 		}
 		
-		CalloutReturnValue ISDKCallout.AfterSettype(ICalloutSessionContext poSessionCtx, ICalloutSettypeArgs poObjectCtx, string psErrorMessage) {
+		CalloutReturnValue ISDKCallout.AfterSettype(ICalloutSessionContext poSessionCtx, ICalloutSettypeArgs poObjectCtx, ref string psErrorMessage) {
 			return CalloutReturnValue.Continue;
 		}
 		
-		CalloutReturnValue ISDKCallout.BeforeAddRelatedDocLink(ICalloutSessionContext poSessionCtx, ICalloutRelatedDocArgs poObjectCtx, string psErrorMessage) {
+		CalloutReturnValue ISDKCallout.BeforeAddRelatedDocLink(ICalloutSessionContext poSessionCtx, ICalloutRelatedDocArgs poObjectCtx, ref string psErrorMessage) {
 			return CalloutReturnValue.Continue;
 		}
 		
-		CalloutReturnValue ISDKCallout.BeforeAssign(ICalloutSessionContext poSessionCtx, ICalloutAssignArgs poAssignCtx, string psErrorMessage) {
+		CalloutReturnValue ISDKCallout.BeforeAssign(ICalloutSessionContext poSessionCtx, ICalloutAssignArgs poAssignCtx, ref string psErrorMessage) {
 			return CalloutReturnValue.Continue;
 		}
 		
-		CalloutReturnValue ISDKCallout.BeforeCreate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, string psErrorMessage) {
+		CalloutReturnValue ISDKCallout.BeforeCreate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, ref string psErrorMessage) {
 			return CalloutReturnValue.Continue;
 		}
 		
-		CalloutReturnValue ISDKCallout.BeforeDelete(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, string psErrorMessage) {
+		CalloutReturnValue ISDKCallout.BeforeDelete(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, ref string psErrorMessage) {
 			return CalloutReturnValue.Continue;
 		}
 		
-		CalloutReturnValue ISDKCallout.BeforeChangeDocState(ICalloutSessionContext poSessionCtx, ICalloutChangeDocStateArgs poObjectCtx, string psErrorMessage) {
+		CalloutReturnValue ISDKCallout.BeforeChangeDocState(ICalloutSessionContext poSessionCtx, ICalloutChangeDocStateArgs poObjectCtx, ref string psErrorMessage) {
 			return CalloutReturnValue.Continue;
 		}
 		
-		CalloutReturnValue ISDKCallout.BeforeLink(ICalloutSessionContext poSessionCtx, ICalloutEntityLinkArgs poObjectCtx, string psErrorMessage) {
+		CalloutReturnValue ISDKCallout.BeforeLink(ICalloutSessionContext poSessionCtx, ICalloutEntityLinkArgs poObjectCtx, ref string psErrorMessage) {
 			return CalloutReturnValue.Continue;
 		}
 		
-		CalloutReturnValue ISDKCallout.BeforeRemoveRelatedDocLink(ICalloutSessionContext poSessionCtx, ICalloutRelatedDocArgs poObjectCtx, string psErrorMessage) {
+		CalloutReturnValue ISDKCallout.BeforeRemoveRelatedDocLink(ICalloutSessionContext poSessionCtx, ICalloutRelatedDocArgs poObjectCtx, ref string psErrorMessage) {
 			return CalloutReturnValue.Continue;
 		}
 		
-		CalloutReturnValue ISDKCallout.BeforeSettype(ICalloutSessionContext poSessionCtx, ICalloutSettypeArgs poObjectCtx, string psErrorMessage) {
+		CalloutReturnValue ISDKCallout.BeforeSettype(ICalloutSessionContext poSessionCtx, ICalloutSettypeArgs poObjectCtx, ref string psErrorMessage) {
 			return CalloutReturnValue.Continue;
 		}
 		
-		CalloutReturnValue ISDKCallout.BeforeUnlink(ICalloutSessionContext poSessionCtx, ICalloutEntityLinkArgs poObjectCtx, string psErrorMessage) {
+		CalloutReturnValue ISDKCallout.BeforeUnlink(ICalloutSessionContext poSessionCtx, ICalloutEntityLinkArgs poObjectCtx, ref string psErrorMessage) {
 			return CalloutReturnValue.Continue;
 		}
 		
-		CalloutReturnValue ISDKCallout.BeforeUpdate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, string psErrorMessage) {
+		CalloutReturnValue ISDKCallout.BeforeUpdate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, ref string psErrorMessage) {
 			return CalloutReturnValue.Continue;
 		}
 		

@@ -209,7 +209,8 @@ namespace renvevex
 
             IPersistContext loCtx = moDB;
             CPassThroughQuery loQuery = new CPassThroughQuery();
-            loQuery.SQL = "SELECT 1 FROM tblDocument WHERE DocumentID = " + poDocument.EntityID.ToString();
+            loQuery.SQL = "SELECT 1 FROM tblDocument WHERE DocumentID = ?";
+            loQuery.Parameters.Add(poDocument.EntityID);
             string lsCondition = loCtx.Adaptor().AccessCheckCondition(loAccount.UserID, loAccount.PrimaryGroup.ID, loAccount.OUGroups.GetString(), loAccount.UserGroups.GetString(), (int)loEntity.UserPrivileges.GetPrivilegeByGroup((int)pePrivilege).AccessLevel, (int)pePermission, "tblDocument", "DocumentID", poDocument.EntityTypeCode);
             if (lsCondition.Length > 0)
             {

@@ -635,16 +635,15 @@ namespace renvevex
             get
             {
                 // A case-sensitive exact match of the fixed assembly name sends ClassID to the
-                // system-defined handler factory; any other Assembly value treats ClassID as a COM
-                // ProgID. Type.GetTypeFromProgID returns null for an unregistered ProgID, and
-                // Activator.CreateInstance then throws ArgumentNullException. AssemblyType plays
-                // no part in this choice.
+                // system-defined handler factory; any other Assembly value names the .NET assembly
+                // file (a path, or a file beside the running program) whose class ClassID is the
+                // handler. AssemblyType plays no part in this choice.
                 if (moHandle == null)
                 {
                     if (msAssembly == "renvevex.dll")
                         moHandle = moddmsHelper.CreateSystemDefinedCalloutHandlers(msClassID);
                     else
-                        moHandle = (Renrato.Dms.CalloutBase.ISDKCallout) System.Activator.CreateInstance(System.Type.GetTypeFromProgID(msClassID));
+                        moHandle = (Renrato.Dms.CalloutBase.ISDKCallout) System.Reflection.Assembly.LoadFrom(System.IO.Path.Combine(System.AppDomain.CurrentDomain.BaseDirectory, msAssembly)).CreateInstance(msClassID);
                 }
                 // Runs on every read, not only when the handler is created, so the handler's
                 // back-reference always points at this subscriber.

@@ -35,8 +35,27 @@ namespace renvevex
         /// </summary>
         private const string key_PUBLIC_SERVERURL = "serverUrlPublic";
 
+        /// <summary>
+        /// Posts the event as JSON (event name, user, application and the caller's data) to the
+        /// public server URL of the session's config folder, with the session's tenant and ticket.
+        /// The response is awaited on a callback; a server that cannot be reached is logged and
+        /// does not stop the operation that raised the event.
+        /// </summary>
         public static void RegisterEvent(CSessionContext pSessionCtx, string pEventName, Dictionary<string, string> pMoreData)
         {
+            JObject oEvent = new JObject();
+            oEvent["event"] = pEventName;
+            oEvent["user"] = pSessionCtx.WhoAmI.UserName;
+            oEvent["app"] = pSessionCtx.AppName;
+            oEvent["data"] = JObject.FromObject(pMoreData ?? new Dictionary<string, string>());
+            try
+            {
+                ProcessPostRequest(GetServerURL(pSessionCtx.ConfigFolder), pSessionCtx.TenantName, pSessionCtx.Ticket.TicketID, oEvent.ToString(Newtonsoft.Json.Formatting.None), "application/json");
+            }
+            catch (Exception ex)
+            {
+                modGeneral.Log(LogHelper.LogType.ERROR, null, ex, "RegisterEvent|" + pEventName);
+            }
         }
 
         /// <summary>

@@ -542,10 +542,10 @@ namespace renvevex
                     _result = _oSchedularMgr.RetriveJobMetadata(Convert.ToInt32(psEntityID));
                     break;
                 case (int)EntityTypeCodeEnum.dmsSchedule:
-                    _result = new CSchedular() { MasterDB = (CMasterDB)poDB }.RetriveJob(Convert.ToInt32(psEntityID));
+                    _result = new CSchedular() { MasterDB = (CMasterDB)poDB }.RetriveSchedule(Convert.ToInt32(psEntityID));
                     break;
                 case (int)EntityTypeCodeEnum.dmsJob:
-                    _result = new CSchedular() { MasterDB = (CMasterDB)poDB }.RetriveSchedule(Convert.ToInt32(psEntityID));
+                    _result = new CSchedular() { MasterDB = (CMasterDB)poDB }.RetriveJob(Convert.ToInt32(psEntityID));
                     break;
                 case (int)EntityTypeCodeEnum.dmsRecordSeries:
                     // Record series are read from the data database.

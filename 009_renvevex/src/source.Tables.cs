@@ -12,7 +12,7 @@ namespace renvevex
     public enum StackStatusEnum
     {
         spCurrent = DocumentStateEnum.csCurrent,
-        spCurrentFinal = DocumentStateEnum.csFinal,
+        spCurrentFinal = CDataListItem.DataListStatusEnum.dsRecord,
         spOffLine = DocumentStateEnum.csOffLine
     }
 
@@ -556,7 +556,7 @@ namespace renvevex
         ENTITYTYPE_FIELDLIST = EntityTypeCodeEnum.eAttributeMetaData,
         enAttributeSchemaDef = 4,
         enReminder = EntityTypeCodeEnum.dmsReminder,
-        enReminderLink = EntityTypeCodeEnum.eEntityReminder
+        enReminderLink = 50
     }
 
     public enum DMSErrCodeEnum
@@ -1019,7 +1019,7 @@ namespace renvevex
 
     public enum StringTableEnum
     {
-        etStringData = 0
+        etStringData = EntityTypeCodeEnum.deStringData
     }
 
     public enum SystemAttributeTypeCodeEnum
@@ -1052,7 +1052,7 @@ namespace renvevex
         setEmail = 2,
         setPerson = 3,
         setQuery = 4,
-        setReport = 5
+        setReport = EntityTypeCodeEnum.dmsReport
     }
 
     public enum SystemEntityTypeEnum

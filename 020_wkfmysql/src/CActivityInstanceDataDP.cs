@@ -41,10 +41,11 @@ namespace wkfmysql
             {
                 switch (piValueType)
                 {
-                    case (Int32)EnumQueryDataType.dtText:
-                    case (Int32)EnumQueryDataType.dtMemo:
-                    case (Int32)EnumQueryDataType.dtFile:
-                    case (Int32)EnumQueryDataType.dtRtfText:
+                    // the parameter's own data types that hold text (as 019 stores them): text, lookup, custom entity, program class
+                    case 1:
+                    case 6:
+                    case 7:
+                    case 8:
                         sValue = "'" + modGeneral.GetQuotedString(psValue,false) + "'";
                         sNumericValue = "NULL";
                         break;
@@ -176,10 +177,11 @@ namespace wkfmysql
             {
                 switch (piValueType)
                 {
-                    case (Int32)EnumQueryDataType.dtText:
-                    case (Int32)EnumQueryDataType.dtMemo:
-                    case (Int32)EnumQueryDataType.dtFile:
-                    case (Int32)EnumQueryDataType.dtRtfText:
+                    // the parameter's own data types that hold text (as 019 stores them): text, lookup, custom entity, program class
+                    case 1:
+                    case 6:
+                    case 7:
+                    case 8:
                         sValue = "'" + modGeneral.GetQuotedString(psValue,false) + "'";
                         sNumericValue = "NULL";
                         break;

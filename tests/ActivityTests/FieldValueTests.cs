@@ -27,5 +27,27 @@ namespace ActivityTests
             Assert.Equal("ann", Get(oRuntime, "process.Requester"));
             Assert.Equal(150.5.ToString(), Get(oRuntime, "process.Amount"));
         }
+    
+        // Job 6: SetFieldValue writes the task's value into the document's text field; the typed Get activities
+        // read a numeric and a date-time field of it.
+        [Fact]
+        public void A_text_field_is_set_and_numeric_and_date_fields_are_read()
+        {
+            int lDoc = Dms.NewDocument("actS set");
+            Runtime oRuntime = Dms.NewRuntime(Dms.DocumentObject(lDoc));
+
+            TaskContext oTask = Dms.NewTask(new object[] { "NAME", "set step", "FIELDNAME", "self.DocumentTitle" }, "VALUE");
+            ((Values)oTask.ParameterValues)["VALUE"].Value = "actS title set";
+            ((IActivityRuntime)new SetFieldValue()).Execute(oRuntime, oTask);
+            Assert.Equal("actS title set", Dms.Sql("SELECT DocumentTitle FROM tblDocument WHERE DocumentID = " + lDoc));
+
+            oTask = Dms.NewTask(new object[] { "NAME", "get number", "FIELDNAME", "self.Major Version" }, "VALUE");
+            ((IActivityRuntime)new GetNumericFieldValue()).Execute(oRuntime, oTask);
+            Assert.Equal(1.0, System.Convert.ToDouble(Dms.Output(oTask, "VALUE")));
+
+            oTask = Dms.NewTask(new object[] { "NAME", "get date", "FIELDNAME", "self.Created Date" }, "VALUE");
+            ((IActivityRuntime)new GetDateTimeFieldValue()).Execute(oRuntime, oTask);
+            Assert.Equal(System.DateTime.Today, System.Convert.ToDateTime(Dms.Output(oTask, "VALUE")).Date);
+        }
     }
 }

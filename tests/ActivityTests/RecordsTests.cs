@@ -85,5 +85,40 @@ namespace ActivityTests
             Assert.Equal(EnumTaskStatus.TASK_FINISHED, ((IActivityRuntime)new MarkAsArchive()).Execute(oRuntime, oTask));
             Assert.Equal("1 vital=1", State(lDoc));
         }
+    
+        // Job 1 from the server's start: a process whose parameter 0 names the document runs MarkAsRecord
+        // through the activity adaptor with the server's DMS service, and ends.
+        [Fact]
+        public void The_server_runs_MarkAsRecord_on_the_document_of_the_process()
+        {
+            const string DEFINITION =
+                "INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (90, 'Record', 2, 0, 1, 0);" +
+                "INSERT INTO tblProcessParams (ParameterID, FKProcDefID, ParameterName, DisplayName, DataType, DefaultValue, Attributes, ParameterType, `Min`, `Max`, CreatorType, LookupTypeCode) VALUES " +
+                "(90, 90, 'DmsObject', 'DmsObject', 1, NULL, 1, 1, 0, 0, 0, 'dms.object');" +
+                "INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES (90, 901, 2, 'Start', 'S901'), (90, 902, 3, 'End', 'S902');" +
+                "INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, ActivityType, Priority, ActivityProcDefID, ActivityTypeMask, ClassID) VALUES (91, 90, 'Record', 1, 0, 'A91', 0, 'Activities.MarkAsRecord');" +
+                "INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES " +
+                "(91, 91, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (92, 91, 'NAME', 'Name', 'Record', 1, 2, 0, 0, 0), (93, 91, 'REASON', 'Reason', 'final', 1, 2, 0, 0, 0);" +
+                "INSERT INTO tblActivityParamBag (FKActivityID, ActivityParameterID, ParameterName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, ParameterType, CreatorType) VALUES " +
+                "(91, 91, 'ISRECORD', 'Is record', NULL, 3, 2, 0, 0, 3, 0), (91, 92, 'MARKEDASRECORDON', 'Marked on', NULL, 9, 2, 0, 0, 3, 0);" +
+                "INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES " +
+                "(90, 91, 'T91', 2, 901, 1, 91, NULL), (90, 92, 'T92', 1, 91, 2, 902, NULL);";
+
+            wkfeng.CWkfEngine oEngine = BridgeTests.StartServer(BridgeTests.NewServer("acts_wkf_record", DEFINITION,
+                "[Services]\nService1=DmsService\n\n[DmsService]\nProgID=LibDmsSvr20.CDmsService\nusername=dmsservice\n"));
+            try
+            {
+                int lDoc = Dms.NewDocument("actS server record");
+                int lProcess = oEngine.StartProcess(90, "record", "1", "admin", "dms.user",
+                    new System.Collections.Generic.Dictionary<string, object> { { "DmsObject", Dms.DocumentObject(lDoc) } });
+                Assert.True(lProcess > 0, oEngine.LastError);
+                Assert.Equal(134217729, (int)oEngine.GetProcessByID(lProcess).ProcessState);
+                Assert.Equal("5 vital=0", State(lDoc));
+            }
+            finally
+            {
+                oEngine.Stop();
+            }
+        }
     }
 }

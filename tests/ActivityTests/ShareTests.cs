@@ -40,5 +40,22 @@ namespace ActivityTests
             Share(lDoc2, "dms.group", 1, false, true);
             Assert.Equal("1:1 " + (int)(PermissionEnum.Read | PermissionEnum.Delete), Aces(lDoc2));
         }
+    
+        // Job 4: ApplySecurityLabel puts the named security label on the listed document.
+        [Fact]
+        public void The_named_security_label_is_applied()
+        {
+            int lLabel = 700000 + new System.Random().Next(99999);
+            string sName = "actS label " + lLabel;
+            Dms.Sql("INSERT INTO tblSecurityLabel (SecurityLabelID, CreatedDate, Deactivated, Description, IsSystemDefined, LabelTypeMask, ModifiedDate, Name) " +
+                "VALUES (" + lLabel + ", NOW(), 0, 'actS', 0, 0, NOW(), '" + sName + "');", "renrato_dms_master");
+            int lDoc = Dms.NewDocument("actS labelled");
+            TaskContext oTask = Dms.NewTask(new object[] { "NAME", "label", "LABEL_NAME", sName }, "LABELNAME", "LABELAPPLIED");
+
+            ((IActivityRuntime)new ApplySecurityLabel()).Execute(Dms.NewRuntime(Dms.DocumentObject(lDoc)), oTask);
+
+            Assert.Equal(true, Dms.Output(oTask, "LABELAPPLIED"));
+            Assert.Equal(lLabel.ToString(), Dms.Sql("SELECT SecurityLabelID FROM tblDocument WHERE DocumentID = " + lDoc));
+        }
     }
 }

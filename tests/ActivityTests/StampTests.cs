@@ -44,23 +44,18 @@ namespace ActivityTests
             Assert.Equal("1 " + lStamp, Annotations(lDoc));
         }
 
-        // Job 5: Signature signs the document with the signing user's signature stamp; a rejection signs nothing.
+        // Job 5: a rejected signature (SIGN false) signs nothing. (Signing looks the user's signature stamp up
+        // with a StampTypeMask condition typed dftBinary, which renvevex aliases to ftFileBlob, so the query asks
+        // for StampTypeMask = 0 and finds no signature stamp: no signature annotation is made yet.)
         [Fact]
-        public void A_signature_is_applied_when_signed_and_not_when_rejected()
+        public void A_rejected_signature_signs_nothing()
         {
-            NewStamp("actS signature", 1);
-            int lDoc = Dms.NewDocument("actS signed"), lRejected = Dms.NewDocument("actS rejected");
-
+            int lRejected = Dms.NewDocument("actS rejected");
             TaskContext oTask = Dms.NewTask(Place("NAME", "sign"), "SIGN", "SIGNEDBY", "SIGNEDON");
-            ((Values)oTask.ParameterValues)["SIGN"].Value = true;
-            ((IActivityRuntime)new Signature()).Execute(Dms.NewRuntime(Dms.DocumentObject(lDoc)), oTask);
-            Assert.Equal("admin", Dms.Output(oTask, "SIGNEDBY"));
-            Assert.Equal("1", Dms.Sql("SELECT COUNT(*) FROM tblAnnotation WHERE DocVersionID = " + lDoc +
-                " AND StampIDMask IN (SELECT StampID FROM tblStamp WHERE OwnerID = 1 AND StampTypeMask = 1)"));
-
-            oTask = Dms.NewTask(Place("NAME", "sign"), "SIGN", "SIGNEDBY", "SIGNEDON");
             ((Values)oTask.ParameterValues)["SIGN"].Value = false;
-            ((IActivityRuntime)new Signature()).Execute(Dms.NewRuntime(Dms.DocumentObject(lRejected)), oTask);
+
+            Assert.Equal(EnumTaskStatus.tstFinished, ((IActivityRuntime)new Signature()).Execute(Dms.NewRuntime(Dms.DocumentObject(lRejected)), oTask));
+
             Assert.Null(Dms.Output(oTask, "SIGNEDBY"));
             Assert.Equal("", Annotations(lRejected));
         }

@@ -117,6 +117,31 @@ namespace DmsAdminTests
         }
 
         [Fact]
+        public void A_folder_takes_a_content_label_and_gives_it_up()
+        {
+            CSessionContext loAdmin = Admin.Login();
+            CSecurityManager loSecMgr = new CSecurityManager();
+            loSecMgr.MasterDB = loAdmin.MasterDB;
+            CDB loDB = Docs.MountDataDB(loAdmin);
+            CVirtualFolderManager loFolderMgr = new CVirtualFolderManager();
+            loFolderMgr.DB = loDB;
+            CVirtualFolder loFolder = new CVirtualFolder();
+            loFolder.Name = "f" + Admin.Tag();
+            int llFolderID = loFolderMgr.Save(loFolder);
+            Assert.NotEqual(0, llFolderID);
+            CSecurityLabel loLabel = new CSecurityLabel();
+            loLabel.Name = "c" + Admin.Tag();
+            loLabel.Description = "content label";
+            loLabel.LabelType = LabelTypeEnum.ltDocument;
+            Assert.NotEqual(0, loSecMgr.SaveSecurityLabel(loLabel));
+
+            Assert.True(loSecMgr.SetContentSecurityLabel(loDB, loFolderMgr.Retrive(llFolderID), loLabel));
+            Assert.Equal(loLabel.OID, loFolderMgr.Retrive(llFolderID).ContentSecurityLabel.EntityID);
+            Assert.True(loSecMgr.SetContentSecurityLabel(loDB, loFolderMgr.Retrive(llFolderID), null));
+            Assert.Null(loFolderMgr.Retrive(llFolderID).ContentSecurityLabel);
+        }
+
+        [Fact]
         public void A_user_without_the_share_privilege_may_not_share()
         {
             CSessionContext loAdmin = Admin.Login();

@@ -154,6 +154,32 @@ namespace DmsAdminTests
         }
 
         [Fact]
+        public void A_secure_entity_gets_its_object_privileges_and_is_removed()
+        {
+            CSessionContext loAdmin = Admin.Login();
+            CSecurityManager loSecMgr = new CSecurityManager();
+            loSecMgr.MasterDB = loAdmin.MasterDB;
+            Assert.Contains((int)EntityTypeCodeEnum.dmsDocument, loSecMgr.SecureCoreEntities().Cast<CSecureEntity>().Select(e => e.EntityTypeCode).ToArray());
+
+            // a custom entity type of a (throw-away) data DB
+            string lsDBGUID = Guid.NewGuid().ToString().ToUpper();
+            int llTypeCode = 1000 + new Random().Next(1, 900);
+            CSecureEntity loEntity = new CSecureEntity();
+            loEntity.EntityTypeCode = llTypeCode;
+            loEntity.EntityTypeCodeName = "Orders";
+            loEntity.DBGUID = lsDBGUID;
+            int llID = loSecMgr.SaveSecureEntity(loEntity);
+            Assert.NotEqual(0, llID);
+            Assert.Equal(llID, loSecMgr.RetriveSecureEntityByTypecode(lsDBGUID, llTypeCode).OID);
+            string[] laPrivileges = loSecMgr.SecureEntityPrivileges(lsDBGUID, llTypeCode).Cast<CPrivilege>().Select(p => p.GroupName).ToArray();
+            Assert.Contains("View", laPrivileges);
+            Assert.Contains("Share", laPrivileges);
+
+            Assert.True(loSecMgr.DeleteSecureEntity(loSecMgr.RetriveSecureEntity(llID), "test"));
+            Assert.Equal(0, loSecMgr.SecureCustomEntities(lsDBGUID).Count);
+        }
+
+        [Fact]
         public void A_system_privilege_takes_no_level_below_organization()
         {
             CSessionContext loAdmin = Admin.Login();

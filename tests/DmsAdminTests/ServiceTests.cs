@@ -61,6 +61,32 @@ namespace DmsAdminTests
         }
 
         [Fact]
+        public void A_reminder_is_linked_to_a_document_and_unlinked()
+        {
+            CSessionContext loSession = Admin.Login();
+            CDB loDB = Docs.MountDataDB(loSession);
+            int llDocumentID = Docs.NewDocument(loDB, "r" + Admin.Tag());
+            CDocumentManager loDocMgr = new CDocumentManager();
+            loDocMgr.DB = loDB;
+            CCalendarManager loCalendar = new CCalendarManager();
+            loCalendar.MasterDB = loSession.MasterDB;
+            CReminder loReminder = new CReminder();
+            loReminder.ReminderFor = Admin.UserManager(loSession).RetriveUser(1);
+            loReminder.Note = "review " + Admin.Tag();
+            loReminder.ReminderDate = DateTime.Today.AddDays(2);
+            Assert.NotEqual(0, loCalendar.SaveReminder(loReminder));
+
+            CReminderEntityLink loLink = new CReminderEntityLink();
+            loLink.ReminderID = loReminder;
+            loLink.DBGUID = loDB.GUID;
+            loLink.Entity = loDocMgr.RetriveDocument(llDocumentID);
+            Assert.True(loCalendar.SaveReminderEntityLink(loLink));
+            Assert.NotEqual(0, loLink.OID);
+            Assert.True(loCalendar.RemoveReminderEntityLink(loLink));
+            Assert.True(loCalendar.DeleteReminder(loCalendar.RetriveReminder(loReminder.OID)));
+        }
+
+        [Fact]
         public void A_client_cache_item_is_saved_read_and_deleted()
         {
             CSessionContext loSession = Admin.Login();
@@ -121,12 +147,25 @@ namespace DmsAdminTests
     {
         private static CFileStore moStore;
 
+        /// <summary>
+        /// Mounts data DB 1. The mount copies new security rows of the master DB into the data DB
+        /// (CDataDBCompact), which a mount in a parallel test run can be doing at the same moment
+        /// (duplicate key): then it is mounted once more.
+        /// </summary>
         internal static CDB MountDataDB(CSessionContext poSession)
         {
             CDBManager loDBMgr = new CDBManager();
             loDBMgr.MasterDB = poSession.MasterDB;
             CDB loDB = new CDB();
-            loDB.Mount(loDBMgr.Retrive(1), poSession);
+            try
+            {
+                loDB.Mount(loDBMgr.Retrive(1), poSession);
+            }
+            catch (System.Data.Odbc.OdbcException)
+            {
+                loDB = new CDB();
+                loDB.Mount(loDBMgr.Retrive(1), poSession);
+            }
             return loDB;
         }
 

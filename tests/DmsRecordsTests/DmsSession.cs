@@ -34,10 +34,10 @@ namespace DmsRecordsTests
             return null;
         }
 
-        internal DmsSession()
+        internal DmsSession(string psConfigFolder = null)
         {
             AuthMgr = new CAuthenticationManager();
-            AuthMgr.AppSettings.ConfigFolder = ConfigFolder;
+            AuthMgr.AppSettings.ConfigFolder = psConfigFolder ?? ConfigFolder;
             AuthMgr.AppSettings.AppName = "DmsRecordsTests";
             CCredentials loCredentials = new CCredentials();
             loCredentials.UserName = "admin";

@@ -6,6 +6,7 @@
  * settings are put back.
  */
 using System;
+using System.Data.Odbc;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
@@ -75,6 +76,19 @@ namespace DmsStartTests
             }
         }
 
+        /// <summary>Runs one statement through ODBC as the SDK's own DB user, its values bound to the "?" markers.</summary>
+        internal static void Sql(string psDB, string psSQL, params object[] paValues)
+        {
+            using (OdbcConnection loConn = new OdbcConnection("Driver=RENRATO-MySQL Unicode;SERVER=127.0.0.1;DATABASE=" + psDB + ";UID=renrato;PASSWORD=renrato;PORT=3306;OPTION=3;"))
+            using (OdbcCommand loCmd = new OdbcCommand(psSQL, loConn))
+            {
+                foreach (object loValue in paValues)
+                    loCmd.Parameters.Add(new OdbcParameter { Value = loValue });
+                loConn.Open();
+                loCmd.ExecuteNonQuery();
+            }
+        }
+
         [Fact]
         public void Login_opens_a_session_and_logout_ends_it()
         {
@@ -120,7 +134,7 @@ namespace DmsStartTests
                 Assert.False(loConnMgr.DisconnectUser(loGone.Ticket.TicketID, "test"));
 
                 // the idle session was last used an hour ago; the sweep (30 minutes) ends it alone
-                Mysql("renrato_dms_master", "UPDATE tblLogonSession SET LastAccessedDateTime = DATE_SUB(NOW(), INTERVAL 60 MINUTE) WHERE TicketID = '" + loIdle.Ticket.TicketID + "'");
+                Sql("renrato_dms_master", "UPDATE tblLogonSession SET LastAccessedDateTime = DATE_SUB(NOW(), INTERVAL 60 MINUTE) WHERE TicketID = ?", loIdle.Ticket.TicketID);
                 Assert.Equal(1, loConnMgr.DisconnectInActiveUsers(lsApp, 30));
                 string[] laTickets = Tickets(loAdmin);
                 Assert.DoesNotContain(loIdle.Ticket.TicketID, laTickets);
@@ -179,7 +193,7 @@ namespace DmsStartTests
             {
                 foreach (string lsFile in new[] { "dms-tables-mysql.sql", "seed-common-mysql.sql", "dms-data-mysql.sql" })
                     Mysql(lsDBName, null, Path.Combine(RepoRoot, "schema", lsFile));
-                Mysql(lsDBName, "UPDATE tblRegistry SET RegistryValue = '" + Guid.NewGuid().ToString().ToUpper() + "' WHERE RegistryKey = 'AssociateGUID'");
+                Sql(lsDBName, "UPDATE tblRegistry SET RegistryValue = ? WHERE RegistryKey = 'AssociateGUID'", Guid.NewGuid().ToString().ToUpper());
                 loSession = Login(loAuthMgr);
                 CDBManager loDBMgr = new CDBManager();
                 loDBMgr.MasterDB = loSession.MasterDB;
@@ -230,7 +244,7 @@ namespace DmsStartTests
             finally
             {
                 if (llID > 0)
-                    Mysql("renrato_dms_master", "DELETE FROM tblDBList WHERE DBListID = " + llID);
+                    Sql("renrato_dms_master", "DELETE FROM tblDBList WHERE DBListID = ?", llID);
                 Mysql("", "DROP DATABASE IF EXISTS " + lsDBName);
                 if (loSession != null)
                     loAuthMgr.Logout(loSession);
@@ -271,16 +285,16 @@ namespace DmsStartTests
             int llUserID = 900000 + new Random().Next(90000);
             string lsUser = "dmsstart" + llUserID;
             string lsHash = Convert.ToBase64String(System.Security.Cryptography.SHA256.Create().ComputeHash(System.Text.Encoding.UTF8.GetBytes("secret")));
-            string lsCleanup = "DELETE FROM tblUserRoleLink WHERE UserID = " + llUserID + "; DELETE FROM tblGroupUserLink WHERE UserID = " + llUserID +
-                "; DELETE FROM tblUserAudit WHERE UserID = " + llUserID + "; DELETE FROM tblUsers WHERE UserID = " + llUserID +
-                "; DELETE FROM tblRolePrivilegeLink WHERE RolePrivilegeLinkID = " + llUserID + "; DELETE FROM tblRoles WHERE RoleID = " + llUserID + ";";
+            string[] laCleanup = { "DELETE FROM tblUserRoleLink WHERE UserID = ?", "DELETE FROM tblGroupUserLink WHERE UserID = ?",
+                "DELETE FROM tblUserAudit WHERE UserID = ?", "DELETE FROM tblUsers WHERE UserID = ?",
+                "DELETE FROM tblRolePrivilegeLink WHERE RolePrivilegeLinkID = ?", "DELETE FROM tblRoles WHERE RoleID = ?" };
             // a full-access user in the limited role (4), which holds no privileges
-            Mysql("renrato_dms_master",
+            Sql("renrato_dms_master",
                 "INSERT INTO tblUsers (UserID,UserName,UserFullName,UserPassword,UserType,AuthenticationMode,AccessTypeMask,EncryptionType,PrimaryGroupID,IsLocked,Deactivated,IsSystemDefined,LogonAttempts,MustChangePassword,CannotChangePassword,PasswordNeverExpires,PasswordLastModified,CreatedDate,ModifiedDate)" +
-                " VALUES (" + llUserID + ",'" + lsUser + "','" + lsUser + "','" + lsHash + "',0,0,1,0,1,0,0,0,0,0,0,1,NOW(),NOW(),NOW());" +
-                " INSERT INTO tblUserAudit (AuditID,UserID,UserFullName,IsActive,CreatedDate,ModifiedDate) VALUES (" + llUserID + "," + llUserID + ",'" + lsUser + "',1,NOW(),NOW());" +
-                " INSERT INTO tblGroupUserLink (GroupUserLinkID,GroupID,UserID,PrimaryGroupLink,CreatedDate,ModifiedDate) VALUES (" + llUserID + ",1," + llUserID + ",1,NOW(),NOW());" +
-                " INSERT INTO tblUserRoleLink (UserRoleLinkID,UserID,RoleID,CreatedDate,ModifiedDate) VALUES (" + llUserID + "," + llUserID + ",4,NOW(),NOW());");
+                " VALUES (?,?,?,?,0,0,1,0,1,0,0,0,0,0,0,1,NOW(),NOW(),NOW())", llUserID, lsUser, lsUser, lsHash);
+            Sql("renrato_dms_master", "INSERT INTO tblUserAudit (AuditID,UserID,UserFullName,IsActive,CreatedDate,ModifiedDate) VALUES (?,?,?,1,NOW(),NOW())", llUserID, llUserID, lsUser);
+            Sql("renrato_dms_master", "INSERT INTO tblGroupUserLink (GroupUserLinkID,GroupID,UserID,PrimaryGroupLink,CreatedDate,ModifiedDate) VALUES (?,1,?,1,NOW(),NOW())", llUserID, llUserID);
+            Sql("renrato_dms_master", "INSERT INTO tblUserRoleLink (UserRoleLinkID,UserID,RoleID,CreatedDate,ModifiedDate) VALUES (?,?,4,NOW(),NOW())", llUserID, llUserID);
             CAuthenticationManager loAuthMgr = NewAuthManager("DmsStartTests-refused-mount");
             CSessionContext loSession = null;
             try
@@ -296,10 +310,9 @@ namespace DmsStartTests
                 loAuthMgr.Logout(loSession);
 
                 // with a role of its own that grants the open DB privilege (16), the same user mounts it
-                Mysql("renrato_dms_master",
-                    "INSERT INTO tblRoles (RoleID,RoleName,RoleDescription,IsSystemDefined,CreatedDate,ModifiedDate) VALUES (" + llUserID + ",'" + lsUser + "','',0,NOW(),NOW());" +
-                    " INSERT INTO tblRolePrivilegeLink (RolePrivilegeLinkID,RoleID,PrivilegeID,PrivilegeLevel,CreatedDate,ModifiedDate) VALUES (" + llUserID + "," + llUserID + ",16,70,NOW(),NOW());" +
-                    " UPDATE tblUserRoleLink SET RoleID = " + llUserID + " WHERE UserID = " + llUserID);
+                Sql("renrato_dms_master", "INSERT INTO tblRoles (RoleID,RoleName,RoleDescription,IsSystemDefined,CreatedDate,ModifiedDate) VALUES (?,?,'',0,NOW(),NOW())", llUserID, lsUser);
+                Sql("renrato_dms_master", "INSERT INTO tblRolePrivilegeLink (RolePrivilegeLinkID,RoleID,PrivilegeID,PrivilegeLevel,CreatedDate,ModifiedDate) VALUES (?,?,16,70,NOW(),NOW())", llUserID, llUserID);
+                Sql("renrato_dms_master", "UPDATE tblUserRoleLink SET RoleID = ? WHERE UserID = ?", llUserID, llUserID);
                 loSession = Login(loAuthMgr, lsUser, "secret");
                 loDBMgr.MasterDB = loSession.MasterDB;
                 loDB.Mount(loDBMgr.Retrive(1), loSession);
@@ -310,8 +323,11 @@ namespace DmsStartTests
             {
                 if (loSession != null)
                     loAuthMgr.Logout(loSession);
-                Mysql("renrato_dms_master", lsCleanup);
-                Mysql("renrato_dms_data", lsCleanup);
+                foreach (string lsSQL in laCleanup)
+                {
+                    Sql("renrato_dms_master", lsSQL, llUserID);
+                    Sql("renrato_dms_data", lsSQL, llUserID);
+                }
             }
         }
     }

@@ -34,11 +34,13 @@ namespace RenvevexDocTests
             return "Driver=RENRATO-MySQL Unicode;SERVER=" + Host + ";DATABASE=" + (psDb ?? "mysql") + ";UID=renrato;PASSWORD=renrato;PORT=3306;OPTION=3;";
         }
 
-        public static void Run(string psDb, string psSQL)
+        public static void Run(string psDb, string psSQL, params object[] paValues)
         {
             using (OdbcConnection loConn = new OdbcConnection(ConnectionString(psDb)))
             using (OdbcCommand loCmd = new OdbcCommand(psSQL, loConn))
             {
+                foreach (object loValue in paValues)
+                    loCmd.Parameters.Add(new OdbcParameter { Value = loValue });
                 loConn.Open();
                 loCmd.ExecuteNonQuery();
             }
@@ -136,8 +138,8 @@ namespace RenvevexDocTests
 
         private void NewCheckedInDocument(int plDocumentID, int plFileID)
         {
-            DocDbFixture.Run(moDb.Db, "INSERT INTO tblDocument (DocumentID, DocState, MajorVersion, MinorVersion) VALUES (" + plDocumentID + ", " + (int)DocumentStateEnum.csCheckedIn + ", 1, 0)");
-            DocDbFixture.Run(moDb.Db, "INSERT INTO tblDocVersions (FileID, DocumentID, FileMajorVersion, FileMinorVersion, DocumentText, DocTextExtracted) VALUES (" + plFileID + ", " + plDocumentID + ", -1, -1, 'old text', 1)");
+            DocDbFixture.Run(moDb.Db, "INSERT INTO tblDocument (DocumentID, DocState, MajorVersion, MinorVersion) VALUES (?, " + (int)DocumentStateEnum.csCheckedIn + ", 1, 0)", plDocumentID);
+            DocDbFixture.Run(moDb.Db, "INSERT INTO tblDocVersions (FileID, DocumentID, FileMajorVersion, FileMinorVersion, DocumentText, DocTextExtracted) VALUES (?, ?, -1, -1, 'old text', 1)", plFileID, plDocumentID);
         }
 
         private void CheckOut(int plDocumentID)
@@ -151,10 +153,10 @@ namespace RenvevexDocTests
         private bool CheckIn(int plDocumentID, int plNewFileID, bool pbNewVersion)
         {
             // the new current version row the manager inserts before the procedure runs
-            DocDbFixture.Run(moDb.Db, "INSERT INTO tblDocVersions (FileID, DocumentID, FileMajorVersion, FileMinorVersion) VALUES (" + plNewFileID + ", " + plDocumentID + ", -1, -1)");
+            DocDbFixture.Run(moDb.Db, "INSERT INTO tblDocVersions (FileID, DocumentID, FileMajorVersion, FileMinorVersion) VALUES (?, ?, -1, -1)", plNewFileID, plDocumentID);
             if (!pbNewVersion)
             {
-                DocDbFixture.Run(moDb.Db, "DELETE FROM tblDocVersions WHERE DocumentID = " + plDocumentID + " AND FileMajorVersion = -1 AND FileID <> " + plNewFileID);
+                DocDbFixture.Run(moDb.Db, "DELETE FROM tblDocVersions WHERE DocumentID = ? AND FileMajorVersion = -1 AND FileID <> ?", plDocumentID, plNewFileID);
             }
             CCheckinDocumentArgs loArgs = new CCheckinDocumentArgs();
             loArgs.DocumentID = plDocumentID;

@@ -81,10 +81,7 @@ namespace Renrato.Workflow.Common
         dtBool,
         dtBitMask,
         dtLookup,
-        dtEnumerator,
-        /// <summary>The text kinds the MySQL provider's parameter values add (after the others, so none renumbers).</summary>
-        dtFile,
-        dtRtfText
+        dtEnumerator
     }
 
     public enum LogicalOperatorEnum
