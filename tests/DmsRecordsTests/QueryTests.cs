@@ -1,0 +1,67 @@
+/*
+ * Saved queries (tblQueries, CQueryManager) over a custom entity on MariaDB: save, read back, run
+ * its rows and its count, delete.
+ */
+using System;
+using System.Collections;
+using dmsHelper;
+using renvevex;
+using Xunit;
+
+namespace DmsRecordsTests
+{
+    public class QueryTests
+    {
+        [Fact]
+        public void QuerySavedReadBackAndRun()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEntity loEntity = null;
+                CQueryManager loQueryMgr = new CQueryManager();
+                loQueryMgr.DB = loSession.DB;
+                CQueryListItem loSaved = new CQueryListItem();
+                try
+                {
+                    loEntity = DataItemTests.EntityWithTitle(loSession, "Query");
+                    CDataManager loDataMgr = new CDataManager();
+                    loDataMgr.DB = loSession.DB;
+                    foreach (string lsTitle in new[] { "apple", "apricot", "banana" })
+                        DataItemTests.NewItem(loDataMgr, loEntity, lsTitle);
+
+                    CQuery loQuery = new CQuery();
+                    loQuery.EntityName = loEntity.SchemaName;
+                    loQuery.MaxRows = -1;
+                    loQuery.Criteria = new ConditionExpression();
+                    loQuery.Criteria.Conditions.Add(new Condition() { AttributeName = "gxTitle", Operator = ConditionOperatorEnum.dcoBeginsWith, Value = "ap", ValueType = ConditionFieldValueTypeEnum.dcfvtConstant, AttributeType = DBFieldTypeEnum.ftSmallText });
+                    loSaved.QueryName = DmsSession.UniqueName("query");
+                    loSaved.Query = loQuery;
+                    int llQuery = loQueryMgr.SaveQuery(loSaved);
+                    Assert.True(llQuery > 0);
+
+                    CQuery loReadQuery = loQueryMgr.RetriveQuery(llQuery).Query;
+                    Assert.Equal(loEntity.SchemaName, loReadQuery.EntityName);
+                    int llRows = 0;
+                    IEnumerator loRows = loQueryMgr.ExecuteQuery(loReadQuery);
+                    while (loRows.MoveNext())
+                    {
+                        Assert.StartsWith("ap", ((CStringValue)((CDataListItem)loRows.Current).Columns["gxTitle"]).Value);
+                        llRows++;
+                    }
+                    Assert.Equal(2, llRows);
+                    loReadQuery.ColumnSet = ColumnSetEnum.csCount;
+                    Assert.Equal("2", loQueryMgr.ExecuteScalarQuery(loReadQuery));
+                    // Only count queries are run as scalars.
+                    loReadQuery.ColumnSet = ColumnSetEnum.csAll;
+                    Assert.Equal("-1", loQueryMgr.ExecuteScalarQuery(loReadQuery));
+                }
+                finally
+                {
+                    if (loSaved.OID != 0)
+                        Assert.True(loQueryMgr.DeleteQuery(loSaved, "DmsRecordsTests"));
+                    loSession.DropEntity(loEntity);
+                }
+            }
+        }
+    }
+}
