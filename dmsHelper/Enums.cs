@@ -298,7 +298,7 @@ namespace dmsHelper
         etcVirtualAttribute = 185,
         etWkfInstanceLogItem = 186,
         etcWorkflow = 187,
-        dmsWorkflowHistory = 188,
+        dmsWorkflowHistory = eProcessLog,
         etWorkflowInstance = 189,
         etcWorkflowProcess = 190,
         deWorkflowProcessType = 191,

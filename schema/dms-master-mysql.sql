@@ -95,3 +95,14 @@ INSERT IGNORE INTO tblPrivileges (PrivilegeID,PrivilegeGroupID,SecureEntityID,Cr
 (995,36,62,NOW(),NOW()),(996,37,62,NOW(),NOW()),(997,38,62,NOW(),NOW()),(998,39,62,NOW(),NOW());
 INSERT IGNORE INTO tblRolePrivilegeLink (RolePrivilegeLinkID,RoleID,PrivilegeID,PrivilegeLevel,CreatedDate,ModifiedDate) VALUES
 (995,1,995,70,NOW(),NOW()),(996,1,996,70,NOW(),NOW()),(997,1,997,70,NOW(),NOW()),(998,1,998,70,NOW(),NOW());
+-- recR: saved queries (11) and reports (55) as secure core entities (CQueryListItem and the report list items
+-- read the user's level of privilege group 38/39 on their type code before they update or delete); role 1 at
+-- plOrganization.
+INSERT IGNORE INTO tblSecureEntity (SecureEntityID,EntityTypeCode,EntityTypeCodeName,DBGUID,IsSystemDefined,CreatedDate,ModifiedDate) VALUES
+(11,11,'Saved Query',NULL,1,NOW(),NOW()),(55,55,'Report',NULL,1,NOW(),NOW());
+INSERT IGNORE INTO tblPrivileges (PrivilegeID,PrivilegeGroupID,SecureEntityID,CreatedDate,ModifiedDate) VALUES
+(811,36,11,NOW(),NOW()),(812,37,11,NOW(),NOW()),(813,38,11,NOW(),NOW()),(814,39,11,NOW(),NOW()),
+(855,36,55,NOW(),NOW()),(856,37,55,NOW(),NOW()),(857,38,55,NOW(),NOW()),(858,39,55,NOW(),NOW());
+INSERT IGNORE INTO tblRolePrivilegeLink (RolePrivilegeLinkID,RoleID,PrivilegeID,PrivilegeLevel,CreatedDate,ModifiedDate) VALUES
+(811,1,811,70,NOW(),NOW()),(812,1,812,70,NOW(),NOW()),(813,1,813,70,NOW(),NOW()),(814,1,814,70,NOW(),NOW()),
+(855,1,855,70,NOW(),NOW()),(856,1,856,70,NOW(),NOW()),(857,1,857,70,NOW(),NOW()),(858,1,858,70,NOW(),NOW());

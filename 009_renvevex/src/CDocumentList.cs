@@ -424,6 +424,7 @@ namespace renvevex
 				// Empty string when the query returned no table.
 				return lsResult;
 			}
+			mrsDocumentList.TableName = "DocumentList";
 			using (MemoryStream memoryStream = new MemoryStream())
 			{
 				// UTF-8 without a byte order mark; leaveOpen is true so closing the writer leaves

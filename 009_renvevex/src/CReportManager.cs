@@ -182,15 +182,15 @@ namespace renvevex
 		}
 
 		/// <summary>
-		/// The query of the report's detail view at the index, or else of the one whose entity is
-		/// named; null when there is none.
+		/// The query of the report's detail view at the index, or else of the one with the name
+		/// (DetailViewName, any case); null when there is none.
 		/// </summary>
 		private static CQuery DetailQuery(CReport poReport, int piIndex, string psName)
 		{
 			int liIndex = 0;
 			foreach (CDetailView loView in poReport.DetailViews)
 			{
-				if (liIndex == piIndex || (psName != null && string.Compare(loView.Query.EntityName, psName, true) == 0))
+				if (liIndex == piIndex || (psName != null && string.Compare(loView.DetailViewName, psName, true) == 0))
 				{
 					return loView.Query;
 				}

@@ -43,6 +43,7 @@ namespace DmsRecordsTests
                     Assert.Equal(loEntity.SchemaName, loReadQuery.EntityName);
                     int llRows = 0;
                     IEnumerator loRows = loQueryMgr.ExecuteQuery(loReadQuery);
+                    loRows.Reset();
                     while (loRows.MoveNext())
                     {
                         Assert.StartsWith("ap", ((CStringValue)((CDataListItem)loRows.Current).Columns["gxTitle"]).Value);
@@ -59,6 +60,52 @@ namespace DmsRecordsTests
                 {
                     if (loSaved.OID != 0)
                         Assert.True(loQueryMgr.DeleteQuery(loSaved, "DmsRecordsTests"));
+                    loSession.DropEntity(loEntity);
+                }
+            }
+        }
+
+        private static CQuery TitleQuery(CEntity poEntity, string psBeginsWith)
+        {
+            CQuery loQuery = new CQuery();
+            loQuery.EntityName = poEntity.SchemaName;
+            loQuery.MaxRows = -1;
+            loQuery.Criteria = new ConditionExpression();
+            loQuery.Criteria.Conditions.Add(new Condition() { AttributeName = "gxTitle", Operator = ConditionOperatorEnum.dcoBeginsWith, Value = psBeginsWith, ValueType = ConditionFieldValueTypeEnum.dcfvtConstant, AttributeType = DBFieldTypeEnum.ftSmallText });
+            return loQuery;
+        }
+
+        [Fact]
+        public void ReportMasterAndDetailQueriesRun_DetailByNameAndByIndex()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEntity loEntity = null;
+                try
+                {
+                    loEntity = DataItemTests.EntityWithTitle(loSession, "Report");
+                    CDataManager loDataMgr = new CDataManager();
+                    loDataMgr.DB = loSession.DB;
+                    foreach (string lsTitle in new[] { "apple", "apricot", "banana", "blueberry", "blackberry" })
+                        DataItemTests.NewItem(loDataMgr, loEntity, lsTitle);
+                    CReport loReport = new CReport();
+                    loReport.MasterView = TitleQuery(loEntity, "");
+                    foreach (string lsName in new[] { "ap", "b" })
+                    {
+                        CDetailView loDetail = new CDetailView();
+                        loDetail.DetailViewName = "starts " + lsName;
+                        loDetail.Query = TitleQuery(loEntity, lsName);
+                        loReport.DetailViews.Add(loDetail);
+                    }
+                    CReportManager loReportMgr = new CReportManager();
+                    loReportMgr.DB = loSession.DB;
+                    Assert.Equal(5, loReportMgr.ExecuteMasterQuery(loReport).Count);
+                    Assert.Equal(3, loReportMgr.ExecuteDetailQueryByName(loReport, "Starts B").Count);
+                    Assert.Equal(2, loReportMgr.ExecuteDetailQueryByIndex(loReport, 0).Count);
+                    Assert.Equal(3, loReportMgr.ExecuteDetailQueryByIndex(loReport, 1).Count);
+                }
+                finally
+                {
                     loSession.DropEntity(loEntity);
                 }
             }
