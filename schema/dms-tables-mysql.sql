@@ -47,7 +47,7 @@ CREATE TABLE IF NOT EXISTS `tblAuditEvent` (
   `CustomEvent` TINYINT NULL,
   `DBMask` INT NULL,
   `DisplayName` VARCHAR(255) NULL,
-  `EditMask` INT NULL,
+  `EditMask` VARCHAR(255) NULL,
   `EntityID` INT NULL,
   `EventCode` INT NULL,
   `EventGroupMask` INT NULL,

@@ -67,7 +67,7 @@ namespace wkflib
         int Priority { get; }
         int ProcessID { get; }
         int ScheduledEndTime { get; }
-        int ScheduledStartTime { get; }
+        double ScheduledStartTime { get; }
         int ScheduledTimeout { get; }
         int TaskID { get; }
         int TaskIndex { get; }

@@ -125,7 +125,7 @@ namespace Activities
         {
             IParameterValue param = null;
             IProcessInstanceContext context = poRuntime.GetProcessInstanceContext(poTaskContext.ProcessID);
-            // the parameter is named by the field name after "process." (the whole name was converted to a number)
+            // the parameter is named by the field name after "process."
             string sParamName = Convert.ToString(poTaskContext.Properties.Item("FIELDNAME").Value).Substring("process.".Length);
 
             if (context.Parameters.Exist(sParamName))
@@ -265,7 +265,7 @@ namespace Activities
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
 
-                            // Handle date, datetime and text data (text fields were left out)
+                            // Handle date, datetime and text data
                             else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType || attr.DataType == AttributeDataTypeEnum.VarChar || attr.DataType == AttributeDataTypeEnum.enumLARGETEXTATTR)
                             {
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
@@ -354,7 +354,7 @@ namespace Activities
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
 
-                            // Handle date, datetime and text data (text fields were left out)
+                            // Handle date, datetime and text data
                             else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType || attr.DataType == AttributeDataTypeEnum.VarChar || attr.DataType == AttributeDataTypeEnum.enumLARGETEXTATTR)
                             {
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
@@ -414,7 +414,7 @@ namespace Activities
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
 
-                            // Handle date, datetime and text data (text fields were left out)
+                            // Handle date, datetime and text data
                             else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType || attr.DataType == AttributeDataTypeEnum.VarChar || attr.DataType == AttributeDataTypeEnum.enumLARGETEXTATTR)
                             {
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
@@ -500,7 +500,7 @@ namespace Activities
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                             }
 
-                            // Handle date, datetime and text data (text fields were left out)
+                            // Handle date, datetime and text data
                             else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType || attr.DataType == AttributeDataTypeEnum.VarChar || attr.DataType == AttributeDataTypeEnum.enumLARGETEXTATTR)
                             {
                                 poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
@@ -569,7 +569,7 @@ namespace Activities
                                         poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);
                                     }
 
-                                    // Handle date, datetime and text data (text fields were left out)
+                                    // Handle date, datetime and text data
                                     else if (attr.DataType == AttributeDataTypeEnum.DatetimeAttributeType || attr.DataType == AttributeDataTypeEnum.VarChar || attr.DataType == AttributeDataTypeEnum.enumLARGETEXTATTR)
                                     {
                                         poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(attr.Value);

@@ -375,7 +375,7 @@ namespace Activities
 
         /// <summary>
         /// A DMS entity is shared with users and groups only: each dms.role resource is replaced by
-        /// its member users (a role's ID used to be taken for a group's ID).
+        /// its member users.
         /// </summary>
         private void ReplaceRolesByMembers(CDmsService poDmsService, XmlDocument poCompDoc)
         {

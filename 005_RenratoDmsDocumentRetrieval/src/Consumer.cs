@@ -7,7 +7,6 @@ using System.Linq;
 
 using RENRATO;
 using RENRATO.Helpers;
-using LogWrapper;
 using Renrato.Dms.Modules.Common;
 using Renrato.Dms.Utilities;
 using Renrato.Dms.DocumentRetrieval.Common;

@@ -6,6 +6,8 @@ using System.IO;
 
 namespace Renrato.Dms.DocumentRetrieval
 {
+    using Helper = Renrato.Dms.Modules.Common.Helper;
+
     /// <summary>
     /// This class contains methods for producers processing of the system.
     /// </summary>

@@ -578,10 +578,12 @@ namespace renvevex
 
 		private string Upgrade3700DataDB(CUnregisteredDB poDB, CSessionContext poSessionCtx)
 		{
+			// The version reached is returned, for the caller to parse: a DB older than 3700 stays
+			// at its own version.
 			if (Convert.ToInt32(poDB.DBVersion) < SDK_DATA_DB_VERSION_3700)
 			{
 			
-				return string.Empty;
+				return poDB.DBVersion;
 			}
 
 			IPersistContext oIPC = poDB;
@@ -605,7 +607,7 @@ namespace renvevex
 
 			oIPC.EndTrans();
 
-			return string.Empty;	
+			return SDK_DATA_DB_VERSION_3800.ToString();	
 		}
 
 

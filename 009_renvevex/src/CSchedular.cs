@@ -585,6 +585,8 @@ namespace renvevex
 
 					//In case of daily occurences the query is quite striaght forward
 					lnElaspeTime = 0;
+					// As for the weekly type, runs before the requested time are not wanted.
+					ltAdjStartDate = ptStartDate;
 					//Check whether the start date of the schedule is less than the requested date then only find the different in days otherwise assume the different as 0 days.
 					if (loSchedule.ScheduleStartDate < ptStartDate)
 					{
@@ -1097,9 +1099,8 @@ namespace renvevex
 			// seconds covered so far.
 			lnStartIndex = 0;
 			lnElaspeTime = 0;
-            // Repetitions are produced only when the day's first run is not before ltAdjStartDate.
-            // The daily branch never sets ltAdjStartDate, so there it keeps the base date and this
-            // test passes.
+            // Repetitions are produced only when the day's first run is not before ltAdjStartDate,
+            // the requested time (or the schedule's start) for the daily and weekly types.
             if ((int) (ltAdjStartDate - ltAdjBeginDate).TotalSeconds <= 0)
 			{
                 // Hours become 3600 seconds per unit and minutes 60; an interval of 2 hours gives
@@ -1199,12 +1200,14 @@ namespace renvevex
             loReturn = new CCalanderEvents();
 			// Comparing to the start date based by skiping invalid occurence between the selected periods
 
-			ltLastDateChecked = ptStartDate;
+			// One second before the start, so that every pass can ask from just after the latest
+			// run and a run at ptStartDate itself is still found.
+			ltLastDateChecked = ptStartDate.AddSeconds(-1);
 			// Each pass asks for the next run day starting from the latest date seen so far.
 			while (true)
 			{
 				ltPreviousDateChecked = ltLastDateChecked;
-				foreach(CCalanderEvent ltTmpCDate in NextOccurence(loTempCSchedule, ltLastDateChecked))
+				foreach(CCalanderEvent ltTmpCDate in NextOccurence(loTempCSchedule, ltLastDateChecked.AddSeconds(1)))
 				{
 					// Runs before ptEndDate are kept, and the latest one moves the search point
 					// forward for the next pass.

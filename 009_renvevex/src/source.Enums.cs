@@ -158,7 +158,7 @@ namespace renvevex
     public enum ColumnSetEnum
     {
         csDefault = 0,
-        csAll = 1, csAllColumns = csAll,
+        csAll = csDefault, csAllColumns = csAll,
         csAllAttribute = 2,
         csCompact = 3,
         csIdentity = 4,

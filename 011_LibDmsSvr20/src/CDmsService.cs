@@ -13,7 +13,7 @@ namespace LibDmsSvr20
         #region Private Memeber Variables
 
         private CSessionContext moSessionCtx = null;
-        // each thread (activity) opens its own DB: a shared field let activities running at the same time overwrite each other's open DB
+        // each thread (activity) opens its own DB, so activities running at the same time keep their own open DB
         private readonly System.Threading.ThreadLocal<CDB> moThreadDB = new System.Threading.ThreadLocal<CDB>();
         private CDB moDB { get { return moThreadDB.Value; } set { moThreadDB.Value = value; } }
         private bool mbImpersonated = false;
@@ -110,7 +110,7 @@ namespace LibDmsSvr20
                             break;
                         case "Creator Id":
                             oSoProxy = new CSecurityObjectProxy();
-                            // the workflow log takes its starter as an audit user (a user principal was refused)
+                            // the workflow log takes its starter as an audit user
                             oSoProxy.PrincipalType = SecurityPrincipalTypeEnum.AuditUser;
                             oSoProxy.ID = Convert.ToInt32(oAttrib.Value);
                             oWkfInstItem.StartedByUser = oSoProxy;

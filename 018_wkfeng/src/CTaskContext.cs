@@ -260,7 +260,7 @@ namespace wkfeng
         string ITaskContext.ResourceName { get => msResourceName; }
         string ITaskContext.ResourceType { get => msResourceType; }
         int ITaskContext.ScheduledEndTime { get => (Convert.ToInt32(mtScheduledEndTime.ToOADate())); }
-        int ITaskContext.ScheduledStartTime { get => (Convert.ToInt32(mtScheduledStartTime.ToOADate())); }
+        double ITaskContext.ScheduledStartTime { get => (mtScheduledStartTime.ToOADate()); }
         int ITaskContext.ScheduledTimeout { get => (Convert.ToInt32(mtScheduledTimeout.ToOADate())); }
         int ITaskContext.TaskIndex { get => mlTaskIndex; }
         int ITaskContext.WorkitemState { get => (int)meWorkitemState; }

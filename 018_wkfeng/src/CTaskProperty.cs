@@ -624,13 +624,15 @@ namespace wkfeng
                                 mvValue = Convert.ToInt32(s);
                                 break;
                             case EnumDataType.dtNumber:
-                                mvValue = decimal.Parse(s);
+                                mvValue = (double)decimal.Parse(s);
                                 break;
                             default:
                                 mvValue =s;
                                 break;
                         }
                     }
+                    else if (mvValue == null)
+                        IsNullValue = true;
                 }
             Min = Convert.ToInt32(oListItem.GetValue("Min"));
             Max = Convert.ToInt32(oListItem.GetValue("Max"));

@@ -442,6 +442,7 @@ namespace wkfeng
                 oWorkitem.ResourceName = oResource.SelectSingleNode("./name").InnerText;
                 oWorkitem.ResourceType = oResource.SelectSingleNode("./type").InnerText;
                 oWorkitem.Subject = poTask.DisplayName;
+                oWorkitem.ScheduledStartTime = DateTime.Now;
                 oWorkitem.ChangeState((int)EnumWorkitemState.wsOpenStart, 0);
                 if (!pbHuman)
                 {

@@ -73,10 +73,7 @@ namespace ActivityTests
         }
 
         // Job 10: at the process start the DMS document is registered to the workflow and linked, while the
-        // process waits for its human task. (At the end DmsSubscriber unregisters it through
-        // CWorkflowLogManager.UnregisterWorkflow, which can't load the workflow log item yet: 011 names the
-        // workflow instance type 23, as the seed does, while renvevex's RetriveEntity looks it up under
-        // dmsHelper's dmsWorkflowHistory, 188.)
+        // process waits for its human task.
         [Fact]
         public void The_document_is_registered_and_linked_at_the_start()
         {
@@ -89,6 +86,29 @@ namespace ActivityTests
                 Assert.True(lProcess > 0, oEngine.LastError);
                 Assert.Equal("1 1 1", Links(lProcess, lDoc));
                 Assert.Equal("bridge", Dms.Sql("SELECT ProcessName FROM tblProcessLog WHERE ProcessID = " + lProcess));
+            }
+            finally
+            {
+                oEngine.Stop();
+            }
+        }
+
+        // Job 10: when the human task is done and the process ends, DmsSubscriber unregisters the document.
+        [Fact]
+        public void The_document_leaves_the_workflow_at_the_end()
+        {
+            CWkfEngine oEngine = StartServer(NewServer("finv_wkf_bridge", DEFINITION));
+            try
+            {
+                int lDoc = Dms.NewDocument("finV bridge");
+                int lProcess = oEngine.StartProcess(60, "bridge", "1", "admin", "dms.user",
+                    new Dictionary<string, object> { { "DmsObject", Dms.DocumentObject(lDoc) } });
+                Assert.True(lProcess > 0, oEngine.LastError);
+                int lWorkitem = Convert.ToInt32(Dms.Sql("SELECT WorkitemID FROM tblWorkitems WHERE FKProcInstanceID = " + lProcess, "finv_wkf_bridge"));
+
+                Assert.True(oEngine.CompleteWorkitem(lWorkitem, new Dictionary<string, object>()), oEngine.LastError);
+
+                Assert.Equal("0", Dms.Sql("SELECT IsInWorkflow FROM tblDocument WHERE DocumentID = " + lDoc));
             }
             finally
             {

@@ -35,5 +35,20 @@ namespace ActivityTests
             Assert.Equal("text of actS export one", File.ReadAllText(Path.Combine(sFolder, "actS export one.txt")));
             Assert.Equal("text of actS export two", File.ReadAllText(Path.Combine(sFolder, "actS export two.txt")));
         }
+
+        // Job 3: with EXPORT_DATA the document's data is exported beside it as XML.
+        [Fact]
+        public void The_data_of_a_listed_document_is_exported()
+        {
+            int lDoc = Dms.NewDocument("finV export data");
+            string sFolder = Path.Combine(Path.GetTempPath(), "finV-export-" + lDoc);
+            TaskContext oTask = Dms.NewTask(new object[] { "NAME", "export step", "EXPORT_DOCUMENT", true, "EXPORT_DATA", true, "FOLDER", sFolder });
+
+            Assert.Equal(EnumTaskStatus.TASK_FINISHED, ((IActivityRuntime)new ExportToFolder()).Execute(Dms.NewRuntime(Dms.DocumentObject(lDoc)), oTask));
+
+            string[] asFiles = Directory.GetFiles(sFolder, "*_" + lDoc + ".xml", SearchOption.AllDirectories);
+            Assert.Single(asFiles);
+            Assert.Contains("finV export data", File.ReadAllText(asFiles[0]));
+        }
     }
 }

@@ -78,7 +78,7 @@ namespace ActivityTests
         public int Priority { get; set; }
         public int ProcessID { get; set; } = 1;
         public int ScheduledEndTime { get; set; }
-        public int ScheduledStartTime { get; set; }
+        public double ScheduledStartTime { get; set; }
         public int ScheduledTimeout { get; set; }
         public int TaskID { get; set; } = 1;
         public int TaskIndex { get; set; }

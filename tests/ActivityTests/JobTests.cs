@@ -38,7 +38,7 @@ namespace ActivityTests
             TaskContext oTask = Dms.NewTask(new object[] { "NAME", "pause", "INTERVAL", 1, "INTERVAL_TYPE", "4", "OFFSET", 0, "STARTING_FROM", null }, "JOBID");
             oTask.ProcessID = 700000 + new Random().Next(99999);
             oTask.TaskID = 8;
-            oTask.ScheduledStartTime = (int)DateTime.Now.ToOADate();
+            oTask.ScheduledStartTime = DateTime.Now.ToOADate();
 
             Assert.Equal(EnumTaskStatus.tskActive, ((IActivityRuntime)new Wait()).Execute(oRuntime, oTask));
 

@@ -44,5 +44,20 @@ namespace ActivityTests
             Assert.False(oMgr.IsMemberOf("5", "dms.user", "e", "6", "dms.user", "f"));
             Assert.False(oMgr.IsMemberOf("1", "dms.group", "Administrators", "6", "dms.user", "f"));
         }
+
+        // Jobs 7/8: with the DMS service a group's members are read from the DMS (its users of type 0: admin, not
+        // the service account), for membership and for allocation.
+        [Fact]
+        public void A_group_is_expanded_to_its_users_from_the_DMS()
+        {
+            CDmsUserMgr oMgr = new CDmsUserMgr();
+            ((IService)oMgr).Start(Dms.NewRuntime(Dms.DocumentObject(1)));
+
+            Assert.True(oMgr.IsMemberOf("1", "dms.group", "Administrators", "1", "dms.user", "admin"));
+            Assert.False(oMgr.IsMemberOf("1", "dms.group", "Administrators", "2", "dms.user", "dmsservice"));
+            XmlDocument oDoc = new XmlDocument();
+            oDoc.LoadXml(oMgr.AllocateResource(new ProcessContext(), "<resources><resource><id>1</id><type>dms.group</type><name>Administrators</name></resource></resources>", "1"));
+            Assert.Equal("1", oDoc.SelectSingleNode("//resource/id").InnerText);
+        }
     }
 }

@@ -23,8 +23,6 @@ namespace ActivityTests
         }
 
         // Job 4: a document shared with a user (modify: every permission together) and a group (read and delete).
-        // (A role's members are looked up with the join query of 003's AddMemberInRole, which the DMS can't
-        // run yet: the seed's entity names are not the "Users"/"Role" the query names.)
         [Fact]
         public void Documents_are_shared_with_a_user_and_a_group()
         {
@@ -56,6 +54,16 @@ namespace ActivityTests
 
             Assert.Equal(true, Dms.Output(oTask, "LABELAPPLIED"));
             Assert.Equal(lLabel.ToString(), Dms.Sql("SELECT SecurityLabelID FROM tblDocument WHERE DocumentID = " + lDoc));
+        }
+
+        // Job 4: a document shared with a role is shared with the role's member users of type 0 (role 1: admin;
+        // its other member, the service account dmsservice, is of type 1).
+        [Fact]
+        public void A_role_is_shared_as_its_member_users()
+        {
+            int lDoc = Dms.NewDocument("finV share role");
+            Share(lDoc, "dms.role", 1, false, false);
+            Assert.Equal("2:1 " + (int)PermissionEnum.Read, Aces(lDoc));
         }
     }
 }

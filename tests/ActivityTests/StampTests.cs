@@ -44,9 +44,7 @@ namespace ActivityTests
             Assert.Equal("1 " + lStamp, Annotations(lDoc));
         }
 
-        // Job 5: a rejected signature (SIGN false) signs nothing. (Signing looks the user's signature stamp up
-        // with a StampTypeMask condition typed dftBinary, which renvevex aliases to ftFileBlob, so the query asks
-        // for StampTypeMask = 0 and finds no signature stamp: no signature annotation is made yet.)
+        // Job 5: a rejected signature (SIGN false) signs nothing.
         [Fact]
         public void A_rejected_signature_signs_nothing()
         {
@@ -58,6 +56,21 @@ namespace ActivityTests
 
             Assert.Null(Dms.Output(oTask, "SIGNEDBY"));
             Assert.Equal("", Annotations(lRejected));
+        }
+
+        // Job 5: an accepted signature puts the user's signature stamp (StampTypeMask 1) on the document.
+        [Fact]
+        public void An_accepted_signature_puts_the_signature_stamp_on()
+        {
+            NewStamp("finV signature", 1);
+            int lDoc = Dms.NewDocument("finV signed");
+            TaskContext oTask = Dms.NewTask(Place("NAME", "sign"), "SIGN", "SIGNEDBY", "SIGNEDON");
+            ((Values)oTask.ParameterValues)["SIGN"].Value = true;
+
+            Assert.Equal(EnumTaskStatus.tstFinished, ((IActivityRuntime)new Signature()).Execute(Dms.NewRuntime(Dms.DocumentObject(lDoc)), oTask));
+
+            Assert.Equal("admin", Dms.Output(oTask, "SIGNEDBY"));
+            Assert.StartsWith("1 ", Annotations(lDoc));
         }
     }
 }

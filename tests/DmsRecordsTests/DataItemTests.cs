@@ -102,6 +102,16 @@ namespace DmsRecordsTests
                     Assert.Equal(1, loFound.Count);
                     Assert.Equal(llFirst, loFound.Item(0).OID);
 
+                    // Data items linked to each other, and unlinked.
+                    CEntityLink loLink = new CEntityLink();
+                    loLink.SetLinkFromEntity(loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, llFirst));
+                    loLink.SetLinkToEntity(loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, llSecond));
+                    Assert.True(loDataMgr.SaveDataListItemLink(loLink) > 0);
+                    CEntityLinkList loLinks = loDataMgr.LinkedTo(loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, llFirst));
+                    Assert.Equal(1, loLinks.Count);
+                    Assert.True(loDataMgr.RemoveDataListItemLink(loLink));
+                    Assert.Equal(0, loDataMgr.LinkedTo(loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, llFirst)).Count);
+
                     // The entity's delete leaves a pick list's options behind; they go first.
                     Assert.True(loOptions.RemoveOption(loSession.DB, 1));
 

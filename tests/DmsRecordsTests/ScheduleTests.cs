@@ -61,6 +61,9 @@ namespace DmsRecordsTests
                     // Every second day at 08:00 from 1 March: asked from 2 March 09:00, the next run is 3 March 08:00.
                     Assert.Equal(new[] { new DateTime(2031, 3, 3, 8, 0, 0) }, Dates(loScheduler.NextOccurence(loRead, new DateTime(2031, 3, 2, 9, 0, 0))));
                     Assert.Equal(new[] { new DateTime(2031, 3, 1, 8, 0, 0) }, Dates(loScheduler.NextOccurence(loRead, new DateTime(2031, 2, 1))));
+                    Assert.Equal(new[] { new DateTime(2031, 3, 1, 8, 0, 0), new DateTime(2031, 3, 3, 8, 0, 0), new DateTime(2031, 3, 5, 8, 0, 0), new DateTime(2031, 3, 7, 8, 0, 0) },
+                        Dates(loScheduler.Occurences(loRead, new DateTime(2031, 3, 1), new DateTime(2031, 3, 8))));
+                    Assert.Equal(new[] { new DateTime(2031, 3, 5, 8, 0, 0) }, Dates(loScheduler.Occurences(loRead, new DateTime(2031, 3, 3, 8, 0, 1), new DateTime(2031, 3, 6))));
 
                     loJob.BindToJobMetadata(loMetadata);
                     loJob.BindToSchedule(loRead);
