@@ -29,8 +29,8 @@ namespace Renrato.Dms.DocumentRetrieval
 
             Helper.DefaultRootFolder = Path.GetFullPath(Setting("RootFolder", "config"));
             FileCacheHelper.DefaultConfigFolder = Helper.DefaultRootFolder;
-            FileCacheHelper.FileCacheFolder = Directory.CreateDirectory(Setting("CacheFolder", "drs/cache")).FullName;
-            FileCacheHelper.FileResponseFolder = Directory.CreateDirectory(Setting("ResponseFolder", "drs/response")).FullName;
+            FileCacheHelper.FileCacheFolder = Directory.CreateDirectory(Setting("CacheFolder", "bin/drs/cache")).FullName;
+            FileCacheHelper.FileResponseFolder = Directory.CreateDirectory(Setting("ResponseFolder", "bin/drs/response")).FullName;
             FileCacheHelper.ConversionTimeout = Convert.ToInt32(Setting("ConversionTimeout", "60000"));
 
             FolderWatchInfo loInfo = new FolderWatchInfo();
@@ -39,7 +39,7 @@ namespace Renrato.Dms.DocumentRetrieval
             loInfo.delayStartInSeconds = Convert.ToInt32(Setting("DelayStartInSeconds", "0"));
             loInfo.LastModifiedOn = DateTime.Now;
             loInfo.MonitorFolderList = new Dictionary<string, MonitorFolderInfo>();
-            string lsRequestFolder = Directory.CreateDirectory(Setting("RequestFolder", "drs/requests")).FullName;
+            string lsRequestFolder = Directory.CreateDirectory(Setting("RequestFolder", "bin/drs/requests")).FullName;
             MonitorFolderInfo loFolder = new MonitorFolderInfo(lsRequestFolder);
             FolderProfile loProfile = new FolderProfile("requests", 0);
             loProfile.Filter = new FileFilter(Setting("Allow", ".*"), Setting("Disallow", ""));

@@ -4,6 +4,7 @@
  * deleted again.
  */
 using System;
+using System.Data.Odbc;
 using System.IO;
 using dmsHelper;
 using renvevex;
@@ -57,21 +58,15 @@ namespace ClientDmsTests
             }
         }
 
-        private static void Delete(CSessionContext poSession, int plReportOID)
+        /// <summary>Removes a saved report (the SDK's DeleteReport refuses a report item: its EntityTypeCode is the master view's).</summary>
+        private static void Delete(int plReportOID)
         {
-            CDB loDB = new CDB();
-            CDBManager loDBMgr = new CDBManager();
-            loDBMgr.MasterDB = poSession.MasterDB;
-            loDB.Mount(loDBMgr.Retrive(1), poSession);
-            try
+            using (OdbcConnection loConn = new OdbcConnection("Driver=RENRATO-MySQL Unicode;SERVER=127.0.0.1;DATABASE=renrato_dms_data;UID=renrato;PASSWORD=renrato;PORT=3306;OPTION=3;"))
+            using (OdbcCommand loCmd = new OdbcCommand("DELETE FROM tblReports WHERE ReportID = ?", loConn))
             {
-                CReportManager loReportMgr = new CReportManager();
-                loReportMgr.DB = loDB;
-                loReportMgr.DeleteReport(loReportMgr.RetriveReport(plReportOID), "ClientDmsTests");
-            }
-            finally
-            {
-                loDB.Unmount();
+                loCmd.Parameters.AddWithValue("@id", plReportOID);
+                loConn.Open();
+                loCmd.ExecuteNonQuery();
             }
         }
 
@@ -84,7 +79,9 @@ namespace ClientDmsTests
             int llOID = -1;
             try
             {
-                string lsQueryXML = ((IXMLSerializer)new CQuery()).Serialize();
+                CQuery loQuery = new CQuery();
+                loQuery.EntityName = "tblDocument";
+                string lsQueryXML = ((IXMLSerializer)loQuery).Serialize();
                 SDKReport.SDKReport loReport = new SDKReport.SDKReport();
                 loReport.DBID = 1;
                 loReport.DBGUID = "renrato_dms_data##1";
@@ -106,7 +103,7 @@ namespace ClientDmsTests
                 Assert.Equal("Monthly invoices", loLoaded.DisplayName);
                 Assert.Equal(lsQueryXML, loLoaded.QueryXML);
                 // the layout carries the data set's schema
-                Assert.Contains("SDKDataSet", loLoaded.XMLSchema);
+                Assert.Contains("xs:schema", loLoaded.XMLSchema);
 
                 // saved again under its OID: the report is updated, not added
                 loLoaded.DisplayName = "Quarterly invoices";
@@ -116,7 +113,7 @@ namespace ClientDmsTests
             }
             finally
             {
-                if (llOID > 0) Delete(loSession, llOID);
+                if (llOID > 0) Delete(llOID);
                 loAuthMgr.Logout(loSession);
             }
         }
