@@ -778,9 +778,11 @@ namespace renvevex
         ecFileTemplate = EntityTypeCodeEnum.tFileTemplate
     }
 
+    /// <summary>Licence editions as CRegInfo.EditionType gives them: 0 is what it keeps without a key (trial);
+    /// 2 is the edition that CRegInfo.ExtendedInfo grants the edition-wide features to.</summary>
     public enum LicenseEditionEnum
     {
-        Ultimate = 0
+        Ultimate = 2
     }
 
     public enum ModuleSEError
