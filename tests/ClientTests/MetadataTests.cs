@@ -93,6 +93,15 @@ namespace ClientTests
         }
 
         [Fact]
+        public void TemplateMetadataXML_HasAnEmptyElementPerSchemaAttribute()
+        {
+            XElement loXml = XElement.Parse(Manager().TemplateMetadataXML("linecounter"));
+            Assert.Equal("", (string)loXml.Element("linecount"));
+            Assert.Equal("", (string)loXml.Element("filename"));
+            Assert.Equal("", (string)loXml.Element("agent_name"));
+        }
+
+        [Fact]
         public void UnregisterExtractor_RemovesItFromTheConfiguration()
         {
             Manager().UnregisterExtractor("linecounter");

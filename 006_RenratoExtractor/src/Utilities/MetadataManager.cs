@@ -391,7 +391,19 @@ namespace Renrato.Extractor.Utilities {
         /// </summary>
         /// <param name="psExtractorID"></param>
         public string TemplateMetadataXML(string psExtractorID) {
-            return "";
+            XmlWriterSettings settings = new XmlWriterSettings();
+            settings.CheckCharacters = false;
+            StringBuilder loMetadataXml = new StringBuilder(4096);
+            using(XmlWriter loOut = XmlWriter.Create(loMetadataXml, settings)) {
+                loOut.WriteStartDocument();
+                loOut.WriteStartElement("metadata");
+                foreach(SchemaInfo loItem in MetadataSchema(psExtractorID, MetadataSchemaFlag.Default)) {
+                    loOut.WriteElementString(loItem.SchemaName, "");
+                }
+                loOut.WriteEndElement();
+                loOut.WriteEndDocument();
+            }
+            return loMetadataXml.ToString();
         }
         #endregion
 
