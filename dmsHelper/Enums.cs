@@ -230,7 +230,7 @@ namespace dmsHelper
         etcDataEntity = 117,
         deDataEntityLinkTypeCode = 118,
         etDBConnector = 119,
-        etcDocBaseTag = 120,
+        etcDocBaseTag = dmsTag,
         etcDocFolder = 121,
         etDocImage = 122,
         idmsDocInfo = 123,

@@ -853,7 +853,8 @@ SELECT v + 1, 1000, v, 0, 1, 1, NOW(), NOW() FROM n;
 -- CAccountManagementService joins tblUserRoleLink.RoleID = 1); special groups follow PrincipalIdEnum.
 -- User 1: admin (password admin; UserPassword = Base64(SHA-256(UTF-8 password)), HashText).
 -- User 2: dmsservice, the account LibDmsSvr20.CDmsService.Start logs in with ([DmsService]
--- username): a service account (UserType 1) and locked, as CDmsEnterpriseAuthentication demands.
+-- username): a service account (UserType 1) and locked, as CDmsEnterpriseAuthentication demands;
+-- its password is the literal CDmsService.Start sends (HashText form).
 INSERT IGNORE INTO tblGroups (GroupID,GroupName,GroupDescription,GroupParentID,Deactivated,IsHidden,IsSystemDefined,CreatedDate,ModifiedDate) VALUES
 (1,'Administrators','System administrators',0,0,0,1,NOW(),NOW());
 INSERT IGNORE INTO tblGroupMap (GroupMapID,GroupID,AncestorGroupID,CreatedDate,ModifiedDate) VALUES (1,1,1,NOW(),NOW());
@@ -863,7 +864,7 @@ INSERT IGNORE INTO tblSpecialGroups (SpecialGroupID,SpecialGroupName,Description
 (3,'AnonymousUser','Anonymous user',NOW(),NOW());
 INSERT IGNORE INTO tblUsers (UserID,UserName,UserFullName,FirstName,LastName,Title,UserEmailID,UserPassword,UserType,AuthenticationMode,AccessTypeMask,EncryptionType,PrimaryGroupID,IsLocked,Deactivated,IsSystemDefined,LogonAttempts,MustChangePassword,CannotChangePassword,PasswordNeverExpires,PasswordLastModified,CreatedDate,ModifiedDate) VALUES
 (1,'admin','Administrator','Administrator','','','','jGl25bVBBBW96Qi9Te4V37Fnqchz/Eu4qB9vKrRIqRg=',0,0,1,0,1,0,0,1,0,0,0,1,NOW(),NOW(),NOW()),
-(2,'dmsservice','DMS Service','DMS','Service','','','',1,0,1,0,1,1,0,1,0,0,1,1,NOW(),NOW(),NOW());
+(2,'dmsservice','DMS Service','DMS','Service','','','CEWrCy8zhjZgRHPrszoB5KpCF108IbIifzC/jpCs01I=',1,0,1,0,1,1,0,1,0,0,1,1,NOW(),NOW(),NOW());
 INSERT IGNORE INTO tblUserAudit (AuditID,UserID,UserFullName,IsActive,CreatedDate,ModifiedDate) VALUES
 (1,1,'Administrator',1,NOW(),NOW()),
 (2,2,'DMS Service',1,NOW(),NOW());
@@ -1258,3 +1259,11 @@ INSERT IGNORE INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,
 (963,'ReportTypeEnum',2,'rtCompound',0,NOW(),NOW()),
 (964,'AssemblyTypeEnum',0,'atNetAssembly',0,NOW(),NOW()),
 (965,'AssemblyTypeEnum',1,'atComAssembly',0,NOW(),NOW());
+-- docW: the tags of a document (CDocObject.Tags): the tag entity joined to tblDocument through tblEntityTagLink, two
+-- relationships both ways through that link table (as admQ's membership rows), the document side limited to links
+-- of documents (BaseEntityTypeCode 2).
+INSERT IGNORE INTO tblRelationship (RelationshipID,RelationshipName,DisplayName,ReferencingEntityID,ReferencingAttributeID,ReferencedEntityID,ReferencedAttributeID,RelationshipType,RelationshipMask,CreatedDate,ModifiedDate) VALUES
+(901,'document_tags','Tags (Document)',29,494,1,1,1,2,NOW(),NOW()),
+(902,'tag_document','Tagged (Document)',29,498,47,648,1,2,NOW(),NOW());
+INSERT IGNORE INTO tblExtraJoinCondition (ExtraJoinConditionID,RelationshipID,FieldListID,ConditionOperator,Value,CreatedDate,ModifiedDate) VALUES
+(901,901,491,1,'2',NOW(),NOW());

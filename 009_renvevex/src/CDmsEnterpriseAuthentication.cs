@@ -2,15 +2,13 @@
  * Application login: resolves the user name to an account of the application authentication mode
  * and checks the password against the stored hash. A wrong password counts a failed attempt and
  * locks the account once the maximum-logon-attempts policy is reached; a right one resets the
- * count. Credentials arrive directly or wrapped in CImpersonateUser. Service logins are settled as
- * in CWindowsAuthentication.
+ * count. Credentials arrive directly or wrapped in CImpersonateUser. A service login needs a locked
+ * service account (UserType 1) and its password; it counts no failed attempts.
  */
 namespace renvevex
 {
 	internal class CDmsEnterpriseAuthentication : IAuthenticationAdaptor
 	{
-		private const string SERVICE_LOGIN_KEY = "<RSAKeyValue><Modulus>rxeZE2ieJYN/OtauR7u2D1xmSwcwt/AC7tQwHt4QXErk2g464DpEfpxVnqHeJRhyO/LtSAeyL4Iua5QVwWOVKrueHCWcrrB+lEsUISERItXygLRm4pdTsgezHX/qK/0GpyQeeqee/5HZc4Vb9y1aubZRqCiqTT0j9iMeDYShL6U=</Modulus><Exponent>Iw==</Exponent></RSAKeyValue>";
-
 		private CAccountManagementService moAccountMgrSrv;
 		private CPolicyManagementService moPolicyMgrSrv;
 
@@ -63,7 +61,7 @@ namespace renvevex
 					modErrorHandling.RaiseError(0x301d, "CDmsEnterpriseAuthentication:AuthenticateUser ");
 					return null;
 				}
-				if (loAccount.UserName == basRegEncrypt.DecryptRSAEx(loCredentials.Password, SERVICE_LOGIN_KEY))
+				if (loAccount.VerifyPassword(loCredentials.Password))
 				{
 					return loAccount;
 				}

@@ -9,9 +9,8 @@ namespace ActivityTests
 {
     /// <summary>
     /// The workflow server (wkfeng.CWkfEngine) run in the test with the DMS service and the DMS bridge
-    /// (idmswkfbrg.DmsSubscriber) as its ini registers them. CDmsService.Start's service login can't succeed
-    /// here (the service account's password must be RSA-decryptable; no key exists), so after Start the test
-    /// logs the same service in as admin.
+    /// (idmswkfbrg.DmsSubscriber) as its ini registers them. CDmsService.Start logs the service account in;
+    /// StartServer then logs the same service in as admin unless told not to.
     /// </summary>
     public class BridgeTests
     {

@@ -87,7 +87,7 @@ namespace ActivityTests
         }
     
         // Job 1 from the server's start: a process whose parameter 0 names the document runs MarkAsRecord
-        // through the activity adaptor with the server's DMS service, and ends.
+        // through the activity adaptor with the server's DMS service, logged in by its own Start (the service account), and ends.
         [Fact]
         public void The_server_runs_MarkAsRecord_on_the_document_of_the_process()
         {
@@ -105,7 +105,7 @@ namespace ActivityTests
                 "(90, 91, 'T91', 2, 901, 1, 91, NULL), (90, 92, 'T92', 1, 91, 2, 902, NULL);";
 
             wkfeng.CWkfEngine oEngine = BridgeTests.StartServer(BridgeTests.NewServer("acts_wkf_record", DEFINITION,
-                "[Services]\nService1=DmsService\n\n[DmsService]\nProgID=LibDmsSvr20.CDmsService\nusername=dmsservice\n"));
+                "[Services]\nService1=DmsService\n\n[DmsService]\nProgID=LibDmsSvr20.CDmsService\nusername=dmsservice\n"), false);
             try
             {
                 int lDoc = Dms.NewDocument("actS server record");

@@ -277,9 +277,11 @@ namespace DmsDocumentTests
             string lsTag = "job7" + Guid.NewGuid().ToString("N").Substring(0, 6);
             CTag loTag = loTags.AddEntityTagLink(lsTag, loDoc);
             Assert.NotNull(loTag);
-            Assert.Equal(1, loTags.RetriveByName(lsTag).LinkedEntities.Count);
+            CTags loDocTags = loDocMgr.RetriveDocument(loDoc.OID).Tags;
+            Assert.Equal(1, loDocTags.Count);
+            Assert.Equal(lsTag, loDocTags.Item(0).TagName);
             Assert.True(loTags.RemoveEntityTagLink(lsTag, loDoc));
-            Assert.Equal(0, loTags.RetriveByName(lsTag).LinkedEntities.Count);
+            Assert.Equal(0, loDocMgr.RetriveDocument(loDoc.OID).Tags.Count);
 
             CAnnotationManager loAnnotations = new CAnnotationManager { DB = moDms.DB };
             CStamp loStamp = new CStamp { StampLabel = "OK" + Guid.NewGuid().ToString("N").Substring(0, 6) };
