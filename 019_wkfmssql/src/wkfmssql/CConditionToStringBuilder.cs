@@ -5,7 +5,11 @@ using Renrato.Workflow.Common;
 using WkfHelper;
 
 
+#if ACCESS
+namespace wkfAccess
+#else
 namespace wkfmssql
+#endif
 {
     class CConditionToStringBuilder : IVisitor
     {
@@ -223,10 +227,19 @@ namespace wkfmssql
                     Result = this.msAlias + ".[" + poAttribute.SchemaName + "] <> " + ToNumericLiteral(sCondVal);
                     break;
                 case ConditionOperatorEnum.dcoContains:
+#if ACCESS
+                    // Jet's bitwise AND is BAND.
+                    Result = "(" + this.msAlias + ".[" + poAttribute.SchemaName + "] BAND " + ToNumericLiteral(sCondVal) + ") = " + ToNumericLiteral(sCondVal);
+#else
                     Result = this.msAlias + ".[" + poAttribute.SchemaName + "] & " + ToNumericLiteral(sCondVal) + " = " + ToNumericLiteral(sCondVal);
+#endif
                     break;
                 case ConditionOperatorEnum.dcoDoesNotContain:
+#if ACCESS
+                    Result = "(" + this.msAlias + ".[" + poAttribute.SchemaName + "] BAND " + ToNumericLiteral(sCondVal) + ") = 0 ";
+#else
                     Result = this.msAlias + ".[" + poAttribute.SchemaName + "] & " + ToNumericLiteral(sCondVal) + " = 0 ";
+#endif
                     break;
                 default:
                     modErrorHandling.RaiseError((int)EnumExceptionCode.ERR_UNSUPPORTED_COMPARISON, "CConditionToStringBuilder:GetNumericCondition method", new string[] { this.GetComparisonOperatorString(poCondition.Operator), poAttribute.SchemaName });
