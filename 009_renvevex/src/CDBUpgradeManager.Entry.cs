@@ -1,6 +1,7 @@
 /*
  * The public entry of the database upgrade and its progress reporting. UpgradeMasterDB and
- * UpgradeDataDB run the chained steps up to the versions this SDK demands (master 4009, data 3820);
+ * UpgradeDataDB run the chained steps up to the last version the steps know: data 3820 (the
+ * version the SDK demands) and master 4009 (the SDK demands 4017; no step 4010-4017 exists);
  * each step adds to miMaxProgress, advances miProgressValue and reports through ShowProgress to the
  * UpgradeProgress subscribers, who may set Cancel.
  */
@@ -42,8 +43,8 @@ namespace renvevex
 		public event UpgradeProgressEventHandler UpgradeProgress;
 
 		/// <summary>
-		/// Upgrades the master database to the version this SDK demands and returns the version
-		/// it reached.
+		/// Upgrades the master database as far as the steps go (4009) and returns the version it
+		/// reached; a database at 4009 or later keeps its version.
 		/// </summary>
 		internal string UpgradeMasterDB(CUnregisteredDB poDB)
 		{

@@ -91,7 +91,8 @@ namespace renvevex
 		}
 
 		/// <summary>
-		/// Appends a secure entity for the entity type code and returns its ID.
+		/// Appends a secure entity for the entity type code and returns its ID. An empty DB GUID is
+		/// stored as NULL, the form core secure entities are looked up by (DBGUID IS NULL).
 		/// </summary>
 		internal static string AppendSecureEntity(IPersistContext poPersistCtx, string psEntityTypeCode, string psEntityTypeCodeName, string psDBGUID, bool pbIsSystemDefined, DateTime pdtNow)
 		{
@@ -101,7 +102,7 @@ namespace renvevex
 			loQuery.Parameters.Add(Convert.ToInt32(lsID));
 			loQuery.Parameters.Add(Convert.ToInt32(psEntityTypeCode));
 			loQuery.Parameters.Add(psEntityTypeCodeName);
-			loQuery.Parameters.Add(psDBGUID);
+			loQuery.Parameters.Add(string.IsNullOrEmpty(psDBGUID) ? null : psDBGUID);
 			loQuery.Parameters.Add(pbIsSystemDefined);
 			loQuery.Parameters.Add(pdtNow);
 			loQuery.Parameters.Add(pdtNow);

@@ -949,13 +949,13 @@ namespace renvevex
     public enum SecureEntityEnum
     {
         seCompFolder = 0,
-        seDBList = 1,
+        seDBList = EntityTypeCodeEnum.dmsDatabase,
         seGroups = 2,
-        seRecordSeries = 3,
+        seRecordSeries = EntityTypeCodeEnum.dmsRecordSeries,
         seSecurityLabels = 4,
         seSubFolder = 5,
         seUsers = 6,
-        seVirtualFolders = 7
+        seVirtualFolders = EntityTypeCodeEnum.dmsVirtualFolder
     }
 
     public enum SecurityACETypeEnum
@@ -1220,15 +1220,16 @@ namespace renvevex
 
 namespace Dms.SDK
 {
-    /// <summary>Sub-types of the privilege groups added by the 4009 master upgrade (block 4096).</summary>
+    /// <summary>Access bits of the privilege groups added by the 4009 master upgrade: the PermissionEnum
+    /// bits after Unlink's and Route's, which the 4001 and 4007 steps give their groups.</summary>
     public enum PrivilegeGroupSubType
     {
-        pgs4096_009_OnHold = 4096 + 9,
-        pgs4096_010_ResetOnHold = 4096 + 10,
-        pgs4096_011_MarkAsArchived = 4096 + 11,
-        pgs4096_012_MarkAsVital = 4096 + 12,
-        pgs4096_013_UnmarkAsVital = 4096 + 13,
-        pgs4096_014_MarkAsRecord = 4096 + 14,
-        pgs4096_015_UnmarkAsRecord = 4096 + 15
+        pgs4096_009_OnHold = renvevex.PermissionEnum.pPutOnHold,
+        pgs4096_010_ResetOnHold = renvevex.PermissionEnum.pResetPutOnHold,
+        pgs4096_011_MarkAsArchived = renvevex.PermissionEnum.pMarkAsArchive,
+        pgs4096_012_MarkAsVital = renvevex.PermissionEnum.pMarkAsVital,
+        pgs4096_013_UnmarkAsVital = renvevex.PermissionEnum.pUnMarkAsVital,
+        pgs4096_014_MarkAsRecord = renvevex.PermissionEnum.pMarkAsRecord,
+        pgs4096_015_UnmarkAsRecord = renvevex.PermissionEnum.pUnmarkAsRecord
     }
 }

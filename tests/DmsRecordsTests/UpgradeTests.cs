@@ -2,6 +2,8 @@
  * Upgrade of a data DB of an older version through CDBUpgradeManager: a throw-away data DB (the
  * shipped schema, its version set back to 3810, so the steps 3811-3820 run) is brought to 3820 and dropped afterwards. The
  * steps read report scripts from the Reports folder of the config folder (a throw-away copy here).
+ * A throw-away master DB (the shipped schema without the 4009 step's objects, at 4008) is brought to
+ * 4009, the last master step the code has.
  */
 using System;
 using System.Data.Odbc;
@@ -42,6 +44,16 @@ namespace DmsRecordsTests
                     loCmd.Parameters.Add(new OdbcParameter { Value = loValue });
                 loConn.Open();
                 loCmd.ExecuteNonQuery();
+            }
+        }
+
+        private static string Scalar(string psDB, string psSQL)
+        {
+            using (OdbcConnection loConn = new OdbcConnection("Driver=RENRATO-MySQL Unicode;SERVER=127.0.0.1;DATABASE=" + psDB + ";UID=renrato;PASSWORD=renrato;PORT=3306;OPTION=3;"))
+            using (OdbcCommand loCmd = new OdbcCommand(psSQL, loConn))
+            {
+                loConn.Open();
+                return Convert.ToString(loCmd.ExecuteScalar());
             }
         }
 
@@ -88,6 +100,76 @@ namespace DmsRecordsTests
                 Mysql("", "DROP DATABASE " + lsDBName);
                 if (Directory.Exists(lsFolder))
                     Directory.Delete(lsFolder, true);
+            }
+        }
+
+        [Fact]
+        public void MasterDBOfAnOlderVersion_IsUpgradedAsFarAsTheStepsGo()
+        {
+            string lsDBName = "recrupgm_" + Guid.NewGuid().ToString("N").Substring(0, 10);
+            Mysql("", "CREATE DATABASE " + lsDBName + " CHARACTER SET utf8mb4");
+            try
+            {
+                foreach (string lsFile in new[] { "dms-tables-mysql.sql", "seed-common-mysql.sql", "dms-master-mysql.sql" })
+                    Mysql(lsDBName, null, Path.Combine(DmsSession.RepoRoot, "schema", lsFile));
+                Sql(lsDBName, "UPDATE tblRegistry SET RegistryValue = ? WHERE RegistryKey = 'MasterDBVersion'", "4008");
+                // A 4008 master lacks the objects the 4009 step makes: its five tables (with their
+                // entity metadata), the OnHold / RetentionLabelID columns of tblDBList / tblEntity, the
+                // privilege groups from 66 on and the record series' secure entity (code 62).
+                const string NEW_4009 = "SELECT EntityID FROM tblEntity WHERE SchemaName IN ('tblJobMetadata','tblCalloutSubscription','tblSchedule','tblRetentionLabel','tblJobQueue')";
+                foreach (string lsSQL in new[] {
+                    "DROP TABLE tblJobMetadata, tblCalloutSubscription, tblSchedule, tblRetentionLabel, tblJobQueue",
+                    "ALTER TABLE tblDBList DROP COLUMN OnHold", "ALTER TABLE tblEntity DROP COLUMN RetentionLabelID",
+                    "DELETE FROM tblRelationship WHERE ReferencingEntityID IN (" + NEW_4009 + ") OR ReferencedEntityID IN (" + NEW_4009 + ")",
+                    "DELETE FROM tblFieldList WHERE EntityID IN (" + NEW_4009 + ") OR SchemaName IN ('OnHold','RetentionLabelID','RetentionLabelIDName')"
+                        + " AND EntityID IN (SELECT EntityID FROM tblEntity WHERE SchemaName IN ('tblDBList','tblEntity'))",
+                    "DELETE FROM tblEntityMap WHERE EntityID IN (" + NEW_4009 + ")",
+                    "DELETE FROM tblEntity WHERE SchemaName IN ('tblJobMetadata','tblCalloutSubscription','tblSchedule','tblRetentionLabel','tblJobQueue')",
+                    "DELETE FROM tblRolePrivilegeLink WHERE PrivilegeID IN (SELECT PrivilegeID FROM tblPrivileges WHERE PrivilegeGroupID >= 66 OR SecureEntityID = 62)",
+                    "DELETE FROM tblPrivileges WHERE PrivilegeGroupID >= 66 OR SecureEntityID = 62",
+                    "DELETE FROM tblPrivilegeGroup WHERE PrivilegeGroupID >= 66", "DELETE FROM tblSecureEntity WHERE EntityTypeCode = 62" })
+                    Sql(lsDBName, lsSQL);
+                const string DBLIST = "SELECT COUNT(*) FROM tblPrivileges WHERE SecureEntityID = 1";
+                int liDBList = Convert.ToInt32(Scalar(lsDBName, DBLIST));
+
+                using (DmsSession loSession = new DmsSession())
+                {
+                    CDBConnector loConnector = new CDBConnector();
+                    loConnector.DBType = DBTypeEnum.dbMySQL;
+                    loConnector.DisplayName = lsDBName;
+                    loConnector.DBName = lsDBName;
+                    loConnector.DBLocation = loSession.Session.MasterDB.DBConnector.DBLocation;
+                    loConnector.Port = loSession.Session.MasterDB.DBConnector.Port;
+                    loConnector.UserName = loSession.Session.MasterDB.DBConnector.UserName;
+                    loConnector.Password = loSession.Session.MasterDB.DBConnector.Password;
+                    CUnregisteredDB loOld = new CUnregisteredDB();
+                    loOld.Mount(loConnector);
+                    Assert.Equal("4008", loOld.MasterDBVersion);
+                    // The steps end at 4009 (no step 4010-4017 exists); CMasterDB demands 4017.
+                    Assert.Equal("4009", new CDBUpgradeManager().UpgradeMasterDB(loOld));
+                    loOld.Unmount();
+
+                    CUnregisteredDB loNew = new CUnregisteredDB();
+                    loNew.Mount(loConnector);
+                    Assert.Equal("4009", loNew.MasterDBVersion);
+                    loNew.Unmount();
+                }
+                Assert.Equal("5", Scalar(lsDBName, "SELECT COUNT(*) FROM (" + NEW_4009 + ") AS t"));
+                Assert.Equal("5", Scalar(lsDBName, "SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE()"
+                    + " AND TABLE_NAME IN ('tblJobMetadata','tblCalloutSubscription','tblSchedule','tblRetentionLabel','tblJobQueue')"));
+                Assert.Equal("2", Scalar(lsDBName, "SELECT COUNT(*) FROM information_schema.COLUMNS WHERE TABLE_SCHEMA = DATABASE()"
+                    + " AND (TABLE_NAME, COLUMN_NAME) IN (('tblDBList','OnHold'),('tblEntity','RetentionLabelID'))"));
+                // Privilege groups 66-84 as PrivilegeGroupEnum numbers them (76 = mark as vital, with
+                // its PermissionEnum bit); the record series as a core secure entity (no DB GUID); the
+                // on-hold/reset privileges of the DB list's secure entity (code 35, ID 1).
+                Assert.Equal("84", Scalar(lsDBName, "SELECT MAX(PrivilegeGroupID) FROM tblPrivilegeGroup"));
+                Assert.Equal("MarkAsVital 1048576", Scalar(lsDBName, "SELECT CONCAT(Name, ' ', PrivilegeAccessBitMask) FROM tblPrivilegeGroup WHERE PrivilegeGroupID = 76"));
+                Assert.Equal("1", Scalar(lsDBName, "SELECT COUNT(*) FROM tblSecureEntity WHERE EntityTypeCode = 62 AND DBGUID IS NULL"));
+                Assert.Equal(liDBList + 2, Convert.ToInt32(Scalar(lsDBName, DBLIST)));
+            }
+            finally
+            {
+                Mysql("", "DROP DATABASE " + lsDBName);
             }
         }
     }
