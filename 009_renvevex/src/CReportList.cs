@@ -732,7 +732,7 @@ namespace renvevex
         {
             get
             {
-                return 11;
+                return 55;
             }
         }
 

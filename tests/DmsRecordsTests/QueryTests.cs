@@ -103,6 +103,12 @@ namespace DmsRecordsTests
                     Assert.Equal(3, loReportMgr.ExecuteDetailQueryByName(loReport, "Starts B").Count);
                     Assert.Equal(2, loReportMgr.ExecuteDetailQueryByIndex(loReport, 0).Count);
                     Assert.Equal(3, loReportMgr.ExecuteDetailQueryByIndex(loReport, 1).Count);
+                    CReportListItem loItem = new CReportListItem();
+                    loItem.ReportName = "Fruit report";
+                    loItem.Report = new CReport();
+                    loItem.Report.MasterView = TitleQuery(loEntity, "");
+                    int liID = loReportMgr.SaveReport(loItem);
+                    Assert.True(loReportMgr.DeleteReport(loReportMgr.RetriveReport(liID), "DmsRecordsTests"));
                 }
                 finally
                 {
