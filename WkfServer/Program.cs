@@ -2,7 +2,9 @@
  * WkfServer: the shortest program that starts the workflow server. It starts wkfeng.CWkfEngine
  * from an ini (the first argument, else WkfServer.ini beside the program) and then reads typed
  * commands from stdin, one per line, answering each with one or more lines on stdout:
- *   start <defid> [name] [param=value ...]   start a process instance       -> "process <id>"
+ *   start <defid> [name] [param=value ...] [@<userid>[:<username>]]
+ *                                             start a process instance, initiated by a DMS user
+ *                                             (else by "0"/System, which the DMS does not know) -> "process <id>"
  *   complete <workitem> [param=value ...]     complete a workitem            -> "ok" | "error ..."
  *   pause|resume|terminate <pid>              change a process instance      -> "ok" | "error ..."
  *   skip <taskid>                             skip an activity instance      -> "ok" | "error ..."
@@ -77,9 +79,12 @@ namespace WkfServer
             {
                 case "start":
                     {
-                        string sName = pasWords.Length > 2 && !pasWords[2].Contains("=") ? pasWords[2] : "Process";
-                        int lID = poEngine.StartProcess(int.Parse(pasWords[1]), sName, "0", "System", "System",
-                            Parameters(pasWords, 2));
+                        // the initiator: the DMS user of a word @<userid>[:<username>] (type dms.user), else the system
+                        string sUser = Array.Find(pasWords, w => w.StartsWith("@"));
+                        string[] asUser = sUser == null ? new[] { "0", "System" } : sUser.Substring(1).Split(new[] { ':' }, 2);
+                        string sName = pasWords.Length > 2 && !pasWords[2].Contains("=") && pasWords[2] != sUser ? pasWords[2] : "Process";
+                        int lID = poEngine.StartProcess(int.Parse(pasWords[1]), sName, asUser[0], asUser[asUser.Length - 1],
+                            sUser == null ? "System" : "dms.user", Parameters(pasWords, 2));
                         Console.WriteLine(lID > 0 ? "process " + lID : "error " + poEngine.LastError);
                         break;
                     }

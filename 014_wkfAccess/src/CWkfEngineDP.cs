@@ -222,7 +222,7 @@ namespace wkfAccess {
         public bool SkipPendingTaskOnSplit(int plSplitPathID) {
             string str1 = string.Empty;
             string str2 = string.Empty;
-            string str3 = " SELECT tblActivityInstance.ActivityInstanceID FROM " + "tblActivityInstance WHERE " + " tblActivityInstance.FKsplitInstanceID IN " + " (  SELECT tblProcPathInstance.FKSplitInstanceID " + " FROM tblProcPathInstance WHERE " + "tblProcPathInstance.PathID = " + plSplitPathID.ToString() + ")";
+            string str3 = " SELECT tblActivityInstance.ActivityInstanceID FROM " + "tblActivityInstance WHERE " + " tblActivityInstance.FKsplitInstanceID IN " + " (  SELECT tblProcPathInstance.FKSplitInstanceID " + " FROM tblProcPathInstance WHERE " + "tblProcPathInstance.PathID = " + plSplitPathID.ToString() + ") AND (tblActivityInstance.State \\ 134217728) mod 2 = 0";
             moConn.StartSession();
             IListIterator listIterator = moConn.Execute(str3);
             if (listIterator.Count() == 0) {

@@ -611,7 +611,7 @@ namespace wkfmysql
                                         " FROM tblProcPathInstance " +
                                         " WHERE tblProcPathInstance.PathID = " +
                                         piSplitPathID.ToString() +
-                                        ")";
+                                        ") AND (tblActivityInstance.State & 134217728) = 0";
 
         //Start the transaction
 

@@ -10,27 +10,27 @@ namespace WkfServerTests
     /// </summary>
     public class ProcessTests
     {
-        private const string OPEN_START = "67108865";
+        internal const string OPEN_START = "67108865";
         private const string OPEN_RUNNING = "67108868";
-        private const string CLOSE_COMPLETED = "134217729";
+        internal const string CLOSE_COMPLETED = "134217729";
         private const string CLOSE_TERMINATED = "134217730";
-        private const string CLOSE_SKIPPED = "134217732";
+        internal const string CLOSE_SKIPPED = "134217732";
 
-        private static string NewIni(string psDB)
+        internal static string NewIni(string psDB, bool pbDmsService = false)
         {
             string sDB = ServerRun.NewWorkflowDB(psDB);
             ServerRun.Sql(sDB, File.ReadAllText(Path.Combine(ServerRun.RepoRoot, "tests", "WkfServerTests", "definitions.sql")));
-            return ServerRun.WriteIni(sDB);
+            return ServerRun.WriteIni(sDB, pbDmsService: pbDmsService);
         }
 
-        private static ServerRun Run(string psIni, string psCommands)
+        internal static ServerRun Run(string psIni, string psCommands)
         {
             ServerRun oRun = ServerRun.Run(psIni, psCommands);
             Assert.True(oRun.ExitCode == 0, oRun.Output + oRun.Error);
             return oRun;
         }
 
-        private static string StartProcess(string psIni, string psCommand)
+        internal static string StartProcess(string psIni, string psCommand)
         {
             ServerRun oRun = Run(psIni, psCommand);
             Match oMatch = Regex.Match(oRun.Output, "^process ([0-9]+)$", RegexOptions.Multiline);
@@ -38,7 +38,7 @@ namespace WkfServerTests
             return oMatch.Groups[1].Value;
         }
 
-        private static string ProcessState(string psIni, string psID)
+        internal static string ProcessState(string psIni, string psID)
         {
             return Regex.Match(Run(psIni, "show " + psID).Output, "^process [0-9]+ state=([0-9]+)", RegexOptions.Multiline).Groups[1].Value;
         }
@@ -99,16 +99,14 @@ namespace WkfServerTests
                 Run(sIni, "complete " + oAnn.Groups[1].Value).Output);
         }
 
-        // Job 4: an XOR split takes the one transition whose condition holds. (The XOR join closes the
-        // tasks of its split through SkipPendingTaskOnSplit, which marks them skipped, done or not.)
+        // Job 4: an XOR split takes the one transition whose condition holds; at the XOR join only pending
+        // tasks of the split are skipped, the one that ran stays completed.
         [Fact]
         public void XorSplitChoosesByCondition()
         {
             string sIni = NewIni("wkfsrv_job4x");
             string sID = StartProcess(sIni, "start 2 Choice");
-            Match oHigh = Task(sIni, sID, "High");
-            Assert.True(oHigh.Success);
-            Assert.Equal(0x08000000, int.Parse(oHigh.Groups[2].Value) & 0x08000000);
+            Assert.Equal(CLOSE_COMPLETED, Task(sIni, sID, "High").Groups[2].Value);
             Assert.False(Task(sIni, sID, "Low").Success);
             Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
         }
@@ -126,6 +124,18 @@ namespace WkfServerTests
             Assert.Equal(OPEN_RUNNING, ProcessState(sIni, sID));
 
             Assert.Contains("ok", Run(sIni, "skip " + oLeft.Groups[1].Value).Output);
+            Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
+        }
+
+        // Job 4: an XOR join goes on with the first path of an AND split that reaches it; the task still
+        // pending on the other path is skipped, the one that ran stays completed.
+        [Fact]
+        public void XorJoinSkipsOnlyThePendingTasksOfItsSplit()
+        {
+            string sIni = NewIni("wkfsrv_job4j");
+            string sID = StartProcess(sIni, "start 7 First");
+            Assert.Equal(CLOSE_SKIPPED, Task(sIni, sID, "Left").Groups[2].Value);
+            Assert.Equal(CLOSE_COMPLETED, Task(sIni, sID, "Right").Groups[2].Value);
             Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
         }
 

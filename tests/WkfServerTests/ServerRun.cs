@@ -84,20 +84,24 @@ namespace WkfServerTests
             return File.Exists(sLog) ? File.ReadAllText(sLog) : "";
         }
 
-        /// <summary>Runs SQL on the local MariaDB as the renrato login (through the mysql client).</summary>
-        public static void Sql(string psDatabase, string psSql)
+        /// <summary>Runs SQL on the local MariaDB as the renrato login (through the mysql client); returns its output
+        /// without headers (tab-separated).</summary>
+        public static string Sql(string psDatabase, string psSql)
         {
-            ProcessStartInfo oInfo = new ProcessStartInfo("mysql", "-h127.0.0.1 -urenrato -prenrato " + psDatabase);
+            ProcessStartInfo oInfo = new ProcessStartInfo("mysql", "-h127.0.0.1 -urenrato -prenrato -N -B " + psDatabase);
             oInfo.UseShellExecute = false;
             oInfo.RedirectStandardInput = true;
+            oInfo.RedirectStandardOutput = true;
             oInfo.RedirectStandardError = true;
             using (Process oProcess = Process.Start(oInfo))
             {
+                var oOut = oProcess.StandardOutput.ReadToEndAsync();
                 oProcess.StandardInput.Write(psSql);
                 oProcess.StandardInput.Close();
                 string sErr = oProcess.StandardError.ReadToEnd();
                 oProcess.WaitForExit();
                 if (oProcess.ExitCode != 0) throw new InvalidOperationException("mysql: " + sErr);
+                return oOut.Result.Trim();
             }
         }
 

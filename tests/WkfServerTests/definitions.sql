@@ -101,3 +101,40 @@ INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefI
     (5, 51, 'T51', 2, 501, 1, 51, NULL),
     (5, 52, 'T52', 1, 51, 1, 52, NULL),
     (5, 53, 'T53', 1, 52, 2, 502, NULL);
+
+-- 6: start -> Review (a human task for admin, DMS user 1) -> end; parameter 0 is the DMS object the process runs on
+INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (6, 'Document review', 2, 0, 1, 0);
+INSERT INTO tblProcessParams (ParameterID, FKProcDefID, ParameterName, DisplayName, DataType, DefaultValue, Attributes, ParameterType, `Min`, `Max`, CreatorType, LookupTypeCode) VALUES
+    (6, 6, 'DmsObject', 'DmsObject', 1, NULL, 1, 1, 0, 0, 0, 'dms.object');
+INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES
+    (6, 601, 2, 'Start', 'S601'), (6, 602, 3, 'End', 'S602');
+INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, ActivityType, Priority, ActivityProcDefID, ActivityTypeMask, ClassID) VALUES
+    (61, 6, 'Review', 2, 0, 'A61', 0, 'Activities.ToDo');
+INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
+    (61, 61, 'NAME', 'Name', 'Review', 1, 2, 0, 0, 0),
+    (62, 61, 'ROLE', 'Role', '<resourceset><resource><id>1</id><name>admin</name><email></email><type>dms.user</type></resource></resourceset>', 1, 2, 0, 0, 0),
+    (63, 61, 'THRESHOLD', 'Threshold', '1', 2, 2, 0, 0, 0),
+    (64, 61, 'MAX_RESOURCE_TO_BE_ALLOCATED', 'Resources', '1', 2, 2, 0, 0, 0),
+    (65, 61, 'MIN_RESPONSE_TO_RECEIVE', 'Responses', '1', 2, 2, 0, 0, 0),
+    (66, 61, 'AUDIT_ACTIVITY', 'Audit', '0', 3, 2, 0, 0, 0);
+INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
+    (6, 61, 'T61', 2, 601, 1, 61, NULL),
+    (6, 62, 'T62', 1, 61, 2, 602, NULL);
+
+-- 7: start -> AND split -> Left (Wait), Right -> XOR join (the first path to arrive goes on) -> end
+INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (7, 'First one', 2, 0, 1, 0);
+INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES
+    (7, 701, 2, 'Start', 'S701'), (7, 702, 3, 'End', 'S702'), (7, 703, 4, 'Fork', 'S703'), (7, 704, 10, 'First', 'S704');
+INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, ActivityType, Priority, ActivityProcDefID, ActivityTypeMask, ClassID) VALUES
+    (71, 7, 'Left', 1, 0, 'A71', 0, 'Activities.Wait'),
+    (72, 7, 'Right', 1, 0, 'A72', 0, 'Activities.EndWorkflow');
+INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
+    (71, 71, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (72, 72, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0),
+    (73, 71, 'NAME', 'Name', 'Left', 1, 2, 0, 0, 0), (74, 72, 'NAME', 'Name', 'Right', 1, 2, 0, 0, 0);
+INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
+    (7, 71, 'T71', 2, 701, 2, 703, NULL),
+    (7, 72, 'T72', 2, 703, 1, 71, NULL),
+    (7, 73, 'T73', 2, 703, 1, 72, NULL),
+    (7, 74, 'T74', 1, 71, 2, 704, NULL),
+    (7, 75, 'T75', 1, 72, 2, 704, NULL),
+    (7, 76, 'T76', 2, 704, 2, 702, NULL);

@@ -298,7 +298,7 @@ namespace wkfmssql
                                     " SELECT  " +
                                       " tblProcPathInstance.FKSplitInstanceID  " +
                                     " FROM tblProcPathInstance " +
-                                    " WHERE tblProcPathInstance.PathID = " + plSplitPathID.ToString() + ")";
+                                    " WHERE tblProcPathInstance.PathID = " + plSplitPathID.ToString() + ") AND (tblActivityInstance.State & 134217728) = 0";
             this.moConn.StartSession();
             IListIterator Acts = this.moConn.Execute(lsSql);
             if (Acts.Count() == 0)
