@@ -28,7 +28,7 @@ namespace WkfServerTests
                 Assert.True(oDms.UserMgr.AddUserGroupLink(oDms.NewUser("b" + sTag), oGroup));
                 Assert.True(oDms.UserMgr.AddUserRoleLink(oDms.NewUser("c" + sTag), oRole));
             }
-            string sIni = ProcessTests.NewIni("wkfsrv_job3g", true);
+            string sIni = ProcessTests.NewIni("wkfsrv_job3g");
             ServerRun.Sql("wkfsrv_job3g", "UPDATE tblActivityPropertyBag SET `Value` = '<resourceset><resource><id>" + sGroupID +
                 "</id><name>g</name><email/><type>dms.group</type></resource><resource><id>" + sRoleID +
                 "</id><name>r</name><email/><type>dms.role</type></resource></resourceset>' WHERE ActivityPropertyID = 42;" +
@@ -59,7 +59,7 @@ namespace WkfServerTests
             int lDocument;
             using (Dms oDms = new Dms())
                 lDocument = oDms.NewDocument("srvS review " + Dms.Tag());
-            string sIni = ProcessTests.NewIni("wkfsrv_job7d", true);
+            string sIni = ProcessTests.NewIni("wkfsrv_job7d");
             // process IDs apart from those that earlier runs left in the DMS's workflow log
             ServerRun.Sql("wkfsrv_job7d", "UPDATE tblKeyGen SET LastAllocatedKey = " + (100000 * new Random().Next(20000, 21000)) + ";");
             string sID = ProcessTests.StartProcess(sIni, "start 6 Review \"DmsObject=<dmsobject dbid='1' entitytype='document' dbpath='' dbtype='2'>" +

@@ -6,7 +6,7 @@ namespace WkfServerTests
 {
     /// <summary>
     /// Process instances of the definitions in definitions.sql, run by the server with the activities of
-    /// Activities.dll and without the DMS service: EndWorkflow completes at once, Wait keeps waiting.
+    /// Activities.dll and the DMS service: EndWorkflow queues its DMS job and completes, Wait keeps waiting.
     /// </summary>
     public class ProcessTests
     {
@@ -16,11 +16,11 @@ namespace WkfServerTests
         private const string CLOSE_TERMINATED = "134217730";
         internal const string CLOSE_SKIPPED = "134217732";
 
-        internal static string NewIni(string psDB, bool pbDmsService = false)
+        internal static string NewIni(string psDB)
         {
             string sDB = ServerRun.NewWorkflowDB(psDB);
             ServerRun.Sql(sDB, File.ReadAllText(Path.Combine(ServerRun.RepoRoot, "tests", "WkfServerTests", "definitions.sql")));
-            return ServerRun.WriteIni(sDB, pbDmsService: pbDmsService);
+            return ServerRun.WriteIni(sDB);
         }
 
         internal static ServerRun Run(string psIni, string psCommands)

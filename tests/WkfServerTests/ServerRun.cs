@@ -35,11 +35,10 @@ namespace WkfServerTests
         }
 
         /// <summary>The shipped ini with the [general] dbname and dbtype and the [Smtp] settings replaced, in a folder with the
-        /// DMS settings; without pbDmsService the DMS service is left out (the activities then work without the DMS).</summary>
-        public static string WriteIni(string psDBName, string psDBType = "MYSQL", string psSmtpHost = "127.0.0.1", int plSmtpPort = 25, bool pbDmsService = false)
+        /// DMS settings.</summary>
+        public static string WriteIni(string psDBName, string psDBType = "MYSQL", string psSmtpHost = "127.0.0.1", int plSmtpPort = 25)
         {
             string sText = File.ReadAllText(Path.Combine(RepoRoot, "WkfServer", "WkfServer.ini"))
-                .Replace("Service1=DmsService", pbDmsService ? "Service1=DmsService" : "")
                 .Replace("dbname=renrato_wkf", "dbname=" + psDBName)
                 .Replace("dbtype=MYSQL", "dbtype=" + psDBType)
                 .Replace("ServerName=127.0.0.1", "ServerName=" + psSmtpHost)

@@ -3,7 +3,7 @@
 -- parameters, transitions with their conditions). Node types: 1 activity, 2 switch; switch types:
 -- 2 start, 3 end, 4 AND split, 6 XOR split, 8 AND join, 10 XOR join. Activities are automatic
 -- (TRIGGER 1) or human (TRIGGER 0, ROLE) and name the class (ClassID) the activity adaptor creates from
--- Activities.dll: without the DMS service EndWorkflow completes at once and Wait keeps waiting.
+-- Activities.dll, with the parameters and properties the catalogue (022_wkfxml/at.xml) gives them.
 
 -- 1: start -> Check -> (Check.Level = 'high') Archive -> end, (Check.Level <> 'high') end
 INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (1, 'Two steps', 2, 0, 1, 0);
@@ -42,7 +42,8 @@ INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyNa
     (23, 23, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (24, 21, 'NAME', 'Name', 'Check', 1, 2, 0, 0, 0),
     (25, 22, 'NAME', 'Name', 'High', 1, 2, 0, 0, 0), (26, 23, 'NAME', 'Name', 'Low', 1, 2, 0, 0, 0);
 INSERT INTO tblActivityParamBag (FKActivityID, ActivityParameterID, ParameterName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, ParameterType, CreatorType) VALUES
-    (21, 21, 'Level', 'Level', 'high', 1, 2, 0, 0, 3, 0);
+    (21, 21, 'Level', 'Level', 'high', 1, 2, 0, 0, 3, 0), (21, 22, 'JOBID', 'Job', NULL, 2, 2, 0, 0, 3, 0),
+    (22, 23, 'JOBID', 'Job', NULL, 2, 2, 0, 0, 3, 0), (23, 24, 'JOBID', 'Job', NULL, 2, 2, 0, 0, 3, 0);
 INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
     (2, 21, 'T21', 2, 201, 1, 21, NULL),
     (2, 22, 'T22', 1, 21, 2, 203, NULL),
@@ -61,7 +62,11 @@ INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, Activit
     (32, 3, 'Right', 1, 0, 'A32', 0, 'Activities.EndWorkflow');
 INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
     (31, 31, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (32, 32, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0),
-    (33, 31, 'NAME', 'Name', 'Left', 1, 2, 0, 0, 0), (34, 32, 'NAME', 'Name', 'Right', 1, 2, 0, 0, 0);
+    (33, 31, 'NAME', 'Name', 'Left', 1, 2, 0, 0, 0), (34, 32, 'NAME', 'Name', 'Right', 1, 2, 0, 0, 0),
+    (35, 31, 'STARTING_FROM', 'Starting from', NULL, 9, 2, 0, 0, 0), (36, 31, 'INTERVAL', 'Interval', '1', 2, 2, 0, 0, 0),
+    (37, 31, 'INTERVAL_TYPE', 'Interval type', 'd', 1, 2, 0, 0, 0), (38, 31, 'OFFSET', 'Offset', '0', 2, 2, 0, 0, 0);
+INSERT INTO tblActivityParamBag (FKActivityID, ActivityParameterID, ParameterName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, ParameterType, CreatorType) VALUES
+    (31, 31, 'JOBID', 'Job', NULL, 2, 2, 0, 0, 3, 0), (32, 32, 'JOBID', 'Job', NULL, 2, 2, 0, 0, 3, 0);
 INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
     (3, 31, 'T31', 2, 301, 2, 303, NULL),
     (3, 32, 'T32', 2, 303, 1, 31, NULL),
@@ -96,7 +101,11 @@ INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, Activit
     (52, 5, 'Done', 1, 0, 'A52', 0, 'Activities.EndWorkflow');
 INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
     (51, 51, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (52, 51, 'NAME', 'Name', 'Hold', 1, 2, 0, 0, 0),
-    (53, 52, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (54, 52, 'NAME', 'Name', 'Done', 1, 2, 0, 0, 0);
+    (53, 52, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (54, 52, 'NAME', 'Name', 'Done', 1, 2, 0, 0, 0),
+    (55, 51, 'STARTING_FROM', 'Starting from', NULL, 9, 2, 0, 0, 0), (56, 51, 'INTERVAL', 'Interval', '1', 2, 2, 0, 0, 0),
+    (57, 51, 'INTERVAL_TYPE', 'Interval type', 'd', 1, 2, 0, 0, 0), (58, 51, 'OFFSET', 'Offset', '0', 2, 2, 0, 0, 0);
+INSERT INTO tblActivityParamBag (FKActivityID, ActivityParameterID, ParameterName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, ParameterType, CreatorType) VALUES
+    (51, 51, 'JOBID', 'Job', NULL, 2, 2, 0, 0, 3, 0), (52, 52, 'JOBID', 'Job', NULL, 2, 2, 0, 0, 3, 0);
 INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
     (5, 51, 'T51', 2, 501, 1, 51, NULL),
     (5, 52, 'T52', 1, 51, 1, 52, NULL),
@@ -130,7 +139,11 @@ INSERT INTO tblActivities (ActivityID, FKProcDefinitionID, ActivityName, Activit
     (72, 7, 'Right', 1, 0, 'A72', 0, 'Activities.EndWorkflow');
 INSERT INTO tblActivityPropertyBag (ActivityPropertyID, FKActivityID, PropertyName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, CreatorType) VALUES
     (71, 71, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0), (72, 72, 'TRIGGER', 'Trigger', '1', 2, 2, 0, 0, 0),
-    (73, 71, 'NAME', 'Name', 'Left', 1, 2, 0, 0, 0), (74, 72, 'NAME', 'Name', 'Right', 1, 2, 0, 0, 0);
+    (73, 71, 'NAME', 'Name', 'Left', 1, 2, 0, 0, 0), (74, 72, 'NAME', 'Name', 'Right', 1, 2, 0, 0, 0),
+    (75, 71, 'STARTING_FROM', 'Starting from', NULL, 9, 2, 0, 0, 0), (76, 71, 'INTERVAL', 'Interval', '1', 2, 2, 0, 0, 0),
+    (77, 71, 'INTERVAL_TYPE', 'Interval type', 'd', 1, 2, 0, 0, 0), (78, 71, 'OFFSET', 'Offset', '0', 2, 2, 0, 0, 0);
+INSERT INTO tblActivityParamBag (FKActivityID, ActivityParameterID, ParameterName, DisplayName, `Value`, DataType, Attributes, `Min`, `Max`, ParameterType, CreatorType) VALUES
+    (71, 71, 'JOBID', 'Job', NULL, 2, 2, 0, 0, 3, 0), (72, 72, 'JOBID', 'Job', NULL, 2, 2, 0, 0, 3, 0);
 INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
     (7, 71, 'T71', 2, 701, 2, 703, NULL),
     (7, 72, 'T72', 2, 703, 1, 71, NULL),
