@@ -2,6 +2,7 @@
  * Builds the MySQL dialect of the migrator's SQL: DDL for databases, tables, columns and indexes,
  * and the DML and criteria that DbCatalog and DbConditionBuilder run through a DbMySqlDB session.
  * Values arrive in the generic text form (DbGenericEncoder) and are written as MySQL literals.
+ * DbMsSqlSQLBuilder derives from it and overrides what the SQL Server dialect writes otherwise.
  */
 using System;
 using System.Globalization;
@@ -25,7 +26,7 @@ namespace mrg
 		return ";";
 	}
 
-	public string InlineCommentDelimiter()
+	public virtual string InlineCommentDelimiter()
 	{
 		return "-- ";
 	}
@@ -37,11 +38,11 @@ namespace mrg
 		// DDL
 	public string DropDBSql(string psDatabaseName)
 	{
-		return "DROP DATABASE `" + psDatabaseName + "`";
+		return "DROP DATABASE " + DBName(psDatabaseName);
 	}
 	public string CreateDBSql(string psDatabaseName)
 	{
-		return "CREATE DATABASE `" + psDatabaseName + "`";
+		return "CREATE DATABASE " + DBName(psDatabaseName);
 	}
 
 	public string CreateIndexSql(string psIndexName, string psTableName, string psIdxColumns, int plFlagBitMask)
@@ -52,26 +53,26 @@ namespace mrg
 		{
 			if ((plFlagBitMask & 1).Equals(1))
 			{
-				lsSql = "ALTER TABLE `" + psTableName + "` ADD PRIMARY KEY (" + IndexColumnList(psIdxColumns) + ")";
+				lsSql = "ALTER TABLE " + DBName(psTableName) + " ADD " + KeyClause(1, psIndexName) + " (" + IndexColumnList(psIdxColumns) + ")";
 			}
 			else if ((plFlagBitMask & 2).Equals(2))
 			{
-				lsSql = "CREATE UNIQUE INDEX `" + psIndexName + "` ON `" + psTableName + "` (" + IndexColumnList(psIdxColumns) + ")";
+				lsSql = "CREATE UNIQUE INDEX " + DBName(psIndexName) + " ON " + DBName(psTableName) + " (" + IndexColumnList(psIdxColumns) + ")";
 			}
 			else
 			{
-				lsSql = "CREATE INDEX `" + psIndexName + "` ON `" + psTableName + "` (" + IndexColumnList(psIdxColumns) + ")";
+				lsSql = "CREATE INDEX " + DBName(psIndexName) + " ON " + DBName(psTableName) + " (" + IndexColumnList(psIdxColumns) + ")";
 			}
 		}
 		return lsSql;
 	}
-	public string DropIndexSql(string psIndexName, string psTableName, int plFlagBitMask)
+	public virtual string DropIndexSql(string psIndexName, string psTableName, int plFlagBitMask)
 	{
 		if ((plFlagBitMask & 1).Equals(1))
 		{
-			return "ALTER TABLE `" + psTableName + "` DROP PRIMARY KEY";
+			return "ALTER TABLE " + DBName(psTableName) + " DROP PRIMARY KEY";
 		}
-		return "DROP INDEX `" + psIndexName + "` ON `" + psTableName + "`";
+		return "DROP INDEX " + DBName(psIndexName) + " ON " + DBName(psTableName);
 	}
 		public string CreateKeySql()
 		{
@@ -84,18 +85,18 @@ namespace mrg
 			return string.Empty;
 		}
 
-	public string AlterColumnSql(string psTableName, string psColumnDetail)
+	public virtual string AlterColumnSql(string psTableName, string psColumnDetail)
 	{
-		return "ALTER TABLE `" + psTableName + "` MODIFY COLUMN " + ColumnDefinition(psColumnDetail, null);
+		return "ALTER TABLE " + DBName(psTableName) + " MODIFY COLUMN " + ColumnDefinition(psColumnDetail, null, true);
 	}
 
 	public string ModifyColumnSql(string psTableName, string psColumnDetail)
 	{
-		return "ALTER TABLE `" + psTableName + "` MODIFY COLUMN " + ColumnDefinition(psColumnDetail, null);
+		return AlterColumnSql(psTableName, psColumnDetail);
 	}
-	public string RenameColumnSql(string psTableName, string psColumnName, string psNewColumnName, string psColumnDetail)
+	public virtual string RenameColumnSql(string psTableName, string psColumnName, string psNewColumnName, string psColumnDetail)
 	{
-		return "ALTER TABLE `" + psTableName + "` CHANGE COLUMN `" + psColumnName + "` " + ColumnDefinition(psColumnDetail, psNewColumnName);
+		return "ALTER TABLE " + DBName(psTableName) + " CHANGE COLUMN " + DBName(psColumnName) + " " + ColumnDefinition(psColumnDetail, psNewColumnName, true);
 	}
 
 	public string CreateTableSql(string psTableName, string psColumns, string psIndexes)
@@ -106,7 +107,7 @@ namespace mrg
 
 		foreach (string lsColumn in psColumns.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
 		{
-			sbBuffer.Append(", " + ColumnDefinition(lsColumn, null));
+			sbBuffer.Append(", " + ColumnDefinition(lsColumn, null, true));
 		}
 
 		if (!string.IsNullOrEmpty(psIndexes))
@@ -119,54 +120,54 @@ namespace mrg
 				{
 					if (IsTrue(lsColumnDetailAttributes[2]))
 					{
-						sbBuffer.Append(", PRIMARY KEY (" + IndexColumnList(lsIndicesDetail[1]) + ")");
+						sbBuffer.Append(", " + KeyClause(1, lsColumnDetailAttributes[1]) + " (" + IndexColumnList(lsIndicesDetail[1]) + ")");
 					}
 					else if (IsTrue(lsColumnDetailAttributes[3]))
 					{
-						sbBuffer.Append(", UNIQUE KEY `" + lsColumnDetailAttributes[1] + "` (" + IndexColumnList(lsIndicesDetail[1]) + ")");
+						sbBuffer.Append(", " + KeyClause(2, lsColumnDetailAttributes[1]) + " (" + IndexColumnList(lsIndicesDetail[1]) + ")");
 					}
 					else
 					{
-						sbBuffer.Append(", KEY `" + lsColumnDetailAttributes[1] + "` (" + IndexColumnList(lsIndicesDetail[1]) + ")");
+						sbBuffer.Append(", " + KeyClause(0, lsColumnDetailAttributes[1]) + " (" + IndexColumnList(lsIndicesDetail[1]) + ")");
 					}
 				}
 			}
 		}
 
-		return "CREATE TABLE `" + psTableName + "` (" + sbBuffer.ToString().Substring(2) + ")";
+		return "CREATE TABLE " + DBName(psTableName) + " (" + sbBuffer.ToString().Substring(2) + ")";
 	}
 
 	public string DropTableSql(string psTableName)
 	{
-		return "DROP TABLE `" + psTableName + "`";
+		return "DROP TABLE " + DBName(psTableName);
 	}
 
-	public string DropColumnSql(string psTableName, string psColumns)
+	public virtual string DropColumnSql(string psTableName, string psColumns)
 	{
 		string lsDropClause = string.Empty;
 
 		foreach (string lsColumnName in psColumns.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries))
 		{
-			lsDropClause += ", DROP COLUMN `" + lsColumnName + "`";
+			lsDropClause += ", DROP COLUMN " + DBName(lsColumnName);
 		}
-		return "ALTER TABLE `" + psTableName + "`" + lsDropClause.Substring(1);
+		return "ALTER TABLE " + DBName(psTableName) + lsDropClause.Substring(1);
 	}
 
-	public string AddColumnSql(string psTableName, string psColumns)
+	public virtual string AddColumnSql(string psTableName, string psColumns)
 	{
 		string lsAddClause = string.Empty;
 
 		foreach (string lsColumn in psColumns.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
 		{
-			lsAddClause += ", ADD COLUMN " + ColumnDefinition(lsColumn, null);
+			lsAddClause += ", ADD COLUMN " + ColumnDefinition(lsColumn, null, true);
 		}
-		return "ALTER TABLE `" + psTableName + "`" + lsAddClause.Substring(1);
+		return "ALTER TABLE " + DBName(psTableName) + lsAddClause.Substring(1);
 	}
 
 		// DML
 	public string DeleteSql(string psTableName)
 	{
-		return "DELETE FROM `" + psTableName + "`";
+		return "DELETE FROM " + DBName(psTableName);
 	}
 	public string BulkInsertSql(string psTableName, string psColumnSet, string psValue, string psBlobValueSubstibute)
 	{
@@ -203,13 +204,13 @@ namespace mrg
 				{
 					lOutputNeDataType = (DataTypeGroupEnum)int.Parse(lsColumn[i].Substring(0, System.Math.Min(2, lsColumn[i].Length)));
 					lsColumnName = lsColumn[i].Substring(2);
-					lsColumns += ",`" + lsColumnName + "`";
+					lsColumns += "," + DBName(lsColumnName);
 					lsValues += "," + GetValue(lsValue[i], (int)lOutputNeDataType, psBlobValueSubstibute);
 				}
 				lsColumns = lsColumns.Substring(1);
 				lsValues = lsValues.Substring(1);
 
-				lsSql = "INSERT INTO `" + psTableName + "` (" + lsColumns + ") VALUES (" + lsValues + ")";
+				lsSql = "INSERT INTO " + DBName(psTableName) + " (" + lsColumns + ") VALUES (" + lsValues + ")";
 			}
 
 			return lsSql;
@@ -260,14 +261,13 @@ namespace mrg
 
 			if (psColumnSet.Length.Equals(0))
 			{
-				lsSql = "SELECT * FROM `" + psTableName + "`";
+				lsSql = "SELECT * FROM " + DBName(psTableName);
 			}
 			else
 			{
-				lsColumns = psColumnSet.Replace(",", "`,`");
-				lsColumns = "`" + lsColumns + "`";
+				lsColumns = string.Join(",", Array.ConvertAll(psColumnSet.Split(','), DBName));
 
-				lsSql = "SELECT " + lsColumns + " FROM `" + psTableName + "`";
+				lsSql = "SELECT " + lsColumns + " FROM " + DBName(psTableName);
 			}
 
 			if (psFilter.Length != 0)
@@ -298,11 +298,11 @@ namespace mrg
 					lsColumnName = lsColumns[i].Substring(2);
 					if (string.Compare(lsValue[i], "null", true) == 0)
 					{
-						lsCriteria += " AND `" + lsColumnName + "` IS NULL ";
+						lsCriteria += " AND " + DBName(lsColumnName) + " IS NULL ";
 					}
 					else
 					{
-						lsCriteria += " AND `" + lsColumnName + "` = " + GetValue(lsValue[i], (int)lOutputNeDataType, "NULL");
+						lsCriteria += " AND " + DBName(lsColumnName) + " = " + GetValue(lsValue[i], (int)lOutputNeDataType, "NULL");
 					}
 				}
 				lsCriteria = lsCriteria.Substring(5);
@@ -334,12 +334,12 @@ namespace mrg
 					lsColumnName = lsColumns[0].Substring(2);
 					if (string.Compare(psAttributeValue, "null", true) == 0)
 					{
-						lsCriteria = " `" + lsColumnName + "` IS NULL ";
+						lsCriteria = " " + DBName(lsColumnName) + " IS NULL ";
 					}
 					else if (lsValue.GetUpperBound(0).Equals(0))
 					{
 						lsValues = GetValue(lsValue[0], (int)lOutputNeDataType, psBlobValueSubstibute);
-						lsCriteria = " `" + lsColumnName + "` = " + lsValues;
+						lsCriteria = " " + DBName(lsColumnName) + " = " + lsValues;
 					}
 					else
 					{
@@ -348,7 +348,7 @@ namespace mrg
 							lsValues += "," + GetValue(lsValue[i], (int)lOutputNeDataType, psBlobValueSubstibute);
 						}
 						lsValues = lsValues.Substring(1);
-						lsCriteria = " `" + lsColumnName + "` IN (" + lsValues + ")";
+						lsCriteria = " " + DBName(lsColumnName) + " IN (" + lsValues + ")";
 					}
 				}
 				else
@@ -359,11 +359,11 @@ namespace mrg
 						lsColumnName = lsColumns[i].Substring(2);
 						if (string.Compare(lsValue[i], "null", true) == 0)
 						{
-							lsCriteria += " AND `" + lsColumnName + "` IS NULL ";
+							lsCriteria += " AND " + DBName(lsColumnName) + " IS NULL ";
 						}
 						else
 						{
-							lsCriteria += " AND `" + lsColumnName + "` = " + GetValue(lsValue[i], (int)lOutputNeDataType, psBlobValueSubstibute);
+							lsCriteria += " AND " + DBName(lsColumnName) + " = " + GetValue(lsValue[i], (int)lOutputNeDataType, psBlobValueSubstibute);
 						}
 
 					}
@@ -394,13 +394,13 @@ namespace mrg
 				{
 					lOutputNeDataType = (DataTypeGroupEnum)int.Parse(lsColumns[i].Substring(0, System.Math.Min(2, lsColumns[i].Length)));
 					lsColumnName = lsColumns[i].Substring(2);
-					lsUpdateList += ",`" + lsColumnName + "` = " + GetValue(lsValue[i], (int)lOutputNeDataType, psBlobValueSubstibute);
+					lsUpdateList += "," + DBName(lsColumnName) + " = " + GetValue(lsValue[i], (int)lOutputNeDataType, psBlobValueSubstibute);
 				}
 
 				lsUpdateList = lsUpdateList.Substring(1);
 			}
 
-			lsSql = " UPDATE `" + psTableName + "` SET " + lsUpdateList;
+			lsSql = " UPDATE " + DBName(psTableName) + " SET " + lsUpdateList;
 
 			return lsSql;
 		}
@@ -408,11 +408,11 @@ namespace mrg
 		public string CountSql(string psTableName)
 		{
 			string lsSql = string.Empty;
-			lsSql = "SELECT COUNT(*) FROM `" + psTableName + "`";
+			lsSql = "SELECT COUNT(*) FROM " + DBName(psTableName);
 			return lsSql;
 		}
 
-	string GetDataType(DataTypeGroupEnum peDataTypeGroup, int plDataType, int plPrecision, int plScale, int plCharLen)
+	protected virtual string GetDataType(DataTypeGroupEnum peDataTypeGroup, int plDataType, int plPrecision, int plScale, int plCharLen)
 	{
 		switch (peDataTypeGroup)
 		{
@@ -448,18 +448,33 @@ namespace mrg
 	}
 
 	// A column detail (DbColumn.GetString): table, column, position, data type, data type group,
-	// has default, default, precision, scale, character length, nullable.
-	string ColumnDefinition(string psColumnDetail, string psNewColumnName)
+	// has default, default, precision, scale, character length, nullable. ALTER COLUMN of SQL Server takes no default.
+	protected string ColumnDefinition(string psColumnDetail, string psNewColumnName, bool pbWithDefault)
 	{
 		string[] lsColumnDetail = psColumnDetail.Split(new string[] { "," }, StringSplitOptions.None);
-		string lsDefinition = "`" + (psNewColumnName ?? lsColumnDetail[1]) + "` "
+		string lsDefinition = DBName(psNewColumnName ?? lsColumnDetail[1]) + " "
 			+ GetDataType((DataTypeGroupEnum)int.Parse(lsColumnDetail[4]), int.Parse(lsColumnDetail[3]), int.Parse(lsColumnDetail[7]), int.Parse(lsColumnDetail[8]), int.Parse(lsColumnDetail[9]))
 			+ (IsTrue(lsColumnDetail[10]) ? " NULL" : " NOT NULL");
-		if (IsTrue(lsColumnDetail[5]) && !lsColumnDetail[6].Length.Equals(0))
+		if (pbWithDefault && IsTrue(lsColumnDetail[5]) && !lsColumnDetail[6].Length.Equals(0))
 		{
 			lsDefinition += " DEFAULT " + lsColumnDetail[6];
 		}
 		return lsDefinition;
+	}
+
+	// A key of CREATE TABLE or ADD, by the flag mask of CreateIndexSql: 1 primary, 2 unique, 0 plain.
+	protected virtual string KeyClause(int plFlagBitMask, string psIndexName)
+	{
+		if ((plFlagBitMask & 1).Equals(1))
+		{
+			return "PRIMARY KEY";
+		}
+		return ((plFlagBitMask & 2).Equals(2) ? "UNIQUE KEY " : "KEY ") + DBName(psIndexName);
+	}
+
+	protected virtual string DBName(string psName)
+	{
+		return "`" + psName + "`";
 	}
 
 	// Index columns come as "name<" (ascending) or "name>" (descending), separated by commas.
@@ -469,7 +484,7 @@ namespace mrg
 		foreach (string lsColumn in psIdxColumns.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
 		{
 			string lsName = lsColumn.TrimEnd('<', '>');
-			lsColumns += ",`" + lsName + "`" + (lsColumn.EndsWith(">") ? " DESC" : "");
+			lsColumns += "," + DBName(lsName) + (lsColumn.EndsWith(">") ? " DESC" : "");
 		}
 		return lsColumns.Substring(1);
 	}
@@ -627,17 +642,17 @@ namespace mrg
 		return pbBoolean ? "1" : "0";
 	}
 
-	string DBDateTime(DateTime pdDateTime)
+	protected virtual string DBDateTime(DateTime pdDateTime)
 	{
 		return pdDateTime.ToString(" \\'yyyy-MM-dd HH\\:mm\\:ss\\' ");
 	}
 
-	string DBDate(DateTime pdDateTime)
+	protected virtual string DBDate(DateTime pdDateTime)
 	{
 		return pdDateTime.ToString(" \\'yyyy-MM-dd\\' ");
 	}
 
-	string DBTime(DateTime pdDateTime)
+	protected virtual string DBTime(DateTime pdDateTime)
 	{
 		return pdDateTime.ToString("\\'HH\\:mm\\:ss\\'");
 	}
@@ -649,23 +664,21 @@ namespace mrg
 			return psNumberstr.Trim().Replace(mrg.modGeneral.GetThousandSeparator(), "").Replace(mrg.modGeneral.GetDecimalSeparator(), ".");
 		}
 
-		string DBString(string psParameterValue, bool pbIsLargeText = false, int plLength = 255)
+		protected string DBString(string psParameterValue, bool pbIsLargeText = false, int plLength = 255)
 		{
 
 			string sRet = string.Empty;
 
 			if (string.IsNullOrEmpty(psParameterValue))
             {
-				return "''";
+				return DBQuote(string.Empty);
             }
 
 			sRet = psParameterValue;
 
 			sRet = sRet.Replace(((char)0000).ToString(), "");
 
-			sRet = sRet.Replace("'", "''");
-
-			sRet = sRet.Replace("\\", "\\\\");
+			sRet = DBEscape(sRet);
 
 
 			if (!pbIsLargeText)
@@ -684,7 +697,23 @@ namespace mrg
 			}
 
 
-			return "'" + sRet + "'";
+			return DBQuote(sRet);
+		}
+
+		protected virtual string DBEscape(string psText)
+		{
+			return psText.Replace("'", "''").Replace("\\", "\\\\");
+		}
+
+		protected virtual string DBQuote(string psText)
+		{
+			return "'" + psText + "'";
+		}
+
+		// The bit of an integer column that a power of two names, for contains / does not contain.
+		protected virtual string BitSql(string psColumn, string psValue)
+		{
+			return "(" + psColumn + " DIV " + psValue + ") MOD 2";
 		}
 
 		string GetStringCondition(string psAlias, string psColumn, int plOperator, string psValue)
@@ -694,51 +723,51 @@ namespace mrg
 			switch ((DbConditionOperatorEnum)plOperator)
 			{
 				case DbConditionOperatorEnum.dcoNull:
-					lsCondition = psAlias + ".`" + psColumn + "` IS NULL ";
+					lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 					break;
 				case DbConditionOperatorEnum.dcoNotNull:
-					lsCondition = psAlias + ".`" + psColumn + "` IS NOT NULL ";
+					lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 					break;
 				case DbConditionOperatorEnum.dcoBeginsWith:
-					lsCondition = psAlias + ".`" + psColumn + "` LIKE " + DBString(psValue + "%");
+					lsCondition = psAlias + "." + DBName(psColumn) + " LIKE " + DBString(psValue + "%");
 					break;
 				case DbConditionOperatorEnum.dcoDoesNotBeginWith:
-					lsCondition = psAlias + ".`" + psColumn + "` NOT LIKE " + DBString(psValue + "%");
+					lsCondition = psAlias + "." + DBName(psColumn) + " NOT LIKE " + DBString(psValue + "%");
 					break;
 				case DbConditionOperatorEnum.dcoEndsWith:
-					lsCondition = psAlias + ".`" + psColumn + "` LIKE " + DBString("%" + psValue);
+					lsCondition = psAlias + "." + DBName(psColumn) + " LIKE " + DBString("%" + psValue);
 					break;
 				case DbConditionOperatorEnum.dcoDoesNotEndWith:
-					lsCondition = psAlias + ".`" + psColumn + "` NOT LIKE " + DBString("%" + psValue);
+					lsCondition = psAlias + "." + DBName(psColumn) + " NOT LIKE " + DBString("%" + psValue);
 					break;
 				case DbConditionOperatorEnum.dcoContains:
 					if (!psValue.Length.Equals(0))
 					{
-						lsCondition = psAlias + ".`" + psColumn + "` LIKE " + DBString("%" + psValue + "%");
+						lsCondition = psAlias + "." + DBName(psColumn) + " LIKE " + DBString("%" + psValue + "%");
 					}
 					else
 					{
-						lsCondition = psAlias + ".`" + psColumn + "` LIKE " + DBString("");
+						lsCondition = psAlias + "." + DBName(psColumn) + " LIKE " + DBString("");
 					}
 					break;
 				case DbConditionOperatorEnum.dcoDoesNotContain:
 					if (!psValue.Length.Equals(0))
 					{
-						lsCondition = psAlias + ".`" + psColumn + "` NOT LIKE " + DBString("%" + psValue + "%");
+						lsCondition = psAlias + "." + DBName(psColumn) + " NOT LIKE " + DBString("%" + psValue + "%");
 					}
 					else
 					{
-						lsCondition = psAlias + ".`" + psColumn + "` NOT LIKE " + DBString("");
+						lsCondition = psAlias + "." + DBName(psColumn) + " NOT LIKE " + DBString("");
 					}
 					break;
 				case DbConditionOperatorEnum.dcoEqualto:
-					lsCondition = psAlias + ".`" + psColumn + "` = " + DBString(psValue);
+					lsCondition = psAlias + "." + DBName(psColumn) + " = " + DBString(psValue);
 					break;
 				case DbConditionOperatorEnum.dconotequalto:
-					lsCondition = psAlias + ".`" + psColumn + "` <> " + DBString(psValue);
+					lsCondition = psAlias + "." + DBName(psColumn) + " <> " + DBString(psValue);
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, "DbMySqlSQLBuilder:GetStringCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(8192, GetType().Name + ":GetStringCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 
@@ -755,31 +784,31 @@ namespace mrg
 				switch ((DbConditionOperatorEnum)plOperator)
 				{
 					case DbConditionOperatorEnum.dcoNull:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 						break;
 					case DbConditionOperatorEnum.dcoNotNull:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NOT NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 						break;
 					case DbConditionOperatorEnum.dcoEqualto:
-						lsCondition = psAlias + ".`" + psColumn + "` = " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " = " + psValue;
 						break;
 					case DbConditionOperatorEnum.dconotequalto:
-						lsCondition = psAlias + ".`" + psColumn + "` <> " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " <> " + psValue;
 						break;
 					case DbConditionOperatorEnum.dcoLessThan:
-						lsCondition = psAlias + ".`" + psColumn + "` < " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " < " + psValue;
 						break;
 					case DbConditionOperatorEnum.dcoGreaterThan:
-						lsCondition = psAlias + ".`" + psColumn + "` > " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " > " + psValue;
 						break;
 					case DbConditionOperatorEnum.dcoLessThanEqualTo:
-						lsCondition = psAlias + ".`" + psColumn + "` <= " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " <= " + psValue;
 						break;
 					case DbConditionOperatorEnum.dcoGreaterThanEqualTo:
-						lsCondition = psAlias + ".`" + psColumn + "` >= " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " >= " + psValue;
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMySqlSQLBuilder:GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(8192, GetType().Name + ":GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 
@@ -792,16 +821,16 @@ namespace mrg
 					case DbConditionOperatorEnum.dcoLessThanEqualTo:
 					case DbConditionOperatorEnum.dcoGreaterThanEqualTo:
 					case DbConditionOperatorEnum.dcoNull:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 						break;
 					case DbConditionOperatorEnum.dconotequalto:
 					case DbConditionOperatorEnum.dcoLessThan:
 					case DbConditionOperatorEnum.dcoGreaterThan:
 					case DbConditionOperatorEnum.dcoNotNull:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NOT NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMySqlSQLBuilder:GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(8192, GetType().Name + ":GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -817,43 +846,43 @@ namespace mrg
 				switch ((DbConditionOperatorEnum)plOperator)
 				{
 					case DbConditionOperatorEnum.dcoNull:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 						break;
 					case DbConditionOperatorEnum.dcoNotNull:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NOT NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 						break;
 					case DbConditionOperatorEnum.dcoEqualto:
-						lsCondition = psAlias + ".`" + psColumn + "` = " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " = " + psValue;
 						break;
 					case DbConditionOperatorEnum.dconotequalto:
-						lsCondition = psAlias + ".`" + psColumn + "` <> " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " <> " + psValue;
 						break;
 					case DbConditionOperatorEnum.dcoLessThan:
-						lsCondition = psAlias + ".`" + psColumn + "` < " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " < " + psValue;
 						break;
 					case DbConditionOperatorEnum.dcoGreaterThan:
-						lsCondition = psAlias + ".`" + psColumn + "` > " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " > " + psValue;
 						break;
 					case DbConditionOperatorEnum.dcoLessThanEqualTo:
-						lsCondition = psAlias + ".`" + psColumn + "` <= " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " <= " + psValue;
 						break;
 					case DbConditionOperatorEnum.dcoGreaterThanEqualTo:
-						lsCondition = psAlias + ".`" + psColumn + "` >= " + psValue;
+						lsCondition = psAlias + "." + DBName(psColumn) + " >= " + psValue;
 						break;
 					case DbConditionOperatorEnum.dcoContains:
-						lsCondition = "(" + psAlias + ".`" + psColumn + "` DIV " + psValue + ") MOD 2 = " + psValue;
+						lsCondition = BitSql(psAlias + "." + DBName(psColumn), psValue) + " = " + psValue;
 						break;
 					case DbConditionOperatorEnum.dcoDoesNotContain:
-						lsCondition = "(" + psAlias + ".`" + psColumn + "` DIV " + psValue + ") MOD 2 = 0 ";
+						lsCondition = BitSql(psAlias + "." + DBName(psColumn), psValue) + " = 0 ";
 						break;
 					case DbConditionOperatorEnum.dcoIn:
-						lsCondition = psAlias + ".`" + psColumn + "` IN (" + psValue + ")";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IN (" + psValue + ")";
 						break;
 					case DbConditionOperatorEnum.dcoNotIn:
-						lsCondition = psAlias + ".`" + psColumn + "` NOT IN (" + psValue + ")";
+						lsCondition = psAlias + "." + DBName(psColumn) + " NOT IN (" + psValue + ")";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMySqlSQLBuilder:GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(8192, GetType().Name + ":GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -865,16 +894,16 @@ namespace mrg
 					case DbConditionOperatorEnum.dcoLessThanEqualTo:
 					case DbConditionOperatorEnum.dcoGreaterThanEqualTo:
 					case DbConditionOperatorEnum.dcoNull:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 						break;
 					case DbConditionOperatorEnum.dconotequalto:
 					case DbConditionOperatorEnum.dcoLessThan:
 					case DbConditionOperatorEnum.dcoGreaterThan:
 					case DbConditionOperatorEnum.dcoNotNull:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NOT NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMySqlSQLBuilder:GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(8192, GetType().Name + ":GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -898,10 +927,10 @@ namespace mrg
 			switch ((DbConditionOperatorEnum)plOperator)
 			{
 				case DbConditionOperatorEnum.dcoNotNull:
-					lsCondition = psAlias + ".`" + psColumn + "` IS NOT NULL ";
+					lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 					break;
 				case DbConditionOperatorEnum.dcoNull:
-					lsCondition = psAlias + ".`" + psColumn + "` IS NULL ";
+					lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 					break;
 				case DbConditionOperatorEnum.dcoYesterday:
 					ldPeriodStartDate = DateTime.Now.AddDays(-1);
@@ -910,7 +939,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoToday:
 					ldPeriodStartDate = DateTime.Now;
@@ -919,7 +948,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoTomorrow:
 					ldPeriodStartDate = DateTime.Now.AddDays(1);
@@ -928,7 +957,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextSevenDays:
 					ldPeriodStartDate = DateTime.Now;
@@ -938,7 +967,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastSevenDays:
 					ldPeriodEndDate = DateTime.Now;
@@ -947,7 +976,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextWeek:
 					ldPeriodStartDate = DateTime.Now.AddDays(NUMBER_OF_DAYS_IN_WEEK - (int)DateTime.Now.DayOfWeek + 1);
@@ -957,7 +986,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastWeek:
 					ldPeriodStartDate = DateTime.Now.AddDays(-1 * (int)DateTime.Now.DayOfWeek);
@@ -967,7 +996,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoThisWeek:
 					// for US WEEK start Adding 1 for sunday, for ROW we need to remove 1 akaa +2
@@ -978,7 +1007,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 
 				case DbConditionOperatorEnum.dcoThisMonth:
@@ -989,7 +1018,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastMonth:
 					ldPeriodStartDate = DateTime.Today.AddDays(1 - DateTime.Today.Day);
@@ -999,7 +1028,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextMonth:
 					ldPeriodStartDate = DateTime.Now.AddMonths(1);
@@ -1010,7 +1039,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoThisYear:
 					ldPeriodStartDate = new DateTime(DateTime.Now.Year, 1, 1);
@@ -1020,7 +1049,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastYear:
 					ldPeriodStartDate = new DateTime(DateTime.Now.Year - 1, 1, 1);
@@ -1030,7 +1059,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextYear:
 					ldPeriodStartDate = new DateTime(DateTime.Now.Year + 1, 1, 1);
@@ -1040,7 +1069,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastXDays:
 					ldPeriodEndDate = DateTime.Now;
@@ -1049,7 +1078,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextXDays:
 					ldPeriodStartDate = DateTime.Now;
@@ -1059,7 +1088,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastXWeeks:
 					ldPeriodStartDate = DateTime.Today.AddDays(-7 * (Convert.ToInt32(ldParameterDate1.ToOADate())));
@@ -1069,7 +1098,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextXWeeks:
 					ldPeriodStartDate = DateTime.Now;
@@ -1080,7 +1109,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastXMonths:
 					ldPeriodStartDate = DateTime.Now.AddMonths((-1 * Convert.ToInt32(ldParameterDate1.ToOADate())));
@@ -1090,7 +1119,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextXMonths:
 					ldPeriodStartDate = DateTime.Now;
@@ -1102,7 +1131,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastXYears:
 					ldPeriodStartDate = new DateTime(DateTime.Today.Year + Convert.ToInt32(ldParameterDate1.ToOADate()) + 1, 1, 1);
@@ -1111,7 +1140,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextXYears:
 					ldPeriodStartDate = DateTime.Now;
@@ -1121,7 +1150,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastXHours:
 					ldPeriodEndDate = DateTime.Now;
@@ -1130,7 +1159,7 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextXHours:
 					ldPeriodStartDate = DateTime.Now;
@@ -1139,17 +1168,17 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLessThan:
 				case DbConditionOperatorEnum.dcoBefore:
 					lsFilterEndDate = DBDateTime(ldParameterDate1);
-					lsCondition = psAlias + ".`" + psColumn + "` < " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " < " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoGreaterThan:
 				case DbConditionOperatorEnum.dcoAfter:
 					lsFilterEndDate = DBDateTime(ldParameterDate1);
-					lsCondition = psAlias + ".`" + psColumn + "` > " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " > " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoEqualto:
 				case DbConditionOperatorEnum.dcoOn:
@@ -1159,17 +1188,17 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLessThanEqualTo:
 				case DbConditionOperatorEnum.dcoOnOrBefore:
 					lsFilterEndDate = DBDateTime(ldParameterDate1);
-					lsCondition = psAlias + ".`" + psColumn + "` <= " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " <= " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoGreaterThanEqualTo:
 				case DbConditionOperatorEnum.dcoOnOrAfter:
 					lsFilterEndDate = DBDateTime(ldParameterDate1);
-					lsCondition = psAlias + ".`" + psColumn + "` >= " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " >= " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dconotequalto:
 					ldPeriodStartDate = ldParameterDate1;
@@ -1178,10 +1207,10 @@ namespace mrg
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` NOT BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " NOT BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, "DbMySqlSQLBuilder:GetDateTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(8192, GetType().Name + ":GetDateTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 			return lsCondition;
@@ -1204,28 +1233,28 @@ namespace mrg
 			switch ((DbConditionOperatorEnum)plOperator)
 			{
 				case DbConditionOperatorEnum.dcoNotNull:
-					lsCondition = psAlias + ".`" + psColumn + "` IS NOT NULL ";
+					lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 					break;
 				case DbConditionOperatorEnum.dcoNull:
-					lsCondition = psAlias + ".`" + psColumn + "` IS NULL ";
+					lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 					break;
 				case DbConditionOperatorEnum.dcoYesterday:
 					ldPeriodStartDate = DateTime.Today.AddDays(-1);
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
-					lsCondition = psAlias + ".`" + psColumn + "` = " + lsFilterStartDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " = " + lsFilterStartDate;
 					break;
 				case DbConditionOperatorEnum.dcoToday:
 					ldPeriodStartDate = DateTime.Today;
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
-					lsCondition = psAlias + ".`" + psColumn + "` = " + lsFilterStartDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " = " + lsFilterStartDate;
 					break;
 				case DbConditionOperatorEnum.dcoTomorrow:
 					ldPeriodStartDate = DateTime.Today.AddDays(1);
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
-					lsCondition = psAlias + ".`" + psColumn + "` = " + lsFilterStartDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " = " + lsFilterStartDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextSevenDays:
 					ldPeriodStartDate = DateTime.Today;
@@ -1234,7 +1263,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastSevenDays:
 					ldPeriodEndDate = DateTime.Today;
@@ -1242,7 +1271,7 @@ namespace mrg
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextWeek:
 					ldPeriodStartDate = DateTime.Today.AddDays(NUMBER_OF_DAYS_IN_WEEK - (int)DateTime.Today.DayOfWeek + (int)System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek);
@@ -1252,7 +1281,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastWeek:
 					ldPeriodStartDate = DateTime.Today.AddDays(-1 * ((int)DateTime.Today.DayOfWeek - (int)System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
@@ -1262,7 +1291,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoThisWeek:
 					ldPeriodStartDate = DateTime.Today.AddDays(-1 * ((int)DateTime.Today.DayOfWeek - (int)System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
@@ -1272,7 +1301,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoThisMonth:
 					ldPeriodStartDate = DateTime.Today.AddDays(1 - DateTime.Today.Day);
@@ -1282,7 +1311,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastMonth:
 					ldPeriodStartDate = DateTime.Today.AddDays(1 - DateTime.Today.Day);
@@ -1292,7 +1321,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextMonth:
 					ldPeriodStartDate = DateTime.Now.AddMonths(1);
@@ -1303,7 +1332,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoThisYear:
 					ldPeriodStartDate = new DateTime(DateTime.Now.Year, 1, 1);
@@ -1313,7 +1342,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastYear:
 					ldPeriodStartDate = new DateTime(DateTime.Now.Year - 1, 1, 1);
@@ -1323,7 +1352,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextYear:
 					ldPeriodStartDate = new DateTime(DateTime.Now.Year + 1, 1, 1);
@@ -1333,7 +1362,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastXDays:
 					ldPeriodEndDate = DateTime.Now;
@@ -1342,7 +1371,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextXDays:
 					ldPeriodStartDate = DateTime.Now;
@@ -1352,7 +1381,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastXWeeks:
 					ldPeriodStartDate = DateTime.Today.AddDays(-7 * (Convert.ToInt32(ldParameterDate1.ToOADate())));
@@ -1362,7 +1391,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextXWeeks:
 					ldPeriodStartDate = DateTime.Now;
@@ -1373,7 +1402,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastXMonths:
 					ldPeriodStartDate = DateTime.Now.AddMonths((-1 * Convert.ToInt32(ldParameterDate1.ToOADate())));
@@ -1383,7 +1412,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextXMonths:
 					ldPeriodStartDate = DateTime.Now;
@@ -1395,7 +1424,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastXYears:
 					ldPeriodStartDate = new DateTime(DateTime.Today.Year + Convert.ToInt32(ldParameterDate1.ToOADate()) + 1, 1, 1);
@@ -1404,7 +1433,7 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextXYears:
 					ldPeriodStartDate = DateTime.Now;
@@ -1414,51 +1443,51 @@ namespace mrg
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
 
-					lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLessThan:
 				case DbConditionOperatorEnum.dcoBefore:
 					ldPeriodStartDate = DateTime.Parse(ldParameterDate1.ToString());
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
-					lsCondition = psAlias + ".`" + psColumn + "` < " + lsFilterStartDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " < " + lsFilterStartDate;
 					break;
 				case DbConditionOperatorEnum.dcoGreaterThan:
 				case DbConditionOperatorEnum.dcoAfter:
 					ldPeriodStartDate = DateTime.Parse(ldParameterDate1.ToString());
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
-					lsCondition = psAlias + ".`" + psColumn + "` > " + lsFilterStartDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " > " + lsFilterStartDate;
 					break;
 				case DbConditionOperatorEnum.dcoEqualto:
 				case DbConditionOperatorEnum.dcoOn:
 					ldPeriodStartDate = DateTime.Parse(ldParameterDate1.ToString());
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
-					lsCondition = psAlias + ".`" + psColumn + "` = " + lsFilterStartDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " = " + lsFilterStartDate;
 					break;
 				case DbConditionOperatorEnum.dcoLessThanEqualTo:
 				case DbConditionOperatorEnum.dcoOnOrBefore:
 					ldPeriodStartDate = DateTime.Parse(ldParameterDate1.ToString());
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
-					lsCondition = psAlias + ".`" + psColumn + "` <= " + lsFilterStartDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " <= " + lsFilterStartDate;
 					break;
 				case DbConditionOperatorEnum.dcoGreaterThanEqualTo:
 				case DbConditionOperatorEnum.dcoOnOrAfter:
 					ldPeriodStartDate = DateTime.Parse(ldParameterDate1.ToString());
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
-					lsCondition = psAlias + ".`" + psColumn + "` >= " + lsFilterStartDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " >= " + lsFilterStartDate;
 					break;
 				case DbConditionOperatorEnum.dconotequalto:
 					ldPeriodStartDate = DateTime.Parse(ldParameterDate1.ToString());
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
-					lsCondition = psAlias + ".`" + psColumn + "` <> " + lsFilterStartDate;
+					lsCondition = psAlias + "." + DBName(psColumn) + " <> " + lsFilterStartDate;
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, "DbMySqlSQLBuilder:GetDateCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(8192, GetType().Name + ":GetDateCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 			return lsCondition;
@@ -1482,33 +1511,33 @@ namespace mrg
 				switch ((DbConditionOperatorEnum)plOperator)
 				{
 					case DbConditionOperatorEnum.dcoNull:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 						break;
 					case DbConditionOperatorEnum.dcoNotNull:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NOT NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 						break;
 					case DbConditionOperatorEnum.dcoEqualto:
 					case DbConditionOperatorEnum.dcoOn:
-						lsCondition = psAlias + ".`" + psColumn + "` = " + lsTime;
+						lsCondition = psAlias + "." + DBName(psColumn) + " = " + lsTime;
 						break;
 					case DbConditionOperatorEnum.dconotequalto:
-						lsCondition = psAlias + ".`" + psColumn + "` <> " + lsTime;
+						lsCondition = psAlias + "." + DBName(psColumn) + " <> " + lsTime;
 						break;
 					case DbConditionOperatorEnum.dcoLessThan:
 					case DbConditionOperatorEnum.dcoBefore:
-						lsCondition = psAlias + ".`" + psColumn + "` < " + lsTime;
+						lsCondition = psAlias + "." + DBName(psColumn) + " < " + lsTime;
 						break;
 					case DbConditionOperatorEnum.dcoGreaterThan:
 					case DbConditionOperatorEnum.dcoAfter:
-						lsCondition = psAlias + ".`" + psColumn + "` > " + lsTime;
+						lsCondition = psAlias + "." + DBName(psColumn) + " > " + lsTime;
 						break;
 					case DbConditionOperatorEnum.dcoLessThanEqualTo:
 					case DbConditionOperatorEnum.dcoOnOrBefore:
-						lsCondition = psAlias + ".`" + psColumn + "` <= " + lsTime;
+						lsCondition = psAlias + "." + DBName(psColumn) + " <= " + lsTime;
 						break;
 					case DbConditionOperatorEnum.dcoGreaterThanEqualTo:
 					case DbConditionOperatorEnum.dcoOnOrAfter:
-						lsCondition = psAlias + ".`" + psColumn + "` >= " + lsTime;
+						lsCondition = psAlias + "." + DBName(psColumn) + " >= " + lsTime;
 						break;
 					case DbConditionOperatorEnum.dcoLastXHours:
 						ldEndTime = DateTime.Now;
@@ -1517,7 +1546,7 @@ namespace mrg
 						lsStartTime = DBTime(ldStartTime);
 						lsEndTime = DBTime(ldEndTime);
 
-						lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsStartTime + " AND " + lsEndTime;
+						lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsStartTime + " AND " + lsEndTime;
 						break;
 					case DbConditionOperatorEnum.dcoNextXHours:
 						ldStartTime = DateTime.Now;
@@ -1526,10 +1555,10 @@ namespace mrg
 						lsStartTime = DBTime(ldStartTime);
 						lsEndTime = DBTime(ldEndTime);
 
-						lsCondition = psAlias + ".`" + psColumn + "` BETWEEN " + lsStartTime + " AND " + lsEndTime;
+						lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsStartTime + " AND " + lsEndTime;
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMySqlSQLBuilder:GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(8192, GetType().Name + ":GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -1540,15 +1569,15 @@ namespace mrg
 					case DbConditionOperatorEnum.dcoEqualto:
 					case DbConditionOperatorEnum.dcoLessThanEqualTo:
 					case DbConditionOperatorEnum.dcoGreaterThanEqualTo:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 						break;
 					case DbConditionOperatorEnum.dconotequalto:
 					case DbConditionOperatorEnum.dcoLessThan:
 					case DbConditionOperatorEnum.dcoGreaterThan:
-						lsCondition = psAlias + ".`" + psColumn + "` IS NOT NULL ";
+						lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMySqlSQLBuilder:GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(8192, GetType().Name + ":GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -1562,19 +1591,19 @@ namespace mrg
 			switch ((DbConditionOperatorEnum)plOperator)
 			{
 				case DbConditionOperatorEnum.dcoNotNull:
-					lsCondition = psAlias + ".`" + psColumn + "` IS NOT NULL ";
+					lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 					break;
 				case DbConditionOperatorEnum.dcoNull:
-					lsCondition = psAlias + ".`" + psColumn + "` IS NULL ";
+					lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 					break;
 				case DbConditionOperatorEnum.dcoEqualto:
-					lsCondition = psAlias + ".`" + psColumn + "` = " + psValue;
+					lsCondition = psAlias + "." + DBName(psColumn) + " = " + psValue;
 					break;
 				case DbConditionOperatorEnum.dconotequalto:
-					lsCondition = psAlias + ".`" + psColumn + "`<> " + psValue;
+					lsCondition = psAlias + "." + DBName(psColumn) + "<> " + psValue;
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, "DbMySqlSQLBuilder:GetBooleanCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(8192, GetType().Name + ":GetBooleanCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 			return lsCondition;
