@@ -8,7 +8,7 @@ INSERT IGNORE INTO tblEntity (EntityID,EntityName,Alias,EntityType,SchemaName,Co
 (2,'tblFolder','Folder',0,'tblFolder','tblFolder','folder','tblFolder',0,0,NOW(),NOW(),1,0,0,0,1,1,3,0,0,0,0,0,NULL,NULL,0,0),
 (3,'tblDirectory','Directory',0,'tblDirectory','tblDirectory','directory','tblDirectory',0,0,NOW(),NOW(),1,0,0,0,1,1,4,0,0,0,0,0,NULL,NULL,0,0),
 (4,'tblEncryption','Encryption',0,'tblEncryption','tblEncryption','encryption','tblEncryption',0,0,NOW(),NOW(),1,0,0,0,1,1,5,0,0,0,0,0,NULL,NULL,0,0),
-(5,'tblDocVersions','DocVersions',0,'tblDocVersions','tblDocVersions','docversions','tblDocVersions',0,0,NOW(),NOW(),1,0,0,0,1,1,146,0,0,0,0,0,NULL,NULL,0,0),
+(5,'tblDocVersions','DocVersions',0,'tblDocVersions','tblDocVersions','docversions','tblDocVersions',0,0,NOW(),NOW(),1,0,0,0,1,1,6,0,0,0,0,0,NULL,NULL,0,0),
 (6,'tblQueries','Queries',0,'tblQueries','tblQueries','queries','tblQueries',0,0,NOW(),NOW(),1,0,0,0,1,1,11,0,0,0,0,0,NULL,NULL,0,0),
 (7,'tblAuditTrail','AuditTrail',0,'tblAuditTrail','tblAuditTrail','audittrail','tblAuditTrail',0,0,NOW(),NOW(),1,0,0,0,1,1,12,0,0,0,0,2,NULL,NULL,0,0),
 (8,'tblEntityLink','EntityLink',0,'tblEntityLink','tblEntityLink','entitylink','tblEntityLink',0,0,NOW(),NOW(),1,0,0,0,1,1,16,0,0,0,0,0,NULL,NULL,0,0),
@@ -783,7 +783,7 @@ INSERT IGNORE INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,
 (2,'EntityTypeCodeEnum',3,'Folder',0,NOW(),NOW()),
 (3,'EntityTypeCodeEnum',4,'Directory',0,NOW(),NOW()),
 (4,'EntityTypeCodeEnum',5,'Encryption',0,NOW(),NOW()),
-(5,'EntityTypeCodeEnum',146,'DocVersions',0,NOW(),NOW()),
+(5,'EntityTypeCodeEnum',6,'DocVersions',0,NOW(),NOW()),
 (6,'EntityTypeCodeEnum',11,'Queries',0,NOW(),NOW()),
 (7,'EntityTypeCodeEnum',12,'AuditTrail',0,NOW(),NOW()),
 (8,'EntityTypeCodeEnum',16,'EntityLink',0,NOW(),NOW()),
@@ -1267,3 +1267,37 @@ INSERT IGNORE INTO tblRelationship (RelationshipID,RelationshipName,DisplayName,
 (902,'tag_document','Tagged (Document)',29,498,47,648,1,2,NOW(),NOW());
 INSERT IGNORE INTO tblExtraJoinCondition (ExtraJoinConditionID,RelationshipID,FieldListID,ConditionOperator,Value,CreatedDate,ModifiedDate) VALUES
 (901,901,491,1,'2',NOW(),NOW());
+-- what a new document type's relationships are built from (CMySQLSPManager.PublishDocTypeSystemRelationship):
+-- the document entity inherits its current version's table (the document views join it), so a document type's
+-- fields include DirectoryID, EncryptionID, FileStoreID, FileID, FileMajorVersion and VersionCreatorID; the fields
+-- that point at the storage location, encryption, file store, security label and record series entities carry their
+-- type codes; the entity whose rows link a process (tblProcessLog) to a document is tblEntityProcessLink.
+INSERT IGNORE INTO tblEntity (EntityID,EntityName,Alias,EntityType,SchemaName,CollectionName,LogicalName,Description,IsIntersect,IsCustomEntity,CreatedDate,ModifiedDate,CreatorID,IsSecureEntity,IsAudited,IsHidden,IsPKPlatformGenerated,PublishState,EntityTypeCode,IsVirtual,IsChildEntity,IsLookupEntity,IsReplicated,DBMask,LinkedTo,InheritsFrom,AssociatedEntityLinkMask,RetentionLabelID) VALUES
+(51,'tblEntityProcessLink','EntityProcessLink',0,'tblEntityProcessLink','tblEntityProcessLink','entityprocesslink','tblEntityProcessLink',0,0,NOW(),NOW(),1,0,0,0,1,1,191,0,0,0,0,0,NULL,NULL,0,0);
+INSERT IGNORE INTO tblFieldList (FieldListID,EntityID,SchemaName,FieldName,FieldDataType,FieldPosition,FieldSize,AllowNull,IsPrimaryKey,UniqueValues,IsPrimaryNameField,PublishState,IsValidForQuery,IsEditable,IsVirtual,IsCustomField,HasListData,AutoGenerate,AutoGenerateConst,IsIndexed,FTSEnabled,IsHidden,IsReadOnly,IsRecommended,AllowMultipleSelection,DisplayMask,FieldTypeMask,CreatedDate,ModifiedDate,CreatorID,OwnerID,OwningGroupID,ModifiedByUserID,Scope) VALUES
+(701,51,'ProcessEntityLinkID','ProcessEntityLinkID',15,1,0,0,1,1,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
+(702,51,'BaseEntityTypeCode','BaseEntityTypeCode',4,2,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
+(703,51,'CreatedDate','CreatedDate',9,3,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
+(704,51,'EntityObjectID','EntityObjectID',4,4,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
+(705,51,'EntityObjectIDName','EntityObjectIDName',1,5,255,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
+(706,51,'EntityTypecode','EntityTypecode',4,6,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
+(707,51,'ModifiedDate','ModifiedDate',9,7,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0),
+(708,51,'ProcessID','ProcessID',4,8,0,1,0,0,0,1,1,1,0,0,0,0,0,0,0,0,0,0,0,0,0,NOW(),NOW(),1,1,1,1,0);
+INSERT IGNORE INTO tblEntityMap (EntityMapID,EntityID,InheritedEntityID,CreatedDate,ModifiedDate) VALUES
+(901,1,5,NOW(),NOW()),
+(903,-1,5,NOW(),NOW()),
+(902,51,51,NOW(),NOW());
+INSERT IGNORE INTO tblStringData (StringDataID,EnumTypeName,DataValue,DataLabel,Deleted,CreatedDate,ModifiedDate) VALUES
+(901,'EntityTypeCodeEnum',191,'EntityProcessLink',0,NOW(),NOW());
+UPDATE tblFieldList SET ReferencedEntityTypeCode = 4 WHERE FieldListID = 67;
+UPDATE tblFieldList SET ReferencedEntityTypeCode = 5 WHERE FieldListID = 72;
+UPDATE tblFieldList SET ReferencedEntityTypeCode = 22 WHERE FieldListID = 81;
+UPDATE tblFieldList SET ReferencedEntityTypeCode = 30 WHERE FieldListID = 28;
+UPDATE tblFieldList SET ReferencedEntityTypeCode = 62 WHERE FieldListID = 27;
+-- the tags of a draft (CDocObject.Tags joins the tag entity to the draft entity -1 for a draft): the same
+-- link as the document's (document_tags above), limited to links of drafts, which CTagManager writes with the
+-- draft's base type code (-2).
+INSERT IGNORE INTO tblRelationship (RelationshipID,RelationshipName,DisplayName,ReferencingEntityID,ReferencingAttributeID,ReferencedEntityID,ReferencedAttributeID,RelationshipType,RelationshipMask,CreatedDate,ModifiedDate) VALUES
+(903,'documentdraft_tags','Tags (Document - Draft)',29,494,-1,1,1,2,NOW(),NOW());
+INSERT IGNORE INTO tblExtraJoinCondition (ExtraJoinConditionID,RelationshipID,FieldListID,ConditionOperator,Value,CreatedDate,ModifiedDate) VALUES
+(902,903,491,1,'-2',NOW(),NOW());

@@ -159,7 +159,7 @@ namespace renvevex
     {
         csDefault = 0,
         csAll = csDefault, csAllColumns = csAll,
-        csAllAttribute = 2,
+        csAllAttribute = csAll,
         csCompact = 3,
         csIdentity = 4,
         csCount = 5,

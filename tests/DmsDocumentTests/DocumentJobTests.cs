@@ -177,6 +177,63 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void Job3_DocumentTypeWithTwoFields_TypedDocumentAndDraft()
+        {
+            // A document type with two fields, created through the schema manager as the SDK would.
+            CEntity loType = new CEntity();
+            loType.Name = "docS type " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            loType.EntityType = EntityTypeEnum.etDocTypeEntity;
+            Assert.True(moDms.DB.Schema.SaveEntity(loType) > 0);
+            try
+            {
+                Assert.True(loType.EntityTypeCode >= (int)EntityTypeCodeEnum.etcMinDocTypeEntityTypeCode);
+                CFieldSmallText loInvoice = new CFieldSmallText { FieldName = "Invoice", MaxLength = 50 };
+                CFieldInteger loAmount = new CFieldInteger { FieldName = "Amount" };
+                Assert.True(loType.SaveAttribute(loInvoice) > 0);
+                Assert.True(loType.SaveAttribute(loAmount) > 0);
+
+                // A document of that type, its two values, then a state change (checked out and back).
+                CDocumentManager loDocMgr = moDms.Docs();
+                CDocType loDoc = (CDocType)loDocMgr.CreateTypedDocument(loType.EntityTypeCode);
+                loDoc.BindToFile(loDocMgr.RegisterFile(DmsSession.Image("typed text"), moDms.Store()));
+                loDoc.DocumentTitle = "job 3 typed";
+                ((CStringValue)loDoc.Columns["gxInvoice"]).Value = "INV-7";
+                ((CIntegerValue)loDoc.Columns["gxAmount"]).Value = 42;
+                int liDoc = loDocMgr.SaveDocument(loDoc);
+                Assert.True(liDoc > 0);
+                CDocType loBack = (CDocType)loDocMgr.RetriveTypedDocument(loType.EntityTypeCode, liDoc);
+                Assert.Equal(loType.EntityTypeCode, loBack.DocumentTypeCode.Value);
+                Assert.Equal("INV-7", ((CStringValue)loBack.Columns["gxInvoice"]).Value);
+                Assert.Equal(42, ((CIntegerValue)loBack.Columns["gxAmount"]).Value);
+                Assert.Equal(loType.EntityTypeCode, loDocMgr.RetriveDocument(liDoc).DocumentTypeCode.Value);
+                Assert.True(loDocMgr.CheckOutDocument(loBack));
+                Assert.Equal((int)DocumentStateEnum.csCheckedOut, loDocMgr.RetriveDocument(liDoc).DocumentState.Value);
+                Assert.True(loDocMgr.CancelCheckout(loDocMgr.RetriveDocument(liDoc), "undo"));
+                Assert.Equal((int)DocumentStateEnum.csCheckedIn, loDocMgr.RetriveDocument(liDoc).DocumentState.Value);
+
+                // A draft of the type (negative type code), read back by its negative ID, then published.
+                CDocType loDraft = (CDocType)loDocMgr.CreateTypedDocument(-loType.EntityTypeCode);
+                loDraft.BindToFile(loDocMgr.RegisterFile(DmsSession.Image("typed draft"), moDms.Store()));
+                loDraft.DocumentTitle = "job 3 typed draft";
+                ((CStringValue)loDraft.Columns["gxInvoice"]).Value = "INV-8";
+                int liDraft = loDocMgr.SaveDocument(loDraft);
+                Assert.True(liDraft < 0);
+                CDocument loDraftBack = loDocMgr.RetriveDocument(liDraft);
+                Assert.NotNull(loDraftBack);
+                Assert.True(loDraftBack.IsDraft);
+                Assert.True(loDocMgr.PublishDraft(loDraftBack, false));
+                CDocType loPublished = (CDocType)loDocMgr.RetriveTypedDocument(loType.EntityTypeCode, -liDraft);
+                Assert.False(loPublished.IsDraft);
+                Assert.Equal((int)DocumentStateEnum.csCheckedIn, loPublished.DocumentState.Value);
+                Assert.Equal("INV-8", ((CStringValue)loPublished.Columns["gxInvoice"]).Value);
+            }
+            finally
+            {
+                Assert.True(moDms.DB.Schema.DeleteEntity(moDms.DB.Schema.RetriveEntity(loType.OID), "DmsDocumentTests"));
+            }
+        }
+
+        [Fact]
         public void Job4_Delete_WithoutRecycleBin_MissingAndVital()
         {
             CDocumentManager loDocMgr = moDms.Docs();
@@ -361,6 +418,22 @@ namespace DmsDocumentTests
                 if (loSecure != null)
                     loSecMgr.DeleteSecureEntity(loSecure, "DmsDocumentTests");
             }
+        }
+
+        [Fact]
+        public void Job7_TagsOfADraft()
+        {
+            CDocumentManager loDocMgr = moDms.Docs();
+            CDocument loDraft = loDocMgr.CreateTypedDocument((int)EntityTypeCodeEnum.DraftDocument);
+            loDraft.BindToFile(loDocMgr.RegisterFile(DmsSession.Image("draft to tag"), moDms.Store()));
+            loDraft.DocumentTitle = "job 7 draft";
+            int liDraft = loDocMgr.SaveDocument(loDraft);
+            CTagManager loTags = new CTagManager { DB = moDms.DB };
+            string lsTag = "draft" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            Assert.NotNull(loTags.AddEntityTagLink(lsTag, loDocMgr.RetriveDocument(liDraft)));
+            CTags loDraftTags = loDocMgr.RetriveDocument(liDraft).Tags;
+            Assert.Equal(1, loDraftTags.Count);
+            Assert.Equal(lsTag, loDraftTags.Item(0).TagName);
         }
 
         [Fact]
