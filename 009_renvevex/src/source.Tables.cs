@@ -522,7 +522,7 @@ namespace renvevex
 
     public enum DefaultPrivilegeEnum
     {
-        Works_Execution = 0
+        Works_Execution = PrivilegeGroupEnum.pAllowDocumentActionsDuringWorkflow
     }
 
     public enum DMSEM
@@ -736,7 +736,7 @@ namespace renvevex
     public enum FieldScopeEnum
     {
         fsNone = 0,
-        fseGlobal = 1
+        fseGlobal = 0
     }
 
     public enum FieldScopeTypeEnum

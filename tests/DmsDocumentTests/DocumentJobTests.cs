@@ -211,7 +211,7 @@ namespace DmsDocumentTests
                 Assert.True(loDocMgr.CancelCheckout(loDocMgr.RetriveDocument(liDoc), "undo"));
                 Assert.Equal((int)DocumentStateEnum.csCheckedIn, loDocMgr.RetriveDocument(liDoc).DocumentState.Value);
 
-                // A draft of the type (negative type code), read back by its negative ID, then published.
+                // A draft of the type (negative type code), read back by its negative ID (generic and through its type), then published.
                 CDocType loDraft = (CDocType)loDocMgr.CreateTypedDocument(-loType.EntityTypeCode);
                 loDraft.BindToFile(loDocMgr.RegisterFile(DmsSession.Image("typed draft"), moDms.Store()));
                 loDraft.DocumentTitle = "job 3 typed draft";
@@ -221,6 +221,9 @@ namespace DmsDocumentTests
                 CDocument loDraftBack = loDocMgr.RetriveDocument(liDraft);
                 Assert.NotNull(loDraftBack);
                 Assert.True(loDraftBack.IsDraft);
+                CDocType loDraftTyped = (CDocType)loDocMgr.RetriveTypedDocument(-loType.EntityTypeCode, liDraft);
+                Assert.True(loDraftTyped.IsDraft);
+                Assert.Equal("INV-8", ((CStringValue)loDraftTyped.Columns["gxInvoice"]).Value);
                 Assert.True(loDocMgr.PublishDraft(loDraftBack, false));
                 CDocType loPublished = (CDocType)loDocMgr.RetriveTypedDocument(loType.EntityTypeCode, -liDraft);
                 Assert.False(loPublished.IsDraft);
