@@ -549,6 +549,10 @@ namespace wkfeng
                 EnumCompositeTaskStatus eComposite = poHandler.EvaluateCompositeTask(this, RetriveCompositeContext(poTask.ID), oContext);
                 if (eComposite != EnumCompositeTaskStatus.ctsCompleted)
                     return true; // more responses are needed
+                // the composite's output, evaluated into the last workitem's context, is stored as that workitem's data
+                ((ISerializable)oContext.Parameters).Serialize(moDataHandler, true);
+                EngineDP.InsertCaseRelatedData(poProcess.ID, poTask.ID, ENTITYTYPE_ACTIVITY, oContext.TaskIndex,
+                    oContext.ResourceID, oContext.ResourceType, oContext.ResourceName);
             }
 
             CompleteTask(poProcess, poTask);

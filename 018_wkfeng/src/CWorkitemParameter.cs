@@ -615,6 +615,7 @@ namespace wkfeng
 					msLookupTypeCode, 
 					msListAttribute, 
 					msRelevance);
+				meEditMode = wkfEditModeEnum.emEdit;
 			}
 				//saving the task parameter
 			else

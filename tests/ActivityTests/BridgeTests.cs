@@ -31,12 +31,19 @@ namespace ActivityTests
         internal const string DMS_SECTIONS = "[Services]\nService1=DmsService\n\n[DmsService]\nProgID=LibDmsSvr20.CDmsService\nusername=dmsservice\n\n" +
             "[Subscribers]\nSubscriber1=DmsSubscriber\n\n[DmsSubscriber]\nProgID=idmswkfbrg.DmsSubscriber\nEvents=PROCESS_ONSTART,PROCESS_BEFOREEND\n";
 
+        private static long mlLastKey;
+
         internal static string NewServer(string psDB, string psDefinitions, string psSections = DMS_SECTIONS)
         {
             Dms.Sql("DROP DATABASE IF EXISTS " + psDB + "; CREATE DATABASE " + psDB + ";", "");
             Dms.Sql(File.ReadAllText(Path.Combine(Dms.RepoRoot, "schema", "workflow-mysql.sql")), psDB);
-            // process and task IDs of their own, apart from those that earlier runs left in the DMS
-            Dms.Sql("UPDATE tblKeyGen SET LastAllocatedKey = " + (100000 * new Random().Next(1, 20000)) + ";" + psDefinitions, psDB);
+            // process and task IDs of their own, past those that earlier runs left in the DMS (its process log and the
+            // workflow jobs named W<process>-T<task>) and those of this run's servers (a waiting process's log row is
+            // not yet committed)
+            long lKey = Convert.ToInt64(Dms.Sql("SELECT 1000 + GREATEST((SELECT COALESCE(MAX(ProcessID), 0) FROM renrato_dms_data.tblProcessLog), " +
+                "(SELECT COALESCE(MAX(CAST(SUBSTRING_INDEX(SUBSTRING(DisplayName, 2), '-', 1) AS UNSIGNED)), 0) FROM renrato_dms_master.tblJobMetadata WHERE DisplayName LIKE 'W%-T%'))"));
+            mlLastKey = Math.Max(lKey, mlLastKey + 1000);
+            Dms.Sql("UPDATE tblKeyGen SET LastAllocatedKey = " + mlLastKey + ";" + psDefinitions, psDB);
             string sFolder = Path.Combine(Path.GetTempPath(), "actS-server-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(sFolder);
             foreach (string sFile in new[] { "multi-user.gdx", "config.ini", "inactivity-timeouts.config" })

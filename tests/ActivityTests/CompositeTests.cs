@@ -42,11 +42,11 @@ namespace ActivityTests
 
                 Assert.True(oEngine.CompleteWorkitem(colWorkitems["ann"], new Dictionary<string, object> { { "APPROVED", pbAnn } }), oEngine.LastError);
                 Assert.True(oEngine.CompleteWorkitem(colWorkitems["bob"], new Dictionary<string, object> { { "APPROVED", pbBob } }), oEngine.LastError);
-                // each answer with the details its format made; (the composite's own output goes into the last
-                // workitem's context, which the server keeps nowhere after the evaluation)
+                // the first answer with the details its format made; the composite's output (APPROVED, all details)
+                // stored as the last workitem's data, once
                 return oEngine.GetProcessByID(lProcess).ProcessState + " " +
-                    Dms.Sql("SELECT TextValue FROM tblActivityInstanceData WHERE ParameterName = 'DETAILS' AND TaskIndex > 0 " +
-                        "AND FKActivityInstanceID IN (SELECT ActivityInstanceID FROM tblActivityInstance WHERE FKProcInstanceID = " + lProcess + ") ORDER BY TaskIndex", psDB).Replace("\n", " ");
+                    Dms.Sql("SELECT CONCAT(TaskIndex, ' ', COALESCE(NumericValue, TextValue)) FROM tblActivityInstanceData WHERE ParameterName IN ('APPROVED', 'DETAILS') AND TaskIndex > 0 " +
+                        "AND FKActivityInstanceID IN (SELECT ActivityInstanceID FROM tblActivityInstance WHERE FKProcInstanceID = " + lProcess + ") ORDER BY TaskIndex, AIParameterID", psDB).Replace("\n", " ");
             }
             finally
             {
@@ -55,12 +55,31 @@ namespace ActivityTests
         }
 
         // Job 8: the workitems of an approval go to its users, each answers (details in the activity's format);
-        // when both answered the composite is evaluated and the process goes on to its end, approved or rejected.
+        // when both answered the composite is evaluated, its output stored, and the process goes on to its end,
+        // approved or rejected.
         [Fact]
         public void Both_users_answer_and_the_approval_ends_approved_or_rejected()
         {
-            Assert.Equal("134217729 ann:True; bob:True;", Approve("acts_wkf_approve", true, true));
-            Assert.Equal("134217729 ann:True; bob:False;", Approve("acts_wkf_reject", true, false));
+            Assert.Equal("134217729 1 1 1 ann:True; 2 1 2 ann:True;bob:True;", Approve("acts_wkf_approve", true, true));
+            Assert.Equal("134217729 1 1 1 ann:True; 2 0 2 ann:True;bob:False;", Approve("acts_wkf_reject", true, false));
+        }
+
+        // Job 8 from the server's start: a Review for a DMS group goes to the group's member users (group 1: admin;
+        // the service account, its other member, is no user of type 0); the member's answer ends it, the review
+        // names its reviewer.
+        [Fact]
+        public void A_review_for_a_group_goes_to_its_members()
+        {
+            using (ServerJob oJob = new ServerJob("acts_wkf_review", "Activities.Review", Dms.DocumentObject(Dms.NewDocument("actS review")),
+                "ROLE", "<resourceset><resource><id>1</id><name>Administrators</name><email></email><type>dms.group</type></resource></resourceset>"))
+            {
+                Dictionary<string, int> colWorkitems = oJob.Workitems();
+                Assert.Equal(new[] { "1" }, colWorkitems.Keys);
+
+                oJob.Complete(colWorkitems["1"], "COMMENTS", "seen");
+                Assert.Equal(ServerJob.CLOSE_COMPLETED, oJob.State);
+                Assert.Equal("Administrator", oJob.Output("REVIEWER"));
+            }
         }
     }
 }

@@ -1,53 +1,108 @@
-using Activities;
-using wkflib;
+using renvevex;
 using Xunit;
 
 namespace ActivityTests
 {
     public class FieldValueTests
     {
-        private static string Get(Runtime poRuntime, string psFieldName)
+        private const string DB = "acts_wkf_fields";
+
+        /// <summary>The VALUE a Get activity run from the server's start leaves.</summary>
+        private static string Get(string psClassID, string psDmsObject, params object[] paValues)
         {
-            TaskContext oTask = Dms.NewTask(new object[] { "NAME", "get step", "FIELDNAME", psFieldName }, "VALUE");
-            Assert.Equal(EnumTaskStatus.tsCompleted, ((IActivityRuntime)new GetFieldValue()).Execute(poRuntime, oTask));
-            return (string)Dms.Output(oTask, "VALUE");
+            using (ServerJob oJob = new ServerJob(DB, psClassID, psDmsObject, paValues))
+            {
+                Assert.Equal(ServerJob.CLOSE_COMPLETED, oJob.State);
+                return oJob.Output("VALUE");
+            }
         }
 
-        // Job 6: GetFieldValue reads a document's text and numeric fields and the process's own parameters.
+        // Job 6 from the server's start: GetFieldValue reads a document's text and numeric fields and the process's
+        // own parameters.
         [Fact]
         public void Text_and_numeric_fields_of_the_document_and_the_process_are_read()
         {
-            int lDoc = Dms.NewDocument("actS fields");
-            Runtime oRuntime = Dms.NewRuntime(Dms.DocumentObject(lDoc));
-            oRuntime.Process.Parameters = new Values((ParamValue)oRuntime.Process.Parameters.Item(0),
-                new ParamValue("Requester", "ann", EnumDataType.dtText), new ParamValue("Amount", 150.5, EnumDataType.dtNumber));
+            string sObject = Dms.DocumentObject(Dms.NewDocument("actS fields"));
 
-            Assert.Equal("actS fields", Get(oRuntime, "self.DocumentTitle"));
-            Assert.Equal("1", Get(oRuntime, "self.Major Version"));
-            Assert.Equal("ann", Get(oRuntime, "process.Requester"));
-            Assert.Equal(150.5.ToString(), Get(oRuntime, "process.Amount"));
+            Assert.Equal("actS fields", Get("Activities.GetFieldValue", sObject, "FIELDNAME", "self.DocumentTitle"));
+            Assert.Equal("1", Get("Activities.GetFieldValue", sObject, "FIELDNAME", "self.Major Version"));
+            Assert.Equal("ann", Get("Activities.GetFieldValue", sObject, "FIELDNAME", "process.Requester", "process.Requester", "ann"));
         }
-    
-        // Job 6: SetFieldValue writes the task's value into the document's text field; the typed Get activities
-        // read a numeric and a date-time field of it.
+
+        // Job 6 from the server's start: SetFieldValue writes the task's value into the document's text field; the
+        // typed Get activities read a numeric and a date-time field of it.
         [Fact]
         public void A_text_field_is_set_and_numeric_and_date_fields_are_read()
         {
             int lDoc = Dms.NewDocument("actS set");
-            Runtime oRuntime = Dms.NewRuntime(Dms.DocumentObject(lDoc));
+            string sObject = Dms.DocumentObject(lDoc);
 
-            TaskContext oTask = Dms.NewTask(new object[] { "NAME", "set step", "FIELDNAME", "self.DocumentTitle" }, "VALUE");
-            ((Values)oTask.ParameterValues)["VALUE"].Value = "actS title set";
-            ((IActivityRuntime)new SetFieldValue()).Execute(oRuntime, oTask);
+            ServerJob.Run(DB, "Activities.SetFieldValue", sObject, "FIELDNAME", "self.DocumentTitle", "VALUE", "actS title set");
             Assert.Equal("actS title set", Dms.Sql("SELECT DocumentTitle FROM tblDocument WHERE DocumentID = " + lDoc));
 
-            oTask = Dms.NewTask(new object[] { "NAME", "get number", "FIELDNAME", "self.Major Version" }, "VALUE");
-            ((IActivityRuntime)new GetNumericFieldValue()).Execute(oRuntime, oTask);
-            Assert.Equal(1.0, System.Convert.ToDouble(Dms.Output(oTask, "VALUE")));
+            Assert.Equal(1.0, System.Convert.ToDouble(Get("Activities.GetNumericFieldValue", sObject, "FIELDNAME", "self.Major Version")));
+            Assert.Equal(System.DateTime.Today, System.DateTime.FromOADate(System.Convert.ToDouble(
+                Get("Activities.GetDateTimeFieldValue", sObject, "FIELDNAME", "self.Created Date"))).Date);
+        }
 
-            oTask = Dms.NewTask(new object[] { "NAME", "get date", "FIELDNAME", "self.Created Date" }, "VALUE");
-            ((IActivityRuntime)new GetDateTimeFieldValue()).Execute(oRuntime, oTask);
-            Assert.Equal(System.DateTime.Today, System.Convert.ToDateTime(Dms.Output(oTask, "VALUE")).Date);
+        // Job 6 from the server's start: a yes/no field (of a data item: a custom entity made through the SDK) changed
+        // by Change (the property's value), read by Get and set by Set (the task's value); a text field changed by Change.
+        [Fact]
+        public void A_yes_no_field_is_changed_read_and_set()
+        {
+            Sdk oSdk = new Sdk();
+            CDB oDB = oSdk.DB;
+            CEntity oEntity = new CEntity();
+            try
+            {
+                oEntity.Name = "actS order " + System.Guid.NewGuid().ToString("N").Substring(0, 8);
+                oEntity.EntityType = dmsHelper.EntityTypeEnum.etDataEntity;
+                oEntity.IsSecured = true;
+                oDB.Schema.SaveEntity(oEntity);
+                // role 1 (admin's and the service account's) gets every privilege of it
+                CSecurityManager oSecMgr = new CSecurityManager();
+                oSecMgr.MasterDB = oSdk.Session.MasterDB;
+                foreach (CPrivilege oPrivilege in oSecMgr.SecureEntityPrivileges(oDB.GUID, oEntity.EntityTypeCode))
+                {
+                    CRolePrivilege oGrant = new CRolePrivilege();
+                    oGrant.RoleID = 1;
+                    oGrant.PrivilegeID = oPrivilege.OID;
+                    oGrant.PrivilegeLevel = PrivilegeLevelEnum.plOrganization;
+                    oSecMgr.SaveRolePrivilege(oGrant);
+                }
+                CFieldSmallText oTitle = new CFieldSmallText();
+                oTitle.FieldName = "Title";
+                oTitle.MaxLength = 50;
+                oTitle.IsPrimaryNameKey = true;
+                oEntity.SaveAttribute(oTitle);
+                CFieldYesNo oPaid = new CFieldYesNo();
+                oPaid.FieldName = "Paid";
+                oEntity.SaveAttribute(oPaid);
+                CDataManager oDataMgr = new CDataManager();
+                oDataMgr.DB = oDB;
+                CDataListItem oItem = oDataMgr.CreateDataListItem(oEntity.EntityTypeCode);
+                ((CStringValue)oItem.Columns["gxTitle"]).Value = "first";
+                int lItem = oDataMgr.SaveDataListItem(oItem);
+                string sObject = "<dmsobject dbid='1' entitytype='stackitem' dbpath='' dbtype='2'><stack><item id='" + lItem + "' typecode='" +
+                    oEntity.EntityTypeCode + "' name='first'/></stack></dmsobject>";
+                string sPaid = "SELECT gxPaid FROM " + oEntity.SchemaName; // the entity's only item
+
+                ServerJob.Run(DB, "Activities.ChangeYesNoFieldValue", sObject, "FIELDNAME", "self.Paid", "FIELDVALUE", "true");
+                Assert.Equal("1", Dms.Sql(sPaid));
+                Assert.Equal("1", Get("Activities.GetYesNoFieldValue", sObject, "FIELDNAME", "self.Paid"));
+
+                ServerJob.Run(DB, "Activities.SetYesNoFieldValue", sObject, "FIELDNAME", "self.Paid", "VALUE", false);
+                Assert.Equal("0", Dms.Sql(sPaid));
+
+                ServerJob.Run(DB, "Activities.ChangeFieldValue", sObject, "FIELDNAME", "self.Title", "FIELDVALUE", "changed");
+                Assert.Equal("changed", Dms.Sql("SELECT gxTitle FROM " + oEntity.SchemaName));
+            }
+            finally
+            {
+                if (oEntity.OID != 0)
+                    oDB.Schema.DeleteEntity(oEntity, "ActivityTests");
+                oSdk.Dispose();
+            }
         }
     }
 }

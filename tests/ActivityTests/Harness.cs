@@ -100,7 +100,6 @@ namespace ActivityTests
     {
         internal static readonly string RepoRoot = FindRoot();
         internal static readonly string ConfigFolder = Path.Combine(RepoRoot, "config");
-        private static readonly Random moRandom = new Random();
 
         private static string FindRoot([System.Runtime.CompilerServices.CallerFilePath] string psSourceFile = "")
         {
@@ -145,8 +144,8 @@ namespace ActivityTests
         /// <summary>A document row of its own (current, not vital, not on hold) in data DB 1, owned by admin.</summary>
         internal static int NewDocument(string psTitle)
         {
-            int lID;
-            lock (moRandom) lID = 800000 + moRandom.Next(100000);
+            // an ID of its own above those of earlier runs (800000 on)
+            int lID = Convert.ToInt32(Sql("SELECT GREATEST(800000, COALESCE(MAX(DocumentID), 0) + 1) FROM tblDocument WHERE DocumentID BETWEEN 800000 AND 1999999"));
             Sql("INSERT INTO tblDocument (DocumentID, DocTypeCode, CreatedDate, CreatorID, DocState, DocumentTitle, InheritedMask, IsInWorkflow, IsVital, ListOrder, " +
                 "MajorVersion, MarkForDeletion, MinorVersion, ModifiedByUserID, ModifiedDate, OnHold, OwnerID, OwningGroupID, VersionsLimit) VALUES (" +
                 lID + ", 2, NOW(), 1, 1, '" + psTitle + "', 0, 0, 0, 0, 1, 0, 0, 1, NOW(), 0, 1, 1, -1);" +
@@ -202,6 +201,32 @@ namespace ActivityTests
         internal static object Output(TaskContext poTask, string psName)
         {
             return ((Values)poTask.ParameterValues)[psName].Value;
+        }
+    }
+
+    /// <summary>The DMS SDK's own start (renvevex): admin logs in, data DB 1 is mounted.</summary>
+    internal sealed class Sdk : IDisposable
+    {
+        internal readonly renvevex.CAuthenticationManager AuthMgr = new renvevex.CAuthenticationManager();
+        internal readonly renvevex.CSessionContext Session;
+        internal readonly renvevex.CDB DB = new renvevex.CDB();
+
+        internal Sdk()
+        {
+            AuthMgr.AppSettings.ConfigFolder = Dms.ConfigFolder;
+            renvevex.CCredentials oCredentials = new renvevex.CCredentials();
+            oCredentials.UserName = "admin";
+            oCredentials.Password = "admin";
+            Session = AuthMgr.Login(oCredentials, renvevex.AccessModeEnum.amFullAccess);
+            renvevex.CDBManager oDBMgr = new renvevex.CDBManager();
+            oDBMgr.MasterDB = Session.MasterDB;
+            DB.Mount(oDBMgr.Retrive(1), Session);
+        }
+
+        public void Dispose()
+        {
+            DB.Unmount();
+            AuthMgr.Logout(Session);
         }
     }
 }

@@ -1,6 +1,4 @@
-using Activities;
 using renvevex;
-using wkflib;
 using Xunit;
 
 namespace ActivityTests
@@ -9,10 +7,9 @@ namespace ActivityTests
     {
         private static void Share(int plDocumentID, string psType, int plPrincipalID, bool pbModify, bool pbDelete)
         {
-            Runtime oRuntime = Dms.NewRuntime(Dms.DocumentObject(plDocumentID));
             string sWith = "<resources><resource><id>" + plPrincipalID + "</id><type>" + psType + "</type><name>p" + plPrincipalID + "</name></resource></resources>";
-            TaskContext oTask = Dms.NewTask(new object[] { "NAME", "share step", "SHARED_WITH", sWith, "ALLOW_MODIFY", pbModify, "ALLOW_DELETE", pbDelete, "CHILD_INHERITS", false });
-            ((IActivityRuntime)new ShareEntity()).Execute(oRuntime, oTask);
+            ServerJob.Run("acts_wkf_share", "Activities.ShareEntity", Dms.DocumentObject(plDocumentID),
+                "SHARED_WITH", sWith, "ALLOW_MODIFY", pbModify, "ALLOW_DELETE", pbDelete, "CHILD_INHERITS", false);
         }
 
         /// <summary>"principal type:id mask" of each share entry of a document.</summary>
@@ -22,7 +19,7 @@ namespace ActivityTests
                 " AND EntityTypeCode = 2 ORDER BY PrincipalType, PrincipalID").Replace("\n", ";");
         }
 
-        // Job 4: a document shared with a user (modify: every permission together) and a group (read and delete).
+        // Job 4 from the server's start: a document shared with a user (modify: every permission together) and a group (read and delete).
         [Fact]
         public void Documents_are_shared_with_a_user_and_a_group()
         {
@@ -39,7 +36,7 @@ namespace ActivityTests
             Assert.Equal("1:1 " + (int)(PermissionEnum.Read | PermissionEnum.Delete), Aces(lDoc2));
         }
     
-        // Job 4: ApplySecurityLabel puts the named security label on the listed document.
+        // Job 4 from the server's start: ApplySecurityLabel puts the named security label on the process's document.
         [Fact]
         public void The_named_security_label_is_applied()
         {
@@ -48,11 +45,12 @@ namespace ActivityTests
             Dms.Sql("INSERT INTO tblSecurityLabel (SecurityLabelID, CreatedDate, Deactivated, Description, IsSystemDefined, LabelTypeMask, ModifiedDate, Name) " +
                 "VALUES (" + lLabel + ", NOW(), 0, 'actS', 0, 0, NOW(), '" + sName + "');", "renrato_dms_master");
             int lDoc = Dms.NewDocument("actS labelled");
-            TaskContext oTask = Dms.NewTask(new object[] { "NAME", "label", "LABEL_NAME", sName }, "LABELNAME", "LABELAPPLIED");
 
-            ((IActivityRuntime)new ApplySecurityLabel()).Execute(Dms.NewRuntime(Dms.DocumentObject(lDoc)), oTask);
-
-            Assert.Equal(true, Dms.Output(oTask, "LABELAPPLIED"));
+            using (ServerJob oJob = new ServerJob("acts_wkf_label", "Activities.ApplySecurityLabel", Dms.DocumentObject(lDoc), "LABEL_NAME", sName))
+            {
+                Assert.Equal(ServerJob.CLOSE_COMPLETED, oJob.State);
+                Assert.Equal("1", oJob.Output("LABELAPPLIED"));
+            }
             Assert.Equal(lLabel.ToString(), Dms.Sql("SELECT SecurityLabelID FROM tblDocument WHERE DocumentID = " + lDoc));
         }
 

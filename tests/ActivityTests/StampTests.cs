@@ -29,18 +29,19 @@ namespace ActivityTests
             return aAll;
         }
 
-        // Job 5: Autostamp puts the named stamp on page 1 of the listed document.
+        // Job 5 from the server's start: Autostamp puts the named stamp on page 1 of the process's document.
         [Fact]
         public void The_named_stamp_is_put_on_the_document()
         {
             string sLabel = "actS approved " + Guid.NewGuid().ToString("N").Substring(0, 6);
             int lStamp = NewStamp(sLabel, 0);
             int lDoc = Dms.NewDocument("actS stamped");
-            TaskContext oTask = Dms.NewTask(Place("NAME", "stamp", "STAMP_NAME", sLabel), "STAMPEDON", "STAMPNAME");
 
-            ((IActivityRuntime)new Autostamp()).Execute(Dms.NewRuntime(Dms.DocumentObject(lDoc)), oTask);
-
-            Assert.Equal(sLabel, Dms.Output(oTask, "STAMPNAME"));
+            using (ServerJob oJob = new ServerJob("acts_wkf_stamp", "Activities.Autostamp", Dms.DocumentObject(lDoc), Place("STAMP_NAME", sLabel)))
+            {
+                Assert.Equal(ServerJob.CLOSE_COMPLETED, oJob.State);
+                Assert.Equal(sLabel, oJob.Output("STAMPNAME"));
+            }
             Assert.Equal("1 " + lStamp, Annotations(lDoc));
         }
 
@@ -58,18 +59,21 @@ namespace ActivityTests
             Assert.Equal("", Annotations(lRejected));
         }
 
-        // Job 5: an accepted signature puts the user's signature stamp (StampTypeMask 1) on the document.
+        // Job 5 from the server's start: the signer's workitem, completed with SIGN, puts the user's signature
+        // stamp (StampTypeMask 1) on the process's document.
         [Fact]
         public void An_accepted_signature_puts_the_signature_stamp_on()
         {
             NewStamp("finV signature", 1);
             int lDoc = Dms.NewDocument("finV signed");
-            TaskContext oTask = Dms.NewTask(Place("NAME", "sign"), "SIGN", "SIGNEDBY", "SIGNEDON");
-            ((Values)oTask.ParameterValues)["SIGN"].Value = true;
 
-            Assert.Equal(EnumTaskStatus.tstFinished, ((IActivityRuntime)new Signature()).Execute(Dms.NewRuntime(Dms.DocumentObject(lDoc)), oTask));
-
-            Assert.Equal("admin", Dms.Output(oTask, "SIGNEDBY"));
+            using (ServerJob oJob = new ServerJob("acts_wkf_sign", "Activities.Signature", Dms.DocumentObject(lDoc),
+                Place("ROLE", "<resourceset><resource><id>1</id><name>admin</name><email></email><type>dms.user</type></resource></resourceset>")))
+            {
+                oJob.Complete(oJob.Workitems()["1"], "SIGN", true);
+                Assert.Equal(ServerJob.CLOSE_COMPLETED, oJob.State);
+                Assert.Equal("admin", oJob.Output("SIGNEDBY"));
+            }
             Assert.StartsWith("1 ", Annotations(lDoc));
         }
     }
