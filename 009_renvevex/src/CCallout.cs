@@ -4,8 +4,8 @@
  * After methods are then called around the action. Each call builds a fresh session context and a
  * fresh object context, and passes them to every subscriber whose HandleAllEvents is set or whose
  * EntityTypeCode matches. Before-methods stop at the first subscriber that does not answer
- * Continue and raise error 8471 on Abort; after-methods call every match and ignore handler
- * exceptions. BeforeUpdate also hands each subscriber record to handlers that implement
+ * Continue and raise error 8471 on Abort, answering null, on which the caller ends the save;
+ * after-methods call every match and ignore handler exceptions. BeforeUpdate also hands each subscriber record to handlers that implement
  * ISubscriberCtx.
  */
 using System;

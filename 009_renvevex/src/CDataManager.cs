@@ -236,7 +236,7 @@ namespace renvevex
 		/// Inserts when the persistence status is 0 and updates otherwise. Both paths run the same
 		/// sequence: a privilege check for secured entity types only, a before-callout, the
 		/// persistence call, an audit event and an after-callout. Returns 0 when the privilege is
-		/// denied and otherwise the persisted ID as an int.
+		/// denied or a before-callout aborts (it answers null), and otherwise the persisted ID as an int.
 		/// </summary>
 		public int SaveDataListItem(CDataListItem poDataListItem)
 		{
@@ -265,7 +265,10 @@ namespace renvevex
 				// Insert is called.
 				if (calloutManager.Callouts.IsSubscribed((moDB.DBConnector.DBGUID + "::" + 1 + "_" + 0).ToLower(), entityByTypeCode.EntityTypeCode))
 				{
-					calloutManager.Callouts.Item((moDB.DBConnector.DBGUID + "::" + 1 + "_" + 0).ToLower()).BeforeCreate(moDB, poDataListItem);
+					if (calloutManager.Callouts.Item((moDB.DBConnector.DBGUID + "::" + 1 + "_" + 0).ToLower()).BeforeCreate(moDB, poDataListItem) == null)
+					{
+						return 0;
+					}
 				}
 				// PersistContext is assigned just before Insert; the update branch relies on it
 				// being present already.
@@ -307,7 +310,10 @@ namespace renvevex
 				// entry.
 				if (calloutManager.Callouts.IsSubscribed((moDB.DBConnector.DBGUID + "::" + 1 + "_" + 2).ToLower(), entityByTypeCode.EntityTypeCode))
 				{
-					calloutManager.Callouts.Item((Convert.ToString(moDB.DBConnector.DBGUID) + "::" + 1 + "_" + 2).ToLower()).BeforeUpdate(moDB, poDataListItem);
+					if (calloutManager.Callouts.Item((Convert.ToString(moDB.DBConnector.DBGUID) + "::" + 1 + "_" + 2).ToLower()).BeforeUpdate(moDB, poDataListItem) == null)
+					{
+						return 0;
+					}
 				}
 				iPersistData.Update(true);
 				if (entityByTypeCode.IsAudited)

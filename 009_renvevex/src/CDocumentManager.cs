@@ -264,7 +264,7 @@ namespace renvevex
         /// Inserts a new document (with its current version) or writes the changes of a saved one,
         /// as SaveDataListItem does: the type's add or modify privilege, the before-callout, the
         /// persistence call, the audit event and the after-callout. Returns the document's ID, or 0
-        /// when the privilege is denied.
+        /// when the privilege is denied or a before-callout aborts.
         /// </summary>
         public int SaveDocument(IDocument poDocument)
         {
@@ -285,7 +285,10 @@ namespace renvevex
                 lsKey = CalloutKey(CalloutEventTypeEnum.BeforeCreate);
                 if (loCalloutMgr.Callouts.IsSubscribed(lsKey, loEntity.EntityTypeCode))
                 {
-                    loCalloutMgr.Callouts.Item(lsKey).BeforeCreate(moDB, loEntityObj);
+                    if (loCalloutMgr.Callouts.Item(lsKey).BeforeCreate(moDB, loEntityObj) == null)
+                    {
+                        return 0;
+                    }
                 }
                 loData.PersistContext = moDB;
                 loData.Insert(true);
@@ -307,7 +310,10 @@ namespace renvevex
                 lsKey = CalloutKey(CalloutEventTypeEnum.BeforeUpdate);
                 if (loCalloutMgr.Callouts.IsSubscribed(lsKey, loEntity.EntityTypeCode))
                 {
-                    loCalloutMgr.Callouts.Item(lsKey).BeforeUpdate(moDB, loEntityObj);
+                    if (loCalloutMgr.Callouts.Item(lsKey).BeforeUpdate(moDB, loEntityObj) == null)
+                    {
+                        return 0;
+                    }
                 }
                 loData.Update(true);
                 AuditDocEvent(loEntity, "modify", EventGroupEnum.egModify, loEntityObj, EventResultEnum.erSuccess, string.Empty);

@@ -1,7 +1,7 @@
 /*
  * Callouts: a handler in a .NET assembly (this test assembly), subscribed in the callout.xml of a
  * throw-away copy of the config folder, is called by CDataManager before and after a data item is
- * created and updated.
+ * created and updated, and its abort (for the title "refused") stops the save.
  */
 using System;
 using System.IO;
@@ -12,17 +12,18 @@ using Xunit;
 
 namespace DmsRecordsTests
 {
-    /// <summary>Appends "event:title" lines to the file named by RECR_CALLOUT_LOG.</summary>
+    /// <summary>Appends "event:title" lines to the file named by RECR_CALLOUT_LOG; aborts a save titled "refused".</summary>
     public class RecordingCallout : ISDKCallout
     {
-        private static void Note(string psEvent, ICalloutObjectArgs poObjectCtx)
+        private static CalloutReturnValue Note(string psEvent, ICalloutObjectArgs poObjectCtx)
         {
             CDataListItem loItem = poObjectCtx.EntityInstance as CDataListItem;
             string lsTitle = loItem == null ? "?" : ((CStringValue)loItem.Columns["gxTitle"]).Value;
             File.AppendAllText(Environment.GetEnvironmentVariable("RECR_CALLOUT_LOG"), psEvent + ":" + lsTitle + Environment.NewLine);
+            return lsTitle == "refused" ? CalloutReturnValue.Abort : CalloutReturnValue.Continue;
         }
-        public CalloutReturnValue BeforeCreate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, ref string psErrorMessage) { Note("BeforeCreate", poObjectCtx); return CalloutReturnValue.Continue; }
-        public CalloutReturnValue BeforeUpdate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, ref string psErrorMessage) { Note("BeforeUpdate", poObjectCtx); return CalloutReturnValue.Continue; }
+        public CalloutReturnValue BeforeCreate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, ref string psErrorMessage) { return Note("BeforeCreate", poObjectCtx); }
+        public CalloutReturnValue BeforeUpdate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, ref string psErrorMessage) { return Note("BeforeUpdate", poObjectCtx); }
         public void AfterCreate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx) { Note("AfterCreate", poObjectCtx); }
         public void AfterUpdate(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx) { Note("AfterUpdate", poObjectCtx); }
         public CalloutReturnValue BeforeDelete(ICalloutSessionContext poSessionCtx, ICalloutObjectArgs poObjectCtx, ref string psErrorMessage) { return CalloutReturnValue.Continue; }
@@ -46,7 +47,7 @@ namespace DmsRecordsTests
     public class CalloutTests
     {
         [Fact]
-        public void HandlerSubscribedInCalloutXml_CalledBeforeAndAfterCreateAndUpdate()
+        public void HandlerSubscribedInCalloutXml_CalledBeforeAndAfterCreateAndUpdate_AbortStopsTheSave()
         {
             string lsFolder = Path.Combine(Path.GetTempPath(), DmsSession.UniqueName("config").Replace(' ', '-'));
             string lsLog = Path.Combine(lsFolder, "callouts.log");
@@ -75,8 +76,16 @@ namespace DmsRecordsTests
                         CDataListItem loRead = loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, loItem.OID);
                         ((CStringValue)loRead.Columns["gxTitle"]).Value = "second";
                         loDataMgr.SaveDataListItem(loRead);
+
+                        CDataListItem loRefused = loDataMgr.CreateDataListItem(loEntity.EntityTypeCode);
+                        ((CStringValue)loRefused.Columns["gxTitle"]).Value = "refused";
+                        Assert.Equal(0, loDataMgr.SaveDataListItem(loRefused));
+                        Assert.Equal(0, loRefused.OID);
+                        ((CStringValue)loRead.Columns["gxTitle"]).Value = "refused";
+                        Assert.Equal(0, loDataMgr.SaveDataListItem(loRead));
+                        Assert.Equal("second", ((CStringValue)loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, loItem.OID).Columns["gxTitle"]).Value);
                     }
-                    Assert.Equal(new[] { "BeforeCreate:first", "AfterCreate:first", "BeforeUpdate:second", "AfterUpdate:second" }, File.ReadAllLines(lsLog));
+                    Assert.Equal(new[] { "BeforeCreate:first", "AfterCreate:first", "BeforeUpdate:second", "AfterUpdate:second", "BeforeCreate:refused", "BeforeUpdate:refused" }, File.ReadAllLines(lsLog));
                 }
                 finally
                 {
