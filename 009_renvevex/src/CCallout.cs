@@ -5,8 +5,8 @@
  * fresh object context, and passes them to every subscriber whose HandleAllEvents is set or whose
  * EntityTypeCode matches. Before-methods stop at the first subscriber that does not answer
  * Continue and raise error 8471 on Abort, answering null, on which the caller ends the save;
- * after-methods call every match and ignore handler exceptions. BeforeUpdate also hands each subscriber record to handlers that implement
- * ISubscriberCtx.
+ * after-methods call every match and ignore handler exceptions. BeforeUpdate also hands each
+ * subscriber record to handlers that implement ISubscriberCtx.
  */
 using System;
 using Renrato.Dms.CalloutBase;

@@ -57,6 +57,20 @@ namespace DmsRecordsTests
             }
         }
 
+        /// <summary>A connector to the database of that name, on the master DB's server and login.</summary>
+        private static CDBConnector Connector(DmsSession poSession, string psDBName)
+        {
+            CDBConnector loConnector = new CDBConnector();
+            loConnector.DBType = DBTypeEnum.dbMySQL;
+            loConnector.DisplayName = psDBName;
+            loConnector.DBName = psDBName;
+            loConnector.DBLocation = poSession.Session.MasterDB.DBConnector.DBLocation;
+            loConnector.Port = poSession.Session.MasterDB.DBConnector.Port;
+            loConnector.UserName = poSession.Session.MasterDB.DBConnector.UserName;
+            loConnector.Password = poSession.Session.MasterDB.DBConnector.Password;
+            return loConnector;
+        }
+
         [Fact]
         public void DataDBOfAnOlderVersion_IsUpgradedTo3820()
         {
@@ -75,14 +89,7 @@ namespace DmsRecordsTests
 
                 using (DmsSession loSession = new DmsSession(lsFolder))
                 {
-                    CDBConnector loConnector = new CDBConnector();
-                    loConnector.DBType = DBTypeEnum.dbMySQL;
-                    loConnector.DisplayName = lsDBName;
-                    loConnector.DBName = lsDBName;
-                    loConnector.DBLocation = loSession.Session.MasterDB.DBConnector.DBLocation;
-                    loConnector.Port = loSession.Session.MasterDB.DBConnector.Port;
-                    loConnector.UserName = loSession.Session.MasterDB.DBConnector.UserName;
-                    loConnector.Password = loSession.Session.MasterDB.DBConnector.Password;
+                    CDBConnector loConnector = Connector(loSession, lsDBName);
                     CUnregisteredDB loOld = new CUnregisteredDB();
                     loOld.Mount(loConnector);
                     Assert.Equal("3810", loOld.DBVersion);
@@ -134,14 +141,7 @@ namespace DmsRecordsTests
 
                 using (DmsSession loSession = new DmsSession())
                 {
-                    CDBConnector loConnector = new CDBConnector();
-                    loConnector.DBType = DBTypeEnum.dbMySQL;
-                    loConnector.DisplayName = lsDBName;
-                    loConnector.DBName = lsDBName;
-                    loConnector.DBLocation = loSession.Session.MasterDB.DBConnector.DBLocation;
-                    loConnector.Port = loSession.Session.MasterDB.DBConnector.Port;
-                    loConnector.UserName = loSession.Session.MasterDB.DBConnector.UserName;
-                    loConnector.Password = loSession.Session.MasterDB.DBConnector.Password;
+                    CDBConnector loConnector = Connector(loSession, lsDBName);
                     CUnregisteredDB loOld = new CUnregisteredDB();
                     loOld.Mount(loConnector);
                     Assert.Equal("4008", loOld.MasterDBVersion);
