@@ -282,7 +282,7 @@ namespace dmsHelper
         idmsSecureEntityProperty = 169,
         dmsSecurityAcl = 170,
         ENT_SECURITYLABELACE = 171, dmsSecurityLabelACE = ENT_SECURITYLABELACE, ettSecurityLabelAce = ENT_SECURITYLABELACE,
-        dtcSimpleDocLink = 172,
+        dtcSimpleDocLink = Document,
         ENT_SPECIAL_GROUP = 173, dmsSpecialGroup = ENT_SPECIAL_GROUP, etSpecialGroup = ENT_SPECIAL_GROUP, tcSpGroup = ENT_SPECIAL_GROUP,
         dmsStamp = 174, eStamp = dmsStamp, etStamp = dmsStamp, idmsStamp = dmsStamp, tcStamp = dmsStamp,
         etcStorageLocation = 175,

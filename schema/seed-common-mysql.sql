@@ -1301,3 +1301,14 @@ INSERT IGNORE INTO tblRelationship (RelationshipID,RelationshipName,DisplayName,
 (903,'documentdraft_tags','Tags (Document - Draft)',29,494,-1,1,1,2,NOW(),NOW());
 INSERT IGNORE INTO tblExtraJoinCondition (ExtraJoinConditionID,RelationshipID,FieldListID,ConditionOperator,Value,CreatedDate,ModifiedDate) VALUES
 (902,903,491,1,'-2',NOW(),NOW());
+-- the documents of a folder (CVirtualFolder.GetLinkeddocuments): the document entity joined to tblFolder through
+-- tblFolderDocLink, relationships both ways through that link table (as the tags' rows above), the document side
+-- limited to links of documents (DocumentID > 0) and the draft side to links of drafts (DocumentID < 0), as
+-- CMySQLSPManager.PublishDocTypeSystemRelationship tells a document type's folder links from its drafts'.
+INSERT IGNORE INTO tblRelationship (RelationshipID,RelationshipName,DisplayName,ReferencingEntityID,ReferencingAttributeID,ReferencedEntityID,ReferencedAttributeID,RelationshipType,RelationshipMask,CreatedDate,ModifiedDate) VALUES
+(904,'document_virtualfolders','Folders (Document)',33,530,1,1,1,2,NOW(),NOW()),
+(905,'virtualfolder_document','Documents (Folder)',33,531,2,31,1,2,NOW(),NOW()),
+(906,'documentdraft_virtualfolders','Folders (Document - Draft)',33,530,-1,1,1,2,NOW(),NOW());
+INSERT IGNORE INTO tblExtraJoinCondition (ExtraJoinConditionID,RelationshipID,FieldListID,ConditionOperator,Value,CreatedDate,ModifiedDate) VALUES
+(903,904,530,4,'0',NOW(),NOW()),
+(905,906,530,3,'0',NOW(),NOW());

@@ -104,8 +104,12 @@ namespace renvevex
                 bReturn = true;
             }
 
-            // The cached list is dropped whether or not the delete succeeded.
+            // The cached list and the entity's cached fields are dropped whether or not the delete
+            // succeeded, since a new entity can take the freed ID.
             moCache.Remove(ENTITYLIST_CACHE_KEY);
+            string sAttributeCacheKey = moDB is CMasterDB ? "MDB_ATTRIBUTE_CACHE" : "DDB_ATTRIBUTE_CACHE";
+            if (moDB.Session.Exist(sAttributeCacheKey))
+                ((CAttributeCache)moDB.Session.GetCacheItem(sAttributeCacheKey)).Remove(Convert.ToInt32(sOIDBeforeDeletion));
             return bReturn;
         }
 

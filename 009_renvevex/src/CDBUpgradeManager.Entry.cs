@@ -43,25 +43,34 @@ namespace renvevex
 		public event UpgradeProgressEventHandler UpgradeProgress;
 
 		/// <summary>
-		/// Upgrades the master database as far as the steps go (4009) and returns the version it
-		/// reached; a database at 4009 or later keeps its version.
+		/// Upgrades the master database the connector names as far as the steps go (4009) and
+		/// returns the version it reached; a database at 4009 or later keeps its version.
 		/// </summary>
-		internal string UpgradeMasterDB(CUnregisteredDB poDB)
+		public string UpgradeMasterDB(CDBConnector poConnector)
 		{
+			CUnregisteredDB loDB = new CUnregisteredDB();
+			loDB.Mount(poConnector);
 			miProgressValue = 0;
 			miMaxProgress = 0;
-			return UpgradeMasterDBTo4009(poDB);
+			string lsVersion = UpgradeMasterDBTo4009(loDB);
+			loDB.Unmount();
+			return lsVersion;
 		}
 
 		/// <summary>
-		/// Upgrades a data database to the version this SDK demands and returns the version it
-		/// reached.
+		/// Upgrades the data database the connector names to the version this SDK demands and
+		/// returns the version it reached; the steps read the session's master DB and the
+		/// Reports folder of its config folder.
 		/// </summary>
-		internal string UpgradeDataDB(CUnregisteredDB poDB, CSessionContext poSessionCtx)
+		public string UpgradeDataDB(CDBConnector poConnector, CSessionContext poSessionCtx)
 		{
+			CUnregisteredDB loDB = new CUnregisteredDB();
+			loDB.Mount(poConnector);
 			miProgressValue = 0;
 			miMaxProgress = 0;
-			return UpgradeDataDBTo3820(poDB, poSessionCtx);
+			string lsVersion = UpgradeDataDBTo3820(loDB, poSessionCtx);
+			loDB.Unmount();
+			return lsVersion;
 		}
 
 		/// <summary>

@@ -538,7 +538,7 @@ namespace wkfeng
                     mlProcessID = (Int32)oItem.GetValue("ProcInstanceID");
                 }
                 maAttributes = (Int32)oItem.GetValue("TemplateAttributes");
-                if (maAttributes != 0 && oItem.GetValue("Attributes") != null)
+                if (oItem.GetValue("Attributes") != null)
                 {
                     maAttributes |= (Int32)oItem.GetValue("Attributes");
                 }

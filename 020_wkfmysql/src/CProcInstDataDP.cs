@@ -44,7 +44,7 @@ namespace wkfmysql
             double ldMin = (double)poParams[5];
             double ldMax = (double)poParams[6];
             int liParameterType = (int)poParams[7];
-            if (string.IsNullOrEmpty(lsValue) == false && lsValue.Trim().Length == 0)
+            if (string.IsNullOrEmpty(lsValue) || lsValue.Trim().Length == 0)
             {
                 lsValueText = "NULL";
                 lsValueNumber = "NULL";
@@ -217,7 +217,7 @@ namespace wkfmysql
             double ldMin = (double)poParams[5];
             double ldMax = (double)poParams[6];
             int liParameterType = (int)poParams[7];
-            if (string.IsNullOrEmpty(lsValue) == false && lsValue.Trim().Length == 0)
+            if (string.IsNullOrEmpty(lsValue) || lsValue.Trim().Length == 0)
             {
                 lsValueText = "NULL";
                 lsValueNumber = "NULL";

@@ -136,7 +136,7 @@ public class CSendMail
                 if (oAttachment.Source == CAttachment.FileSourceEnum.fsDisk)
                     Email.Attachments.Add(new Attachment(oAttachment.FilePath));
                 else
-                    Email.Attachments.Add(new Attachment(oAttachment.Stream, oAttachment.MimeType));
+                    Email.Attachments.Add(new Attachment(oAttachment.Stream, oAttachment.FileName, oAttachment.MimeType));
             }
 
             using (SmtpClient smtpserver = new SmtpClient())

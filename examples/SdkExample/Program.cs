@@ -10,6 +10,8 @@
  *   register NAME DBNAME [HOST [PORT [USER PASSWORD]]]   tests the connection, registers the data DB
  *   hold ID | release ID           puts a registered data DB on hold / releases it
  *   registry ID KEY [VALUE]        opens data DB ID, reads (and sets) a registry key (DBRegKeysEnum)
+ *   upgrade-data DBNAME [HOST [PORT [USER PASSWORD]]]     upgrades a data DB to 3820
+ *   upgrade-master DBNAME [HOST [PORT [USER PASSWORD]]]   upgrades a master DB as far as the steps go (4009)
  */
 using System;
 using dmsHelper;
@@ -86,14 +88,7 @@ namespace SdkExample
                     Console.WriteLine("disconnected inactive: " + loConnMgr.DisconnectInActiveUsers(loAuthMgr.AppSettings.AppName, int.Parse(laCmd[1])));
                     break;
                 case "register":
-                    CDBConnector loNew = new CDBConnector();
-                    loNew.DBType = DBTypeEnum.dbMySQL;
-                    loNew.DisplayName = laCmd[1];
-                    loNew.DBName = laCmd[2];
-                    loNew.DBLocation = laCmd.Length > 3 ? laCmd[3] : "127.0.0.1";
-                    loNew.Port = laCmd.Length > 4 ? laCmd[4] : "3306";
-                    loNew.UserName = laCmd.Length > 5 ? laCmd[5] : loSession.MasterDB.DBConnector.UserName;
-                    loNew.Password = laCmd.Length > 6 ? laCmd[6] : loSession.MasterDB.DBConnector.Password;
+                    CDBConnector loNew = Connector(laCmd, 2, loSession);
                     Console.WriteLine("connection test: " + ((IDBConnector)loNew).TestConnection());
                     Console.WriteLine("registered as data DB " + loDBMgr.SaveConnector(loNew));
                     break;
@@ -112,11 +107,32 @@ namespace SdkExample
                     Console.WriteLine(laCmd[2] + " = " + loRegDB.Registry.GetDBRegistryKey(leKey));
                     loRegDB.Unmount();
                     break;
+                case "upgrade-data":
+                case "upgrade-master":
+                    CDBConnector loUpg = Connector(laCmd, 1, loSession);
+                    CDBUpgradeManager loUpgMgr = new CDBUpgradeManager();
+                    Console.WriteLine("upgraded " + laCmd[1] + " to " + (lsCommand == "upgrade-data" ? loUpgMgr.UpgradeDataDB(loUpg, loSession) : loUpgMgr.UpgradeMasterDB(loUpg)));
+                    break;
             }
 
             loAuthMgr.Logout(loSession);
             Console.WriteLine("logged out");
             return 0;
+        }
+
+        /// <summary>A MySQL connector named by paCmd[1] for the DB named at piAt, then host, port, user, password (the
+        /// master DB's login unless given).</summary>
+        private static CDBConnector Connector(string[] paCmd, int piAt, CSessionContext poSession)
+        {
+            CDBConnector loConnector = new CDBConnector();
+            loConnector.DBType = DBTypeEnum.dbMySQL;
+            loConnector.DisplayName = paCmd[1];
+            loConnector.DBName = paCmd[piAt];
+            loConnector.DBLocation = paCmd.Length > piAt + 1 ? paCmd[piAt + 1] : "127.0.0.1";
+            loConnector.Port = paCmd.Length > piAt + 2 ? paCmd[piAt + 2] : "3306";
+            loConnector.UserName = paCmd.Length > piAt + 3 ? paCmd[piAt + 3] : poSession.MasterDB.DBConnector.UserName;
+            loConnector.Password = paCmd.Length > piAt + 4 ? paCmd[piAt + 4] : poSession.MasterDB.DBConnector.Password;
+            return loConnector;
         }
     }
 }

@@ -7,7 +7,10 @@ using Xunit;
 
 namespace DmsAdminTests
 {
-    /// <summary>Job 5: file templates, reminders, client cache items and the workflow log of a document.</summary>
+    /// <summary>
+    /// Job 5: file templates, reminders, client cache items, the workflow log of a document, and a
+    /// custom entity defined on the ID of a deleted one.
+    /// </summary>
     public class ServiceTests
     {
         [Fact]
@@ -139,6 +142,45 @@ namespace DmsAdminTests
             Assert.Equal("Administrator", loRead.StartedByUser.Name);
             Assert.True(loLogMgr.UnregisterWorkflow(loRead));
             Assert.Null(loLogMgr.RetriveWorkflowInstanceLog(loInstance.ID));
+        }
+
+        /// <summary>A custom data entity named after its one text field, defined through the schema manager.</summary>
+        private static CEntity NewEntity(CDB poDB, string psField)
+        {
+            CEntity loEntity = new CEntity();
+            loEntity.Name = psField + " " + Admin.Tag();
+            loEntity.EntityType = EntityTypeEnum.etDataEntity;
+            Assert.NotEqual(0, poDB.Schema.SaveEntity(loEntity));
+            CFieldSmallText loField = new CFieldSmallText();
+            loField.FieldName = psField;
+            loField.MaxLength = 50;
+            Assert.NotEqual(0, loEntity.SaveAttribute(loField));
+            return loEntity;
+        }
+
+        [Fact]
+        public void A_new_entity_on_a_deleted_entitys_ID_has_only_its_own_fields()
+        {
+            CSessionContext loSession = Admin.Login();
+            CDB loDB = Docs.MountDataDB(loSession);
+            CDataManager loDataMgr = new CDataManager();
+            loDataMgr.DB = loDB;
+            CEntity loOld = NewEntity(loDB, "Colour");
+            Assert.NotNull(loDataMgr.CreateDataListItem(loOld.EntityTypeCode).Columns["gxColour"]);
+            Assert.True(loDB.Schema.DeleteEntity(loOld, "DmsAdminTests"));
+
+            CEntity loNew = NewEntity(loDB, "Weight");
+            try
+            {
+                Assert.Equal(loOld.OID, loNew.OID);
+                CDataListItem loItem = loDataMgr.CreateDataListItem(loNew.EntityTypeCode);
+                Assert.Null(loItem.Columns["gxColour"]);
+                ((CStringValue)loItem.Columns["gxWeight"]).Value = "12 kg";
+            }
+            finally
+            {
+                loDB.Schema.DeleteEntity(loNew, "DmsAdminTests");
+            }
         }
     }
 

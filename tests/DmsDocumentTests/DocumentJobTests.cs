@@ -272,6 +272,25 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void Job5_FolderListsItsDocuments_UnlinkedOneAfterTheOther()
+        {
+            CVirtualFolderManager loVFMgr = new CVirtualFolderManager { DB = moDms.DB };
+            int liFolder = loVFMgr.Save(new CVirtualFolder { Name = "job 5 list " + Guid.NewGuid().ToString("N").Substring(0, 6) });
+            CDocument loFirst = moDms.AddDocument("job 5 first", "first in the folder");
+            CDocument loSecond = moDms.AddDocument("job 5 second", "second in the folder");
+            Assert.True(loVFMgr.AddFolderDocumentLink(loFirst, loVFMgr.Retrive(liFolder)) > 0);
+            Assert.True(loVFMgr.AddFolderDocumentLink(loSecond, loVFMgr.Retrive(liFolder)) > 0);
+            Assert.Equal(2, loVFMgr.Retrive(liFolder).GetLinkeddocuments((int)EntityTypeCodeEnum.Document).Count);
+
+            Assert.True(loVFMgr.RemoveFolderDocumentLink(loFirst, loVFMgr.Retrive(liFolder)));
+            CDocumentList loLeft = loVFMgr.Retrive(liFolder).GetLinkeddocuments((int)EntityTypeCodeEnum.Document);
+            Assert.Equal(1, loLeft.Count);
+            Assert.Equal(loSecond.OID, loLeft.Item(0).OID);
+            Assert.True(loVFMgr.RemoveFolderDocumentLink(loSecond, loVFMgr.Retrive(liFolder)));
+            Assert.Equal(0, loVFMgr.Retrive(liFolder).GetLinkeddocuments((int)EntityTypeCodeEnum.Document).Count);
+        }
+
+        [Fact]
         public void Job6_FtpAndS3Stores_ThroughTheFileStoreManager()
         {
             CDocumentManager loDocMgr = moDms.Docs();

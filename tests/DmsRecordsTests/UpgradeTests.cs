@@ -1,7 +1,7 @@
 /*
  * Upgrade of a data DB of an older version through CDBUpgradeManager: a throw-away data DB (the
  * shipped schema, its version set back to 3810, so the steps 3811-3820 run) is brought to 3820 and dropped afterwards. The
- * steps read report scripts from the Reports folder of the config folder (a throw-away copy here).
+ * steps read report scripts from the Reports folder of the shipped config folder.
  * A throw-away master DB (the shipped schema without the 4009 step's objects, at 4008) is brought to
  * 4009, the last master step the code has.
  */
@@ -75,7 +75,6 @@ namespace DmsRecordsTests
         public void DataDBOfAnOlderVersion_IsUpgradedTo3820()
         {
             string lsDBName = "recrupg_" + Guid.NewGuid().ToString("N").Substring(0, 10);
-            string lsFolder = Path.Combine(Path.GetTempPath(), lsDBName);
             Mysql("", "CREATE DATABASE " + lsDBName + " CHARACTER SET utf8mb4");
             try
             {
@@ -83,30 +82,14 @@ namespace DmsRecordsTests
                     Mysql(lsDBName, null, Path.Combine(DmsSession.RepoRoot, "schema", lsFile));
                 Sql(lsDBName, "UPDATE tblRegistry SET RegistryValue = ? WHERE RegistryKey = 'AssociateGUID'", Guid.NewGuid().ToString().ToUpper());
                 Sql(lsDBName, "UPDATE tblRegistry SET RegistryValue = ? WHERE RegistryKey = 'Version'", "3810");
-                Directory.CreateDirectory(Path.Combine(lsFolder, "Reports"));
-                foreach (string lsFile in Directory.GetFiles(DmsSession.ConfigFolder))
-                    File.Copy(lsFile, Path.Combine(lsFolder, Path.GetFileName(lsFile)));
 
-                using (DmsSession loSession = new DmsSession(lsFolder))
-                {
-                    CDBConnector loConnector = Connector(loSession, lsDBName);
-                    CUnregisteredDB loOld = new CUnregisteredDB();
-                    loOld.Mount(loConnector);
-                    Assert.Equal("3810", loOld.DBVersion);
-                    Assert.Equal("3820", new CDBUpgradeManager().UpgradeDataDB(loOld, loSession.Session));
-                    loOld.Unmount();
-
-                    CUnregisteredDB loNew = new CUnregisteredDB();
-                    loNew.Mount(loConnector);
-                    Assert.Equal("3820", loNew.DBVersion);
-                    loNew.Unmount();
-                }
+                using (DmsSession loSession = new DmsSession())
+                    Assert.Equal("3820", new CDBUpgradeManager().UpgradeDataDB(Connector(loSession, lsDBName), loSession.Session));
+                Assert.Equal("3820", Scalar(lsDBName, "SELECT RegistryValue FROM tblRegistry WHERE RegistryKey = 'Version'"));
             }
             finally
             {
                 Mysql("", "DROP DATABASE " + lsDBName);
-                if (Directory.Exists(lsFolder))
-                    Directory.Delete(lsFolder, true);
             }
         }
 
@@ -139,21 +122,10 @@ namespace DmsRecordsTests
                 const string DBLIST = "SELECT COUNT(*) FROM tblPrivileges WHERE SecureEntityID = 1";
                 int liDBList = Convert.ToInt32(Scalar(lsDBName, DBLIST));
 
+                // The steps end at 4009 (no step 4010-4017 exists); CMasterDB demands 4017.
                 using (DmsSession loSession = new DmsSession())
-                {
-                    CDBConnector loConnector = Connector(loSession, lsDBName);
-                    CUnregisteredDB loOld = new CUnregisteredDB();
-                    loOld.Mount(loConnector);
-                    Assert.Equal("4008", loOld.MasterDBVersion);
-                    // The steps end at 4009 (no step 4010-4017 exists); CMasterDB demands 4017.
-                    Assert.Equal("4009", new CDBUpgradeManager().UpgradeMasterDB(loOld));
-                    loOld.Unmount();
-
-                    CUnregisteredDB loNew = new CUnregisteredDB();
-                    loNew.Mount(loConnector);
-                    Assert.Equal("4009", loNew.MasterDBVersion);
-                    loNew.Unmount();
-                }
+                    Assert.Equal("4009", new CDBUpgradeManager().UpgradeMasterDB(Connector(loSession, lsDBName)));
+                Assert.Equal("4009", Scalar(lsDBName, "SELECT RegistryValue FROM tblRegistry WHERE RegistryKey = 'MasterDBVersion'"));
                 Assert.Equal("5", Scalar(lsDBName, "SELECT COUNT(*) FROM (" + NEW_4009 + ") AS t"));
                 Assert.Equal("5", Scalar(lsDBName, "SELECT COUNT(*) FROM information_schema.TABLES WHERE TABLE_SCHEMA = DATABASE()"
                     + " AND TABLE_NAME IN ('tblJobMetadata','tblCalloutSubscription','tblSchedule','tblRetentionLabel','tblJobQueue')"));

@@ -22,6 +22,8 @@ namespace WkfServerTests
                 Assert.Matches("message [0-9]+ sent=True emailed=True attachments=1", oRun.Output);
                 Assert.Single(oSink.Messages);
                 Assert.Contains("Subject: Approval needed", oSink.Messages[0]);
+                // the attachment keeps its file name and MIME type
+                Assert.Matches("(?i)content-type: text/plain; name=\"?note\\.txt", oSink.Messages[0]);
                 // the attachment keeps its body (base64 of "attached text of the note")
                 Assert.Contains("YXR0YWNoZWQgdGV4dCBvZiB0aGUgbm90ZQ==", oSink.Messages[0].Replace("\r", "").Replace("\n", ""));
             }

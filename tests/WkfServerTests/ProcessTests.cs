@@ -65,6 +65,19 @@ namespace WkfServerTests
             Assert.Equal(CLOSE_COMPLETED, Task(sIni, sID, "Archive").Groups[2].Value);
         }
 
+        // Optional process parameters (definition 8: Attributes 0) given at the start are read back; one left out (a
+        // number) is stored without a value.
+        [Fact]
+        public void OptionalParametersAreReadBack()
+        {
+            string sIni = NewIni("wkfsrv_job2o");
+            string sShow = Run(sIni, "show " + StartProcess(sIni, "start 8 Order Price=120 Buyer=ann")).Output;
+            Assert.Contains("param Price=120", sShow);
+            Assert.Contains("param Buyer=ann", sShow);
+            sShow = Run(sIni, "show " + StartProcess(sIni, "start 8 Order Buyer=bob")).Output;
+            Assert.Matches("(?m)^param Price=\\r?$", sShow);
+        }
+
         // An unknown process parameter is refused and no instance is made.
         [Fact]
         public void UnknownParameterIsRefused()

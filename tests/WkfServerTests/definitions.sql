@@ -151,3 +151,13 @@ INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefI
     (7, 74, 'T74', 1, 71, 2, 704, NULL),
     (7, 75, 'T75', 1, 72, 2, 704, NULL),
     (7, 76, 'T76', 2, 704, 2, 702, NULL);
+
+-- 8: start -> end; its parameters are optional (Required off, no default value: Attributes 0)
+INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (8, 'Optional', 2, 0, 1, 0);
+INSERT INTO tblProcessParams (ParameterID, FKProcDefID, ParameterName, DisplayName, DataType, DefaultValue, Attributes, ParameterType, `Min`, `Max`, CreatorType) VALUES
+    (81, 8, 'Price', 'Price', 2, NULL, 0, 1, 0, 0, 0),
+    (82, 8, 'Buyer', 'Buyer', 1, NULL, 0, 1, 0, 0, 0);
+INSERT INTO tblSwitches (FKProcDefinitionID, SwitchID, SwitchType, DisplayName, SwitchProcDefID) VALUES
+    (8, 801, 2, 'Start', 'S801'), (8, 802, 3, 'End', 'S802');
+INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES
+    (8, 81, 'T81', 2, 801, 2, 802, NULL);

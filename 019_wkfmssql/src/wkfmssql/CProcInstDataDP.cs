@@ -66,7 +66,7 @@ namespace wkfmssql
 
             //Need to take care for a client issue when a empty text box is passed. That will break the integer 
             //convert.Workaraound it.
-            if ((!String.IsNullOrEmpty(value) && (value.Trim().Length == 0)))
+            if ((String.IsNullOrEmpty(value) || (value.Trim().Length == 0)))
             {
                 valueText = "NULL";
                 valueNumeric = "NULL";
@@ -292,7 +292,7 @@ namespace wkfmssql
 
             //Need to take care for a client issue when a empty text box is passed. That will break the integer 
             //convert.Workaraound it.
-            if ((!String.IsNullOrEmpty(value) && (value.Trim().Length == 0)))
+            if ((String.IsNullOrEmpty(value) || (value.Trim().Length == 0)))
             {
                 valueText = "NULL";
                 valueNumeric = "NULL";
