@@ -7,7 +7,6 @@
 using dmsHelper;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("DmsDocumentTests")]
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("DmsRecordsTests")]
 
 namespace renvevex
 {
