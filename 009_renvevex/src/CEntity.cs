@@ -1264,9 +1264,9 @@ namespace renvevex
         /// <summary>
         /// Creates the system fields of a new data stack in a fixed order and finishes with the
         /// vtDataRelationshipCreate procedure. Each field is loaded with the entity info and
-        /// inserted without validation. Whether the security, workflow and retention fields are
-        /// added depends on this object's mbIsSecureEntity, not on poLoadEntityInfo.IsSecure,
-        /// though Insert sets both to the same value.
+        /// inserted without validation. Whether the principal and label fields are added depends
+        /// on this object's mbIsSecureEntity, not on poLoadEntityInfo.IsSecure, though Insert sets
+        /// both to the same value; the workflow and retention fields are added for every stack.
         /// </summary>
         private void RegisterDataEntityFieldAndRelationship(CLoadEntityInfo poLoadEntityInfo)
         {
@@ -1562,7 +1562,11 @@ namespace renvevex
                 loSecurityLabelNamePersist.PersistContext = moPersistCtx;
                 loSecurityLabelNamePersist.Load(poLoadEntityInfo);
                 loSecurityLabelNamePersist.Insert(false);
+            }
 
+            // The record fields (workflow, vital, hold, series, stack status, deletion, expiry) are
+            // made for every stack: CDataListItem writes and reads them, secured or not.
+            {
                 // In Workflow
                 CFieldBase loInWorkflowAttribute = new CFieldBase();
                 // The yes/no flags In Workflow, Is Vital, On Hold and Mark For Deletion default to

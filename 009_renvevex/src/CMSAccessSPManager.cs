@@ -1606,7 +1606,7 @@ namespace renvevex
             }
 
             // Relationship with Record Series
-            if (poArguments.IsSecure) {
+            {
                 loSQLCommand.SQL = " SELECT FieldListID,tblFieldList.EntityID,EntityTypeCode FROM " + " tblFieldList INNER JOIN tblEntity ON (tblFieldList.EntityID = tblEntity.EntityID AND tblFieldList.IsPrimaryKey = " + poPersistCtx.Adaptor().DBBool(true) + " AND tblEntity.EntityTypeCode = " + ((int)EntityTypeCodeEnum.etcRecordSeries).ToString() + " AND tblEntity.IsVirtual = 0)";
                 oSTTable = poPersistCtx.Execute(loSQLCommand);
                 if ((oSTTable != null) && (oSTTable.Rows.Count > 0)) {

@@ -2664,8 +2664,8 @@ namespace renvevex
                 }
             }
 
-            // IsSecure is checked separately for label, series and the user and group block; the
-            // three checks guard independent relationships.
+            // IsSecure is checked separately for the label and the user and group block; the two
+            // checks guard independent relationships. The record series is related for every stack.
             if (poArguments.IsSecure)
             {
                 lpoQuery.SQL = " SELECT FieldListID,tblFieldList.EntityID,EntityTypeCode FROM " +
@@ -2681,7 +2681,6 @@ namespace renvevex
                 }
             }
 
-            if (poArguments.IsSecure)
             {
                 lpoQuery.SQL = " SELECT FieldListID,tblFieldList.EntityID,EntityTypeCode FROM " +
                                " tblFieldList INNER JOIN tblEntity ON (tblFieldList.EntityID = tblEntity.EntityID AND " +

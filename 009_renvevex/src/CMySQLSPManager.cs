@@ -1704,7 +1704,6 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
 
             //RecordSeries
             newSortOrder = 1;
-            if (poArguments.IsSecure)
             {
                 oQuery.SQL = " SELECT FieldListID,tblFieldList.EntityID,EntityTypeCode FROM  tblFieldList INNER JOIN tblEntity ON (tblFieldList.EntityID = tblEntity.EntityID AND tblFieldList.IsPrimaryKey = " + poPersistCtx.Adaptor().DBBool(true) + " AND tblEntity.EntityTypeCode = " + ((int)DataEntityEnum.dtcRecordSeries).ToString() + " AND tblEntity.IsVirtual = 0)";
                 podtADEntityTypeFields = poPersistCtx.Execute(oQuery);

@@ -127,5 +127,36 @@ namespace DmsRecordsTests
                 Assert.Null(loSession.DB.Schema.Entities.GetEntityByTypeCode(loEntity.EntityTypeCode));
             }
         }
+
+        [Fact]
+        public void UnsecuredEntity_ItemsSaveAndReadBack()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEntity loEntity = new CEntity();
+                loEntity.Name = DmsSession.UniqueName("Note");
+                loEntity.EntityType = EntityTypeEnum.etDataEntity;
+                try
+                {
+                    loSession.DB.Schema.SaveEntity(loEntity);
+                    CFieldSmallText loNote = new CFieldSmallText(); loNote.FieldName = "Note"; loNote.MaxLength = 20;
+                    Assert.True(loEntity.SaveAttribute(loNote) > 0);
+                    CDataManager loDataMgr = new CDataManager();
+                    loDataMgr.DB = loSession.DB;
+                    foreach (string lsNote in new[] { "first open", "second open" })
+                    {
+                        CDataListItem loItem = loDataMgr.CreateDataListItem(loEntity.EntityTypeCode);
+                        ((CStringValue)loItem.Columns["gxNote"]).Value = lsNote;
+                        CDataListItem loRead = loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, loDataMgr.SaveDataListItem(loItem));
+                        Assert.Equal(lsNote, ((CStringValue)loRead.Columns["gxNote"]).Value);
+                        Assert.Null(loRead.Owner);
+                    }
+                }
+                finally
+                {
+                    loSession.DropEntity(loEntity);
+                }
+            }
+        }
     }
 }
