@@ -80,6 +80,8 @@ namespace Activities
                         {
                             loCredentials = new CCredentials();
                             loDmsService.OpenDB(liEntityID, loCredentials);
+                            try
+                            {
                             loCredentials = null;
 
                             Log(LogType.Info, null, null, "DB Opened");
@@ -99,8 +101,12 @@ namespace Activities
                                 lbIsApplied = this.ProcessRecordSeries(loxmldoc, loDmsService, vTaskContext);
                             }
 
+                            }
+                            finally
+                            {
                             loDmsService.CloseDB();
                             Log(LogType.Info, null, null, "DB Closed");
+                            }
                         }
                     }
                 }
@@ -108,7 +114,7 @@ namespace Activities
             }
 
             Log(LogType.User, null, null, string.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Label Name={5}|Result={6}",
-                                    loProcessInstanceContext.ProcessName, loProcessInstanceContext.ProcessID, "ApplySecurityLabel", vTaskContext.Properties.Item("NAME").Value, vTaskContext.ResourceName, vTaskContext.Properties.Item("LABEL_NAME").Value, lbIsApplied));
+                                    loProcessInstanceContext != null ? (object)loProcessInstanceContext.ProcessName : null, loProcessInstanceContext != null ? (object)loProcessInstanceContext.ProcessID : null, "ApplySecurityLabel", vTaskContext.Properties.Item("NAME").Value, vTaskContext.ResourceName, vTaskContext.Properties.Item("LABEL_NAME").Value, lbIsApplied));
 
             Log(LogType.Info, null, null, "Security Label Name: {0}", vTaskContext.Properties.Item("LABEL_NAME").Value);
             Log(LogType.Info, null, null, "Label Applied: {0}", lbIsApplied);

@@ -661,6 +661,10 @@ namespace Activities
 
                             loCredentials = null;
 
+                            try
+
+                            {
+
 
 
                             if (string.Compare(lsTypeName, "document", true) == 0)
@@ -693,7 +697,15 @@ namespace Activities
 
 
 
-                            loDmsService.CloseDB();
+                            }
+
+                            finally
+
+                            {
+
+                                loDmsService.CloseDB();
+
+                            }
 
                         }
 
@@ -789,6 +801,10 @@ namespace Activities
 
                         loCredentials = null;
 
+                        try
+
+                        {
+
 
 
                         if (string.Compare(lsTypeName, "document", true) == 0)
@@ -817,7 +833,15 @@ namespace Activities
 
 
 
-                        loDmsService.CloseDB();
+                        }
+
+                        finally
+
+                        {
+
+                            loDmsService.CloseDB();
+
+                        }
 
                     }
 
