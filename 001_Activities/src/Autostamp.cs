@@ -103,6 +103,8 @@ namespace Activities
                             loDSCreds = new CCredentials();
                             loDmsService.OpenDB(lnEntityId, loDSCreds);
                             loDSCreds = null;
+                            try
+                            {
 
                             if (string.Compare(lsEntityType, "document", true) == 0)
                             {
@@ -119,7 +121,11 @@ namespace Activities
                                 Log(LogType.DebugDetails, null, null, "Ignore since Enitity Type is Record Series");
                             }
 
-                            loDmsService.CloseDB();
+                            }
+                            finally
+                            {
+                                loDmsService.CloseDB();
+                            }
                         } 
                     }
 
@@ -128,8 +134,8 @@ namespace Activities
             }
 
             Log(LogType.Transaction, null, null, string.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Stamp Name={5}|Page Number={6}",
-                        loProcessContext.ProcessName,
-                        loProcessContext.ProcessID,
+                        loProcessContext == null ? null : loProcessContext.ProcessName,
+                        loProcessContext == null ? null : (object)loProcessContext.ProcessID,
                         "Autostamp",
                         vTaskContext.Properties.Item("NAME").Value,
                         vTaskContext.ResourceName,
