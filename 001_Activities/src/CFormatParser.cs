@@ -64,6 +64,9 @@ namespace Activities
         lsScanStrBegPtr = GetNextToken(psTemplate, lsScanStrLen, lsScanStrBegPtr);
       }
 
+      while (maTknStack.Count > 0 && maTknStack.Peek().TokenID != END_TOKEN_ID && maTknStack.Peek().TokenID != START_TOKEN_ID)
+        TknPop();
+
       olFormatExpressions = new OrderedDictionary();      
 
       while (maTknStack.Count > 0)
@@ -299,7 +302,7 @@ namespace Activities
 
               if (oCurrToken.TokenID == FORMAT_STRING)
               {
-                if (TokenValue == "/")
+                if (TokenValue == "/" && lsStrPtr + 1 < lsScanStrLen)
                 {
                   lsStrPtr++;
                   TokenValue = psScan.Substring(lsStrPtr, 1);                                    
@@ -346,6 +349,8 @@ namespace Activities
           do
           {
             lsStrPtr++;
+            if (lsStrPtr >= lsScanStrLen)
+              break;
             TokenValue = psScan.Substring(lsStrPtr, 1);
           } while (TokenValue != "{" && lsStrPtr < lsScanStrLen);
         }

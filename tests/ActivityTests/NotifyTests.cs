@@ -47,5 +47,20 @@ namespace ActivityTests
                 Assert.Contains("ann@example.org", oSink.Messages[0]);
             }
         }
+
+        // Job 7 from the server's start: a message body with a template and a plain brace of its own is filled in
+        // and the brace kept, not the activity stopped.
+        [Fact]
+        public void A_template_message_with_a_plain_brace_is_filled_in()
+        {
+            using (ServerJob oJob = new ServerJob("acts_wkf_notify_brace", "Activities.Notify", Dms.DocumentObject(), "MODE", "internal",
+                "SUBJECT", "Order arrived", "MESSAGE_BODY", "Order {{\"\\0\",processid}} arrived {see the attachment}",
+                "SENDER_LIST", "<users><resource><id>5</id><type>dms.user</type><name>ann</name><email>ann@example.org</email></resource></users>"))
+            {
+                Assert.Equal(ServerJob.CLOSE_COMPLETED, oJob.State);
+                Assert.Equal("Order " + oJob.ProcessID + " arrived {see the attachment}",
+                    Dms.Sql("SELECT DISTINCT Message FROM tblMessages", oJob.DB));
+            }
+        }
     }
 }
