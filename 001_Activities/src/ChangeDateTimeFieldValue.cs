@@ -86,6 +86,8 @@ namespace Activities
                             loDmsService.OpenDB(lnEntityId, loDSCreds);
                             loDSCreds = null;
 
+                            try
+                            {
                             if (string.Compare(lsEntityType, "document", true) == 0)
                             {
                                 ProcessDocument(loxmldoc, loDmsService, vTaskContext);
@@ -98,8 +100,11 @@ namespace Activities
                             {
                                 ProcessRecordSeries(loxmldoc, loDmsService, vTaskContext);
                             }
-
-                            loDmsService.CloseDB();
+                            }
+                            finally
+                            {
+                                loDmsService.CloseDB();
+                            }
                         } 
                     }
 
@@ -107,6 +112,7 @@ namespace Activities
                 } 
             }
            
+            if (loProcessContext != null)
             Log(LogType.Transaction, null, null, string.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Field Name={5}|Field Value={6}",
                         loProcessContext.ProcessName,
                         loProcessContext.ProcessID,
@@ -393,7 +399,7 @@ namespace Activities
 
                                     loDsLookup.EntityID = loHdEntity2.Id;
                                     loDsLookup.EntityType = DOC_ENTITY;
-                                    loDsLookup.EntityTypeCode = (Convert.ToDouble(loDsLookup.EntityID) < 0) ? -2 : 2;
+                                    loDsLookup.EntityTypeCode = (Convert.ToDouble(loDsLookup.EntityID) < 0) ? (-1) * Convert.ToInt32(loAttr.Value) : Convert.ToInt32(loAttr.Value);
                                                                                 
                                     loHdEntity = poDmsService.GetDocEntityByID(loDsLookup);
 
