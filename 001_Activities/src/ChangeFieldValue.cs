@@ -89,6 +89,8 @@ namespace Activities
                             {
                                 oCredentials = new CCredentials();
                                 oDmsService.OpenDB(oDBId, oCredentials);
+                                try
+                                {
                                 oCredentials = null;
 
                                 Log(LogType.INFO, null, null, "EntityType: {0}", oEntityType);
@@ -106,14 +108,18 @@ namespace Activities
                                     ProcessRecordSeries(oXmlDoc, oDmsService, vTaskContext);
                                 }
 
-                                oDmsService.CloseDB();
+                                }
+                                finally
+                                {
+                                    oDmsService.CloseDB();
+                                }
                             }
                         }
                         oParam = null;
                     }
                 }
             }
-            Log(LogType.TRACE, null, null, $"WkfInstanceName={oPIContext.ProcessName}|WkfInstanceID={oPIContext.ProcessID}|Activity={nameof(ChangeFieldValue)}({vTaskContext.Properties.Item("NAME").Value})|User={vTaskContext.ResourceName}" +
+            Log(LogType.TRACE, null, null, $"WkfInstanceName={oPIContext?.ProcessName}|WkfInstanceID={oPIContext?.ProcessID}|Activity={nameof(ChangeFieldValue)}({vTaskContext.Properties.Item("NAME").Value})|User={vTaskContext.ResourceName}" +
                 $"|Field Name={vTaskContext.Properties.Item("FIELDNAME").Value}|Field Value={vTaskContext.Properties.Item("FIELDVALUE").Value}");
 
 
@@ -476,7 +482,7 @@ namespace Activities
 
                                 oLookup.EntityID = oDoc.Id;
                                 oLookup.EntityType = "Document";
-                                oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? -2 : 2;
+                                oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? -1 * Convert.ToInt32(oAttribute.Value) : Convert.ToInt32(oAttribute.Value);
 
                                 Log(LogType.INFO, null, null, $"Lookup EntityType: {oLookup.EntityType} | EntityID: {oLookup.EntityID} | EntityTypeCode: {oLookup.EntityTypeCode}");
 

@@ -92,7 +92,8 @@ namespace Activities
                             credentials = new CCredentials();
 
                             dmsService.OpenDB(entityId, credentials);
-
+                            try
+                            {
                             credentials = null;
 
                             Log(LogHelper.LogType.Info, null, null, "EntityType: {0}", new object[] { entityType });
@@ -110,8 +111,12 @@ namespace Activities
                                 ProcessRecordSeries(_xmldoc, dmsService, vTaskContext);
                             }
 
-                            // Close Connection
-                            dmsService.CloseDB();
+                            }
+                            finally
+                            {
+                                // Close Connection
+                                dmsService.CloseDB();
+                            }
                         }
                     }
 
@@ -121,7 +126,7 @@ namespace Activities
 
             Log(LogHelper.LogType.WKFAction, null, null,
                 string.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Field Name={5}|Field Value={6}",
-                    proccessInstanceContext.ProcessName, proccessInstanceContext.ProcessID, "ChangeYesNoFieldValue",
+                    proccessInstanceContext?.ProcessName, proccessInstanceContext?.ProcessID, "ChangeYesNoFieldValue",
                     vTaskContext.Properties.Item("NAME").Value, vTaskContext.ResourceName, vTaskContext.Properties.Item("FIELDNAME").Value,
                     vTaskContext.Properties.Item("FIELDVALUE").Value));
 
@@ -440,7 +445,7 @@ namespace Activities
 
                                 lookup.EntityID = (int)entity.Id;
                                 lookup.EntityType = DOC_ENTITY;
-                                lookup.EntityTypeCode = Convert.ToDouble(lookup.EntityID) < 0 ? (int) EnumEntityType.ETYPE_PHYSICAL: (int)EnumEntityType.ETYPE_ELECTRONIC;
+                                lookup.EntityTypeCode = Convert.ToDouble(lookup.EntityID) < 0 ? -1 * Convert.ToInt32(dataEntityAttribute.Value) : Convert.ToInt32(dataEntityAttribute.Value);
                                 dataEntity = poDmsService.GetDocEntityByID(lookup);
 
                                 dataEntityAttribute = dataEntity.Attributes[fieldName];
