@@ -87,6 +87,8 @@ namespace Activities
 
                             // login to the database
                             poDmsService.OpenDB(intEntityID, poLoginObject);
+                            try
+                            {
 
                             // logged in so no longer need the credentials
                             poLoginObject = null;
@@ -107,8 +109,12 @@ namespace Activities
                                 //THE PASSED ENTITY IS RECORDSERIES
                                 ProcessRecordSeries(poxmldoc, poDmsService, vTaskContext);
                             }
-                            // close connection
-                            poDmsService.CloseDB();
+                            }
+                            finally
+                            {
+                                // close connection
+                                poDmsService.CloseDB();
+                            }
                         }
                     }
 
@@ -415,7 +421,7 @@ namespace Activities
                                 objAttr = objdocEntity.Attributes[ATTR_DOCTYPE];
                                 objLookup.EntityID = objdocEntity.Id;
                                 objLookup.EntityType = DOC_ENTITY;
-                                objLookup.EntityTypeCode = Convert.ToDouble(objLookup.EntityID) < 0 ? -2 : 2;
+                                objLookup.EntityTypeCode = Convert.ToDouble(objLookup.EntityID) < 0 ? -1 * Convert.ToInt32(objAttr.Value) : Convert.ToInt32(objAttr.Value);
                                 objEntity = poDmsService.GetDocEntityByID(objLookup);
 
                                 objAttr = objEntity.Attributes[strFieldName];
