@@ -65,6 +65,8 @@ namespace Activities
                         {
                             pCredentials = new CCredentials();
                             pService.OpenDB(iEntityID, pCredentials);
+                            try
+                            {
                             pCredentials = null;
                             if (!vTaskContext.Properties.Exist("DELETE_CHILD_ITEMS"))
                             {
@@ -77,7 +79,11 @@ namespace Activities
                             psReason = Convert.ToString(((object)vTaskContext.Properties.Item("REASON").Value)?.ToString() ?? "");
                             
                             pbResult = ProcessItems(objXMLDocument, pService, vTaskContext, sEntityType, pbDeletChildItems, psReason);
-                            pService.CloseDB();
+                            }
+                            finally
+                            {
+                                pService.CloseDB();
+                            }
                         }
                     }
                     poParameter = null;
@@ -86,8 +92,8 @@ namespace Activities
             vTaskContext.ParameterValues.Item("DELETED").Value = pbResult;
             vTaskContext.ParameterValues.Item("DELETEDON").Value = DateTime.Now;
             Log(LogType.ltTransactionStartEnd, null, null, String.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Result={5}"
-                                           , pContext.ProcessName
-                                           , pContext.ProcessID
+                                           , pContext?.ProcessName
+                                           , pContext?.ProcessID
                                            , "Delete"
                                            , vTaskContext.Properties.Item("NAME").Value
                                            , vTaskContext.ResourceName
@@ -155,6 +161,7 @@ namespace Activities
         private bool ProcessItems(XmlDocument poxmldoc, CDmsService poDmsService, ITaskContext poTaskContext, string psEntityType, bool pbDeletChildItems, string psReason)
         {
             bool pbresult = false;
+            bool bAllDeleted = true;
             int dType = 0;
             XmlNode poListParentNode = poxmldoc.SelectSingleNode("//" + GetListNodeFromEntityType(psEntityType));
             if (poListParentNode == null)
@@ -170,7 +177,7 @@ namespace Activities
                 oEntityLookupForAdd.EntityType = sEntityName;
                 
                 Log(LogType.ltInfo, null, null, "Delete: ID: {0} | Name: {1}", oEntityLookupForAdd.EntityID, sEntityName);
-                if (psEntityType == "document")
+                if (string.Compare(psEntityType, "document", true) == 0)
                 {
                     dType = (Convert.ToDouble(oEntityLookupForAdd.EntityID) < 0 ? -2 : 2);
                 }
@@ -181,10 +188,14 @@ namespace Activities
                 
                 oEntityLookupForAdd.EntityTypeCode = dType;
 
-                DeleteItem(psEntityType, poDmsService, oEntityLookupForAdd, pbDeletChildItems, psReason);
+                if (!DeleteItem(psEntityType, poDmsService, oEntityLookupForAdd, pbDeletChildItems, psReason))
+                {
+                    bAllDeleted = false;
+                    continue;
+                }
                 Log(LogType.ltInfo, null, null, "Entity deleted");
             }
-            pbresult = true;
+            pbresult = bAllDeleted;
             
 
             return pbresult;

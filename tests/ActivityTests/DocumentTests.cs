@@ -16,6 +16,21 @@ namespace ActivityTests
             Assert.Equal("", Dms.Sql("SELECT DocumentID FROM tblDocument WHERE DocumentID = " + lDoc + " AND MarkForDeletion = 0"));
         }
 
+        // Job 3 from the server's start: a document on legal hold is refused by the DMS, and DELETED says so.
+        [Fact]
+        public void A_document_on_hold_is_not_deleted_and_DELETED_is_false()
+        {
+            int lDoc = Dms.NewDocument("actS delete held");
+            Dms.Sql("UPDATE tblDocument SET OnHold = 1 WHERE DocumentID = " + lDoc);
+
+            using (ServerJob oJob = new ServerJob("acts_wkf_delete", "Activities.Delete", Dms.DocumentObject(lDoc), "REASON", "not needed"))
+            {
+                Assert.Equal(ServerJob.CLOSE_COMPLETED, oJob.State);
+                Assert.Equal("0", oJob.Output("DELETED"));
+            }
+            Assert.Equal(lDoc.ToString(), Dms.Sql("SELECT DocumentID FROM tblDocument WHERE DocumentID = " + lDoc + " AND MarkForDeletion = 0"));
+        }
+
         // Job 3 from the server's start: ExportToFolder exports every listed document (not only the last one) into
         // the folder, and with EXPORT_DATA each document's data beside it as XML.
         [Fact]
