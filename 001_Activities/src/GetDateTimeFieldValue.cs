@@ -86,6 +86,8 @@ namespace Activities
                             oCred = new CCredentials();
                             oDmsService.OpenDB(iID, oCred);
                             oCred = null;
+                            try
+                            {
                             if (string.Compare(sType, DOC_ENTITY, true) == 0)
                             {
                                 this.ProcessDocument(xmldoc, oDmsService, vTaskContext);
@@ -98,15 +100,19 @@ namespace Activities
                             {
                                 this.ProcessRecordSeries(xmldoc, oDmsService, vTaskContext);
                             }
-                            oDmsService.CloseDB();
+                            }
+                            finally
+                            {
+                                oDmsService.CloseDB();
+                            }
                         }
                     }
                     paramValue = null;
                 }
             }
             Log(LogType.Verbose, null, null, string.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Field Name={5}|Field Value={6}",
-                procCtx.ProcessName,
-                procCtx.ProcessID,
+                procCtx?.ProcessName,
+                procCtx?.ProcessID,
                 "GetNumericFieldValue",
                 vTaskContext.Properties.Item("NAME").Value,
                 vTaskContext.ResourceName, vTaskContext.Properties.Item("FIELDNAME").Value,
@@ -246,10 +252,20 @@ namespace Activities
                     {
                         if (sFieldName.IndexOf('.') >= 0) { sFieldName = sFieldName.Substring(sFieldName.IndexOf('.') + 1); }
                         oAttribute = oEntity.Attributes[ATTR_RETENTIONLABEL];
+                        if (oAttribute == null || Convert.ToBoolean(oAttribute.IsNullValue))
+                        {
+                            poTaskContext.ParameterValues.Item("VALUE").Value = null;
+                            continue;
+                        }
                         oLkup.EntityID = Convert.ToInt32(oAttribute.Value);
                         oLkup.EntityType = RETENTIONLABEL_ENTITY;
                         oLkup.EntityTypeCode = 57;
                         oEntity = poDmsService.GetRetentionLabelById(oLkup);
+                        if (oEntity == null)
+                        {
+                            poTaskContext.ParameterValues.Item("VALUE").Value = null;
+                            continue;
+                        }
                         oAttribute = oEntity.Attributes[sFieldName];
                         if (oAttribute == null)
                         {
@@ -336,7 +352,7 @@ namespace Activities
                                 oAttribute = oDocEntity.Attributes[ATTR_DOCTYPE];
                                 oLkup.EntityID = oDocEntity.Id;
                                 oLkup.EntityType = DOC_ENTITY;
-                                oLkup.EntityTypeCode = Convert.ToDouble(oLkup.EntityID) < 0 ? -2 : 2;
+                                oLkup.EntityTypeCode = Convert.ToDouble(oLkup.EntityID) < 0 ? -1 * Convert.ToInt32(oAttribute.Value) : Convert.ToInt32(oAttribute.Value);
                                 oEntity = poDmsService.GetDocEntityByID(oLkup);
                                 Log(LogType.Info, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", oEntity.TypeName, oEntity.Id, oEntity.TypeCode);
                                 oAttribute = oEntity.Attributes[sFieldName];
