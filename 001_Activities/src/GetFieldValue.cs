@@ -90,6 +90,8 @@ namespace Activities
                                 credentials = new CCredentials();
                                 dmsService.OpenDB(entityId, credentials);
                                 credentials = null;
+                                try
+                                {
 
                                 // Check if the field name is a parameter field name
                                 if (Convert.ToString(vTaskContext.Properties.Item("FIELDNAME").Value).StartsWith("process."))
@@ -108,14 +110,18 @@ namespace Activities
                                 {
                                     this.ProcessRecordSeries(xmldoc, dmsService, vTaskContext);
                                 }
-                                dmsService.CloseDB();
+                                }
+                                finally
+                                {
+                                    dmsService.CloseDB();
+                                }
                             }
                         }
                         param = null;
                     }
                 }
             }
-            Log(LogHelper.LogType.Info, null, null, $"WkfInstanceName={context.ProcessName}|WkfInstanceID={context.ProcessID}|Activity={nameof(GetFieldValue)}({vTaskContext.Properties.Item("NAME").Value})|User={vTaskContext.ResourceName}|Field Name={vTaskContext.Properties.Item("FIELDNAME").Value}|Field Value={vTaskContext.ParameterValues.Item("VALUE").Value}");
+            Log(LogHelper.LogType.Info, null, null, $"WkfInstanceName={context?.ProcessName}|WkfInstanceID={context?.ProcessID}|Activity={nameof(GetFieldValue)}({vTaskContext.Properties.Item("NAME").Value})|User={vTaskContext.ResourceName}|Field Name={vTaskContext.Properties.Item("FIELDNAME").Value}|Field Value={vTaskContext.ParameterValues.Item("VALUE").Value}");
             Log(LogHelper.LogType.Debug, null, null, "Result: {0}", EnumTaskStatus.tsCompleted);
             Log(LogHelper.LogType.Trace, null, null, "END");
             return EnumTaskStatus.tsCompleted;
@@ -376,11 +382,21 @@ namespace Activities
 
                         // Get the Retention Label
                         attr = dmsent.Attributes[ATTR_RETENTIONLABEL];
+                        if (attr == null || Convert.ToBoolean(attr.IsNullValue))
+                        {
+                            poTaskContext.ParameterValues.Item("VALUE").Value = "";
+                            continue;
+                        }
 
                         lookup.EntityID = Convert.ToInt32(attr.Value);
                         lookup.EntityType = RETENTIONLABEL_ENTITY;
                         lookup.EntityTypeCode = 57;
                         dmsent = poDmsService.GetRetentionLabelById(lookup);
+                        if (dmsent == null)
+                        {
+                            poTaskContext.ParameterValues.Item("VALUE").Value = "";
+                            continue;
+                        }
 
                         // Get the field
                         attr = dmsent.Attributes[fieldname];
@@ -534,7 +550,7 @@ namespace Activities
 
                                 lookup.EntityID = docEnt.Id;
                                 lookup.EntityType = DOC_ENTITY;
-                                lookup.EntityTypeCode = Convert.ToDouble(lookup.EntityID) < 0 ? -2 : 2;
+                                lookup.EntityTypeCode = Convert.ToDouble(lookup.EntityID) < 0 ? -1 * Convert.ToInt32(attr.Value) : Convert.ToInt32(attr.Value);
                                 dmsent = poDmsService.GetDocEntityByID(lookup);
 
                                 Log(LogHelper.LogType.Debug, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", dmsent.TypeName, dmsent.Id, dmsent.TypeCode);
