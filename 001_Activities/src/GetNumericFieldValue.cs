@@ -69,6 +69,8 @@ namespace Activities
                             oCredentials = new LibDmsSvr20.CCredentials();
                             oDmsService.OpenDB(lEntityID, oCredentials);
                             oCredentials = null;
+                            try
+                            {
 
                             if (string.Compare(lEntityType, "document", true) == 0)
                             {
@@ -82,13 +84,18 @@ namespace Activities
                             {
                                 ProcessRecordSeries(oXMLdoc, oDmsService, vTaskContext);
                             }
-                            oDmsService.CloseDB();
+                            }
+                            finally
+                            {
+                                oDmsService.CloseDB();
+                            }
                         }
                     }
                     oCurrentPV = null;
                 }
             }
-            Log(LogHelper.LogType.ActivityLogging, null, null, string.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Field Name={5}|Field Value={6}", oProcessInstanceContext.ProcessName, oProcessInstanceContext.ProcessID, "GetNumericFieldValue", vTaskContext.Properties.Item("NAME").Value, vTaskContext.ResourceName, vTaskContext.Properties.Item("FIELDNAME").Value, vTaskContext.ParameterValues.Item("VALUE").Value));
+            if (oProcessInstanceContext != null)
+                Log(LogHelper.LogType.ActivityLogging, null, null, string.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Field Name={5}|Field Value={6}", oProcessInstanceContext.ProcessName, oProcessInstanceContext.ProcessID, "GetNumericFieldValue", vTaskContext.Properties.Item("NAME").Value, vTaskContext.ResourceName, vTaskContext.Properties.Item("FIELDNAME").Value, vTaskContext.ParameterValues.Item("VALUE").Value));
             Log(LogHelper.LogType.Info, null, null, "Result: {0}", EnumTaskStatus.TS_COMPLETED);
             Log(LogHelper.LogType.BeginMethod, null, null, "END");
             return EnumTaskStatus.TS_COMPLETED;
@@ -214,6 +221,10 @@ namespace Activities
                             lFieldName = lFieldName.Substring(lFieldName.IndexOf('.') + 1);
                         }
                         oAttribute = oRecordSeriesEntity.Attributes[lFieldName];
+                        if (oAttribute == null)
+                        {
+                            throw new Exception(string.Format("Field with name {0} does not exist.", lFieldName));
+                        }
 
                         if (!Convert.ToBoolean(oAttribute.IsNullValue))
                         {
@@ -242,10 +253,20 @@ namespace Activities
                             lFieldName = lFieldName.Substring(lFieldName.IndexOf('.') + 1);
                         }
                         oAttribute = oRecordSeriesEntity.Attributes[ATTR_RETENTIONLABEL];
+                        if (oAttribute == null || Convert.ToBoolean(oAttribute.IsNullValue))
+                        {
+                            poTaskContext.ParameterValues.Item("VALUE").Value = null;
+                            continue;
+                        }
                         oLookup.EntityID = Convert.ToInt32(oAttribute.Value);
                         oLookup.EntityType = RETENTIONLABEL_ENTITY;
                         oLookup.EntityTypeCode = 57;
                         oRecordSeriesEntity = (CDmsEntity)poDmsService.GetRetentionLabelById(oLookup);
+                        if (oRecordSeriesEntity == null)
+                        {
+                            poTaskContext.ParameterValues.Item("VALUE").Value = null;
+                            continue;
+                        }
                         oAttribute = oRecordSeriesEntity.Attributes[lFieldName];
                         if (oAttribute == null)
                         {
@@ -353,7 +374,7 @@ namespace Activities
                                 oAttribute = oDocument.Attributes[ATTR_DOCTYPE];
                                 oLookup.EntityID = oDocument.Id;
                                 oLookup.EntityType = DOC_ENTITY;
-                                oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? -2 : 2;
+                                oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? -1 * Convert.ToInt32(oAttribute.Value) : Convert.ToInt32(oAttribute.Value);
                                 oDocumentEntity = (CDmsEntity)poDmsService.GetDocEntityByID(oLookup);
                                 Log(LogHelper.LogType.Info, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", oDocumentEntity.TypeName, oDocumentEntity.Id, oDocumentEntity.TypeCode);
                                 oAttribute = oDocumentEntity.Attributes[lFieldName];
