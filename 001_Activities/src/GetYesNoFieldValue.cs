@@ -78,7 +78,8 @@ namespace Activities
                             offCredentials = new CCredentials();
                             ldmsSvr.OpenDB(dmsDbid, offCredentials);
                             offCredentials = null;
-
+                            try
+                            {
                             if (string.Compare(dmsEntityType, "document", true) == 0)
                             {
                                 ProcessDocument(xmldoc, ldmsSvr, vTaskContext);
@@ -92,15 +93,22 @@ namespace Activities
                                 ProcessRecordSeries(xmldoc, ldmsSvr, vTaskContext);
                             }
 
+                            }
+                            finally
+                            {
                             //close dms db connection
                             ldmsSvr.CloseDB();
+                            }
                         }
                     }
                     parameterValue = null;
                 }
             }
 
-            Log(LogHelper.LogType.Audit, null, null, String.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Field Name={5}|Field Value={6}", iPIC.ProcessName, iPIC.ProcessID, "GetYesNoFieldValue", vTaskContext.Properties.Item("NAME").Value, vTaskContext.ResourceName, vTaskContext.Properties.Item("FIELDNAME").Value, vTaskContext.ParameterValues.Item("VALUE").Value));
+            if (iPIC != null)
+            {
+                Log(LogHelper.LogType.Audit, null, null, String.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Field Name={5}|Field Value={6}", iPIC.ProcessName, iPIC.ProcessID, "GetYesNoFieldValue", vTaskContext.Properties.Item("NAME").Value, vTaskContext.ResourceName, vTaskContext.Properties.Item("FIELDNAME").Value, vTaskContext.ParameterValues.Item("VALUE").Value));
+            }
             Log(LogHelper.LogType.Inform, null, null, "Result: {0}", EnumTaskStatus.TaskOutputRejected);
             Log(LogHelper.LogType.Trace, null, null, "END");
             return EnumTaskStatus.TaskOutputRejected;
@@ -248,12 +256,22 @@ namespace Activities
                         }
                         //Get recorsdserieslabel id
                         dmsAttribute = dmsDocEntity.Attributes[ATTR_RETENTIONLABEL];
+                        if (dmsAttribute == null || Convert.ToBoolean(dmsAttribute.IsNullValue))
+                        {
+                            poTaskContext.ParameterValues.Item("VALUE").Value = null;
+                            continue;
+                        }
                         
                         // Get retention label entity with id(RecordSeriesLabel)
                         lookUp.EntityID = Convert.ToInt32(dmsAttribute.Value);
                         lookUp.EntityType = RETENTIONLABEL_ENTITY;
                         lookUp.EntityTypeCode = 57;
                         dmsDocEntity = poDmsService.GetRetentionLabelById(lookUp);
+                        if (dmsDocEntity == null)
+                        {
+                            poTaskContext.ParameterValues.Item("VALUE").Value = null;
+                            continue;
+                        }
                         //Get objects properties
                         dmsAttribute = dmsDocEntity.Attributes[fieldValue];
                         if (dmsAttribute == null)
@@ -351,8 +369,12 @@ namespace Activities
                                 dmsAttribute = dmsEntity.Attributes[ATTR_DOCTYPE];
                                 lookUp.EntityID = dmsEntity.Id;
                                 lookUp.EntityType = DOC_ENTITY;
-                                lookUp.EntityTypeCode = (Convert.ToDouble(lookUp.EntityID) < 0) ? -2 : 2;
+                                lookUp.EntityTypeCode = (Convert.ToDouble(lookUp.EntityID) < 0) ? -1 * Convert.ToInt32(dmsAttribute.Value) : Convert.ToInt32(dmsAttribute.Value);
                                 dmsDocEntity = poDmsService.GetDocEntityByID(lookUp);
+                                if (dmsDocEntity == null)
+                                {
+                                    continue;
+                                }
                                 Log(LogHelper.LogType.Inform, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", dmsDocEntity.TypeName, dmsDocEntity.Id, dmsDocEntity.TypeCode);
 
                                 //Get objects properties
