@@ -410,6 +410,8 @@ namespace Activities
 
 						oDmsService.OpenDB(iEntityID, oUserCredentials);
 						oUserCredentials = null;
+						try
+						{
 
 						if (string.Compare(sEntityType, "document", true) == 0)
 						{
@@ -419,7 +421,11 @@ namespace Activities
 						{
 							ProcessStack(oOriginalXml, oDmsService, vTaskContext, psNote);
 						}
-						oDmsService.CloseDB();
+						}
+						finally
+						{
+							oDmsService.CloseDB();
+						}
 					}
 				}
 				oDmsObjectParameter = null;
@@ -469,6 +475,8 @@ namespace Activities
 
 						oDmsService.OpenDB(iDBID, oUserCredentials);
 						oUserCredentials = null;
+						try
+						{
 
 						Log(LogType.INFO, null, null, "Entity Type: {0}", sDocInfo);
 						if (string.Compare(sDocInfo, "document", true) == 0)
@@ -483,7 +491,11 @@ namespace Activities
 						{
 							AuditRecordSeriesEvent(oOriginalXml, oDmsService, psEvent, psComment, plEventResult, psUserID);
 						}
-						oDmsService.CloseDB();
+						}
+						finally
+						{
+							oDmsService.CloseDB();
+						}
 					}
 
 					oOriginalXml = null;

@@ -76,6 +76,8 @@ namespace Activities
                             oCredentials = new CCredentials();
                             oDmsService.OpenDB(nDBID, oCredentials);
                             oCredentials = null;
+                            try
+                            {
 
                             exportDocument = Convert.ToBoolean(vTaskContext.Properties.Item("EXPORT_DOCUMENT").Value);
                             exportData = Convert.ToBoolean(vTaskContext.Properties.Item("EXPORT_DATA").Value);
@@ -102,7 +104,11 @@ namespace Activities
 
                             }
                             }
-                            oDmsService.CloseDB();
+                            }
+                            finally
+                            {
+                                oDmsService.CloseDB();
+                            }
                         }
                     }
                     // Clean up
