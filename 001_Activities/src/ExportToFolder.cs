@@ -180,7 +180,7 @@ namespace Activities
                 colLookups.Add(oLooktype);
                 oLooktype.EntityID = Convert.ToInt32(item.Attributes.GetNamedItem("id").InnerText);
                 oLooktype.EntityType = entityName;
-                if (psEntityType == "document")
+                if (string.Compare(psEntityType, "document", true) == 0)
                 {
                     typecode = ((Convert.ToDouble(oLooktype.EntityID) < 0) ? -2 : 2);
                 }

@@ -71,8 +71,14 @@ namespace Activities
                             oDmsService.OpenDB(nDBID, oCredentials);
                             oCredentials = null;
 
-                            isSuccess = ProcessItems(oXMLDoc, oDmsService, vTaskContext, strEntityType);
-                            oDmsService.CloseDB();
+                            try
+                            {
+                                isSuccess = ProcessItems(oXMLDoc, oDmsService, vTaskContext, strEntityType);
+                            }
+                            finally
+                            {
+                                oDmsService.CloseDB();
+                            }
                         }
                     }
                     // Clean up
@@ -148,7 +154,7 @@ namespace Activities
                 {
                     oLooktype.EntityID = Convert.ToInt32(item.Attributes.GetNamedItem("id").InnerText);
                     oLooktype.EntityType = entityName;
-                    if (psEntityType == "document")
+                    if (string.Compare(psEntityType, "document", true) == 0)
                     {
                         typecode = ((Convert.ToDouble(oLooktype.EntityID) < 0) ? -2 : 2);
                     }
@@ -163,8 +169,9 @@ namespace Activities
                     Log(LogHelper.LogType.Info, null, null, "Marked as vital");
                 }
             }
-            catch 
+            catch (Exception ex)
             {
+                Log(LogHelper.LogType.Error, null, ex, "Marking as vital failed: {0}", ex.Message);
                 return false;
             }
 
