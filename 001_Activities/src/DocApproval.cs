@@ -282,7 +282,7 @@ namespace Activities
 
 						foreach (CVariable oVariable in oFormatExp.Variables.Values)
 						{
-							if (!Regex.IsMatch(oVariable.Name.ToLower(), oFormatExp.LoopObject.ToLower() + ".*"))
+							if (oFormatExp.LoopObject == "" || !Regex.IsMatch(oVariable.Name.ToLower(), oFormatExp.LoopObject.ToLower() + ".*"))
 							{
 								oVariable.SetValue(0, this.SetVariableValue(vRuntime, oVariable.Name.ToUpper(), vTaskContext, ref oPIContext));
 

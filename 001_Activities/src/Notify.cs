@@ -140,8 +140,12 @@ namespace Activities
 
                     // if message body has template values, it shall be evaluated here.
                     fullNotifMessBody = psMsgBody;
-                    while (IsTemplateBased(fullNotifMessBody))
+                    string previousNotifMessBody = null;
+                    while (IsTemplateBased(fullNotifMessBody) && fullNotifMessBody != previousNotifMessBody)
+                    {
+                        previousNotifMessBody = fullNotifMessBody;
                         fullNotifMessBody = FormatTemplate(fullNotifMessBody, poRuntime, poTaskContext, ref poPIContext, recipient);
+                    }
                     if (!string.IsNullOrEmpty(fullNotifMessBody) && !fullNotifMessBody.ToLower().Contains("<br>"))
                     {
                         /// File READ / Write are giving extrs length. so \r\n is again at end character.
@@ -506,7 +510,7 @@ namespace Activities
                         {
                             // Loop object variables are already filled in SetObjectVariable with DmsObject values.
 
-                            if (Regex.IsMatch(poVar.Name.ToLower(), poFormatExp.LoopObject.ToLower() + ".*"))
+                            if (poFormatExp.LoopObject != "" && Regex.IsMatch(poVar.Name.ToLower(), poFormatExp.LoopObject.ToLower() + ".*"))
                                 continue;
 
                             // Bug id: 1299639 - [Notify] [URGENT][11.1.1] - Are you aware? literal is not replaced

@@ -425,7 +425,7 @@ namespace Activities
 
                         {
 
-                            if (!Regex.IsMatch(loVariable.Name.ToLower(), loFormatExp.LoopObject.ToLower() + ".*"))
+                            if (loFormatExp.LoopObject == "" || !Regex.IsMatch(loVariable.Name.ToLower(), loFormatExp.LoopObject.ToLower() + ".*"))
 
                             {
 

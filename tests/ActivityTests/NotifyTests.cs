@@ -62,5 +62,24 @@ namespace ActivityTests
                     Dms.Sql("SELECT DISTINCT Message FROM tblMessages", oJob.DB));
             }
         }
+
+        // Job 7: a repeated expression with a count (no loop object) repeats its variables' values in the message.
+        [Fact]
+        public void A_repeated_expression_with_a_count_fills_its_values()
+        {
+            string sIni = BridgeTests.NewServer("acts_wkf_notify_repeat", DEFINITION.Replace("'email'", "''").Replace("Please look at the order",
+                "Please look at {{N:2\\\"\\\\0;\\\",resourcename}}"));
+            CWkfEngine oEngine = BridgeTests.StartServer(sIni, false);
+            try
+            {
+                Assert.True(oEngine.StartProcess(70, "notice", "1", "admin", "dms.user", new Dictionary<string, object>()) > 0, oEngine.LastError);
+            }
+            finally
+            {
+                oEngine.Stop();
+            }
+
+            Assert.Equal("Please look at ann;ann;", Dms.Sql("SELECT Message FROM tblMessages WHERE Direction = 1", "acts_wkf_notify_repeat"));
+        }
     }
 }
