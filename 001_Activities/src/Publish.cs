@@ -74,17 +74,23 @@ namespace Activities
                             oCredentials = new CCredentials();
                             oDmsService.OpenDB(nDocId, oCredentials);
                             oCredentials = null;
-                            if (string.Compare(sDocType, "document", true) == 0)
+                            try
                             {
-                                ProcessDocument(oXmlDoc, oDmsService, vTaskContext);
+                                if (string.Compare(sDocType, "document", true) == 0)
+                                {
+                                    ProcessDocument(oXmlDoc, oDmsService, vTaskContext);
+                                }
                             }
-                            oDmsService.CloseDB();
+                            finally
+                            {
+                                oDmsService.CloseDB();
+                            }
                         }
                     }
                     oPIDocParam = null;
                 }
             }
-            Log(LogType.Audit, null, null, $"WkfInstanceName={oPIContext.ProcessName}|WkfInstanceID={oPIContext.ProcessID}|Activity={"Publish"}({vTaskContext.Properties.Item("NAME").Value})|User={vTaskContext.ResourceName}|Result=Published");
+            Log(LogType.Audit, null, null, $"WkfInstanceName={oPIContext?.ProcessName}|WkfInstanceID={oPIContext?.ProcessID}|Activity={"Publish"}({vTaskContext.Properties.Item("NAME").Value})|User={vTaskContext.ResourceName}|Result=Published");
             Log(LogType.Info, null, null, "Result: {0}", EnumTaskStatus.tstFinished);
 
             Log(LogType.FileOnly, null, null, "END");
