@@ -253,11 +253,17 @@ namespace Activities
                                 loCredential = new CCredentials();
                                 loService.OpenDB(liDatabaseId, loCredential);
                                 loCredential = null;
-                                if (String.Compare(lsEntityType, "recordseries", true) != 0)
+                                try
                                 {
-                                    IsPutOnHold = ProcessItems(poXmlDoc, loService, vTaskContext, lsEntityType);
+                                    if (String.Compare(lsEntityType, "recordseries", true) != 0)
+                                    {
+                                        IsPutOnHold = ProcessItems(poXmlDoc, loService, vTaskContext, lsEntityType);
+                                    }
                                 }
-                                loService.CloseDB();
+                                finally
+                                {
+                                    loService.CloseDB();
+                                }
                             }
                         }
                     }
@@ -330,7 +336,7 @@ namespace Activities
                 {
                      poLookup.EntityID = Convert.ToInt32(poNode.Attributes.GetNamedItem("id").InnerText);
                     poLookup.EntityType = lsEntityType;
-                    if (psEntityType == "document")
+                    if (String.Compare(psEntityType, "document", true) == 0)
                     {
                         if (Convert.ToDouble(poLookup.EntityID) < 0)
                         {
