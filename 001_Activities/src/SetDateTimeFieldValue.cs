@@ -89,6 +89,8 @@ namespace Activities
 							lDmsService.OpenDB(lEntityID, lCredentials);
 
 							lCredentials = null;
+							try
+							{
 
 							if (string.Compare(lEntityType, "document", true) == 0)
 							{
@@ -105,7 +107,11 @@ namespace Activities
 
 
 							
-							lDmsService.CloseDB();
+							}
+							finally
+							{
+								lDmsService.CloseDB();
+							}
 						}
 
 					}
@@ -115,8 +121,8 @@ namespace Activities
 
 			Log(LogType.Info, null, null,
 				String.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Field Name={5}|Field Value={6}",
-					lProcCtxt.ProcessName,
-					lProcCtxt.ProcessID,
+					lProcCtxt != null ? lProcCtxt.ProcessName : null,
+					lProcCtxt != null ? (object)lProcCtxt.ProcessID : null,
 					"SetDateTimeFieldValue",
 					vTaskContext.Properties.Item("NAME").Value,
 					vTaskContext.ResourceName,
@@ -203,6 +209,10 @@ namespace Activities
 							lLookup.EntityTypeCode = Convert.ToInt32(lDmsAttribute.Value);
 
 							lDmsEntity = poDmsService.GetDataEntityByID(lLookup);
+						}
+						else
+						{
+							lDmsEntity = null;
 						}
 					}
 
@@ -460,13 +470,22 @@ namespace Activities
 								lDmsAttribute = lDmsItem.Attributes[ATTR_DOCTYPE];
 								lLookup.EntityID = lDmsItem.Id;
 								lLookup.EntityType = DOC_ENTITY;
-								lLookup.EntityTypeCode = Convert.ToDouble(lLookup.EntityID) < 0 ? -2 : 2;
+								lLookup.EntityTypeCode = Convert.ToDouble(lLookup.EntityID) < 0 ? -1 * Convert.ToInt32(lDmsAttribute.Value) : Convert.ToInt32(lDmsAttribute.Value);
 								
 								lDmsEntity = poDmsService.GetDocEntityByID(lLookup);
+								if (lDmsEntity == null)
+								{
+									continue;
+								}
 								
 								Log(LogType.DeveloperAssertion, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", lDmsEntity.TypeName, lDmsEntity.Id, lDmsEntity.TypeCode);
 								
 								lDmsAttribute = lDmsEntity.Attributes[lFieldName];
+								if (lDmsAttribute == null)
+								{
+									Log(LogType.Error, null, null, "Field with name {0} does not exist.", lFieldName);
+									throw new Exception(String.Format("Field with name {0} does not exist.", lFieldName));
+								}
 
 								if (Convert.ToString(poTaskContext.ParameterValues.Item("VALUE").Value).Trim().Length != 0)
 								{
