@@ -77,6 +77,7 @@ namespace Activities {
                             oCreds = new CCredentials(); 
                             dmsService.OpenDB(intDBID,oCreds);
                             oCreds = null;
+                            try {
 
                             Log(LogHelper.LogType.Info,null,null,"EntityType: {0}", strEntityType);
                             if (string.Compare(strEntityType, "document", true) == 0) {
@@ -89,7 +90,10 @@ namespace Activities {
                                 ProcessRecordSeries(xmlDoc,dmsService,vTaskContext);
                             }
 
-                            dmsService.CloseDB();
+                            }
+                            finally {
+                                dmsService.CloseDB();
+                            }
                         }
                     }
 
@@ -97,7 +101,7 @@ namespace Activities {
                 }
             }
 
-            Log(LogHelper.LogType.Audit, null, null, String.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Field Name={5}|Field Value={6}", wfInstance.ProcessName, wfInstance.ProcessID, "SetFieldValue", vTaskContext.Properties.Item("NAME").Value, vTaskContext.ResourceName, vTaskContext.Properties.Item("FIELDNAME").Value, vTaskContext.ParameterValues.Item("VALUE").Value));
+            Log(LogHelper.LogType.Audit, null, null, String.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Field Name={5}|Field Value={6}", (wfInstance != null ? (object)wfInstance.ProcessName : null), (wfInstance != null ? (object)wfInstance.ProcessID : null), "SetFieldValue", vTaskContext.Properties.Item("NAME").Value, vTaskContext.ResourceName, vTaskContext.Properties.Item("FIELDNAME").Value, vTaskContext.ParameterValues.Item("VALUE").Value));
 
             Log(LogHelper.LogType.Info, null, null, "Result: {0}", EnumTaskStatus.etsCompleteSucess);
             Log(LogHelper.LogType.Enter, null, null, "END");
@@ -158,6 +162,9 @@ namespace Activities {
 
                             oEntity = poDmsService.GetDataEntityByID(oLookup);
                         }                        
+                        else {
+                            oEntity = null;
+                        }
                     }
 
                     if (oEntity!=null) {
@@ -399,10 +406,20 @@ namespace Activities {
                                 oAttribute = oDocEntity.Attributes[ATTR_DOCTYPE];
                                 oLookup.EntityID = oDocEntity.Id;
                                 oLookup.EntityType = DOC_ENTITY;
-                                oLookup.EntityTypeCode = (Convert.ToDouble(oLookup.EntityID) < 0) ? ((int)EntityTypeCodeEnum.Version) : ((int)EntityTypeCodeEnum.Document);
+                                oLookup.EntityTypeCode = (Convert.ToDouble(oAttribute.Value) != ((int)EntityTypeCodeEnum.Document)) ? ((Convert.ToDouble(oLookup.EntityID) < 0) ? ((-1) * Convert.ToInt32(oAttribute.Value)) : Convert.ToInt32(oAttribute.Value)) : ((Convert.ToDouble(oLookup.EntityID) < 0) ? ((int)EntityTypeCodeEnum.Version) : ((int)EntityTypeCodeEnum.Document));
                                 oEntity = poDmsService.GetDocEntityByID(oLookup);
 
+                                if (oEntity == null) {
+                                    Log(LogHelper.LogType.Info, null, null, "DocumentID: {0} not found", oLookup.EntityID);
+                                    continue;
+                                }
+
                                 oAttribute = oEntity.Attributes[strFieldName];
+
+                                if (oAttribute == null) {
+                                    Log(LogHelper.LogType.Error, null, null, "Field with name {0} does not exist.", strFieldName);
+                                    throw new Exception(string.Format("Field with name {0} does not exist.", strFieldName));
+                                }
 
                                 if (Convert.ToString(poTaskContext.ParameterValues.Item("VALUE").Value).Trim().Length > 0) {
                                     if (oAttribute.DataType == AttributeDataTypeEnum.DateTime) {

@@ -45,6 +45,18 @@ namespace ActivityTests
                 Get("Activities.GetDateTimeFieldValue", sObject, "FIELDNAME", "self.Created Date"))).Date);
         }
 
+        // Job 6 from the server's start: a parent field (a dotted name) of a document that has no parent data item
+        // is set nowhere, not in the document's own field of that name.
+        [Fact]
+        public void A_parent_field_of_a_document_without_parent_is_not_set_on_the_document()
+        {
+            int lDoc = Dms.NewDocument("actS no parent");
+
+            ServerJob.Run(DB, "Activities.SetFieldValue", Dms.DocumentObject(lDoc), "FIELDNAME", "order.DocumentTitle", "VALUE", "actS parent title");
+
+            Assert.Equal("actS no parent", Dms.Sql("SELECT DocumentTitle FROM tblDocument WHERE DocumentID = " + lDoc));
+        }
+
         // Job 6 from the server's start: a yes/no field (of a data item: a custom entity made through the SDK) changed
         // by Change (the property's value), read by Get and set by Set (the task's value); a text field changed by Change.
         [Fact]
