@@ -195,6 +195,8 @@ namespace Activities
 
                             loDocEntity = poDmsService.GetDataEntityByID(loDocLookup);
                         }
+                        else
+                            loDocEntity = null;
                     }
 
                     if (loDocEntity != null)

@@ -188,6 +188,8 @@ namespace Activities
                             oLookup.EntityTypeCode = Convert.ToInt32(oAttribute.Value);
                             oDmsEntity = poDmsService.GetDataEntityByID(oLookup);
                         }
+                        else
+                            oDmsEntity = null;
                     }
                     if (oDmsEntity != null)
                     {

@@ -202,6 +202,8 @@ namespace Activities
                             objLookup.EntityTypeCode = Convert.ToInt32(objAttr.Value);
                             objEntity = poDmsService.GetDataEntityByID(objLookup);
                         }
+                        else
+                            objEntity = null;
                     }
 
                     //Check if no entity get the Entity if the Entity exist for document. 

@@ -204,6 +204,8 @@ namespace Activities
                             lookup.EntityTypeCode = Convert.ToInt32(docEntityAttribute.Value);
                             docEntity = poDmsService.GetDataEntityByID(lookup);
                         }
+                        else
+                            docEntity = null;
                     }
 
                     if (docEntity != null)

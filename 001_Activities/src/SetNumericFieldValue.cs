@@ -88,6 +88,8 @@ namespace Activities
               oCredential = new CCredentials();
               oService.OpenDB(lEntityID, oCredential);
               oCredential = null;
+              try
+              {
 
               //Perform actions base on the EntityType
               if (String.Compare(sEntityType, "document", true) == 0)
@@ -103,8 +105,12 @@ namespace Activities
                 ProcessRecordSeries(oxmldoc, oService, vTaskContext);
               }
 
-              //Close database connection
-              oService.CloseDB();
+              }
+              finally
+              {
+                //Close database connection
+                oService.CloseDB();
+              }
             }
           }
 
@@ -112,6 +118,7 @@ namespace Activities
         }
       }
 
+      if (oWkfInstance != null)
       Log(LogType.LOG_ADMIN, null, null, string.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Field Name={5}|Field Value={6}",
                         oWkfInstance.ProcessName, oWkfInstance.ProcessID, "SetNumericFieldValue", vTaskContext.Properties.Item("NAME").Value,
                         vTaskContext.ResourceName, vTaskContext.Properties.Item("FIELDNAME").Value, vTaskContext.ParameterValues.Item("VALUE").Value));
@@ -187,6 +194,8 @@ namespace Activities
               oLookup.EntityTypeCode = Convert.ToInt32(oAttr.Value);
               oEntity = poDmsService.GetDataEntityByID(oLookup);
             }
+            else
+              oEntity = null;
           }
 
           //update the field of this entity
@@ -416,12 +425,19 @@ namespace Activities
                 oAttr = currObjects.Attributes[ATTR_DOCTYPE];
                 oLookup.EntityID = currObjects.Id;
                 oLookup.EntityType = DOC_ENTITY;
-                oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? -2 : 2;
+                oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? -1 * Convert.ToInt32(oAttr.Value) : Convert.ToInt32(oAttr.Value);
                 Log(LogType.LOG_INFO, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}",
                   oLookup.EntityType, oLookup.EntityID, oLookup.EntityTypeCode);
                 oEntity = poDmsService.GetDocEntityByID(oLookup);
+                if (oEntity == null)
+                  continue;
 
                 oAttr = oEntity.Attributes[sfieldname];
+                if (oAttr == null)
+                {
+                  Log(LogType.LOG_ERROR, null, null, "Field with name {0} does not exist.", sfieldname);
+                  throw new Exception(string.Format("Field with name {0} does not exist.", sfieldname));
+                }
 
                 if (Convert.ToString(poTaskContext.ParameterValues.Item("VALUE").Value).Trim().Length != 0)
                 {
