@@ -90,6 +90,8 @@ namespace Activities
                         {
                             _oCredentials = new CCredentials();
                             _oDmsService.OpenDB(_entityid, _oCredentials);
+                            try
+                            {
                             _oCredentials = null;
 							Log(LogType.DEBUG, null, null, "EntityType: {0}", _entitytype);
 							 if (string.Compare(_entitytype, "document", true) == 0)
@@ -107,14 +109,18 @@ namespace Activities
                                 // ProcessRecordSeries
                                 ProcessRecordSeries(_pxmldoc, _oDmsService, vTaskContext);
                             }
-                            _oDmsService.CloseDB();
+                            }
+                            finally
+                            {
+                                _oDmsService.CloseDB();
+                            }
                         }
                     }
                     _oParameter = null;
                 }
             }
                         
-            Log(LogType.INFO, null, null, $"WkfInstanceName={_oProcessContext.ProcessName}|WkfInstanceID={_oProcessContext.ProcessID}|Activity={"SetYesNoFieldValue"}({vTaskContext.Properties.Item("NAME").Value})|User={vTaskContext.ResourceName}|Field Name={vTaskContext.Properties.Item("FIELDNAME").Value}|Field Value={vTaskContext.ParameterValues.Item("VALUE").Value}");
+            Log(LogType.INFO, null, null, $"WkfInstanceName={_oProcessContext?.ProcessName}|WkfInstanceID={_oProcessContext?.ProcessID}|Activity={"SetYesNoFieldValue"}({vTaskContext.Properties.Item("NAME").Value})|User={vTaskContext.ResourceName}|Field Name={vTaskContext.Properties.Item("FIELDNAME").Value}|Field Value={vTaskContext.ParameterValues.Item("VALUE").Value}");
             Log(LogType.DEBUG, null, null, "Result: {0}", EnumTaskStatus.TASKSTATUS_COMPLETE);
             Log(LogType.TRACE, null, null, "END");
             return EnumTaskStatus.TASKSTATUS_COMPLETE;
@@ -177,6 +183,10 @@ namespace Activities
                             _oAttribute = _document.Attributes[ATTR_DATAENTITY_TYPE];
                             _lookup.EntityTypeCode = Convert.ToInt32(_oAttribute.Value);
                             _document = poDmsService.GetDataEntityByID(_lookup);
+                        }
+                        else
+                        {
+                            _document = null;
                         }
                     }
                     if (_document != null)
@@ -368,10 +378,20 @@ namespace Activities
                                 _oAttribute = _pxdoc2.Attributes[ATTR_DOCTYPE];
                                 _lookup.EntityID = _pxdoc2.Id;
                                 _lookup.EntityType = DOC_ENTITY;
-                                _lookup.EntityTypeCode = (Convert.ToDouble(_lookup.EntityID) < 0) ? -2 : 2;
+                                _lookup.EntityTypeCode = (Convert.ToDouble(_lookup.EntityID) < 0) ? -1 * Convert.ToInt32(_oAttribute.Value) : Convert.ToInt32(_oAttribute.Value);
                                 Log(LogType.DEBUG, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", _lookup.EntityType, _lookup.EntityID, _lookup.EntityTypeCode);
                                 _document = poDmsService.GetDocEntityByID(_lookup);
+                                if (_document == null)
+                                {
+                                    Log(LogType.DEBUG, null, null, "DocumentID: {0} not found", _lookup.EntityID);
+                                    continue;
+                                }
                                 _oAttribute = _document.Attributes[_sfieldname];
+                                if (_oAttribute == null)
+                                {
+                                    Log(LogType.ERROR, null, null, "Field with name {0} does not exist.", _sfieldname);
+                                    throw new Exception(string.Format("Field with name {0} does not exist.", _sfieldname));
+                                }
                                 if (Convert.ToString(poTaskContext.ParameterValues.Item("VALUE").Value).Trim().Length > 0)
                                 {
                                     _oAttribute.Value = Convert.ToBoolean(poTaskContext.ParameterValues.Item("VALUE").Value);
