@@ -77,6 +77,8 @@ namespace Activities
                             loCredentials = new CCredentials();
                             loDmsService.OpenDB(liEntityID, loCredentials);
                             loCredentials = null;
+                            try
+                            {
 
                             if (string.Compare(lsEntityType, "document", true) == 0)
                             {
@@ -91,7 +93,11 @@ namespace Activities
                                 this.ProcessRecordSeries(vRuntime, loxmldoc, loDmsService, vTaskContext);
                             }
 
-                            loDmsService.CloseDB();
+                            }
+                            finally
+                            {
+                                loDmsService.CloseDB();
+                            }
                         }
                     }
                     loParamVal = null;
@@ -100,6 +106,7 @@ namespace Activities
             }
 
 
+            if (loProcessInstanceContext != null)
             Log(LogType.User, null, null, string.Format("WkfInstanceName={0}|WkfInstanceID={1}|Activity={2}({3})|User={4}|Apply to Child Items={5}|Allow Modify={6}|Allow Delete={7}",
                                     loProcessInstanceContext.ProcessName, loProcessInstanceContext.ProcessID, "ShareEntity", vTaskContext.Properties.Item("NAME").Value, vTaskContext.ResourceName, vTaskContext.Properties.Item("CHILD_INHERITS").Value, vTaskContext.Properties.Item("ALLOW_MODIFY").Value, vTaskContext.Properties.Item("ALLOW_DELETE").Value));
 
