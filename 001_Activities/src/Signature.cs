@@ -86,7 +86,11 @@ namespace Activities
                 vTaskContext.ParameterValues.Item("SIGNEDON").Value = DateTime.Now;
             }
             else
+            {
+                //Add reject signature log
+                AuditEvent(vRuntime, vRuntime.GetProcessInstanceContext(vTaskContext.ProcessID), "", "apply_signature", AUDIT_EVENT_REJECTED, vTaskContext.ResourceID);
                 return EnumTaskStatus.tstFinished;
+            }
             IService oService = vRuntime.GetService("DmsService");
             if (oService != null)
             {
@@ -113,6 +117,8 @@ namespace Activities
                             oDmsService.OpenDB(nDocId, oCredentials);
                             oCredentials = null;
 
+                            try
+                            {
                             if (string.Compare(sDocType, "document", true) == 0)
                             {
                                 ProcessDocument(oXmlDoc, oDmsService, vTaskContext);
@@ -123,14 +129,18 @@ namespace Activities
                                 if (!Convert.ToBoolean(vTaskContext.ParameterValues.Item("SIGN").Value))
                                     AuditDocumentEvent(oXmlDoc, oDmsService, "apply_signature", "", AUDIT_EVENT_REJECTED, vTaskContext.ResourceID);
                             }
-                            oDmsService.CloseDB();
+                            }
+                            finally
+                            {
+                                oDmsService.CloseDB();
+                            }
                         }
                     }
                     oPIDocParam = null;
                 }
 
             }
-            Log(LogType.Audit, null, null, $"WkfInstanceName={oPIContext.ProcessName}|WkfInstanceID={oPIContext.ProcessID}|Activity={"Signature"}({vTaskContext.Properties.Item("NAME").Value})|User={vTaskContext.ResourceName}|Stamp Name=Signature|Page Number={vTaskContext.Properties.Item("PAGE_NUMBER").Value}");
+            Log(LogType.Audit, null, null, $"WkfInstanceName={oPIContext?.ProcessName}|WkfInstanceID={oPIContext?.ProcessID}|Activity={"Signature"}({vTaskContext.Properties.Item("NAME").Value})|User={vTaskContext.ResourceName}|Stamp Name=Signature|Page Number={vTaskContext.Properties.Item("PAGE_NUMBER").Value}");
             Log(LogType.Info, null, null, "Result: {0}", EnumTaskStatus.tstFinished);
             Log(LogType.FileOnly, null, null, "END");
             return EnumTaskStatus.tstFinished;
@@ -260,11 +270,17 @@ namespace Activities
                         oCredentials = new CCredentials();
                         oDmsService.OpenDB(nDocId, oCredentials);
                         oCredentials = null;
+                        try
+                        {
                         if (string.Compare(sDocType, "document", true) == 0)
                         {
                             AuditDocumentEvent(oXmlDoc, oDmsService, psEvent, psComment, plEventResult, psUserID);
                         }
-                        oDmsService.CloseDB();
+                        }
+                        finally
+                        {
+                            oDmsService.CloseDB();
+                        }
                     }
                     oXmlDoc = null;
                     oDmsService = null;
