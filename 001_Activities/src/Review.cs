@@ -286,7 +286,7 @@ namespace Activities
 
                     lsEventComment = "CaseID: " + loPIContext.ProcessName +
 
-                        "; Review Request: " + loCompleted.ToString() +
+                        "; Review Request: " + vCompositeTaskContext.TaskContextCollection.Count.ToString() +
 
                         "; Reviewer Acknolegements: " + loCompleted.ToString();
 

@@ -103,7 +103,7 @@ namespace Activities
                     Log(LogHelper.LogType.Information, null, null, "Audit event enabled");
                     loPIContext = vRuntime.GetProcessInstanceContext(vCompositeTaskContext.ProcessID);
                     Log(LogHelper.LogType.Information, null, null, "Process Name {0} started on {1} by {2}", loPIContext.ProcessName, loPIContext.StartedOn, loPIContext.InitiatorName);
-                    lsComment = "CaseID: " + loPIContext.ProcessName + "; ToDo Request: " + liResponds.ToString() + "; Conformation: " + liResponds.ToString();
+                    lsComment = "CaseID: " + loPIContext.ProcessName + "; ToDo Request: " + vCompositeTaskContext.TaskContextCollection.Count.ToString() + "; Conformation: " + liResponds.ToString();
                     AuditEvent(vRuntime, loPIContext, lsComment, "todo_response", AUDIT_EVENT_SUCCESS);
                     Log(LogHelper.LogType.Information, null, null, "Event recorded");
                 }
