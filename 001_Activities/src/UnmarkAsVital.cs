@@ -75,8 +75,14 @@ namespace Activities
                                 loCredential = new CCredentials();
                                 loService.OpenDB(liDatabaseId, loCredential);
                                 loCredential = null;
-                                IsUnMarkAsVital = ProcessItems(poXmlDoc, loService, vTaskContext, lsEntityType);
-                                loService.CloseDB();
+                                try
+                                {
+                                    IsUnMarkAsVital = ProcessItems(poXmlDoc, loService, vTaskContext, lsEntityType);
+                                }
+                                finally
+                                {
+                                    loService.CloseDB();
+                                }
                             }
                         }
                     }
@@ -149,7 +155,7 @@ namespace Activities
                 {
                      poLookup.EntityID = Convert.ToInt32(poNode.Attributes.GetNamedItem("id").InnerText);
                     poLookup.EntityType = lsEntityType;
-                    if (psEntityType == "document")
+                    if (String.Compare(psEntityType, "document", true) == 0)
                     {
                         if (Convert.ToDouble(poLookup.EntityID) < 0)
                         {
