@@ -88,7 +88,7 @@ namespace Activities
             {
                 jobExists = false;
                 iNewJobID = 0;
-                if ((vTaskContext.Properties.Item("STARTING_FROM").IsNull) || (Convert.ToDateTime(vTaskContext.Properties.Item("STARTING_FROM").Value) == DateTime.Parse ("12:00:00 AM")))
+                if ((vTaskContext.Properties.Item("STARTING_FROM").IsNull) || (Convert.ToDateTime(vTaskContext.Properties.Item("STARTING_FROM").Value) == DateTime.FromOADate(0)))
                 {
                     dBaseDate = DateTime.FromOADate(vTaskContext.ScheduledStartTime) > DateTime.Now ? DateTime.Now : DateTime.FromOADate(vTaskContext.ScheduledStartTime);
                 }
