@@ -506,6 +506,8 @@ namespace ApiClientBase
             string lsCD_FileName = string.Empty;
             int liNdx = 0;
             liNdx = psContentDisposition.ToLower().IndexOf(lsKey, liNdx);
+            if (liNdx < 0)
+                return lsCD_FileName;
             int liNdx2 = liNdx + lsKey.Length;
 
             for (int liNdx3 = liNdx2; liNdx3 < psContentDisposition.Length; liNdx3++)
@@ -563,6 +565,7 @@ namespace ApiClientBase
             catch (System.Net.WebException webException)
             {
                 string sError = string.Empty;
+                liStatusCode = (int)HttpStatusCode.InternalServerError;
 
 				using (HttpWebResponse webResp = webException.Response as HttpWebResponse)
 				{
