@@ -51,10 +51,13 @@ namespace Renrato.Dms.DocumentRetrieval
         /// <param name="poRequest">Request</param>
         private void ProcessRequest(FileCacheRequest poRequest)
         {
-            lock (((System.Collections.ICollection)mProcessQueue).SyncRoot)
+            lock (((System.Collections.ICollection)mRequestQueue).SyncRoot)
             {
                 if (mQueuedFiles.ContainsKey(poRequest.FilePath))
                     mQueuedFiles.Remove(poRequest.FilePath);
+            }
+            lock (((System.Collections.ICollection)mProcessQueue).SyncRoot)
+            {
                 mProcessQueue.Enqueue(poRequest);
                 moSyncEvents.ProcessRequestEvent.Set();
             }
@@ -129,11 +132,12 @@ namespace Renrato.Dms.DocumentRetrieval
                     }
                     else
                     {
-                        if (loRequest.State == RequestState.OnHold)
+                        lock (((System.Collections.ICollection)mRequestQueue).SyncRoot)
                         {
                             if (mQueuedFiles.ContainsKey(loRequest.FilePath))
                                 mQueuedFiles.Remove(loRequest.FilePath);
-                            this.AddRequest(loRequest);
+                            if (loRequest.State == RequestState.OnHold)
+                                this.AddRequest(loRequest);
                         }
                         if (mRequestQueue.Count == 1)
                         {
