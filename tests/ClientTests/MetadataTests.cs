@@ -133,6 +133,17 @@ namespace ClientTests
         }
 
         [Fact]
+        public void InsertExtendedImageMetadata_KeepsRootAttributes_AndTheWholeNewNode()
+        {
+            string lsXml = Manager().InsertExtendedImageMetadata("<metadata version=\"1\"><filename>a.png</filename></metadata>",
+                "<?xml version=\"1.0\"?>\n<image><width>5</width></image>");
+            XElement loXml = XElement.Parse(lsXml);
+            Assert.Equal("1", (string)loXml.Attribute("version"));
+            Assert.Equal("a.png", (string)loXml.Element("filename"));
+            Assert.Equal("5", (string)loXml.Element("image")?.Element("width"));
+        }
+
+        [Fact]
         public void ToDateTime_RejectsWrongLength_WithResourceMessage()
         {
             Exception loEx = Assert.Throws<Exception>(() => Convertor.ToDateTime("2024"));

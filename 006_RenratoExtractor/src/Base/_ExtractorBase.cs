@@ -48,8 +48,9 @@ namespace Renrato.Extractor.Base {
 
             //First reads the new node to insert and stores it as a string.
             try {
-                while(loOldXMLReader.Read()) {
-                    if(loOldXMLReader.NodeType != XmlNodeType.XmlDeclaration) loOldXMLWriter.WriteNode(loOldXMLReader, true);
+                loOldXMLReader.Read();
+                while(!loOldXMLReader.EOF) {
+                    if(loOldXMLReader.NodeType != XmlNodeType.XmlDeclaration) loOldXMLWriter.WriteNode(loOldXMLReader, true); else loOldXMLReader.Read();
                 }
             } catch {
                 return psSrcXML;
@@ -78,6 +79,7 @@ namespace Renrato.Extractor.Base {
                                 laAttributeKeyValue[n, 1] = loNewXMLReader.Value;
                                 n++;
                             }
+                            loNewXMLReader.MoveToElement();
                         }
                         lsMetadataXml = loNewXMLReader.ReadInnerXml();
                     }
