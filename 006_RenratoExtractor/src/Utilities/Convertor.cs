@@ -37,7 +37,7 @@ namespace Renrato.Extractor.Utilities {
         }
 
         public static string DateTimeToString(DateTime ptValue) {
-            return ptValue.ToString("MMddyyyyTHHmmss");
+            return ptValue.ToString("MMddyyyyTHHmmss", CultureInfo.InvariantCulture);
         }
         
         public static string DoubleToString(double pdValue) {
