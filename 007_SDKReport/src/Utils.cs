@@ -51,7 +51,7 @@ namespace SDKReport
 
             foreach (string oStr in attributes)
             {
-                string[] atributStr = oStr.Split(Convert.ToChar("="));
+                string[] atributStr = oStr.Split(new char[] { Convert.ToChar("=") }, 2);
                 if (atributStr[0].Equals(attributeName))
                 {
                     value = atributStr[1];

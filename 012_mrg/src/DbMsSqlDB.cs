@@ -162,7 +162,7 @@ namespace mrg
 			Dictionary<string, string> odAttr = new Dictionary<string, string>();
 			foreach(string s in msAttribute.Split(new string[] { ";" },StringSplitOptions.RemoveEmptyEntries))
 			{
-				string[] oAttr = s.Split(new string[] { "=" },StringSplitOptions.None);
+				string[] oAttr = s.Split(new string[] { "=" },2,StringSplitOptions.None);
 				odAttr.Add(oAttr[0], oAttr[1]);
 			}
 			//2. Return the attribute.
