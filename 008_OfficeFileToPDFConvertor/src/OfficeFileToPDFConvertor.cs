@@ -33,7 +33,12 @@ namespace OfficeFileToPDFConvertor
 			}
 			string lsSrcFileName = args[0];
 			string lsDestinationFile = args[1];
-			int lnCPUThreshold = Convert.ToInt32(args[2]);
+			int lnCPUThreshold;
+			if (!int.TryParse(args[2], out lnCPUThreshold))
+			{
+				EventLog.WriteEntry(LOG_SOURCE, string.Format("Invalid Arguments: {0}", string.Join("|", args)), EventLogEntryType.Error, (int)(ResultCode.InvalidArgs));
+				return (int)(ResultCode.InvalidArgs);
+			}
 
 			EventLog.WriteEntry(LOG_SOURCE, string.Format("SourceFile: {0}{1}TargetFile: {2}{3}CPUThreshold: {4}",
 				lsSrcFileName, Environment.NewLine,
@@ -116,8 +121,14 @@ namespace OfficeFileToPDFConvertor
 					lotoPDFDocument = converter.ConvertToPDF(loWordDocument);
 					if (lotoPDFDocument != null)
 					{
-						lotoPDFDocument.Save(psDestinationFile);
-						lotoPDFDocument.Close(true);
+						try
+						{
+							lotoPDFDocument.Save(psDestinationFile);
+						}
+						finally
+						{
+							lotoPDFDocument.Close(true);
+						}
 						lbRetResult = true;
 					}
 				}
@@ -174,8 +185,14 @@ namespace OfficeFileToPDFConvertor
 					lotoPdfDocument = converter.Convert(settings);
 					if (lotoPdfDocument != null)
 					{
-						lotoPdfDocument.Save(psDestinationFile);
-						lotoPdfDocument.Close(true);
+						try
+						{
+							lotoPdfDocument.Save(psDestinationFile);
+						}
+						finally
+						{
+							lotoPdfDocument.Close(true);
+						}
 						lbRetResult = true;
 					}
 				}
@@ -224,6 +241,7 @@ namespace OfficeFileToPDFConvertor
 			}
 			catch
 			{
+				throw;
 			}
 			finally
 			{
@@ -252,7 +270,7 @@ namespace OfficeFileToPDFConvertor
 			bool lbRetResult = false;
 			try
 			{
-				loPresentation = OpenPresentation(psSrcFileName);
+				loPresentation = String.IsNullOrEmpty(psPassword) ? OpenPresentation(psSrcFileName) : Presentation.Open(psSrcFileName, psPassword);
 				PresentationToPdfConverterSettings settings = new PresentationToPdfConverterSettings();
 				settings.ShowHiddenSlides = true;
 				loPresentation.ChartToImageConverter = new ChartToImageConverter();
@@ -260,8 +278,14 @@ namespace OfficeFileToPDFConvertor
 				lotoPDFDocument = PresentationToPdfConverter.Convert(loPresentation, settings);
 				if (lotoPDFDocument != null)
 				{
-					lotoPDFDocument.Save(psDestinationFile);
-					lotoPDFDocument.Close(true);
+					try
+					{
+						lotoPDFDocument.Save(psDestinationFile);
+					}
+					finally
+					{
+						lotoPDFDocument.Close(true);
+					}
 					lbRetResult = true;
 				}
 			}

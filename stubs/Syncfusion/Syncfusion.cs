@@ -284,6 +284,11 @@ namespace Syncfusion.Presentation
     {
         public static IPresentation Open(string psFileName)
         {
+            return Open(psFileName, null);
+        }
+
+        public static IPresentation Open(string psFileName, string psPassword)
+        {
             if (!File.Exists(psFileName))
                 throw new FileNotFoundException("Presentation not found", psFileName);
             return new PresentationFile { FileName = psFileName };
