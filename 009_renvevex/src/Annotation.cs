@@ -546,7 +546,7 @@ namespace renvevex
          this.meValidateFlag = AnnoObjValidateFlags.vfNotSet;
 
          // signal that we need to update the image next time it is retrieved.
-         this.miFileIDMask = 0;
+         this.moImage = null;
 
          // re-set property bag
          foreach (dmsHelper.IPersistData oPropBlock in this.mobjProperties)
@@ -736,6 +736,7 @@ namespace renvevex
          }
          else
          {
+            this.moPersistCtx.EndTrans(dmsHelper.TransactionEnum.etRollback);
             modErrorHandling.RaiseError(4173, "CAnnotation:IPersistData_Delete");
             return;
          }
@@ -959,6 +960,7 @@ namespace renvevex
          }
          else
          {
+            this.moPersistCtx.EndTrans(dmsHelper.TransactionEnum.etRollback);
             modErrorHandling.RaiseError(4174, "CAnnotation:IPersistData_Update");
             return;
          }

@@ -821,6 +821,7 @@ namespace renvevex
 			}
 			else
 			{
+				moPersistCtx.EndTrans(TransactionEnum.teRollback);
 				modErrorHandling.RaiseError(4231, "CRecordSeries:IPersistData_Update");
 				return;
 			}

@@ -287,6 +287,7 @@ namespace renvevex
 			}
 			else
 			{
+				moPersistCtx.EndTrans(TransactionEnum.Rollback);
 				modErrorHandling.RaiseError(8458, "CRelatedDocument:IPersistData_Delete ");
 				return;
 			}

@@ -937,6 +937,7 @@ namespace renvevex
             }
             else
             {
+                moPersistCtx.EndTrans(TransactionEnum.RollbackTransaction);
                 modErrorHandling.RaiseError(4204, "CReportListItem:IPersistData_Delete");
                 return;
             }
