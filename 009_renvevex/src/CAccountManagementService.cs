@@ -49,7 +49,7 @@ namespace renvevex
 			msServiceTicket = psServiceTicket;
 			this.MountMasterDB();
 			this.mbServiceStarted = true;
-			return false;
+			return true;
 		}
 
 		public bool StopService()
@@ -177,12 +177,11 @@ namespace renvevex
 			cPassThroughQuery.SQL = string.Concat(" UPDATE tblUsers SET LogonAttempts = (LogonAttempts + 1) WHERE UserID = ", poUserAccount.UserID.ToString(), " AND LogonAttempts = ", poUserAccount.FailedLogonAttempts.ToString());
 			int rowsAffected = this.moPersistCtx.ExecuteNonQuery(cPassThroughQuery);
 			// If the stored count differed, the row is incremented unconditionally and read back,
-			// but rowsAffected stays at zero, so the method returns false and leaves the account
-			// object unchanged.
+			// and the account object is set to the value read.
 			if (rowsAffected <= 0)
 			{
 				cPassThroughQuery.SQL = string.Concat(" UPDATE tblUsers SET LogonAttempts = (LogonAttempts + 1) WHERE UserID = ", poUserAccount.UserID.ToString());
-				this.moPersistCtx.ExecuteNonQuery(cPassThroughQuery);
+				rowsAffected = this.moPersistCtx.ExecuteNonQuery(cPassThroughQuery);
 				cSelectQuery.SQL = string.Concat(" SELECT LogonAttempts FROM tblUsers WHERE UserID = ", poUserAccount.UserID.ToString());
 				logonAttempts = Convert.ToInt32(this.moPersistCtx.ExecuteScalar(cSelectQuery, "0"));
 			}
