@@ -263,7 +263,15 @@ namespace renvevex
 			// Only AddressID selects the row; UserID, AddressNumber and CreatedDate are never
 			// changed by an update.
 			loQuery.SQL += " WHERE AddressID = " + mlOID.ToString(); 
-			moPersistCtx.ExecuteNonQuery(loQuery);
+			try
+			{
+				moPersistCtx.ExecuteNonQuery(loQuery);
+			}
+			catch
+			{
+				moPersistCtx.EndTrans(TransactionEnum.Rollback);
+				throw;
+			}
 			
 			// After the statement, a local write stores the new date, while a replica write clears
 			// the replica flag so later writes are treated as local.
@@ -303,7 +311,15 @@ namespace renvevex
 			if(! mbIsReplica)
 			{
 				CAutoValueGenerator loAGen = new CAutoValueGenerator();
-				lsNextID = loAGen.GetNextID(moPersistCtx, 36);
+				try
+				{
+					lsNextID = loAGen.GetNextID(moPersistCtx, 36);
+				}
+				catch
+				{
+					moPersistCtx.EndTrans(TransactionEnum.Rollback);
+					throw;
+				}
 				ltDateCreated = modDateTime.UTCNow();
 			}
 			else
@@ -331,7 +347,15 @@ namespace renvevex
 			loQuery.SQL += "," + moPersistCtx.Adaptor().DBDateTime(ltDateCreated);
 			loQuery.SQL += ")";
 
-			moPersistCtx.ExecuteNonQuery(loQuery);
+			try
+			{
+				moPersistCtx.ExecuteNonQuery(loQuery);
+			}
+			catch
+			{
+				moPersistCtx.EndTrans(TransactionEnum.Rollback);
+				throw;
+			}
 			
 			if(! mbIsReplica)
 			{
