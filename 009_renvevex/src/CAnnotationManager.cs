@@ -180,7 +180,7 @@ namespace renvevex
             {
                 if (oPersist.Status == ObjectStatus.osNone)
                 {
-                    modErrorHandling.RaiseError(8535, "CAnnotationManager:SaveAnnotation ");
+                    modErrorHandling.RaiseError(8635, "CAnnotationManager:SaveAnnotation ");
                 }
                 else
                 {
