@@ -2,7 +2,8 @@
  * Caches attribute field lists per entity ID and defines a simple entity and attribute name pair.
  * On a miss, GetEntityAttributes runs a stored procedure that builds the selecting SQL from the
  * entity and the current user. It wraps that SQL in a child field list and stores the list under
- * the ID's text. Later calls reuse that list until Remove or Reset.
+ * the ID's text and the user's rights. Later calls with the same rights reuse that list until
+ * Remove or Reset.
  */
 using System;
 using dmsHelper;
@@ -16,7 +17,7 @@ namespace renvevex
         #region Private Variales
         /// <summary>
         /// Keys are the decimal text of the entity ID, for example 42 becomes "42". Values are
-        /// CFieldList instances.
+        /// OrderedDictionary instances of CFieldList, keyed by the user, groups and super-admin flag.
         /// </summary>
         private OrderedDictionary moCache; //(Of String, Idms.CFieldList)
         private string msKey = String.Empty;
@@ -45,15 +46,19 @@ namespace renvevex
 
         /// <summary>
         /// A missing key reads as null from OrderedDictionary, which sends the call to
-        /// GetAttributes. A cached list is returned as built for the first caller's user and
-        /// groups, whoever asks later.
+        /// GetAttributes. A cached list is returned only to callers with the same user, groups
+        /// and super-admin flag it was built for.
         /// </summary>
         public CFieldList GetEntityAttributes(IDB poDB, int plEntityID)
         {
             CFieldList oFields = null;
 
             //defect# 79536
-            oFields = (CFieldList)moCache[plEntityID.ToString().ToLower()];
+            OrderedDictionary oByUser = (OrderedDictionary)moCache[plEntityID.ToString().ToLower()];
+            if (oByUser != null)
+            {
+                oFields = (CFieldList)oByUser[UserContextKey(poDB)];
+            }
             if (oFields == null)
             {
                 oFields = GetAttributes(poDB, plEntityID);
@@ -89,10 +94,23 @@ namespace renvevex
             ((IObjectRepository)oFields).Filter = oQuery;
 
 
-            // Add throws on a duplicate key. It is reached only after a cache miss for this ID.
-            moCache.Add(plEntityID.ToString().ToLower(), oFields);
+            // Add throws on a duplicate key. It is reached only after a cache miss for this ID and user.
+            OrderedDictionary oByUser = (OrderedDictionary)moCache[plEntityID.ToString().ToLower()];
+            if (oByUser == null)
+            {
+                oByUser = new OrderedDictionary();
+                moCache.Add(plEntityID.ToString().ToLower(), oByUser);
+            }
+            oByUser.Add(UserContextKey(poDB), oFields);
 
             return oFields;
+        }
+
+        private static string UserContextKey(IDB poDB)
+        {
+            return poDB.Session.WhoAmI.UserID.ToString() + "|" +
+                poDB.Session.WhoAmI.UserGroups.GetString() + "|" +
+                poDB.Session.WhoAmI.IsInSuperAdminRole.ToString();
         }
 
         #endregion
