@@ -26,7 +26,7 @@ namespace renvevex
             efNoChange = 0,
             efIsDirty = 1,
             efDisplayName = 2,
-            efSchemaName = 3
+            efSchemaName = 4
         }
         [Flags]
         private enum AuditObjValidateFlags : int
@@ -477,7 +477,7 @@ namespace renvevex
             oQuery.SQL = oQuery.SQL + " ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(dDate);
             oQuery.SQL = oQuery.SQL + ",SchemaName = " + moPersistCtx.Adaptor().DBStringW(msName, false, 255);
             oQuery.SQL = oQuery.SQL + ",EventGroupMask = " + ((int)meEventGroup).ToString();
-            oQuery.SQL = oQuery.SQL + ",EntityID = " + miEntityID.ToString();
+            oQuery.SQL = oQuery.SQL + ",EntityID = " + (miEntityID == 0 ? "NULL" : miEntityID.ToString());
             oQuery.SQL = oQuery.SQL + ",IsAudited = " + moPersistCtx.Adaptor().DBBool(mbIsAudited);
             oQuery.SQL = oQuery.SQL + ",DisplayName = " + moPersistCtx.Adaptor().DBStringW(msDisplayName, false, 255);
             oQuery.SQL = oQuery.SQL + ",EditMask = " + moPersistCtx.Adaptor().DBStringW(msEditMask, false, 255);
