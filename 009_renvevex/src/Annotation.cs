@@ -1364,7 +1364,7 @@ namespace renvevex
       /// </summary>
       void IEntityIterator.Skip(int piSkipCount)
       {
-         if (piSkipCount > 0)
+         if (piSkipCount > 0 && this.miIndex != -1)
          {
             this.miIndex = this.miIndex + piSkipCount - 1;
             ((IEnumerator)this).MoveNext();

@@ -284,7 +284,7 @@ namespace renvevex
 
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && this.miIndex != -1)
 			{
 				// Adds one less than the count because MoveNext advances too: after Reset the
 				// first row is current and miIndex is 1, so Skip(2) sets 2 and loads row 2.

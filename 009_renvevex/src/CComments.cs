@@ -316,7 +316,7 @@ namespace renvevex
 
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				// miIndex already points one past the current row, so adding count minus one and
 				// moving lands count rows on. E.g. with row 0 current (miIndex 1), Skip(3) sets 3,

@@ -274,7 +274,7 @@ namespace renvevex
 
         void IEntityIterator.Skip(int piSkipCount)
         {
-            if (piSkipCount <= 0)
+            if (piSkipCount <= 0 || this.miIndex == -1)
                 return;
             // miIndex is already one past the current row, so adding piSkipCount - 1 and loading
             // lands piSkipCount rows ahead. Example: current row 0 (miIndex 1), Skip(2) sets 2 and

@@ -389,7 +389,7 @@ namespace renvevex
 
         void IEntityIterator.Skip(int piSkipCount)
         {
-            if (piSkipCount <= 0)
+            if (piSkipCount <= 0 || this.miIndex == -1)
                 return;
             // miIndex is already one past the current row: from row 0 (miIndex 1), Skip(3) sets 3
             // and MoveNext loads row 3.

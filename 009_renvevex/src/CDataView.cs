@@ -277,7 +277,7 @@ namespace renvevex {
 			((IEnumerator)this).MoveNext();
 		}
 		void IEntityIterator.Skip(int piSkipCount) {
-			if (piSkipCount > 0) {
+			if (piSkipCount > 0 && miIndex != -1) {
 				// miIndex is already one past the current row, so subtracting one makes MoveNext
 				// land piSkipCount rows ahead. After Reset, row 0 is loaded and miIndex is 1;
 				// Skip(2) sets miIndex to 2, MoveNext loads row 2 and leaves miIndex at 3.

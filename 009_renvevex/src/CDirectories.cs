@@ -259,7 +259,7 @@ namespace renvevex
 
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				// miIndex already points one past the current row, so adding n-1 and then loading
 				// moves the current row by n. From row 0, Skip(3) loads row 3 and Skip(1) acts

@@ -279,7 +279,7 @@ public class CDocImageList : IEntityIterator, IObjectRepository, IEnumerator, IE
 
     void IEntityIterator.Skip(int piSkipCount)
     {
-        if (piSkipCount > 0)
+        if (piSkipCount > 0 && miIndex != -1)
         {
             // Because miIndex already points past the current row, adding count minus 1 and moving
             // once lands count rows ahead. From row 0 (miIndex 1), Skip(2) sets 2 and loads row 2.

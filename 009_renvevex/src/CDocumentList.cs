@@ -392,7 +392,7 @@ namespace renvevex
 
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				// The index is one past the current row, so subtracting one makes MoveNext land n
 				// rows ahead: at row 0 the index is 1, Skip(2) sets 2 and loads row 2. Zero or

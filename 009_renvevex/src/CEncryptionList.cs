@@ -293,7 +293,7 @@ namespace renvevex
 
         void IEntityIterator.Skip(int piSkipCount)
         {
-            if (piSkipCount > 0)
+            if (piSkipCount > 0 && miIndex != -1)
             {
                 miIndex += piSkipCount - 1;
 

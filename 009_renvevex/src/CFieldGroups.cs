@@ -351,7 +351,7 @@ namespace renvevex
 		{
 			// Skip counts from the current row. After Reset the current row is 0 and miIndex is 1;
 			// Skip(2) sets miIndex to 2, and MoveNext then loads row 2.
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				miIndex = miIndex + (piSkipCount - 1);
 				((System.Collections.IEnumerator) this).MoveNext();

@@ -625,7 +625,7 @@ namespace renvevex
 		/// <param name="piSkipCount"></param>
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				// The skip arithmetic matches the audit trail: Skip(n) advances n - 1 rows and
 				// then loads one, so Skip(1) equals GetNext.

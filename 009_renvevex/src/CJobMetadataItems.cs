@@ -280,7 +280,7 @@ namespace renvevex
         }
         void IEntityIterator.Skip(int piSkipCount)
         {
-            if (piSkipCount > 0)
+            if (piSkipCount > 0 && miIndex != -1)
             {
                 // miIndex already points one past the current row, so adding piSkipCount - 1
                 // before moving lands piSkipCount rows ahead: with row 0 current (index 1),

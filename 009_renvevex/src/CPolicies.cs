@@ -304,7 +304,7 @@ namespace renvevex
 
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				// miIndex already points one past the current row, so adding the count minus one
 				// and then moving loads the row that many places ahead. For example, with row 0

@@ -323,7 +323,7 @@ namespace renvevex
         void IEntityIterator.Skip(int piSkipCount)
         {
             // if piSkipCoutn = 0 nothing to skip
-            if (piSkipCount > 0)
+            if (piSkipCount > 0 && miIndex != -1)
             {
                 // Move the count down by one since the next package will do a moveNext()
                 miIndex = miIndex + (piSkipCount - 1);

@@ -310,7 +310,7 @@ public class CRetentionLabels : IEntityIterator, IObjectRepository, System.Colle
 
     void IEntityIterator.Skip(int piSkipCount)
     {
-        if (piSkipCount > 0)
+        if (piSkipCount > 0 && miIndex != -1)
         {
             // Worked example: on row 0 with the index at 1, Skip(2) sets the index to 2 and
             // MoveNext loads row 2; a count of 0 or less does nothing.

@@ -296,7 +296,7 @@ namespace renvevex
 		}
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				// Because miIndex is already one past the current row, adding count - 1 and
 				// reading one more row moves exactly count rows. From row 0 (miIndex 1), Skip(2)

@@ -287,7 +287,7 @@ namespace renvevex
 		}
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				// miIndex already points one past the current row, so adding count - 1 and reading
 				// one more row moves exactly count rows. From current row 1 (miIndex 2), Skip(3)

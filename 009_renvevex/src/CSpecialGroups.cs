@@ -381,7 +381,7 @@ namespace renvevex
 		/// <param name="piSkipCount">The number of items to skip.</param>
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				// The current item is row miIndex - 1, so moving the index by piSkipCount - 1 and
 				// calling MoveNext lands piSkipCount rows further on. From row 0 (index 1),

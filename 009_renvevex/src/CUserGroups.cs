@@ -325,7 +325,7 @@ namespace renvevex
 			// After Reset, row 0 is current and miIndex is 1. Skip(2) sets it to 2 and MoveNext
 			// loads row 2, so the cursor moves forward two rows. A zero or negative count does
 			// nothing.
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				miIndex += (piSkipCount - 1);
 				((IEnumerator)this).MoveNext();

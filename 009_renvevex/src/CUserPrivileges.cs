@@ -415,7 +415,7 @@ namespace renvevex
         /// </summary>
         void IEntityIterator.Skip(int piSkipCount)
         {
-            if (piSkipCount > 0)
+            if (piSkipCount > 0 && this.miIndex != -1)
             {
                 this.miIndex = this.miIndex + piSkipCount - 1;
                 ((System.Collections.IEnumerator)this).MoveNext();

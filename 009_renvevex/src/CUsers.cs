@@ -280,7 +280,7 @@ namespace renvevex
 
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				// Example: after Reset row 0 is loaded and the index is 1. Skip(3) raises it to 3,
 				// and MoveNext loads row 3, so the cursor moves forward by exactly three rows.

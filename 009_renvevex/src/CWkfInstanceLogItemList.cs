@@ -316,7 +316,7 @@ namespace renvevex
 
         void IEntityIterator.Skip(int piSkipCount)
         {
-            if (piSkipCount > 0)
+            if (piSkipCount > 0 && miIndex != -1)
             {
                 // miIndex already points past the current row, so adding n - 1 and loading makes
                 // the n-th following row current. From row 0 (index 1), Skip(3) sets index 3 and

@@ -449,7 +449,7 @@ namespace renvevex
 		/// </summary>
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				miIndex = miIndex + piSkipCount - 1;
 				((System.Collections.IEnumerator)this).MoveNext();

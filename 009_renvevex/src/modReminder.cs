@@ -749,7 +749,7 @@ namespace renvevex
             // Moves the current item forward by piSkipCount rows: with row 2 current miIndex is 3,
             // Skip(2) raises it to 4 and MoveNext loads row 4, leaving 5. A count of 0 or less
             // does nothing, and skipping beyond the last row sets -1.
-            if (piSkipCount > 0)
+            if (piSkipCount > 0 && miIndex != -1)
             {
                 miIndex += piSkipCount - 1;
                 ((System.Collections.IEnumerator)this).MoveNext();
@@ -1051,7 +1051,7 @@ namespace renvevex
         void IEntityIterator.Skip(int piSkipCount)
         {
             // Advances the current row by piSkipCount; counts of 0 or less are ignored.
-            if (piSkipCount > 0)
+            if (piSkipCount > 0 && miIndex != -1)
             {
                 miIndex += piSkipCount - 1;
                 ((System.Collections.IEnumerator)this).MoveNext();
