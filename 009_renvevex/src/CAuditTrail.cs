@@ -383,7 +383,7 @@ namespace renvevex
 		/// <param name="piSkipCount"></param>
 		void IEntityIterator.Skip(int piSkipCount)
 		{
-			if (piSkipCount > 0)
+			if (piSkipCount > 0 && miIndex != -1)
 			{
 				// This moves past piSkipCount - 1 rows and then loads the next one. From a cursor
 				// at 2, Skip(3) sets 4, MoveNext loads row 4, and the cursor ends at 5. Skip(1) is
