@@ -520,12 +520,12 @@ namespace renvevex
         #endregion
 
         /// <summary>
-        /// Raises error 8220 when ListValue is odd, such as 1 or 3. The return value is true on
-        /// every path that reaches the end.
+        /// Raises error 8220 when ListValue is odd, such as 3 or 5, except for 1, the value of bit 0.
+        /// The return value is true on every path that reaches the end.
         /// </summary>
         private bool Validate(COption poOption)
         {
-            if (poOption.ListValue % 2 != 0)
+            if (poOption.ListValue != 1 && poOption.ListValue % 2 != 0)
                 modErrorHandling.RaiseError(8220, "CBitMaskOptions:Validate");
             return true;
         }
