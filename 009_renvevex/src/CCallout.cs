@@ -116,6 +116,7 @@ public class CCallout: IXMLSerializer
 			
 			// Replaces any subscribers loaded by an earlier call.
 			moSubscribers.Clear();
+			mbHasGlobalSubscribers = false;
 			
 			var oXML = new System.Xml.XmlDocument();
 			
