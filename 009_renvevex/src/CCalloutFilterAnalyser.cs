@@ -81,6 +81,7 @@ internal class CCalloutFilterAnalyser : IVisitor
 			// true stops at the second, with lbTmp true.
 			if (loCompos.LogicalOperator == LogicalOperatorEnum.dloAnd) {
 				retBool = false;
+				lbTmp = true;
 			}
 			if (loCompos.LogicalOperator == LogicalOperatorEnum.dloOr) {
 				retBool = true;
