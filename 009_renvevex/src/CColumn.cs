@@ -116,15 +116,15 @@ namespace renvevex
 
         public string Serialize()
         {
-            // Values go between the quotes exactly as stored, and the data type is written as its
+            // Values go between the quotes with XML special characters escaped, and the data type is written as its
             // integer; for example, ColumnName Amount with an empty alias gives
             // columnname="Amount" alias="".
             string lsXML = "<column" +
-                                " columnname=" + "\"" + this.msColumnName + "\"" +
-                                " alias=" + "\"" + this.msAlias + "\"" +
-                                " entityname=" + "\"" + this.msEntityName + "\"" +
+                                " columnname=" + "\"" + System.Security.SecurityElement.Escape(this.msColumnName) + "\"" +
+                                " alias=" + "\"" + System.Security.SecurityElement.Escape(this.msAlias) + "\"" +
+                                " entityname=" + "\"" + System.Security.SecurityElement.Escape(this.msEntityName) + "\"" +
                                 " valuetype=" + "\"" + ((int)this.meDataType).ToString() + "\"" +
-                                " columnid=" + "\"" + this.msColumnID + "\"" +
+                                " columnid=" + "\"" + System.Security.SecurityElement.Escape(this.msColumnID) + "\"" +
                             "/>";
             return lsXML;
         }

@@ -276,16 +276,16 @@ namespace renvevex
             string lsXML;
             string lsTmp;
 
-            // Attribute values are written as they stand, and primaryintermediateattribute is
-            // always present, even when empty.
-            lsXML = "<join primaryentity=\"" + msPrimaryEntityName
+            // Attribute values are written with XML special characters escaped, and
+            // primaryintermediateattribute is always present, even when empty.
+            lsXML = "<join primaryentity=\"" + System.Security.SecurityElement.Escape(msPrimaryEntityName)
                   + "\" primaryentityattribute=\""
-                  + msPrimaryAttributeName
+                  + System.Security.SecurityElement.Escape(msPrimaryAttributeName)
                   + "\" primaryintermediateattribute=\""
-                  + msPrimaryIntermediateAttributeName
-                  + "\" relatedentity=\"" + msRelatedEntityName
+                  + System.Security.SecurityElement.Escape(msPrimaryIntermediateAttributeName)
+                  + "\" relatedentity=\"" + System.Security.SecurityElement.Escape(msRelatedEntityName)
                   + "\" relateentityattribute=\""
-                  + msRelatedAttributeName
+                  + System.Security.SecurityElement.Escape(msRelatedAttributeName)
                   + "\" jointype=\"" + ((int)meJoinType).ToString() + "\" >";
             // The child order is fixed: column set, then criteria, then nested joins.
             lsXML = lsXML + ((IXMLSerializer)moColumns).Serialize();

@@ -390,7 +390,7 @@ namespace renvevex
             // Root attributes are written in the order entity, maxrows, distinctmode, columnset,
             // searchmode, with enums as integers. For example, a MaxRows set to 0 is stored as 500
             // and written as maxrows="500".
-            esReturn = "<query entity=\"" + msEntityName + "\" maxrows=\"" + miMaxRows.ToString() + "\" distinctmode=\"" +
+            esReturn = "<query entity=\"" + System.Security.SecurityElement.Escape(msEntityName) + "\" maxrows=\"" + miMaxRows.ToString() + "\" distinctmode=\"" +
                        ((int) meDistinct).ToString() + "\" columnset=\"" +
                        ((int) meColumnSet).ToString() + "\" searchmode=\"" + ((int) meSearchMode).ToString() + "\">";
             var oXMLSerializer = (IXMLSerializer) moColumns;

@@ -56,7 +56,7 @@ namespace renvevex
 		{
 			// The output has the shape Deserialize reads, for example attribute Name with order 1
 			// gives a sort element with attributename Name and sortorder 1.
-			return "<sort attributename="+"\"" + msAttributeName+"\""+ " sortorder="+"\"" + ((int)meSortOrder).ToString()+"\""+"/>";
+			return "<sort attributename="+"\"" + System.Security.SecurityElement.Escape(msAttributeName)+"\""+ " sortorder="+"\"" + ((int)meSortOrder).ToString()+"\""+"/>";
 		}
 
 		#endregion

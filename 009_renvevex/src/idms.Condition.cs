@@ -252,7 +252,7 @@ namespace renvevex
 		{
 			// The valuedatatype comes from the value itself, not from AttributeType, so a null
 			// value writes VariantType.Null with empty text and reloads as null.
-			return "<condition attributename="+"\"" + msAttributeName +"\""+ 
+			return "<condition attributename="+"\"" + System.Security.SecurityElement.Escape(msAttributeName) +"\""+ 
 										" attributetype= "+"\"" + ((int)meAttributeType).ToString()+"\"" + 
 										" operator="+"\""+((int)meOperator).ToString()+"\"" +
 										" valuetype="+"\""+((int)meValueType).ToString()+"\"" +
