@@ -69,10 +69,10 @@ namespace renvevex
 				}
 				else
 				{
-					// After creation the text changes only when the context's UserID equals the
+					// After creation the text changes only when the context's UserAuditID equals the
 					// author's ID; otherwise the assignment is dropped without an error.
 					// PersistContext must already be set for this test.
-					if (moPersistCtx.UserID == moCommentBy.ID)
+					if (moPersistCtx.UserAuditID == moCommentBy.ID)
 					{
 						msComment	= value;
 						meEditFlag	|= CommentObjEditFlags.efIsDirty | CommentObjEditFlags.efCommentChanged;

@@ -79,7 +79,7 @@ namespace renvevex
 			// Deleting is allowed to the comment's author, or to anyone for whom AllowAccess with
 			// pDeleteComments returns nonzero. A refusal is audited as permission denied before
 			// error 4124 is raised and false is returned.
-			if (loCommentObject.CommentBy.ID != moDB.Session.WhoAmI.UserID && loAuthManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pDeleteComments) == 0)
+			if (loCommentObject.CommentBy.ID != moDB.Session.WhoAmI.AuditID && loAuthManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pDeleteComments) == 0)
 			{
 				
 				if ( meBaseEntityTypeCode == EntityTypeCodeEnum.etDocument || meBaseEntityTypeCode == EntityTypeCodeEnum.etDocType)
@@ -369,7 +369,7 @@ namespace renvevex
 
 					// Only the author may edit. Unlike Delete, no privilege lets another user
 					// change someone else's comment.
-					if (moDB.Session.WhoAmI.UserID == poComment.CommentBy.ID)
+					if (moDB.Session.WhoAmI.AuditID == poComment.CommentBy.ID)
 					{
 						loComment.Update(true);
 
