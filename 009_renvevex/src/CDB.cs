@@ -405,8 +405,21 @@ namespace renvevex
 			}
 			// The version is validated and the registry cached before the read-only checks, which
 			// depend on the master GUIDs read there.
-			CheckDBVersion();
-			CacheDBRegistryInfo();
+			try
+			{
+				CheckDBVersion();
+				CacheDBRegistryInfo();
+			}
+			catch (Exception)
+			{
+				if (!mbDBCanPoolConnection)
+				{
+					((IPersistContext)this).EndTrans(TransactionEnum.dbtrAbort);
+				}
+				((IPersistContext)this).Close();
+				meState = DBStateEnum.dbStateClosed;
+				throw;
+			}
 			// A mismatched master makes the database read-only outright. Otherwise, a read-only
 			// file attribute is consulted only when the adaptor reports file-locked databases, and
 			// an on-hold connector overrides that reason with its own.
@@ -1037,6 +1050,8 @@ namespace renvevex
 			dbCommand.CommandTimeout = miCommandTimeout;
 			dbCommand.CommandText = GetQueryString(poQuery);
 			DbDataReader dbDataReader = dbCommand.ExecuteReader();
+			try
+			{
 			int num = 100;
 			while (dbDataReader.Read())
 			{
@@ -1057,7 +1072,7 @@ namespace renvevex
 								num2 += num;
 								num3 = dbDataReader.GetBytes(0, num2, array, 0, num);
 							}
-							binaryWriter.Write(array, 0, (int)num3 - 1);
+							binaryWriter.Write(array, 0, (int)num3);
 							binaryWriter.Flush();
 							binaryWriter.Close();
 						}
@@ -1104,7 +1119,12 @@ namespace renvevex
 					memoryStream2.Close();
 				}
 			}
-			((IPersistContext)this).Close();
+			}
+			finally
+			{
+				dbDataReader.Close();
+				((IPersistContext)this).Close();
+			}
 		}
 
 		/// <summary>

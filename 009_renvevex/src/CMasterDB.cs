@@ -314,6 +314,8 @@ namespace renvevex
 
             // A version already known to the connector avoids probing the schema; otherwise
             // GetDBVersion works it out from the tables that exist.
+            try
+            {
             if (string.IsNullOrEmpty(moDBConnector.DBVersion))
             {
                 GetDBVersion();
@@ -325,6 +327,14 @@ namespace renvevex
             // The result is not used here; a mismatch surfaces only through the error that
             // CheckDBVersion raises.
             CheckDBVersion();
+            }
+            catch (Exception)
+            {
+                ((IPersistContext)this).EndTrans(TransactionEnum.dbTransAbort);
+                ((IPersistContext)this).Close();
+                meState = DBStateEnum.dbStateClosed;
+                throw;
+            }
             // The file check applies only to adaptors that report the read-only attribute. The
             // database file path is built from the connector's location and name, and a missing
             // file throws because ThrowException mode is passed.
@@ -1034,6 +1044,8 @@ namespace renvevex
             loCmd.CommandTimeout = miCommandTimeout;
             loCmd.CommandText = GetQueryString(poQuery);
             DbDataReader loReader = loCmd.ExecuteReader();
+            try
+            {
             int bufferSize = 100; // Size of the BLOB buffer.
             while (loReader.Read())
             {
@@ -1108,7 +1120,12 @@ namespace renvevex
 
                 }
             }
-            ((IPersistContext)this).Close();
+            }
+            finally
+            {
+                loReader.Close();
+                ((IPersistContext)this).Close();
+            }
         }
 
         /// <summary>

@@ -315,7 +315,17 @@ namespace renvevex
 				((IPersistContext)this).BeginTrans();
 			}
 
-			msDBVersion = GetDBVersion();
+			try
+			{
+				msDBVersion = GetDBVersion();
+			}
+			catch (Exception)
+			{
+				((IPersistContext)this).EndTrans(TransactionEnum.dbEnd);
+				((IPersistContext)this).Close();
+				meState = DBStateEnum.dbStateClosed;
+				throw;
+			}
 
 			///CHECK IF FILE IS READ ONLY
 			if (moDBAdaptor.DBAttributes(DBAttributeEnum.dbAtrFileDB))
@@ -664,7 +674,8 @@ namespace renvevex
 			loCommand.CommandType = System.Data.CommandType.Text;
 			loCommand.CommandText = this.GetQueryString(poQuery);
 			DbDataReader loReader = loCommand.ExecuteReader();
-
+			try
+			{
 			while (loReader.Read())
 			{ // more , if we have multiple image field record we should loop
 				lPosition = 0;
@@ -742,7 +753,12 @@ namespace renvevex
 			}
 
 			oImage.Dispose();
-			((IPersistContext)this).Close();
+			}
+			finally
+			{
+				loReader.Close();
+				((IPersistContext)this).Close();
+			}
 
 		}
 

@@ -390,6 +390,20 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void Job7_StampImageReadBackWhole()
+        {
+            // The image blob comes back from the data DB byte for byte ("stamp" is 10 bytes of UTF-16).
+            CAnnotationManager loAnnotations = new CAnnotationManager { DB = moDms.DB };
+            CStamp loStamp = new CStamp { StampLabel = "W" + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            CImage loStampImage = new CImage();
+            loStampImage.FromText("stamp", "stamp.txt", "");
+            loStamp.Image = loStampImage;
+            int liStamp = loAnnotations.SaveStamp(loStamp);
+            Assert.True(liStamp > 0);
+            Assert.Equal("stamp", loAnnotations.RetriveStamp(liStamp).Image.ToText());
+        }
+
+        [Fact]
         public void Job7_TagAndRelatedDocumentOnADataItem()
         {
             // A data entity of its own (admin's role 1 gets its privileges), seen by a new mount.
