@@ -161,6 +161,11 @@ namespace renvevex
             moUserNameProp.IsNullValue = true;
             moPasswordProp.IsNullValue = true;
 
+            if (moCreator == null)
+                moCreator = new CSecurityObjectProxy();
+            if (moOwner == null)
+                moOwner = new CSecurityObjectProxy();
+
             moCreator.ID = 1; // DMS_ADMINISTRATOR_USER_ID
             moCreator.PrincipalType = SecurityPrincipalTypeEnum.User;
 
@@ -426,7 +431,7 @@ namespace renvevex
              + "VALUES (" + lsNewOID
              + "," + moPersistCtx.Adaptor().DBStringW(msDisplayName, false, 255)
              + "," + moPersistCtx.Adaptor().DBStringW(DBName, false, 255)
-             + "," + moPersistCtx.Adaptor().DBStringW(DBLocation, false, 255)
+             + "," + moPersistCtx.Adaptor().DBStringW(RelativeDBLocation, false, 255)
              + "," + ((int)DBType).ToString()
              + "," + ((int)NetworkProtocol).ToString();
 
@@ -607,7 +612,7 @@ namespace renvevex
             {
                 moPassThroughQuery.SQL = moPassThroughQuery.SQL +
                 ",DBName = " + moPersistCtx.Adaptor().DBStringW(DBName, false, 255) +
-                ",DBLocation = " + moPersistCtx.Adaptor().DBStringW(DBLocation, false, 255) +
+                ",DBLocation = " + moPersistCtx.Adaptor().DBStringW(RelativeDBLocation, false, 255) +
                 ",DBType = " + ((int)DBType).ToString() +
                 ",ConnectionType = " + ((int)NetworkProtocol).ToString() +
                 ",PromptForPassword = " + moPersistCtx.Adaptor().DBBool(InteractiveLogin) +
@@ -1189,7 +1194,7 @@ namespace renvevex
             }
             catch (Exception loErr)
             {
-                modErrorHandling.RaiseError(61443, "CDBConnector:TestConnection", loDbConnection.Database, loErr.Message);
+                modErrorHandling.RaiseError(61443, "CDBConnector:TestConnection", loDbConnection == null ? string.Empty : loDbConnection.Database, loErr.Message);
                 return false;
             }
         }
@@ -1308,6 +1313,7 @@ namespace renvevex
                             if (Convert.ToInt32(moPersistCtx.ExecuteScalar(moPTQuery, (0).ToString())) != 0)
                             {
                                 modErrorHandling.RaiseError(8441, "CDBConnector:Validate ", DBName);
+                                moUnregDB.Unmount();
                                 return false;
                             }
                         }
@@ -1320,11 +1326,12 @@ namespace renvevex
                             if (moUnregDB.MasterDBGuid != moMasterDB.DBGUID)
                             {
                                 modErrorHandling.RaiseError(8301, "CDBConnector:Validate ", DBName);
+                                moUnregDB.Unmount();
                                 return false;
                             }
                         }
-                        // Unmount runs only on this success path; the earlier returns leave
-                        // moUnregDB mounted.
+                        // Unmount on the success path; the failing checks above unmount before
+                        // returning.
                         moUnregDB.Unmount();
                     }
                     else
