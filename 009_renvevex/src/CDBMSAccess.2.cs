@@ -731,11 +731,10 @@ namespace renvevex
 				if (strAccessCondition.Length != 0)
 				{
 					lstrWhereClause = lstrWhereClause + " AND (" + strAccessCondition + ")";
-					if (lstrStrippedWhereClause.Length != 0)
-					{
-						lstrWhereClause = lstrWhereClause + " AND (" + lstrStrippedWhereClause + ")";
-					}
-
+				}
+				if (lstrStrippedWhereClause.Length != 0)
+				{
+					lstrWhereClause = lstrWhereClause + " AND (" + lstrStrippedWhereClause + ")";
 				}
 			}
 			else
@@ -747,6 +746,10 @@ namespace renvevex
 					{
 						lstrWhereClause = lstrWhereClause + " AND (" + lstrStrippedWhereClause + ")";
 					}
+				}
+				else if (lstrStrippedWhereClause.Length != 0)
+				{
+					lstrWhereClause = "(" + lstrStrippedWhereClause + ")";
 				}
 
 			}

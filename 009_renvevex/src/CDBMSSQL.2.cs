@@ -840,10 +840,10 @@ namespace renvevex
                     // Produces "criteria AND (access)". For example, "X=1" becomes "X=1 AND
                     // (<access>) AND ( tblDocument.MarkForDeletion = 0 )".
                     sCondition = sCondition + " AND (" + sAC + ")";
-                    if (sArchiveCondition.Length != 0)
-                    {
-                        sCondition = sCondition + " AND (" + sArchiveCondition + ")";
-                    }
+                }
+                if (sArchiveCondition.Length != 0)
+                {
+                    sCondition = sCondition + " AND (" + sArchiveCondition + ")";
                 }
             }
             else
@@ -859,6 +859,10 @@ namespace renvevex
                     {
                         sCondition = sCondition + " AND (" + sArchiveCondition + ")";
                     }
+                }
+                else if (sArchiveCondition.Length != 0)
+                {
+                    sCondition = "(" + sArchiveCondition + ")";
                 }
             }
 

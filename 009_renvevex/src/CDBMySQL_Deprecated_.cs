@@ -839,19 +839,17 @@ namespace renvevex
                                                        oEnt.EntityTypeCode);
             
             // Criteria, access filter and mark filter are ANDed, with the access filter in
-            // parentheses. The mark filter is only added together with a non-empty access filter;
-            // if AccessCheckCondition returns an empty string, both are left out and only the
-            // criteria remain.
+            // parentheses. The mark filter is added even when AccessCheckCondition returns an
+            // empty string.
             if (oWhere.Length != 0)
             {
                 if (sAccessCheck.Length != 0)
                 {
                     oWhere = oWhere + " AND (" + sAccessCheck + ")";
-
-                    if (oMarkWhere.Length != 0)
-                    {
-                        oWhere = oWhere + " AND (" + oMarkWhere + ")";
-                    }
+                }
+                if (oMarkWhere.Length != 0)
+                {
+                    oWhere = oWhere + " AND (" + oMarkWhere + ")";
                 }
             }
 
@@ -865,6 +863,10 @@ namespace renvevex
                     {
                         oWhere = oWhere + " AND (" + oMarkWhere + ")";
                     }
+                }
+                else if (oMarkWhere.Length != 0)
+                {
+                    oWhere = "(" + oMarkWhere + ")";
                 }
             }
 
