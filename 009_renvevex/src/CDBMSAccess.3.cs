@@ -81,7 +81,7 @@ namespace renvevex
                         // text is empty, the bare OR expression becomes the whole FROM text.
                         if (lsDerivedTableFrom.Length > 0)
                         {
-                            lsDerivedTableFrom = lsDerivedTableFrom + "AND (" + loEntity.SchemaName + ".DBMask = " + ((int)DBMaskValue.PriviZo).ToString()
+                            lsDerivedTableFrom = lsDerivedTableFrom + " AND (" + loEntity.SchemaName + ".DBMask = " + ((int)DBMaskValue.PriviZo).ToString()
                                 + " OR " + loEntity.SchemaName + ".DBMask = " + ((int)DBMaskValue.Both).ToString() + ")";
                         }
                         else
