@@ -656,7 +656,7 @@ namespace renvevex
                                 {
                                     _Objectsb.Append(" AND " + lsRelatedEntityAlias + "." + relationView.RICAttributeSchemaName);
                                 }
-                                _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
+                                _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.RIConditionOp));
                                 _Objectsb.Append(relationView.RIConditionValue);
                             }
                             // The intersect join is closed before the primary table is added, so
@@ -737,7 +737,7 @@ namespace renvevex
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsIntersectAlias + "." + relationView.RICAttributeSchemaName);
+                                        _Objectsb.Append(" AND " + lsIntersectAlias + "." + relationView.PICAttributeSchemaName);
                                     }
                                     _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
                                     _Objectsb.Append(relationView.PIConditionValue);
@@ -830,6 +830,7 @@ namespace renvevex
                     // joined against that alias. The counter and the accumulators keep flowing
                     // through the ref parameters.
                     psFromClause = ProcessLinkedEntitiesEx(poDB, entityObject, psFromClause, poParameters, peColumnset, lsRelatedEntityAlias, loJoin.Joins, ref plCtr, ref psExtendedCriteria, ref psExtendedOIDs, ref pbDistinct);
+                    _Objectsb = new StringBuilder(psFromClause);
                     // Moving the counter forward after the recursion gives the next sibling join a
                     // suffix not used by this join or by any of its descendants.
                     plCtr = plCtr + 1;

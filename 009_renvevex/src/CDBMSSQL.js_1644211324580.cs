@@ -720,7 +720,7 @@ namespace renvevex
 							{
 								moBuilder.Append(" AND " + lsRelSchemName + "." + loRelation.RICAttributeSchemaName);
 							}
-							moBuilder.Append(moddmsHelper.ConditionOperatorToString(loRelation.PIConditionOp));
+							moBuilder.Append(moddmsHelper.ConditionOperatorToString(loRelation.RIConditionOp));
 							moBuilder.Append(loRelation.RIConditionValue);
 						}
 
@@ -812,7 +812,7 @@ namespace renvevex
 								}
 								else
 								{
-									moBuilder.Append(" AND " + lsIntersectAlias + "." + loRelation.RICAttributeSchemaName);
+									moBuilder.Append(" AND " + lsIntersectAlias + "." + loRelation.PICAttributeSchemaName);
 								}
 								moBuilder.Append(moddmsHelper.ConditionOperatorToString(loRelation.PIConditionOp));
 								moBuilder.Append(loRelation.PIConditionValue);
@@ -910,6 +910,7 @@ namespace renvevex
 				// and it starts from the current counter value.
 				psFromClause = ProcessLinkedEntitiesEx(poDB, loRelatedEntity, psFromClause, poParameters, peColumnset, lsRelSchemName, loJoin.Joins, ref plCtr,
 									 ref psExtendedCriteria, ref psExtendedOIDs, ref pbDistinct);
+				moBuilder = new StringBuilder(psFromClause);
 
 				// After a join and all its children are done, the counter moves on so that the
 				// next sibling gets new alias suffixes.
