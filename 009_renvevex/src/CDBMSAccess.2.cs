@@ -584,8 +584,8 @@ namespace renvevex
 						// ,FieldList_Ext.FieldListID " and is appended to the select list, so the
 						// DISTINCT select contains every ORDER BY column.
 						lstrStrippedOrderByClause = "," + lstrOrderByClause;
-						lstrStrippedOrderByClause = lstrStrippedOrderByClause.Replace("ASC", "");
-						lstrStrippedOrderByClause = lstrStrippedOrderByClause.Replace("DESC", "");
+						lstrStrippedOrderByClause = lstrStrippedOrderByClause.Replace(" ASC", " ");
+						lstrStrippedOrderByClause = lstrStrippedOrderByClause.Replace(" DESC", " ");
 						lstrSelect = lstrSelect + lstrStrippedOrderByClause;
 					}
 					lstrOrderByClause = " ORDER BY " + lstrOrderByClause;
@@ -853,8 +853,8 @@ namespace renvevex
 						// list, for example ",tblDocument.Title ,tblDocument.DocumentID ", so
 						// DISTINCT can sort by those columns.
 						lstrStrippedOrderByClause = "," + lstrOrderByClause;
-						lstrStrippedOrderByClause = lstrStrippedOrderByClause.Replace("ASC", "");
-						lstrStrippedOrderByClause = lstrStrippedOrderByClause.Replace("DESC", "");
+						lstrStrippedOrderByClause = lstrStrippedOrderByClause.Replace(" ASC", " ");
+						lstrStrippedOrderByClause = lstrStrippedOrderByClause.Replace(" DESC", " ");
 						lstrSelect = lstrSelect + lstrStrippedOrderByClause;
 					}
 					lstrOrderByClause = " ORDER BY " + lstrOrderByClause;

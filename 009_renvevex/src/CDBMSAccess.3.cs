@@ -295,8 +295,8 @@ namespace renvevex
                     {
                         lsOrderByColumns = string.Empty;
                         lsOrderByColumns = "," + lsOrderBySQL;
-                        lsOrderByColumns = lsOrderByColumns.Replace("ASC", "");
-                        lsOrderByColumns = lsOrderByColumns.Replace("DESC", "");
+                        lsOrderByColumns = lsOrderByColumns.Replace(" ASC", " ");
+                        lsOrderByColumns = lsOrderByColumns.Replace(" DESC", " ");
                         lsDerivedTableSelect = lsDerivedTableSelect + lsOrderByColumns;
                     }
 

@@ -689,8 +689,8 @@ namespace renvevex
                         // Removes the direction words to leave column names. "T.A ASC,T.B DESC"
                         // becomes ",T.A ,T.B " and is appended to the field list.
                         sDupCheck = "," + sOrder;
-                        sDupCheck = sDupCheck.Replace("ASC", "");
-                        sDupCheck = sDupCheck.Replace("DESC", "");
+                        sDupCheck = sDupCheck.Replace(" ASC", " ");
+                        sDupCheck = sDupCheck.Replace(" DESC", " ");
                         sFieldList += sDupCheck;
                     }
 
@@ -952,8 +952,8 @@ namespace renvevex
                         sDupCheck = string.Empty;
 
                         sDupCheck = "," + sOrder;
-                        sDupCheck = sDupCheck.Replace("ASC", "");
-                        sDupCheck = sDupCheck.Replace("DESC", "");
+                        sDupCheck = sDupCheck.Replace(" ASC", " ");
+                        sDupCheck = sDupCheck.Replace(" DESC", " ");
                         sFieldList += sDupCheck;
                     }
 

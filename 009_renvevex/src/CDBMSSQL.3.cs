@@ -254,8 +254,8 @@ namespace renvevex
                         // With two sort columns, "X.A ASC,X.B DESC" becomes ",X.A ,X.B ", which is
                         // appended to the select list.
                         lsTemp3 = "," + lsOrderContribution;
-                        lsTemp3 = lsTemp3.Replace("ASC", "");
-                        lsTemp3 = lsTemp3.Replace("DESC", "");
+                        lsTemp3 = lsTemp3.Replace(" ASC", " ");
+                        lsTemp3 = lsTemp3.Replace(" DESC", " ");
                         lsTemp = lsTemp + lsTemp3; //with DISTINCT, SQL Server requires the ORDER BY columns to be part of the select list
                         #endregion
                     }

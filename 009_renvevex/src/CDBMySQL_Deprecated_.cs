@@ -708,8 +708,8 @@ namespace renvevex
                         // ,FieldList_Ext.Size ,FieldList_Ext.FieldListID ".
                         sWhereClause3 = string.Empty;
                         sWhereClause3 = "," + oSort;
-                        sWhereClause3 = sWhereClause3.Replace("ASC", "");
-                        sWhereClause3 = sWhereClause3.Replace("DESC", "");
+                        sWhereClause3 = sWhereClause3.Replace(" ASC", " ");
+                        sWhereClause3 = sWhereClause3.Replace(" DESC", " ");
                         sFieldList += sWhereClause3;
                     }
 
