@@ -413,15 +413,25 @@ namespace renvevex
 				psResult = psResult.Substring(0, plLength);
 			}
 			// ECM-162, if the last char is the separate "'", remove it from the result string.
-			if (psResult.EndsWith("'") && psResult.Substring(psResult.Length - 2, 1) != "'")
+			if (EndsWithOddQuoteRun(psResult))
 			{
 				// Truncation can split an escaped pair and leave one quote that would close the
-				// literal early; a final quote not preceded by another is dropped. With plLength
+				// literal early; an odd run of final quotes loses its last quote. With plLength
 				// 4, abc'd escapes to abc''d, is cut to abc', and ends as abc, giving N'abc'.
 				psResult = psResult.Substring(0, psResult.Length - 1);
 			}
 			modelReturn = "N'" + psResult + "'";
 			return modelReturn;
+		}
+
+		private static bool EndsWithOddQuoteRun(string psText)
+		{
+			int lCount = 0;
+			while (lCount < psText.Length && psText[psText.Length - 1 - lCount] == '\'')
+			{
+				lCount++;
+			}
+			return (lCount % 2) == 1;
 		}
 
 		/// <summary>
@@ -530,7 +540,7 @@ namespace renvevex
 				psResult = psResult.Substring(0, plLength);
 			}
 			// ECM-162, if the last char is the separate "'", remove it from the result string.
-			if (psResult.EndsWith("'") && psResult.Substring(psResult.Length - 2, 1) != "'")
+			if (EndsWithOddQuoteRun(psResult))
 			{
 				// With plLength 3, ab'c escapes to ab''c, is cut to ab', and becomes ab, giving
 				// 'ab'.
