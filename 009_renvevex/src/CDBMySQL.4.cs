@@ -858,7 +858,7 @@ namespace renvevex
                                 // Compact set: the view reads <field>Name from vtblDocument, and
                                 // the derived list gets NULL under that name.
                                 ls_VIEW_ENTITY_ATTRIBUTES = ls_VIEW_ENTITY_ATTRIBUTES + ls_DERIVED_VIEW_NAME + "." + loField.SchemaName + "Name,";
-                                ls_ENTITY_ATTRIBUTES = ls_ENTITY_ATTRIBUTES + "," + "NULL" + " AS " + loField.SchemaName + "Name";
+                                ls_ENTITY_ATTRIBUTES = ls_ENTITY_ATTRIBUTES + "NULL" + " AS " + loField.SchemaName + "Name,";
                             }
                         }
                     }
