@@ -87,6 +87,7 @@ namespace renvevex
                 // never carried into the next.
                 lsLinkEntityCriteria = string.Empty;
                 lbLinkEntityISNeedSpecialFilter = false;
+                lsLinkedEntityOIDAlias = string.Empty;
                 // Case-insensitive comparison chooses the direction: when the current entity is
                 // the relation's primary side, the linked entity is the related side; otherwise
                 // the linked entity is the primary side, handled in the else branch.
@@ -357,7 +358,7 @@ namespace renvevex
                             if (!lbLinkEntityISNeedSpecialFilter
                                 && loRelation.HasRelatedToIntersectCondition
                                 && loRelation.RICEntitySchemaName.ToLower() != lsLinkedEntitySchemaName.ToLower()
-                                && loRelation.RICEntitySchemaName.ToLower() != lsIntersection.ToLower())
+                                && loRelation.RICEntitySchemaName.ToLower() != lsIntersectEntity.ToLower())
                             {
                                 lbLinkEntityISNeedSpecialFilter = true;
                             }
@@ -407,6 +408,11 @@ namespace renvevex
                             // advanced counter.
                             lsBuilder = new System.Text.StringBuilder("(" + lsBuilder.ToString() + " INNER JOIN " + lsRelatedTableSchemaName);
                             lsBuilder.Append(" ON (" + lsIntersection + "." + loRelation.RIAttributeSchemaName + " = " + loRelation.RelatedEntitySchemaName + plCtr.ToString() + "." + loRelation.RelatedAttributeSchemaName);
+                            lsNextEntityAlias = lsLinkedEntitySchemaName + plCtr.ToString();
+                            if (peColumnset == ColumnSetEnum.csCustom && loJoin.Columns.Count > 0)
+                            {
+                                lsLinkedEntityOIDAlias = lsNextEntityAlias + "." + loLinkedEntity.Attributes.PrimaryKey.SchemaName + " AS " + loJoin.JoinID + "OID";
+                            }
                             // The related-to-intersect condition column is qualified by the linked
                             // table when the condition entity is the linked schema, and by the
                             // intersect alias otherwise, followed by the RI operator and value.
@@ -535,9 +541,8 @@ namespace renvevex
                     {
                         lsRelatedEntityAlias = psEntityAlias;
                     }
-                    // Child joins in this direction are attached using the current entity's alias,
-                    // not the linked table's alias.
-                    lsNextEntityAlias = lsRelatedEntityAlias;
+                    // Child joins of this join attach to the linked table's alias.
+                    lsNextEntityAlias = lsLinkedEntityAliasName;
 
                     // Default linked-table text, replaced by a version join when a special filter
                     // applies.
@@ -575,22 +580,22 @@ namespace renvevex
                                 {
                                     if (loLinkedEntity.EntityTypeCode == (int)EntityTypeCodeEnum.ectEdmsDocument)
                                     {
-                                        lsRelatedTableSchemaName = lsLinkedEntitySchemaName + " AS " + lsLinkedEntityAliasName + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (" + lsRelatedEntityAlias + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1 AND " + lsRelatedEntityAlias + ".DocumentID > 0) ";
+                                        lsRelatedTableSchemaName = lsLinkedEntitySchemaName + " AS " + lsLinkedEntityAliasName + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (" + lsLinkedEntityAliasName + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1 AND " + lsLinkedEntityAliasName + ".DocumentID > 0) ";
                                     }
                                     else
                                     {
-                                        lsRelatedTableSchemaName = "((" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntityAliasName + " INNER JOIN tblDocument AS tblDocument" + plCtr.ToString() + " ON (" + lsRelatedEntityAlias + "." + loLinkedEntity.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr.ToString() + ".DocumentID AND tblDocument" + plCtr.ToString() + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (tblDocument" + plCtr.ToString() + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1))";
+                                        lsRelatedTableSchemaName = "((" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntityAliasName + " INNER JOIN tblDocument AS tblDocument" + plCtr.ToString() + " ON (" + lsLinkedEntityAliasName + "." + loLinkedEntity.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr.ToString() + ".DocumentID AND tblDocument" + plCtr.ToString() + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (tblDocument" + plCtr.ToString() + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1))";
                                     }
                                 }
                                 else
                                 {
                                     if (loLinkedEntity.EntityTypeCode == (int)EntityTypeCodeEnum.ectEdmsVirtualDocument)
                                     {
-                                        lsRelatedTableSchemaName = lsLinkedEntitySchemaName + " AS " + lsLinkedEntityAliasName + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (" + lsRelatedEntityAlias + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1 AND " + lsRelatedEntityAlias + ".DocumentID < 0) ";
+                                        lsRelatedTableSchemaName = lsLinkedEntitySchemaName + " AS " + lsLinkedEntityAliasName + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (" + lsLinkedEntityAliasName + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1 AND " + lsLinkedEntityAliasName + ".DocumentID < 0) ";
                                     }
                                     else
                                     {
-                                        lsRelatedTableSchemaName = "((" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntityAliasName + " INNER JOIN tblDocument AS tblDocument" + plCtr.ToString() + " ON (" + lsRelatedEntityAlias + "." + loLinkedEntity.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr.ToString() + ".DocumentID AND tblDocument" + plCtr.ToString() + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (tblDocument" + plCtr.ToString() + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1))";
+                                        lsRelatedTableSchemaName = "((" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntityAliasName + " INNER JOIN tblDocument AS tblDocument" + plCtr.ToString() + " ON (" + lsLinkedEntityAliasName + "." + loLinkedEntity.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr.ToString() + ".DocumentID AND tblDocument" + plCtr.ToString() + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (tblDocument" + plCtr.ToString() + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1))";
                                     }
                                 }
                             }
@@ -720,7 +725,7 @@ namespace renvevex
                             if (!lbLinkEntityISNeedSpecialFilter
                                 && loRelation.HasPrimaryToIntersectCondition
                                 && loRelation.PICEntitySchemaName.ToLower() != lsRelatedEntitySchemaName.ToLower()
-                                && loRelation.PICEntitySchemaName.ToLower() != lsIntersection.ToLower())
+                                && loRelation.PICEntitySchemaName.ToLower() != lsIntersectEntity.ToLower())
                             {
                                 lbLinkEntityISNeedSpecialFilter = true;
                             }
@@ -739,22 +744,22 @@ namespace renvevex
                                         // These shapes alias the linked table by its schema name
                                         // plus the advanced counter; for example, tblP with
                                         // counter 4 gives tblP4 and tblDocVersions4.
-                                        lsRelatedTableSchemaName = "(" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntitySchemaName + plCtr.ToString() + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (" + lsRelatedEntityAlias + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1 AND " + lsRelatedEntityAlias + ".DocumentID > 0)) ";
+                                        lsRelatedTableSchemaName = "(" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntitySchemaName + plCtr.ToString() + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (" + lsLinkedEntitySchemaName + plCtr.ToString() + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1 AND " + lsLinkedEntitySchemaName + plCtr.ToString() + ".DocumentID > 0)) ";
                                     }
                                     else
                                     {
-                                        lsRelatedTableSchemaName = "((" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntitySchemaName + plCtr.ToString() + " INNER JOIN tblDocument AS tblDocument" + plCtr.ToString() + " ON (" + lsRelatedEntityAlias + "." + loLinkedEntity.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr.ToString() + ".DocumentID AND tblDocument" + plCtr.ToString() + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (tblDocument" + plCtr.ToString() + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1))";
+                                        lsRelatedTableSchemaName = "((" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntitySchemaName + plCtr.ToString() + " INNER JOIN tblDocument AS tblDocument" + plCtr.ToString() + " ON (" + lsLinkedEntitySchemaName + plCtr.ToString() + "." + loLinkedEntity.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr.ToString() + ".DocumentID AND tblDocument" + plCtr.ToString() + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (tblDocument" + plCtr.ToString() + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1))";
                                     }
                                 }
                                 else
                                 {
                                     if (loLinkedEntity.EntityTypeCode == (int)EntityTypeCodeEnum.ectEdmsVirtualDocument)
                                     {
-                                        lsRelatedTableSchemaName = "(" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntitySchemaName + plCtr.ToString() + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (" + lsRelatedEntityAlias + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1 AND " + lsRelatedEntityAlias + ".DocumentID < 0)) ";
+                                        lsRelatedTableSchemaName = "(" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntitySchemaName + plCtr.ToString() + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (" + lsLinkedEntitySchemaName + plCtr.ToString() + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1 AND " + lsLinkedEntitySchemaName + plCtr.ToString() + ".DocumentID < 0)) ";
                                     }
                                     else
                                     {
-                                        lsRelatedTableSchemaName = "((" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntitySchemaName + plCtr.ToString() + " INNER JOIN tblDocument AS tblDocument" + plCtr.ToString() + " ON (" + lsRelatedEntityAlias + "." + loLinkedEntity.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr.ToString() + ".DocumentID AND tblDocument" + plCtr.ToString() + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (tblDocument" + plCtr.ToString() + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1))";
+                                        lsRelatedTableSchemaName = "((" + lsLinkedEntitySchemaName + " AS " + lsLinkedEntitySchemaName + plCtr.ToString() + " INNER JOIN tblDocument AS tblDocument" + plCtr.ToString() + " ON (" + lsLinkedEntitySchemaName + plCtr.ToString() + "." + loLinkedEntity.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr.ToString() + ".DocumentID AND tblDocument" + plCtr.ToString() + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr.ToString() + " ON (tblDocument" + plCtr.ToString() + ".DocumentID = tblDocVersions" + plCtr.ToString() + ".DocumentID AND tblDocVersions" + plCtr.ToString() + ".FileMajorVersion = -1))";
                                     }
                                 }
                             }
@@ -768,6 +773,11 @@ namespace renvevex
                             // The second join matches the intersect table's PI attribute to the
                             // primary attribute on PrimaryEntitySchemaName plus the counter.
                             lsBuilder.Append(" ON (" + lsIntersection + "." + loRelation.PIAttributeSchemaName + " = " + loRelation.PrimaryEntitySchemaName + plCtr.ToString() + "." + loRelation.PrimaryAttributeSchemaName);
+                            lsNextEntityAlias = lsLinkedEntitySchemaName + plCtr.ToString();
+                            if (peColumnset == ColumnSetEnum.csCustom && loJoin.Columns.Count > 0)
+                            {
+                                lsLinkedEntityOIDAlias = lsNextEntityAlias + "." + loLinkedEntity.Attributes.PrimaryKey.SchemaName + " AS " + loJoin.JoinID + "OID";
+                            }
                             if (loRelation.HasPrimaryToIntersectCondition)
                             {
                                 // The primary-to-intersect condition is qualified by the linked
@@ -874,6 +884,7 @@ namespace renvevex
                 // columns and distinct flag are shared by reference, so all of them reflect the
                 // whole subtree when it returns.
                 psFromClause = ProcessLinkedEntitiesEx(poDB, loLinkedEntity, psFromClause, poParameters, peColumnset, lsNextEntityAlias, loJoin.Joins, ref plCtr, ref psExtendedCriteria, ref psExtendedOIDs, ref pbDistinct);
+                lsBuilder = new System.Text.StringBuilder(psFromClause);
                 // The counter advances after the subtree has been processed. For example, a join
                 // handled at 0 with one plain child leaves the counter at 2 for the next sibling,
                 // because the child advances it to 1 and this line advances it to 2.
