@@ -471,11 +471,10 @@ namespace renvevex
             // length.
             if (!pbIsLargeText && result.Length > plLength)
                 result = result.Substring(0, plLength);
-            // Only the character just before the last quote is checked. A cut through a doubled
-            // pair leaves a quote preceded by a non-quote, which would close the literal early, so
-            // that quote is dropped; an intact pair such as x'' stays as is.
-            if (result.EndsWith(@"'") && !(result.Substring(result.Length - 2, 1) == @"'"))
-                result = result.Substring(0, result.Length - 1);
+            // A cut through a doubled quote or backslash pair leaves an odd trailing run, which
+            // would break the literal, so that last character is dropped; an intact pair such as
+            // x'' stays as is.
+            result = TrimSplitEscape(result);
 
             return "'" + result + "'";
         }
@@ -493,10 +492,21 @@ namespace renvevex
             result = result.Replace("\\", "\\\\");
             if (!pbIsLargeText && result.Length > plLength)
                 result = result.Substring(0, plLength);
-            if (result.EndsWith(@"'") && !(result.Substring(result.Length - 2, 1) == @"'"))
-                result = result.Substring(0, result.Length - 1);
+            result = TrimSplitEscape(result);
 
             return "'" + result + "'";
+        }
+        private static string TrimSplitEscape(string psValue)
+        {
+            if (psValue.Length == 0)
+                return psValue;
+            char lastChar = psValue[psValue.Length - 1];
+            if (lastChar != '\'' && lastChar != '\\')
+                return psValue;
+            int run = 0;
+            while (run < psValue.Length && psValue[psValue.Length - 1 - run] == lastChar)
+                run++;
+            return (run % 2 == 1) ? psValue.Substring(0, psValue.Length - 1) : psValue;
         }
         /// <summary>
         /// Returns the fixed value -1 on every call without consulting the server.

@@ -148,6 +148,24 @@ namespace DmsStartTests
         }
 
         [Fact]
+        public void A_text_cut_at_its_limit_through_a_backslash_stays_one_literal()
+        {
+            CAuthenticationManager loAuthMgr = NewAuthManager("DmsStartTests-literal");
+            CSessionContext loSession = Login(loAuthMgr);
+            try
+            {
+                IPersistContext loMaster = loSession.MasterDB;
+                CPassThroughQuery loQuery = new CPassThroughQuery();
+                loQuery.SQL = "SELECT " + loMaster.Adaptor().DBStringW(@"D:\Archive\2024", false, 12);
+                Assert.Equal(@"D:\Archive", loMaster.ExecuteScalar(loQuery, "-"));
+            }
+            finally
+            {
+                loAuthMgr.Logout(loSession);
+            }
+        }
+
+        [Fact]
         public void Data_DB_1_mounts_lists_its_entities_and_keeps_registry_settings()
         {
             CAuthenticationManager loAuthMgr = NewAuthManager("DmsStartTests-mount");
