@@ -66,13 +66,13 @@ namespace renvevex
                 return false;
             }
 
-            // Only the root file store folder is validated. Each occurrence of the .\\ marker in
+            // Only the root file store folder is validated. Each occurrence of the .\ marker in
             // the value is replaced with the configured root data folder, and that directory must
             // exist. Otherwise error 8201 is raised with the resolved path and nothing is stored.
             if ((int)DBRegKeysEnum.dbrkRootFileStoreFolder == (int)peRegKey)
             {
                 string sRootDataFolder = moDBRegistry.GetValueForKey(RegKeysEnum.drkRootDataFolder, moDB.Session.ConfigFolder);
-                string sResolvedRootFileStoreFolder = psKeyValue.Replace(@".\\", sRootDataFolder);
+                string sResolvedRootFileStoreFolder = psKeyValue.Replace(".\\", sRootDataFolder);
                 if (basFileManagement.CheckIfFileExists(sResolvedRootFileStoreFolder, FileAttribute.Directory, ErrorModeEnum.IgnoreAndContinue) == false)
                 {
                     modErrorHandling.RaiseError(8201, "CDBRegistry:SetDBRegistryKey", sResolvedRootFileStoreFolder);
