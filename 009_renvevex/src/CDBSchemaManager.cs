@@ -463,25 +463,25 @@ namespace renvevex
             }
 
             // If the entity is archivable and not yet listed, its record is appended, with a '|'
-            // separator unless the list is empty. Presence is tested with Contains on the schema
-            // name.
-            if (bArchiveable && !sClientCache.Contains(sEntitySchemaName))
+            // separator unless the list is empty. Presence is tested by comparing each record's
+            // schema field with the schema name.
+            if (bArchiveable && !sClientCache.Split('|').Any(s => IsArchiveRecordFor(s, sEntitySchemaName)))
             {
                 if (sClientCache.Length == 0)
                     sClientCache = sArchiveAttrFullName;
                 else
                     sClientCache = sClientCache + "|" + sArchiveAttrFullName;
             }
-            else if (!bArchiveable && sClientCache.Contains(sEntitySchemaName))
+            else if (!bArchiveable && sClientCache.Split('|').Any(s => IsArchiveRecordFor(s, sEntitySchemaName)))
             {
                 // If the entity is no longer archivable but is listed, the list is rebuilt from
-                // every record that does not contain its schema name and rejoined with '|'. In
+                // every record whose schema field differs from its schema name and rejoined with '|'. In
                 // every other case, the value stays as it was.
                 string[] sEntities = sClientCache.Split(new char[] { '|' });
                 sClientCache = string.Empty;
                 for (int i = 0; i < sEntities.Length; i++)
                 {
-                    if (!sEntities[i].Contains(sEntitySchemaName))
+                    if (!IsArchiveRecordFor(sEntities[i], sEntitySchemaName))
                     {
                         if (sClientCache.Length == 0)
                             sClientCache = sEntities[i];
@@ -495,6 +495,12 @@ namespace renvevex
             // value stays empty.
             oCacheItem.ItemValue = sClientCache;
             oCacheMgr.Save(oCacheItem);
+        }
+
+        private static bool IsArchiveRecordFor(string psRecord, string psSchemaName)
+        {
+            string[] sParts = psRecord.Split(';');
+            return sParts.Length > 1 && sParts[1] == psSchemaName;
         }
     }
 }
