@@ -74,7 +74,7 @@ namespace renvevex
         /// <summary>
         /// Emits storagelocation with devicetype, devicelabel, basedir and the property bag XML.
         /// Basedir is taken from the full path, not the relative path. An empty bag serialization
-        /// becomes a self-closed propertybag element. Values are concatenated as they are.
+        /// becomes a self-closed propertybag element. Values are XML-escaped before they are concatenated.
         /// </summary>
         string ISerializable.Serialize()
         {
@@ -82,9 +82,9 @@ namespace renvevex
 
             sXML += "<storagelocation>";
 
-            sXML += "<devicetype>" + msDeviceType + "</devicetype>";
-            sXML += "<devicelabel>" + msDeviceLabel + "</devicelabel>";
-            sXML += "<basedir>" + msPath + "</basedir>";
+            sXML += "<devicetype>" + System.Security.SecurityElement.Escape(msDeviceType) + "</devicetype>";
+            sXML += "<devicelabel>" + System.Security.SecurityElement.Escape(msDeviceLabel) + "</devicelabel>";
+            sXML += "<basedir>" + System.Security.SecurityElement.Escape(msPath) + "</basedir>";
 
             string sPropXML = ((IXMLSerializer)this.moProperties).Serialize();
             if (string.IsNullOrEmpty(sPropXML))
