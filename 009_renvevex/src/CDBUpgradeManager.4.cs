@@ -48,6 +48,8 @@ namespace renvevex
                 // All inserts, ID allocations and the version update below run between BeginTrans
                 // and the commit at the end of this branch.
                 dmsHelper.IPersistContext poPersist = poDB as dmsHelper.IPersistContext;
+                try
+                {
                 poPersist.BeginTrans();
 
                 // One generator serves every table here; GetNextID is asked for a fresh ID for
@@ -154,8 +156,8 @@ namespace renvevex
                         pPassThroughQuery.SQL = pPassThroughQuery.SQL + "," + (Convert.ToString(r["LogonAttempts"]));
                         pPassThroughQuery.SQL = pPassThroughQuery.SQL + "," + (Convert.ToString(r["EncryptionType"]));
                         pPassThroughQuery.SQL = pPassThroughQuery.SQL + "," + (Convert.ToString(r["UserLicenseType"]));
-                        strUserID = Convert.ToString(r["UserEmailID"]) ?? "";
-                        // The email address is written a second time into ExtendedData, with the
+                        strUserID = Convert.ToString(r["ExtendedData"]) ?? "";
+                        // The old ExtendedData is written into ExtendedData, with the
                         // adaptor's second argument set to true instead of false. Title is NULL,
                         // FirstName repeats UserFullName, LastName is NULL, and UserType is always
                         // utBasic.
@@ -179,7 +181,7 @@ namespace renvevex
                 }
 
                 // Migrate group links of non-system Users
-                pPassThroughQuery.SQL = " SELECT GroupUserLinkID,GroupID,UserID" +
+                pPassThroughQuery.SQL = " SELECT GroupUserLinkID,GroupID,GroupUserLink.UserID" +
                                         " FROM GroupUserLink INNER JOIN Users ON (Users.UserID = GroupUserLink.UserID ) " +
                                         " WHERE Users.SystemUser = " + poPersist.Adaptor().DBBool(false);
 
@@ -259,6 +261,13 @@ namespace renvevex
                 UpdateMasterDBVersion(poDB, SDK_MASTER_DB_VERSION_4000.ToString());
                 poPersist.EndTrans(TransactionEnum.teCommit);
                 strDBVersion = SDK_MASTER_DB_VERSION_4000.ToString();
+                }
+                catch (Exception e1)
+                {
+                    SDKException.PreserveStackTrace(e1);
+                    poPersist.EndTrans(dmsHelper.TransactionEnum.teRollback);
+                    throw;
+                }
             }
             else
             {
@@ -395,7 +404,7 @@ namespace renvevex
 
         /// <summary>
         /// Follows the same pattern as the 3820 step, one level lower. It first brings the database
-        /// to 3818 if it is older, then runs every .esql script in the Reports folder and sets the
+        /// to 3818 if it is older, then runs the 3819 .esql scripts in the Reports folder and sets the
         /// version to 3819.
         /// </summary>
         private string UpgradeDataDBTo3819(CUnregisteredDB poDB, CSessionContext poSessionCtx)
@@ -430,9 +439,9 @@ namespace renvevex
                     modGeneral.Log(LogHelper.LogType.ltSDK, null, null, "UpgradeDataDB|Update Reports");
                     // Update Reports
                     string strDir = poSessionCtx.ConfigFolder + "\\Reports";
-                    // The pattern here has no version prefix, so every .esql file in the Reports
-                    // folder is run, including any prefixed for a later version.
-                    string[] files = Directory.GetFiles(strDir, string.Format("*.esql"),
+                    // Only files whose names start with the 3819 version number and end in .esql,
+                    // in the Reports folder itself, are picked up.
+                    string[] files = Directory.GetFiles(strDir, string.Format("{0}*.esql", SDK_DATA_DB_VERSION_3819),
                                                         SearchOption.TopDirectoryOnly);
 
                     modGeneral.Log(LogHelper.LogType.ltSDK, null, null, string.Format("UpgradeDataDB|Update Reports|Found {0} files in {1} folder", files.Length, strDir));
