@@ -132,7 +132,7 @@ namespace renvevex
                     modDBSchemaHelper.SaveSystemAuditEvent(poDB, "db_putonhold", "Database Put On Hold", 0, AuditEventEnum.db_putonhold, EventGroupEnum.egOthers);
                     // The second audit event covers clearing the hold. It is told apart from the
                     // first by AuditEventEnum.db_resetonhold and its own display text.
-                    modDBSchemaHelper.SaveSystemAuditEvent(poDB, "db_putonhold", "Reset Database Put On Hold", 0, AuditEventEnum.db_resetonhold, EventGroupEnum.egOthers);
+                    modDBSchemaHelper.SaveSystemAuditEvent(poDB, "db_resetonhold", "Reset Database Put On Hold", 0, AuditEventEnum.db_resetonhold, EventGroupEnum.egOthers);
                 }
                 // Each step adds its share to the progress value and redraws, so the bar moves
                 // even when a block is skipped because its table already exists.
