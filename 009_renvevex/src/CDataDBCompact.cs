@@ -31,10 +31,6 @@ namespace renvevex
 
             IPersistContext oCompactionProcessDB = poDataDB.Session.MasterDB;
 
-            // This master transaction covers only the tblDBList update and registry write; the
-            // table copies run in the separate catalog transactions.
-            oCompactionProcessDB.BeginTrans();
-
             renvevex.CPassThroughQuery oPassThroughQuery = new renvevex.CPassThroughQuery();
 
             mrg.DbCatalog loctrgLog = this.GetCatalog(poDataDB.Session.MasterDB.DBConnector, poDataDB.Session.Locale);
@@ -43,20 +39,34 @@ namespace renvevex
             loctrgLog.BeginTransaction();
             loctrgDatabase.BeginTransaction();
 
-            this.ResyncEntity(loctrgLog, loctrgDatabase, "tblUsers");
-            this.ResyncEntity(loctrgLog, loctrgDatabase, "tblUserAudit");
-            this.ResyncEntity(loctrgLog, loctrgDatabase, "tblGroups");
-            this.ResyncEntity(loctrgLog, loctrgDatabase, "tblGroupMap");
-            this.ResyncEntity(loctrgLog, loctrgDatabase, "tblGroupUserLink");
-            this.ResyncEntity(loctrgLog, loctrgDatabase, "tblSecurityLabel");
-            this.ResyncEntity(loctrgLog, loctrgDatabase, "tblSecurityLabelAce");
-            this.ResyncEntity(loctrgLog, loctrgDatabase, "tblRoles");
-            this.ResyncEntity(loctrgLog, loctrgDatabase, "tblRolePrivilegeLink");
-            this.ResyncEntity(loctrgLog, loctrgDatabase, "tblUserRoleLink");
-            this.ResyncEntity(loctrgLog, loctrgDatabase, "tblRetentionLabel");
+            try
+            {
+                this.ResyncEntity(loctrgLog, loctrgDatabase, "tblUsers");
+                this.ResyncEntity(loctrgLog, loctrgDatabase, "tblUserAudit");
+                this.ResyncEntity(loctrgLog, loctrgDatabase, "tblGroups");
+                this.ResyncEntity(loctrgLog, loctrgDatabase, "tblGroupMap");
+                this.ResyncEntity(loctrgLog, loctrgDatabase, "tblGroupUserLink");
+                this.ResyncEntity(loctrgLog, loctrgDatabase, "tblSecurityLabel");
+                this.ResyncEntity(loctrgLog, loctrgDatabase, "tblSecurityLabelAce");
+                this.ResyncEntity(loctrgLog, loctrgDatabase, "tblRoles");
+                this.ResyncEntity(loctrgLog, loctrgDatabase, "tblRolePrivilegeLink");
+                this.ResyncEntity(loctrgLog, loctrgDatabase, "tblUserRoleLink");
+                this.ResyncEntity(loctrgLog, loctrgDatabase, "tblRetentionLabel");
+            }
+            catch
+            {
+                // A failed copy rolls back both catalog transactions before the error goes on.
+                loctrgLog.RollbackTransaction();
+                loctrgDatabase.RollbackTransaction();
+                throw;
+            }
             
             loctrgLog.EndTransaction();
             loctrgDatabase.EndTransaction();
+
+            // This master transaction covers only the tblDBList update and registry write; the
+            // table copies run in the separate catalog transactions.
+            oCompactionProcessDB.BeginTrans();
 
             // Writes the sync time to this data database's tblDBList row, matched by connector
             // OID, in the master adaptor's date syntax.
@@ -478,16 +488,13 @@ namespace renvevex
             poQuery.SQL = poQuery.SQL + " ON (tblPrivileges.SecureEntityID = tblSecureEntity.SecureEntityID)";
             poQuery.SQL = poQuery.SQL + " WHERE tblSecureEntity.SecureEntityID = " + plSecureEntityID.ToString();
             poQuery.SQL = poQuery.SQL + " AND tblSecureEntity.DBGUID = " + poConn.Adaptor().DBStringW(poDataDB.GUID, false, 255) + ") ";
-            // Privileges and the entity row are deleted only when at least one role-privilege link
-            // was removed, and those two deletes match by SecureEntityID alone, without the GUID
-            // check in the subquery.
-            if (poConn.ExecuteNonQuery(poQuery) > 0)
-            {
-                poQuery.SQL = "DELETE FROM tblPrivileges WHERE SecureEntityID = " + plSecureEntityID.ToString();
-                poConn.ExecuteNonQuery(poQuery);
-                poQuery.SQL = "DELETE FROM tblSecureEntity WHERE SecureEntityID = " + plSecureEntityID.ToString();
-                poConn.ExecuteNonQuery(poQuery);
-            }
+            // Privileges and the entity row are then deleted, and those two deletes match by
+            // SecureEntityID alone, without the GUID check in the subquery.
+            poConn.ExecuteNonQuery(poQuery);
+            poQuery.SQL = "DELETE FROM tblPrivileges WHERE SecureEntityID = " + plSecureEntityID.ToString();
+            poConn.ExecuteNonQuery(poQuery);
+            poQuery.SQL = "DELETE FROM tblSecureEntity WHERE SecureEntityID = " + plSecureEntityID.ToString();
+            poConn.ExecuteNonQuery(poQuery);
             poConn.EndTrans(TransactionEnum.teCommit);
             return true;
         }
