@@ -107,9 +107,9 @@ namespace renvevex
             IPersistData oDataItem=null;
             if (mrsDataList != null && mrsDataList.Rows.Count > 0)
             {
-                // The key goes into the filter expression as given. Only the first matching row is
+                // The key goes into the filter expression as a quoted literal. Only the first matching row is
                 // used, and no match returns null.
-                oDataRowCol = mrsDataList.Select(msPrimaryKey + " = " + psIndexKey);
+                oDataRowCol = mrsDataList.Select(msPrimaryKey + " = '" + psIndexKey.Replace("'", "''") + "'");
                 if (oDataRowCol != null && oDataRowCol.Length > 0)
                 {
                     CLoadFromDataset oLoadArgument = new CLoadFromDataset();
@@ -226,6 +226,8 @@ namespace renvevex
 			{
 				if (moQuery != null) moQuery = null;
 				moQuery = value;
+				mbDatasetLoaded = false;
+				moDataItem = null;
 			}
 		}
 	

@@ -134,10 +134,9 @@ namespace renvevex {
 				Load();
 			}
 			if (mrsDataView != null && mrsDataView.Rows.Count > 0) {
-				// The key is inserted as-is into the DataTable.Select expression, so it must
-				// already be a valid literal for the key column, quoted if the column holds text.
-				// Only the first match is used.
-				System.Data.DataRow[] oRows = mrsDataView.Select(msPrimaryKey + " = " + psIndexKey);
+				// The key goes into the DataTable.Select expression as a quoted literal. Only the
+				// first match is used.
+				System.Data.DataRow[] oRows = mrsDataView.Select(msPrimaryKey + " = '" + psIndexKey.Replace("'", "''") + "'");
 				if (oRows != null && oRows.Length > 0) {
 
 					row = new CDataRow();
