@@ -683,8 +683,8 @@ namespace renvevex
 			}
 			else
 			{
-				// With no row changed, a null item raises 8202 and an item that is not vital but
-				// is on hold raises 8581. Every other case returns true, for example an item that
+				// With no row changed, a null item raises 8202 and an item that is vital and on
+				// hold raises 8581. Every other case returns true, for example an item that
 				// was already not vital and not held.
 				cDataListItem = ((!(poDataListItem is CEntityProxy)) ? ((CDataListItem)poDataListItem) : ((CDataListItem)((CEntityProxy)poDataListItem).GetEntity(moDB)));
 				if (cDataListItem == null)
@@ -692,7 +692,7 @@ namespace renvevex
 					modErrorHandling.RaiseError(8202, "CDataManager:UnmarkDataListItemAsVital ");
 					return false;
 				}
-				if (!cDataListItem.IsVital && cDataListItem.OnHold)
+				if (cDataListItem.IsVital && cDataListItem.OnHold)
 				{
 					modErrorHandling.RaiseError(8581, "CDataManager:UnmarkDataListItemAsVital ", entityByTypeCode.Name);
 					return false;
@@ -851,8 +851,8 @@ namespace renvevex
 			else
 			{
 				// When nothing changed and the item's status value is not 6, the blocking reason
-				// is reported: vital raises 8584 and on hold raises 8585. A status of 6 falls
-				// through to true.
+				// is reported: vital raises 8584, on hold raises 8585 and marked for deletion
+				// raises 8648. A status of 6 falls through to true.
 				cDataListItem = ((!(poDataListItem is CEntityProxy)) ? ((CDataListItem)poDataListItem) : ((CDataListItem)((CEntityProxy)poDataListItem).GetEntity(moDB)));
 				if (cDataListItem == null)
 				{
@@ -871,7 +871,7 @@ namespace renvevex
 						modErrorHandling.RaiseError(8585, "CDataManagerManager:ArchiveDataListItem ", entityByTypeCode.Name);
 						return false;
 					}
-					if (cDataListItem.OnHold)
+					if (cDataListItem.IsMarkedForDeletion)
 					{
 						modErrorHandling.RaiseError(8648, "CDataManagerManager:ArchiveDataListItem ", entityByTypeCode.Name);
 						return false;
@@ -1098,7 +1098,7 @@ namespace renvevex
 			{
 				if (entityByTypeCode.IsAudited)
 				{
-					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_putonhold", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
+					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_resetonhold", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
 				modErrorHandling.RaiseError(4248, "CDataManager:ReleaseDataListItemOnHold", entityByTypeCode.Name);
 				return false;
@@ -1111,7 +1111,7 @@ namespace renvevex
 				modRetentionHelper.ReleaseDataListItemDocumentsPutOnHold(iPersistContext, poDataListItem);
 				if (entityByTypeCode.IsAudited)
 				{
-					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_putonhold", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, psReason, 0, 0);
+					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_resetonhold", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, psReason, 0, 0);
 				}
 				if (poDataListItem is CDataListItem)
 				{
@@ -1511,6 +1511,7 @@ namespace renvevex
 					cDocumentManager2.BulkSetExpiryDate(bulkRelatedDocuments2, pdtExpiryDate);
 				}
 			}
+			result = true;
 			return result;
 		}
 
@@ -1771,6 +1772,7 @@ namespace renvevex
 					}
 				}
 			}
+			result = true;
 			return result;
 		}
 

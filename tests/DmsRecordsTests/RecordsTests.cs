@@ -98,6 +98,13 @@ namespace DmsRecordsTests
                     Assert.False(loDataMgr.ArchiveDataListItem(Reread(loDataMgr, loVital), ""));
                     Assert.Equal(1, Reread(loDataMgr, loVital).Status.Value);
 
+                    // Held, the vital item can't be unmarked, and the refusal says so.
+                    CDataListItem loVitalHeld = DataItemTests.NewItem(loDataMgr, loEntity, "vital held");
+                    Assert.True(loDataMgr.MarkDataListItemAsVital(loVitalHeld, ""));
+                    Assert.True(loDataMgr.DataListItemPutOnHold(loVitalHeld, ""));
+                    Assert.False(loDataMgr.UnmarkDataListItemAsVital(Reread(loDataMgr, loVitalHeld), ""));
+                    Assert.True(Reread(loDataMgr, loVitalHeld).IsVital);
+
                     CDataListItem loHeld = DataItemTests.NewItem(loDataMgr, loEntity, "held");
                     Assert.True(loDataMgr.DataListItemPutOnHold(loHeld, ""));
                     Assert.False(loDataMgr.MarkDataListItemAsRecord(Reread(loDataMgr, loHeld), ""));
