@@ -87,6 +87,12 @@ namespace renvevex {
 			foreach(IFieldValue oFieldValue in mcolCells) {
 				oValueEntity = (ISerializable) oFieldValue;
 				oLoadArgument.Value = dr[oFieldValue.SchemaName];
+				// A lookup cell takes its ID as an entity proxy.
+				if (oFieldValue is CLookupValue && !(oLoadArgument.Value is System.DBNull)) {
+					CEntityProxy oProxy = new CEntityProxy();
+					oProxy.EntityID = System.Convert.ToInt32(oLoadArgument.Value);
+					oLoadArgument.Value = oProxy;
+				}
 				oValueEntity.Deserialize(oLoadArgument);
 			}
 		}
@@ -113,7 +119,7 @@ namespace renvevex {
 					oValueEntity = (ISerializable) new CDateValue();
 				}
 				else if (oFieldValueType == FieldValueTypeEnum.vtLookup) {
-					oValueEntity = (ISerializable) new CTimeValue();
+					oValueEntity = (ISerializable) new CLookupValue();
 				}
 				else if (oFieldValueType == FieldValueTypeEnum.vtDateTime) {
 					oValueEntity = (ISerializable) new CDateTimeValue();
