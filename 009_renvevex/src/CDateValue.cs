@@ -115,7 +115,7 @@ namespace renvevex
                 if (mbIsNullValue)
                 {
                     moEditMonitor.ChangeLog.LogChange(moFieldValueBase.SchemaName, moFieldValueBase.FieldType,
-                                                         mdValue, System.DateTime.Parse("12:00:00 PM"));
+                                                         mdValue, System.DateTime.FromOADate(0));
                     mdValue = System.DateTime.FromOADate(0);
                     meEditFlag = meEditFlag | FieldValueEditFlag.efIsDirty;
                     if (mbMonitorEdit)

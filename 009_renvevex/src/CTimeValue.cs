@@ -73,9 +73,9 @@ namespace renvevex
 				mbIsNullValue = value;
 				if (mbIsNullValue)
 				{
-					// Nulling logs a change to a fixed noon time and resets the stored date.
+					// Nulling logs a change to the null base date and resets the stored date.
 					// Setting IsNullValue to false changes only the flag and logs nothing.
-					moEditMonitor.ChangeLog.LogChange(moFieldValueBase.SchemaName, moFieldValueBase.FieldType, mdValue, DateTime.Parse("12:00:00 PM"));
+					moEditMonitor.ChangeLog.LogChange(moFieldValueBase.SchemaName, moFieldValueBase.FieldType, mdValue, DateTime.FromOADate(0.0));
 					mdValue = DateTime.FromOADate(0.0);
 					meEditFlag |= FieldValueEditFlag.efIsDirty;
 					if (mbMonitorEdit)
