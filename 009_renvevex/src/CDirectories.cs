@@ -99,12 +99,14 @@ namespace renvevex
 
 		public string GetRelativePath(int vStorageID)
 		{
-			return Item(vStorageID.ToString()).RelativePath;
+			CDirectory loDirectory = Item(vStorageID.ToString());
+			return (loDirectory == null) ? null : loDirectory.RelativePath;
 		}
 
 		public string GetAbsolutePath(int vStorageID)
 		{
-			return Item(vStorageID.ToString()).AbsolutePath;
+			CDirectory loDirectory = Item(vStorageID.ToString());
+			return (loDirectory == null) ? null : loDirectory.AbsolutePath;
 		}
 
 		public CDirectories()
