@@ -442,6 +442,7 @@ namespace renvevex
 
 			if (Convert.ToInt32(moPersistCtx.ExecuteScalar(passThroughQuery, "0")) > 0)
 			{
+				moPersistCtx.EndTrans(TransactionEnum.stCommit);
 				modErrorHandling.RaiseError(8226, "CDirectory:IPersistData_Delete ");
 				return;
 			};
@@ -450,6 +451,7 @@ namespace renvevex
 			// it.
 			if (SubDirectories.Count > 0)
 			{
+				moPersistCtx.EndTrans(TransactionEnum.stCommit);
 				modErrorHandling.RaiseError(8228, "CDirectory:IPersistData_Delete ");
 				return;
 			};
@@ -457,9 +459,14 @@ namespace renvevex
 			// Reached only for a folder with no files and no subfolders; the commit and the
 			// osDeleted status follow.
 			passThroughQuery.SQL = " DELETE FROM tblDirectory WHERE DirectoryID = " + miOID;
-			moPersistCtx.ExecuteNonQuery(passThroughQuery);
-
-			moPersistCtx.EndTrans(TransactionEnum.stCommit);
+			try
+			{
+				moPersistCtx.ExecuteNonQuery(passThroughQuery);
+			}
+			finally
+			{
+				moPersistCtx.EndTrans(TransactionEnum.stCommit);
+			}
 			meObjectStatus = ObjectStatus.osDeleted;
 		}
 
@@ -593,8 +600,8 @@ namespace renvevex
 			// A folder that is not dirty issues no SQL at all.
 			if ((meEditFlag & StorageObjEditFlags.efIsDirty) != StorageObjEditFlags.efIsDirty)
 				return;
-			if (pbValidate)
-				((IPersistData) this).Validate();
+			if (pbValidate && !((IPersistData) this).Validate())
+				return;
 			CPassThroughQuery passThroughQuery = new CPassThroughQuery();
 			// When this folder is active, the flag is first cleared on every row of tblDirectory.
 			// The write below then sets it on this row only, so this folder is the only active
