@@ -1159,7 +1159,7 @@ namespace renvevex
          {
             if (this.mrsAnnotations.Rows.Count > 0)
             {
-               oResults = this.mrsAnnotations.Select("AnnotationID = " + psIndexKey);
+               oResults = this.mrsAnnotations.Select("AnnotationID = '" + psIndexKey.Replace("'", "''") + "'");
                if (oResults != null && oResults.Length > 0)
                {
                   oLoadArgument = new CLoadFromDataset();

@@ -149,7 +149,7 @@ namespace renvevex
                 }
                 else if (psIndexKey.StartsWith("_EC_"))
                 {
-                    oDataRows = mrsEvents.Select("EventCode = " + psIndexKey.Substring(4));
+                    oDataRows = mrsEvents.Select("EventCode = '" + psIndexKey.Substring(4).Replace("'", "''") + "'");
                 }
                 else
                 {

@@ -141,10 +141,10 @@ namespace renvevex
             IPersistData oNote = null;
             if (mrsEvents != null && mrsEvents.Rows.Count > 0)
             {
-                // The key goes unquoted into a DataTable filter, so it must be numeric
+                // The key is quoted into a DataTable filter and converted to the type of
                 // AuditTrailID text. Only the first matching row is loaded, and no match returns
                 // null.
-                var targetRow = mrsEvents.Select("AuditTrailID = " + psIndexKey);
+                var targetRow = mrsEvents.Select("AuditTrailID = '" + psIndexKey.Replace("'", "''") + "'");
                 if (targetRow != null && targetRow.Length > 0)
                 {
                     var oLoadArgument = new CLoadFromDataset { Cache = mbCacheObject, ObjectSpaceID = msObjectSpaceID, Fields = targetRow[0] };

@@ -204,8 +204,8 @@ namespace renvevex
 
         /// <summary>
         /// Builds a new COption from the first row whose ListValue or ListDataID, as chosen by
-        /// mlKey, equals the key. The key goes into the filter unquoted, so it must be numeric
-        /// text. It returns null when nothing matches.
+        /// mlKey, equals the key. The key is quoted into the filter and converted to the
+        /// column's type. It returns null when nothing matches.
         /// </summary>
         public COption Item(string psIndexKey)
         {
@@ -219,9 +219,9 @@ namespace renvevex
                 {
                     System.Data.DataRow[] dtRows = null;
                     if (mlKey == LIST_VALUE)
-                        dtRows = mrsOptions.Select("ListValue = " + psIndexKey);
+                        dtRows = mrsOptions.Select("ListValue = '" + psIndexKey.Replace("'", "''") + "'");
                     else
-                        dtRows = mrsOptions.Select("ListDataID = " + psIndexKey);
+                        dtRows = mrsOptions.Select("ListDataID = '" + psIndexKey.Replace("'", "''") + "'");
                     if (dtRows != null)
                         if (dtRows.Length > 0)
                         {

@@ -105,9 +105,9 @@ namespace renvevex
 			}
 			if ((mrsComments != null) && (mrsComments.Rows.Count > 0))
 			{
-				// The key goes unquoted into a DataTable.Select filter on CommentID. When no row
+				// The key is quoted into a DataTable.Select filter on CommentID. When no row
 				// matches, loComment stays null and null is returned.
-				loFoundRow = mrsComments.Select("CommentID = " + psIndexKey);
+				loFoundRow = mrsComments.Select("CommentID = '" + psIndexKey.Replace("'", "''") + "'");
 				if (loFoundRow != null)
 				{
 					if (loFoundRow.Length != 0)

@@ -104,7 +104,7 @@ namespace renvevex
 			{
 				// The key is placed in a quoted DataTable.Select filter, and only the first
 				// matching row is used.
-				DataRow[] array = mrsConnectedUsers.Select("TicketID = '" + psIndexKey + "'");
+				DataRow[] array = mrsConnectedUsers.Select("TicketID = '" + psIndexKey.Replace("'", "''") + "'");
 				if (array != null && array.Length != 0)
 				{
 					CLoadAttributeMetaData cLoadAttributeMetaData = new CLoadAttributeMetaData();

@@ -105,9 +105,9 @@ namespace renvevex
             IPersistData piEntity = (IPersistData)null;
             if (this.mrsConnector != null && this.mrsConnector.Rows.Count > 0)
             {
-                // The key goes into the Select expression as it stands. Only the first matching
+                // The key is quoted into the Select expression. Only the first matching
                 // row is loaded; no match, an empty table or an unloaded table returns null.
-                DataRow[] dataRowArray = this.mrsConnector.Select("DBListID = " + psIndexKey);
+                DataRow[] dataRowArray = this.mrsConnector.Select("DBListID = '" + psIndexKey.Replace("'", "''") + "'");
                 if (dataRowArray != null && dataRowArray.Length != 0)
                 {
                     CLoadFromDataset oLoadArgument = new CLoadFromDataset();

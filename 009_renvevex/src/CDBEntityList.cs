@@ -165,9 +165,9 @@ namespace renvevex
             IPersistData piEntity = (IPersistData)null;
             if (this.mrsDBEntityList != null && this.mrsDBEntityList.Rows.Count > 0)
             {
-                // Selects by EntityId with the key inserted unquoted, so psIndexKey must read as a
-                // value Select can compare with that column. Only the first match is loaded.
-                DataRow[] dataRowArray = this.mrsDBEntityList.Select("EntityId = " + psIndexKey);
+                // Selects by EntityId with the key quoted, so Select converts psIndexKey to the
+                // type of that column. Only the first match is loaded.
+                DataRow[] dataRowArray = this.mrsDBEntityList.Select("EntityId = '" + psIndexKey.Replace("'", "''") + "'");
                 if (dataRowArray != null && dataRowArray.Length != 0)
                 {
                     CLoadDBEntitySchema oLoadArgument = new CLoadDBEntitySchema();

@@ -81,7 +81,7 @@ namespace renvevex
 			{
 				// Looks the row up by DirectoryID; returns null when no row matches or nothing is
 				// loaded.
-				DataRow[] rows = mrsStorage.Select("DirectoryID = " + psIndexKey);
+				DataRow[] rows = mrsStorage.Select("DirectoryID = '" + psIndexKey.Replace("'", "''") + "'");
 				if ((rows != null) && (rows.Length > 0))
 				{
 					DataRow oRow = rows[0];

@@ -112,7 +112,7 @@ public class CDocImageList : IEntityIterator, IObjectRepository, IEnumerator, IE
         {
             // Only the first matching row is used, and when nothing matches the method returns
             // null.
-            DataRow[] array = mrsDocImage.Select("FileID = " + psIndexKey);
+            DataRow[] array = mrsDocImage.Select("FileID = '" + psIndexKey.Replace("'", "''") + "'");
             if (array != null && array.Length != 0)
             {
                 CLoadFromDataset cLoadFromDataset = new CLoadFromDataset();

@@ -137,9 +137,9 @@ namespace renvevex
 			}	
 			if (mrsDocumentList.Rows.Count > 0)
 			{
-				// The key is appended to a DataTable filter expression as written, so it must be a
-				// valid literal for DocumentID; only the first matching row is loaded.
-				larrRow = mrsDocumentList.Select("DocumentID = " + psIndexKey);
+				// The key is quoted into a DataTable filter expression and converted to the type of
+				// DocumentID; only the first matching row is loaded.
+				larrRow = mrsDocumentList.Select("DocumentID = '" + psIndexKey.Replace("'", "''") + "'");
 				if	(larrRow.Length > 0)
 				{
 					loArgument = new CLoadFromDataset();

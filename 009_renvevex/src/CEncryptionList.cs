@@ -96,7 +96,7 @@ namespace renvevex
             {
                 if (mrsEncryptions.Rows.Count > 0)
                 {
-                    DataRow[] rows = mrsEncryptions.Select("EncryptionID = " + psIndexKey);
+                    DataRow[] rows = mrsEncryptions.Select("EncryptionID = '" + psIndexKey.Replace("'", "''") + "'");
                     if (rows != null && rows.Length > 0)
                     {
                         CLoadFromDataset loArg;

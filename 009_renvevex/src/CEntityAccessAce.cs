@@ -847,7 +847,7 @@ namespace renvevex
                 // The key is inserted into a DataTable filter expression, and only the first
                 // matching row is used; null is returned when the table is empty or nothing
                 // matches.
-                DataRow[] loAceDataRow = mrsAce.Select("ExtLabelAceID = " + psIndexKey);
+                DataRow[] loAceDataRow = mrsAce.Select("ExtLabelAceID = '" + psIndexKey.Replace("'", "''") + "'");
                 if (loAceDataRow != null && loAceDataRow.Length > 0)
                 {
                     CLoadFromDataset loLoadArgument = new CLoadFromDataset();

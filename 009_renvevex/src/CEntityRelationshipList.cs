@@ -114,7 +114,7 @@ namespace renvevex
             //Check if not empty
             if ((mrsRelationshipMetadata != null) && (mrsRelationshipMetadata.Rows.Count > 0))
             {
-                System.Data.DataRow[] Rows = mrsRelationshipMetadata.Select("RelationshipId = " + psIndexKey);
+                System.Data.DataRow[] Rows = mrsRelationshipMetadata.Select("RelationshipId = '" + psIndexKey.Replace("'", "''") + "'");
                 if ((Rows != null) && (Rows.Length > 0))
                 {
                     CLoadFromDataset oArgs = new CLoadFromDataset();

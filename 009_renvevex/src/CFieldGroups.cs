@@ -119,9 +119,9 @@ namespace renvevex
 			{
 				if (mrsFieldGroups.Rows.Count > 0)
 				{
-					// The key goes into a DataTable filter expression, so it must be numeric text;
+					// The key is quoted into a DataTable filter expression and converted to the ID;
 					// no match returns null.
-					DataRow[] oRow = mrsFieldGroups.Select("FieldGroupID = " + psIndexKey);
+					DataRow[] oRow = mrsFieldGroups.Select("FieldGroupID = '" + psIndexKey.Replace("'", "''") + "'");
 					if (oRow != null)
 					{
 						if (oRow.Length > 0)

@@ -269,9 +269,9 @@ namespace renvevex
             IPersistData oAtt = null;
             if (mrsAttributeMetadata != null && mrsAttributeMetadata.Rows.Count > 0)
             {
-                // The key goes unquoted into the filter, so it must be numeric text. Only the
+                // The key is quoted into the filter and converted to the ID's type. Only the
                 // first match is loaded, and no match returns null.
-                var findSchemas = mrsAttributeMetadata.Select("FieldListID = " + psIndexKey);
+                var findSchemas = mrsAttributeMetadata.Select("FieldListID = '" + psIndexKey.Replace("'", "''") + "'");
                 if (findSchemas != null && findSchemas.Length > 0)
                 {
                     var oLoadArgument = new CLoadAttributeMetaData();

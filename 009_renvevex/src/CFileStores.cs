@@ -104,8 +104,8 @@ namespace renvevex
         }
 
         /// <summary>
-        /// psIndexKey becomes part of the DataTable.Select expression, so it must be the ID as
-        /// numeric text such as "12"; only the first matching row is loaded, and null comes back
+        /// psIndexKey is quoted into the DataTable.Select expression and converted to the ID's
+        /// type, so "12" matches FileStoreID 12; only the first matching row is loaded, and null comes back
         /// when there are no rows or no match.
         /// </summary>
         public CFileStore Item(string psIndexKey) 
@@ -115,7 +115,7 @@ namespace renvevex
 			IPersistData loTempObj = null;
 			if ((mrsFileStore != null) && (mrsFileStore.Rows.Count > 0))
 			{
-				System.Data.DataRow[] loFields = mrsFileStore.Select("FileStoreID = " + psIndexKey);
+				System.Data.DataRow[] loFields = mrsFileStore.Select("FileStoreID = '" + psIndexKey.Replace("'", "''") + "'");
 				if ((loFields != null) && (loFields.Length != 0))
 				{
 					CLoadFromDataset loLoadArgument = new CLoadFromDataset();

@@ -119,7 +119,7 @@ namespace renvevex
             }
             if ((mrsFile != null) && (mrsFile.Rows.Count > 0))
             {
-                lrgFiles = mrsFile.Select("FileID = " + psIndexKey);
+                lrgFiles = mrsFile.Select("FileID = '" + psIndexKey.Replace("'", "''") + "'");
                 if ((lrgFiles != null) && (lrgFiles.Length > 0))
                 {
                     CLoadFromDataset loArgument = new CLoadFromDataset();

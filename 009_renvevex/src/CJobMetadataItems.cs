@@ -115,10 +115,10 @@ namespace renvevex
 
             if (!mbDatasetLoaded) { Load(); }
 
-            // The key is inserted into a DataTable filter expression as written, so it must be
-            // valid literal text for JobMetadataID, such as 42. Only the first matching row is
+            // The key is quoted into a DataTable filter expression and converted to the type of
+            // JobMetadataID, so "42" matches 42. Only the first matching row is
             // loaded, and an empty table or no match leaves obj null, so null is returned.
-            if (mrsJobMetadata != null) { if (mrsJobMetadata.Rows.Count > 0) { ldrRow = mrsJobMetadata.Select("JobMetadataID = " + psIndexKey); if (ldrRow != null) { if (ldrRow.Length > 0) { loLoadArgument = new CLoadFromDataset(); obj = new CJobMetadata(); obj.PersistContext = moPersistCtx; loLoadArgument.Cache = mbCacheObject; loLoadArgument.ObjectSpaceID = msObjectSpaceID; loLoadArgument.Fields = ldrRow[0]; obj.Load(loLoadArgument); } } } }
+            if (mrsJobMetadata != null) { if (mrsJobMetadata.Rows.Count > 0) { ldrRow = mrsJobMetadata.Select("JobMetadataID = '" + psIndexKey.Replace("'", "''") + "'"); if (ldrRow != null) { if (ldrRow.Length > 0) { loLoadArgument = new CLoadFromDataset(); obj = new CJobMetadata(); obj.PersistContext = moPersistCtx; loLoadArgument.Cache = mbCacheObject; loLoadArgument.ObjectSpaceID = msObjectSpaceID; loLoadArgument.Fields = ldrRow[0]; obj.Load(loLoadArgument); } } } }
             return (CJobMetadata)obj;
         }
 

@@ -169,7 +169,7 @@ namespace renvevex
 		}
 
 		/// <summary>
-		/// The key is appended to the filter in its string form, so "3" and 3 produce the same
+		/// The key is quoted into the filter in its string form, so "3" and 3 produce the same
 		/// expression. Only the first match is loaded, and no match returns null.
 		/// </summary>
 		public COption Item(object pvIndexKey) {
@@ -181,10 +181,10 @@ namespace renvevex
 				DataRow[] drs = null;
 
 				if (this.mlKey == LIST_VALUE) {
-					drs = this.mrsOptions.Select("ListValue = " + pvIndexKey);
+					drs = this.mrsOptions.Select("ListValue = '" + Convert.ToString(pvIndexKey).Replace("'", "''") + "'");
 				}
 				else {
-					drs = this.mrsOptions.Select("ListDataID = " + pvIndexKey);
+					drs = this.mrsOptions.Select("ListDataID = '" + Convert.ToString(pvIndexKey).Replace("'", "''") + "'");
 				}
 
 				if (drs != null && drs.Length != 0) {

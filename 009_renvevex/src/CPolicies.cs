@@ -150,7 +150,7 @@ namespace renvevex
 			if (mrsPolicy != null  && mrsPolicy.Rows.Count > 0)
 			{
 				// Only the first matching row is used; with no match the method returns null.
-				DataRow[] PolicyRow = mrsPolicy.Select("PolicyID = " + psIndexKey);
+				DataRow[] PolicyRow = mrsPolicy.Select("PolicyID = '" + psIndexKey.Replace("'", "''") + "'");
 
 				if (PolicyRow != null && PolicyRow.Length > 0)
 				{

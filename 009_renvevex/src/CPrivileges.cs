@@ -221,10 +221,10 @@ namespace renvevex
 
             if ((mrsPrivilege != null) && (mrsPrivilege.Rows.Count> 0))
             {
-                // The key is pasted into a DataTable.Select expression, so it must be PrivilegeID
-                // text; the first matching row is used, and no match or an empty table returns
+                // The key is quoted into a DataTable.Select expression and converted to PrivilegeID's
+                // type; the first matching row is used, and no match or an empty table returns
                 // null.
-                DataRow[] lrsRow = mrsPrivilege.Select("PrivilegeID = "+ psIndexKey);
+                DataRow[] lrsRow = mrsPrivilege.Select("PrivilegeID = '" + psIndexKey.Replace("'", "''") + "'");
                 if ((lrsRow != null) && (lrsRow.Length > 0))
                 {
                     //----------Code for lrsRow------------//

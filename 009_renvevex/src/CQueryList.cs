@@ -101,7 +101,7 @@ namespace renvevex
                 // The key text becomes part of a DataTable filter expression on QueryID. Only the
                 // first matching row is loaded, and null is returned when nothing matches or no
                 // rows were loaded.
-                DataRow[] oRows = mrsQueryList.Select("QueryID = " + psIndexKey);
+                DataRow[] oRows = mrsQueryList.Select("QueryID = '" + psIndexKey.Replace("'", "''") + "'");
                 if (oRows != null && oRows.Length > 0)
                 {
                     var oArg = new CLoadFromDataset();

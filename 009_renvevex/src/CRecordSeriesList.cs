@@ -119,7 +119,7 @@ namespace renvevex
 			if (mrsRecordSeries != null && mrsRecordSeries.Rows.Count > 0)
 			{
 				//this works because the index is specified as RecordSeriesID in the design time
-				DataRow[] loRecordSeriesItem = mrsRecordSeries.Select("RecordSeriesID = " + psIndexKey);
+				DataRow[] loRecordSeriesItem = mrsRecordSeries.Select("RecordSeriesID = '" + psIndexKey.Replace("'", "''") + "'");
 
 				if (loRecordSeriesItem != null && loRecordSeriesItem.Length > 0)
 				{

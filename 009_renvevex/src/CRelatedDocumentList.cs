@@ -261,7 +261,7 @@ namespace renvevex
 			{
 				// The key is inserted into a DataTable.Select filter on DocumentID. The first
 				// match is loaded, and null is returned when nothing matches.
-				Rs = mrsList.Select("DocumentID = " + psIndexKey);
+				Rs = mrsList.Select("DocumentID = '" + psIndexKey.Replace("'", "''") + "'");
 
 				if (Rs != null && Rs.Length != 0)
 				{

@@ -130,7 +130,7 @@ namespace renvevex
 
             if (mrsReportList != null && mrsReportList.Rows.Count > 0)
             {
-                var loRows = mrsReportList.Select("ReportID = " + psIndexKey);
+                var loRows = mrsReportList.Select("ReportID = '" + psIndexKey.Replace("'", "''") + "'");
 
                 if (loRows != null && loRows.Length > 0)
                 {

@@ -105,7 +105,7 @@ public class CRetentionLabels : IEntityIterator, IObjectRepository, System.Colle
         if (mrsRetentionLabels != null && mrsRetentionLabels.Rows.Count > 0)
         {
             // Only the first matching row is used; when nothing matches, null is returned.
-            var foDataRows = mrsRetentionLabels.Select(@"RetentionLabelID = " + psIndexKey);
+            var foDataRows = mrsRetentionLabels.Select(@"RetentionLabelID = '" + psIndexKey.Replace("'", "''") + "'");
             if (foDataRows != null && foDataRows.Length > 0)
             {
                 var loLoadArgs = new CLoadFromDataset();

@@ -92,9 +92,9 @@ namespace renvevex
 			oRolePriv = null;
 			if (mrsRolePrivilege != null && mrsRolePrivilege.Rows.Count > 0)
 			{
-				// The key is spliced into the DataTable filter expression, so it must read as a
-				// link ID number; only the first matching row is used.
-				drRow = (DataRow[]) mrsRolePrivilege.Select("RolePrivilegeLinkID = " + psIndexKey); 
+				// The key is quoted into the DataTable filter expression and converted to the
+				// link ID's type; only the first matching row is used.
+				drRow = (DataRow[]) mrsRolePrivilege.Select("RolePrivilegeLinkID = '" + psIndexKey.Replace("'", "''") + "'"); 
 				if (!(drRow == null) && drRow.Length > 0)
 				{
 					oDatasetLoadArg = new CLoadFromDataset();

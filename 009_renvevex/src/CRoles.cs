@@ -88,9 +88,9 @@ namespace renvevex
 			oRole = null;
 			if (mrsRoles != null && mrsRoles.Rows.Count > 0)
 			{
-				// The key is appended directly to the DataTable filter expression, so it must read
-				// as a RoleID value; only the first matching row is used.
-				drRow = (DataRow[]) mrsRoles.Select("RoleID = " + psIndexKey); 
+				// The key is quoted into the DataTable filter expression and converted to the type
+				// of RoleID; only the first matching row is used.
+				drRow = (DataRow[]) mrsRoles.Select("RoleID = '" + psIndexKey.Replace("'", "''") + "'"); 
 				if (!(drRow == null) && drRow.Length > 0)
 				{
 					oDatasetLoadArg = new CLoadFromDataset();

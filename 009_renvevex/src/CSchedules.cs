@@ -136,9 +136,9 @@ namespace renvevex
             {
                 if (mrsSchedule.Rows.Count > 0)
                 {
-                    // Matches on ScheduleID by appending the key to the filter expression; the
+                    // Matches on ScheduleID by quoting the key into the filter expression; the
                     // first matching row is used.
-                    System.Data.DataRow[] filteredRows = mrsSchedule.Select("ScheduleID = " + psIndexKey);
+                    System.Data.DataRow[] filteredRows = mrsSchedule.Select("ScheduleID = '" + psIndexKey.Replace("'", "''") + "'");
 
                     if ((filteredRows != null) && (filteredRows.Length > 0))
                     {

@@ -117,7 +117,7 @@ namespace renvevex
 				{
 					// Looks up by SecureEntityID and loads the first matching row into a new
 					// object. Returns null when nothing matches.
-					System.Data.DataRow[] filteredRows = mrsSecureEntities.Select("SecureEntityID = " + psIndexKey);
+					System.Data.DataRow[] filteredRows = mrsSecureEntities.Select("SecureEntityID = '" + psIndexKey.Replace("'", "''") + "'");
 
 					if ((filteredRows != null) && (filteredRows.Length > 0))
 					{

@@ -101,7 +101,7 @@ namespace renvevex
 
             if (this.mrsAce != null && this.mrsAce.Rows.Count > 0)
             {
-                System.Data.DataRow[] rs = this.mrsAce.Select("AceID = " + psIndexKey);
+                System.Data.DataRow[] rs = this.mrsAce.Select("AceID = '" + psIndexKey.Replace("'", "''") + "'");
 
                 if (rs != null && rs.Length > 0)
                 {

@@ -98,7 +98,7 @@ namespace renvevex
             
             if (this.mrsSecurityLabels != null && this.mrsSecurityLabels.Rows.Count > 0)
             {
-                System.Data.DataRow[] rs = this.mrsSecurityLabels.Select("SecurityLabelID = " + psIndexKey);
+                System.Data.DataRow[] rs = this.mrsSecurityLabels.Select("SecurityLabelID = '" + psIndexKey.Replace("'", "''") + "'");
 
                 if (rs != null && rs.Length>0)
                 {

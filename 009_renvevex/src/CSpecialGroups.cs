@@ -152,10 +152,10 @@ namespace renvevex
 			{
 				if ((mrsSG.Rows.Count > 0))
 				{
-					// The ID is appended to a DataTable.Select filter, so it must be a valid
-					// filter literal such as "7". Only the first matching row is used, and no
+					// The ID is quoted into a DataTable.Select filter and converted to the
+					// column's type, so "7" matches 7. Only the first matching row is used, and no
 					// match returns null.
-					loRows = mrsSG.Select(("SpecialGroupID = " + psIndexKey));
+					loRows = mrsSG.Select(("SpecialGroupID = '" + psIndexKey.Replace("'", "''") + "'"));
 					if (loRows != null && loRows.Length > 0)
 					{
 						CLoadFromDataset lozArgs = new CLoadFromDataset();

@@ -100,7 +100,7 @@ namespace renvevex
 			IPersistData loStamp = null;
 			if (mrsStamps != null && mrsStamps.Rows.Count > 0)
 			{
-				DataRow[] lrsFilterRows = mrsStamps.Select("StampID = " + psIndexKey);
+				DataRow[] lrsFilterRows = mrsStamps.Select("StampID = '" + psIndexKey.Replace("'", "''") + "'");
 				if (lrsFilterRows != null && lrsFilterRows.Length != 0)
 				{
 					CLoadFromDataset loLoadArgument = new CLoadFromDataset();

@@ -92,7 +92,7 @@ namespace renvevex
             {
                 if (mrsTags.Rows.Count > 0)
                 {
-                    DataRow[] rows = mrsTags.Select("TagID = " + psIndexKey);
+                    DataRow[] rows = mrsTags.Select("TagID = '" + psIndexKey.Replace("'", "''") + "'");
                     if (rows != null && rows.Length > 0)
                     {
                         CLoadFromDataset loArg;

@@ -90,7 +90,7 @@ namespace renvevex
 				if (mrsUserGroup.Rows.Count > 0)
 				{
 					// Only the first matching row is used; null is returned when nothing matches.
-					DataRow[] rsRow = mrsUserGroup.Select("GroupID = " + psIndexKey);
+					DataRow[] rsRow = mrsUserGroup.Select("GroupID = '" + psIndexKey.Replace("'", "''") + "'");
 					if (rsRow != null)
 					{
 						if (rsRow.Length > 0)

@@ -117,9 +117,9 @@ namespace renvevex
 
             if (mrsAccessLevel != null && this.mrsAccessLevel.Rows.Count > 0)
             {
-                // The key is placed unquoted into a DataTable.Select expression, so it must be
-                // numeric text. Only the first matching row is used.
-                lrsModel = this.mrsAccessLevel.Select("PrivilegeID = " + psIndexKey);
+                // The key is quoted into a DataTable.Select expression and converted to the
+                // column's type. Only the first matching row is used.
+                lrsModel = this.mrsAccessLevel.Select("PrivilegeID = '" + psIndexKey.Replace("'", "''") + "'");
                 if (lrsModel != null && lrsModel.Length > 0)
                 {
                     loArgument = new CLoadFromDataset();

@@ -115,9 +115,9 @@ namespace renvevex
 
             if (this.mrsUserRole != null && this.mrsUserRole.Rows.Count > 0)
             {
-                // The key goes unquoted into the Select expression, so it must be numeric text.
+                // The key is quoted into the Select expression and converted to the column's type.
                 // Only the first match is used, and the result is null when there is none.
-                lrsModel = this.mrsUserRole.Select("RoleID = " + psIndexKey);
+                lrsModel = this.mrsUserRole.Select("RoleID = '" + psIndexKey.Replace("'", "''") + "'");
                 if (lrsModel != null && lrsModel.Length > 0)
                 {
                     loArgument = new CLoadFromDataset();

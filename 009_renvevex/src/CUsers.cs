@@ -99,9 +99,9 @@ namespace renvevex
 			IPersistData persistData = null;
 			if (mrsUsers != null && mrsUsers.Rows.Count > 0)
 			{
-				// The key goes unquoted into the Select filter, so it must be a numeric string;
+				// The key is quoted into the Select filter and converted to the UserID type;
 				// only the first match is used.
-				DataRow[] array = mrsUsers.Select("UserID = " + psIndexKey);
+				DataRow[] array = mrsUsers.Select("UserID = '" + psIndexKey.Replace("'", "''") + "'");
 				if (array != null && array.Length != 0)
 				{
 					CLoadFromDataset cLoadFromDataset = new CLoadFromDataset();

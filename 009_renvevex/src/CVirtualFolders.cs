@@ -217,10 +217,10 @@ namespace renvevex
             IPersistData data = null;
             if ((this.mrsFolders != null) && (this.mrsFolders.Rows.Count > 0))
             {
-                // The key is placed unquoted into a DataTable filter expression, so "12" is
-                // compared as the literal FolderID = 12. Only the first matching row is used, and
+                // The key is quoted into a DataTable filter expression, so "12" is converted
+                // and compared as FolderID = 12. Only the first matching row is used, and
                 // null is returned when nothing matches.
-                DataRow[] rowArray = this.mrsFolders.Select("FolderID = " + psIndexKey);
+                DataRow[] rowArray = this.mrsFolders.Select("FolderID = '" + psIndexKey.Replace("'", "''") + "'");
                 if ((rowArray != null) && (rowArray.Length != 0))
                 {
                     CLoadFromDataset parguments = new CLoadFromDataset();

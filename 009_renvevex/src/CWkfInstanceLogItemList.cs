@@ -108,10 +108,10 @@ namespace renvevex
             {
                 if (mrsWkfLog.Rows.Count > 0)
                 {
-                    // The key becomes part of a DataTable.Select filter expression, so it must be
-                    // valid expression text such as "42". Only the first matching row is used, and
+                    // The key is quoted into a DataTable.Select filter expression and converted to the
+                    // column's type, so "42" matches 42. Only the first matching row is used, and
                     // no match returns null.
-                    DataRow[] oRows = mrsWkfLog.Select("ProcessID = " + psIndexKey);
+                    DataRow[] oRows = mrsWkfLog.Select("ProcessID = '" + psIndexKey.Replace("'", "''") + "'");
 
                     if (oRows != null)
                     {

@@ -152,7 +152,7 @@ namespace renvevex
 				{
 					// Takes the first row that matches the filter; the method returns null when
 					// the table is empty or nothing matches.
-					System.Data.DataRow[] rsElement = mrsEelement.Select("StringDataID = " + psIndexKey);
+					System.Data.DataRow[] rsElement = mrsEelement.Select("StringDataID = '" + psIndexKey.Replace("'", "''") + "'");
 					if(rsElement != null && rsElement.Length > 0)
 					{
 						CLoadFromDataset mLoadArgument = new CLoadFromDataset();

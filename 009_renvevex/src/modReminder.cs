@@ -540,7 +540,7 @@ namespace renvevex
                 // Looks up by EntityReminderLinkID with a DataTable filter expression; when
                 // several rows match only the first is loaded, and no match or an empty table
                 // returns null.
-                loFoundRows = mrsReminderEntityLink.Select("EntityReminderLinkID = " + psIndexKey);
+                loFoundRows = mrsReminderEntityLink.Select("EntityReminderLinkID = '" + psIndexKey.Replace("'", "''") + "'");
                 if (loFoundRows != null && loFoundRows.Length != 0)
                 {
                     CLoadFromDataset loArgument = new CLoadFromDataset();
@@ -854,7 +854,7 @@ namespace renvevex
             {
                 DataRow[] loFoundRows;
                 // Only the first matching row is loaded; no match returns null.
-                loFoundRows = mrsReminder.Select("ReminderID = " + psIndexKey);
+                loFoundRows = mrsReminder.Select("ReminderID = '" + psIndexKey.Replace("'", "''") + "'");
                 if (loFoundRows != null && loFoundRows.Length != 0)
                 {
                     CLoadFromDataset loArgument = new CLoadFromDataset();
