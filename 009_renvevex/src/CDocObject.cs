@@ -979,6 +979,7 @@ namespace renvevex
                         }
                         else
                         {
+                            this.moPersistCtx.EndTrans(TransactionEnum.traCommit);
                             return;
                         }
                     }
@@ -1069,13 +1070,13 @@ namespace renvevex
                 if (this.moPersistCtx.ExecuteNonQuery(loQuery) > 0)
                 {
                     moddmsHelper.DeleteFromDocTypeTables(this.moPersistCtx, lsDocIDs, lsDocTypes);
-                    loQuery.SQL = " DELETE FROM tblComment" + " WHERE EntityTypeCode = " + ((int)EntityTypeCodeEnum.etcDocument).ToString() + " AND EntityObjectID = " + this.mlOID.ToString();
+                    loQuery.SQL = " DELETE FROM tblComment" + " WHERE BaseEntityTypeCode = " + ((int)EntityTypeCodeEnum.etcDocument).ToString() + " AND EntityObjectID = " + this.mlOID.ToString();
                     this.moPersistCtx.ExecuteNonQuery(loQuery);
-                    loQuery.SQL = " DELETE FROM tblComment" + " WHERE EntityTypeCode = " + ((int)EntityTypeCodeEnum.etcDraftDocument).ToString() + " AND EntityObjectID IN (" + lsDocIDs + ")";
+                    loQuery.SQL = " DELETE FROM tblComment" + " WHERE BaseEntityTypeCode = " + ((int)EntityTypeCodeEnum.etcDraftDocument).ToString() + " AND EntityObjectID IN (" + lsDocIDs + ")";
                     this.moPersistCtx.ExecuteNonQuery(loQuery);
-                    loQuery.SQL = " DELETE FROM tblEntityTagLink" + " WHERE EntityTypeCode = " + ((int)EntityTypeCodeEnum.etcDocument).ToString() + " AND EntityObjectID = " + this.mlOID.ToString();
+                    loQuery.SQL = " DELETE FROM tblEntityTagLink" + " WHERE BaseEntityTypeCode = " + ((int)EntityTypeCodeEnum.etcDocument).ToString() + " AND EntityObjectID = " + this.mlOID.ToString();
                     this.moPersistCtx.ExecuteNonQuery(loQuery);
-                    loQuery.SQL = " DELETE FROM tblEntityTagLink" + " WHERE EntityTypeCode = " + ((int)EntityTypeCodeEnum.etcDraftDocument).ToString() + " AND EntityObjectID IN (" + lsDocIDs + ")";
+                    loQuery.SQL = " DELETE FROM tblEntityTagLink" + " WHERE BaseEntityTypeCode = " + ((int)EntityTypeCodeEnum.etcDraftDocument).ToString() + " AND EntityObjectID IN (" + lsDocIDs + ")";
                     this.moPersistCtx.ExecuteNonQuery(loQuery);
                     loQuery.SQL = " DELETE FROM tblEntityLink" + " WHERE (LinkToBaseETC = " + ((int)EntityTypeCodeEnum.etcDocument).ToString() + " AND LinkToEntityObjectID = " + this.mlOID.ToString() + ")" + " OR (LinkFromBaseETC = " + ((int)EntityTypeCodeEnum.etcDocument).ToString() + " AND LinkFromEntityObjectID = " + this.mlOID.ToString() + ")";
                     this.moPersistCtx.ExecuteNonQuery(loQuery);

@@ -255,6 +255,40 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void Job4_DeleteTypedDocument_TagLinksAndCommentsGoWithIt()
+        {
+            CEntity loType = new CEntity();
+            loType.Name = "docS del " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            loType.EntityType = EntityTypeEnum.etDocTypeEntity;
+            Assert.True(moDms.DB.Schema.SaveEntity(loType) > 0);
+            try
+            {
+                CDocumentManager loDocMgr = moDms.Docs();
+                CDocType loDoc = (CDocType)loDocMgr.CreateTypedDocument(loType.EntityTypeCode);
+                loDoc.BindToFile(loDocMgr.RegisterFile(DmsSession.Image("typed, tagged"), moDms.Store()));
+                loDoc.DocumentTitle = "job 4 typed";
+                int liDoc = loDocMgr.SaveDocument(loDoc);
+                CDocument loBack = loDocMgr.RetriveDocument(liDoc);
+                Assert.NotNull(new CTagManager { DB = moDms.DB }.AddEntityTagLink("job4" + Guid.NewGuid().ToString("N").Substring(0, 6), loBack));
+                CComment loComment = new CComment();
+                loComment.BindToEntity(loBack);
+                loComment.Comment = "to go";
+                Assert.True(new CCommentManager { DB = moDms.DB }.Save(loComment) > 0);
+
+                // Without the recycle bin the second delete removes the marked document and its rows.
+                Assert.True(loDocMgr.DeleteDocument(loBack, "delete"));
+                Assert.True(loDocMgr.DeleteDocument(loBack, "delete"));
+                Assert.Equal("0", ((IPersistContext)moDms.DB).ExecuteScalar(new CPassThroughQuery { SQL = "SELECT COUNT(*) FROM tblDocument WHERE DocumentID = " + liDoc }, "0"));
+                Assert.Equal("0", ((IPersistContext)moDms.DB).ExecuteScalar(new CPassThroughQuery { SQL = "SELECT COUNT(*) FROM tblEntityTagLink WHERE EntityObjectID = " + liDoc }, "0"));
+                Assert.Equal("0", ((IPersistContext)moDms.DB).ExecuteScalar(new CPassThroughQuery { SQL = "SELECT COUNT(*) FROM tblComment WHERE EntityObjectID = " + liDoc }, "0"));
+            }
+            finally
+            {
+                Assert.True(moDms.DB.Schema.DeleteEntity(moDms.DB.Schema.RetriveEntity(loType.OID), "DmsDocumentTests"));
+            }
+        }
+
+        [Fact]
         public void Job5_VirtualFolders_LinkUnlinkList()
         {
             CVirtualFolderManager loVFMgr = new CVirtualFolderManager { DB = moDms.DB };
