@@ -93,7 +93,7 @@ namespace renvevex
 			{
 				Load();			
 			}	
-			if (mrsDocumentList.Rows.Count > 0)
+			if ((mrsDocumentList != null) && (mrsDocumentList.Rows.Count > 0))
 			{
 				// Indexes by zero-based row position, not by DocumentID; unlike the enumerator,
 				// each call builds a new document object.
@@ -135,7 +135,7 @@ namespace renvevex
 			{
 				Load();			
 			}	
-			if (mrsDocumentList.Rows.Count > 0)
+			if ((mrsDocumentList != null) && (mrsDocumentList.Rows.Count > 0))
 			{
 				// The key is quoted into a DataTable filter expression and converted to the type of
 				// DocumentID; only the first matching row is loaded.
