@@ -219,7 +219,7 @@ namespace renvevex {
 				// cell from the DataRow.
 				moFieldValueBase.SchemaName = ((CLoadViewColumnArgs)poArgument).Column.ColumnID;
 				mbMonitorEdit = false;
-				moEditMonitor = null;
+				moEditMonitor = new CEditMonitor();
 			}
 			else if (poArgument is CLoadAttributeArgs) {
 				CLoadAttributeArgs oArg = (CLoadAttributeArgs)poArgument;

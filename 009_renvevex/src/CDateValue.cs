@@ -230,7 +230,7 @@ namespace renvevex
                 moFieldValueBase.FieldName = loColumnDefinition.Alias;
                 moFieldValueBase.SchemaName = loColumnDefinition.ColumnID;
                 mbMonitorEdit = false;
-                moEditMonitor = null;
+                moEditMonitor = new CEditMonitor();
 
             }
             else if (poArgument is CLoadAttributeArgs)

@@ -222,7 +222,7 @@ namespace renvevex
 				this.moFieldValueBase.FieldName = loViewColumn.Alias;
 				this.moFieldValueBase.SchemaName = loViewColumn.ColumnID;
 				this.mbMonitorEdit = false;
-				this.moEditMonitor = null;
+				this.moEditMonitor = new CEditMonitor();
 			}
 			else if (poArgument is CLoadAttributeArgs)
 			{

@@ -267,7 +267,7 @@ namespace renvevex
                 moFieldValueBase.FieldName = Convert.ToString(oColumn.Alias);
                 moFieldValueBase.SchemaName = Convert.ToString(oColumn.ColumnID);
                 mbMonitorEdit = false;
-                moEditMonitor = null;
+                moEditMonitor = new CEditMonitor();
             }
             else if (poArgument is CLoadAttributeArgs)   //dataloader
             {

@@ -260,7 +260,7 @@ namespace renvevex
                 // Leaves no monitor at all, and monitoring is off, so edits on a column-bound
                 // value reach no change log.
                 mbMonitorEdit = false;
-                moEditMonitor = null;
+                moEditMonitor = new CEditMonitor();
             }
             else if (po_argument is CLoadAttributeArgs)
             {

@@ -235,7 +235,7 @@ namespace renvevex
 				moFieldValueBase.FieldName = loColumn.Alias;
 				moFieldValueBase.SchemaName = loColumn.ColumnID;
 				mbMonitorEdit = false;
-				moEditMonitor = null;
+				moEditMonitor = new CEditMonitor();
 				return;
 			};
 

@@ -186,7 +186,7 @@ namespace renvevex
 				moFieldValueBase.FieldName = column.Alias;
 				moFieldValueBase.SchemaName = column.ColumnID;
 				mbMonitorEdit = false;
-				moEditMonitor = null;
+				moEditMonitor = new CEditMonitor();
 			}
 			else
 			{

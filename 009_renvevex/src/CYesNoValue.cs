@@ -306,7 +306,7 @@ namespace renvevex
 					moFieldValueBase.FieldName = oAtt.Alias;
 					moFieldValueBase.SchemaName = oAtt.ColumnID;
 					mbMonitorEdit = false;
-					moEditMonitor = null;
+					moEditMonitor = new CEditMonitor();
 
 				}
 				else
