@@ -274,6 +274,8 @@ namespace renvevex
 				this.moPersistCtx.EndTrans(TransactionEnum.teRollbackTrans);
 				return;
 			}			
+			try
+			{
 			loNow = modDateTime.UTCNow();		
 			loGenerator = new CAutoValueGenerator();
 			// A new ID is drawn from the generator for the Element type code; CreatedDate and
@@ -297,6 +299,12 @@ namespace renvevex
 				this.mlOID = lOID;
 				meObjectStatus = ObjectStatus.osReal;
 				((IPersistData)this).ResetDirty();
+			}
+			}
+			catch
+			{
+				this.moPersistCtx.EndTrans(TransactionEnum.teRollbackTrans);
+				throw;
 			}
 			this.moPersistCtx.EndTrans(TransactionEnum.teCommitTrans);
 		}
