@@ -509,9 +509,10 @@ namespace renvevex
             }
             set
             {
-                // Only the first rename of a loaded entity captures the previous name, because the
-                // capture runs only while msOldEntityName is empty. Update later uses that name to
-                // rename audit entries. The new value is trimmed, so a null value fails at Trim.
+                // Only the first rename since the entity was loaded or last updated captures the
+                // previous name, because the capture runs only while msOldEntityName is empty.
+                // Update later uses that name to rename audit entries. The new value is trimmed,
+                // so a null value fails at Trim.
                 if (string.IsNullOrEmpty(msOldEntityName) && meObjectStatus == ObjectStatus.osValid)
                 {
                     msOldEntityName = msEntityName;
@@ -591,9 +592,9 @@ namespace renvevex
             }
             set
             {
-                // As with Name, only the first change on a loaded entity keeps the old value for
-                // Update. The new value is trimmed and lowercased, so "Sales Order" is stored as
-                // "sales order", and Insert later removes the space.
+                // As with Name, only the first change since the entity was loaded or last updated
+                // keeps the old value for Update. The new value is trimmed and lowercased, so
+                // "Sales Order" is stored as "sales order", and Insert later removes the space.
                 if (string.IsNullOrEmpty(msOldLogicalName) && meObjectStatus == ObjectStatus.osValid)
                 {
                     msOldLogicalName = msLogicalName;
@@ -2107,6 +2108,8 @@ namespace renvevex
             CEntityTypeArgs loArgs;
             CLoadEntityInfo loLoadEntityInfo;
             moPersistCtx.BeginTrans();
+            try
+            {
             // Document types are always audited. Going through the IsAudited setter also sets the
             // dirty and audit-changed bits.
             if (meEntityType == EntityTypeEnum.etDocTypeEntity)
@@ -2281,6 +2284,12 @@ namespace renvevex
             // After the commit, both lists are cleared so they load the new fields, and the object
             // becomes osValid and clean.
             moPersistCtx.EndTrans(TransactionEnum.dbTransactionTypeCommit);
+            }
+            catch
+            {
+                moPersistCtx.EndTrans(TransactionEnum.dbTransactionTypeRollBack);
+                throw;
+            }
             moAttributes = null;
             moRelationship = null;
             ((IPersistData)this).ResetDirty();
@@ -2299,7 +2308,10 @@ namespace renvevex
             // it is written.
             if (pbValidate)
             {
-                ((IPersistData)this).Validate();
+                if (!((IPersistData)this).Validate())
+                {
+                    return;
+                }
             }
             CPassThroughQuery loQuery = new CPassThroughQuery();
             System.DateTime loCURDate = modDateTime.UTCNow();
@@ -2386,6 +2398,8 @@ namespace renvevex
                     }
                 }
                 ((IPersistData)this).ResetDirty();
+                msOldEntityName = string.Empty;
+                msOldLogicalName = string.Empty;
             }
         }
         

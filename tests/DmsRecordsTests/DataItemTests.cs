@@ -129,6 +129,31 @@ namespace DmsRecordsTests
         }
 
         [Fact]
+        public void EntityRenamedToATakenName_KeepsItsOwn()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEntity loFirst = null;
+                CEntity loSecond = null;
+                try
+                {
+                    loFirst = loSession.NewEntity("Taken");
+                    loSecond = loSession.NewEntity("Other");
+                    string lsOwn = loSecond.Name;
+                    loSecond.Name = loFirst.Name;
+                    loSession.DB.Schema.SaveEntity(loSecond);
+                    Assert.Equal(lsOwn, ((IPersistContext)loSession.DB).ExecuteScalar(new CPassThroughQuery { SQL = "SELECT EntityName FROM tblEntity WHERE EntityID = " + loSecond.OID }, ""));
+                }
+                finally
+                {
+                    loSession.DropEntity(loFirst);
+                    if (loSecond != null)
+                        loSession.DropEntity(loSession.DB.Schema.RetriveEntity(loSecond.OID));
+                }
+            }
+        }
+
+        [Fact]
         public void UnsecuredEntity_ItemsSaveAndReadBack()
         {
             using (DmsSession loSession = new DmsSession())
