@@ -470,6 +470,8 @@ namespace renvevex
         void IPersistData.Insert(bool pbValidate)
         {
             moPersistCtx.BeginTrans();
+            try
+            {
             if (pbValidate == true && (((IPersistData)this).Validate()) == false)
             {
                 moPersistCtx.EndTrans(TransactionEnum.teRollbackAndStop);
@@ -563,6 +565,12 @@ namespace renvevex
 
                 ((ISerializable)moPrincipalAccess).Deserialize(new CLoadIDArg() { ID = miOID.ToString() });
             }
+            }
+            catch
+            {
+                moPersistCtx.EndTrans(TransactionEnum.teRollbackAndStop);
+                throw;
+            }
 
             moPersistCtx.EndTrans(TransactionEnum.teCommitAndContinue);
         }
@@ -625,6 +633,12 @@ namespace renvevex
                 return false;
             }
 
+            else if (moPrincipalAccess.SecurityPrincipal == null)
+            {
+                //error - principal object not set
+                modErrorHandling.RaiseError(8409, "CEntityAccessAce:IPersistData_Validate");
+                return false;
+            }
             else if (meAceTypeMask == AceTypeEnum.atACL)
             {
                 // An atACL entry accepts a user or a group; every other type set below accepts
@@ -660,13 +674,6 @@ namespace renvevex
             {
                 //error - the entity does not exist
                 modErrorHandling.RaiseError(8202, "CEntityAccessAce:IPersistData_Validate");
-                return false;
-            }
-
-            if (moPrincipalAccess.SecurityPrincipal == null)
-            {
-                //error - principal object not set
-                modErrorHandling.RaiseError(8409, "CEntityAccessAce:IPersistData_Validate");
                 return false;
             }
 
