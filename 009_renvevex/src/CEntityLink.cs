@@ -388,6 +388,8 @@ namespace renvevex
             int liLinkFromEntityTypeCode;
             CPassThroughQuery loObject;
             moPersistCtx.BeginTrans();
+            try
+            {
             if (!(pbValidate ? ((IPersistData)this).Validate() : true))
             {
                 moPersistCtx.EndTrans(TransactionEnum.Rollback);
@@ -457,6 +459,12 @@ namespace renvevex
                 this.meObjectStatus = ObjectStatus.Valid;
                 ((IPersistData)this).ResetDirty();
             }
+            }
+            catch
+            {
+                moPersistCtx.EndTrans(TransactionEnum.Rollback);
+                throw;
+            }
 
             moPersistCtx.EndTrans(TransactionEnum.Commit);
             return;
@@ -476,6 +484,8 @@ namespace renvevex
             CPassThroughQuery loObject;
 
             moPersistCtx.BeginTrans();
+            try
+            {
             if (!(pbValidate ? ((IPersistData)this).Validate() : true))
             {
                 moPersistCtx.EndTrans(TransactionEnum.Rollback);
@@ -494,6 +504,12 @@ namespace renvevex
             if (moPersistCtx.ExecuteNonQuery(loObject) > 0)
             {
                 ((IPersistData)this).ResetDirty();
+            }
+            }
+            catch
+            {
+                moPersistCtx.EndTrans(TransactionEnum.Rollback);
+                throw;
             }
 
             moPersistCtx.EndTrans(TransactionEnum.Commit);
