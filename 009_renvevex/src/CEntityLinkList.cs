@@ -8,6 +8,7 @@
 using System;
 using System.Data;
 using System.Collections;
+using System.Globalization;
 
 /// <summary>
 ///  description : business entity: CEntityLinkList
@@ -138,7 +139,10 @@ namespace renvevex
 
             // The key is placed into a DataTable.Select expression; only the first matching row is
             // used, and null comes back when none matches.
-            lsFilter = "EntityLinkID = " + psIndexKey;
+            long llIndexKey;
+            if (psIndexKey == null || !long.TryParse(psIndexKey.Trim(), NumberStyles.Integer, CultureInfo.InvariantCulture, out llIndexKey))
+                return null;
+            lsFilter = "EntityLinkID = " + llIndexKey.ToString(CultureInfo.InvariantCulture);
             aRows = mrsEntityLink.Select(lsFilter);
 
             if ((aRows != null) && aRows.Length >= 1)
