@@ -209,7 +209,9 @@ namespace renvevex
 					return;
 				}
 
-			DateTime vDate = DateTime.FromOADate(0);
+			try
+			{
+			DateTime vDate = modDateTime.UTCNow();
  
 
             string privilegeID = String.Empty;
@@ -256,6 +258,12 @@ namespace renvevex
 			}
 			else
 				mbIsReplica = false;
+			}
+			catch
+			{
+				moPersistCtx.EndTrans(TransactionEnum.peRollback);
+				throw;
+			}
 
 			// After commit, the link is clean and loaded, so the ID setters no longer take effect.
 			moPersistCtx.EndTrans();
