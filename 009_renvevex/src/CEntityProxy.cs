@@ -240,6 +240,7 @@ namespace renvevex
                 }
                 this.msEntityTypeCodeName = Convert.ToString((rsEntity["EntityTypeCodeName"] == null) ? "" : rsEntity["EntityTypeCodeName"].ToString());
                 this.mlEntityID = Convert.ToInt32(rsEntity["EntityObjectID"]);
+                this.moEntity = null;
                 this.msEntityIDName = Convert.ToString((rsEntity["EntityObjectIDName"] == null) ? "" : rsEntity["EntityObjectIDName"].ToString());
             }
             else if (poArgument is CLoadFromIEntity)
