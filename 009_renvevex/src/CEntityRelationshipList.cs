@@ -114,7 +114,7 @@ namespace renvevex
             //Check if not empty
             if ((mrsRelationshipMetadata != null) && (mrsRelationshipMetadata.Rows.Count > 0))
             {
-                System.Data.DataRow[] Rows = mrsRelationshipMetadata.Select("RelationshipId = '" + psIndexKey.Replace("'", "''") + "'");
+                System.Data.DataRow[] Rows = mrsRelationshipMetadata.Select("RelationshipId = '" + EscapeFilterValue(psIndexKey) + "'");
                 if ((Rows != null) && (Rows.Length > 0))
                 {
                     CLoadFromDataset oArgs = new CLoadFromDataset();
@@ -209,6 +209,10 @@ namespace renvevex
             return true;
 
         }
+        private static string EscapeFilterValue(string psValue)
+        {
+            return psValue == null ? null : psValue.Replace("'", "''");
+        }
         /// <summary>
         /// Matches the four schema-name columns and, when given, the intermediate attribute column,
         /// then loads the first matching row. It uses the shared argument, so the result carries
@@ -226,7 +230,7 @@ namespace renvevex
             //Find the relshipl row
             CRelationship relship = null;
             //Check if not empty
-            if (mrsRelationshipMetadata.Rows.Count > 0)
+            if ((mrsRelationshipMetadata != null) && (mrsRelationshipMetadata.Rows.Count > 0))
             {
                 System.Data.DataRow[] Rows = null;
                 // A null or empty intermediate attribute leaves ILHSAttributeSchemaName out of the
@@ -274,25 +278,25 @@ namespace renvevex
             //Find the relshipl row
             CRelationship relship = null;
             //Check if not empty
-            if (mrsRelationshipMetadata.Rows.Count > 0)
+            if ((mrsRelationshipMetadata != null) && (mrsRelationshipMetadata.Rows.Count > 0))
             {
                 System.Data.DataRow[] Rows = null;
                 if (string.IsNullOrEmpty(psPrimaryIntermediateAttributeSchemaName))
                 {
                     Rows = mrsRelationshipMetadata.Select(
-                        "PrimaryEntityName = '" + psPrimaryEntityIDName + "' AND " +
-                        "PrimaryAttributeName = '" + psPrimaryAttributeIDName + "' AND " +
-                        "RelatedEntityName = '" + psRelatedEntityIDName + "' AND " +
-                        "RelatedAttributeName = '" + psRelatedAttributeIDName + "'");
+                        "PrimaryEntityName = '" + EscapeFilterValue(psPrimaryEntityIDName) + "' AND " +
+                        "PrimaryAttributeName = '" + EscapeFilterValue(psPrimaryAttributeIDName) + "' AND " +
+                        "RelatedEntityName = '" + EscapeFilterValue(psRelatedEntityIDName) + "' AND " +
+                        "RelatedAttributeName = '" + EscapeFilterValue(psRelatedAttributeIDName) + "'");
                 }
                 else
                 {
                     Rows = mrsRelationshipMetadata.Select(
-                        "PrimaryEntityName = '" + psPrimaryEntityIDName + "' AND " +
-                        "PrimaryAttributeName = '" + psPrimaryAttributeIDName + "' AND " +
-                        "RelatedEntityName = '" + psRelatedEntityIDName + "' AND " +
-                        "RelatedAttributeName = '" + psRelatedAttributeIDName + "' AND " +
-                        "ILHSAttributeSchemaName = '" + psPrimaryIntermediateAttributeSchemaName + "'");
+                        "PrimaryEntityName = '" + EscapeFilterValue(psPrimaryEntityIDName) + "' AND " +
+                        "PrimaryAttributeName = '" + EscapeFilterValue(psPrimaryAttributeIDName) + "' AND " +
+                        "RelatedEntityName = '" + EscapeFilterValue(psRelatedEntityIDName) + "' AND " +
+                        "RelatedAttributeName = '" + EscapeFilterValue(psRelatedAttributeIDName) + "' AND " +
+                        "ILHSAttributeSchemaName = '" + EscapeFilterValue(psPrimaryIntermediateAttributeSchemaName) + "'");
                 }
                 if (Rows.Length > 0)
                 {
