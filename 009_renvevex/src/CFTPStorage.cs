@@ -58,9 +58,9 @@ namespace renvevex
             set
             {
                 value = basFileManagement.StripPathSeperatorFromRight(value, PATH_SEPERATOR);
-                if (Regex.IsMatch(value, PATH_SEPERATOR + "*"))
+                if (Regex.IsMatch(value, "^" + PATH_SEPERATOR + "+"))
                 {
-                    value = value.Substring(0);
+                    value = value.TrimStart(PATH_SEPERATOR.ToCharArray());
                 }
                 moProperties.SetValue("rootdirectory", value, 0);
             }
@@ -179,7 +179,7 @@ namespace renvevex
             get
             {
                 ((IStorageLocation)this).Path = GetPath();
-                return string.Empty;
+                return GetPath();
             }
             set
             {
@@ -327,6 +327,7 @@ namespace renvevex
                 if (oFtpClient.DirectoryExists(PATH_SEPERATOR + RootDirectory) != SUCCESSFUL)
                 {
                     modErrorHandling.RaiseError(8482, "CFTPStorage:StorageLocationExists", oFtpClient.GetErrorText());
+                    oFtpClient.Close();
                     return false;
                 }
             }

@@ -80,9 +80,9 @@ namespace renvevex
 			set
 			{
 				value = basFileManagement.StripPathSeperatorFromRight((string)value, (string)PATH_SEPERATOR);
-				if (System.Text.RegularExpressions.Regex.IsMatch((string)value, "/*"))
+				if (System.Text.RegularExpressions.Regex.IsMatch((string)value, "^/+"))
 				{
-					value = value.Substring(0);
+					value = value.TrimStart('/');
 				}
 				moProperties.SetValue("rootdirectory", value);
 			}
