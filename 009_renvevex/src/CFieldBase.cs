@@ -1372,6 +1372,10 @@ namespace renvevex
 				}
 			}
 
+			if (mePublishState == PublishStateEnum.Published)
+			{
+				return true;
+			}
 			bool bRetVal = CreateField(poPersistCtx);
 			if (bRetVal)
 			{
@@ -1803,10 +1807,10 @@ namespace renvevex
 					lID = System.Convert.ToInt32(moPersistCtx.ExecuteScalar(oQry, "0"));
 					lID++;
 					oQry.SQL = sINSERT + "," + lID.ToString() + ")";
-					lTempCounter++;
 					if (moPersistCtx.ExecuteNonQuery(oQry) != 0)
 					{
 						break;}
+					lTempCounter++;
 				}
 				while ((lTempCounter <= 5));
 			}
@@ -1903,7 +1907,7 @@ namespace renvevex
 				AlterField(moPersistCtx, mlFieldSize);
 			}
 
-			if ((meEditFlag | FieldObjEditFlags.efIndexedStatusChanged) == FieldObjEditFlags.efIndexedStatusChanged || (meEditFlag | FieldObjEditFlags.efFTSStatusChanged) == FieldObjEditFlags.efFTSStatusChanged)
+			if ((meEditFlag & FieldObjEditFlags.efIndexedStatusChanged) == FieldObjEditFlags.efIndexedStatusChanged || (meEditFlag & FieldObjEditFlags.efFTSStatusChanged) == FieldObjEditFlags.efFTSStatusChanged)
 			{
 				IndexField();
 			}
@@ -2024,12 +2028,12 @@ namespace renvevex
 				sSQL = sSQL + ",BooleanBitMask = " + moPersistCtx.Adaptor().DBStringW(msBooleanBitMask);
 			}
 
-			if ((meEditFlag | FieldObjEditFlags.efIndexedStatusChanged) == FieldObjEditFlags.efIndexedStatusChanged)
+			if ((meEditFlag & FieldObjEditFlags.efIndexedStatusChanged) == FieldObjEditFlags.efIndexedStatusChanged)
 			{
 				sSQL = sSQL + ",IsIndexed = " + moPersistCtx.Adaptor().DBBool(mbIsIndexed);
 			}
 
-			if ((meEditFlag | FieldObjEditFlags.efFTSStatusChanged) == FieldObjEditFlags.efFTSStatusChanged)
+			if ((meEditFlag & FieldObjEditFlags.efFTSStatusChanged) == FieldObjEditFlags.efFTSStatusChanged)
 			{
 				sSQL = sSQL + ",FTSEnabled = " + moPersistCtx.Adaptor().DBBool(mbIsFulltextSearchEnabled);
 			}
@@ -2101,7 +2105,7 @@ namespace renvevex
 				oArgs.IsPrimaryKey = System.Convert.ToString(mbIsPrimaryKey);
 				oArgs.SortDescending = false;
 
-				if ((meEditFlag | FieldObjEditFlags.efIndexedStatusChanged) == FieldObjEditFlags.efIndexedStatusChanged)
+				if ((meEditFlag & FieldObjEditFlags.efIndexedStatusChanged) == FieldObjEditFlags.efIndexedStatusChanged)
 				{
 					if (mbIsIndexed)
 					{
@@ -2114,7 +2118,7 @@ namespace renvevex
 				}
 			}
 
-			if ((meEditFlag | FieldObjEditFlags.efFTSStatusChanged) == FieldObjEditFlags.efFTSStatusChanged)
+			if ((meEditFlag & FieldObjEditFlags.efFTSStatusChanged) == FieldObjEditFlags.efFTSStatusChanged)
 			{
 				CDB oDB = (CDB)moPersistCtx;
 				CLoadFTSCatalogInfo oArgs = new CLoadFTSCatalogInfo();

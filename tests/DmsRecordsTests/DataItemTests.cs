@@ -3,6 +3,7 @@
  * CListOptions, CDataManager) on MariaDB.
  */
 using System;
+using System.Data.Odbc;
 using dmsHelper;
 using renvevex;
 using Xunit;
@@ -176,6 +177,70 @@ namespace DmsRecordsTests
                         Assert.Equal(lsNote, ((CStringValue)loRead.Columns["gxNote"]).Value);
                         Assert.Null(loRead.Owner);
                     }
+                }
+                finally
+                {
+                    loSession.DropEntity(loEntity);
+                }
+            }
+        }
+
+        /// <summary>Number of indexes on the column, read from MariaDB's catalogue.</summary>
+        private static int IndexCount(DmsSession poSession, string psTable, string psColumn)
+        {
+            using (OdbcConnection loConn = new OdbcConnection("Driver=RENRATO-MySQL Unicode;SERVER=127.0.0.1;DATABASE=" + poSession.DB.DBConnector.DBName + ";UID=renrato;PASSWORD=renrato;PORT=3306;OPTION=3;"))
+            using (OdbcCommand loCmd = new OdbcCommand("SELECT COUNT(*) FROM information_schema.STATISTICS WHERE TABLE_SCHEMA = DATABASE() AND TABLE_NAME = ? AND COLUMN_NAME = ?", loConn))
+            {
+                loCmd.Parameters.Add(new OdbcParameter { Value = psTable });
+                loCmd.Parameters.Add(new OdbcParameter { Value = psColumn });
+                loConn.Open();
+                return Convert.ToInt32(loCmd.ExecuteScalar());
+            }
+        }
+
+        [Fact]
+        public void IndexedStatusOfASavedField_CreatesAndDropsTheIndex()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEntity loEntity = null;
+                try
+                {
+                    loEntity = loSession.NewEntity("Indexed");
+                    CFieldSmallText loCode = new CFieldSmallText(); loCode.FieldName = "Code"; loCode.MaxLength = 20;
+                    Assert.True(loEntity.SaveAttribute(loCode) > 0);
+                    Assert.Equal(0, IndexCount(loSession, loEntity.SchemaName, "gxCode"));
+
+                    loCode.IsIndexed = true;
+                    loEntity.SaveAttribute(loCode);
+                    Assert.Equal(1, IndexCount(loSession, loEntity.SchemaName, "gxCode"));
+                    Assert.True(((CFieldSmallText)loSession.DB.Schema.RetriveEntity(loEntity.OID).Attributes.GetAttributeBySchemaName("gxCode")).IsIndexed);
+
+                    loCode.IsIndexed = false;
+                    loEntity.SaveAttribute(loCode);
+                    Assert.Equal(0, IndexCount(loSession, loEntity.SchemaName, "gxCode"));
+                }
+                finally
+                {
+                    loSession.DropEntity(loEntity);
+                }
+            }
+        }
+
+        [Fact]
+        public void UtcDateFieldWithAFixedDefault_SavesAndKeepsItsDay()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEntity loEntity = null;
+                try
+                {
+                    loEntity = loSession.NewEntity("UtcDefault");
+                    CFieldDate loDue = new CFieldDate(); loDue.FieldName = "Due"; loDue.ConvertToUTC = true;
+                    loDue.DefaultValue = new DateTime(2027, 1, 2, 12, 0, 0);
+                    Assert.True(loEntity.SaveAttribute(loDue) > 0);
+                    CFieldDate loLoaded = (CFieldDate)loSession.DB.Schema.RetriveEntity(loEntity.OID).Attributes.GetAttributeBySchemaName("gxDue");
+                    Assert.Equal(new DateTime(2027, 1, 2), loLoaded.DefaultValue.Date);
                 }
                 finally
                 {
