@@ -649,6 +649,7 @@ namespace renvevex {
 
         void dmsHelper.IPersistData.ResetDirty() {
             ((dmsHelper.IPersistData) moFieldBase).ResetDirty();
+            mbIsDirty = false;
         }
 
         void dmsHelper.IPersistData.Update(bool pbValidate) {
