@@ -863,6 +863,7 @@ namespace renvevex
 		void IPersistData.ResetDirty()
 		{
 			((IPersistData)moFieldBase).ResetDirty();
+			mbUseSystemDateFlagChanged = false;
 		}
 
 		bool IPersistData.Validate()
@@ -923,7 +924,7 @@ namespace renvevex
 					// The persist context must be an IDB with a Session here, otherwise the cast
 					// throws InvalidCastException.
 					IDB oIDB = (IDB)moPersistCtx;
-					moFieldBase.DefaultValue = modDateTime.tzLocalToUTC(DateTime.Parse(moFieldBase.DefaultValue), oIDB.Session.TZ).ToString();
+					moFieldBase.DefaultValue = modDateTime.tzLocalToUTC(DateTime.FromOADate(double.Parse(moFieldBase.DefaultValue)), oIDB.Session.TZ).ToOADate().ToString();
 					mbDefaultValueConvertedToUTC = true;
 				}
 
@@ -968,7 +969,7 @@ namespace renvevex
 				else if (ConvertToUTC && !mbDefaultValueConvertedToUTC)
 				{
 					IDB oIDB = (IDB)moPersistCtx;
-					moFieldBase.DefaultValue = modDateTime.tzLocalToUTC(DateTime.Parse(moFieldBase.DefaultValue), oIDB.Session.TZ).ToString();
+					moFieldBase.DefaultValue = modDateTime.tzLocalToUTC(DateTime.FromOADate(double.Parse(moFieldBase.DefaultValue)), oIDB.Session.TZ).ToOADate().ToString();
 					mbDefaultValueConvertedToUTC = true;
 				}
 			}
