@@ -38,8 +38,8 @@ namespace renvevex
 		/// </summary>
 		private bool					mbUseSystemDateAsStartDate;
 		/// <summary>
-		/// Set by every write to SetSystemDateAsDefault and folded into IsDirty. No member of this
-		/// class clears it.
+		/// Set by every write to SetSystemDateAsDefault and folded into IsDirty. ResetDirty clears
+		/// it.
 		/// </summary>
 		private bool					mbUseSystemDateFlagChanged;
 		/// <summary>
@@ -566,6 +566,7 @@ namespace renvevex
 		void IPersistData.ResetDirty()
 		{
 			((IPersistData)moFieldBase).ResetDirty();
+			mbUseSystemDateFlagChanged = false;
 		}
 
 		/// <summary>
@@ -635,9 +636,9 @@ namespace renvevex
 						IDB	oPersistCtx = (IDB) moPersistCtx;
 
 						moFieldBase.DefaultValue = modDateTime.tzLocalToUTC(
-							DateTime.Parse(
-							moFieldBase.DefaultValue),
-							oPersistCtx.Session.TZ).ToString();
+							DateTime.FromOADate(double.Parse(
+							moFieldBase.DefaultValue)),
+							oPersistCtx.Session.TZ).ToOADate().ToString();
 						mbDefaultValueConvertedToUTC = true;
 					}
 				}
@@ -695,9 +696,9 @@ namespace renvevex
 						IDB	oPersistCtx = (IDB) moPersistCtx;
 
 						moFieldBase.DefaultValue = modDateTime.tzLocalToUTC(
-							DateTime.Parse(
-							moFieldBase.DefaultValue),
-							oPersistCtx.Session.TZ).ToString();
+							DateTime.FromOADate(double.Parse(
+							moFieldBase.DefaultValue)),
+							oPersistCtx.Session.TZ).ToOADate().ToString();
 
 						mbDefaultValueConvertedToUTC = true;
 					}
