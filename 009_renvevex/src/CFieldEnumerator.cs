@@ -396,9 +396,9 @@ namespace renvevex
 			return moPersistCtx;
 		}
 		set{
-			// Kept only here; unlike the other field classes, this setter doesn't pass the context
-			// on to the base.
+			// Kept here and passed on to the base, as the other field classes do.
 			moPersistCtx = value;
+			((IPersistData)moFieldBase).PersistContext = value;
 		}}
 
 		ObjectStatus IPersistData.Status
