@@ -121,9 +121,9 @@ namespace renvevex
 			}
 			set
 			{
-				// Setting Position leaves the edit flags alone, so on its own it doesn't make
-				// IsDirty nonzero.
+				// Setting Position marks the group dirty so that Update saves the new order.
 				miPosition = value;
+				meEditFlag |= FGObjEditFlags.efIsDirty;
 			}
 		}
 
@@ -190,7 +190,7 @@ namespace renvevex
 					
 					foreach (CRelationship oRel in oLinkEntity.Relationship)
 					{
-						if (oRel.RelatedEntityName == oLinkEntity.Name || oRel.PrimaryEntityName == oLinkEntity.Name)
+						if (oRel.RelatedEntityName == oFieldGroupEntity.Name || oRel.PrimaryEntityName == oFieldGroupEntity.Name)
 						{
 							lLinkRelationshipID = oRel.OID;
 							break;
@@ -527,8 +527,8 @@ namespace renvevex
 
 		void dmsHelper.IPersistData.Update(bool pbValidate)
 		{
-			// A clean group writes nothing. Because Position changes alone don't mark the group
-			// dirty, they are saved only together with a name or entity change.
+			// A clean group writes nothing. A Position change marks the group dirty, so it is
+			// saved on its own as well.
 			if ((((IPersistData) this).IsDirty) == 0)
 			{
 				return ;
