@@ -959,7 +959,7 @@ namespace renvevex
 			get
 			{
 
-				return ((IPersistData)moFieldBase).IsDirty | (Marshal.SizeOf(miStartValue) == 0 ? 0 : -1);
+				return ((IPersistData)moFieldBase).IsDirty | (mbStartValueChanged ? -1 : 0);
 			}
 		}
 
@@ -1041,8 +1041,12 @@ namespace renvevex
 			// mbStartValueSet as they were.
 			if(poArgument is CLoadAttributeMetaData && moFieldBase.AutoGenerate)
 			{
-				// Any non-empty LastGeneratedValue counts as a set start value.
-				mbStartValueSet = moFieldBase.LastGeneratedValue.Length != 0;
+				// A negated step marks a set start value, held in LastGeneratedValue.
+				mbStartValueSet = moFieldBase.StepValue < 0;
+				if(mbStartValueSet)
+				{
+					miStartValue = Convert.ToInt32(moFieldBase.LastGeneratedValue);
+				}
 				miStepValue = moFieldBase.StepValue;
 				// Undoes the sign used by Insert and Update: a stored -5 becomes 5, and a stored 5
 				// stays 5.
