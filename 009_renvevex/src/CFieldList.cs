@@ -125,7 +125,7 @@ namespace renvevex
 
                 // The search result is cached in moNamePK once a field is found. A miss leaves it
                 // null, so the next call searches again.
-                if (moNamePK == null && mrsAttributeMetadata.Rows.Count > 0)
+                if (moNamePK == null && mrsAttributeMetadata != null && mrsAttributeMetadata.Rows.Count > 0)
                 {
                     CLoadAttributeMetaData oLoadArgument = null;
                     IPersistData oAtt = null;
@@ -173,7 +173,7 @@ namespace renvevex
 
                 // The caching works as in PrimaryNameKey: moPK is searched for until a field is
                 // found.
-                if (moPK == null && mrsAttributeMetadata.Rows.Count > 0)
+                if (moPK == null && mrsAttributeMetadata != null && mrsAttributeMetadata.Rows.Count > 0)
                 {
                     CLoadAttributeMetaData oLoadArgument = null;
                     IPersistData oAtt = null;
@@ -404,6 +404,7 @@ namespace renvevex
 				// keep their values. The load argument is shared, and only its Fields row changes.
 				moField = moddmsHelper.CreateNewField((DBFieldTypeEnum)Convert.ToInt32(mrsAttributeMetadata.Rows[miIndex]["FieldDataType"]));
 				IPersistData poAtt = (IPersistData)moField;
+				poAtt.PersistContext = moPersistCtx;
 				moLoadArgument.Fields = mrsAttributeMetadata.Rows[miIndex];
 				poAtt.Load(moLoadArgument);
 				miIndex++;
