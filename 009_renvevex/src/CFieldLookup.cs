@@ -620,13 +620,17 @@ namespace renvevex
 
         /// <summary>
         /// Records the lookup as a linked relationship from the owning entity and this field to the
-        /// referenced entity's primary key field. The context must be a CDB and the referenced type
-        /// code must resolve to an entity, or the cast or the OID read fails.
+        /// referenced entity's primary key field. The context must be a CDB, or the cast fails; when
+        /// the referenced type code resolves to no entity, no relationship is recorded.
         /// </summary>
         private void CreateRelationship()
         {
             CDB oCDBCtx = (CDB)this.moPersistCtx;
             CEntity oRelatedEntity = (CEntity)oCDBCtx.Schema.Entities.GetEntityByTypeCode(this.moFieldBase.ReferencedEntityTypeCode);
+            if (oRelatedEntity == null)
+            {
+                return;
+            }
             // Looks up the owning entity in the schema using its ID as a string key; only its base
             // type is used, and btCustom triggers the second relationship below.
             bool lbIsCustomEntity = moddmsHelper.GetBaseEntityTypeCode(oCDBCtx.Schema.Entities.Item(this.moFieldBase.EntityID.ToString()).EntityTypeCode) == (int)BaseEntityTypeEnum.btCustom;
