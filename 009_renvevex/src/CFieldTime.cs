@@ -622,6 +622,7 @@ namespace renvevex {
 
         void dmsHelper.IPersistData.ResetDirty() {
             ((dmsHelper.IPersistData)this.moFieldBase).ResetDirty();
+            this.mbUseSystemTimeFlagChanged = false;
         }
 
         /// <summary>
@@ -678,7 +679,7 @@ namespace renvevex {
                     // Converts the stored default from the IDB context's session time zone to UTC
                     // once; the flag set next keeps later saves from shifting it again.
                     IDB loDB = moPersistCtx as IDB;
-                    this.moFieldBase.DefaultValue = modDateTime.tzLocalToUTC(DateTime.Parse(this.moFieldBase.DefaultValue), loDB.Session.TZ).ToString();
+                    this.moFieldBase.DefaultValue = modDateTime.tzLocalToUTC(DateTime.FromOADate(double.Parse(this.moFieldBase.DefaultValue)), loDB.Session.TZ).ToOADate().ToString();
                     this.mbDefaultValueConvertedToUTC = true;
                 }
             }
@@ -719,7 +720,7 @@ namespace renvevex {
                     this.moFieldBase.DefaultValue = CFieldTime.USE_SYSTEM_DATE_AS_STARTDATE.ToString();
                 } else if (this.ConvertToUTC && !this.mbDefaultValueConvertedToUTC) {
                     IDB loDB = moPersistCtx as IDB;
-                    this.moFieldBase.DefaultValue = modDateTime.tzLocalToUTC(DateTime.Parse(this.moFieldBase.DefaultValue), loDB.Session.TZ).ToString();
+                    this.moFieldBase.DefaultValue = modDateTime.tzLocalToUTC(DateTime.FromOADate(double.Parse(this.moFieldBase.DefaultValue)), loDB.Session.TZ).ToOADate().ToString();
                     this.mbDefaultValueConvertedToUTC = true;
                 }
             }
