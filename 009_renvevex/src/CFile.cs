@@ -100,8 +100,8 @@ namespace renvevex
             get { return msRelativeFilePath; }
         }
         /// <summary>
-        /// Built on the first read and then cached; nothing shown clears the cache, so it keeps the
-        /// paths present at that first read. Example: "C:\store" and "\docs\" give
+        /// Built on the first read and then cached; each loader clears the cache so it follows the
+        /// newly loaded paths. Example: "C:\store" and "\docs\" give
         /// "C:\store\docs\", so each part must carry its own separators.
         /// </summary>
         public string AbsoluteFilePath
@@ -300,6 +300,7 @@ namespace renvevex
             // The store path becomes the base folder of AbsoluteFilePath, and the directory path
             // becomes its relative part.
             msBaseFolderPath = Convert.ToString(drFile["FileStorePath"].ToString());
+            msAbsoluteFilePath = string.Empty;
             mobjFileStore = loEntityProxy;
 
             if (mobjDirectory == null)
@@ -377,6 +378,7 @@ namespace renvevex
 			// The base folder is the store's storage location path, and the relative part is the
 			// directory's RelativePath.
 			msBaseFolderPath = Convert.ToString(loNewFile.FileStore.StorageLocation.Path);
+			msAbsoluteFilePath = string.Empty;
 			mobjFileStore = loNewFile.FileStore;
             msRelativeFilePath = Convert.ToString(loNewFile.Directory.RelativePath);
             mobjDirectory = loNewFile.Directory;
