@@ -308,7 +308,7 @@ namespace renvevex
         public static extern int FindClose(int hFindFile);
 
         [DllImport("kernel32.dll", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
-        public static extern int FileTimeToLocalFileTime(System.Runtime.InteropServices.ComTypes.FILETIME lpFileTime, ref System.Runtime.InteropServices.ComTypes.FILETIME lpLocalFileTime);
+        public static extern int FileTimeToLocalFileTime(ref System.Runtime.InteropServices.ComTypes.FILETIME lpFileTime, ref System.Runtime.InteropServices.ComTypes.FILETIME lpLocalFileTime);
 
         [DllImport("kernel32.dll", ExactSpelling = true, CharSet = CharSet.Ansi, SetLastError = true)]
         public static extern int FileTimeToSystemTime(ref System.Runtime.InteropServices.ComTypes.FILETIME lpFileTime, ref SYSTEMTIME lpSystemTime);
@@ -387,7 +387,7 @@ namespace renvevex
                 // terminator. That is why only that many characters are kept below.
                 int iRet = GetFullPathName(ref x, sBuffer.Length, ref sBuffer, ref iStartS);
                 value = x;
-                if (iRet != 0)
+                if (iRet != 0 && iRet < sBuffer.Length)
                 {
                     msPathName = sBuffer.Substring(0, iRet);
                     Refresh();
@@ -600,11 +600,20 @@ namespace renvevex
 
         /// <summary>
         /// Icon handle from the last Refresh. It stays owned by this object and is destroyed by the
-        /// next Refresh that finds the file.
+        /// next Refresh that finds the file, or when the object is finalized.
         /// </summary>
         public int hIcon
         {
             get { return mhIcon; }
+        }
+
+        ~CFileProperties()
+        {
+            if (mhIcon != 0)
+            {
+                DestroyIcon(mhIcon);
+                mhIcon = 0;
+            }
         }
 
         //'======================================================================================================
@@ -733,7 +742,7 @@ namespace renvevex
                 // When the shell supplies a name but no type, a type is derived from the
                 // extension. "txt" gives "TXT File", and an empty extension gives "File" after the
                 // Trim.
-                if (!string.IsNullOrEmpty(msDisplayName) && (msTypeName.Trim().Length == 0))
+                if (!string.IsNullOrEmpty(msDisplayName) && ((msTypeName ?? string.Empty).Trim().Length == 0))
                 {
                     msTypeName = (msExtension.ToUpper() + " File").Trim(); // 'Check that this is not just a file name
                     return;
@@ -859,7 +868,7 @@ namespace renvevex
             {
                 // Converts the UTC time stored by the file system into the machine's local time
                 // zone.
-                FileTimeToLocalFileTime(ftUTC, ref ftRet);
+                FileTimeToLocalFileTime(ref ftUTC, ref ftRet);
             }
             else
             {
