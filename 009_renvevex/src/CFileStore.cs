@@ -679,7 +679,7 @@ namespace renvevex
                 moFSAdaptor.Mount(Arg.Serialize());
                 mbIsReady = moFSAdaptor.IsReady;
             }
-            return false;
+            return moFSAdaptor.IsReady;
         }
 
         /// <summary>
@@ -837,8 +837,8 @@ namespace renvevex
             {
                 id = 0;
                 // A linear search by relative path; the match is then fetched again from the
-                // collection by its OID key. An unmatched path leaves dir set to the last
-                // directory checked, with id still 0.
+                // collection by its OID key. An unmatched path leaves id at 0 and dir null, so
+                // the active directory is used.
                 foreach (CDirectory dir1 in this.Directories)
                 {
                     dir = (CDirectory)dir1;
@@ -851,6 +851,8 @@ namespace renvevex
 
                 if (id != 0)
                     dir = this.Directories.Item(id.ToString());
+                else
+                    dir = null;
             }
 
             // Without a destination, or with none found before, the active directory is used;
@@ -1065,6 +1067,7 @@ namespace renvevex
             moPersistCtx.BeginTrans();
             if (Convert.ToInt32(moPersistCtx.ExecuteScalar(PTQ, "0")) == 1)
             {
+                moPersistCtx.EndTrans(TransactionEnum.teRollbackTrans);
                 modErrorHandling.RaiseError(8241, "CFileStore:Delete");
                 return;
             }
@@ -1449,6 +1452,7 @@ namespace renvevex
                         //2b. If it corresponds to existing object, check whether the ID folder exists
                         if (hdl.FolderExists(moNewStorageLocation.PathSeperator + "ID") == 0)
                         {
+                            hdl.Unmount();
                             modErrorHandling.RaiseError(8240, "CFileStore:IPersistData_Validate", moNewStorageLocation.Path + moNewStorageLocation.PathSeperator + "ID");
                             return false;
                         }
@@ -1456,6 +1460,7 @@ namespace renvevex
                             // check whether the assoc file exists GUID.assoc
                             if (hdl.FileExists(moNewStorageLocation.PathSeperator + "ID" + moNewStorageLocation.PathSeperator + this.msFileStoreGUID + ".assoc") == 0)
                             {
+                                hdl.Unmount();
                                 modErrorHandling.RaiseError(8200, "CFileStore:IPersistData_Validate", msFileStoreGUID + ".assoc");
                                 return false;
                             }
@@ -1463,6 +1468,7 @@ namespace renvevex
                                 //check whether the gxdblink file exists gxdblink
                                 if (hdl.FileExists(moNewStorageLocation.PathSeperator + "ID" + moNewStorageLocation.PathSeperator + Convert.ToString(((CDB)moPersistCtx).DBConnector.DBGUID) + ".gxdblink") == 0)
                                 {
+                                    hdl.Unmount();
                                     modErrorHandling.RaiseError(8200, "CFileStore:IPersistData_Validate method", Convert.ToString(((CDB)moPersistCtx).DBConnector.DBGUID) + ".gxdblink");
                                     return false;
                                 }
