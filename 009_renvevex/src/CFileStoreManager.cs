@@ -176,22 +176,34 @@ namespace renvevex
 				cFileStore = (CFileStore)poFilestore;
 			}
 			cFileStore2.Mount();
-			CImage cImage = cFileStore2.GetFile(poFile);
-			// The image's decryption certificate is set again as its encryption certificate, so
-			// the copy written to the target is encrypted with the same certificate.
-			if (cImage.DecryptionCertificate != null)
+			try
 			{
-				cImage.SetEncryptionCertificate(moDB, cImage.DecryptionCertificate);
+				CImage cImage = cFileStore2.GetFile(poFile);
+				// The image's decryption certificate is set again as its encryption certificate, so
+				// the copy written to the target is encrypted with the same certificate.
+				if (cImage.DecryptionCertificate != null)
+				{
+					cImage.SetEncryptionCertificate(moDB, cImage.DecryptionCertificate);
+				}
+				cFileStore.Mount();
+				try
+				{
+					// The file is written to the target before it is deleted from the source, so if
+					// PutFile throws, the source copy is left in place; the returned CFile is the one from
+					// the target.
+					CFile result = cFileStore.PutFile(cImage, "");
+					cFileStore2.DeleteFile(poFile);
+					return result;
+				}
+				finally
+				{
+					cFileStore.Unmount();
+				}
 			}
-			cFileStore.Mount();
-			// The file is written to the target before it is deleted from the source, so if
-			// PutFile throws, the source copy is left in place; the returned CFile is the one from
-			// the target.
-			CFile result = cFileStore.PutFile(cImage, "");
-			cFileStore2.DeleteFile(poFile);
-			cFileStore.Unmount();
-			cFileStore2.Unmount();
-			return result;
+			finally
+			{
+				cFileStore2.Unmount();
+			}
 		}
 
 		public bool DeleteFileStore(IEntity poFilestore, string psReason)
