@@ -194,7 +194,7 @@ namespace renvevex
             moFileStore = new CFileStore();
             mObjCount = 0;
             mbDatasetLoaded = false;
-            miIndex = 1;
+            miIndex = 0;
         }
         /// <summary>
         /// This method is used to obtain the path of a FileStore object based on the FileStoreID.
@@ -206,7 +206,10 @@ namespace renvevex
         /// </remarks>
         public string GetPath(int vFileStoreID)
         {
-            return ((CFileStore)(Item(vFileStoreID.ToString()))).StorageLocation.Path;
+            CFileStore loFileStore = Item(vFileStoreID.ToString());
+            if (loFileStore == null)
+                return null;
+            return loFileStore.StorageLocation.Path;
         }
 
         /// <summary>
