@@ -361,11 +361,17 @@ namespace renvevex
             if (meObjectStatus != ObjectStatus.esLoaded)
                 return;
             moPersistCtx.BeginTrans();
-            CPassThroughQuery loQuery = new CPassThroughQuery();
-            loQuery.SQL = " DELETE FROM tblFileTemplates WHERE FileTemplateID = " + mlOID;
-            if (moPersistCtx.ExecuteNonQuery(loQuery) > 0)
-                meObjectStatus = ObjectStatus.esDeleted;
-            moPersistCtx.EndTrans(TransactionEnum.eCommit);
+            try
+            {
+                CPassThroughQuery loQuery = new CPassThroughQuery();
+                loQuery.SQL = " DELETE FROM tblFileTemplates WHERE FileTemplateID = " + mlOID;
+                if (moPersistCtx.ExecuteNonQuery(loQuery) > 0)
+                    meObjectStatus = ObjectStatus.esDeleted;
+            }
+            finally
+            {
+                moPersistCtx.EndTrans(TransactionEnum.eCommit);
+            }
         }
 
         /// <summary>
@@ -430,17 +436,23 @@ namespace renvevex
             // case. Flags and ModifiedDate change only when a row was affected, so an update that
             // changes no rows leaves the object dirty.
             moPersistCtx.BeginTrans();
-            if (moPersistCtx.ExecuteNonQuery(loQuery) > 0)
+            try
             {
-                if ((meEditFlag & FTObjEditFlags.efImageChanged) == FTObjEditFlags.efImageChanged)
+                if (moPersistCtx.ExecuteNonQuery(loQuery) > 0)
                 {
-                    loQuery.SQL = "UPDATE tblFileTemplates SET Data = ? WHERE FileTemplateID = " + mlOID;
-                    moPersistCtx.SaveBlob(loQuery, moImage, BlobTypeEnum.eBlobImage);
+                    if ((meEditFlag & FTObjEditFlags.efImageChanged) == FTObjEditFlags.efImageChanged)
+                    {
+                        loQuery.SQL = "UPDATE tblFileTemplates SET Data = ? WHERE FileTemplateID = " + mlOID;
+                        moPersistCtx.SaveBlob(loQuery, moImage, BlobTypeEnum.eBlobImage);
+                    }
+                    mtModifiedDate = ldTime;
+                    ((IPersistData)this).ResetDirty();
                 }
-                mtModifiedDate = ldTime;
-                ((IPersistData)this).ResetDirty();
             }
-            moPersistCtx.EndTrans(TransactionEnum.eCommit);
+            finally
+            {
+                moPersistCtx.EndTrans(TransactionEnum.eCommit);
+            }
         }
 
         /// <summary>
