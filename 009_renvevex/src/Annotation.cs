@@ -1072,7 +1072,7 @@ namespace renvevex
 
          this.mObjCount = 0;
          this.mbDatasetLoaded = false;
-         this.miIndex = 1;
+         this.miIndex = 0;
       }
       #endregion
 

@@ -48,7 +48,7 @@ namespace renvevex
             moEvent = new CAuditEvent();
             mObjCount = 0;
             mbDatasetLoaded = false;
-            miIndex = 1;
+            miIndex = 0;
 
         }
 

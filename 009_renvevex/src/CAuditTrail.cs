@@ -214,7 +214,7 @@ namespace renvevex
 			moAuditRecord = new CAuditRecord();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 		/// <summary>
 		/// Loads this instance.

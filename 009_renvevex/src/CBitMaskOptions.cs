@@ -56,7 +56,7 @@ namespace renvevex
             mlReferenceID = 0;
             mObjCount = 0;
             mbDatasetLoaded = false;
-            miIndex = 1;
+            miIndex = 0;
             mlKey = 0;
         }
 
@@ -301,7 +301,7 @@ namespace renvevex
             }
             mObjCount = 0;
             mbDatasetLoaded = false;
-            miIndex = 1;
+            miIndex = 0;
             return lvalue;
         }
 

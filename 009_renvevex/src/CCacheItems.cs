@@ -98,7 +98,7 @@ namespace renvevex
 			this.moCacheItem = new CCacheItem();
 			this.mObjCount = 0;
 			this.mbDatasetLoaded = false;
-			this.miIndex = 1;
+			this.miIndex = 0;
 		}
 
 		public System.Collections.IEnumerator GetEnumerator()

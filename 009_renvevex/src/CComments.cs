@@ -27,8 +27,8 @@ namespace renvevex
 		private int mObjCount;
 		private bool mbDatasetLoaded;
 		/// <summary>
-		/// The next row to load, or -1 once the walk has ended or there are no rows. It starts at 1
-		/// until Reset sets it to 0.
+		/// The next row to load, or -1 once the walk has ended or there are no rows. It starts at 0,
+		/// as Reset sets it.
 		/// </summary>
 		private int miIndex;
 		private DataTable mrsComments;
@@ -131,7 +131,7 @@ namespace renvevex
 			moComment = new CComment();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 
 		private string msObjectSpaceID = string.Empty; 

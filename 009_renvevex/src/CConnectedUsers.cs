@@ -137,7 +137,7 @@ namespace renvevex
 			moConnectedUser = new CConnectedUser();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 
 		private bool Load()

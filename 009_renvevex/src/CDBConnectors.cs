@@ -43,7 +43,7 @@ namespace renvevex
         private bool mbDatasetLoaded;
         /// <summary>
         /// Zero-based index of the next row MoveNext will load, or -1 after the end or for an empty
-        /// table. It starts at 1, so Reset must run before enumerating, which GetEnumerator does.
+        /// table. It starts at 0, as Reset sets it.
         /// </summary>
         private int miIndex;
         private DataTable mrsConnector;
@@ -56,7 +56,7 @@ namespace renvevex
             this.moConnector = new CDBConnector();
             this.mObjCount = 0;
             this.mbDatasetLoaded = false;
-            this.miIndex = 1;
+            this.miIndex = 0;
         }
 
         public bool Exist(int piIndexKey)

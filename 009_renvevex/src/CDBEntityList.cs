@@ -52,9 +52,7 @@ namespace renvevex
             this.moDBEntity = new CEntity();
             this.mObjCount = 0;
             this.mbDatasetLoaded = false;
-            // Starts at 1, not 0 or -1. Reset, which GetEnumerator and IEntityIterator.Reset both
-            // run, sets the real start position.
-            this.miIndex = 1;
+            this.miIndex = 0;
         }
 
         public CEntity GetEntityByTypeCode(int plEntityTypeCode)

@@ -49,7 +49,7 @@ namespace renvevex
 			moDataMgr = new CDataManager();
 			miObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 
         #region Public functions ----------------------------

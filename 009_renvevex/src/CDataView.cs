@@ -74,7 +74,7 @@ namespace renvevex {
 			moLoadArgument = new CLoadFromDataset();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 
 		public bool Exist(int piIndexKey) {

@@ -115,7 +115,7 @@ namespace renvevex
 			moDirectory = new CDirectory();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 
 		public int Count

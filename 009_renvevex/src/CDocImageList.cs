@@ -47,7 +47,7 @@ public class CDocImageList : IEntityIterator, IObjectRepository, IEnumerator, IE
         mbDatasetLoaded = false;
         // GetEnumerator and both Reset methods overwrite this starting value before any rows are
         // walked.
-        miIndex = 1;
+        miIndex = 0;
     }
 
     public bool Exist(int piIndexKey)

@@ -62,7 +62,7 @@ namespace renvevex
 			moDocMgr = new CDocumentManager();
 			mObjCount = 0;
 			mbDatasetLoaded = false;	
-			miIndex = 1;
+			miIndex = 0;
 		}
 
 		public	bool	Exist(int piIndexKey)

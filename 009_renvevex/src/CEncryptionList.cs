@@ -257,7 +257,7 @@ namespace renvevex
             moEncryption = new CEncryption();
             mObjCount = 0;
             mbDatasetLoaded = false;
-            miIndex = 1;
+            miIndex = 0;
         }
 
         #region "IEntityIterator imple needed by workflow"

@@ -757,7 +757,7 @@ namespace renvevex
         /// Index of the next row that MoveNext will load; -1 means an empty set or the end was
         /// passed. Reset sets it to 0 or -1.
         /// </summary>
-        private int miIndex = 1;
+        private int miIndex = 0;
 
         private DataTable mrsAce = null;
         private string msObjectSpaceID = string.Empty;
@@ -775,7 +775,7 @@ namespace renvevex
             moAce = new CEntityAccessAce();
             mObjCount = 0;
             mbDatasetLoaded = false;
-            miIndex = 1;
+            miIndex = 0;
         }
 
         #endregion

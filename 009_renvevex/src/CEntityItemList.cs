@@ -46,7 +46,7 @@ namespace renvevex
         /// Zero-based position of the row the next MoveNext will load, or -1 once the rows are used
         /// up or there are none; Reset sets it before any enumeration.
         /// </summary>
-        private int miIndex = 1;
+        private int miIndex = 0;
         private object mlObjectPtr = -1;
         private int mObjCount = 0;
         private string msObjectSpaceID = string.Empty;
@@ -63,7 +63,7 @@ namespace renvevex
             mObjCount = 0;
             mbDatasetLoaded = false;
             mlObjectPtr = -1;
-            miIndex = 1;
+            miIndex = 0;
         }
         /// <summary>
         /// Treats the key as a zero-based row position: with 3 rows, keys 0 to 2 give true and 3

@@ -56,9 +56,9 @@ namespace renvevex
 
             mObjCount = 0;
             mbDatasetLoaded = false; // Set to Load on demand.
-            // Reset overwrites this 1 before any enumeration; from then on miIndex is the next row
-            // to load, and -1 means finished or empty.
-            miIndex = 1 ;
+            // miIndex is the next row to load, from row 0 as after Reset,
+            // and -1 means finished or empty.
+            miIndex = 0 ;
         }
 
         // Return true if the library item is in the collection.

@@ -33,7 +33,7 @@ namespace renvevex
         /// Zero-based row that the next MoveNext loads, or -1 once exhausted or empty; Reset sets
         /// it before enumeration.
         /// </summary>
-        private int miIndex = 1;
+        private int miIndex = 0;
         /// <summary>
         /// Single relationship that enumeration refills from each row; Init gives it the persist
         /// context.
@@ -47,7 +47,7 @@ namespace renvevex
         {
             mObjCount = 0;
             mbDatasetLoaded = false;
-            miIndex = 1;
+            miIndex = 0;
         }
         /// <summary>
         /// Delegates the check to CheckIfObjectExists on the cached table in ignore-and-continue

@@ -35,7 +35,7 @@ namespace renvevex
 		/// <summary>
 		/// Index of the next row MoveNext loads; -1 means past the end or no rows.
 		/// </summary>
-		int miIndex = 1;
+		int miIndex = 0;
 		DataTable mrsFieldGroups = null;
 	
 		#endregion
@@ -47,7 +47,7 @@ namespace renvevex
 			this.moFieldGroup = (IPersistData) new CFieldGroup();
 			this.mObjCount = 0;
 			this.mbDatasetLoaded = false;
-			this.miIndex = 1;
+			this.miIndex = 0;
 		}
 
 		#region Class Method Declarations

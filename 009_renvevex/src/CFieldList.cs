@@ -321,7 +321,7 @@ namespace renvevex
 			moLoadArgument = new CLoadAttributeMetaData();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 		/// <summary>
 		/// Gets or sets the filter.

@@ -193,7 +193,7 @@ namespace renvevex
             moFileTemplate = new CFileTemplate();
             mObjCount = 0;
             mbDatasetLoaded = false;
-            miIndex = 1;
+            miIndex = 0;
         }
     
         /// <summary>

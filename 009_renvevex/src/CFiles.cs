@@ -47,7 +47,7 @@ namespace renvevex
         {
             mObjCount = 0;
             mbDatasetLoaded = false;
-            miIndex = 1;
+            miIndex = 0;
         }
 
         public bool Exist(int piIndexKey)

@@ -48,7 +48,7 @@ namespace renvevex
 			this.moGroup = new CGroup();
 			this.mObjCount = 0;
 			this.mbDatasetLoaded = false;
-			this.miIndex = 1;
+			this.miIndex = 0;
 		}
 
 		/// <summary>

@@ -54,7 +54,7 @@ namespace renvevex
         /// Position of the next row MoveNext will load, or -1 when there are no more rows; Reset
         /// sets it to 0.
         /// </summary>
-        private int miIndex = 1;
+        private int miIndex = 0;
 
         #endregion
 

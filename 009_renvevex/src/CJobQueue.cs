@@ -50,7 +50,7 @@ namespace renvevex
         /// Index of the row the next MoveNext loads; -1 marks the end, and Reset puts it at 0
         /// before a walk.
         /// </summary>
-        private int miIndex = 1;
+        private int miIndex = 0;
 
         #endregion
 

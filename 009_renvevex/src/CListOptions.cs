@@ -59,7 +59,7 @@ namespace renvevex
 			this.mlReferenceID = 0;		
 			this.mObjCount = 0;
 			this.mbDatasetLoaded = false;
-			this.miIndex = 1;
+			this.miIndex = 0;
 			this.mlKey = 0;
 		}
 		
@@ -284,7 +284,7 @@ namespace renvevex
 			// reset iteration to force a database refresh
 			this.mObjCount = 0;
 			this.mbDatasetLoaded = false;
-			this.miIndex = 1;
+			this.miIndex = 0;
 
 			return lOptionID;
 		}

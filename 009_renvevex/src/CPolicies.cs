@@ -48,7 +48,7 @@ namespace renvevex
 
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 
 		private bool Load()

@@ -48,7 +48,7 @@ namespace renvevex
             mObjCount = 0;
             mbDatasetLoaded = false;
             // GetEnumerator and Reset set the index to 0 or -1 before any iteration.
-            miIndex = 1;
+            miIndex = 0;
         }
         #region IEnumerable Interface - For .NET Enumumerator
 

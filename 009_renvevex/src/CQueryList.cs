@@ -27,13 +27,11 @@ namespace renvevex
     {
         public CQueryList()
         {
-            // miIndex starts at 1. GetEnumerator, IEnumerator.Reset and IEntityIterator.Reset set
-            // the real start position before any row is read.
             moLoadArgument = new CLoadFromDataset();
             moQueryListItem = new CQueryListItem();
             mObjCount = 0;
             mbDatasetLoaded = false;
-            miIndex = 1;
+            miIndex = 0;
         }
 
         #region Collection Implementation

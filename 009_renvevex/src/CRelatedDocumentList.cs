@@ -190,7 +190,7 @@ namespace renvevex
 
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 	
 		

@@ -264,7 +264,7 @@ namespace renvevex
             mObjCount = 0;
             mbDatasetLoaded = false;
             // The starting index set here is replaced by Reset before any enumeration begins.
-            miIndex = 1;
+            miIndex = 0;
         }
 
         /// <summary>

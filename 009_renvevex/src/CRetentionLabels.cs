@@ -157,9 +157,7 @@ public class CRetentionLabels : IEntityIterator, IObjectRepository, System.Colle
         moRetentionLabel = self2;
         mObjCount = 0;
         mbDatasetLoaded = false;
-        // Starts at 1, not 0; enumeration begins at the first row only after Reset sets it to 0,
-        // which GetEnumerator and IEntityIterator.Reset both do.
-        miIndex = 1;
+        miIndex = 0;
     }
 
     IQuery IObjectRepository.Filter

@@ -153,7 +153,7 @@ namespace renvevex
 			moRolePrivilege = new CRolePrivilege();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 		
 		IQuery IObjectRepository.Filter

@@ -149,7 +149,7 @@ namespace renvevex
 			moRole = new CRole();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 		
 		IQuery IObjectRepository.Filter

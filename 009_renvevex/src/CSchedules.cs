@@ -238,7 +238,7 @@ namespace renvevex
 			moSchedule = new CSchedule();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 
         /// <summary>

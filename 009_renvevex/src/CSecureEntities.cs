@@ -211,7 +211,7 @@ namespace renvevex
 			moSecureEntity = new CSecureEntity();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 
 		/// <summary>

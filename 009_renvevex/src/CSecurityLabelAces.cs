@@ -169,7 +169,7 @@ namespace renvevex
             this.moAce = new CSecurityLabelAce();
             this.mObjCount = 0;
             this.mbDatasetLoaded = false;
-            this.miIndex = 1;
+            this.miIndex = 0;
         }
 
         /// <summary>

@@ -135,7 +135,7 @@ namespace renvevex
             this.moSecurityLabel = new CSecurityLabel();
             this.mObjCount = 0;
             this.mbDatasetLoaded = false;
-            this.miIndex = 1;
+            this.miIndex = 0;
         }
 
         /// <summary>

@@ -67,9 +67,7 @@ namespace renvevex
 			moSG = new CSpecialGroup();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			// This start value is never used for iterating, because GetEnumerator and both Reset
-			// methods set the index to 0 or -1 first.
-			miIndex = 1;
+			miIndex = 0;
 		}
 		#endregion
 

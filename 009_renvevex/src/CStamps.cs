@@ -43,7 +43,7 @@ namespace renvevex
 				mbDatasetLoaded = false;
 				// Reset, which GetEnumerator calls, replaces this starting value with 0 or -1
 				// before any iteration.
-				miIndex = 1;
+				miIndex = 0;
 		}
 		public bool Exist(int piIndexKey)
 		{

@@ -253,7 +253,7 @@ namespace renvevex
             moTag = new CTag();
             mObjCount = 0;
             mbDatasetLoaded = false;
-            miIndex = 1;
+            miIndex = 0;
         }
 
         #region "IEntityIterator imple needed by workflow"

@@ -271,7 +271,7 @@ namespace renvevex
 			moUserGroup = new CUserGroup();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 		private bool Load()
 		{

@@ -41,9 +41,7 @@ namespace renvevex
             moUserPrivilege = new CUserPrivilege();
             mObjCount = 0;
             mbDatasetLoaded = false;
-            // This starting value is never used for reading, because GetEnumerator calls Reset,
-            // which sets the cursor to 0 or -1.
-            miIndex = 1;
+            miIndex = 0;
         }
 
         /// <summary>

@@ -38,9 +38,7 @@ namespace renvevex
             this.moUserRole = new CUserRole();
             this.mObjCount = 0;
             this.mbDatasetLoaded = false;
-            // Never used for reading, because GetEnumerator calls Reset, which sets the cursor to
-            // 0 or -1.
-            this.miIndex = 1;
+            this.miIndex = 0;
         }
 
         /// <summary>

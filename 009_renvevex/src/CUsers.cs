@@ -134,7 +134,7 @@ namespace renvevex
 			moUser = new CUser();
 			mObjCount = 0;
 			mbDatasetLoaded = false;
-			miIndex = 1;
+			miIndex = 0;
 		}
 
 		private bool Load()

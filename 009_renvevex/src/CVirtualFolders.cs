@@ -21,10 +21,10 @@ namespace renvevex
         private IPersistContext moPersistCtx;
         /// <summary>
         /// Position of the next row that MoveNext will load, or -1 once there are no more rows or
-        /// the table is empty. It starts at 1, so Reset, which GetEnumerator and
-        /// IEntityIterator.Reset both call, must set it to 0 before row 0 can be visited.
+        /// the table is empty. It starts at 0, as Reset, which GetEnumerator and
+        /// IEntityIterator.Reset both call, sets it.
         /// </summary>
-        private int miIndex = 1;
+        private int miIndex = 0;
         /// <summary>
         /// Cached row count, written only by Load.
         /// </summary>

@@ -62,7 +62,7 @@ namespace renvevex
 
 		/// <summary>
 		/// Zero-based index of the next row to load, with -1 meaning finished. The constructor's
-		/// value of 1 is replaced by Reset, which GetEnumerator and IEntityIterator.Reset both
+		/// value of 0 is set again by Reset, which GetEnumerator and IEntityIterator.Reset both
 		/// call.
 		/// </summary>
 		private int miIndex;
@@ -83,7 +83,7 @@ namespace renvevex
 			mObjCount = 0;
 			mbDatasetLoaded = false;
 
-			miIndex = 1;
+			miIndex = 0;
 		}
 
 		public bool Exist(int piIndexKey)

@@ -461,10 +461,10 @@ namespace renvevex
         /// </summary>
         private bool mbDatasetLoaded = false;
         /// <summary>
-        /// Index of the next row MoveNext will load, or -1 once enumeration has ended; Reset must
-        /// run first, as GetEnumerator does, to move it from its starting value of 1 to 0.
+        /// Index of the next row MoveNext will load, or -1 once enumeration has ended; it starts at
+        /// 0, as Reset, which GetEnumerator runs, sets it.
         /// </summary>
-        private int miIndex = 1;
+        private int miIndex = 0;
         private DataTable mrsReminderEntityLink = null;
         private string msObjectSpaceID = string.Empty;
 
@@ -784,7 +784,7 @@ namespace renvevex
         /// <summary>
         /// Next row to load, or -1 after the end; GetEnumerator's Reset sets it to 0 before use.
         /// </summary>
-        private int miIndex = 1;
+        private int miIndex = 0;
         private DataTable mrsReminder = null;
         private string msObjectSpaceID = string.Empty;
 
