@@ -428,9 +428,9 @@ namespace renvevex
                 }
                 else
                 {
-                    // An existing parent object is reused, so it must already be a
-                    // CSecurityObjectProxy for the cast below to succeed.
-                    if (moParent == null)
+                    // An existing CSecurityObjectProxy parent is reused; any other parent object
+                    // is replaced by a new proxy so the cast below succeeds.
+                    if (!(moParent is CSecurityObjectProxy))
                         moParent = new CSecurityObjectProxy();
                     CSecurityObjectProxy loGroup;
 
@@ -519,6 +519,17 @@ namespace renvevex
                 lpassThroughQuery.SQL = "UPDATE tblGroups SET GroupParentID = NULL WHERE GroupParentID = " + mlOID;
                 // Direct children become top-level groups.
                 moPersistCtx.ExecuteNonQuery(lpassThroughQuery);
+                // Descendants lose their map rows to this group's ancestors.
+                lpassThroughQuery.SQL = "SELECT GroupMapID FROM tblGroupMap WHERE GroupID IN (SELECT GroupID FROM tblGroupMap WHERE AncestorGroupID = " + mlOID + ") AND AncestorGroupID IN (SELECT AncestorGroupID FROM tblGroupMap WHERE GroupID = " + mlOID + ")";
+                DataTable oMapTable = moPersistCtx.Execute(lpassThroughQuery);
+                if (oMapTable != null)
+                {
+                    foreach (DataRow dr in oMapTable.Rows)
+                    {
+                        lpassThroughQuery.SQL = "DELETE FROM tblGroupMap WHERE GroupMapID = " + Convert.ToString(dr["GroupMapID"]);
+                        moPersistCtx.ExecuteNonQuery(lpassThroughQuery);
+                    }
+                }
                 // Removes map rows where this group is either the descendant or the ancestor.
                 lpassThroughQuery.SQL = "DELETE FROM tblGroupMap WHERE AncestorGroupID = " + mlOID + " OR GroupID = " + mlOID;
                 moPersistCtx.ExecuteNonQuery(lpassThroughQuery);
@@ -536,6 +547,7 @@ namespace renvevex
             }
             else
             {
+                moPersistCtx.EndTrans(TransactionEnum.dmltAbort);
                 modErrorHandling.RaiseError((int)ModuleSEError.GROUP_CAN_NOT_DELETE_WITH_REF, "CGroup:Delete ");
                 return;
             }
