@@ -99,8 +99,8 @@ namespace renvevex
 		}
 
         /// <summary>
-        /// The key is put into the DataTable.Select expression, so it must be numeric text; only
-        /// the first match is loaded, and null is returned when nothing matches.
+        /// The key is put into the DataTable.Select expression as a quoted literal; only the first
+        /// match is loaded, and null is returned when nothing matches.
         /// </summary>
         public CFileTemplate Item(string psIndexKey) 
 		{
@@ -109,7 +109,7 @@ namespace renvevex
 			IPersistData loTempObj = null;
 			if ((mrsFileTemplate != null) && (mrsFileTemplate.Rows.Count > 0))
 			{
-				System.Data.DataRow[] loFields = mrsFileTemplate.Select("FileTemplateID = " + psIndexKey);
+				System.Data.DataRow[] loFields = mrsFileTemplate.Select("FileTemplateID = '" + psIndexKey.Replace("'", "''") + "'");
 				if ((loFields != null) && (loFields.Length != 0))
 				{
 					CLoadFromDataset loLoadArgument = new CLoadFromDataset();

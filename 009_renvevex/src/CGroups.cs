@@ -110,10 +110,9 @@ namespace renvevex
 
 			if (this.mrsGroups != null) {
 				if (this.mrsGroups.Rows.Count > 0) {
-					// Matches on GroupID with the key inserted as written into the filter
-					// expression; only the first matching row is loaded, and no match returns
-					// null.
-					DataRow[] drs = this.mrsGroups.Select("GroupID = " + psIndexKey);
+					// Matches on GroupID with the key quoted in the filter expression; only the
+					// first matching row is loaded, and no match returns null.
+					DataRow[] drs = this.mrsGroups.Select("GroupID = '" + psIndexKey.Replace("'", "''") + "'");
 					if (drs != null && drs.Length > 0) {
 						CLoadFromDataset loArguments = new CLoadFromDataset();
 						loGroup = new CGroup();
@@ -308,7 +307,7 @@ namespace renvevex
 		/// counts of zero or less do nothing.
 		/// </summary>
 		void IEntityIterator.Skip(int piSkipCount) {
-			if	(piSkipCount > 0)
+			if	(piSkipCount > 0 && this.miIndex != -1)
 			{
 				// we always move to the next item in iteration so we have to account this
 				this.miIndex = this.miIndex + (piSkipCount-1);

@@ -115,10 +115,9 @@ namespace renvevex
 
             if (!mbDatasetLoaded) { Load(); }
 
-            // The key is appended to the filter text unchanged, so it must be a literal the
-            // JobQueueID column accepts. The first matching row is loaded, and null comes back for
-            // an empty table or no match.
-            if (mrsJobQueue != null) { if (mrsJobQueue.Rows.Count > 0) { ldrRow = mrsJobQueue.Select("JobQueueID = " + psIndexKey); if (ldrRow != null) { if (ldrRow.Length > 0) { loLoadArgument = new CLoadFromDataset(); obj = new CJob(); obj.PersistContext = moPersistCtx; loLoadArgument.Cache = mbCacheObject; loLoadArgument.ObjectSpaceID = msObjectSpaceID; loLoadArgument.Fields = ldrRow[0]; obj.Load(loLoadArgument); } } } }
+            // The key goes into the filter text as a quoted literal. The first matching row is
+            // loaded, and null comes back for an empty table or no match.
+            if (mrsJobQueue != null) { if (mrsJobQueue.Rows.Count > 0) { ldrRow = mrsJobQueue.Select("JobQueueID = '" + psIndexKey.Replace("'", "''") + "'"); if (ldrRow != null) { if (ldrRow.Length > 0) { loLoadArgument = new CLoadFromDataset(); obj = new CJob(); obj.PersistContext = moPersistCtx; loLoadArgument.Cache = mbCacheObject; loLoadArgument.ObjectSpaceID = msObjectSpaceID; loLoadArgument.Fields = ldrRow[0]; obj.Load(loLoadArgument); } } } }
             return (CJob)obj;
         }
 
