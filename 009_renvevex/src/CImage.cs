@@ -289,6 +289,12 @@ namespace renvevex
 			}
 			this.mlImageSize = (int)basFileManagement.FileLenW(this.mSrcFileBlob.FilePath);
 			this.msMimeType = psMimeType.Trim();
+			if (this.mSrcFileBlob.FileBlob != null)
+			{
+				this.mSrcFileBlob.FileBlob.Close();
+				this.mSrcFileBlob.FileBlob = null;
+			}
+			this.mSrcFileBlob.FileStream = null;
 			this.mSrcFileBlob.FileSource = FileSourceEnum.fsDisk;
 
 			// Timestamps are copied from the file only when it exists. Otherwise the values set by
@@ -314,6 +320,7 @@ namespace renvevex
         /// </summary>
         public void FromArrayEx(byte[] pData, string psFileName, string psMimeType, DateTime pdtCreatedDate, DateTime pdtModifiedDate, DateTime pdtAccessedDate)
 		{
+			mSrcFileBlob.FileStream = null;
 			mSrcFileBlob.FileBlob = new MemoryStream();
 			mSrcFileBlob.FileBlob.Write(pData, 0, pData.Length);
 			msMimeType = psMimeType.Trim();
@@ -344,6 +351,11 @@ namespace renvevex
         public void FromStreamEx(Stream poStream, string psFileName, string psMimeType, DateTime pdtCreatedDate, DateTime pdtModifiedDate, DateTime pdtAccessedDate)
 		{
 			mlImageSize = (int)poStream.Length;
+			if (mSrcFileBlob.FileBlob != null)
+			{
+				mSrcFileBlob.FileBlob.Close();
+				mSrcFileBlob.FileBlob = null;
+			}
 			mSrcFileBlob.FileStream = poStream;
 			msMimeType = psMimeType.Trim();
 			msSrcFileType = basFileManagement.ExtractFileExtensionEx(psFileName);
@@ -370,6 +382,7 @@ namespace renvevex
 		{
 			mSrcFileBlob.FileBlob = new MemoryStream();
 			byte[] pData = Convert.FromBase64String(psData);
+			mSrcFileBlob.FileStream = null;
 
 			mSrcFileBlob.FileBlob.Write(pData, 0, pData.Length);
 			mlImageSize = psData.Length;
@@ -399,6 +412,7 @@ namespace renvevex
 		{
 			byte[] pData = null;
 
+			mSrcFileBlob.FileStream = null;
 			mSrcFileBlob.FileBlob = new MemoryStream();
 			if (!string.IsNullOrEmpty(psData))
 			{
@@ -461,9 +475,9 @@ namespace renvevex
 				{
 					StreamToBlob();
 				}
-				// OpenOrCreate with ReadWrite lets an existing destination file be opened as well
-				// as a new one created.
-				using (FileStream oDstFileBlob = new FileStream(psFileName, FileMode.OpenOrCreate, System.IO.FileAccess.ReadWrite, FileShare.ReadWrite))
+				// Create with ReadWrite replaces an existing destination file or creates a new
+				// one.
+				using (FileStream oDstFileBlob = new FileStream(psFileName, FileMode.Create, System.IO.FileAccess.ReadWrite, FileShare.ReadWrite))
 				{
 					if ((lDecryptionType != 0) && (lEncryptionType == 0))
 					{
@@ -501,7 +515,7 @@ namespace renvevex
 			}
 			else if ((mSrcFileBlob.FileSource == FileSourceEnum.fsArray) || (mSrcFileBlob.FileSource == FileSourceEnum.fsBase64) || (mSrcFileBlob.FileSource == FileSourceEnum.fsText))
 			{
-				using (FileStream oDstFileBlob = new FileStream(psFileName, FileMode.OpenOrCreate, System.IO.FileAccess.Write, FileShare.Read))
+				using (FileStream oDstFileBlob = new FileStream(psFileName, FileMode.Create, System.IO.FileAccess.Write, FileShare.Read))
 				{
 					// Rewinds because FromArrayEx, FromBase64Ex and FromTextEx leave the position
 					// at the end of the data.
@@ -901,8 +915,20 @@ namespace renvevex
 				return;
 			}
 
-			// We don't work with the stream length but with a dummy length
+			// The whole caller stream is read from position 0
+			lStreamLength = (int)mSrcFileBlob.FileStream.Length;
 			pData = new byte[lStreamLength];
+			mSrcFileBlob.FileStream.Position = 0;
+			int lRead = 0;
+			while (lRead < lStreamLength)
+			{
+				int lCount = mSrcFileBlob.FileStream.Read(pData, lRead, lStreamLength - lRead);
+				if (lCount <= 0)
+				{
+					break;
+				}
+				lRead += lCount;
+			}
 			mSrcFileBlob.FileBlob = new MemoryStream();
 			mSrcFileBlob.FileBlob.Write(pData, 0, pData.Length);
 		}

@@ -191,5 +191,21 @@ namespace RenvevexDocTests
             loImage.SetDecryptionCertificate(null, loVault);
             Assert.Equal(lbPlain, loImage.ToArray());
         }
+
+        [Fact]
+        public void StreamContentIsEncryptedWhole()
+        {
+            byte[] lbPlain = Encoding.UTF8.GetBytes("Quarterly figures from a stream");
+            CEncryption loVault = LoadEncryption(4, "blue-harbour-17");
+            CImage loSource = new CImage();
+            loSource.FromStream(new System.IO.MemoryStream(lbPlain), "figures.txt", "text/plain");
+            loSource.SetEncryptionCertificate(null, loVault);
+            byte[] lbStored = loSource.ToArray();
+
+            CImage loBack = new CImage();
+            loBack.FromArray(lbStored, "figures.txt", "text/plain");
+            loBack.SetDecryptionCertificate(null, loVault);
+            Assert.Equal(lbPlain, loBack.ToArray());
+        }
     }
 }
