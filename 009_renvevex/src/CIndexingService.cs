@@ -212,7 +212,7 @@ namespace renvevex
                 // The temp name is the temp folder, then the seconds since 1 January of the
                 // current year written in hex, then a "%0" placeholder and the source type as the
                 // extension, for example 1A2B3C%0.pdf.
-                sHiddenTempFile = renvevex.basFileManagement.GetWindowsTempFolder("") + Math.Abs(modDateTime.UTCNow().Subtract(new DateTime(modDateTime.UTCNow().Year, 1, 1)).TotalSeconds).ToString("X") + "%0." + poImage.SourceFileType;
+                sHiddenTempFile = renvevex.basFileManagement.GetWindowsTempFolder("") + ((long)Math.Abs(modDateTime.UTCNow().Subtract(new DateTime(modDateTime.UTCNow().Year, 1, 1)).TotalSeconds)).ToString("X") + "%0." + poImage.SourceFileType;
                 i = 0;
                 // The first try drops the placeholder (1A2B3C.pdf). Later tries insert a counter,
                 // giving 1A2B3C(1).pdf, then 1A2B3C(2).pdf, until no file with that name exists.
@@ -250,10 +250,16 @@ namespace renvevex
             {
                 // For other types the text is read into a new text image. A temp copy made here is
                 // deleted afterwards, but a caller's own source file is never deleted.
-                oExtractedTextImage = ExtractFromIFilter(sTemp);
-                if (bFileCreatedLocally)
+                try
                 {
-                    renvevex.basFileManagement.DeleteFileW(sTemp, FileAttribute.Normal);
+                    oExtractedTextImage = ExtractFromIFilter(sTemp);
+                }
+                finally
+                {
+                    if (bFileCreatedLocally)
+                    {
+                        renvevex.basFileManagement.DeleteFileW(sTemp, FileAttribute.Normal);
+                    }
                 }
             }
 
