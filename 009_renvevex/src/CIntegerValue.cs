@@ -98,7 +98,10 @@ namespace renvevex
                 // The stored raw value is logged before it is overwritten, so the first assignment
                 // of 5 to a new instance logs 0 to 5. Every assignment marks the value dirty and
                 // non-null, even when the number is unchanged.
-                moEditMonitor.ChangeLog.LogChange(moFieldValueBase.SchemaName, moFieldValueBase.FieldType, mlValue, value);
+                if (moEditMonitor != null)
+                {
+                    moEditMonitor.ChangeLog.LogChange(moFieldValueBase.SchemaName, moFieldValueBase.FieldType, mlValue, value);
+                }
                 mlValue = value;
                 meEditFlag |= FieldValueEditFlag.efIsDirty;
                 if (mbMonitorEdit)
@@ -139,7 +142,10 @@ namespace renvevex
                 // whatever raw number was stored.
                 if (mbIsNullValue)
                 {
-                    moEditMonitor.ChangeLog.LogChange(moFieldValueBase.SchemaName, moFieldValueBase.FieldType, mlValue, 0);
+                    if (moEditMonitor != null)
+                    {
+                        moEditMonitor.ChangeLog.LogChange(moFieldValueBase.SchemaName, moFieldValueBase.FieldType, mlValue, 0);
+                    }
                     mlValue = 0;
                     meEditFlag |= FieldValueEditFlag.efIsDirty;
                     if (mbMonitorEdit)
