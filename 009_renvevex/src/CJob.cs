@@ -592,6 +592,8 @@ namespace renvevex
 			}
 			bool bDeleteMetadata = false;
 			moPersistCtx.BeginTrans();
+			try
+			{
 			CPassThroughQuery loQuery = new CPassThroughQuery();
 			loQuery.SQL = (" DELETE FROM tblJobQueue WHERE JobQueueID = " + miOID);
 			// If no row is affected, the status stays persistent and metadata cleanup is skipped,
@@ -622,6 +624,12 @@ namespace renvevex
 				}
 				meObjectStatus = ObjectStatus.osDeleted;
 			}
+			}
+			catch
+			{
+				moPersistCtx.EndTrans(TransactionEnum.teAbort);
+				throw;
+			}
 			moPersistCtx.EndTrans();
 		}
 		
@@ -640,6 +648,8 @@ namespace renvevex
 				return;
 			}
 			moPersistCtx.BeginTrans();
+			try
+			{
 			if ((pbValidate && !((IPersistData)(this)).Validate()))
 			{
 				moPersistCtx.EndTrans(TransactionEnum.teAbort);
@@ -709,6 +719,12 @@ namespace renvevex
 				mtModifiedDate = loLocalTime;
 				meObjectStatus = ObjectStatus.osPersistent;
 				((IPersistData)(this)).ResetDirty();
+			}
+			}
+			catch
+			{
+				moPersistCtx.EndTrans(TransactionEnum.teAbort);
+				throw;
 			}
 			moPersistCtx.EndTrans();
 		}
@@ -804,6 +820,8 @@ namespace renvevex
 				moPersistCtx.EndTrans(TransactionEnum.teAbort);
 				return;
 			}
+			try
+			{
 			// One UTC reading feeds both the SQL and the field, so the two agree.
 			DateTime loLocalTime = modDateTime.UTCNow();
 			CPassThroughQuery loQuery = new CPassThroughQuery();
@@ -837,6 +855,12 @@ namespace renvevex
 			{
 				mtModifiedDate = loLocalTime;
 				((IPersistData)(this)).ResetDirty();
+			}
+			}
+			catch
+			{
+				moPersistCtx.EndTrans(TransactionEnum.teAbort);
+				throw;
 			}
 			moPersistCtx.EndTrans();
 		}
