@@ -365,6 +365,8 @@ namespace renvevex
 		{
 			CPassThroughQuery loQuery = new CPassThroughQuery();
 			moPersistCtx.BeginTrans();
+			try
+			{
 			loQuery.SQL = ("DELETE FROM tblJobMetadata WHERE JobMetadataID = " + mlOID);
 			moPersistCtx.ExecuteNonQuery(loQuery);
 			if (mbIsReplica)
@@ -374,6 +376,12 @@ namespace renvevex
 			else
 			{
 				modAuditTrail.UpdateReplicationLog(moPersistCtx, 58, mlOID.ToString(), 3, modDateTime.UTCNow(), ((int)(meEditFlag)));
+			}
+			}
+			catch
+			{
+				moPersistCtx.EndTrans(TransactionEnum.teAbort);
+				throw;
 			}
 			moPersistCtx.EndTrans();
 			meObjectStatus = ObjectStatus.osDeleted;
@@ -407,6 +415,8 @@ namespace renvevex
 				ltUTCDate = mtCreatedDate;
 			}
 			moPersistCtx.BeginTrans();
+			try
+			{
 			string lsJobID = "";
 			// An empty string is passed as the second job identifier.
 			lsJobMetadataID = moddmsHelper.InsertJobMetadata(moPersistCtx, msName, ((int)(meJobTypeMask)), msDescription, moDispature.JobID, lsJobID, moDispature.DispatureID, moDispature.DispatureXML, ltUTCDate, mbIsReplica, lsJobMetadataID);
@@ -420,6 +430,12 @@ namespace renvevex
 			else
 			{
 				mbIsReplica = false;
+			}
+			}
+			catch
+			{
+				moPersistCtx.EndTrans(TransactionEnum.teAbort);
+				throw;
 			}
 			moPersistCtx.EndTrans();
 			((IPersistData)(this)).ResetDirty();
@@ -442,6 +458,8 @@ namespace renvevex
 				moPersistCtx.EndTrans(TransactionEnum.teAbort);
 				return;
 			}
+			try
+			{
 			System.DateTime ltUTCDate = System.DateTime.FromOADate(0);
 			if ((mbIsReplica == false))
 			{
@@ -461,6 +479,12 @@ namespace renvevex
 			else
 			{
 				mbIsReplica = false;
+			}
+			}
+			catch
+			{
+				moPersistCtx.EndTrans(TransactionEnum.teAbort);
+				throw;
 			}
 			moPersistCtx.EndTrans();
 			((IPersistData)(this)).ResetDirty();
