@@ -309,7 +309,7 @@ namespace renvevex
         /// </summary>
         void IEntityIterator.Skip(int piSkipCount)
         {
-            if (piSkipCount > 0)
+            if ((piSkipCount > 0) && (miIndex != -1))
             {
                 miIndex = miIndex + piSkipCount - 1;
                 ((IEnumerator)this).MoveNext();

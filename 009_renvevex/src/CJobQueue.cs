@@ -284,7 +284,7 @@ namespace renvevex
         }
         void IEntityIterator.Skip(int piSkipCount)
         {
-            if (piSkipCount > 0)
+            if ((piSkipCount > 0) && (miIndex != -1))
             {
                 // Because miIndex is one past the current row, adding piSkipCount - 1 and moving
                 // once loads the row piSkipCount ahead. Skip(1) is the same as GetNext, and counts

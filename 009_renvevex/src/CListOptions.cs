@@ -466,7 +466,7 @@ namespace renvevex
 		/// stepping once lands piSkipCount rows ahead: from row 1 (index 2), Skip(3) loads row 4.
 		/// </summary>
 		void IEntityIterator.Skip(int piSkipCount) {
-			if	(piSkipCount > 0)
+			if	(piSkipCount > 0 && this.miIndex != -1)
 			{
 				this.miIndex = this.miIndex + piSkipCount - 1;
 
