@@ -101,9 +101,9 @@ namespace renvevex
 
         public void SetValue(string psKey, string psValue)
         {
-            if (moKVList.Contains(psKey.ToLower()))
+            if (moKVList.Contains(psKey.Trim().ToLower()))
             {
-                moKVList[psKey.ToLower()] = psValue;
+                moKVList[psKey.Trim().ToLower()] = psValue;
             }
             else
             {
