@@ -32,7 +32,7 @@ namespace renvevex
         {
             get
             {
-                return DateTime.FromOADate(0.0);
+                return mtExpiryDate;
             }
         }
         DateTime ILabelValidity.ActivationDate

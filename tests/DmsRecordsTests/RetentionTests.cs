@@ -97,5 +97,42 @@ namespace DmsRecordsTests
                 }
             }
         }
+
+        [Fact]
+        public void DateBasedLabelSavedWithItsExpiryDate()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CRetentionManager loRetentionMgr = new CRetentionManager();
+                loRetentionMgr.MasterDB = loSession.Session.MasterDB;
+                CRetentionLabel loLabel = new CRetentionLabel();
+                CRLScheduleBasedDisposal loPolicy = new CRLScheduleBasedDisposal();
+                try
+                {
+                    loLabel.Name = DmsSession.UniqueName("label");
+                    loPolicy.DBGUID = loSession.DB.GUID;
+                    loPolicy.EntityTypeCode = 2;
+                    loPolicy.Schedule.Name = DmsSession.UniqueName("disposal");
+                    loPolicy.Schedule.SetScheduleType(ScheduleTypeEnum.stDaily);
+                    loPolicy.Schedule.OccurenceInterval = 1;
+                    loPolicy.Schedule.ScheduleStartDate = new DateTime(2031, 1, 1);
+                    loLabel.DisposalPolicy = loPolicy;
+                    CLabelValidityDateBased loValidity = new CLabelValidityDateBased();
+                    loValidity.ActivationDate = DateTime.Today;
+                    loValidity.ExpiryDate = DateTime.Today.AddYears(1);
+                    loLabel.LabelValidity = loValidity;
+                    loLabel.RetentionInterval = 1;
+                    loLabel.SetRetentionIntervalType(IntervalTypeEnum.ritYears);
+                    int llLabel = loRetentionMgr.SaveRetentionLabel(loLabel);
+                    Assert.True(llLabel > 0);
+                    Assert.Equal(DateTime.Today.AddYears(1), loRetentionMgr.RetriveRetentionLabel(llLabel).LabelValidity.ExpiryDate);
+                }
+                finally
+                {
+                    if (loLabel.OID != 0)
+                        loRetentionMgr.DeleteRetentionLabel(loLabel, "DmsRecordsTests");
+                }
+            }
+        }
     }
 }
