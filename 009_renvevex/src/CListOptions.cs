@@ -73,7 +73,7 @@ namespace renvevex
 
 			string sLabel = String.Empty;
 
-			if	(this.mrsOptions.Rows.Count > 0) {
+			if	(this.mrsOptions != null && this.mrsOptions.Rows.Count > 0) {
 				DataRow[] drs = this.mrsOptions.Select("ListValue = " + psLabel.ToString());
 
 				if	(drs!= null && drs.Length > 0) {
@@ -95,7 +95,7 @@ namespace renvevex
 
 			int lValue = 0;
 
-			if	(this.mrsOptions.Rows.Count > 0) {
+			if	(this.mrsOptions != null && this.mrsOptions.Rows.Count > 0) {
 				DataRow[] drs = this.mrsOptions.Select("ListLabel = '"+(psLabel ?? String.Empty).Replace("'", "''")+"'");
 
 				if	(drs!= null && drs.Length > 0) {
@@ -115,7 +115,7 @@ namespace renvevex
 
 			bool pbExist = false;
 
-			if	(this.mrsOptions.Rows.Count > 0) {
+			if	(this.mrsOptions != null && this.mrsOptions.Rows.Count > 0) {
 				DataRow[] drs = this.mrsOptions.Select("ListLabel = '"+(psLabel ?? String.Empty).Replace("'", "''")+"'");
 
 				if	(drs!= null && drs.Length > 0) {
@@ -155,7 +155,7 @@ namespace renvevex
 				this.Load();
 
 			COption loOption = null;
-			if	(this.mrsOptions.Rows.Count > 0) {
+			if	(this.mrsOptions != null && this.mrsOptions.Rows.Count > 0) {
 				CLoadFromDataset loArguments = new CLoadFromDataset();
 				loOption = new COption();
 				((IPersistData) loOption).PersistContext = this.moPersistCtx;
@@ -177,7 +177,7 @@ namespace renvevex
 				this.Load();
 
 			COption loOption = null;
-			if (this.mrsOptions.Rows.Count > 0) {
+			if (this.mrsOptions != null && this.mrsOptions.Rows.Count > 0) {
 				DataRow[] drs = null;
 
 				if (this.mlKey == LIST_VALUE) {
@@ -252,10 +252,12 @@ namespace renvevex
 
 			mlKey = LIST_VALUE;
 			COption loOption = this.Item(piListValue.ToString());
-			((IPersistData) loOption).PersistContext = poDB;
-			((IPersistData) loOption).Delete();
 			mlKey = 0;
-			bRemoved = ( ((IPersistData) loOption).Status == ObjectStatus.osDeleted );
+			if (loOption != null) {
+				((IPersistData) loOption).PersistContext = poDB;
+				((IPersistData) loOption).Delete();
+				bRemoved = ( ((IPersistData) loOption).Status == ObjectStatus.osDeleted );
+			}
 
 			return bRemoved;
 		}
