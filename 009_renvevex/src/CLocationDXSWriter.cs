@@ -60,6 +60,7 @@ namespace renvevex
                 return;
             }
 
+            msFileName = "multi-user.gdx";
             meState = DBStateEnum.dbStateOpen;
         }
 
