@@ -64,7 +64,7 @@ namespace renvevex
                 // lmDataListEntity needs 1000 to 1999. For example, under lmDataListEntity a code
                 // of 1500 passes and 2000 throws. A rejected value throws before anything is
                 // logged or stored.
-                if(mlEntityTypeCode == 0) 
+                if(value != null && mlEntityTypeCode == 0) 
                 { 
                     if(meLookupTypeMask == LookupTypeMaskEnum.lmDocTypeEntity) 
                     { 
@@ -89,13 +89,13 @@ namespace renvevex
                     } 
                     if(meLookupTypeMask == LookupTypeMaskEnum.lmCustomEntity) 
                     { 
-                        if(value.EntityTypeCode < 1000 || value.EntityTypeCode < 2) 
+                        if(value.EntityTypeCode < 2000 || value.EntityTypeCode < 2) 
                         { 
                             throw new Exception(modErrorHandling.GetString(13));
                         } 
                     } 
                 } 
-                else { 
+                else if(value != null) { 
                     // With a fixed referenced type, a proxy carrying code 0 is stamped with that
                     // type, which changes the caller's object, and any other code throws. For
                     // example, with 1005 fixed, code 0 becomes 1005 and code 1006 is refused.
@@ -110,7 +110,10 @@ namespace renvevex
                 // Each branch logs the old and new EntityID, with 0 for a missing side; replacing
                 // entity 7 with null logs 7 then 0. Assigning the same entity again is still
                 // logged.
-                if(moValue == null && value == null) 
+                if(moEditMonitor == null) 
+                { 
+                } 
+                else if(moValue == null && value == null) 
                 { 
                     moEditMonitor.ChangeLog.LogChange(moFieldValueBase.SchemaName, moFieldValueBase.FieldType, 0, 0); 
                 } 
@@ -190,7 +193,10 @@ namespace renvevex
                 mbIsNullValue = value;
                 if (mbIsNullValue)
                 {
-                    if (moValue == null)
+                    if (moEditMonitor == null)
+                    {
+                    }
+                    else if (moValue == null)
                     {
                         moEditMonitor.ChangeLog.LogChange(moFieldValueBase.SchemaName, moFieldValueBase.FieldType, 0, 0);
                     }
