@@ -187,7 +187,7 @@ namespace renvevex
             {
                 //Get top element
                 strResult = Pop();
-                strTopElement = Pop();
+                strTopElement = (maStack.Count > 0) ? Pop() : string.Empty;
                 // Any other entry beneath the result means the walk did not reduce to one
                 // fragment, and the popped text is replaced by an empty string.
                 if (strTopElement != START_TOKEN)
@@ -559,16 +559,16 @@ namespace renvevex
                 }
             }
 
-            // The operand for the clauses below comes from the condition's own value, reduced by
+            // The operand for the clauses below comes from the value read above, reduced by
             // GetNumberList to a comma list of integers. Text such as 1, 4, x becomes 1,4, and a
             // null value becomes 0.
-            if (poCondition.IsNullValue)
+            if (string.IsNullOrEmpty(sValue))
             {
                 sValue = "0";
             }
             else
             {
-                sValue = GetNumberList(System.Convert.ToString(poCondition.Value));
+                sValue = GetNumberList(sValue);
             }
 
             ConditionOperatorEnum lcOperator = poCondition.Operator;
@@ -1325,7 +1325,7 @@ namespace renvevex
                     // counts Sunday as 0. With Sunday as the first day and today a Wednesday (3),
                     // 7 - (3 - 0) adds 4 days and lands on next Sunday. The upper bound then adds
                     // 6 days and 86399 seconds, ending on Saturday at 23:59:59.
-                    dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                    dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
                     dtDateTimeUpper = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK - 1);
                     dtDateTimeUpper = dtDateTimeUpper.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
@@ -1353,7 +1353,7 @@ namespace renvevex
                     // Steps back to the culture's first day of this week. With Sunday first and
                     // today a Wednesday, it moves back 3 days to Sunday, and the range ends on
                     // Saturday at 23:59:59.
-                    dtDateTimeLower = dtDateTimeLower.AddDays(-1 * ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                    dtDateTimeLower = dtDateTimeLower.AddDays(-1 * (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
                     dtDateTimeUpper = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK - 1);
                     dtDateTimeUpper = dtDateTimeUpper.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
@@ -1463,7 +1463,7 @@ namespace renvevex
                     // Next X weeks starts where next week starts and runs 7X days minus a second.
                     // With Sunday as the first day, X = 2 covers two Sunday-to-Saturday weeks.
                     // int.Parse throws on text that is not an integer.
-                    dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                    dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
                     dtDateTimeUpper = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK * int.Parse(sTemp));
                     dtDateTimeUpper = dtDateTimeUpper.AddSeconds(-1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
@@ -1575,7 +1575,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddDays(-1 * System.Convert.ToInt32(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
@@ -1584,7 +1584,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = DateTime.Today.AddDays(-1 * NUMBER_OF_DAYS_IN_WEEK * int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
@@ -1593,7 +1593,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddMonths(-1 * int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
@@ -1602,7 +1602,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddYears(-1 * int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
@@ -1619,7 +1619,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddDays(int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
@@ -1628,7 +1628,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK * int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
@@ -1637,7 +1637,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddMonths(int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
@@ -1646,7 +1646,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddYears(int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
@@ -1803,7 +1803,7 @@ namespace renvevex
                 else if (lcOperator == ConditionOperatorEnum.dcoNextWeek)
                 {
                     dtDateTimeLower = DateTime.Today;
-                    dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                    dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
                     dtDateTimeUpper = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK - 1);
                     dtDateTimeUpper = dtDateTimeUpper.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDate(dtDateTimeLower);
@@ -1824,10 +1824,10 @@ namespace renvevex
                 {
                     dtDateTimeUpper = DateTime.Now;
                     // This week here is anchored on Monday regardless of culture. On a Wednesday
-                    // (3), 1 - 3 moves back 2 days to Monday, and the range runs seven days minus
-                    // a second. The bounds keep the current time of day because they start from
-                    // DateTime.Now.
-                    dtDateTimeLower = dtDateTimeUpper.AddDays(1 - (int)DateTime.Now.DayOfWeek);
+                    // (3) it moves back 2 days to Monday, and on a Sunday back 6 days, and the
+                    // range runs seven days minus a second. The bounds keep the current time of
+                    // day because they start from DateTime.Now.
+                    dtDateTimeLower = dtDateTimeUpper.AddDays(-1 * (((int)DateTime.Now.DayOfWeek + NUMBER_OF_DAYS_IN_WEEK - 1) % NUMBER_OF_DAYS_IN_WEEK));
                     dtDateTimeUpper = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK);
                     dtDateTimeUpper = dtDateTimeUpper.AddSeconds(-1);                    
                     sLower = moPersistCtx.Adaptor().DBDate(dtDateTimeLower);
@@ -1837,10 +1837,10 @@ namespace renvevex
                 else if (lcOperator == ConditionOperatorEnum.dcoThisMonth)
                 {
                     dtDateTimeUpper = DateTime.Now;
-                    // Stepping back Day - 1 days from now reaches day 1 of the current month while
-                    // keeping the current time of day. The upper bound is one month later minus a
+                    // Stepping back Day - 1 days from today reaches day 1 of the current month at
+                    // midnight. The upper bound is one month later minus a
                     // second.
-                    dtDateTimeLower = dtDateTimeUpper.AddDays(1 - (int)DateTime.Now.Day);
+                    dtDateTimeLower = dtDateTimeUpper.Date.AddDays(1 - (int)DateTime.Now.Day);
                     dtDateTimeUpper = dtDateTimeLower.AddMonths(1);
                     dtDateTimeUpper = dtDateTimeUpper.AddSeconds(-1);
                     sLower = moPersistCtx.Adaptor().DBDate(dtDateTimeLower);
@@ -1929,7 +1929,7 @@ namespace renvevex
                 else if (lcOperator == ConditionOperatorEnum.dcoNextXWeeks)
                 {
                     dtDateTimeLower = DateTime.Today;
-                    dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                    dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
                     dtDateTimeUpper = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK * int.Parse(sTemp));
                     dtDateTimeUpper = dtDateTimeUpper.AddSeconds(-1);
                     sLower = moPersistCtx.Adaptor().DBDate(dtDateTimeLower);
@@ -2015,7 +2015,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddDays(-1 * int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
                 }
@@ -2023,7 +2023,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddDays(-1 * NUMBER_OF_DAYS_IN_WEEK * int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
                 }
@@ -2031,7 +2031,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddMonths(-1 * int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
                 }
@@ -2039,7 +2039,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddYears(-1 * int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
                 }
@@ -2053,7 +2053,7 @@ namespace renvevex
                 else if (lcOperator == ConditionOperatorEnum.dcoOnOrAfterXWeeks)
                 {
                     dtDateTimeLower = DateTime.Today;
-                    dtDateTimeUpper = dtDateTimeUpper.AddDays(-1 * ((int)dtDateTimeUpper.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                    dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK * System.Convert.ToInt32(sTemp));
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
                 }
@@ -2068,7 +2068,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddYears(int.Parse(sTemp));
-                    dtDateTimeLower = DateTime.Parse(sTemp);
+                    dtDateTimeLower = dtDateTimeLower.Date;
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
                 }
@@ -2130,7 +2130,7 @@ namespace renvevex
                     {
                         // Convert.ToDateTime throws on text that cannot be read as a date or time
                         // in the current culture.
-                        sTemp = moPersistCtx.Adaptor().DBTime(System.Convert.ToDateTime(moParameter.Value));
+                        sTemp = (poCondition.Operator == ConditionOperatorEnum.dcoLastXHours || poCondition.Operator == ConditionOperatorEnum.dcoNextXHours) ? System.Convert.ToString(moParameter.Value) : moPersistCtx.Adaptor().DBTime(System.Convert.ToDateTime(moParameter.Value));
                     }
                 }
                 else
@@ -2141,7 +2141,7 @@ namespace renvevex
                     }
                     else
                     {
-                        sTemp = moPersistCtx.Adaptor().DBTime(System.Convert.ToDateTime(poCondition.Value));
+                        sTemp = (poCondition.Operator == ConditionOperatorEnum.dcoLastXHours || poCondition.Operator == ConditionOperatorEnum.dcoNextXHours) ? System.Convert.ToString(poCondition.Value) : moPersistCtx.Adaptor().DBTime(System.Convert.ToDateTime(poCondition.Value));
                     }
                 }
             }

@@ -128,7 +128,7 @@ namespace renvevex {
 
                 if (poCriteria.Accept(this)) {
                     TranslatedCriteria = Pop();
-                    String Temp = Pop();
+                    String Temp = (maStack.Count > 0) ? Pop() : string.Empty;
                     if (Temp != START_TOKEN)
                         TranslatedCriteria = string.Empty;
                 }
@@ -1159,7 +1159,7 @@ namespace renvevex {
 
                 StartRange = DateTime.Today;
                 StartRange = StartRange.AddDays(NUMBER_OF_DAYS_IN_WEEK 
-                    - ((int) DateTime.Today.DayOfWeek - (int) CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                    - (((int) DateTime.Today.DayOfWeek - (int) CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
 
                 EndRange = StartRange.AddDays(NUMBER_OF_DAYS_IN_WEEK - 1);
                 EndRange = EndRange.AddSeconds(SecondsLimit.SecondsInDay - 1);
@@ -1190,8 +1190,8 @@ namespace renvevex {
                 //this week start_day (this Sunday) - 00:00:00.000 to this week + 6 (this Saturday) - 23:59:59.999
 
                 StartRange = DateTime.Today;
-                StartRange = StartRange.AddDays(-1 * ((int) DateTime.Today.DayOfWeek 
-                    - (int) CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                StartRange = StartRange.AddDays(-1 * (((int) DateTime.Today.DayOfWeek 
+                    - (int) CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
 
                 EndRange = StartRange.AddDays(NUMBER_OF_DAYS_IN_WEEK - 1);
                 EndRange = EndRange.AddSeconds(SecondsLimit.SecondsInDay - 1);
@@ -1326,8 +1326,8 @@ namespace renvevex {
             else if (operatorEnum == ConditionOperatorEnum.dcoNextXWeeks) {
                 StartRange = DateTime.Today;
                 StartRange = StartRange.AddDays(NUMBER_OF_DAYS_IN_WEEK 
-                    - ((int) DateTime.Today.DayOfWeek 
-                    - (int) CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                    - (((int) DateTime.Today.DayOfWeek 
+                    - (int) CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
 
                 EndRange = StartRange.AddDays(NUMBER_OF_DAYS_IN_WEEK * Int32.Parse(lsDateTime));
                 EndRange = EndRange.AddSeconds(-1);
@@ -1666,8 +1666,8 @@ namespace renvevex {
 
                 StartRange = DateTime.Today;
                 StartRange = StartRange.AddDays(NUMBER_OF_DAYS_IN_WEEK 
-                    - ((int) DateTime.Today.DayOfWeek 
-                    - (int) CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                    - (((int) DateTime.Today.DayOfWeek 
+                    - (int) CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
 
                 EndRange = StartRange.AddDays(NUMBER_OF_DAYS_IN_WEEK - 1);
                 EndRange = EndRange.AddSeconds(SecondsLimit.SecondsInDay - 1);
@@ -1696,7 +1696,7 @@ namespace renvevex {
                 //this week firstday (Sunday) - 00:00:00.000 to this week + 6 (Saturday) - 23:59:59.999
 
                 StartRange = DateTime.Now;
-                StartRange = StartRange.AddDays(1 - (int) DateTime.Now.DayOfWeek);
+                StartRange = StartRange.AddDays(-1 * (((int) DateTime.Now.DayOfWeek + NUMBER_OF_DAYS_IN_WEEK - 1) % NUMBER_OF_DAYS_IN_WEEK));
 
                 EndRange = StartRange.AddDays(7);
                 EndRange = EndRange.AddSeconds(-1);
@@ -1708,7 +1708,7 @@ namespace renvevex {
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoThisMonth) {
                 StartRange = DateTime.Now;
-                StartRange = StartRange.AddDays(1 - DateTime.Now.Day);
+                StartRange = StartRange.Date.AddDays(1 - DateTime.Now.Day);
                 EndRange = StartRange.AddMonths(1);
                 EndRange = EndRange.AddSeconds(-1);
 
@@ -1820,8 +1820,8 @@ namespace renvevex {
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoNextXWeeks) {
                 StartRange = DateTime.Today;
-                StartRange = StartRange.AddDays(NUMBER_OF_DAYS_IN_WEEK - ((int) DateTime.Today.DayOfWeek 
-                    - (int) CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                StartRange = StartRange.AddDays(NUMBER_OF_DAYS_IN_WEEK - (((int) DateTime.Today.DayOfWeek 
+                    - (int) CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
 
                 EndRange = StartRange.AddDays(NUMBER_OF_DAYS_IN_WEEK * Int32.Parse(lsDateTime));
                 EndRange = EndRange.AddSeconds(-1);
@@ -2020,14 +2020,14 @@ namespace renvevex {
                         lsDateTime = "NULL";
                     }
                     else {
-                        lsDateTime = moPersistCtx.Adaptor().DBTime(Convert.ToDateTime(oParameter.Value));
+                        lsDateTime = (poCondition.Operator == ConditionOperatorEnum.dcoLastXHours || poCondition.Operator == ConditionOperatorEnum.dcoNextXHours) ? Convert.ToString(oParameter.Value) : moPersistCtx.Adaptor().DBTime(Convert.ToDateTime(oParameter.Value));
                     }
                 }
                 else if (poCondition.IsNullValue) {
                     lsDateTime = "NULL";
                 }
                 else {
-                    lsDateTime = moPersistCtx.Adaptor().DBTime(Convert.ToDateTime(poCondition.Value));
+                    lsDateTime = (poCondition.Operator == ConditionOperatorEnum.dcoLastXHours || poCondition.Operator == ConditionOperatorEnum.dcoNextXHours) ? Convert.ToString(poCondition.Value) : moPersistCtx.Adaptor().DBTime(Convert.ToDateTime(poCondition.Value));
                 }
             }
 

@@ -155,7 +155,7 @@ namespace renvevex
 				// the bottom marker; otherwise the stack was not balanced and the result is
 				// discarded as empty.
 				sCriteria = Pop();
-				if (Pop() != START_TOKEN)
+				if (((maStack.Count > 0) ? Pop() : string.Empty) != START_TOKEN)
 				{
 					sCriteria = string.Empty;
 				}
@@ -1397,7 +1397,7 @@ namespace renvevex
 					// With Sunday first and today a Wednesday, 7 - (3 - 0) = 4 lands on the coming
 					// Sunday; with Monday first, 7 - (3 - 1) = 5 lands on the coming Monday. The
 					// range then extends six days plus 86399 seconds.
-					dtFrom = dtFrom.AddDays(7 - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+					dtFrom = dtFrom.AddDays(7 - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
 					dtTo = dtFrom.AddDays(6);
 					dtTo = dtTo.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
@@ -1427,7 +1427,7 @@ namespace renvevex
 					// This week starts on the culture's first day on or before today. With Sunday
 					// first and today a Wednesday it steps back 3 days, then runs six days plus
 					// 86399 seconds to Saturday 23:59:59.
-					dtFrom = dtFrom.AddDays(-1 * ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+					dtFrom = dtFrom.AddDays(-1 * (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
 					dtTo = dtFrom.AddDays(6);
 					dtTo = dtTo.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
@@ -1571,7 +1571,7 @@ namespace renvevex
 					dtFrom = DateTime.Today;
 					// Begins at the same culture-based week start as NextWeek and runs 7X days
 					// less one second, so X = 2 covers the two full weeks after the current one.
-					dtFrom = dtFrom.AddDays(7 - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+					dtFrom = dtFrom.AddDays(7 - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
 					dtTo = dtFrom.AddDays(7 * int.Parse(sValue));
 					dtTo = dtTo.AddSeconds(-1);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
@@ -1677,7 +1677,7 @@ namespace renvevex
 				case ConditionOperatorEnum.dcoOnOrBeforeXDays:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddDays(-1 * Convert.ToInt32(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
@@ -1686,7 +1686,7 @@ namespace renvevex
 					dtFrom = DateTime.Now;
 					dtFrom = DateTime.Today;
 					dtFrom = dtFrom.AddDays(-7 * int.Parse(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
@@ -1694,7 +1694,7 @@ namespace renvevex
 				case ConditionOperatorEnum.dcoOnOrBeforeXMonths:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddMonths(-1 * Convert.ToInt32(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
@@ -1702,7 +1702,7 @@ namespace renvevex
 				case ConditionOperatorEnum.dcoOnOrBeforeXYears:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddYears(-1 * int.Parse(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
@@ -1716,7 +1716,7 @@ namespace renvevex
 				case ConditionOperatorEnum.dcoOnOrAfterXDays:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddDays(Convert.ToInt32(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
@@ -1724,7 +1724,7 @@ namespace renvevex
 				case ConditionOperatorEnum.dcoOnOrAfterXWeeks:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddDays(7 * int.Parse(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
@@ -1732,7 +1732,7 @@ namespace renvevex
 				case ConditionOperatorEnum.dcoOnOrAfterXMonths:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddMonths(int.Parse(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
@@ -1740,7 +1740,7 @@ namespace renvevex
 				case ConditionOperatorEnum.dcoOnOrAfterXYears:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddYears(int.Parse(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
@@ -1899,7 +1899,7 @@ namespace renvevex
 				/* Next week */
 				case ConditionOperatorEnum.dcoNextWeek:
 					dtFrom = DateTime.Today;
-					dtFrom = dtFrom.AddDays(7 - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+					dtFrom = dtFrom.AddDays(7 - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
 					dtTo = dtFrom.AddDays(6);
 					dtTo = dtTo.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDate(dtFrom);
@@ -1922,11 +1922,11 @@ namespace renvevex
 				/* This week */
 				case ConditionOperatorEnum.dcoThisWeek:
 					dtFrom = DateTime.Now;
-					// Here the week starts on Monday whatever the culture: on a Wednesday, 1 -
-					// DayOfWeek is -2, which gives Monday, and the end is seven days later less
-					// one second. The start keeps the current time of day because it is built from
+					// Here the week starts on Monday whatever the culture: on a Wednesday it moves
+					// back 2 days to Monday, on a Sunday back 6 days, and the end is seven days
+					// later less one second. The start keeps the current time of day because it is built from
 					// DateTime.Now.
-					dtFrom = dtFrom.AddDays(1 - (int)DateTime.Now.DayOfWeek);
+					dtFrom = dtFrom.AddDays(-1 * (((int)DateTime.Now.DayOfWeek + 7 - 1) % 7));
 					dtTo = dtFrom.AddDays(7);
 					dtTo = dtTo.AddSeconds(-1);
 					sFrom = moPersistCtx.Adaptor().DBDate(dtFrom);
@@ -1937,10 +1937,9 @@ namespace renvevex
 				/* This month */
 				case ConditionOperatorEnum.dcoThisMonth:
 					dtFrom = DateTime.Now;
-					// Stepping back Day - 1 days from now reaches the 1st of this month, still at
-					// the current time of day. The end is one second before that same time on the
-					// 1st of next month.
-					dtFrom = dtFrom.AddDays(1 - DateTime.Now.Day);
+					// Stepping back Day - 1 days from today reaches the 1st of this month at
+					// midnight. The end is one second before midnight on the 1st of next month.
+					dtFrom = dtFrom.Date.AddDays(1 - DateTime.Now.Day);
 					dtTo = dtFrom.AddMonths(1);
 					dtTo = dtTo.AddSeconds(-1);
 					sFrom = moPersistCtx.Adaptor().DBDate(dtFrom);
@@ -2035,7 +2034,7 @@ namespace renvevex
 
 				case ConditionOperatorEnum.dcoNextXWeeks:
 					dtFrom = DateTime.Today;
-					dtFrom = dtFrom.AddDays(7 - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+					dtFrom = dtFrom.AddDays(7 - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
 					dtTo = dtFrom.AddDays(7 * int.Parse(sValue));
 					dtTo = dtTo.AddSeconds(-1);
 					sFrom = moPersistCtx.Adaptor().DBDate(dtFrom);
@@ -2096,7 +2095,7 @@ namespace renvevex
 				case ConditionOperatorEnum.dcoOnOrBeforeXDays:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddDays(-1 * Convert.ToInt32(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
 					break;
@@ -2104,21 +2103,21 @@ namespace renvevex
 					dtFrom = DateTime.Now;
 					dtFrom = DateTime.Today;
 					dtFrom = dtFrom.AddDays(-7 * int.Parse(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrBeforeXMonths:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddMonths(-1 * Convert.ToInt32(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrBeforeXYears:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddYears(-1 * int.Parse(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
 					break;
@@ -2126,28 +2125,28 @@ namespace renvevex
 				case ConditionOperatorEnum.dcoOnOrAfterXDays:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddDays(Convert.ToInt32(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXWeeks:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddDays(7 * int.Parse(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXMonths:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddMonths(Convert.ToInt32(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXYears:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddYears(int.Parse(sValue));
-					dtFrom = DateTime.Parse(sValue);
+					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
 					break;
@@ -2225,8 +2224,8 @@ namespace renvevex
 			string sTo = string.Empty;
 			string sCondition = string.Empty;
 
-			// Compares time-of-day columns. Values are converted with Convert.ToDateTime and
-			// formatted by the adaptor's DBTime, and an absent literal value switches to the same
+			// Compares time-of-day columns. Values other than the X-hours count are converted
+			// with Convert.ToDateTime and formatted by the adaptor's DBTime, and an absent literal value switches to the same
 			// IS NULL mapping used for numbers.
 			if (poCondition.Operator != ConditionOperatorEnum.dcoNull &&
 				poCondition.Operator != ConditionOperatorEnum.dcoNotNull)
@@ -2250,7 +2249,7 @@ namespace renvevex
 					}
 					else
 					{
-						sValue = moPersistCtx.Adaptor().DBTime(Convert.ToDateTime(oParameter.Value));
+						sValue = (poCondition.Operator == ConditionOperatorEnum.dcoLastXHours || poCondition.Operator == ConditionOperatorEnum.dcoNextXHours) ? Convert.ToString(oParameter.Value) : moPersistCtx.Adaptor().DBTime(Convert.ToDateTime(oParameter.Value));
 					}
 				}
 				else if (poCondition.IsNullValue)
@@ -2259,7 +2258,7 @@ namespace renvevex
 				}
 				else
 				{
-					sValue = moPersistCtx.Adaptor().DBTime(Convert.ToDateTime(poCondition.Value));
+					sValue = (poCondition.Operator == ConditionOperatorEnum.dcoLastXHours || poCondition.Operator == ConditionOperatorEnum.dcoNextXHours) ? Convert.ToString(poCondition.Value) : moPersistCtx.Adaptor().DBTime(Convert.ToDateTime(poCondition.Value));
 				}
 			}
 

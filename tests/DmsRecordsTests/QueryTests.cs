@@ -65,6 +65,46 @@ namespace DmsRecordsTests
             }
         }
 
+        [Fact]
+        public void DateTimeOnOrBeforeXDays_MatchesItemsUpToTheEndOfThatDay()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEntity loEntity = null;
+                try
+                {
+                    loEntity = DataItemTests.EntityWithTitle(loSession, "When");
+                    CFieldDateTime loWhen = new CFieldDateTime();
+                    loWhen.FieldName = "When";
+                    loEntity.SaveAttribute(loWhen);
+                    CDataManager loDataMgr = new CDataManager();
+                    loDataMgr.DB = loSession.DB;
+                    foreach (int liDaysAgo in new[] { 3, 0 })
+                    {
+                        CDataListItem loItem = loDataMgr.CreateDataListItem(loEntity.EntityTypeCode);
+                        ((CStringValue)loItem.Columns["gxTitle"]).Value = liDaysAgo + " days ago";
+                        ((CDateTimeValue)loItem.Columns["gxWhen"]).Value = DateTime.Now.AddDays(-liDaysAgo);
+                        loDataMgr.SaveDataListItem(loItem);
+                    }
+
+                    CQuery loQuery = new CQuery();
+                    loQuery.EntityName = loEntity.SchemaName;
+                    loQuery.MaxRows = -1;
+                    loQuery.ColumnSet = ColumnSetEnum.csCount;
+                    loQuery.Criteria = new ConditionExpression();
+                    loQuery.Criteria.Conditions.Add(new Condition() { AttributeName = "gxWhen", Operator = ConditionOperatorEnum.dcoOnOrBeforeXDays, Value = "1", ValueType = ConditionFieldValueTypeEnum.dcfvtConstant, AttributeType = DBFieldTypeEnum.ftDateTime });
+                    CQueryManager loQueryMgr = new CQueryManager();
+                    loQueryMgr.DB = loSession.DB;
+                    // On or before 1 day: up to yesterday 23:59:59, so only the item of 3 days ago.
+                    Assert.Equal("1", loQueryMgr.ExecuteScalarQuery(loQuery));
+                }
+                finally
+                {
+                    loSession.DropEntity(loEntity);
+                }
+            }
+        }
+
         private static CQuery TitleQuery(CEntity poEntity, string psBeginsWith)
         {
             CQuery loQuery = new CQuery();
