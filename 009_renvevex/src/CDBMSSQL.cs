@@ -424,7 +424,7 @@ namespace renvevex
 			return modelReturn;
 		}
 
-		private static bool EndsWithOddQuoteRun(string psText)
+		internal static bool EndsWithOddQuoteRun(string psText)
 		{
 			int lCount = 0;
 			while (lCount < psText.Length && psText[psText.Length - 1 - lCount] == '\'')

@@ -507,17 +507,9 @@ namespace renvevex
         s1 = s1.Substring(0, plLength);
       // A trailing odd run of quotes left by that cut loses its last quote, so ab' becomes ab and
       // the returned literal 'ab' is still well formed. A trailing '' is kept.
-      if (EndsWithOddQuoteRun(s1))
+      if (CDBMSSQL.EndsWithOddQuoteRun(s1))
         s1 = s1.Substring(0, s1.Length - 1);
       return "'" + s1 + "'";
-    }
-
-    private static bool EndsWithOddQuoteRun(string psText)
-    {
-      int lCount = 0;
-      while (lCount < psText.Length && psText[psText.Length - 1 - lCount] == '\'')
-        lCount++;
-      return lCount % 2 == 1;
     }
 
     /// <summary>
@@ -537,7 +529,7 @@ namespace renvevex
       string s1 = str1.Replace(oldValue2, newValue2);
       if (!pbIsLargeText && s1.Length > plLength)
         s1 = s1.Substring(0, plLength);
-      if (EndsWithOddQuoteRun(s1))
+      if (CDBMSSQL.EndsWithOddQuoteRun(s1))
         s1 = s1.Substring(0, s1.Length - 1);
       return "'" + s1 + "'";
     }
