@@ -124,10 +124,6 @@ namespace Activities
                                 ProcessDocument(oXmlDoc, oDmsService, vTaskContext);
                                 vTaskContext.ParameterValues.Item("SIGNEDBY").Value = vTaskContext.ResourceName;
                                 vTaskContext.ParameterValues.Item("SIGNEDON").Value = DateTime.Now;
-
-                                //Add reject signature log
-                                if (!Convert.ToBoolean(vTaskContext.ParameterValues.Item("SIGN").Value))
-                                    AuditDocumentEvent(oXmlDoc, oDmsService, "apply_signature", "", AUDIT_EVENT_REJECTED, vTaskContext.ResourceID);
                             }
                             }
                             finally
