@@ -166,7 +166,7 @@ namespace renvevex
                 loctrgDatabase.EndTransaction();
 
                 // Stamps the time taken before copying, so a master row created during this run
-                // has a CreatedDate above the next run's bound.
+                // has a CreatedDate at or above the next run's bound.
                 oPassThroughQuery.SQL = " UPDATE tblDBList"
                                         + " SET "
                                         + " LastSynchronizedOn = " + oCompactionProcessDB.Adaptor().DBDateTime(syncDateTime) + ""
@@ -551,12 +551,13 @@ namespace renvevex
             oQuery.ColumnSet = psPrimaryKey;
             oQuery.TableName = psEntityName;
             mrg.DbConditionExpression oExpr = new mrg.DbConditionExpression();
-            mrg.DbCondition oCondition = this.AddDbCondition("CreatedDate", mrg.DataTypeGroupEnum.dtgDateTime, mrg.DbConditionOperatorEnum.dcoGreaterThan, ptDate);
+            mrg.DbCondition oCondition = this.AddDbCondition("CreatedDate", mrg.DataTypeGroupEnum.dtgDateTime, mrg.DbConditionOperatorEnum.dcoGreaterThanOrEqual, ptDate);
             oExpr.Conditions.Add(oCondition);
             oQuery.Criteria = oExpr;
 
             // The key query runs against the target, so it lists new rows the target already has
-            // and prevents importing them twice.
+            // and prevents importing them twice. Dates are kept to the second, so a row created in
+            // the bound's own second counts as new.
             rsKeys = poTrgDB.ExportDataByQuery(oQuery);
             vl_RecordCount = rsKeys.Rows.Count;
             // For example, 26 such rows trigger a full copy and skip the later steps; 25 or fewer
@@ -580,7 +581,7 @@ namespace renvevex
                 oQuery = new mrg.DbQuery();
                 oQuery.TableName = psEntityName;
                 oExpr = new mrg.DbConditionExpression();
-                oCondition = this.AddDbCondition("CreatedDate", mrg.DataTypeGroupEnum.dtgDateTime, mrg.DbConditionOperatorEnum.dcoGreaterThan, ptDate);
+                oCondition = this.AddDbCondition("CreatedDate", mrg.DataTypeGroupEnum.dtgDateTime, mrg.DbConditionOperatorEnum.dcoGreaterThanOrEqual, ptDate);
                 oExpr.Conditions.Add(oCondition);
                 // With no target keys, every newer source row is exported.
                 if (sKeys.Length != 0)
@@ -619,14 +620,14 @@ namespace renvevex
                 //Delete Deleted records
                 oQuery = new mrg.DbQuery();
                 // Deletions come from the source's tblReplicationLog, filtered by ReplicaID, event
-                // type, this table's entity type code and LoggedOn after ptDate; each EntityID is
+                // type, this table's entity type code and LoggedOn at or after ptDate; each EntityID is
                 // a primary key in the target table.
                 oQuery.ColumnSet = "EntityID";
                 oQuery.TableName = "tblReplicationLog";
                 oExpr = new mrg.DbConditionExpression();
                 oCondition = this.AddDbCondition("ReplicaID", mrg.DataTypeGroupEnum.dtgNumber, mrg.DbConditionOperatorEnum.dcoEqual, 0);
                 oExpr.Conditions.Add(oCondition);
-                oCondition = this.AddDbCondition("LoggedOn", mrg.DataTypeGroupEnum.dtgDateTime, mrg.DbConditionOperatorEnum.dcoGreaterThan, ptDate);
+                oCondition = this.AddDbCondition("LoggedOn", mrg.DataTypeGroupEnum.dtgDateTime, mrg.DbConditionOperatorEnum.dcoGreaterThanOrEqual, ptDate);
                 oExpr.Conditions.Add(oCondition);
                 oCondition = this.AddDbCondition("EventType", mrg.DataTypeGroupEnum.dtgNumber, mrg.DbConditionOperatorEnum.dcoEqual, 3);
                 oExpr.Conditions.Add(oCondition);

@@ -116,6 +116,34 @@ namespace DmsAdminTests
             Assert.NotNull(loDocMgr.RetriveDocument(llLabelled));
         }
 
+        /// <summary>
+        /// A mount copies the users created since the last copy into the data DB. Dates are kept to
+        /// the second, so a user created in the second of the last copy is copied at the next one;
+        /// else a document assigned to the user drops out of every listing.
+        /// </summary>
+        [Fact]
+        public void A_user_created_in_the_second_of_the_last_copy_reaches_the_data_db()
+        {
+            CSessionContext loAdmin = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loAdmin);
+            CSecurityManager loSecMgr = new CSecurityManager();
+            loSecMgr.MasterDB = loAdmin.MasterDB;
+            Admin.NewUser(loUserMgr, "w" + Admin.Tag(), "Start#123");
+            while (DateTime.UtcNow.Millisecond > 100)
+                System.Threading.Thread.Sleep(10);
+            Docs.MountDataDB(loAdmin);
+            CUser loUser = Admin.NewUser(loUserMgr, "n" + Admin.Tag(), "Start#123");
+            System.Threading.Thread.Sleep(1100);
+            Assert.True(loUserMgr.SetPassword(loUser, "Start#124"));
+
+            CDB loDB = Docs.MountDataDB(loAdmin);
+            CDocumentManager loDocMgr = new CDocumentManager();
+            loDocMgr.DB = loDB;
+            int llDocument = Docs.NewDocument(loDB, "copied " + loUser.Name);
+            Assert.True(loSecMgr.Assign(loDB, loDocMgr.RetriveDocument(llDocument), Principal(loUser)));
+            Assert.NotNull(loDocMgr.RetriveDocument(llDocument));
+        }
+
         [Fact]
         public void A_folder_takes_a_content_label_and_gives_it_up()
         {
