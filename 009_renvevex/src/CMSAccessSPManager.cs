@@ -1255,7 +1255,7 @@ namespace renvevex
             }
 
             iChildCount = 0;
-            lsRelId = modDBSchemaHelper.AddRelationship(poPersistCtx, poArguments.EntityTypeCodeName + "_document_AuditEvents", "Audit Events (" + poArguments.EntityTypeCodeName + ")", System.Convert.ToInt32(oFIDTable.Rows[0]["EntityID"]), System.Convert.ToInt32(oFIDTable.Rows[0]["FieldListID"]), poArguments.EntityID, System.Convert.ToInt32(aRows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, iChildCount).ToString();
+            lsRelId = modDBSchemaHelper.AddRelationship(poPersistCtx, poArguments.EntityTypeCodeName + "_document_AuditEvents", "Audit Events (" + poArguments.EntityTypeCodeName + ")", System.Convert.ToInt32(aRows1[0]["EntityID"]), System.Convert.ToInt32(aRows1[0]["FieldListID"]), poArguments.EntityID, System.Convert.ToInt32(aRows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, iChildCount).ToString();
             aRows1 = oFIDTable.Select("SchemaName = 'EntityTypeCode'");
             modDBSchemaHelper.AddExtraRelationshipConition(poPersistCtx, System.Convert.ToInt32(lsRelId), System.Convert.ToInt32(aRows1[0]["FieldListID"]), ConditionOperatorEnum.dcoEqualto, poArguments.EntityTypeCode);
             // Relationship with Security Label               
@@ -1363,10 +1363,10 @@ namespace renvevex
             aRows1 = oDocFVFLTable.Select("SchemaName = 'FolderID'");
             lsRelId = modDBSchemaHelper.AddRelationship(poPersistCtx, "virtualfolder_document_" + poArguments.EntityTypeCodeName, poArguments.EntityTypeCodeName, System.Convert.ToInt32(lsEntityId), System.Convert.ToInt32(aRows1[0]["FieldListID"]), System.Convert.ToInt32(oFIDTable.Rows[0]["EntityID"]), System.Convert.ToInt32(oFIDTable.Rows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, iChildCount).ToString();
             if (poArguments.EntityID < 0) {
-                modDBSchemaHelper.AddExtraRelationshipConition(poPersistCtx, System.Convert.ToInt32(lsRelId), System.Convert.ToInt32(oFAllTable.Rows[0]["FieldListID"]), ConditionOperatorEnum.dcoLessThan, 0);
+                modDBSchemaHelper.AddExtraRelationshipConition(poPersistCtx, System.Convert.ToInt32(lsRelId), System.Convert.ToInt32(oDocFVFLTable.Select("SchemaName = 'DocumentID'")[0]["FieldListID"]), ConditionOperatorEnum.dcoLessThan, 0);
             }
             else {
-                modDBSchemaHelper.AddExtraRelationshipConition(poPersistCtx, System.Convert.ToInt32(lsRelId), System.Convert.ToInt32(oFAllTable.Rows[0]["FieldListID"]), ConditionOperatorEnum.dcoGreaterThan, 0);
+                modDBSchemaHelper.AddExtraRelationshipConition(poPersistCtx, System.Convert.ToInt32(lsRelId), System.Convert.ToInt32(oDocFVFLTable.Select("SchemaName = 'DocumentID'")[0]["FieldListID"]), ConditionOperatorEnum.dcoGreaterThan, 0);
             }
 
             // Relationship with Entity Tags
@@ -1573,12 +1573,10 @@ namespace renvevex
                     foreach (DataRow dr in oSTTable.Rows) {
                         if (System.Convert.ToInt32(dr["EntityTypeCode"]) == (int)EntityTypeCodeEnum.etcDocument) {
                             lsRelId = modDBSchemaHelper.AddRelationship(poPersistCtx, "Document_Parent_" + poArguments.EntityTypeCodeName, "Associated Document " + poArguments.EntityTypeCodeName, System.Convert.ToInt32(dr["EntityID"]), System.Convert.ToInt32(lsParentEntityId), poArguments.EntityID, System.Convert.ToInt32(aRows[0]["FieldListID"]), RelationshipTypeEnum.rtParentChild, iChildCount).ToString();
-                            lsRelId = modDBSchemaHelper.AddRelationship(poPersistCtx, "Draft_Parent_" + poArguments.EntityTypeCodeName, "Associated Draft " + poArguments.EntityTypeCodeName, System.Convert.ToInt32("-" + System.Convert.ToString(dr["EntityID"])), System.Convert.ToInt32(lsParentEntityId), poArguments.EntityID, System.Convert.ToInt32(aRows[0]["FieldListID"]), RelationshipTypeEnum.rtParentChild, iChildCount).ToString();
                         }
 
                         else {
                             lsRelId = modDBSchemaHelper.AddRelationship(poPersistCtx, System.Convert.ToString(dr["EntityTypeCodeName"]) + "_document_Parent_" + poArguments.EntityTypeCodeName, "Associated " + System.Convert.ToString(dr["EntityTypeCodeName"]) + " " + poArguments.EntityTypeCodeName, System.Convert.ToInt32(dr["EntityID"]), System.Convert.ToInt32(lsParentEntityId), poArguments.EntityID, System.Convert.ToInt32(aRows[0]["FieldListID"]), RelationshipTypeEnum.rtParentChild, iChildCount).ToString();
-                            lsRelId = modDBSchemaHelper.AddRelationship(poPersistCtx, System.Convert.ToString(dr["EntityTypeCodeName"]) + "_draft_document_Parent_" + poArguments.EntityTypeCodeName, "Associated " + System.Convert.ToString(dr["EntityTypeCodeName"]) + " Draft " + poArguments.EntityTypeCodeName, System.Convert.ToInt32("-" + System.Convert.ToString(dr["EntityID"])), System.Convert.ToInt32(lsParentEntityId), poArguments.EntityID, System.Convert.ToInt32(aRows[0]["FieldListID"]), RelationshipTypeEnum.rtParentChild, iChildCount).ToString();
                         }
 
                         modDBSchemaHelper.AddExtraRelationshipConition(poPersistCtx, System.Convert.ToInt32(lsRelId), System.Convert.ToInt32(lsParentFieldId), ConditionOperatorEnum.dcoEqualto, poArguments.EntityTypeCode);
@@ -1722,7 +1720,7 @@ namespace renvevex
             if (oTable.Rows.Count > 0) {
                 foreach (DataRow dr in oTable.Rows) {
                     loSB = new StringBuilder("INSERT INTO tblFieldList (EntityID,SchemaName,FieldName,FieldDataType,FieldPosition,HasListData,AllowNull,DefaultTextValue,DefaultDblValue,DefaultBoolValue,[MinValue],[MaxValue],FieldSize,UniqueValues,AutoGenerate,Template,LastGeneratedValue,StepValue,AllowEditAutoGen,AutoGenerateConst,AllowMultipleSelection,IsRecommended,IsHidden,IsValidForQuery,DisplayMask,PublishState,ReferencedEntityTypeCode,AttributeOf,IsPrimaryNameField,IsPrimaryKey,IsReadOnly,IsCustomField,IsFTSEnabled,IsVirtual) VALUES (");
-                    loSB.Append(poArguments.EntityID.ToString() + ",0" + poPersistCtx.Adaptor().DBStringW(System.Convert.ToString(dr["SchemaName"]), false, 255) + "," + poPersistCtx.Adaptor().DBStringW(System.Convert.ToString(dr["FieldName"]), false, 255) + "," + System.Convert.ToString(dr["FieldDataType"]) + ",0" + System.Convert.ToString(dr["HasListData"]) + "," + System.Convert.ToString(dr["AllowNull"]) + ",");
+                    loSB.Append(poArguments.EntityID.ToString() + "," + poPersistCtx.Adaptor().DBStringW(System.Convert.ToString(dr["SchemaName"]), false, 255) + "," + poPersistCtx.Adaptor().DBStringW(System.Convert.ToString(dr["FieldName"]), false, 255) + "," + System.Convert.ToString(dr["FieldDataType"]) + ",0," + System.Convert.ToString(dr["HasListData"]) + "," + System.Convert.ToString(dr["AllowNull"]) + ",");
                     if (System.Convert.IsDBNull(dr["DefaultTextValue"])) {
                         loSB.Append("NULL,");
                     }
@@ -1759,7 +1757,7 @@ namespace renvevex
                         loSB.Append(poPersistCtx.Adaptor().DBNumber(System.Convert.ToString(dr["FieldSize"])) + ",");
                     }
 
-                    loSB.Append(poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["UniqueValues"])) + "," + poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["AutoGenerate"])));
+                    loSB.Append(poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["UniqueValues"])) + "," + poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["AutoGenerate"])) + ",");
                     if (System.Convert.IsDBNull(dr["Template"])) {
                         loSB.Append("NULL,");
                     }
@@ -1774,7 +1772,7 @@ namespace renvevex
                         loSB.Append(poPersistCtx.Adaptor().DBStringW(System.Convert.ToString(dr["LastGeneratedValue"]), false, 255) + ",");
                     }
 
-                    if (System.Convert.IsDBNull(dr["LastGeneratedValue"])) {
+                    if (System.Convert.IsDBNull(dr["StepValue"])) {
                         loSB.Append("NULL,");
                     }
                     else {
@@ -1789,8 +1787,8 @@ namespace renvevex
                         loSB.Append(poPersistCtx.Adaptor().DBNumber(System.Convert.ToString(dr["AutoGenerateConst"])) + ",");
                     }
 
-                    loSB.Append(poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["AllowMultipleSelection"])) + "," + poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsRecommended"])));
-                    loSB.Append(poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsHidden"])) + "," + poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsValidForQuery"])));
+                    loSB.Append(poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["AllowMultipleSelection"])) + "," + poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsRecommended"])) + ",");
+                    loSB.Append(poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsHidden"])) + "," + poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsValidForQuery"])) + ",");
                     if (System.Convert.IsDBNull(dr["DisplayMask"])) {
                         loSB.Append("NULL,");
                     }
@@ -1816,12 +1814,12 @@ namespace renvevex
                         loSB.Append("NULL,");
                     }
                     else {
-                        loSQLCommand.SQL = " SELECT FieldListID FROM tblFieldList WHERE SchemaName IN (SELECT tblFieldList.SchemaName FROM tblFieldList INNER JOIN tblFieldList AS AFL INNER JOIN tblFieldList.FieldListID = AFL.AttributeOf WHERE  AFL.AttributeOf = " + System.Convert.ToString(dr["AttributeOf"]) + ") AND EntityID = " + poArguments.EntityID.ToString();
-                        loSB.Append(poPersistCtx.ExecuteNonQuery(loSQLCommand).ToString() + ",");
+                        loSQLCommand.SQL = " SELECT FieldListID FROM tblFieldList WHERE SchemaName IN (SELECT tblFieldList.SchemaName FROM tblFieldList INNER JOIN tblFieldList AS AFL ON tblFieldList.FieldListID = AFL.AttributeOf WHERE  AFL.AttributeOf = " + System.Convert.ToString(dr["AttributeOf"]) + ") AND EntityID = " + poArguments.EntityID.ToString();
+                        loSB.Append(poPersistCtx.ExecuteScalar(loSQLCommand, "NULL") + ",");
                     }
 
-                    loSB.Append(poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsPrimaryNameField"])) + "," + poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsPrimaryKey"])));
-                    loSB.Append(poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsReadonly"])) + "," + poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsCustomField"])));
+                    loSB.Append(poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsPrimaryNameField"])) + "," + poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsPrimaryKey"])) + ",");
+                    loSB.Append(poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsReadonly"])) + "," + poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsCustomField"])) + ",");
                     loSB.Append(poPersistCtx.Adaptor().DBBool(System.Convert.ToBoolean(dr["IsFTSEnabled"])) + "," + poPersistCtx.Adaptor().DBBool(true));
                     loSB.Append(")");
                     loSQLCommand.SQL = loSB.ToString();
