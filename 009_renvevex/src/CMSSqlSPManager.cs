@@ -1259,6 +1259,7 @@ namespace renvevex
 				
             catch
             {
+                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransRollback));
                 return false;
             }
 
@@ -1318,7 +1319,7 @@ namespace renvevex
                 // with DraftOf pointing back to the source ID.
                 poPersistCtx.ExecuteNonQuery((IQuery) (lpoQuery));
 
-                lpoQuery.SQL = "SELECT DocTypeCode FROM tblDocument WHERE DocumentID = " + (-1 * poArguments.EntityID).ToString();
+                lpoQuery.SQL = "SELECT DocTypeCode FROM tblDocument WHERE DocumentID = " + lUIDNewIDCopyTo;
                 lDocTypeCode = poPersistCtx.ExecuteScalar((IQuery) (lpoQuery), "");
                 if (lDocTypeCode.Length != 0)
                 {
@@ -1387,6 +1388,7 @@ namespace renvevex
             catch
             {
                 // ignore
+                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransRollback));
                 return false;
             }
 
@@ -1687,6 +1689,7 @@ namespace renvevex
             catch
             {
                 // ignore
+                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransRollback));
                 return false;
             }
 
@@ -1782,6 +1785,7 @@ namespace renvevex
             catch
             {
                 // ignore
+                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransRollback));
                 return false;
             }
 
@@ -2561,7 +2565,7 @@ namespace renvevex
                 // field to the document base entity's key.
                 lpoQuery.SQL = " SELECT FieldListID,tblFieldList.EntityID,EntityTypeCode,tblFieldList.SchemaName FROM " +
                                " tblFieldList INNER JOIN tblEntity ON (tblFieldList.EntityID = tblEntity.EntityID AND " +
-                               " tblEntity.EntityTypeCode = " + (int) EntityTypeCodeEnum.deDocumentBaseEntityTypeCode + " AND tblFieldList.IsPrimaryKey = -1)";
+                               " tblEntity.EntityTypeCode = " + (int) EntityTypeCodeEnum.deDocumentBaseEntityTypeCode + " AND tblFieldList.IsPrimaryKey = " + poPersistCtx.Adaptor().DBBool(true) + ")";
                 lDestinationFieldSet = poPersistCtx.Execute((IQuery) (lpoQuery));
 
                 if (lDestinationFieldSet != null)
@@ -2850,8 +2854,8 @@ namespace renvevex
                 foreach (DataRow lRow in lpoResultSet.Rows)
                 {
                     sb = new System.Text.StringBuilder("INSERT INTO tblFieldList (EntityID,SchemaName,FieldName,FieldDataType,FieldPosition,HasListData,AllowNull,DefaultTextValue,DefaultDblValue,DefaultBoolValue,[MinValue],[MaxValue],FieldSize,UniqueValues,AutoGenerate,Template,LastGeneratedValue,StepValue,AllowEditAutoGen,AutoGenerateConst,AllowMultipleSelection,IsRecommended,IsHidden,IsValidForQuery,DisplayMask,PublishState,ReferencedEntityTypeCode,AttributeOf,IsPrimaryNameField,IsPrimaryKey,IsReadOnly,IsCustomField,IsFTSEnabled,IsVirtual) VALUES (");
-                    sb.Append(poArguments.EntityID.ToString() + ",0" + poPersistCtx.Adaptor().DBStringW(Convert.ToString(lRow["SchemaName"]), false, 255) + "," + poPersistCtx.Adaptor().DBStringW(Convert.ToString(lRow["FieldName"]), false, 255) + "," +
-                        Convert.ToString(lRow["FieldDataType"]) + ",0" + Convert.ToString(lRow["HasListData"]) + "," + Convert.ToString(lRow["AllowNull"]) + ",");
+                    sb.Append(poArguments.EntityID.ToString() + "," + poPersistCtx.Adaptor().DBStringW(Convert.ToString(lRow["SchemaName"]), false, 255) + "," + poPersistCtx.Adaptor().DBStringW(Convert.ToString(lRow["FieldName"]), false, 255) + "," +
+                        Convert.ToString(lRow["FieldDataType"]) + ",0," + Convert.ToString(lRow["HasListData"]) + "," + Convert.ToString(lRow["AllowNull"]) + ",");
 
                     // Nullable columns are tested with Convert.IsDBNull so that a missing value is
                     // written as NULL rather than an empty string or zero.
@@ -2905,7 +2909,7 @@ namespace renvevex
                         sb.Append(poPersistCtx.Adaptor().DBNumber(Convert.ToString(lRow["FieldSize"])) + ",");
                     }
 
-                    sb.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["UniqueValues"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["AutoGenerate"])));
+                    sb.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["UniqueValues"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["AutoGenerate"])) + ",");
 
                     if (Convert.IsDBNull(lRow["Template"]))
                     {
@@ -2925,7 +2929,7 @@ namespace renvevex
                         sb.Append(poPersistCtx.Adaptor().DBStringW(Convert.ToString(lRow["LastGeneratedValue"]), false, 255) + ",");
                     }
 
-                    if (Convert.IsDBNull(lRow["LastGeneratedValue"]))
+                    if (Convert.IsDBNull(lRow["StepValue"]))
                     {
                         sb.Append("NULL,");
                     }
@@ -2945,8 +2949,8 @@ namespace renvevex
                         sb.Append(poPersistCtx.Adaptor().DBNumber(Convert.ToString(lRow["AutoGenerateConst"])) + ",");
                     }
 
-                    sb.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["AllowMultipleSelection"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsRecommended"])));
-                    sb.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsHidden"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsValidForQuery"])));
+                    sb.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["AllowMultipleSelection"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsRecommended"])) + ",");
+                    sb.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsHidden"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsValidForQuery"])) + ",");
 
                     if (Convert.IsDBNull(lRow["DisplayMask"]))
                     {
@@ -2981,13 +2985,13 @@ namespace renvevex
                     }
                     else
                     {
-                        lpoQuery.SQL = " SELECT FieldListID FROM tblFieldList WHERE SchemaName IN (SELECT tblFieldList.SchemaName FROM tblFieldList INNER JOIN tblFieldList AS AFL INNER JOIN tblFieldList.FieldListID = AFL.AttributeOf WHERE  AFL.AttributeOf = " +
+                        lpoQuery.SQL = " SELECT FieldListID FROM tblFieldList WHERE SchemaName IN (SELECT tblFieldList.SchemaName FROM tblFieldList INNER JOIN tblFieldList AS AFL ON tblFieldList.FieldListID = AFL.AttributeOf WHERE  AFL.AttributeOf = " +
                             Convert.ToString(lRow["AttributeOf"]) + ") AND EntityID = " + poArguments.EntityID.ToString();
-                        sb.Append(poPersistCtx.ExecuteNonQuery((IQuery) (lpoQuery)).ToString() + ",");
+                        sb.Append(poPersistCtx.ExecuteScalar((IQuery) (lpoQuery), "NULL") + ",");
                     }
 
-                    sb.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsPrimaryNameField"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsPrimaryKey"])));
-                    sb.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsReadonly"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsCustomField"])));
+                    sb.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsPrimaryNameField"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsPrimaryKey"])) + ",");
+                    sb.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsReadonly"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsCustomField"])) + ",");
                     sb.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(lRow["IsFTSEnabled"])) + "," + poPersistCtx.Adaptor().DBBool(true));
                     sb.Append(")");
 
