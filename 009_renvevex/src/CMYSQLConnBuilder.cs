@@ -70,9 +70,20 @@ namespace renvevex
 
 			// Trim('\0') strips leading and trailing null characters from the credentials, so
 			// "bob\0\0" becomes "bob".
-			connString = "Driver=RENRATO-MySQL Unicode;" + "DATABASE=" + poConnector.DBName + ";" + "SERVER=" + poConnector.DBLocation + ";" + "UID=" + uname.Trim('\0') + ";";
-			connString = connString + "PASSWORD=" + pwd.Trim('\0') + ";" + "PORT=" + port + ";" + "OPTION=" + CONN_STR_OPTIONS + ";";
+			connString = "Driver=RENRATO-MySQL Unicode;" + "DATABASE=" + poConnector.DBName + ";" + "SERVER=" + poConnector.DBLocation + ";" + "UID=" + QuoteValue(uname.Trim('\0')) + ";";
+			connString = connString + "PASSWORD=" + QuoteValue(pwd.Trim('\0')) + ";" + "PORT=" + port + ";" + "OPTION=" + CONN_STR_OPTIONS + ";";
 			return connString;
+		}
+
+		// Encloses a value in braces, doubling any closing brace, when it holds characters
+		// that would otherwise break the attribute list.
+		private static string QuoteValue(string value)
+		{
+			if (value.IndexOfAny(new char[] { ';', '=', '{', '}' }) < 0 && value.Trim() == value)
+			{
+				return value;
+			}
+			return "{" + value.Replace("}", "}}") + "}";
 		}
 	}
 }
