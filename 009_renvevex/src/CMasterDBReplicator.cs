@@ -71,13 +71,13 @@ namespace renvevex
 				loSrcCon.BeginTrans();
 				CPassThroughQuery lqQuery = new CPassThroughQuery();
 				// Returns a row only when this replica is flagged for sync and the master has
-				// logged at least one change after its last sync. Otherwise the else branch
+				// logged at least one change in or after the second of its last sync. Otherwise the else branch
 				// returns the current UTC time and no rows are copied.
 				lqQuery.SQL = " SELECT tblDBList.LastSynchronizedOn,tblDBList.CreatedDate "
 					+ " FROM tblDBList " 
 					+ " WHERE tblDBList.DBListID = " + moTrgDB.DBConnector.OID.ToString() 
 					+ " AND tblDBList.SynchronizeWithMasterDB = " + loSrcCon.Adaptor().DBBool(true)
-					+ " AND EXISTS (SELECT 1 FROM tblReplicationLog WHERE tblReplicationLog.LoggedOn > tblDBList.LastSynchronizedOn) ";
+					+ " AND EXISTS (SELECT 1 FROM tblReplicationLog WHERE tblReplicationLog.LoggedOn >= tblDBList.LastSynchronizedOn) ";
 				
 				DataTable ldtbl = loSrcCon.Execute(lqQuery);
 
@@ -157,18 +157,19 @@ namespace renvevex
 				// before any child is applied.
 				if(loEntity.IsChildEntity == false)
 				{
-					// BETWEEN includes both ends, so a change logged exactly at the previous sync
-					// time is read again. Sorting by EventType applies all creates (1), then
-					// updates (2), then deletes (3), each group in log order; e.g. a record
-					// created and later deleted is inserted before it is removed.
+					// The window runs from the previous sync time up to, but not including,
+					// this one; dates are kept to the second, so a change logged in the second
+					// of a sync is read at the next one, and only there. Changes are applied
+					// in log order; e.g. a record created and later deleted is inserted before
+					// it is removed.
 					lqQuery.SQL = 
 						" SELECT  " + loEntity.SchemaName + ".*,tblReplicationLog.EventType,tblReplicationLog.EditMask "
 						+ " FROM tblReplicationLog "
 						+ " INNER JOIN " + loEntity.SchemaName 
 						+ " ON  tblReplicationLog.EntityID = " + loEntity.SchemaName + "." + loEntity.Attributes.PrimaryKey.SchemaName
-						+ " WHERE tblReplicationLog.LoggedOn BETWEEN " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
-						+ " AND " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn)
-						+ " ORDER BY tblReplicationLog.EventType,tblReplicationLog.LoggedOn ";
+						+ " WHERE tblReplicationLog.LoggedOn >= " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
+						+ " AND tblReplicationLog.LoggedOn < " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn)
+						+ " ORDER BY tblReplicationLog.LoggedOn,tblReplicationLog.EventType ";
 		
 					ldtbl = loSrcCon.Execute(lqQuery);
 
@@ -221,9 +222,9 @@ namespace renvevex
 						+ " FROM tblReplicationLog "
 						+ " INNER JOIN " + loEntity.SchemaName 
 						+ " ON  tblReplicationLog.EntityID = " + loEntity.SchemaName + "." + loEntity.Attributes.PrimaryKey.SchemaName
-						+ " WHERE tblReplicationLog.LoggedOn BETWEEN " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
-						+ " AND " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn)
-						+ " ORDER BY tblReplicationLog.EventType,tblReplicationLog.LoggedOn ";
+						+ " WHERE tblReplicationLog.LoggedOn >= " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
+						+ " AND tblReplicationLog.LoggedOn < " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn)
+						+ " ORDER BY tblReplicationLog.LoggedOn,tblReplicationLog.EventType ";
 		
 					ldtbl = loSrcCon.Execute(lqQuery);
 
@@ -301,8 +302,8 @@ namespace renvevex
 			loSrcCon.ExecuteNonQuery(lqQuery);
 			// Both commits run only after every step above; an exception before this point skips
 			// them.
-			loSrcCon.EndTrans(TransactionEnum.CommitTransaction);
 			loTrgCon.EndTrans(TransactionEnum.CommitTransaction);
+			loSrcCon.EndTrans(TransactionEnum.CommitTransaction);
 
 			return ltSrcDeleteIn;
  
@@ -393,13 +394,13 @@ namespace renvevex
 						" SELECT  " + loEntity.SchemaName + ".*," 
 						+ 2 + " AS EventType,0 AS EditMask "
 						+ " FROM " + loEntity.SchemaName
-						+ " WHERE " + loEntity.SchemaName + ".CreatedDate = " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn)
+						+ " WHERE " + loEntity.SchemaName + ".CreatedDate < " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn)
 						+ " AND " + loEntity.SchemaName + ".ModifiedDate BETWEEN " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
 						+ " AND " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn);
 		
-					// The query above picks rows whose CreatedDate equals the last sync time
-					// exactly and whose ModifiedDate falls in the window, e.g. a row created at
-					// the sync instant and edited after it.
+					// The query above picks rows whose CreatedDate is before the last sync time
+					// and whose ModifiedDate falls in the window, e.g. a row created earlier
+					// and edited after the sync.
 					ldtbl = loSrcCon.Execute(lqQuery);
 
 					if(ldtbl != null)
@@ -476,7 +477,7 @@ namespace renvevex
 						" SELECT  " + loEntity.SchemaName + ".*," 
 						+ 2 + " AS EventType,0 AS EditMask "
 						+ " FROM " + loEntity.SchemaName
-						+ " WHERE " + loEntity.SchemaName + ".CreatedDate = " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn)
+						+ " WHERE " + loEntity.SchemaName + ".CreatedDate < " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn)
 						+ " AND " + loEntity.SchemaName + ".ModifiedDate BETWEEN " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
 						+ " AND " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn);
 		
@@ -533,9 +534,9 @@ namespace renvevex
 				+ " WHERE tblDBList.DBGuid = " + loSrcCon.Adaptor().DBStringW(moTrgDB.GUID,false,255);
 			
 			loSrcCon.ExecuteNonQuery(lqQuery);
-			// Source commits before target, matching the order in SynchronizeDB.
-			loSrcCon.EndTrans(TransactionEnum.CommitTransaction);
+			// Target commits before source, matching the order in SynchronizeDB.
 			loTrgCon.EndTrans(TransactionEnum.CommitTransaction);
+			loSrcCon.EndTrans(TransactionEnum.CommitTransaction);
 
 			return ltSrcDeleteIn;
 		}
