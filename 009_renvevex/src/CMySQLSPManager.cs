@@ -846,7 +846,7 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
             oQuery.SQL += " FROM tblDocument WHERE DocumentID = " + poArguments.EntityID.ToString();
             poPersistCtx.ExecuteNonQuery(oQuery);
 
-            oQuery.SQL = "SELECT DocTypeCode FROM tblDocument WHERE DocumentID = " + ((-1) * (poArguments.EntityID)).ToString();
+            oQuery.SQL = "SELECT DocTypeCode FROM tblDocument WHERE DocumentID = " + draftID;
             string sDocTypeCode = poPersistCtx.ExecuteScalar(oQuery, "");
             if (sDocTypeCode.Length > 0)
             {
@@ -1132,7 +1132,7 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
             string entityTypeCode = "-" + poArguments.EntityTypeCode.ToString();
             string draftEntityTypeCodeName = poArguments.DraftEntityTypeCodeName;
             string draftEntityCollection = draftEntityTypeCodeName.Replace(" ", "").ToLower();
-            draftEntityCollection = draftEntityTypeCodeName.Replace("-", "_").ToLower();
+            draftEntityCollection = draftEntityCollection.Replace("-", "_").ToLower();
 
             if (moddmsHelper.GetBaseEntityTypeCode(poArguments.EntityTypeCode) == ((int)EntityTypeCodeEnum.etcDocument))
                 enmEntityType = EntityTypeEnum.etDocTypeDraftEntity;
@@ -1440,13 +1440,13 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
                 odrDataRows = podtDocTypeField.Select(" EntityID = " + (-1 * poArguments.EntityID).ToString() + " AND IsPrimaryKey = 1");
             else
                 odrDataRows = podtDocTypeField.Select(" EntityID = " + poArguments.EntityID.ToString() + " AND IsPrimaryKey = 1");
-            modDBSchemaHelper.AddRelationship(poPersistCtx, poArguments.EntityTypeCodeName + "_document_virtualfolders", "Folders", Convert.ToInt32(sFolderVirEntityID), Convert.ToInt32(podtADEntityTypeFields1.Rows[0]["FieldListID"]), poArguments.EntityID, Convert.ToInt32(odrDataRows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, newSortOrder);
+            modDBSchemaHelper.AddRelationship(poPersistCtx, poArguments.EntityTypeCodeName + "_document_virtualfolders", "Folders", Convert.ToInt32(sFolderVirEntityID), Convert.ToInt32(podtADEntityTypeFields1.Select("SchemaName = 'DocumentID'")[0]["FieldListID"]), poArguments.EntityID, Convert.ToInt32(odrDataRows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, newSortOrder);
 
             //DocFolder.id-Folder.ID
             oQuery.SQL = " SELECT FieldListID,tblFieldList.EntityID,tblFieldList.SchemaName FROM  tblFieldList INNER JOIN tblEntity ON (tblFieldList.EntityID = tblEntity.EntityID AND tblEntity.EntityTypeCode = " + ((int)DataEntityEnum.dtcFolder).ToString() + ") WHERE tblFieldList.IsPrimaryKey = " + poPersistCtx.Adaptor().DBBool(true);
             podtADEntityTypeFields = poPersistCtx.Execute(oQuery);
             odr = podtADEntityTypeFields1.Select("SchemaName = 'FolderID'");
-            relationshipID = modDBSchemaHelper.AddRelationship(poPersistCtx, "virtualfolder_document_" + poArguments.EntityTypeCodeName, poArguments.EntityTypeCodeName, Convert.ToInt32(sFolderVirEntityID), Convert.ToInt32(podtADEntityTypeFields1.Rows[0]["FieldListID"]), Convert.ToInt32(podtADEntityTypeFields.Rows[0]["EntityID"]), Convert.ToInt32(podtADEntityTypeFields.Rows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, newSortOrder).ToString();
+            relationshipID = modDBSchemaHelper.AddRelationship(poPersistCtx, "virtualfolder_document_" + poArguments.EntityTypeCodeName, poArguments.EntityTypeCodeName, Convert.ToInt32(sFolderVirEntityID), Convert.ToInt32(odr[0]["FieldListID"]), Convert.ToInt32(podtADEntityTypeFields.Rows[0]["EntityID"]), Convert.ToInt32(podtADEntityTypeFields.Rows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, newSortOrder).ToString();
             if (poArguments.EntityID < 0)
                 modDBSchemaHelper.AddExtraRelationshipConition(poPersistCtx, Convert.ToInt32(relationshipID), Convert.ToInt32(odrDataRows[0]["FieldListID"]), ConditionOperatorEnum.dcoLessThan, 0);
             else
@@ -1462,7 +1462,7 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
                 odrDataRows = podtDocTypeField.Select(" EntityID = " + (-1 * poArguments.EntityID).ToString() + " AND IsPrimaryKey = 1");
             else
                 odrDataRows = podtDocTypeField.Select(" EntityID = " + poArguments.EntityID.ToString() + " AND IsPrimaryKey = 1");
-            relationshipID = modDBSchemaHelper.AddRelationship(poPersistCtx, poArguments.EntityTypeCodeName + "_document_tags", poArguments.EntityTypeCodeName + " Tags", Convert.ToInt32(sFolderVirEntityID), Convert.ToInt32(podtADEntityTypeFields1.Rows[0]["FieldListID"]), poArguments.EntityID, Convert.ToInt32(odrDataRows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, newSortOrder).ToString();
+            relationshipID = modDBSchemaHelper.AddRelationship(poPersistCtx, poArguments.EntityTypeCodeName + "_document_tags", poArguments.EntityTypeCodeName + " Tags", Convert.ToInt32(sFolderVirEntityID), Convert.ToInt32(podtADEntityTypeFields1.Select("SchemaName = 'EntityObjectID'")[0]["FieldListID"]), poArguments.EntityID, Convert.ToInt32(odrDataRows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, newSortOrder).ToString();
             odrDataRows = podtADEntityTypeFields1.Select("SchemaName = 'BaseEntityTypeCode'");
             modDBSchemaHelper.AddExtraRelationshipConition(poPersistCtx, Convert.ToInt32(relationshipID), Convert.ToInt32(odrDataRows[0]["FieldListID"]), ConditionOperatorEnum.dcoEqualto, (int)EntityTypeCodeEnum.etcDocument);
 
@@ -1470,7 +1470,7 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
             oQuery.SQL = " SELECT FieldListID,tblFieldList.EntityID,tblFieldList.SchemaName FROM  tblFieldList INNER JOIN tblEntity ON (tblFieldList.EntityID = tblEntity.EntityID AND tblEntity.EntityTypeCode = " + ((int)EntityTypeCodeEnum.etcTag).ToString() + ") WHERE tblFieldList.IsPrimaryKey = " + poPersistCtx.Adaptor().DBBool(true);
             podtADEntityTypeFields = poPersistCtx.Execute(oQuery);
             odrDataRows = podtADEntityTypeFields1.Select("SchemaName = 'TagID'");
-            modDBSchemaHelper.AddRelationship(poPersistCtx, "tag_document_" + poArguments.EntityTypeCodeName, "Tagged " + poArguments.EntityTypeCodeName, Convert.ToInt32(sFolderVirEntityID), Convert.ToInt32(podtADEntityTypeFields1.Rows[0]["FieldListID"]), Convert.ToInt32(podtADEntityTypeFields.Rows[0]["EntityID"]), Convert.ToInt32(podtADEntityTypeFields.Rows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, newSortOrder);
+            modDBSchemaHelper.AddRelationship(poPersistCtx, "tag_document_" + poArguments.EntityTypeCodeName, "Tagged " + poArguments.EntityTypeCodeName, Convert.ToInt32(sFolderVirEntityID), Convert.ToInt32(odrDataRows[0]["FieldListID"]), Convert.ToInt32(podtADEntityTypeFields.Rows[0]["EntityID"]), Convert.ToInt32(podtADEntityTypeFields.Rows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, newSortOrder);
 
             //Workflow
             oQuery.SQL = " SELECT FieldListID,tblFieldList.EntityID,tblFieldList.SchemaName FROM  tblFieldList INNER JOIN tblEntity ON (tblFieldList.EntityID = tblEntity.EntityID AND tblEntity.EntityTypeCode = " + ((int)EntityTypeCodeEnum.etcProcessLog).ToString() + ") WHERE tblFieldList.SchemaName = " + poPersistCtx.Adaptor().DBStringW("EntityObjectID", false, 255) + " OR tblFieldList.SchemaName = " + poPersistCtx.Adaptor().DBStringW("ProcessID", false, 255) + " OR tblFieldList.SchemaName = " + poPersistCtx.Adaptor().DBStringW("BaseEntityTypecode", false, 255);
@@ -1592,7 +1592,7 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
                 if (podtADEntityTypeFields.Rows.Count > 0)
                 {
                     odr = podtADEntityTypeFields.Select("SchemaName = 'LinkToEntityObjectID'");
-                    relationshipID = modDBSchemaHelper.AddRelationship(poPersistCtx, poArguments.EntityTypeCodeName + "_to_links", "Link To " + poArguments.CollectionName, Convert.ToInt32(podtADEntityTypeFields.Rows[0]["EntityID"]), Convert.ToInt32(podtADEntityTypeFields.Rows[0]["FieldListID"]), poArguments.EntityID, Convert.ToInt32(odrDataRows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, newSortOrder).ToString();
+                    relationshipID = modDBSchemaHelper.AddRelationship(poPersistCtx, poArguments.EntityTypeCodeName + "_to_links", "Link To " + poArguments.CollectionName, Convert.ToInt32(odr[0]["EntityID"]), Convert.ToInt32(odr[0]["FieldListID"]), poArguments.EntityID, Convert.ToInt32(odrDataRows[0]["FieldListID"]), RelationshipTypeEnum.rtSystem, newSortOrder).ToString();
                     odr = podtADEntityTypeFields.Select("SchemaName = 'LinkToBaseETC'");
                     modDBSchemaHelper.AddExtraRelationshipConition(poPersistCtx, Convert.ToInt32(relationshipID), Convert.ToInt32(odr[0]["FieldListID"]), ConditionOperatorEnum.dcoEqualto, (int)EntityTypeCodeEnum.etcDocument);
 
@@ -1832,11 +1832,11 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
                 foreach (DataRow dr in odt.Rows)
                 {
                     sqlinsertFields = new System.Text.StringBuilder("INSERT INTO tblFieldList (EntityID,SchemaName,FieldName,FieldDataType,FieldPosition,HasListData,AllowNull,DefaultTextValue,DefaultDblValue,DefaultBoolValue,`MinValue`,`MaxValue`,FieldSize,UniqueValues,AutoGenerate,Template,LastGeneratedValue,StepValue,AllowEditAutoGen,AutoGenerateConst,AllowMultipleSelection,IsRecommended,IsHidden,IsValidForQuery,DisplayMask,PublishState,ReferencedEntityTypeCode,AttributeOf,IsPrimaryNameField,IsPrimaryKey,IsReadOnly,IsCustomField,IsFTSEnabled,IsVirtual) VALUES (");
-                    sqlinsertFields.Append(poArguments.EntityID.ToString() + ",0");
+                    sqlinsertFields.Append(poArguments.EntityID.ToString() + ",");
                     sqlinsertFields.Append(poPersistCtx.Adaptor().DBStringW(Convert.ToString(dr["SchemaName"]), false, 255) + ",");
                     sqlinsertFields.Append(poPersistCtx.Adaptor().DBStringW(Convert.ToString(dr["FieldName"]), false, 255) + ",");
                     sqlinsertFields.Append(Convert.ToString(dr["FieldDataType"]) + ",");
-                    sqlinsertFields.Append("0" + Convert.ToString(dr["HasListData"]) + ",");
+                    sqlinsertFields.Append("0," + Convert.ToString(dr["HasListData"]) + ",");
                     sqlinsertFields.Append(Convert.ToString(dr["AllowNull"]) + ",");
                     if (dr["DefaultTextValue"] == System.DBNull.Value)
                         sqlinsertFields.Append("NULL,");
@@ -1860,7 +1860,7 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
                     else
                         sqlinsertFields.Append(poPersistCtx.Adaptor().DBNumber(Convert.ToString(dr["FieldSize"])) + ",");
 
-                    sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["UniqueValues"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["AutoGenerate"])));
+                    sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["UniqueValues"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["AutoGenerate"])) + ",");
                     if (dr["Template"] == System.DBNull.Value)
                         sqlinsertFields.Append("NULL,");
                     else
@@ -1869,7 +1869,7 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
                         sqlinsertFields.Append("NULL,");
                     else
                         sqlinsertFields.Append(poPersistCtx.Adaptor().DBStringW(Convert.ToString(dr["LastGeneratedValue"]), false, 255) + ",");
-                    if (dr["LastGeneratedValue"] == System.DBNull.Value)
+                    if (dr["StepValue"] == System.DBNull.Value)
                         sqlinsertFields.Append("NULL,");
                     else
                         sqlinsertFields.Append(poPersistCtx.Adaptor().DBNumber(Convert.ToString(dr["StepValue"])) + ",");
@@ -1878,8 +1878,8 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
                         sqlinsertFields.Append("NULL,");
                     else
                         sqlinsertFields.Append(poPersistCtx.Adaptor().DBNumber(Convert.ToString(dr["AutoGenerateConst"])) + ",");
-                    sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["AllowMultipleSelection"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsRecommended"])));
-                    sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsHidden"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsValidForQuery"])));
+                    sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["AllowMultipleSelection"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsRecommended"])) + ",");
+                    sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsHidden"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsValidForQuery"])) + ",");
                     if (dr["DisplayMask"] == System.DBNull.Value)
                         sqlinsertFields.Append("NULL,");
                     else
@@ -1896,11 +1896,11 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
                         sqlinsertFields.Append("NULL,");
                     else
                     {
-                        oQuery.SQL = " SELECT FieldListID FROM tblFieldList WHERE SchemaName IN (SELECT tblFieldList.SchemaName FROM tblFieldList INNER JOIN tblFieldList AS AFL INNER JOIN tblFieldList.FieldListID = AFL.AttributeOf WHERE  AFL.AttributeOf = " + Convert.ToString(dr["AttributeOf"]) + ") AND EntityID = " + poArguments.EntityID.ToString();
-                        sqlinsertFields.Append(Convert.ToString(poPersistCtx.ExecuteNonQuery(oQuery)) + ",");
+                        oQuery.SQL = " SELECT FieldListID FROM tblFieldList WHERE SchemaName IN (SELECT tblFieldList.SchemaName FROM tblFieldList INNER JOIN tblFieldList AS AFL ON tblFieldList.FieldListID = AFL.AttributeOf WHERE  AFL.AttributeOf = " + Convert.ToString(dr["AttributeOf"]) + ") AND EntityID = " + poArguments.EntityID.ToString();
+                        sqlinsertFields.Append(Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, "NULL")) + ",");
                     }
-                    sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsPrimaryNameField"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsPrimaryKey"])));
-                    sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsReadonly"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsCustomField"])));
+                    sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsPrimaryNameField"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsPrimaryKey"])) + ",");
+                    sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsReadonly"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsCustomField"])) + ",");
                     sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsFTSEnabled"])) + "," + poPersistCtx.Adaptor().DBBool(true));
                     sqlinsertFields.Append(")");
                     oQuery.SQL = sqlinsertFields.ToString();
@@ -1928,7 +1928,7 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
                     sqlCreateTable.Append(Delimiter + poPersistCtx.Adaptor().Box(poArguments.FieldName(i)));
                     if (poArguments.FieldType(i) == DBMainFieldTypeEnum.dftAutoNumber)
                     {
-                        sqlCreateTable.Append(" AUTO_INCREMENT ");
+                        sqlCreateTable.Append(" INT(10) AUTO_INCREMENT ");
                     }
                     else
                     {

@@ -237,6 +237,29 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void Job3_DocumentType_TagLinksJoinOnTheirKeyFields()
+        {
+            // A new document type's tag relationships join the tag link table on its object and
+            // tag fields, not on whichever field the lookup returned first.
+            CEntity loType = new CEntity();
+            loType.Name = "docS tags " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            loType.EntityType = EntityTypeEnum.etDocTypeEntity;
+            Assert.True(moDms.DB.Schema.SaveEntity(loType) > 0);
+            try
+            {
+                IPersistContext loCtx = (IPersistContext)moDms.DB;
+                string lsField = "SELECT FieldListID FROM tblFieldList INNER JOIN tblEntity ON tblFieldList.EntityID = tblEntity.EntityID WHERE tblEntity.IsVirtual = 0 AND tblEntity.EntityTypeCode = " + (int)EntityTypeCodeEnum.etcDocTag + " AND tblFieldList.SchemaName = ";
+                string lsRelationship = "SELECT ReferencingAttributeID FROM tblRelationship WHERE RelationshipName = ";
+                Assert.Equal(loCtx.ExecuteScalar(new CPassThroughQuery { SQL = lsField + "'EntityObjectID'" }, "0"), loCtx.ExecuteScalar(new CPassThroughQuery { SQL = lsRelationship + "'" + loType.Name + "_document_tags'" }, "-1"));
+                Assert.Equal(loCtx.ExecuteScalar(new CPassThroughQuery { SQL = lsField + "'TagID'" }, "0"), loCtx.ExecuteScalar(new CPassThroughQuery { SQL = lsRelationship + "'tag_document_" + loType.Name + "'" }, "-1"));
+            }
+            finally
+            {
+                Assert.True(moDms.DB.Schema.DeleteEntity(moDms.DB.Schema.RetriveEntity(loType.OID), "DmsDocumentTests"));
+            }
+        }
+
+        [Fact]
         public void Job4_Delete_WithoutRecycleBin_MissingAndVital()
         {
             CDocumentManager loDocMgr = moDms.Docs();
