@@ -44,7 +44,7 @@ namespace renvevex
         private ListOptionValidateFlags meValidateFlag;
         private string msObjectSpaceID = string.Empty;
         /// <summary>
-        /// Label held before the latest ListLabel assignment. UpdateAttributeInstanceValue uses it
+        /// Label held before the first ListLabel assignment since the last reset. UpdateAttributeInstanceValue uses it
         /// as the text to search for in stored values. ResetDirty and Load empty it.
         /// </summary>
         private string msOldListLabel = string.Empty;
@@ -203,10 +203,11 @@ namespace renvevex
             }
             set
             {
-                // The previous label is saved before it is overwritten so that Update can find
+                // The label held before the first pending change is saved so that Update can find
                 // stored values that still hold it. Assigning the same text again still marks the
                 // option dirty and flags the label as changed.
-                msOldListLabel = msListLabel;
+                if ((meEditFlag & ListOptionEditFlags.efLabelChanged) != ListOptionEditFlags.efLabelChanged)
+                    msOldListLabel = msListLabel;
                 msListLabel = value;
                 meEditFlag = meEditFlag | ListOptionEditFlags.efIsDirty | ListOptionEditFlags.efLabelChanged;
                 meValidateFlag |= ListOptionValidateFlags.vfValidateLabel;
@@ -443,12 +444,14 @@ namespace renvevex
             }
         }
         /// <summary>
-        /// Has no status check. It skips a clean option, and when pbValidate is true it stops if
+        /// Runs only for an initialized option. It skips a clean option, and when pbValidate is true it stops if
         /// validation fails. It writes only ModifiedDate and ListLabel, found by ListDataID, then
         /// marks the option initialized and clears the pending state.
         /// </summary>
         void IPersistData.Update(bool pbValidate)
         {
+            if (meObjectStatus != ObjectStatus.osInitialized)
+                return;
             if (((IPersistData)this).IsDirty == (int)IsDirty.idNo)
                 return;
             if (pbValidate)
