@@ -276,7 +276,7 @@ namespace renvevex
 				}
 				else
 				{
-					mdMinValue = Convert.ToInt32(rsPolicy["MinValue"]);
+					mdMinValue = Convert.ToDouble(rsPolicy["MinValue"]);
 				}
 				
 				if (rsPolicy["MaxValue"] == DBNull.Value)
@@ -285,7 +285,7 @@ namespace renvevex
 				}
 				else
 				{
-					mdMaxValue = Convert.ToInt32(rsPolicy["MaxValue"]);
+					mdMaxValue = Convert.ToDouble(rsPolicy["MaxValue"]);
 				}
 				
 				mtCreatedDate = Convert.ToDateTime(rsPolicy["CreatedDate"]);
@@ -313,7 +313,7 @@ namespace renvevex
 				}
 				else
 				{
-					mdMinValue = Convert.ToInt32(rsPolicy["MinValue"]);
+					mdMinValue = Convert.ToDouble(rsPolicy["MinValue"]);
 				}
 				
 				if (rsPolicy["MaxValue"] == DBNull.Value)
@@ -322,7 +322,7 @@ namespace renvevex
 				}
 				else
 				{
-					mdMaxValue = Convert.ToInt32(rsPolicy["MaxValue"]);
+					mdMaxValue = Convert.ToDouble(rsPolicy["MaxValue"]);
 				}
 
 				mtCreatedDate = Convert.ToDateTime(rsPolicy["CreatedDate"]);
@@ -339,6 +339,7 @@ namespace renvevex
 			if (poArgument is CLoadFromDataset || poArgument is CLoadFromReplica)
 			{
 				moPolicyValue = null;
+				moField = null;
 				CLoadAttributeArgs loadValue = new CLoadAttributeArgs();
 
 				// Cleared here so that a change left over from an earlier load does not carry into
@@ -492,7 +493,7 @@ namespace renvevex
 				// PolicyText is written only when the Label setter has run since the last reset.
 				UpdatePolicyQry.SQL = UpdatePolicyQry.SQL + ",PolicyText = " + moPersistCtx.Adaptor().DBStringW(this.Label, false, 255);
 			}
-			string PolicyValue = moPolicyValue.ToString;
+			string PolicyValue = (moPolicyValue != null) ? moPolicyValue.ToString : msPolicyValue;
 			// An empty or null value is stored as "0", which Load turns back into a null value.
 			PolicyValue = (!string.IsNullOrEmpty(PolicyValue)) ? PolicyValue : "0";
 			UpdatePolicyQry.SQL = UpdatePolicyQry.SQL + ",PolicyValue = " + moPersistCtx.Adaptor().DBStringW(PolicyValue, false, 255);
@@ -525,14 +526,14 @@ namespace renvevex
 		/// </summary>
 		bool IPersistData.Validate()
 		{
-			bool pbValidate = false;
+			bool pbValidate = true;
 			// Check required fields
 			if ((meValidateFlag & PolicyObjValidateFlags.vfValidateLabel) == PolicyObjValidateFlags.vfValidateLabel)
 			{
 				if (string.IsNullOrEmpty(msLabel))
 				{
 					modErrorHandling.RaiseError(8394, "CPolicy:IPersistData_Validate");
-					return pbValidate;
+					return false;
 				}
 			}
 

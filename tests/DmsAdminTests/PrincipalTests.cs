@@ -110,6 +110,29 @@ namespace DmsAdminTests
                 Admin.SetPolicy(loSession, PolicyCategoryEnum.pcPassword, PolicyEnum.pMaxPasswordLength, llBefore);
             }
         }
+
+        [Fact]
+        public void A_policy_whose_description_alone_is_edited_is_saved()
+        {
+            CSessionContext loSession = Admin.Login();
+            CPolicyManager loPolicyMgr = new CPolicyManager();
+            loPolicyMgr.MasterDB = loSession.MasterDB;
+            Func<CPolicy> loRead = () => { foreach (CPolicy loP in loPolicyMgr.RetrivePoliciesByCategory(PolicyCategoryEnum.pcPassword)) if (loP.OID == (int)PolicyEnum.pMaxPasswordLength) return loP; return null; };
+            CPolicy loPolicy = loRead();
+            string lsBefore = loPolicy.Description;
+            try
+            {
+                loPolicy.Description = "edited " + Admin.Tag();
+                Assert.Equal((int)PolicyEnum.pMaxPasswordLength, loPolicyMgr.SavePolicy(loSession.Ticket, loPolicy));
+                Assert.Equal(loPolicy.Description, loRead().Description);
+            }
+            finally
+            {
+                loPolicy = loRead();
+                loPolicy.Description = lsBefore;
+                loPolicyMgr.SavePolicy(loSession.Ticket, loPolicy);
+            }
+        }
     }
 
     /// <summary>Job 2: system privileges granted to and revoked from a role decide what its user may do.</summary>
