@@ -236,11 +236,11 @@ namespace renvevex
             }
 
             // The analyser steps run in this order: ids are assigned first, then condition field
-            // types are set. The flag ends up holding the result of the last step.
+            // types are set. The flag is true only when both steps succeed.
             mbPrepared = moQueryAnalyser.AssignIdsToQuery(poDB, this);
 
             // Set condition's attribute FIELD TYPE
-            mbPrepared = moQueryAnalyser.SetConditionAttributeType(poDB, this);
+            mbPrepared = mbPrepared && moQueryAnalyser.SetConditionAttributeType(poDB, this);
 
             return (mbPrepared);
         }
