@@ -146,6 +146,9 @@ namespace renvevex
 			// outward from the primary entity, returning at the first failure.
 			retVal = ValidateColumns(poQuery.Columns,msPrimaryEntityName);
 
+			if(retVal == false)
+				return retVal;
+
 			foreach(IComposite loNode in poQuery.Joins)
 			{
 				msCurrentLinkedEntity = msPrimaryEntityName;
