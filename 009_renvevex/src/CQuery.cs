@@ -214,9 +214,9 @@ namespace renvevex
         /// 
         public bool Prepare(IDB poDB)
         {
-            // After a successful Prepare, further calls return false and do nothing. Only
+            // After a successful Prepare, further calls return true and do nothing. Only
             // Deserialize resets the flag.
-            if (mbPrepared == true) return false;
+            if (mbPrepared == true) return true;
 
             if (Validate(poDB) == false)
             {

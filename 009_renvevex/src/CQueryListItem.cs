@@ -384,6 +384,7 @@ namespace renvevex
 			{
 				// Zero rows, whether the ID is missing or filtered out by the access condition,
 				// raises error 4175.
+				moPersistCtx.EndTrans(TransactionEnum.teTransAbort);
 				modErrorHandling.RaiseError(4175, "CQueryListItem:IPersistData_Delete", Array.Empty<string>());
 				return;
 			}
@@ -461,7 +462,10 @@ namespace renvevex
 			string lsCondition = string.Empty;
 			if (pbValidate)
 			{
-				((IPersistData)this).Validate();
+				if (!((IPersistData)this).Validate())
+				{
+					return;
+				}
 			}
 			IDB iDB = (IDB)moPersistCtx;
 			SerializeQuery(moQuery);
@@ -491,7 +495,7 @@ namespace renvevex
 			}
 			if (moPersistCtx.ExecuteNonQuery((IQuery)loQuery) > 0)
 			{
-				moModifiedBy.ID = moPersistCtx.UserID;
+				moModifiedBy.ID = moPersistCtx.UserAuditID;
 				mdtModifiedDate = dateTime;
 				// Other defaults are cleared only when the default flag is set and was changed
 				// since the last reset, so saving a search that is already the default leaves the

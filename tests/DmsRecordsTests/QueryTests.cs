@@ -65,6 +65,45 @@ namespace DmsRecordsTests
             }
         }
 
+        /// <summary>
+        /// A saved query renamed and saved again takes the new name; saved again with an empty name
+        /// it fails validation and keeps the name it has.
+        /// </summary>
+        [Fact]
+        public void SavedQueryRenamed_EmptyNameIsNotWritten()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEntity loEntity = null;
+                CQueryManager loQueryMgr = new CQueryManager();
+                loQueryMgr.DB = loSession.DB;
+                CQueryListItem loSaved = new CQueryListItem();
+                try
+                {
+                    loEntity = DataItemTests.EntityWithTitle(loSession, "Renamed");
+                    loSaved.QueryName = DmsSession.UniqueName("query");
+                    loSaved.Query = TitleQuery(loEntity, "ap");
+                    int llQuery = loQueryMgr.SaveQuery(loSaved);
+                    Assert.True(llQuery > 0);
+
+                    string lsRenamed = DmsSession.UniqueName("renamed");
+                    loSaved.QueryName = lsRenamed;
+                    loQueryMgr.SaveQuery(loSaved);
+                    Assert.Equal(lsRenamed, loQueryMgr.RetriveQuery(llQuery).QueryName);
+
+                    loSaved.QueryName = "";
+                    loQueryMgr.SaveQuery(loSaved);
+                    Assert.Equal(lsRenamed, loQueryMgr.RetriveQuery(llQuery).QueryName);
+                }
+                finally
+                {
+                    if (loSaved.OID != 0)
+                        Assert.True(loQueryMgr.DeleteQuery(loSaved, "DmsRecordsTests"));
+                    loSession.DropEntity(loEntity);
+                }
+            }
+        }
+
         [Fact]
         public void DateTimeOnOrBeforeXDays_MatchesItemsUpToTheEndOfThatDay()
         {
