@@ -108,7 +108,7 @@ public class CRLCalloutBasedDisposal : IDisposalPolicy, IPersistData
                 lbResult = ((IPersistData)moJobMetadata).IsDirty;
             }
 
-            return (((meEditFlag | EditObjFlags.efIsDirty) == EditObjFlags.efIsDirty) ? -1 : 0) | lbResult;
+            return (((meEditFlag & EditObjFlags.efIsDirty) == EditObjFlags.efIsDirty) ? -1 : 0) | lbResult;
         }
     }
 
@@ -129,6 +129,7 @@ public class CRLCalloutBasedDisposal : IDisposalPolicy, IPersistData
     void IPersistData.Delete()
     {
         IPersistData loJobMetadata = moJobMetadata;
+        loJobMetadata.PersistContext = moPersistCtx;
         loJobMetadata.Delete();
         // If the job metadata did not reach the deleted status, the subscription is left in place
         // and this policy's status and flag stay unchanged.
@@ -137,6 +138,7 @@ public class CRLCalloutBasedDisposal : IDisposalPolicy, IPersistData
             return;
         }
 
+        ((IPersistData)moTrigger).PersistContext = moPersistCtx;
         ((IPersistData)moTrigger).Delete();
         meObjectStatus = ObjectStatus.msDelete;
         meEditFlag = EditObjFlags.efNoChange;
