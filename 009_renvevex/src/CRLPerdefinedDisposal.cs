@@ -116,7 +116,7 @@ namespace renvevex
 				// The trigger is asked first and the job only when the trigger reports 0. Any
 				// nonzero child value survives the bitwise OR with 0 or -1, and Insert and Update
 				// return early only when the result is 0.
-				return (((meEditFlag | EditObjFlags.efIsDirty) == EditObjFlags.efIsDirty) ? -1 : 0) | iDirty;
+				return (((meEditFlag & EditObjFlags.efIsDirty) == EditObjFlags.efIsDirty) ? -1 : 0) | iDirty;
 			}
 		}
 
@@ -274,7 +274,7 @@ namespace renvevex
 			trg.PersistContext = moPersistCtx;
 			pbValid = trg.Validate();
 
-			return true;
+			return pbValid;
 		}
 		#endregion
 
@@ -388,7 +388,7 @@ namespace renvevex
 				{
 					iDirty = ((IPersistData)moJobMetadata).IsDirty;
 				}
-				return (((meEditFlag | EditObjFlags.efIsDirty) == EditObjFlags.efIsDirty) ? -1 : 0) | iDirty;
+				return (((meEditFlag & EditObjFlags.efIsDirty) == EditObjFlags.efIsDirty) ? -1 : 0) | iDirty;
 			}
 		}
 
@@ -541,7 +541,7 @@ namespace renvevex
 			poPersist.PersistContext = moPersistCtx;
 			pbValid = poPersist.Validate();
 
-			return true;
+			return pbValid;
 		}
 		#endregion
 
