@@ -107,7 +107,7 @@ namespace renvevex
       {
         if (lobjAuthorizationMgr.AllowAccessEx(this.moDB.Session.WhoAmI, lObjRSEntity, PrivilegeGroupEnum.pModify) == PrivilegeValueEnum.pvDenied)
         {
-          modAuditTrail.AuditEvent(this.moDB, ((int)EventEnum.eRecordSeriesCreated).ToString(), EventGroupEnum.egModify, ((int)EntityTypeEnum.enRecordSeries), Convert.ToInt32(lObjPersistData.ID), EventResultEnum.erPermissionDenied, poRecordSeries.Name);
+          modAuditTrail.AuditEvent(this.moDB, ((int)EventEnum.eRecordSeriesModified).ToString(), EventGroupEnum.egModify, ((int)EntityTypeEnum.enRecordSeries), Convert.ToInt32(lObjPersistData.ID), EventResultEnum.erPermissionDenied, poRecordSeries.Name);
           modErrorHandling.RaiseError(((int)ErrorCodes.cnNoAccessModify), "CRecordSeriesManager:SaveRecordSeries");
           return 0;
         }
