@@ -455,6 +455,15 @@ namespace renvevex
             moCurrentDisposalPolicy = (CLoadUpdateDisposalPolicyObj)loDisposalPolicyArgs;
         }
 
+        private void TakeDisposalPolicySnapshot()
+        {
+            moCurrentDisposalPolicy = new CLoadUpdateDisposalPolicyObj();
+            moCurrentDisposalPolicy.TriggerID = moDisposalPolicy.Trigger.OID;
+            moCurrentDisposalPolicy.TriggerType = (int)moDisposalPolicy.Trigger.TriggerType;
+            moCurrentDisposalPolicy.JobMetadataID = moDisposalPolicy.JobMetadata.OID;
+            moCurrentDisposalPolicy.DisposalPolicyType = moDisposalPolicy.DisposalType;
+        }
+
         /// <summary>
         /// Derives meLabelScope from the policy and does nothing when no policy is set. Examples:
         /// an empty DBGUID with code 0 gives lsGlobal. A non-empty DBGUID with code 0 gives lsDB;
@@ -1043,6 +1052,7 @@ namespace renvevex
                 mbIsReplica = false;
             }
             moPersistCtx.EndTrans(TransactionEnum.teCommitTrans);
+            TakeDisposalPolicySnapshot();
 
             ((IPersistData)this).ResetDirty();
             meObjectStatus = ObjectStatus.osActive;
@@ -1188,6 +1198,7 @@ namespace renvevex
             // ResetDirty runs after the commit and also clears the policy's dirty state and the
             // scope and policy-change bits.
             moPersistCtx.EndTrans(TransactionEnum.teCommitTrans);
+            TakeDisposalPolicySnapshot();
 
             ((IPersistData)this).ResetDirty();
             meObjectStatus = ObjectStatus.osActive;

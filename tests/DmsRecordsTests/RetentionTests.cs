@@ -98,6 +98,50 @@ namespace DmsRecordsTests
             }
         }
 
+        private static CRLScheduleBasedDisposal DailyDisposal(DmsSession poSession)
+        {
+            CRLScheduleBasedDisposal loPolicy = new CRLScheduleBasedDisposal();
+            loPolicy.DBGUID = poSession.DB.GUID;
+            loPolicy.EntityTypeCode = 2;
+            loPolicy.Schedule.Name = DmsSession.UniqueName("disposal");
+            loPolicy.Schedule.SetScheduleType(ScheduleTypeEnum.stDaily);
+            loPolicy.Schedule.OccurenceInterval = 1;
+            loPolicy.Schedule.ScheduleStartDate = new DateTime(2031, 1, 1);
+            return loPolicy;
+        }
+
+        [Fact]
+        public void LabelGivenANewPolicyAfterItsInsert_IsSavedAgain()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CRetentionManager loRetentionMgr = new CRetentionManager();
+                loRetentionMgr.MasterDB = loSession.Session.MasterDB;
+                CRetentionLabel loLabel = new CRetentionLabel();
+                try
+                {
+                    loLabel.Name = DmsSession.UniqueName("label");
+                    loLabel.DisposalPolicy = DailyDisposal(loSession);
+                    loLabel.LabelValidity = new CLabelValidityNeverExpires();
+                    loLabel.RetentionInterval = 1;
+                    loLabel.SetRetentionIntervalType(IntervalTypeEnum.ritYears);
+                    int llLabel = loRetentionMgr.SaveRetentionLabel(loLabel);
+                    Assert.True(llLabel > 0);
+                    CRLScheduleBasedDisposal loNewPolicy = DailyDisposal(loSession);
+                    loLabel.DisposalPolicy = loNewPolicy;
+                    Assert.Equal(llLabel, loRetentionMgr.SaveRetentionLabel(loLabel));
+                    CSchedular loScheduler = new CSchedular();
+                    loScheduler.MasterDB = loSession.Session.MasterDB;
+                    Assert.Equal(loNewPolicy.Schedule.Name, loScheduler.RetriveSchedule(loNewPolicy.Schedule.OID).Name);
+                }
+                finally
+                {
+                    if (loLabel.OID != 0)
+                        loRetentionMgr.DeleteRetentionLabel(loLabel, "DmsRecordsTests");
+                }
+            }
+        }
+
         [Fact]
         public void DateBasedLabelSavedWithItsExpiryDate()
         {
