@@ -196,13 +196,19 @@ namespace renvevex
 			CPassThroughQuery oQuery;
 			oQuery = new CPassThroughQuery();
 			moPersistCtx.BeginTrans();
+			try
+			{
 			oQuery.SQL = "DELETE FROM tblRolePrivilegeLink WHERE RolePrivilegeLinkID = " + mlOID;
 			moPersistCtx.ExecuteNonQuery(oQuery);
 			if (mbIsReplica)
 			{
 				mbIsReplica = false; 
 			}
-			moPersistCtx.EndTrans();
+			}
+			finally
+			{
+				moPersistCtx.EndTrans();
+			}
 			meObjectStatus = ObjectStatus.osDeleted;
 		}
 		void IPersistData.Insert(bool pbValidate)
@@ -221,6 +227,8 @@ namespace renvevex
 				return;
 			}
 			moPersistCtx.BeginTrans();
+			try
+			{
 			oQuery = new CPassThroughQuery();
 			if (!mbIsReplica)
 			{
@@ -257,7 +265,11 @@ namespace renvevex
 			{
 				mbIsReplica = false; 
 			}
-			moPersistCtx.EndTrans();
+			}
+			finally
+			{
+				moPersistCtx.EndTrans();
+			}
 			((IPersistData) this).ResetDirty();
 			meObjectStatus = ObjectStatus.osPersistent;
 		}
