@@ -216,7 +216,7 @@ namespace renvevex
 		bool IEnumerator.MoveNext()
 		{
 			
-			if (mrsRoles != null && mrsRoles.Rows.Count >= miIndex + 1)
+			if (mrsRoles != null && miIndex >= 0 && mrsRoles.Rows.Count >= miIndex + 1)
 			{
 				IPersistData oRole = moRole;
 				// Loads the row at miIndex into the shared object and then advances, so after a
