@@ -1153,11 +1153,11 @@ namespace renvevex
 			}
 
 			// An empty result makes the method call itself from the day after ltAdjBeginDate. It
-			// does so when the schedule never expires or when its end date lies before
+			// does so when the schedule never expires or when its end date lies after
 			// ltAdjBeginDate, and each call moves the search forward.
 			if (loReturn.Count == 0)
 			{
-				if(!loSchedule.ScheduleExpires					|| (int)(loSchedule.ScheduleEndDate - ltAdjBeginDate).TotalSeconds < 0)
+				if(!loSchedule.ScheduleExpires					|| (int)(loSchedule.ScheduleEndDate - ltAdjBeginDate).TotalSeconds > 0)
 				{
 					loReturn = NextOccurence(poSchedule, ltAdjBeginDate.AddDays(1));
 				}

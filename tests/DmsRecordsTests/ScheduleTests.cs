@@ -107,6 +107,19 @@ namespace DmsRecordsTests
         }
 
         [Fact]
+        public void ExpiringSchedule_ListsEveryRunUpToItsEndDate()
+        {
+            CSchedular loScheduler = new CSchedular();
+            CSchedule loSchedule = Daily(1, new DateTime(2031, 3, 1), 8);
+            loSchedule.ScheduleExpires = true;
+            loSchedule.ScheduleEndDate = new DateTime(2031, 3, 4);
+            // Asked after the run of 2 March, the next run is the one of 3 March.
+            Assert.Equal(new[] { new DateTime(2031, 3, 3, 8, 0, 0) }, Dates(loScheduler.NextOccurence(loSchedule, new DateTime(2031, 3, 2, 9, 0, 0))));
+            Assert.Equal(new[] { new DateTime(2031, 3, 1, 8, 0, 0), new DateTime(2031, 3, 2, 8, 0, 0), new DateTime(2031, 3, 3, 8, 0, 0) },
+                Dates(loScheduler.Occurences(loSchedule, new DateTime(2031, 3, 1), new DateTime(2031, 3, 10))));
+        }
+
+        [Fact]
         public void InactiveScheduleHasNoRuns_AndAJobIsRefusedAsSchedule()
         {
             using (DmsSession loSession = new DmsSession())
