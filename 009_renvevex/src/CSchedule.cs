@@ -499,6 +499,7 @@ namespace renvevex
                 // Concatenating an empty string turns a DBNull value into an empty string before
                 // conversion, so null names and labels load as empty.
                 msName = Convert.ToString(loRow["ScheduleName"] + "");
+                mbIsActive = Convert.ToBoolean(loRow["ScheduleIsActive"]);
                 moScheduleType.Value = Convert.ToInt32(loRow["ScheduleType"]);
                 moScheduleType.Label = Convert.ToString(loRow["ScheduleTypeName"] + "");
                 miOccurenceInterval = Convert.ToInt32(loRow["OccurenceInterval"]);
@@ -590,6 +591,7 @@ namespace renvevex
 
 			sQuery = sQuery + ",Name = " + moPersistCtx.Adaptor().DBStringW(msName, false, 255); //Name
 			sQuery = sQuery + ",IsSystemDefined = " + moPersistCtx.Adaptor().DBBool(mbIsSystemDefined); //IsSystemDefined
+			sQuery = sQuery + ",IsActive = " + moPersistCtx.Adaptor().DBBool(mbIsActive); //IsActive
 			sQuery = sQuery + ",ScheduleType = " + moScheduleType.Value.ToString(); //ScheduleType
 			sQuery = sQuery + ",OccurenceInterval = " + miOccurenceInterval.ToString(); //OccurenceInterval
 			sQuery = sQuery + ",DaysOfOccurence = " + miDaysOfOccurence.ToString(); //DaysOfOccurence

@@ -120,6 +120,30 @@ namespace DmsRecordsTests
         }
 
         [Fact]
+        public void SavedScheduleSetInactive_IsStoredInactive()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CSchedular loScheduler = new CSchedular();
+                loScheduler.MasterDB = loSession.Session.MasterDB;
+                CSchedule loSchedule = Daily(1, new DateTime(2031, 3, 1), 8);
+                try
+                {
+                    int llSchedule = loScheduler.SaveSchedule(loSchedule);
+                    Assert.True(loScheduler.RetriveSchedule(llSchedule).IsActive);
+                    loSchedule.IsActive = false;
+                    Assert.Equal(llSchedule, loScheduler.SaveSchedule(loSchedule));
+                    Assert.False(loScheduler.RetriveSchedule(llSchedule).IsActive);
+                }
+                finally
+                {
+                    if (loSchedule.OID != 0)
+                        Assert.True(loScheduler.DeleteSchedule(loSchedule, "DmsRecordsTests"));
+                }
+            }
+        }
+
+        [Fact]
         public void InactiveScheduleHasNoRuns_AndAJobIsRefusedAsSchedule()
         {
             using (DmsSession loSession = new DmsSession())
