@@ -338,6 +338,8 @@ public class CSecureEntity : IPersistData, IEntity
 		// the privileges are. In the other order the subquery would match nothing and the links
 		// would remain.
 		moPersistCtx.BeginTrans();
+		try
+		{
 
 		// remove this secure entity from the roles
 		loPTQ.SQL = "DELETE FROM tblRolePrivilegeLink WHERE PrivilegeID IN (" +
@@ -354,6 +356,12 @@ public class CSecureEntity : IPersistData, IEntity
 		// remove the security entity
 		loPTQ.SQL = "DELETE FROM tblSecureEntity WHERE SecureEntityID = " + this.mlOID;
 		moPersistCtx.ExecuteNonQuery(loPTQ);
+		}
+		catch
+		{
+			moPersistCtx.EndTrans(TransactionEnum.teAbort);
+			throw;
+		}
 
 		if (mbIsReplica) 
 		{
@@ -391,6 +399,8 @@ public class CSecureEntity : IPersistData, IEntity
 			return;
 		}
 
+		try
+		{
 		CPassThroughQuery loPTQ = new CPassThroughQuery();
 		// Local objects take the next ID keyed by 44 and stamp the current UTC time. Replicas keep
 		// the ID and created date they were loaded with, so the row is stored under that ID.
@@ -420,6 +430,12 @@ public class CSecureEntity : IPersistData, IEntity
          loPTQ.SQL += ")";
 
          moPersistCtx.ExecuteNonQuery(loPTQ);
+		}
+		catch
+		{
+			moPersistCtx.EndTrans(TransactionEnum.teAbort);
+			throw;
+		}
 
 		// A local object adopts the generated ID and dates only after the INSERT has run. A
 		// replica already holds them and just loses its replica mark.
