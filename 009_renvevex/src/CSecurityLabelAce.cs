@@ -296,6 +296,8 @@ namespace renvevex
             loQry.SQL = "DELETE FROM tblSecurityLabelAce WHERE AceID = " + this.miOID;
             // lock the db with a single user resource
             moPersistCtx.BeginTrans();
+            try
+            {
             if (this.moPersistCtx.ExecuteNonQuery(loQry) > 0)
             {
                 // The log entry is written with the OID before it is cleared below, using
@@ -311,6 +313,12 @@ namespace renvevex
                 this.miOID = 0;
             }
             moPersistCtx.EndTrans(TransactionEnum.teCommit);
+            }
+            catch
+            {
+                moPersistCtx.EndTrans(TransactionEnum.teRollback);
+                throw;
+            }
         }
 
         /// <summary>
@@ -327,6 +335,8 @@ namespace renvevex
 
             // lock the db with a single user resource
             moPersistCtx.BeginTrans();
+            try
+            {
 
             // 1. Data Integrity Check.
             if (pbValidate && !this.Validate())
@@ -405,6 +415,12 @@ namespace renvevex
             }
             // commit changes done so far
             this.moPersistCtx.EndTrans(TransactionEnum.teCommit);
+            }
+            catch
+            {
+                moPersistCtx.EndTrans(TransactionEnum.teRollback);
+                throw;
+            }
         }
 
         /// <summary>
@@ -419,6 +435,8 @@ namespace renvevex
             System.DateTime dtNow = System.DateTime.FromOADate(0);
 
             moPersistCtx.BeginTrans();
+            try
+            {
 
             // 1. Data Integrity Check.
             if (pbValidate && !this.Validate())
@@ -465,6 +483,12 @@ namespace renvevex
             }
             // Commit all changes done so far
             this.moPersistCtx.EndTrans(TransactionEnum.teCommit);
+            }
+            catch
+            {
+                moPersistCtx.EndTrans(TransactionEnum.teRollback);
+                throw;
+            }
         }
 
         /// <summary>
