@@ -838,6 +838,7 @@ namespace renvevex
             if (oPersistCtx.ExecuteNonQuery(oQuery) <= 0)
             {
                 modAuditTrail.AuditEvent((IDB)oPersistCtx, oTargetEntity.LogicalName + "_setsecuritylabel", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poEntity.EntityID, EventResultEnum.erPermissionDenied, "");
+                oPersistCtx.EndTrans();
                 modErrorHandling.RaiseError(4184, "CSecurityManager:SetSecurityLabel", lsEntityName);
                 return false;
             }
@@ -922,6 +923,7 @@ namespace renvevex
             // No affected row raises 4184, the same code SetSecurityLabel raises.
             if (oPersistCtx.ExecuteNonQuery(oQuery) <= 0)
             {
+                oPersistCtx.EndTrans();
                 modErrorHandling.RaiseError(4184, "CSecurityManager:RemoveSecurityLabel", lsEntityName);
                 return false;
             }
@@ -1044,6 +1046,7 @@ namespace renvevex
             if (oPersistCtx.ExecuteNonQuery(oQuery) <= 0)
             {
                 modAuditTrail.AuditEvent((IDB)oPersistCtx, oTargetEntity.LogicalName + "_assign", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poEntity.EntityID, EventResultEnum.erPermissionDenied, "");
+                oPersistCtx.EndTrans();
                 modErrorHandling.RaiseError(4185, "CSecurityManager:Assign", lsEntityName);
                 return false;
             }
@@ -1156,6 +1159,7 @@ namespace renvevex
             // without an audit entry.
             if (Convert.ToInt32(oPersistCtx.ExecuteScalar(oQuery, Convert.ToString(0))) == 0)
             {
+                oPersistCtx.EndTrans();
                 modErrorHandling.RaiseError(4186, "CSecurityManager:RemoveShare");
 
                 return rResult;
@@ -1261,6 +1265,7 @@ namespace renvevex
             // Zero from the key SELECT raises 4187.
             if (Convert.ToInt32(oPersistCtx.ExecuteScalar(oQuery, Convert.ToString(0))) == 0)
             {
+                oPersistCtx.EndTrans();
                 modErrorHandling.RaiseError(4187, "CSecurityManager:RemoveRestriction");
 
                 return rResult;
@@ -1367,6 +1372,7 @@ namespace renvevex
              if (Convert.ToInt32(oPersistCtx.ExecuteScalar(oQuery, Convert.ToString(0))) == 0)
              {
                  modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_share", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
+                 oPersistCtx.EndTrans();
                  modErrorHandling.RaiseError(4188, "CSecurityManager:Share");
 
                  return 0;
@@ -1478,6 +1484,7 @@ namespace renvevex
             if (Convert.ToInt32(oPersistCtx.ExecuteScalar(oQuery, Convert.ToString(0))) == 0)
             {
                 modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_restrict", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
+                oPersistCtx.EndTrans();
                 modErrorHandling.RaiseError(4189, "CSecurityManager:Restrict");
 
                 return rResult;
@@ -1790,6 +1797,7 @@ namespace renvevex
             if (oPersistCtx.ExecuteNonQuery(oQuery) <= 0)
             {
                 modAuditTrail.AuditEvent((IDB)oPersistCtx, oTargetEntity.LogicalName + "_SetContentSecurityLabel", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poFolder.EntityID, EventResultEnum.erPermissionDenied, "");
+                oPersistCtx.EndTrans();
                 modErrorHandling.RaiseError(4184, "CSecurityManager:SetContentSecurityLabel", lsEntityName);
                 return false;
             }
