@@ -446,13 +446,13 @@ namespace renvevex
 			int liCount = 0;
 
 			// Walks the items in insertion order, counting positions from 1, and stops at the
-			// first item whose own Key equals psKey, compared exactly as stored in the item. If
+			// first item whose own Key equals psKey, compared lower-cased as Add stores keys. If
 			// the third item matches, liCount is 3 and RemoveAt(2) drops it; with no match the
 			// cache is left unchanged.
 			foreach(ICacheItem loCache in moCache.Values)
 			{
 				liCount++;
-				if (loCache.Key == psKey)
+				if (loCache.Key.ToLower() == psKey.ToLower())
 				{
 					liIndex = liCount;
 					break;
