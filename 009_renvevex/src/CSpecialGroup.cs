@@ -354,7 +354,7 @@ namespace renvevex
 		/// <summary>The object's current load status.</summary>
 		ObjectStatus IPersistData.Status
 		{
-			get { return(ObjectStatus.Saved); }
+			get { return(meObjectStatus); }
 		}
 		#endregion
 		#region ISecurityPrincipal Members
