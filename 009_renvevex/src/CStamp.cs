@@ -424,6 +424,7 @@ namespace renvevex
 			}
 			else
 			{
+				moPersistCtx.EndTrans(TransactionEnum.eRollback);
 				modErrorHandling.RaiseError(4177, "CStamp:IPersistData_Delete", Array.Empty<string>());
 				return ;
 			}
@@ -555,10 +556,12 @@ namespace renvevex
 				}
 				moModifiedBy.ID = moPersistCtx.UserAuditID;
 				moModifiedBy.Name = moPersistCtx.UserName;
+				mdtModifiedDate = ldtArg;
 				((IPersistData) this).ResetDirty();
 			}
 			else
 			{
+				moPersistCtx.EndTrans(TransactionEnum.eRollback);
 				modErrorHandling.RaiseError(4178, "CStamp:IPersistData_Update", Array.Empty<string>());
 				return ;
 			}
