@@ -26,7 +26,7 @@ namespace renvevex
 		}
 		public void PauseWatch()
 		{
-			if (mbInProgress == false)
+			if (mbInProgress == false || mbPaused)
 			{
 				return;
 			}
