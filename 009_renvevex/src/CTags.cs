@@ -243,6 +243,7 @@ namespace renvevex
                     moQuery = null;
                 }
                 moQuery = value;
+                mbDatasetLoaded = false;
             }
         }
         #endregion
