@@ -143,7 +143,7 @@ public class CTicket : dmsHelper.ISerializable {
     // updated. For example, validity 5 at 10:07 requires a last access at or after 10:02. Zero or
     // negative validity renews regardless of age.
     if (this.mlValidity > 0) {
-      string str2 = masterDb.Adaptor().DBDateTime(DateTime.Now.AddMinutes((double) (-1 * this.mlValidity)));
+      string str2 = masterDb.Adaptor().DBDateTime(dateTime1.AddMinutes((double) (-1 * this.mlValidity)));
       modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|ThresholdTime=" + str2);
       passThroughQuery.SQL = passThroughQuery.SQL + " AND LastAccessedDateTime >= " + str2;
     }
@@ -155,7 +155,7 @@ public class CTicket : dmsHelper.ISerializable {
     if (num1 <= 0) {
       passThroughQuery.SQL = "SELECT TicketID FROM tblLogonSession WHERE TicketID = " + masterDb.Adaptor().DBStringW(this.msTicketID, false, 255 /*0xFF*/);
       if (this.mlValidity > 0) {
-        string str3 = masterDb.Adaptor().DBDateTime(DateTime.Now.AddMinutes((double) (-1 * this.mlValidity)));
+        string str3 = masterDb.Adaptor().DBDateTime(dateTime1.AddMinutes((double) (-1 * this.mlValidity)));
         modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-ThresholdTime=" + str3);
         passThroughQuery.SQL = passThroughQuery.SQL + " AND LastAccessedDateTime >= " + str3;
         modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-SQL=" + this.HideTicket(passThroughQuery.SQL));
