@@ -896,7 +896,7 @@ namespace renvevex
 
 		/// <summary>
 		/// Validation runs inside the transaction, and a failure rolls back and returns with no row
-		/// written. A local insert takes a new ID from CAutoValueGenerator and the current local
+		/// written. A local insert takes a new ID from CAutoValueGenerator and the current UTC
 		/// time; a replica reuses its loaded OID and CreatedDate.
 		/// </summary>
 		void IPersistData.Insert(bool pbValidate)
@@ -914,7 +914,7 @@ namespace renvevex
 			{
 				CAutoValueGenerator oGenerator = new CAutoValueGenerator();
 				sNextID = oGenerator.GetNextID(moPersistCtx, (int)EntityTypeEnum.etUser);
-				tNow = System.DateTime.Now;
+				tNow = modDateTime.UTCNow();
 			}
 			else
 			{
@@ -1061,11 +1061,11 @@ namespace renvevex
 
 				CPassThroughQuery oPassThroughQuery = new CPassThroughQuery();
 
-				// A local update stamps the current local time; a replica keeps the ModifiedDate
+				// A local update stamps the current UTC time; a replica keeps the ModifiedDate
 				// it was loaded with.
 				if (mbIsReplica == false)
 				{
-					oUTCTimestamp = System.DateTime.Now;
+					oUTCTimestamp = modDateTime.UTCNow();
 				}
 				else
 				{
