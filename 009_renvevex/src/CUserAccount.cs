@@ -271,7 +271,7 @@ namespace renvevex
 		{
 			get
 			{
-				if ((mcolOUGroups == null) && (moPersistCtx != null))
+				if ((mcolOUGroups == null) && (moPersistCtx != null) && (moPrimaryGroup != null))
 				{
 					CPassThroughQuery loQuery = new CPassThroughQuery();
 					// Reads moPrimaryGroup.ID, which the dataset load sets only when
@@ -468,6 +468,10 @@ namespace renvevex
 				mbPasswordExpires = loArg.PasswordExpires;
 				mbIsInSuperAdminRole = loArg.IsInSuperAdminRole;
 				meAccessType = loArg.AccessType;
+
+				miImpersonateUserID = miUserID;
+				miImpersonateAuditID = miAuditID;
+				mbImpUserIsInSuperAdminRole = mbIsInSuperAdminRole;
 
 				// Clearing the context keeps the four collection properties returning null for
 				// this account.
