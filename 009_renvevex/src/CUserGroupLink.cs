@@ -211,6 +211,7 @@ namespace renvevex
 			// Handle the primary group link. Fail out if it is true!!!
 			if (mbPrimaryGroupLink && !mbIsReplica)
 			{
+				moPersistCtx.EndTrans(TransactionEnum.RollBack);
 				modErrorHandling.RaiseError(8335, "CUserGroupLink:IPersistData_Delete");
 				return;
 			}
@@ -282,7 +283,7 @@ namespace renvevex
 				if ((meEditFlag & UserGroupObjEditFlags.etPrimaryGroupLinkChanged) == UserGroupObjEditFlags.etPrimaryGroupLinkChanged && mbPrimaryGroupLink)
 				{
 					// Handle the primary group link.
-					ptSQLQuery.SQL = " UPDATE tblGroupUserLink SET PrimaryGroupLink = " + moPersistCtx.Adaptor().DBBool(false) + ",ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(tDateTime) + " WHERE UserID = " + Convert.ToString(mlUserID) + " AND GroupID = " + Convert.ToString(mlGroupID);
+					ptSQLQuery.SQL = " UPDATE tblGroupUserLink SET PrimaryGroupLink = " + moPersistCtx.Adaptor().DBBool(false) + ",ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(tDateTime) + " WHERE UserID = " + Convert.ToString(mlUserID) + " AND GroupUserLinkID <> " + sOID;
 					moPersistCtx.ExecuteNonQuery(ptSQLQuery);
 				}
 				// Log changes.
