@@ -116,7 +116,7 @@ namespace renvevex
 			{
 				Load();
 			}
-			if (mrsUserGroup.Rows.Count > 0)
+			if (mrsUserGroup != null && mrsUserGroup.Rows.Count > 0)
 			{
 				// Use the select method to find any rows that match the filter.
 				DataRow[] foundRows = mrsUserGroup.Select("GroupIDName = '" + (psGroupName ?? string.Empty).Replace("'", "''") + "'");
@@ -239,6 +239,7 @@ namespace renvevex
 			msObjectSpaceID = psObjectSpaceID;
 			// Copies the settings into the shared load argument that MoveNext reuses for every
 			// row.
+			moLoadArgument.PersistContext = moPersistCtx;
 			moLoadArgument.Cache = mbCacheObject;
 			moLoadArgument.ObjectSpaceID = msObjectSpaceID;
 		}
