@@ -469,6 +469,8 @@ namespace renvevex
 			// The ticket comes from the MasterDB setter; the service stays started until
 			// StopService below.
 			loUserPolicyService.StartService(msServiecTicket);
+			try
+			{
 			// Each Enforce call returns 0 on violation. The raised error carries the configured
 			// policy value, such as the required minimum length, so the message can show it.
 			if (loUserPolicyService.EnforceMinPswLengthPolicy(psNewPassword) == 0)
@@ -496,17 +498,20 @@ namespace renvevex
 			// helper with a 255 limit. The row is matched on the resolved user's ID.
 			loQuery.SQL = "UPDATE tblUsers SET UserPassword = " + moPersistCtx.Adaptor().DBStringW(modEncryptDecryptDocument.HashText(psNewPassword), false,255) + ",PasswordLastModified = " + moPersistCtx.Adaptor().DBDate(DateTime.Today)+",LogonAttempts = 0,ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(DateTime.Now) + " WHERE UserID = " + loPersistData.ID;
 
-		// Marks the user row as updated in the replication log, using the resolved user's ID.
-		modAuditTrail.UpdateReplicationLog(moPersistCtx, (int)ObjectTypeEnum.otUser, loPersistData.ID, (int)ReplicationLogActionEnum.TLA_UPDATE, modDateTime.UTCNow(), 16);
-			
 			// A row count above zero is success. If no row matches the ID, the method returns
 			// false with no audit entry.
 			if(moPersistCtx.ExecuteNonQuery(loQuery) > 0)
 			{
+				// Marks the user row as updated in the replication log, using the resolved user's ID.
+				modAuditTrail.UpdateReplicationLog(moPersistCtx, (int)ObjectTypeEnum.otUser, loPersistData.ID, (int)ReplicationLogActionEnum.TLA_UPDATE, modDateTime.UTCNow(), 16);
 				modAuditTrail.AuditEvent((IDB)moPersistCtx,((int)(ErrorMsgs.Event2017)).ToString(), EventGroupEnum.egOthers, (int)ObjectTypeEnum.otOther, 0, EventResultEnum.erSuccess, poUser.Name);
 				fSuccess = true;
 			}
-			loUserPolicyService.StopService();
+			}
+			finally
+			{
+				loUserPolicyService.StopService();
+			}
 
 			return fSuccess;
 		}
@@ -529,6 +534,8 @@ namespace renvevex
 			}
 			CPolicyManagementService loUserPolicyService = new CPolicyManagementService();
 			loUserPolicyService.StartService(msServiecTicket);
+			try
+			{
 			// The checks run in the same order as SetPassword, and each failure returns at once
 			// with the policy value attached.
 			if (loUserPolicyService.EnforceMinPswLengthPolicy(psNewPassword) == 0)
@@ -551,8 +558,12 @@ namespace renvevex
 				modErrorHandling.RaiseError((int)ErrorMsgs.ErrePolicyCheckSymbolInPasswordLength, "CUserManager:SetPassword ",loUserPolicyService.PolicyValue(PolicyEnum.pPasswordRequiresSymbol));
 				return false;
 			}
-			// The service is stopped here, before the update runs.
-			loUserPolicyService.StopService();
+			}
+			finally
+			{
+				// The service is stopped here, before the update runs.
+				loUserPolicyService.StopService();
+			}
 			
 		// The hash is computed once and reused for the stored value, the event and the session
 		// refresh.
