@@ -168,7 +168,7 @@ namespace renvevex
                     {
                         if (lrsModel.Length > 1)//We have the issue (Bug #1662) because of 'New' Privilege Id where the regular Id is overriden (only for Search Privilege Group)
                         {
-                            lrsModel = mrsAccessLevel.Select("PrivilegeGroupID = " + plPrivilegeGroupID.ToString() + " AND PrivilegeAccessLevel <> NULL ");
+                            lrsModel = mrsAccessLevel.Select("PrivilegeGroupID = " + plPrivilegeGroupID.ToString() + " AND PrivilegeAccessLevel IS NOT NULL ");
                             if (lrsModel.Length == 0)
                                 lrsModel = mrsAccessLevel.Select("PrivilegeGroupID = " + plPrivilegeGroupID.ToString());
                         }
@@ -222,7 +222,7 @@ namespace renvevex
                     return null;
                 }
 
-                return this.moQuery;
+                return this.moUserPrivilege;
             }
         }
 
@@ -234,15 +234,14 @@ namespace renvevex
                 return false;
             }
 
-            // The row at the cursor is placed in the shared load argument and passed to the filter
-            // object's IPersistData.Load, then the cursor advances. With 2 rows after Reset
+            // The row at the cursor is placed in the shared load argument and deserialized into the
+            // shared privilege object, then the cursor advances. With 2 rows after Reset
             // (cursor 0): row 0 loads and the cursor becomes 1 (true); row 1 loads and it becomes
             // 2 (true); then 2 < 3, so the cursor becomes -1 (false).
             if ((this.mrsAccessLevel != null) && this.mrsAccessLevel.Rows.Count >= this.miIndex + 1)
             {
-                IPersistData loPersistData = (IPersistData)this.moQuery;
                 this.moLoadArgument.Fields = mrsAccessLevel.Rows[miIndex];
-                loPersistData.Load(this.moLoadArgument);
+                this.moUserPrivilege.Deserialize(this.moLoadArgument);
                 this.miIndex += 1;
             }
             else
@@ -377,8 +376,8 @@ namespace renvevex
 
         IEntity IEntityIterator.CurrentItem()
         {
-            // Returns the privilege object created in the constructor; the cursor does not change
-            // it.
+            // Returns the privilege object created in the constructor, holding the row last loaded
+            // by the cursor.
             return (IEntity)this.moUserPrivilege;
         }
 
