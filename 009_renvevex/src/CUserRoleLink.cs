@@ -223,6 +223,8 @@ namespace renvevex
         {
             // The row is deleted by OID, so the object must have been loaded or inserted first.
             this.moPersistCtx.BeginTrans();
+            try
+            {
 
             CPassThroughQuery loDeleteQuery = new CPassThroughQuery();
             //delete access list objects that comes with this object
@@ -241,6 +243,12 @@ namespace renvevex
             {
                 modAuditTrail.UpdateReplicationLog(this.moPersistCtx, (int)EntityTypeCodeEnum.idmSubscriberToGroup, this.mlOID.ToString(), (int)ActionCodeEnum.idmDelete, DateTime.Now, (int)this.meEditFlag);
             }
+            }
+            catch
+            {
+                this.moPersistCtx.EndTrans();
+                throw;
+            }
 
             this.moPersistCtx.EndTrans();
             // The status becomes deleted, and the setters keep rejecting values.
@@ -256,6 +264,8 @@ namespace renvevex
 
             //begin a transaction
             this.moPersistCtx.BeginTrans();
+            try
+            {
 
             // The transaction is already open when validation runs. On a failed validation it is
             // ended and the method returns with status and flags unchanged.
@@ -310,6 +320,12 @@ namespace renvevex
             loInsertQuery.SQL = loInsertQuery.SQL + ")";
 
             this.moPersistCtx.ExecuteNonQuery(loInsertQuery);
+            }
+            catch
+            {
+                this.moPersistCtx.EndTrans();
+                throw;
+            }
 
             // A new row keeps its generated ID and timestamps. A replica insert only clears the
             // replica mark, so a later Delete will write to the log.
