@@ -262,7 +262,7 @@ namespace renvevex
             // Each RoleID is prefixed with a comma and the leading comma is removed at the end.
             // For example, rows with 3 and 7 give ",3,7" and then "3,7". An empty table gives an
             // empty string.
-            if (this.mrsUserRole.Rows.Count > 0)
+            if (this.mrsUserRole != null && this.mrsUserRole.Rows.Count > 0)
             {
                 foreach (DataRow loDataRow in this.mrsUserRole.Rows)
                 {
