@@ -54,7 +54,7 @@ namespace renvevex
             if (psTemplate.Length < psLastValue.Length)
             {
                 ExtraSpace = psLastValue.Length - psTemplate.Length;
-                psTemplate = psTemplate.Substring(y, 1) + new string(oWildCard[0], ExtraSpace) + psTemplate.Substring(y + 1, psTemplate.Length - y - 1);
+                psTemplate = psTemplate.Substring(0, y + 1) + new string(oWildCard[0], ExtraSpace) + psTemplate.Substring(y + 1, psTemplate.Length - y - 1);
             }
 	        if (psLastValue.Length > 0)
 	        {
@@ -266,7 +266,12 @@ namespace renvevex
                 if (psTemplate.Length < psValue.Length)
                 {
                     ExtraSpace = psValue.Length - psTemplate.Length;
-                    psTemplate = psTemplate.Substring(y - 1, 1) + new string(oWildCard[0], ExtraSpace) + psTemplate.Substring(y, psTemplate.Length - y);
+                    psTemplate = psTemplate.Substring(0, y) + new string(oWildCard[0], ExtraSpace) + psTemplate.Substring(y, psTemplate.Length - y);
+                }
+                if (psValue.Length < psTemplate.Length)
+                {
+                    psErrorMessage = modErrorHandling.GetTextFromResource(8210);
+                    return retValue;
                 }
             }
             else if (psValue.Length != psTemplate.Length)

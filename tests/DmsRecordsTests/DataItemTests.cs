@@ -248,5 +248,16 @@ namespace DmsRecordsTests
                 }
             }
         }
+
+        [Fact]
+        public void ValueGenerator_PrefixedTemplate_CountsOnPastItsWidth()
+        {
+            CValueGenerator loGen = new CValueGenerator();
+            Assert.Equal("INV-1000", loGen.GenerateValue("INV-###", 1, "INV-999"));
+            Assert.Equal("INV-1001", loGen.GenerateValue("INV-###", 1, "INV-1000"));
+            string lsError = null;
+            Assert.True(loGen.ValidateValue("INV-###", "INV-1000", ref lsError, false));
+            Assert.False(loGen.ValidateValue("INV-###", "INV-1", ref lsError, false));
+        }
     }
 }
