@@ -436,6 +436,7 @@ namespace renvevex
       }
       else
       {
+        this.moPersistCtx.EndTrans(TransactionEnum.dteRollback);
         modErrorHandling.RaiseError(4170, "CVirtualFolder:Delete");
         return;
       }
@@ -540,6 +541,7 @@ namespace renvevex
         }
         else
         {
+          this.moPersistCtx.EndTrans(TransactionEnum.dteRollback);
           modErrorHandling.RaiseError(4169, "CVirtualFolder:Update");
           return;
         }
@@ -712,7 +714,7 @@ namespace renvevex
         // ModifiedDate is always updated here, and each label column is added only when the
         // parent's value is not zero; with a null content label and a security label of 7 only
         // SecurityLabelID = 7 is written.
-        passThroughQuery.SQL = " UPDATE tblFolder SET ModifiedDate = " + this.moPersistCtx.Adaptor().DBDateTime(dateTime);
+        passThroughQuery.SQL = " UPDATE tblFolder SET ModifiedDate = " + this.moPersistCtx.Adaptor().DBDateTime(DateTime.Now);
         if (num1 != 0)
           passThroughQuery.SQL = passThroughQuery.SQL + ",ContentSecurityLabelID =" + num1.ToString();
         if (num2 != 0)
