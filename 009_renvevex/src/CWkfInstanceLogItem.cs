@@ -323,6 +323,8 @@ namespace renvevex
             // The transaction opens before the link lookup, so the flag updates and both deletes
             // commit together at the end.
             moPersistCtx.BeginTrans();
+            try
+            {
 
             //Get all attached objects of the workflow 
             CPassThroughQuery oPTQuery = new CPassThroughQuery();
@@ -386,6 +388,13 @@ namespace renvevex
 
             moPersistCtx.ExecuteNonQuery(oPTQuery);
 
+            }
+            catch
+            {
+                moPersistCtx.EndTrans(TransactionEnum.peRollbackTransaction);
+                throw;
+            }
+
             moPersistCtx.EndTrans(TransactionEnum.peCommitTransaction);
             // Status becomes osDeleted only after the commit call returns.
             meObjectStatus = ObjectStatus.osDeleted;
@@ -396,6 +405,8 @@ namespace renvevex
             // Validation runs inside the transaction. A failed Validate rolls back and returns
             // with nothing written and the dirty flag still set.
             moPersistCtx.BeginTrans();
+            try
+            {
 
             if (pbValidate == true)
             {
@@ -433,7 +444,13 @@ namespace renvevex
                                 moPersistCtx.Adaptor().DBDateTime(dtCreateDate) + ")";
 
             oQuery2.SQL = lsSql;
-            moPersistCtx.ExecuteNonQuery(oQuery2);         
+            moPersistCtx.ExecuteNonQuery(oQuery2);
+            }
+            catch
+            {
+                moPersistCtx.EndTrans(TransactionEnum.peRollbackTransaction);
+                throw;
+            }
 
             meObjectStatus = ObjectStatus.osLoaded;            
             moPersistCtx.EndTrans(TransactionEnum.peCommitTransaction);           
