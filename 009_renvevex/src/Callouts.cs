@@ -135,7 +135,7 @@ namespace renvevex
             get
             {
                 // Reading Count forces the load. That makes it a way to populate the collection
-                // before calling Exist or IsSubscribed, which do not load by themselves.
+                // before calling Exist, which does not load by itself.
                 if (!mbLoadedFromDB)
                     LoadFromDB();
                 return moCallouts.Count;
@@ -197,10 +197,11 @@ namespace renvevex
         public bool IsSubscribed(string psCalloutID, int plEntityTypeCode)
         {
             bool lbIsSubscribed = false;
-            // Exist does not load, so on a collection that has not been loaded yet the method
-            // returns false. Item, called next, loads if needed. Example: a callout present with
-            // HasGlobalSubscribers true gives true for any entity type code; otherwise the answer
-            // comes from that callout's own IsSubscribed.
+            // Exist does not load, so the collection is loaded here first if needed. Example: a
+            // callout present with HasGlobalSubscribers true gives true for any entity type code;
+            // otherwise the answer comes from that callout's own IsSubscribed.
+            if (!mbLoadedFromDB)
+                LoadFromDB();
             if (Exist(psCalloutID))
             {
                 // Global subscribers take precedence, and the per-type check is skipped whenever
@@ -1737,6 +1738,7 @@ namespace renvevex
             sql += ",EntityTypeCode = " + miEntityTypeCode.ToString();//entity type code #+200
             sql += ",EntityObjectID = " + miEntityObjectID.ToString();//entity object id
             sql += ",IsSystemDefined = " + moPersistCtx.Adaptor().DBBool(mbIsSystemDefined);
+            sql += ",IsActive = " + moPersistCtx.Adaptor().DBBool(mbIsActive);
             sql += ",CalloutEvent = " + ((int)meCalloutEvent).ToString();//what calloutevent this subciption is registered for
             // Same NULL handling as Insert: null or empty filter XML clears the column.
             if (string.IsNullOrEmpty(lsFilterXml))
