@@ -141,8 +141,8 @@ namespace renvevex
 
             lsbXMLtext.Append(string.Empty);
 
-            lsbXMLtext.Append("<detailview viewname=\"" + lsName + "\">");
-			lsbXMLtext.Append("<relation relationname=\"" + moRelation.RelationName + "\" masterentity=\"" + moRelation.MasterEntity + "\" detailentity=\"" + moRelation.DetailEntity + "\">");
+            lsbXMLtext.Append("<detailview viewname=\"" + System.Security.SecurityElement.Escape(lsName) + "\">");
+			lsbXMLtext.Append("<relation relationname=\"" + System.Security.SecurityElement.Escape(moRelation.RelationName) + "\" masterentity=\"" + System.Security.SecurityElement.Escape(moRelation.MasterEntity) + "\" detailentity=\"" + System.Security.SecurityElement.Escape(moRelation.DetailEntity) + "\">");
 			// An empty map is written as a self-closing element, which Deserialize reads back as
 			// zero pairs.
 			if (moRelation.ColumnMap.Count == 0)
@@ -155,7 +155,7 @@ namespace renvevex
 				
 				foreach (CColumnMap col in moRelation.ColumnMap)
 				{
-					lsbXMLtext.Append("<columnmap mastercolumn=\"" + col.MasterColumn + "\" detailcolumn=\"" + col.DetailColumn + "\" />");
+					lsbXMLtext.Append("<columnmap mastercolumn=\"" + System.Security.SecurityElement.Escape(col.MasterColumn) + "\" detailcolumn=\"" + System.Security.SecurityElement.Escape(col.DetailColumn) + "\" />");
 				}
 
 				lsbXMLtext.Append("</columnmaplist>");
