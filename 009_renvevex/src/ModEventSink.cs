@@ -127,9 +127,11 @@ namespace renvevex
             byte[] byteData = Encoding.UTF8.GetBytes(psData);
             oRequest.ContentLength = byteData.Length;
             // The body is fully written and the stream closed before the response is started.
-            Stream oStream = oRequest.GetRequestStream();
-            oStream.Write(byteData, 0, byteData.Length);
-            oStream.Close();
+            using(Stream oStream = oRequest.GetRequestStream())
+            {
+                oStream.Write(byteData, 0, byteData.Length);
+                oStream.Close();
+            }
             try
             {
                 // A WebException thrown synchronously here is rethrown below as an Exception
@@ -175,7 +177,17 @@ namespace renvevex
             // AsyncState. Error statuses surface here from EndGetResponse, outside the caller's
             // catch.
             HttpWebRequest oWebRequest = result.AsyncState as HttpWebRequest;
-            HttpWebResponse response = oWebRequest.EndGetResponse(result) as HttpWebResponse;
+            try
+            {
+                using(HttpWebResponse response = oWebRequest.EndGetResponse(result) as HttpWebResponse)
+                {
+                }
+            }
+            catch(WebException e)
+            {
+                if(e.Response != null)
+                    e.Response.Close();
+            }
         }
     }
 }
