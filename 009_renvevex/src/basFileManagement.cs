@@ -56,7 +56,7 @@ namespace renvevex
 		[DllImport("kernel32.dll", EntryPoint = "GetTempFileNameA", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
 		public static extern int GetTempFileName(string lpszPath, string lpPrefixString, int wUnique, StringBuilder lpTempFileName);
 		[DllImport("kernel32.dll", EntryPoint = "GetDiskFreeSpaceExA", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
-		public static extern int GetDiskFreeSpaceEx(string lpRootPathName, ref decimal lpFreeBytesAvailableToCaller, ref decimal lpTotalNumberOfBytes, ref decimal lpTotalNumberOfFreeBytes);
+		public static extern int GetDiskFreeSpaceEx(string lpRootPathName, ref long lpFreeBytesAvailableToCaller, ref long lpTotalNumberOfBytes, ref long lpTotalNumberOfFreeBytes);
 		[DllImport("kernel32.dll", EntryPoint = "GetVolumeInformationA", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
 		public static extern int GetVolumeInformation([MarshalAs(UnmanagedType.VBByRefStr)]
 
@@ -73,6 +73,11 @@ namespace renvevex
 		public static extern int FlushFileBuffers(int hFile);
 		[DllImport("kernel32.dll", EntryPoint = "SetFilePointer", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
 		public static extern int SetFilePointer(int hFile, int lDistanceToMove, ref int lpDistanceToMoveHigh, int dwMoveMethod);
+
+		private static int Win32CodeFromHR(int hr)
+		{
+			return (hr & 0x1FFF0000) == 0x00070000 ? hr & 0xFFFF : hr;
+		}
 
 		/// <summary>
 		/// Builds month/day/year hour:minute:second text and hands it to DateTime.Parse, so the
@@ -191,7 +196,7 @@ namespace renvevex
 				// Mapping shared by the copy, move, delete and length helpers: code 2 or 3
 				// rethrows "53", 53 or 21 rethrows "52", 5 rethrows "70" and 123 rethrows "64";
 				// any other code goes to RaiseError.
-				switch (Marshal.GetHRForException(ex))
+				switch (Win32CodeFromHR(Marshal.GetHRForException(ex)))
 				{
 					case 2:
 					case 3:
@@ -204,9 +209,8 @@ namespace renvevex
 					case 123:
 						throw new Exception(64.ToString());
 					default:
-						// The message and text here are built from the last Win32 error, not from
-						// the caught exception's HRESULT.
-						modErrorHandling.RaiseError(8480, "MoveFileW (" + Marshal.GetHRForLastWin32Error().ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForLastWin32Error()));
+						// The message and text here are built from the caught exception's HRESULT.
+						modErrorHandling.RaiseError(8480, "MoveFileW (" + Marshal.GetHRForException(ex).ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForException(ex)));
 						break;
 				}
 			}
@@ -237,7 +241,7 @@ namespace renvevex
 			}
 			catch (Exception ex)
 			{
-				switch (Marshal.GetHRForException(ex))
+				switch (Win32CodeFromHR(Marshal.GetHRForException(ex)))
 				{
 					case 2:
 					case 3:
@@ -250,7 +254,7 @@ namespace renvevex
 					case 123:
 						throw new Exception(64.ToString());
 					default:
-						modErrorHandling.RaiseError(8479, "DeleteFileW (" + Marshal.GetHRForLastWin32Error().ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForLastWin32Error()));
+						modErrorHandling.RaiseError(8479, "DeleteFileW (" + Marshal.GetHRForException(ex).ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForException(ex)));
 						break;
 				}
 			}
@@ -270,7 +274,7 @@ namespace renvevex
 			catch (Exception ex)
 			{
 				int lngError = Marshal.GetHRForException(ex);
-				switch (lngError)
+				switch (Win32CodeFromHR(lngError))
 				{
 					case 2:
 					case 3:
@@ -283,7 +287,7 @@ namespace renvevex
 					case 123:
 						throw new Exception(64.ToString());
 					default:
-						// Unlike the move, delete and length helpers, this passes the caught
+						// Like the move, delete and length helpers, this passes the caught
 						// exception's HRESULT to RaiseError.
 						modErrorHandling.RaiseError(8476, "FileCopyW (" + lngError.ToString() + ")", modErrorHandling.GetSystemErrorText(lngError));
 						break;
@@ -308,7 +312,7 @@ namespace renvevex
 			catch (Exception ex)
 			{
 				lngLen = 0;
-				switch (Marshal.GetHRForException(ex))
+				switch (Win32CodeFromHR(Marshal.GetHRForException(ex)))
 				{
 					case 2:
 					case 3:
@@ -321,7 +325,7 @@ namespace renvevex
 					case 123:
 						throw new Exception(64.ToString());
 					default:
-						modErrorHandling.RaiseError(8477, "FileLenW (" + Marshal.GetHRForLastWin32Error().ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForLastWin32Error()));
+						modErrorHandling.RaiseError(8477, "FileLenW (" + Marshal.GetHRForException(ex).ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForException(ex)));
 						break;
 				}
 
@@ -428,25 +432,25 @@ namespace renvevex
 		}
 
 		/// <summary>
-		/// The caller-available figure from GetDiskFreeSpaceEx is multiplied by 10000 before the
+		/// The caller-available figure from GetDiskFreeSpaceEx, in bytes, is used directly in the
 		/// strict comparison; the call's return value is not read, so if the figures stay zero, any
 		/// size of zero or more gives false.
 		/// </summary>
 		internal static bool IsSpaceAvailable(string psDstFolderName, int plFileSizeInBytes)
 		{
 			bool IsSpaceAvailable = false;
-			decimal ddQuotaFreeSpace = default(decimal);
-			decimal ddNumberOfBytes = default(decimal);
-			decimal ddFreeSpace = default(decimal);
+			long ddQuotaFreeSpace = 0;
+			long ddNumberOfBytes = 0;
+			long ddFreeSpace = 0;
 			GetDiskFreeSpaceEx(psDstFolderName, ref ddQuotaFreeSpace, ref ddNumberOfBytes, ref ddFreeSpace);
-			IsSpaceAvailable = (decimal)plFileSizeInBytes < ddQuotaFreeSpace * new decimal(10000);
+			IsSpaceAvailable = (long)plFileSizeInBytes < ddQuotaFreeSpace;
 			return IsSpaceAvailable;
 		}
 
 		/// <summary>
-		/// Scans back from the end for the last backslash or colon and returns the text from that
-		/// character on: "C:\docs\a.txt" gives "\a.txt". With no separator, or an empty string, i
-		/// ends at -1 and Substring throws ArgumentOutOfRangeException.
+		/// Scans back from the end for the last backslash or colon and returns the text up to and
+		/// including that character: "C:\docs\a.txt" gives "C:\docs\". With no separator, or an
+		/// empty string, i ends at -1 and "" is returned.
 		/// </summary>
 		internal static string ExtractFolderPath(string psPath)
 		{
@@ -458,7 +462,7 @@ namespace renvevex
 				if (psPath.Substring(i, 1) == "\\" || psPath.Substring(i, 1) == ":")
 					break;
 			}
-			return psPath.Substring(i);
+			return psPath.Substring(0, i + 1);
 
 		}
 

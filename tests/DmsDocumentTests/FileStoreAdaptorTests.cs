@@ -78,6 +78,22 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void WindowsFolderStore_GetOfAMissingFileFails()
+        {
+            string lsBase = Path.Combine(Path.GetTempPath(), "docP-win-" + Guid.NewGuid().ToString("N"));
+            IStorageLocation loLocation = new CWinFSStorage();
+            loLocation.Path = lsBase;
+            IFileStoreAdaptor loAdaptor = new CAdaptorFactory().GetFSAdaptor(loLocation.Protocol);
+            loAdaptor.Mount(((dmsHelper.ISerializable)loLocation).Serialize());
+            Assert.Equal(1, loAdaptor.CreateManagedFolder("FSGUID", "DBGUID"));
+            string lsDst = Path.Combine(Path.GetTempPath(), "docP-" + Guid.NewGuid().ToString("N") + ".back");
+            Exception loError = Assert.ThrowsAny<Exception>(() => loAdaptor.GetFile(loLocation.PathSeperator + "missing.txt", lsDst));
+            Assert.Equal("53", loError.Message);
+            Assert.False(File.Exists(lsDst));
+            Directory.Delete(lsBase, true);
+        }
+
+        [Fact]
         public void FtpStore_PutGetMove()
         {
             CFTPStorage loFtp = new CFTPStorage();
