@@ -1,7 +1,7 @@
 /*
  * Reads and writes INI files through the ANSI kernel32 profile calls: whole sections, single key
  * values with a default, and saving one key. Reads start with a MAX_PATH-sized buffer and repeat
- * the call with a larger buffer when the count returned is bigger.
+ * the call with a larger buffer when the count returned shows the buffer was filled.
  */
 using System.Runtime.InteropServices;
 using System.Text;
@@ -12,6 +12,8 @@ namespace renvevex
 	{
 		[DllImport("kernel32.dll", EntryPoint = "GetPrivateProfileSectionA", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
 		public static extern int GetPrivateProfileSection(string lpAppName, StringBuilder lpReturnedString, int nSize, string lpFileName);
+		[DllImport("kernel32.dll", EntryPoint = "GetPrivateProfileSectionA", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
+		private static extern int GetPrivateProfileSectionChars(string lpAppName, [Out] char[] lpReturnedString, int nSize, string lpFileName);
 		[DllImport("kernel32.dll", EntryPoint = "GetPrivateProfileStringA", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
 		public static extern int GetPrivateProfileString(string lpApplicationName, string lsKeyName, string lpDefault, StringBuilder lpReturnedString, int nSize, string lpFileName);
 		[DllImport("kernel32.dll", EntryPoint = "WritePrivateProfileStringA", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
@@ -29,21 +31,23 @@ namespace renvevex
 		internal static string GetSection(string psIniFileName, string psSection)
 		{
 			//'This function reads a section in INI file and returns a key/value pair string of it
-			StringBuilder lsBuff;
+			char[] lsBuff;
 			int lRet;
+			int lSize = MAX_PATH;
 
-			lsBuff = new StringBuilder(MAX_PATH);
+			lsBuff = new char[MAX_PATH];
 			//'Get Section Values
 
-			lRet = GetPrivateProfileSection(psSection, lsBuff, MAX_PATH, psIniFileName);
-			// When the call reports more characters than the buffer holds, the buffer is regrown
-			// to that count and the read repeated.
-			if (lRet > MAX_PATH)
+			lRet = GetPrivateProfileSectionChars(psSection, lsBuff, lSize, psIniFileName);
+			// When the call reports that the buffer was filled, the buffer is doubled
+			// and the read repeated.
+			while (lRet == lSize - 2)
 			{
-				lsBuff = new StringBuilder(lRet);
-				lRet = GetPrivateProfileSection(psSection, lsBuff, lRet, psIniFileName);
+				lSize *= 2;
+				lsBuff = new char[lSize];
+				lRet = GetPrivateProfileSectionChars(psSection, lsBuff, lSize, psIniFileName);
 			}
-			return lsBuff.ToString();
+			return new string(lsBuff, 0, lRet);
 		}
 
 		/// <summary>
@@ -55,11 +59,13 @@ namespace renvevex
 			StringBuilder lsBuff = new StringBuilder(MAX_PATH);
 			int lRet;
 
-			lRet = GetPrivateProfileString(Section, Key, Default, lsBuff, MAX_PATH, IniFileName);
-			if (lRet > MAX_PATH)
+			int lSize = MAX_PATH;
+			lRet = GetPrivateProfileString(Section, Key, Default, lsBuff, lSize, IniFileName);
+			while (lRet == lSize - 1)
 			{
-				lsBuff = new StringBuilder(lRet);
-				lRet = GetPrivateProfileString(Section, Key, Default, lsBuff, lRet, IniFileName);
+				lSize *= 2;
+				lsBuff = new StringBuilder(lSize);
+				lRet = GetPrivateProfileString(Section, Key, Default, lsBuff, lSize, IniFileName);
 			}
 			return lsBuff.ToString();
 		}
