@@ -77,7 +77,8 @@ namespace renvevex
                 mbIsNullValue = value;
                 if (mbIsNullValue == true)
                 {
-                    moEditMonitor.ChangeLog.LogChange(moFieldValueBase.SchemaName, moFieldValueBase.FieldType, mlValue, "");
+                    if (moEditMonitor != null)
+                        moEditMonitor.ChangeLog.LogChange(moFieldValueBase.SchemaName, moFieldValueBase.FieldType, mlValue, "");
                     mlValue = 0;
                     meEditFlag = meEditFlag | FieldValueEditFlag.efIsDirty;
                     if (mbMonitorEdit == true)
