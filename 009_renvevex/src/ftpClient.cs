@@ -587,8 +587,8 @@ namespace renvevex
 				ret.FileType = FTPfileInfo.DirectoryEntryTypes.File;
 				ret.Size = fileInfo.Size;
 				ret.Filename = fileInfo.Name;
-				// FileDateTime takes the Created time from the listing item.
-				ret.FileDateTime = fileInfo.Created;
+				// FileDateTime takes the Modified time from the listing item.
+				ret.FileDateTime = fileInfo.Modified;
 			}
 			catch (Exception ex)
 			{
