@@ -168,6 +168,9 @@ namespace renvevex
 			// construction) and is used to decode the default.
 			if(!(lxMLAttr==null))
 				meParameterType=(DBFieldTypeEnum)System.Convert.ToInt32(lxMLAttr.InnerText);
+			lxMLAttr =lxMLNode.Attributes.GetNamedItem("referencedentitytypecode");
+			if(!(lxMLAttr==null))
+				mlReferencedEntityTypeCode=System.Convert.ToInt32(lxMLAttr.InnerText);
 
 		
 			// The defaultvalue attribute is parsed only when isnullvalue is false; for example,
