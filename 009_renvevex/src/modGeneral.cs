@@ -36,7 +36,7 @@ namespace renvevex
 			// The value is run through binary serialization, and the result is true only when the
 			// second serialized byte is nonzero; fewer than two bytes gives false.
 			byte[] array = modGeneral.ObjectToByteArray(pValue);
-			if (array.Length >= 2)
+			if (array != null && array.Length >= 2)
 			{
 				flag = (array[1] != 0);
 			}
@@ -113,7 +113,7 @@ namespace renvevex
 
 		internal static string EncodeDate(DateTime ptValue)
 		{
-			return ptValue.ToString("yyyyMMddTHHmmss");
+			return ptValue.ToString("yyyyMMddTHHmmss", CultureInfo.InvariantCulture);
 		}
 
 		/// <summary>
