@@ -156,6 +156,7 @@ public class CAttributeChange : dmsHelper.ILeaf, IXMLSerializer
 
             if (meAttributeType == DBFieldTypeEnum.ftUnknown & value != DBFieldTypeEnum.ftUnknown)
             {
+                meAttributeType = value;
                 //if the client configuration data is not up-to-date
                 //it may happen that a data type for an attribute
                 //is set to unknown which later is corrected. In that
@@ -706,7 +707,7 @@ public class CAttributeChangeList : IXMLSerializer, System.Collections.IEnumerab
     public void LogChange(string psAttributeSchemaName, DBFieldTypeEnum peAttributeType, object pvFromValue, object pvToValue)
     {
         //if there is no change log lets not log
-        if (pvFromValue == pvToValue) return;
+        if (object.Equals(pvFromValue, pvToValue)) return;
 
         bool bFirstChange = false;
         CAttributeChange oAttributeChange = null;
@@ -726,7 +727,11 @@ public class CAttributeChangeList : IXMLSerializer, System.Collections.IEnumerab
             oAttributeChange = (CAttributeChange)mcolAttributeChange[psAttributeSchemaName.ToLower()];
 
             //make sure we have a change.
-            if (oAttributeChange.FromValue == pvToValue) return;
+            if (object.Equals(oAttributeChange.FromValue, pvToValue))
+            {
+                Remove(psAttributeSchemaName);
+                return;
+            }
 
         }
 
@@ -1124,6 +1129,17 @@ public class CAuditManager
         bool DeleteAuditEvent;
 
         IPersistData oPersist = null;
+
+        CAuthorizationManager oAuthorizationManager = new CAuthorizationManager();
+
+        //Check for permissions
+        if (oAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageAuditEvents) == 0)
+        {
+            // user does not have permissions to alter audit events, report previously recorded event code.
+            modAuditTrail.AuditEvent(moDB, 5040.ToString(), EventGroupEnum.egOthers, 0, 47, EventResultEnum.erPermissionDenied);
+            modErrorHandling.RaiseError(4202, "CAuditManager:DeleteAuditEvent");
+            return false;
+        }
 
         if (poAuditEvent.EntityTypeCode != 47)
         {   //invalid param
