@@ -7,6 +7,7 @@ namespace LibDmsSvr20
 		IIterator moIterator;
 		IFillStrategy moFillStrategy;
 		ITemplate moTemplate;
+		ITemplate moTemplateInit;
 		
 		public CDmsEntityCollection()
 		{
@@ -17,6 +18,7 @@ namespace LibDmsSvr20
 			moIterator = piIterator;
 			moFillStrategy = piFillStrategy;
 			moTemplate = pidmsObjTemplate;
+			moTemplateInit = pidmsObjTemplate;
 		}
 		
 		public object this[object pvIndexKey]
@@ -83,6 +85,7 @@ namespace LibDmsSvr20
 		void IEnumerator.Reset()
 		{
 			moIterator.MoveFirst();
+			moTemplate = moTemplateInit;
 		}
 	}
 }

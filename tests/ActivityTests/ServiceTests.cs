@@ -31,5 +31,23 @@ namespace ActivityTests
             oService.CloseDB();
             Assert.Equal("1", Dms.Sql("SELECT IsVital FROM tblDocument WHERE DocumentID = " + lDoc));
         }
+
+        // A collection of DMS entities is walked twice: the second walk fills the elements again.
+        [Fact]
+        public void An_entity_collection_is_walked_twice()
+        {
+            CDmsService oService = Dms.LoggedInService();
+            oService.OpenDB(1, new CCredentials());
+            CDmsEntityCollection oAttributes = oService.GetAttributesForEntity(2);
+            int lFirst = 0;
+            foreach (CDmsEntity oAttribute in oAttributes)
+                lFirst++;
+            int lSecond = 0;
+            foreach (CDmsEntity oAttribute in oAttributes)
+                lSecond++;
+            oService.CloseDB();
+            Assert.True(lFirst > 0);
+            Assert.Equal(lFirst, lSecond);
+        }
     }
 }
