@@ -130,7 +130,7 @@ namespace LibDmsSvr20
 			}
 			set
 			{
-				mbIsNull = value;
+				IsNullValue = value;
 			}
 		}
 	}
