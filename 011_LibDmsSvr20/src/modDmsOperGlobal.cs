@@ -1019,6 +1019,9 @@ namespace LibDmsSvr20
 
         private void Init()
         {
+            msName = "";
+            mbValue = false;
+            mbIsNull = true;
         }
                
         public string Name
@@ -1086,7 +1089,7 @@ namespace LibDmsSvr20
                 else if (value.ToString().Trim().ToLower() == "no")
                     value = false;
                 else
-                    value = (bool)value;
+                    value = Convert.ToBoolean(value);
 
                 Value = (bool)value;
             }
