@@ -120,7 +120,7 @@ namespace mrg
 				}
 
 				lsBuf = lobjBuffer.ToString();
-				lsBuf = lsBuf.Substring(0, lsBuf.Length-1);
+				lsBuf = lsBuf.Substring(0, lsBuf.Length - (psRowDelimiter == null ? 0 : psRowDelimiter.Length));
 			}
 			
 			return(lsBuf);
