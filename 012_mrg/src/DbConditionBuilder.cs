@@ -64,7 +64,9 @@ namespace mrg
 			if (poCriteria.Accept(this))
 			{
 				lsSQLText = Pop();
-				if (Pop() != START_TOKEN)
+				if (lsSQLText == START_TOKEN)
+					lsSQLText = "";
+				else if (Pop() != START_TOKEN)
 					lsSQLText = "";
             }
 
@@ -117,7 +119,7 @@ namespace mrg
 					if (loCondition.Operator != DbConditionOperatorEnum.dcoIn &&
 						loCondition.Operator != DbConditionOperatorEnum.dcoNotIn)
 					{
-						lsValue = int.Parse(lsValue).ToString();
+						lsValue = decimal.Parse(lsValue, System.Globalization.NumberStyles.Integer).ToString();
 					}
 				}
 				else if (leDataTypeGroup == DataTypeGroupEnum.dtVarChar ||
