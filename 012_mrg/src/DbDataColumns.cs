@@ -238,6 +238,7 @@ namespace mrg
 		/// <returns></returns>
 		public string GetString(string psColumnDelimiter, string psRowDelimiter)
 		{
+			msGetString = string.Empty;
 			if (string.IsNullOrEmpty(msGetString))
 			{
 				if (moRSColumns == null || moRSColumns.Rows.Count == 0)
@@ -266,7 +267,7 @@ namespace mrg
 					}
 
 					msGetString = sb.ToString();
-					msGetString = msGetString.Substring(0, Math.Min(msGetString.Length - 1, msGetString.Length));
+					msGetString = msGetString.Substring(0, msGetString.Length - (psRowDelimiter == null ? 0 : psRowDelimiter.Length));
 				}
 			}
 
@@ -292,6 +293,7 @@ namespace mrg
 			{
 				if (miIndex < moRSColumns.Rows.Count)
 				{
+					moColumn = new DbDataColumn();
 					moColumn.Init(Convert.ToString(moRSColumns.Rows[miIndex]["column_name"]),
 									Convert.ToInt32(moRSColumns.Rows[miIndex]["data_type_group"]),
 									Convert.ToInt32(moRSColumns.Rows[miIndex]["ordinal_position"]));
