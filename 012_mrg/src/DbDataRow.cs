@@ -60,6 +60,7 @@ namespace mrg
                 maCells = new OrderedDictionary();
 
             maCells.Clear();
+            mbHasBlob = false;
 
             laColumns = psColumnSet.Split(new String[] { "," }, StringSplitOptions.RemoveEmptyEntries);
 
@@ -408,7 +409,8 @@ namespace mrg
                 }
             }
 
-            loBuffer.Remove(0, psColumnDelimiter.Length);
+            if (maCells.Count > 0)
+                loBuffer.Remove(0, psColumnDelimiter.Length);
 
             lsBuf = loBuffer.ToString();
 
