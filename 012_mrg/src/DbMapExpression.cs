@@ -209,6 +209,7 @@ namespace mrg
 					if (loVariable.VariableType == DbMapVariable.MapVariableTypeEnum.mtColumnValue)
 					{
 						loMapColumn = (DbColumn) loVariable.Value;
+						lbResult = false;
 						if (!poDataRow.Isnullvalue(loMapColumn.ColumnName))
 						{
 							lbResult = Convert.ToBoolean(poDataRow[loMapColumn.ColumnName]);
@@ -373,7 +374,7 @@ namespace mrg
 
 		private decimal GetCurrencyValue(DbDataRow poDataRow)
 		{
-			decimal lcurResult = (decimal) 0;
+			decimal lcurResult = (meExpressionOperator == DbExpressionOperatorEnum.oMultiply) ? (decimal) 1 : (decimal) 0;
 			decimal lcurOperand = (decimal) 0;
 			DbColumn loMapColumn = null;
 
@@ -400,6 +401,7 @@ namespace mrg
 				if (loVariable.VariableType == DbMapVariable.MapVariableTypeEnum.mtColumnValue)
 				{
 					loMapColumn = (DbColumn) loVariable.Value;
+					lcurOperand = (decimal) 0;
 					if (!poDataRow.Isnullvalue(loMapColumn.ColumnName))
 					{
 						lcurOperand = Convert.ToDecimal(poDataRow[loMapColumn.ColumnName]);
@@ -429,7 +431,7 @@ namespace mrg
 
 		private object GetDecimalValue(DbDataRow poDataRow)
 		{
-			double ldecResult = 0.0;
+			decimal ldecResult = 0m;
 			object loOperand = null;
 			DbColumn loMapColumn = null;
 
@@ -439,13 +441,13 @@ namespace mrg
 				switch (meExpressionOperator)
 				{
 					case DbExpressionOperatorEnum.oAdd:
-						ldecResult = ldecResult + (double) Convert.ToDecimal(loOperand);
+						ldecResult = ldecResult + Convert.ToDecimal(loOperand);
 						break;
 					case DbExpressionOperatorEnum.oSubtract:
-						ldecResult = ldecResult - (double) Convert.ToDecimal(loOperand);
+						ldecResult = ldecResult - Convert.ToDecimal(loOperand);
 						break;
 					case DbExpressionOperatorEnum.oMultiply:
-						ldecResult = ldecResult * (double) Convert.ToDecimal(loOperand);
+						ldecResult = ldecResult * Convert.ToDecimal(loOperand);
 						break;
 				}
 			}
@@ -468,13 +470,13 @@ namespace mrg
 				switch (meExpressionOperator)
 				{
 					case DbExpressionOperatorEnum.oAdd:
-						ldecResult = ldecResult + (double) Convert.ToDecimal(loOperand);
+						ldecResult = ldecResult + Convert.ToDecimal(loOperand);
 						break;
 					case DbExpressionOperatorEnum.oSubtract:
-						ldecResult = ldecResult - (double) Convert.ToDecimal(loOperand);
+						ldecResult = ldecResult - Convert.ToDecimal(loOperand);
 						break;
 					case DbExpressionOperatorEnum.oMultiply:
-						ldecResult = ldecResult * (double) Convert.ToDecimal(loOperand);
+						ldecResult = ldecResult * Convert.ToDecimal(loOperand);
 						break;
 				}
 			}
@@ -658,7 +660,7 @@ namespace mrg
 
 			foreach (DbMapExpression loMapExp in mcolMapExps)
 			{
-				lldbOperand = Convert.ToDouble(loMapExp.GetValue(poDataRow,
+				lldbOperand = ToOADateDouble(loMapExp.GetValue(poDataRow,
 							  DataTypeGroupEnum.dtDateTime));
 				switch (meExpressionOperator)
 				{
@@ -681,7 +683,7 @@ namespace mrg
 					loMapColumn = (DbColumn) loVariable.Value;
 					if (!poDataRow.Isnullvalue(loMapColumn.ColumnName))
 					{
-						lldbOperand = Convert.ToDouble(poDataRow[loMapColumn.ColumnName]);
+						lldbOperand = ToOADateDouble(poDataRow[loMapColumn.ColumnName]);
 					}
 					loMapColumn = null;
 				}
@@ -704,6 +706,15 @@ namespace mrg
 			}
 
 			return DateTime.FromOADate(lldbResult);
+		}
+
+		private static double ToOADateDouble(object poValue)
+		{
+			if (poValue is DateTime)
+			{
+				return ((DateTime) poValue).ToOADate();
+			}
+			return Convert.ToDouble(poValue);
 		}
 	}
 }
