@@ -34,6 +34,10 @@ namespace mrg
 			{
 				Flag = false;
 			}
+			catch (ArgumentOutOfRangeException)
+			{
+				Flag = false;
+			}
 			catch (NullReferenceException)
 			{
 				Flag = false;
@@ -56,7 +60,7 @@ namespace mrg
 
 		public int Count { get { return mcolMapExpression.Count; } }
 		public System.Collections.IEnumerator GetEnumerator() 
-        { ((System.Collections.IEnumerator)this).Reset(); return this; }
+        { ((System.Collections.IEnumerator)this).Reset(); return new System.Collections.ArrayList(mcolMapExpression.Values).GetEnumerator(); }
 
 		object System.Collections.IEnumerator.Current
 		{
