@@ -33,6 +33,10 @@ namespace mrg
 			{
 				Flag = false;
 			}
+			catch (ArgumentOutOfRangeException)
+			{
+				Flag = false;
+			}
 			catch (NullReferenceException)
 			{
 				Flag = false;
@@ -51,7 +55,7 @@ namespace mrg
 
 		public int Count { get { return mcolMapVariables.Count; } }
 		public System.Collections.IEnumerator GetEnumerator() 
-        { ((System.Collections.IEnumerator)this).Reset(); return this; }
+        { ((System.Collections.IEnumerator)this).Reset(); return new System.Collections.ArrayList(mcolMapVariables.Values).GetEnumerator(); }
 
 		public object Current
 		{
