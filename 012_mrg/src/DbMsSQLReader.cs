@@ -115,7 +115,7 @@ namespace mrg
             loCon.Dispose();
             DataTable loRS = modGeneral.KeyRS();
 
-            if ((loRS.Rows.Count > 0))
+            if ((dtResult.Rows.Count > 0))
             {
                 DataRow[] rows = dtResult.Select("ORDINAL = 1");
                 foreach (DataRow row in rows)
@@ -291,7 +291,7 @@ namespace mrg
                         null,
                         null,
                         "TABLE"}).Select("TABLE_TYPE = \'TABLE\'");
-                    moRSTables = loRows.CopyToDataTable();
+                    moRSTables = (loRows.Length > 0) ? loRows.CopyToDataTable() : new DataTable();
 
                     modGeneral.CloseConnection(loCon);
                     loCon.Dispose();
