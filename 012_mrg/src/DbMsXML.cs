@@ -89,7 +89,7 @@ namespace mrg
             {
                 char[] cMixDelim = new char[] { '=' };
                 string[] sDict = item.Split(cMixDelim);
-                oDictHelper.Add(sDict[0], sDict[1]);
+                oDictHelper[sDict[0]] = sDict[1];
             }
 
             if (oDictHelper.ContainsKey(psAttribute))
@@ -321,6 +321,8 @@ namespace mrg
             if (mlTransaction > 0)
             {
                 mlTransaction = 0;
+                mbIsDirty = false;
+                moDOM = null;
                 CloseConnection();
             }
         }
