@@ -279,7 +279,7 @@ namespace mrg
                         DataRow loRow = oRS.NewRow();
 
                         loRow["pk_table_name"] = oKeyNode.Attributes.GetNamedItem("pk_table_name").InnerText;
-                        loRow["pk_column_name"] = oKeyNode.Attributes.GetNamedItem("").InnerText;
+                        loRow["pk_column_name"] = oKeyNode.Attributes.GetNamedItem("pk_column_name").InnerText;
                         loRow["fk_table_name"] = oKeyNode.Attributes.GetNamedItem("fk_table_name").InnerText;
                         loRow["fk_column_name"] = oKeyNode.Attributes.GetNamedItem("fk_column_name").InnerText;
                         loRow["ordinal"] = int.Parse(oKeyNode.Attributes.GetNamedItem("ordinal").InnerText);
