@@ -166,7 +166,10 @@ namespace mrg
 		
 		public IEnumerator GetEnumerator()
 		{
-			IEnumerator loEnumerator = (IEnumerator)this;
+			DbTables loCopy = new DbTables();
+			loCopy.moDB = moDB;
+			loCopy.moRSTablesTable = moRSTablesTable;
+			IEnumerator loEnumerator = (IEnumerator)loCopy;
 			loEnumerator.Reset();
 			return loEnumerator;
 		}
@@ -205,7 +208,7 @@ namespace mrg
 			}
 
 			lsGetString = sb.ToString();
-			return lsGetString.Substring(0, lsGetString.Length - 1);
+			return lsGetString.Substring(0, lsGetString.Length - (psRowDelimiter ?? string.Empty).Length);
 		}
 
 		object IEnumerator.Current
@@ -227,6 +230,7 @@ namespace mrg
 			{
 				if (miIndex < moRSTablesTable.Rows.Count)
 				{
+					moTable = new DbTable();
 					moTable.Init(moDB, Convert.ToString(moRSTablesTable.Rows[miIndex]["table_name"]));
 
 					miIndex++;
