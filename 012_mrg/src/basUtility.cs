@@ -36,6 +36,7 @@ namespace mrg
                     switch (loMap.MapType)
                     {
                         case DbMap.MapTypeEnum.mtFunction:
+                            lvValue = null;
                             break;
                         case DbMap.MapTypeEnum.mtExpression:
                             lvValue = ((DbMapExpression)loMap.MapTo).GetValue(poDataRow, loMap.DataTypeGroup);
