@@ -45,7 +45,7 @@ namespace mrg
         {
             DONT_RESOLVE_DLL_REFERENCES = 0x00000001,
             LOAD_LIBRARY_AS_DATAFILE = 0x00000002,
-            LOAD_WITH_ALTERED_SEARCH_PATH = 0x00000002
+            LOAD_WITH_ALTERED_SEARCH_PATH = 0x00000008
         }
 
         internal static void Throw(int plNumber, string psSource, string psDescription)
