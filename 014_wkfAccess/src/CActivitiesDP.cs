@@ -30,13 +30,20 @@ namespace wkfAccess
             string lsActivityID = liActivityID.ToString();
 
             moConn.StartSession();
-
-            string lsSQL = "DELETE FROM tblActivityParamBag WHERE FKActivityID = " + lsActivityID;
-            moConn.ExecuteNonQuery(lsSQL);
-            lsSQL = "DELETE FROM tblActivityPropertyBag WHERE FKActivityID = " + lsActivityID;
-            moConn.ExecuteNonQuery(lsSQL);
-            lsSQL = "DELETE FROM tblActivities WHERE ActivityID = " + lsActivityID;
-            moConn.ExecuteNonQuery(lsSQL);
+            try
+            {
+                string lsSQL = "DELETE FROM tblActivityParamBag WHERE FKActivityID = " + lsActivityID;
+                moConn.ExecuteNonQuery(lsSQL);
+                lsSQL = "DELETE FROM tblActivityPropertyBag WHERE FKActivityID = " + lsActivityID;
+                moConn.ExecuteNonQuery(lsSQL);
+                lsSQL = "DELETE FROM tblActivities WHERE ActivityID = " + lsActivityID;
+                moConn.ExecuteNonQuery(lsSQL);
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
 
             moConn.EndSession(true);
             return true;
@@ -109,6 +116,8 @@ namespace wkfAccess
             string _classid = "'" + modGeneral.GetQuotedString((string)Params[15], true) + "'";
 
             moConn.StartSession();
+            try
+            {
             //Use the generic object ID generator to create a new unique object id
             liNewID = System.Convert.ToInt32(modGeneral.GetNextID(moConn, (int)ObjectIdResource.okWkfActivity));
             string lsSQL = "INSERT INTO tblActivities " 
@@ -120,6 +129,12 @@ namespace wkfAccess
                         + _priority.ToString() + "," + _sub + "," + _meg + "," + _actProcDefId + "," + _typeMask.ToString()  + "," + _classid + ")";            
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
                 liNewID = -1; //insert failed
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             
             moConn.EndSession(true);
             return liNewID;
@@ -162,7 +177,7 @@ namespace wkfAccess
                         + ",[DurationUnit] = " + dunit.ToString() + ",[Timeout] = " + outwardtimeout.ToString() 
                         + ",[TimeoutUnit] = " + outwardtimeunit.ToString()
                         + ",[Priority] = " + _priority.ToString() + ",[Subject] = " + _sub + ",[Message] = " + _meg
-                        + " WHERE FKProcDefinitionID = " + progID.ToString() + " AND ActivityProcDefID LIKE " + _actProcDefId;
+                        + " WHERE FKProcDefinitionID = " + progID.ToString() + " AND ActivityProcDefID = " + _actProcDefId;
             if (moConn.ExecuteNonQuery(lsSQL) > 0)
                 lbResult = true;
 
