@@ -156,6 +156,7 @@ namespace wkfAccess
 			
 			moConn.StartSession();
 			
+			try {
 			iReturnValue = Convert.ToInt32(WkfHelper.modGeneral.GetNextID(moConn, -9));
 			
 			string strSQL = "INSERT INTO tblActivityInstanceData "
@@ -164,6 +165,10 @@ namespace wkfAccess
 			
 			if (moConn.ExecuteNonQuery(strSQL) == 0) {
 				iReturnValue = -1;
+			}
+			} catch {
+				moConn.EndSession(false);
+				throw;
 			}
 			
 			moConn.EndSession(true);
@@ -325,7 +330,7 @@ namespace wkfAccess
 			strSQL += " FROM tblActivityInstanceData ";
 			strSQL = strSQL + " WHERE FKActivityInstanceID = " + piTaskID.ToString();
 			if (pbExcludeDefaultIndex) {
-				strSQL += " AND TaskIndex != 0 ";
+				strSQL += " AND TaskIndex <> 0 ";
 			}
 			strSQL += " ORDER BY AIParameterID ASC";
 			
@@ -335,6 +340,9 @@ namespace wkfAccess
 		public IListIterator GetActivityInstanceData(string QueryXml, bool ExcludeDefaultIndex)
 		{
 			string strSQL = ParseFilter(QueryXml);
+			if (ExcludeDefaultIndex) {
+				strSQL = strSQL.Replace("(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)", "(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID) AND tblActivityInstanceData.TaskIndex <> 0");
+			}
 			return moConn.Execute(strSQL);
 		}
 	}
