@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using WkfHelper;
 using modWkflib;
 
@@ -108,6 +109,11 @@ namespace wkfAccess
                 lsListAttribute = "'" + modGeneral.GetQuotedString(lsListAttribute, true) + "'";
             else
                 lsListAttribute = "NULL";
+            string lsDisplayName = (string)Params[13];
+            if (lsDisplayName.Length > 0)
+                lsDisplayName = "'" + modGeneral.GetQuotedString(lsDisplayName, true) + "'";
+            else
+                lsDisplayName = "NULL";
 
             int liCreatorType = (int)Params[14];            
             		string lsSQL = "UPDATE tblActivityParamBag SET  FKActivityID = " 					+liActivityID.ToString()		
@@ -115,14 +121,15 @@ namespace wkfAccess
 					+ " ,[Value] = "		           + lsValue			
 					+ " ,[DataType] = "				           + liDataType.ToString()				
 					+ " ,[Attributes] = "					   + liAttributes.ToString()				
-					+ " ,[Min] = "					               + ldMin.ToString()				
-					+ " ,[Max] = "					               + ldMax.ToString()				
+					+ " ,[Min] = "					               + ldMin.ToString(CultureInfo.InvariantCulture)				
+					+ " ,[Max] = "					               + ldMax.ToString(CultureInfo.InvariantCulture)				
 					+ " ,[ParameterType] = "					   + liParameterType.ToString()				
 					+ " ,[ExtendedAttributes] = "				           + lsExtendedAttributes
                     + " ,Mapping = " + lsMapping
                     + " ,Relevance = " + lsRelevance
                     + " ,LookupTypeCode = " + lsLookupTypeCode
                     + " ,ListAttribute = " + lsListAttribute
+                    + " ,[DisplayName] = " + lsDisplayName
 					+ " WHERE ActivityParameterID = " + piParameterID.ToString();			
 
             if (moConn.ExecuteNonQuery(lsSQL) > 0)
@@ -188,7 +195,7 @@ namespace wkfAccess
                         + " (ActivityParameterID,FKActivityID,[ParameterName],[DisplayName],[Value], "
                         + "    [DataType],[Attributes],[Min],[Max],[ParameterType],[ExtendedAttributes],Mapping,Relevance,LookupTypeCode,ListAttribute,CreatorType) "
                         + " VALUES (" + liNewID.ToString() + "," + liActivityID.ToString() + "," + lsName + "," + lsDisplayName 
-                        + "," + lsValue + "," + liDataType.ToString() + "," + liAttributes.ToString() + "," + ldMin.ToString() + "," + ldMax.ToString() 
+                        + "," + lsValue + "," + liDataType.ToString() + "," + liAttributes.ToString() + "," + ldMin.ToString(CultureInfo.InvariantCulture) + "," + ldMax.ToString(CultureInfo.InvariantCulture) 
                         + "," + liParameterType.ToString() + "," + lsExtendedAttributes + "," + lsMapping + "," + lsRelevance + "," + lsLookupTypeCode + "," + lsListAttribute + "," + liCreatorType.ToString()
                         + ")";
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
