@@ -119,8 +119,8 @@ namespace wkfAccess
                         + " ,[Value] = " + lsValue
                         + " ,[DataType] = " + liDataType.ToString()
                         + " ,[Attributes] = " + iAttributes.ToString()
-                        + " ,[Min] = " + ldMin.ToString()
-                        + " ,[Max] = " + ldMax.ToString()
+                        + " ,[Min] = " + ldMin.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                        + " ,[Max] = " + ldMax.ToString(System.Globalization.CultureInfo.InvariantCulture)
                         + " ,[ExtendedAttributes] = " + lsExtAttribute
                         + " ,[CreatorType] = " + lsCreatorType
                         + " ,[Mapping] = " + lsMapping
@@ -185,7 +185,7 @@ namespace wkfAccess
                         + " (ActivityPropertyID,FKActivityID,[PropertyName],[DisplayName],PropertyDescription,[Value], [DataType],[Attributes],[Min],[Max],ExtendedAttributes,CreatorType,Mapping,relevance,LookupTypeCode,ListAttribute)"
                         + " VALUES "
                         + "(" + liNewID.ToString() + "," + liActivityID.ToString() + "," + lsName + "," + lsDisplayName + "," + lsDescription
-                        + "," + lsValue + "," + liDataType.ToString() + "," + iAttributes.ToString() + "," + ldMin.ToString() + "," + ldMax.ToString() + "," + lsExtAttribute
+                        + "," + lsValue + "," + liDataType.ToString() + "," + iAttributes.ToString() + "," + ldMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + ldMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + lsExtAttribute
                         + "," + lsCreatorType + "," + lsMapping + "," + lsRelevance + "," + lsLookupTypeCode + "," + lsListAttribute
                         + ")";
 
