@@ -55,6 +55,7 @@ namespace wkfAccess {
 
 			Int32 lSerial = (Int32)Params[4];
 			moConn.StartSession();
+			try {
 
 			RetVal = Convert.ToInt32( modGeneral.GetNextID( moConn, -19 ) );
 
@@ -70,7 +71,9 @@ namespace wkfAccess {
 			if (moConn.ExecuteNonQuery(sSQL) == 0) {
 				RetVal = -1;
 			}
-			moConn.EndSession(true);
+			} finally {
+				moConn.EndSession(true);
+			}
 			return RetVal;
 		}
 
