@@ -90,20 +90,22 @@ namespace wkfAccess {
 			IListIterator oRS = null;
 
 			OpenConn();
-
-			modGeneral.Log(LogType.INFO, "SQL=" + psSQL);
-
-			DbCommand oCmd = moConn.CreateCommand();
-			oCmd.CommandType = CommandType.Text;
-			oCmd.CommandText = psSQL;
-			oCmd.Connection = moConn;
-
 			DataTable oTable = new DataTable();
-			var da = AdoFactoryManager.GetFactory("Access").CreateDataAdapter();
-			da.SelectCommand = oCmd;
-			da.Fill(oTable);
+			try {
+				modGeneral.Log(LogType.INFO, "SQL=" + psSQL);
 
-			CloseConn();
+				DbCommand oCmd = moConn.CreateCommand();
+				oCmd.CommandType = CommandType.Text;
+				oCmd.CommandText = psSQL;
+				oCmd.Connection = moConn;
+
+				var da = AdoFactoryManager.GetFactory("Access").CreateDataAdapter();
+				da.SelectCommand = oCmd;
+				da.Fill(oTable);
+				oCmd.Dispose();
+			} finally {
+				CloseConn();
+			}
 
 			// create the rs that will be returned to the caller.
 			var crsList = new CRSList();
@@ -120,14 +122,17 @@ namespace wkfAccess {
 
 			int lRetVal = 0;
 			OpenConn();
-			var oCmd = moConn.CreateCommand();
-			oCmd.CommandText = psQuery;
-			oCmd.CommandType = CommandType.Text;
-			oCmd.Connection = moConn;
+			try {
+				var oCmd = moConn.CreateCommand();
+				oCmd.CommandText = psQuery;
+				oCmd.CommandType = CommandType.Text;
+				oCmd.Connection = moConn;
 
-			lRetVal = oCmd.ExecuteNonQuery();
-			modGeneral.Log( LogType.INFO, string.Format( "RowsAffected={0}", lRetVal ) );
-			CloseConn();
+				lRetVal = oCmd.ExecuteNonQuery();
+				modGeneral.Log( LogType.INFO, string.Format( "RowsAffected={0}", lRetVal ) );
+			} finally {
+				CloseConn();
+			}
 			return lRetVal;
 		}
 
@@ -141,14 +146,17 @@ namespace wkfAccess {
 
 			modGeneral.Log( LogType.INFO, "SQL=" + psQuery );
 			OpenConn();
-			var oCmd = moConn.CreateCommand();
-			oCmd.CommandText = psQuery;
-			oCmd.CommandType = System.Data.CommandType.Text;
-			oCmd.Connection = moConn;
-			oRetVal = oCmd.ExecuteScalar();
-			CloseConn();
+			try {
+				var oCmd = moConn.CreateCommand();
+				oCmd.CommandText = psQuery;
+				oCmd.CommandType = System.Data.CommandType.Text;
+				oCmd.Connection = moConn;
+				oRetVal = oCmd.ExecuteScalar();
+			} finally {
+				CloseConn();
+			}
 
-			if (oRetVal != null) {
+			if (oRetVal != null && !(oRetVal is DBNull)) {
 				sRetVal = Convert.ToString(oRetVal);
 			} else {
 				sRetVal = psDefaultValue;
@@ -183,11 +191,13 @@ namespace wkfAccess {
 			modGeneral.Log(LogType.INFO, "SQL=" + psSQL);
 
 			DataTable oTable = new DataTable();
-			var da = AdoFactoryManager.GetFactory("Access").CreateDataAdapter();
-			da.SelectCommand = CreateCommand(psSQL, paValues);
-			da.Fill(oTable);
-
-			CloseConn();
+			try {
+				var da = AdoFactoryManager.GetFactory("Access").CreateDataAdapter();
+				da.SelectCommand = CreateCommand(psSQL, paValues);
+				da.Fill(oTable);
+			} finally {
+				CloseConn();
+			}
 
 			var crsList = new CRSList();
 			crsList.Init(oTable);
@@ -198,17 +208,25 @@ namespace wkfAccess {
 		public int ExecuteNonQuery(string psQuery, params object[] paValues) {
 			modGeneral.Log(LogType.INFO, "SQL=" + psQuery);
 			OpenConn();
-			int lRetVal = CreateCommand(psQuery, paValues).ExecuteNonQuery();
-			modGeneral.Log(LogType.INFO, string.Format("RowsAffected={0}", lRetVal));
-			CloseConn();
+			int lRetVal = 0;
+			try {
+				lRetVal = CreateCommand(psQuery, paValues).ExecuteNonQuery();
+				modGeneral.Log(LogType.INFO, string.Format("RowsAffected={0}", lRetVal));
+			} finally {
+				CloseConn();
+			}
 			return lRetVal;
 		}
 
 		public string ExecuteScalar(string psQuery, string psDefaultValue, params object[] paValues) {
 			modGeneral.Log(LogType.INFO, "SQL=" + psQuery);
 			OpenConn();
-			object oRetVal = CreateCommand(psQuery, paValues).ExecuteScalar();
-			CloseConn();
+			object oRetVal = null;
+			try {
+				oRetVal = CreateCommand(psQuery, paValues).ExecuteScalar();
+			} finally {
+				CloseConn();
+			}
 			string sRetVal = (oRetVal != null && oRetVal != DBNull.Value) ? Convert.ToString(oRetVal) : psDefaultValue;
 			modGeneral.Log(LogType.INFO, "Result=" + sRetVal);
 			return sRetVal;
