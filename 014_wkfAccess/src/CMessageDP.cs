@@ -222,7 +222,7 @@ namespace wkfAccess
             if (this.moConn.ExecuteNonQuery(sQuery) > 0)
             {
                 lsMessageToken = "\"MSG:" + liMessageType + "\"" + DEFAULT_COUNT_STR;
-                lsMessageToken = string.Format("'" + Convert.ToString(liMessageID), lsMessageToken) + "'";
+                lsMessageToken = "'" + liMessageID.ToString(lsMessageToken) + "'";
                 sQuery = " UPDATE tblMessages SET MessageToken = " + lsMessageToken + " WHERE MessageID = " + liMessageID;
                 this.moConn.ExecuteNonQuery(sQuery);
             }
