@@ -127,7 +127,7 @@ namespace wkfAccess
 			double dMax = (double)Params[6];
 			int lParameterType = (int)Params[7];
 
-			if (!string.IsNullOrEmpty(sTextValue) && sTextValue.Trim().Length == 0) {
+			if (string.IsNullOrEmpty(sTextValue) || sTextValue.Trim().Length == 0) {
 				sTextValue = "NULL";
 				numericValueInStringForQuery = "NULL";
 			} else {
@@ -181,8 +181,8 @@ namespace wkfAccess
 				" ,TextValue = " + sTextValue +
 				" ,DataType = " + lDataType.ToString() +
 				" ,[Attributes] = " + lAttributes.ToString() +
-				" ,[Min] = " + dMin.ToString() +
-				" ,[Max] = " + dMax.ToString() +
+				" ,[Min] = " + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+				" ,[Max] = " + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) +
 				" ,ParameterType = " + lParameterType.ToString() +
 				" ,NumericValue = " + numericValueInStringForQuery +
 				" ,EntityID = " + lActivityInstanceID.ToString() +
@@ -230,7 +230,7 @@ namespace wkfAccess
 			double dMax = (double)Params[6];
 			int lParameterType = (int)Params[7];
 
-			if (!string.IsNullOrEmpty(sTextValue) && sTextValue.Trim().Length == 0) {
+			if (string.IsNullOrEmpty(sTextValue) || sTextValue.Trim().Length == 0) {
 				sTextValue = "NULL";
 				numericValueInStringForQuery = "NULL";
 			} else {
@@ -271,23 +271,28 @@ namespace wkfAccess
 			int EntityTypeToUse = (int)Params[13];
 
 			moConn.StartSession();
-			PIReleventDataID = System.Convert.ToInt32(modGeneral.GetNextID(moConn, -21));
-			string sSQL = "INSERT INTO tblPIReleventData " +
-				" (PIReleventDataID,FKProcInstanceID,ParameterName,TextValue," +
-				" DataType,[Attributes],[Min],[Max],ParameterType,NumericValue,EntityID," +
-				" EntityType, TaskIndex, ResourceID, ResourceType, ResourceName)" +
-				" VALUES (" + PIReleventDataID.ToString() + "," + FKProcInstanceID.ToString() +
-				"," + sParameterName + "," + sTextValue + "," + lDataType.ToString() + "," +
-				lAttributes.ToString() + "," + dMin.ToString() + "," + dMax.ToString() + "," +
-				lParameterType.ToString() + "," + numericValueInStringForQuery + "," + lActivityInstanceID.ToString() + "," +
-				EntityTypeToUse.ToString() + "," + lTaskIndex.ToString() + "," + sResourceID + "," +
-				sResourceType + "," + sResourceName + ")";
-			if (moConn.ExecuteNonQuery(sSQL) == 0)
+			try
 			{
-				PIReleventDataID = -1;
+				PIReleventDataID = System.Convert.ToInt32(modGeneral.GetNextID(moConn, -21));
+				string sSQL = "INSERT INTO tblPIReleventData " +
+					" (PIReleventDataID,FKProcInstanceID,ParameterName,TextValue," +
+					" DataType,[Attributes],[Min],[Max],ParameterType,NumericValue,EntityID," +
+					" EntityType, TaskIndex, ResourceID, ResourceType, ResourceName)" +
+					" VALUES (" + PIReleventDataID.ToString() + "," + FKProcInstanceID.ToString() +
+					"," + sParameterName + "," + sTextValue + "," + lDataType.ToString() + "," +
+					lAttributes.ToString() + "," + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
+					lParameterType.ToString() + "," + numericValueInStringForQuery + "," + lActivityInstanceID.ToString() + "," +
+					EntityTypeToUse.ToString() + "," + lTaskIndex.ToString() + "," + sResourceID + "," +
+					sResourceType + "," + sResourceName + ")";
+				if (moConn.ExecuteNonQuery(sSQL) == 0)
+				{
+					PIReleventDataID = -1;
+				}
 			}
-
-			moConn.EndSession(true);
+			finally
+			{
+				moConn.EndSession(true);
+			}
 
 			return PIReleventDataID;
 		}
