@@ -106,6 +106,8 @@ namespace wkfAccess
 
             //Insert Into Database
             this.moConn.StartSession();
+            try
+            {
 
             liReturn = Convert.ToInt32(modGeneral.GetNextID(this.moConn, -16));
 
@@ -118,7 +120,11 @@ namespace wkfAccess
             {
                 liReturn = -1;
             }
-            this.moConn.EndSession(true);
+            }
+            finally
+            {
+                this.moConn.EndSession(true);
+            }
             return liReturn;
 
         }
