@@ -113,7 +113,7 @@ namespace wkfAccess
             string lsScheduledEndTime = modGeneral.ConvertDateTimeIntoSQLFormat ((DateTime)Params[4]);
             int liState = (int)Params[5];
             int liPriority = (int)Params[6];
-            string lsScheduledTimeOut = modGeneral.ConvertDateIntoSQLFormat((DateTime)Params[7]);
+            string lsScheduledTimeOut = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)Params[7]);
             string lsGuid = "'"+modGeneral.GetQuotedString((string)Params[8],true)+"'";
             int liParentProcInstanceID = (int)Params[9];
             if (liParentProcInstanceID <= 0)
@@ -123,7 +123,7 @@ namespace wkfAccess
             else
             {
                 lsSQL = "SELECT TreeID FROM tblProcessInstance WHERE ProcInstanceID = " + liParentProcInstanceID.ToString();
-                lsGUID = moConn.ExecuteScalar(lsSQL, "");
+                lsGUID = "'" + modGeneral.GetQuotedString(moConn.ExecuteScalar(lsSQL, ""), true) + "'";
             }
             string lsCreatorType = (string)Params[10];
             if (lsCreatorType.Length > 0)
@@ -147,6 +147,8 @@ namespace wkfAccess
                 lsNote = "NULL"; // Null for memo
 
             moConn.StartSession();
+            try
+            {
             liResult = Convert.ToInt32(modGeneral.GetNextID(moConn, -11));
 
             lsSQL = "INSERT INTO tblProcessInstance " +
@@ -175,7 +177,11 @@ namespace wkfAccess
             {
                 liResult = -1;
             }
-            moConn.EndSession(true);
+            }
+            finally
+            {
+                moConn.EndSession(true);
+            }
 
             return liResult;
         }
@@ -228,7 +234,7 @@ namespace wkfAccess
             string lsScheduledEndTime = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)Params[4]);
             int liState = (int)Params[5];
             int liPriority = (int)Params[6];
-            string lsScheduledTimeOut = modGeneral.ConvertDateIntoSQLFormat((DateTime)Params[7]);
+            string lsScheduledTimeOut = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)Params[7]);
             string lsGuid = "'" + modGeneral.GetQuotedString((string)Params[8], true) + "'";
             int liParentProcInstanceID = (int)Params[9];
             string lsCreatorType = (string)Params[10];
@@ -282,6 +288,8 @@ namespace wkfAccess
             bool lbResult = false;
             string lsSQL = string.Empty;
             moConn.StartSession();
+            try
+            {
             if (!pPreserveOldState)
                 lsSQL = "UPDATE tblProcessInstance SET [State] = " + pSubState.ToString();
             else
@@ -299,7 +307,11 @@ namespace wkfAccess
             {
                 lbResult = true;
             }
-            moConn.EndSession(true);
+            }
+            finally
+            {
+                moConn.EndSession(true);
+            }
             return lbResult;
         }
     }
