@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using WkfHelper;
 using modWkflib;
 
@@ -106,8 +107,8 @@ namespace wkfAccess
                 " ,[DefaultValue] =" + lsDefaultValue +
                 " ,[Attributes] =" + liAttributes.ToString() +
                 " ,[ParameterType] =" + liParameterType.ToString() +
-                " ,[Min] =" + ldMin.ToString() +
-                " ,[Max] =" + ldMax.ToString() +
+                " ,[Min] =" + ldMin.ToString(CultureInfo.InvariantCulture) +
+                " ,[Max] =" + ldMax.ToString(CultureInfo.InvariantCulture) +
                 " ,CreatorType =" + liCreatorType.ToString() +
                 " ,ExtendedAttributes =" + lsExtendedAttributes +
                 " ,Relevance = " + lsRelevance +
@@ -164,6 +165,8 @@ namespace wkfAccess
                 lsListAttribute = "NULL";
 
             moConn.StartSession();
+            try
+            {
             //Use the generic object ID generator to create a new unique object id
             liNewID = System.Convert.ToInt32(modGeneral.GetNextID(moConn, (int)ObjectIdResource.okWkfProcessParameter));
             
@@ -171,12 +174,18 @@ namespace wkfAccess
                     " (ParameterID,FKProcDefID,[ParameterName],[DisplayName], [DataType],[DefaultValue],[Attributes],[ParameterType],[Min],[Max], CreatorType,ExtendedAttributes,Relevance,LookupTypeCode,ListAttribute) " +
                     " VALUES (" + liNewID.ToString() + "," + liProcessID.ToString() + "," + lsName + "," + lsDisplayName + "," +
                         liDataType.ToString() + "," + lsDefaultValue + "," + liAttributes.ToString() + "," + liParameterType.ToString() + "," +
-                        ldMin.ToString() + "," + ldMax.ToString() + "," + liCreatorType.ToString() + "," + lsExtendedAttributes + "," +
+                        ldMin.ToString(CultureInfo.InvariantCulture) + "," + ldMax.ToString(CultureInfo.InvariantCulture) + "," + liCreatorType.ToString() + "," + lsExtendedAttributes + "," +
                         lsRelevance + "," + lsLookupTypeCode + "," + lsListAttribute +
                         ")";
             
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
                 liNewID = NEW_OBJECT_ID; //insert failed                
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return liNewID;
         }
