@@ -219,6 +219,8 @@ namespace wkfAccess
 			int lSplitType = (int)Params[5];
 
 			moConn.StartSession();
+			try
+			{
 			iSplitInstanceID = System.Convert.ToInt32(modGeneral.GetNextID(moConn, -15));
 			string sSQL = "INSERT INTO tblProcSplitInstance" +
 				"  (SplitInstanceID,ParentID,FKThreadInstanceID,FKPathInstanceID,FKProcInstanceID,[State],SplitType)" +
@@ -228,6 +230,12 @@ namespace wkfAccess
 			if (moConn.ExecuteNonQuery(sSQL) == 0)
 			{
 				iSplitInstanceID = -1;
+			}
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
 			}
 
 			moConn.EndSession(true);
