@@ -94,6 +94,9 @@ namespace wkfAccess
             string _proc_def_id = "'" + modGeneral.GetQuotedString((string)Params[3], true) + "'";
 
             moConn.StartSession();
+            bool lbCompleted = false;
+            try
+            {
             //Use the generic object ID generator to create a new unique object id
             liNewID = System.Convert.ToInt32(modGeneral.GetNextID(moConn, (int)ObjectIdResource.okWkfSwitch));
             string lsSQL = "INSERT INTO tblSwitches " +
@@ -101,7 +104,12 @@ namespace wkfAccess
                         " VALUES (" + liNewID.ToString() + "," + islct_type.ToString() + "," + dispname + "," + progID + "," + _proc_def_id + ")";
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
                 liNewID = -1; //insert failed
-            moConn.EndSession(true);
+            lbCompleted = true;
+            }
+            finally
+            {
+                moConn.EndSession(lbCompleted);
+            }
             return liNewID;
 
         }
