@@ -18,6 +18,7 @@ namespace wkfAccess {
             IListIterator listIterator = moConn.Execute(str3);
             if (listIterator.Count() == 0) {
                 listIterator = null;
+                vProcInstanceIDs = vParentProcInstanceID.ToString();
                 return;
             }
             listIterator.Reset();
@@ -127,7 +128,7 @@ namespace wkfAccess {
                 moConn.ExecuteNonQuery(sql);
             }
             moConn.EndSession(true);
-            return false;
+            return true;
         }
 
         public bool PauseProcess(int pivProcInstanceID) {
