@@ -68,8 +68,9 @@ namespace wkfAHAdpators
                     }
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Log(LogHelper.LogType.ERROR, null, ex, "Failed to get instance of {0} from {1}", psClassId, psAssembly);
                 return null;
             }
 
