@@ -93,7 +93,7 @@ namespace Wkfdesigner {
                 return llRetVal;
             }
 
-            if (poActivityCatelogDP.NameExist(msName))
+            if ((meEditMode == wkfEditModeEnum.emNew || (mbNameChanged == true && msName != msOldName)) && poActivityCatelogDP.NameExist(msName))
             {
                 Renrato.Common.modErrorHandling.RaiseError(8198, "CActivityCategory:Validate", msName);
             }
@@ -106,7 +106,7 @@ namespace Wkfdesigner {
             set {
                 if (meEditMode == wkfEditModeEnum.emReadOnly)
                     Renrato.Common.modErrorHandling.RaiseError(8192, "CActivityCategory:Name");
-                msOldName = msName;
+                if (mbNameChanged == false) msOldName = msName;
                 msName = value.Trim();
                 mbIsDirty = true;
                 mbNameChanged = true;
