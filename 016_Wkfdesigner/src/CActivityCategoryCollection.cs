@@ -94,7 +94,7 @@ namespace Wkfdesigner
 
         public bool Exist(int vntindexKey)
         {
-            return this.mcolActivityCatlog[vntindexKey] != null;
+            return vntindexKey >= 0 && vntindexKey < this.mcolActivityCatlog.Count && this.mcolActivityCatlog[vntindexKey] != null;
         }
 
         public bool Exist(string vntindexKey)
