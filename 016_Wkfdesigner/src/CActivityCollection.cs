@@ -105,7 +105,7 @@ namespace Wkfdesigner
 
         public bool Exist(int vntindexKey)
         {
-            return mcolActivities[vntindexKey] != null;
+            return vntindexKey >= 0 && vntindexKey < mcolActivities.Count && mcolActivities[vntindexKey] != null;
         }
 
         public bool Exist(string vntindexKey)
