@@ -97,7 +97,14 @@ namespace Wkfdesigner
 				}
 
 				mMapping = value;
-				maAttributes |= 4;
+				if(string.IsNullOrEmpty(value))
+				{
+					maAttributes &= ~4;
+				}
+				else
+				{
+					maAttributes |= 4;
+				}
 				mbIsDirty = true;
 			}
 		}
@@ -214,7 +221,7 @@ namespace Wkfdesigner
 				}
 				else
 				{
-					IsNullValue = object.Equals(mvValue ,null);
+					IsNullValue = object.Equals(mvValue ,null) || (value is string && ((string)value).Length > 0 && ((string)value).Trim().Length == 0);
 				}
 				mbIsDirty = true;
 			}
@@ -283,6 +290,7 @@ namespace Wkfdesigner
 				switch(meDataType)
 				{
 					case wkfDataTypeEnum.dtDate :
+					case wkfDataTypeEnum.dtDateTime :
 						mdMin = DateTime.FromOADate(value).ToOADate();
 						break;
 					case wkfDataTypeEnum.dtTime :
@@ -316,6 +324,7 @@ namespace Wkfdesigner
 				switch(meDataType)
 				{
 					case wkfDataTypeEnum.dtDate :
+					case wkfDataTypeEnum.dtDateTime :
 						mdMax = DateTime.FromOADate(value).ToOADate();
 						break;
 					case wkfDataTypeEnum.dtTime :
