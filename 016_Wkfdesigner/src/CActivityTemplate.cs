@@ -106,7 +106,10 @@ namespace Wkfdesigner
 				{
 					modErrorHandling.RaiseError(gcErr_ReadOnlyError, "CActivityTemplate:ClassID");
 				}
-				this.msOldClassID = this.msClassID;
+				if (!this.mbClassIDChanged)
+				{
+					this.msOldClassID = this.msClassID;
+				}
 				this.msClassID = value.Trim();
 				this.mbIsDirty = true;
 				this.mbClassIDChanged = true;
@@ -223,9 +226,11 @@ namespace Wkfdesigner
 				modErrorHandling.RaiseError(gcErr_ActivityTemplateClassIDRequired, "CActivityTemplate:Validate");
 				return false;
 			}
-			if (poActivityTemplateDP.TemplateExist(this.msClassID)==true)
+			if ((this.meEditMode == wkfEditModeEnum.emNew || (this.mbClassIDChanged && this.msClassID != this.msOldClassID)) &&
+				poActivityTemplateDP.TemplateExist(this.msClassID)==true)
 			{
 				modErrorHandling.RaiseError(gcErr_ActivityTemplateClassIDExist, "CActivityTemplate:Validate", this.msName);
+				return false;
 			}
 			return true;
 		}

@@ -205,6 +205,34 @@ namespace DesignerTests
             }
         }
 
+        // Job 1: a saved template whose class ID is changed twice is saved under the last one.
+        [Fact]
+        public void TemplateClassIDChangedTwiceIsSaved()
+        {
+            CWkfDesigner loDesigner = Mount();
+            string sClassID = NewName("Activities.Test");
+            CActivityTemplate loTemplate = new CActivityTemplate();
+            loTemplate.Name = "Renamed step";
+            loTemplate.ClassID = sClassID;
+            loTemplate.Category = "Notification";
+            loTemplate.ActivityType = wkfActivityTypeEnum.atAtomic;
+            loDesigner.SaveActivityTemplate(loTemplate);
+            try
+            {
+                loTemplate = loDesigner.ActivityTemplateByID(sClassID);
+                loTemplate.ClassID = sClassID + "b";
+                loTemplate.ClassID = sClassID + "c";
+                loDesigner.SaveActivityTemplate(loTemplate);
+                Assert.Null(loDesigner.ActivityTemplateByID(sClassID));
+                Assert.Equal("Renamed step", loDesigner.ActivityTemplateByID(sClassID + "c").Name);
+            }
+            finally
+            {
+                loDesigner.DeleteActivityTemplate(sClassID);
+                loDesigner.DeleteActivityTemplate(sClassID + "c");
+            }
+        }
+
         // Job 2: a definition with activities, switches, conditions, process and activity parameters and
         // properties is saved, loaded back by a second designer and deleted.
         [Fact]
