@@ -93,7 +93,7 @@ namespace Wkfdesigner
 
         public bool Exist(int vntindexKey)
         {
-            return this.mcolActivityTemplate[vntindexKey] != null;
+            return vntindexKey >= 0 && vntindexKey < this.mcolActivityTemplate.Count && this.mcolActivityTemplate[vntindexKey] != null;
         }
 
         public bool Exist(string vntindexKey)
