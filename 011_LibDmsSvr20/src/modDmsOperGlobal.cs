@@ -382,7 +382,7 @@ namespace LibDmsSvr20
 
             set
             {
-                mbIsNull = value;
+                IsNullValue = value;
             }
         }
 
@@ -1104,7 +1104,7 @@ namespace LibDmsSvr20
 
             set
             {
-                mbIsNull = value;
+                IsNullValue = value;
             }
         }
 
@@ -1206,7 +1206,7 @@ namespace LibDmsSvr20
 
             set
             {
-                mbIsNull = value;
+                IsNullValue = value;
             }
         }
 
@@ -1306,7 +1306,7 @@ namespace LibDmsSvr20
 
             set
             {
-                mbIsNull = value;
+                IsNullValue = value;
             }
         }
 
@@ -1410,7 +1410,7 @@ namespace LibDmsSvr20
 
             set
             {
-                mbIsNull = value;
+                IsNullValue = value;
             }
         }
 
