@@ -116,7 +116,7 @@ namespace Wkfdesigner
         }
         public bool Exist(int vntindexKey)
         {
-            return this.Item(vntindexKey) != null;
+            return vntindexKey >= 0 && vntindexKey < mCol.Count && this.Item(vntindexKey) != null;
         }
         public bool Exist(string vntindexKey)
         {

@@ -156,7 +156,7 @@ namespace Wkfdesigner
         #region Public Members
         public bool Exist(int vntindexKey)
         {
-            return mcolATParameters[vntindexKey] != null;
+            return vntindexKey >= 0 && vntindexKey < mcolATParameters.Count && mcolATParameters[vntindexKey] != null;
         }
         public bool Exist(string vntindexKey)
         {

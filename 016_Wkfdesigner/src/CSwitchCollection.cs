@@ -23,7 +23,7 @@ namespace Wkfdesigner
 		}
 		public bool Exist(int vntindexKey)
 		{
-			return mcolSwitches[vntindexKey] != null;
+			return vntindexKey >= 0 && vntindexKey < mcolSwitches.Count && mcolSwitches[vntindexKey] != null;
 		}
 		public bool Exist(string vntindexKey)
 		{

@@ -165,7 +165,7 @@ namespace Wkfdesigner
         #region  Exist
         public bool Exist(int vntindexKey)
         {
-            return (mcolTransistions[vntindexKey] != null);
+            return (vntindexKey >= 0 && vntindexKey < mcolTransistions.Count && mcolTransistions[vntindexKey] != null);
         }
 
         public bool Exist(string vntindexKey)

@@ -59,7 +59,7 @@ namespace Wkfdesigner
 
 		public bool Exist(int vntindexKey)
 		{
-			return (mcolWorkflowDef[vntindexKey] != null);
+			return (vntindexKey >= 0 && vntindexKey < mcolWorkflowDef.Count && mcolWorkflowDef[vntindexKey] != null);
 		}
 
 		public bool Exist(string vntindexKey)

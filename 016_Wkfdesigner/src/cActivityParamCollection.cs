@@ -147,7 +147,7 @@ namespace Wkfdesigner
         }
         public bool Exist(int vntindexKey)
         {
-            return (mcolParameters[vntindexKey] != null);
+            return (vntindexKey >= 0 && vntindexKey < mcolParameters.Count && mcolParameters[vntindexKey] != null);
         }
 
         public bool Exist(string vntindexKey)
