@@ -73,7 +73,10 @@ namespace Wkfdesigner
 
                 }
                 mMapping = value;
-                maAttributes |= 0x4;
+                if (string.IsNullOrEmpty(value))
+                    maAttributes &= ~0x4;
+                else
+                    maAttributes |= 0x4;
                 this.mbIsDirty = true;
             }//end set Mapping
         }//end property mMapping
@@ -356,6 +359,7 @@ namespace Wkfdesigner
                 switch (meDataType)
                 {
                 case wkfDataTypeEnum.dtDate:
+                case wkfDataTypeEnum.dtDateTime:
                         mdMin = DateTime.FromOADate((double)value).ToOADate();
                         break;
                 case wkfDataTypeEnum.dtTime:
@@ -394,6 +398,7 @@ namespace Wkfdesigner
                 switch (meDataType)
                 {
                 case wkfDataTypeEnum.dtDate:
+                case wkfDataTypeEnum.dtDateTime:
                         mdMax = DateTime.FromOADate((double)value).ToOADate();
                         break;
                 case wkfDataTypeEnum.dtTime:
