@@ -96,6 +96,7 @@ namespace Wkfdesigner {
             if ((meEditMode == wkfEditModeEnum.emNew || (mbNameChanged == true && msName != msOldName)) && poActivityCatelogDP.NameExist(msName))
             {
                 Renrato.Common.modErrorHandling.RaiseError(8198, "CActivityCategory:Validate", msName);
+                return llRetVal;
             }
 
             return true;
