@@ -163,7 +163,7 @@ namespace mrg
 			foreach(string s in msAttribute.Split(new string[] { ";" },StringSplitOptions.RemoveEmptyEntries))
 			{
 				string[] oAttr = s.Split(new string[] { "=" },2,StringSplitOptions.None);
-				odAttr.Add(oAttr[0], oAttr[1]);
+				odAttr[oAttr[0]] = oAttr[1];
 			}
 			//2. Return the attribute.
 			if(odAttr.ContainsKey(psAttribute))
@@ -656,9 +656,9 @@ namespace mrg
 						}
 					}
 				}
-				catch (SqlException err)
+				catch (OleDbException err)
 				{
-					//Handle only SQLException errors out here only.
+					//Handle only OleDbException errors out here only.
 					int iErrNo = 0;
 					string sErrDesc = string.Empty;
 					string sErrDetails = string.Empty;
@@ -668,9 +668,9 @@ namespace mrg
 
 					if (moDBConn != null)
 					{
-						foreach (SqlError oErr in err.Errors)
+						foreach (OleDbError oErr in err.Errors)
 						{
-							sErrDetails += "[" + oErr.Server + "#" + oErr.Number + "][" + oErr.Source + "][" + oErr.State + "] " + oErr.Message + Environment.NewLine;
+							sErrDetails += "[" + oErr.Source + "#" + oErr.NativeError + "][" + oErr.SQLState + "] " + oErr.Message + Environment.NewLine;
 						}
 					}
 
