@@ -41,13 +41,13 @@ namespace mrg
         internal static string GetDecimalSeparator()
         {
 
-            return System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencyDecimalSeparator;
+            return System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
 
         }
 
         internal static string GetThousandSeparator()
         {
-            return System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.CurrencyGroupSeparator;
+            return System.Threading.Thread.CurrentThread.CurrentCulture.NumberFormat.NumberGroupSeparator;
 
         }
 
