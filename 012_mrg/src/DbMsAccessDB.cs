@@ -84,7 +84,7 @@ namespace mrg
             foreach (string lsAttr in laAttrs)
             {
                 string[] laAttrSet = lsAttr.Split(new string[] { "=" }, 2, StringSplitOptions.None);
-                loDictAttrib.Add(laAttrSet[0], laAttrSet[1]);
+                loDictAttrib[laAttrSet[0]] = laAttrSet[1];
             }
             if (loDictAttrib.ContainsKey(psAttribute))
             {

@@ -284,7 +284,7 @@ namespace mrg
             Dictionary<string, string> attributeDict = new Dictionary<string, string>(); foreach (string attribute in psAttributeStr.Split(new string[] { ";" }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string[] attributePair = attribute.Split(new string[] { "=" }, 2, StringSplitOptions.None);
-                attributeDict.Add(attributePair[0], attributePair[1]);
+                attributeDict[attributePair[0]] = attributePair[1];
             }
             if (attributeDict.ContainsKey(psAttribute))
             {
