@@ -88,7 +88,7 @@ namespace mrg
             foreach (var item in msAttribute.Split(cDelim, StringSplitOptions.RemoveEmptyEntries))
             {
                 char[] cMixDelim = new char[] { '=' };
-                string[] sDict = item.Split(cMixDelim);
+                string[] sDict = item.Split(cMixDelim, 2);
                 oDictHelper[sDict[0]] = sDict[1];
             }
 
