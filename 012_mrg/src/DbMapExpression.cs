@@ -431,7 +431,7 @@ namespace mrg
 
 		private object GetDecimalValue(DbDataRow poDataRow)
 		{
-			decimal ldecResult = 0m;
+			decimal ldecResult = (meExpressionOperator == DbExpressionOperatorEnum.oMultiply) ? 1m : 0m;
 			object loOperand = null;
 			DbColumn loMapColumn = null;
 
@@ -457,6 +457,7 @@ namespace mrg
 				if (loVariable.VariableType == DbMapVariable.MapVariableTypeEnum.mtColumnValue)
 				{
 					loMapColumn = (DbColumn) loVariable.Value;
+					loOperand = null;
 					if (!poDataRow.Isnullvalue(loMapColumn.ColumnName))
 					{
 						loOperand = poDataRow[loMapColumn.ColumnName];
@@ -486,7 +487,7 @@ namespace mrg
 
 		private double GetDoubleValue(DbDataRow poDataRow)
 		{
-			double ldblResult = 0.0;
+			double ldblResult = (meExpressionOperator == DbExpressionOperatorEnum.oMultiply) ? 1.0 : 0.0;
 			double ldblOperand = 0.0;
 			DbColumn loMapColumn = null;
 
@@ -513,6 +514,7 @@ namespace mrg
 				if (loVariable.VariableType == DbMapVariable.MapVariableTypeEnum.mtColumnValue)
 				{
 					loMapColumn = (DbColumn) loVariable.Value;
+					ldblOperand = 0.0;
 					if (!poDataRow.Isnullvalue(loMapColumn.ColumnName))
 					{
 						ldblOperand = Convert.ToDouble(poDataRow[loMapColumn.ColumnName]);
@@ -542,7 +544,7 @@ namespace mrg
 
 		private int GetIntegerValue(DbDataRow poDataRow)
 		{
-			int liResult = 0;
+			int liResult = (meExpressionOperator == DbExpressionOperatorEnum.oMultiply) ? 1 : 0;
 			int liOperand = 0;
 			DbColumn loMapColumn = null;
 
@@ -569,6 +571,7 @@ namespace mrg
 				if (loVariable.VariableType == DbMapVariable.MapVariableTypeEnum.mtColumnValue)
 				{
 					loMapColumn = (DbColumn) loVariable.Value;
+					liOperand = 0;
 					if (!poDataRow.Isnullvalue(loMapColumn.ColumnName))
 					{
 						liOperand = Convert.ToInt32(poDataRow[loMapColumn.ColumnName]);
@@ -598,7 +601,7 @@ namespace mrg
 
 		private float GetSingleValue(DbDataRow poDataRow)
 		{
-			float lflResult = 0.0F;
+			float lflResult = (meExpressionOperator == DbExpressionOperatorEnum.oMultiply) ? 1.0F : 0.0F;
 			float lflOperand = 0.0F;
 			DbColumn loMapColumn = null;
 
@@ -625,6 +628,7 @@ namespace mrg
 				if (loVariable.VariableType == DbMapVariable.MapVariableTypeEnum.mtColumnValue)
 				{
 					loMapColumn = (DbColumn) loVariable.Value;
+					lflOperand = 0.0F;
 					if (!poDataRow.Isnullvalue(loMapColumn.ColumnName))
 					{
 						lflOperand = Convert.ToSingle(poDataRow[loMapColumn.ColumnName]);
@@ -681,6 +685,7 @@ namespace mrg
 				if (loVariable.VariableType == DbMapVariable.MapVariableTypeEnum.mtColumnValue)
 				{
 					loMapColumn = (DbColumn) loVariable.Value;
+					lldbOperand = 0.0;
 					if (!poDataRow.Isnullvalue(loMapColumn.ColumnName))
 					{
 						lldbOperand = ToOADateDouble(poDataRow[loMapColumn.ColumnName]);
