@@ -93,7 +93,7 @@ namespace mrg
                                     case (int)DataTypeGroupEnum.dtDate:
                                         if (!poDataRow.Isnullvalue(loColumn.ColumnName))
                                         {
-                                            lvValue = DateTime.FromOADate((double)poDataRow[loColumn.ColumnName]);
+                                            lvValue = (poDataRow[loColumn.ColumnName] is DateTime) ? poDataRow[loColumn.ColumnName] : DateTime.FromOADate((double)poDataRow[loColumn.ColumnName]);
                                         }
                                         else
                                         {
