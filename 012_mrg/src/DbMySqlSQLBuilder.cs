@@ -291,7 +291,7 @@ namespace mrg
 			if (psAttributes.Length != 0)
 			{
 				lsColumns = psAttributes.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
-				lsValue = psAttributeValue.Split(new string[] { "," }, StringSplitOptions.RemoveEmptyEntries);
+				lsValue = psAttributeValue.Split(new string[] { "," }, StringSplitOptions.None);
 				for (int i = 0; i <= lsColumns.GetUpperBound(0); i++)
 				{
 					lOutputNeDataType = (DataTypeGroupEnum)int.Parse(lsColumns[i].Substring(0, System.Math.Min(2, lsColumns[i].Length)));
@@ -691,7 +691,7 @@ namespace mrg
 
 			// If it was a quote character and the slash was added to it. If you trim the 
 			//last character you cause a bad thing to happen by leaving a trailing slash.
-			if (sRet.EndsWith("'") && !sRet.EndsWith("''"))
+			if ((sRet.Length - sRet.TrimEnd('\'').Length) % 2 == 1)
 			{
 				sRet = sRet.Substring(0, sRet.Length - 1);
 			}
@@ -870,7 +870,7 @@ namespace mrg
 						lsCondition = psAlias + "." + DBName(psColumn) + " >= " + psValue;
 						break;
 					case DbConditionOperatorEnum.dcoContains:
-						lsCondition = BitSql(psAlias + "." + DBName(psColumn), psValue) + " = " + psValue;
+						lsCondition = BitSql(psAlias + "." + DBName(psColumn), psValue) + " = 1 ";
 						break;
 					case DbConditionOperatorEnum.dcoDoesNotContain:
 						lsCondition = BitSql(psAlias + "." + DBName(psColumn), psValue) + " = 0 ";
@@ -933,7 +933,7 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 					break;
 				case DbConditionOperatorEnum.dcoYesterday:
-					ldPeriodStartDate = DateTime.Now.AddDays(-1);
+					ldPeriodStartDate = DateTime.Today.AddDays(-1);
 					ldPeriodEndDate = ldPeriodStartDate.AddSeconds(86399);
 
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
@@ -942,7 +942,7 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoToday:
-					ldPeriodStartDate = DateTime.Now;
+					ldPeriodStartDate = DateTime.Today;
 					ldPeriodEndDate = ldPeriodStartDate.AddSeconds(86399);
 
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
@@ -951,7 +951,7 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoTomorrow:
-					ldPeriodStartDate = DateTime.Now.AddDays(1);
+					ldPeriodStartDate = DateTime.Today.AddDays(1);
 					ldPeriodEndDate = ldPeriodStartDate.AddSeconds(86399);
 
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
@@ -1011,7 +1011,7 @@ namespace mrg
 					break;
 
 				case DbConditionOperatorEnum.dcoThisMonth:
-					ldPeriodStartDate = DateTime.Now.AddDays(1 - DateTime.Now.Day);
+					ldPeriodStartDate = DateTime.Today.AddDays(1 - DateTime.Today.Day);
 					ldPeriodEndDate = ldPeriodStartDate.AddMonths(1);
 					ldPeriodEndDate = ldPeriodEndDate.AddSeconds(-1);
 
@@ -1022,7 +1022,7 @@ namespace mrg
 					break;
 				case DbConditionOperatorEnum.dcoLastMonth:
 					ldPeriodStartDate = DateTime.Today.AddDays(1 - DateTime.Today.Day);
-					ldPeriodEndDate = ldPeriodStartDate.AddSeconds(86399);
+					ldPeriodEndDate = ldPeriodStartDate.AddSeconds(-1);
 					ldPeriodStartDate = ldPeriodStartDate.AddMonths(-1);
 
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
@@ -1134,7 +1134,7 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastXYears:
-					ldPeriodStartDate = new DateTime(DateTime.Today.Year + Convert.ToInt32(ldParameterDate1.ToOADate()) + 1, 1, 1);
+					ldPeriodStartDate = new DateTime(DateTime.Today.Year - Convert.ToInt32(ldParameterDate1.ToOADate()), 1, 1);
 					ldPeriodEndDate = DateTime.Now;
 
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
@@ -1285,8 +1285,8 @@ namespace mrg
 					break;
 				case DbConditionOperatorEnum.dcoLastWeek:
 					ldPeriodStartDate = DateTime.Today.AddDays(-1 * ((int)DateTime.Today.DayOfWeek - (int)System.Globalization.CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
-					ldPeriodEndDate = ldPeriodStartDate.AddSeconds(86399);
-					ldPeriodStartDate = ldPeriodStartDate.AddDays(-6); // For US WEEK start with sunday add 
+					ldPeriodEndDate = ldPeriodStartDate.AddDays(-1);
+					ldPeriodStartDate = ldPeriodStartDate.AddDays(-7); // For US WEEK start with sunday add 
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
 					lsFilterEndDate = DBDate(ldPeriodEndDate);
@@ -1315,7 +1315,7 @@ namespace mrg
 					break;
 				case DbConditionOperatorEnum.dcoLastMonth:
 					ldPeriodStartDate = DateTime.Today.AddDays(1 - DateTime.Today.Day);
-					ldPeriodEndDate = ldPeriodStartDate.AddSeconds(86399);
+					ldPeriodEndDate = ldPeriodStartDate.AddSeconds(-1);
 					ldPeriodStartDate = ldPeriodStartDate.AddMonths(-1);
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
@@ -1427,7 +1427,7 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastXYears:
-					ldPeriodStartDate = new DateTime(DateTime.Today.Year + Convert.ToInt32(ldParameterDate1.ToOADate()) + 1, 1, 1);
+					ldPeriodStartDate = new DateTime(DateTime.Today.Year - Convert.ToInt32(ldParameterDate1.ToOADate()), 1, 1);
 					ldPeriodEndDate = DateTime.Now;
 
 					lsFilterStartDate = DBDate(ldPeriodStartDate);
@@ -1569,11 +1569,13 @@ namespace mrg
 					case DbConditionOperatorEnum.dcoEqualto:
 					case DbConditionOperatorEnum.dcoLessThanEqualTo:
 					case DbConditionOperatorEnum.dcoGreaterThanEqualTo:
+					case DbConditionOperatorEnum.dcoNull:
 						lsCondition = psAlias + "." + DBName(psColumn) + " IS NULL ";
 						break;
 					case DbConditionOperatorEnum.dconotequalto:
 					case DbConditionOperatorEnum.dcoLessThan:
 					case DbConditionOperatorEnum.dcoGreaterThan:
+					case DbConditionOperatorEnum.dcoNotNull:
 						lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 						break;
 					default:
