@@ -483,7 +483,7 @@ namespace mrg
 
           if (loSchemaRows != null)
           {
-            moRSTables = loSchemaRows.CopyToDataTable<DataRow>();
+            moRSTables = (loSchemaRows.Length > 0) ? loSchemaRows.CopyToDataTable<DataRow>() : new DataTable();
           }
 
           modGeneral.CloseConnection(moSchemaConnection);

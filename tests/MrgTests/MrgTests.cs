@@ -226,6 +226,24 @@ namespace MrgTests
         }
 
         [Fact]
+        public void Tables_OfDatabaseWithoutTables_IsEmpty()
+        {
+            string lsDb = "mrgtest_nil_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            MariaDbFixture.Run(null, "CREATE DATABASE " + lsDb);
+            try
+            {
+                DbCatalog loCatalog = Open(lsDb);
+
+                Assert.Equal(0, loCatalog.Tables().Count);
+                Assert.False(loCatalog.Tables().Exist("tblItem"));
+            }
+            finally
+            {
+                MariaDbFixture.Run(null, "DROP DATABASE IF EXISTS " + lsDb);
+            }
+        }
+
+        [Fact]
         public void ExportData_WithRefusedLogin_RaisesConnectionError()
         {
             var loCatalog = new DbCatalog();
