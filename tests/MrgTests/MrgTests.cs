@@ -226,6 +226,75 @@ namespace MrgTests
         }
 
         [Fact]
+        public void ExportDataByQuery_IntegerContains_SelectsRowsWithThatBit()
+        {
+            DbCatalog loSource = Open(moDb.Source);
+
+            var loQuery = new DbQuery();
+            loQuery.TableName = "tblItem";
+            var loExpr = new DbConditionExpression();
+            var loCondition = new DbCondition();
+            loCondition.AttributeName = "ItemID";
+            loCondition.Operator = DbConditionOperatorEnum.dcoContains;
+            loCondition.AttributeDataType = DataTypeGroupEnum.dtgNumber;
+            loCondition.ValueType = DbConditionValueTypeEnum.dcvLiteral;
+            loCondition.Value = 2;
+            loExpr.Conditions.Add(loCondition);
+            loQuery.Criteria = loExpr;
+
+            // ItemID 2 and 3 have the bit of 2 set, ItemID 1 has not
+            Assert.Equal(2, loSource.ExportDataByQuery(loQuery).Rows.Count);
+        }
+
+        [Fact]
+        public void ExportDataByQuery_IntegerBeyondInt32_BuildsCondition()
+        {
+            DbCatalog loSource = Open(moDb.Source);
+
+            var loQuery = new DbQuery();
+            loQuery.TableName = "tblItem";
+            var loExpr = new DbConditionExpression();
+            var loCondition = new DbCondition();
+            loCondition.AttributeName = "ItemID";
+            loCondition.Operator = DbConditionOperatorEnum.dcoLessThan;
+            loCondition.AttributeDataType = DataTypeGroupEnum.dtgNumber;
+            loCondition.ValueType = DbConditionValueTypeEnum.dcvLiteral;
+            loCondition.Value = 3000000000L;
+            loExpr.Conditions.Add(loCondition);
+            loQuery.Criteria = loExpr;
+
+            Assert.Equal(3, loSource.ExportDataByQuery(loQuery).Rows.Count);
+        }
+
+        [Fact]
+        public void MapExpression_DateColumnPlusOneDay_GivesNextDay()
+        {
+            DbColumn loCreated = Open(moDb.Source).Tables().Item("tblItem").Columns.Item("CreatedDate");
+            var loRow = new DbDataRow();
+            loRow.Init(((int)DataTypeGroupEnum.dtDateTime).ToString("00") + "CreatedDate");
+            loRow["CreatedDate"] = new DateTime(2024, 3, 2, 9, 15, 5);
+
+            var loExpression = new DbMapExpression();
+            loExpression.Variables.Add(new DbMapVariable { VariableType = DbMapVariable.MapVariableTypeEnum.mtColumnValue, Value = loCreated });
+            loExpression.Variables.Add(new DbMapVariable { VariableType = DbMapVariable.MapVariableTypeEnum.mtConstantValue, Value = 1.0 });
+
+            Assert.Equal(new DateTime(2024, 3, 3, 9, 15, 5), loExpression.GetValue(loRow, DataTypeGroupEnum.dtDateTime));
+        }
+
+        [Fact]
+        public void MapExpression_Multiply_GivesProduct()
+        {
+            var loRow = new DbDataRow();
+            loRow.Init("");
+            var loExpression = new DbMapExpression();
+            loExpression.ExpressionOperator = DbMapExpression.DbExpressionOperatorEnum.oMultiply;
+            loExpression.Variables.Add(new DbMapVariable { VariableType = DbMapVariable.MapVariableTypeEnum.mtConstantValue, Value = 3m });
+            loExpression.Variables.Add(new DbMapVariable { VariableType = DbMapVariable.MapVariableTypeEnum.mtConstantValue, Value = 4.5m });
+
+            Assert.Equal(13.5m, loExpression.GetValue(loRow, DataTypeGroupEnum.dtCurrency));
+        }
+
+        [Fact]
         public void Tables_OfDatabaseWithoutTables_IsEmpty()
         {
             string lsDb = "mrgtest_nil_" + Guid.NewGuid().ToString("N").Substring(0, 8);
