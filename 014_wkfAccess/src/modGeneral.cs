@@ -87,15 +87,21 @@ namespace wkfAccess
             int iTries = 0;
 
             poConn.StartSession();
-            do
+            try
             {
-                int iExistingKey = Convert.ToInt32(oConn.ExecuteScalar("SELECT LastAllocatedKey FROM tblKeyGen WHERE EntityTypeCode = ?", "0", plEntityTypeCode));
-                iNewKey = iExistingKey + 1;
-                iRowsAffected = oConn.ExecuteNonQuery("UPDATE tblKeyGen SET LastAllocatedKey = ? WHERE EntityTypeCode = ? AND LastAllocatedKey = ?", iNewKey, plEntityTypeCode, iExistingKey);
-                iTries++;
+                do
+                {
+                    int iExistingKey = Convert.ToInt32(oConn.ExecuteScalar("SELECT LastAllocatedKey FROM tblKeyGen WHERE EntityTypeCode = ?", "0", plEntityTypeCode));
+                    iNewKey = iExistingKey + 1;
+                    iRowsAffected = oConn.ExecuteNonQuery("UPDATE tblKeyGen SET LastAllocatedKey = ? WHERE EntityTypeCode = ? AND LastAllocatedKey = ?", iNewKey, plEntityTypeCode, iExistingKey);
+                    iTries++;
+                }
+                while (iRowsAffected == 0 && iTries <= MAX_KEY_TRIES);
             }
-            while (iRowsAffected == 0 && iTries <= MAX_KEY_TRIES);
-            poConn.EndSession(true);
+            finally
+            {
+                poConn.EndSession(true);
+            }
 
             if (iRowsAffected == 0)
             {

@@ -77,15 +77,21 @@ namespace wkfmssql
             int liTries = 0;
 
             poConn.StartSession();
-            do
+            try
             {
-                int liExistingKey = Convert.ToInt32(loConn.ExecuteScalar("SELECT LastAllocatedKey FROM tblKeyGen WHERE EntityTypeCode = ?", "0", plEntityTypeCode));
-                liNewKey = liExistingKey + 1;
-                liRowsAffected = loConn.ExecuteNonQuery("UPDATE tblKeyGen SET LastAllocatedKey = ? WHERE EntityTypeCode = ? AND LastAllocatedKey = ?", liNewKey, plEntityTypeCode, liExistingKey);
-                liTries++;
+                do
+                {
+                    int liExistingKey = Convert.ToInt32(loConn.ExecuteScalar("SELECT LastAllocatedKey FROM tblKeyGen WHERE EntityTypeCode = ?", "0", plEntityTypeCode));
+                    liNewKey = liExistingKey + 1;
+                    liRowsAffected = loConn.ExecuteNonQuery("UPDATE tblKeyGen SET LastAllocatedKey = ? WHERE EntityTypeCode = ? AND LastAllocatedKey = ?", liNewKey, plEntityTypeCode, liExistingKey);
+                    liTries++;
+                }
+                while (liRowsAffected == 0 && liTries <= MAX_KEY_TRIES);
             }
-            while (liRowsAffected == 0 && liTries <= MAX_KEY_TRIES);
-            poConn.EndSession(true);
+            finally
+            {
+                poConn.EndSession(true);
+            }
 
             if (liRowsAffected == 0)
             {
