@@ -109,16 +109,21 @@ namespace wkfmysql
          WkfHelper.IListIterator objListIterator = null;
          this.OpenConn();
          modGeneral.Log( LogType.LOGTYP_FULL, "SQL=" + psSQL );
-         DbCommand selectCmd = this.moConn.CreateCommand();
-         selectCmd.CommandType = CommandType.Text;
-         selectCmd.CommandText = psSQL;
-         selectCmd.Connection = this.moConn;
-
          DataTable oRs = new DataTable();
-         DbDataAdapter adapter = AdoFactoryManager.GetFactory("MySQL").CreateDataAdapter();
-         adapter.SelectCommand = selectCmd;
-         adapter.Fill(oRs);
-         this.CloseConn();
+         try
+         {
+            DbCommand selectCmd = this.moConn.CreateCommand();
+            selectCmd.CommandType = CommandType.Text;
+            selectCmd.CommandText = psSQL;
+            selectCmd.Connection = this.moConn;
+
+            DbDataAdapter adapter = AdoFactoryManager.GetFactory("MySQL").CreateDataAdapter();
+            adapter.SelectCommand = selectCmd;
+            adapter.Fill(oRs);
+         } finally
+         {
+            this.CloseConn();
+         }
          CRSList oListIterator = new CRSList();
          oListIterator.Init(oRs);
          objListIterator = oListIterator;
@@ -132,13 +137,18 @@ namespace wkfmysql
          System.String sSQL = System.String.Empty;
          Int32 l = 0;
          this.OpenConn();
-         DbCommand updateCmd = this.moConn.CreateCommand();
-         updateCmd.CommandText = psQuery;
-         updateCmd.CommandType = CommandType.Text;
-         updateCmd.Connection = this.moConn;
-         l = updateCmd.ExecuteNonQuery();
-         modGeneral.Log( LogType.LOGTYP_FULL, String.Format("RowsAffected={0}", l) );
-         this.CloseConn();
+         try
+         {
+            DbCommand updateCmd = this.moConn.CreateCommand();
+            updateCmd.CommandText = psQuery;
+            updateCmd.CommandType = CommandType.Text;
+            updateCmd.Connection = this.moConn;
+            l = updateCmd.ExecuteNonQuery();
+            modGeneral.Log( LogType.LOGTYP_FULL, String.Format("RowsAffected={0}", l) );
+         } finally
+         {
+            this.CloseConn();
+         }
          return l;
       }
 
@@ -148,13 +158,18 @@ namespace wkfmysql
          System.String sRetVal = System.String.Empty;
          modGeneral.Log( LogType.LOGTYP_FULL, "SQL=" + psQuery );
          this.OpenConn();
-         DbCommand readCmd = this.moConn.CreateCommand();
-         readCmd.CommandText = psQuery;
-         readCmd.CommandType = CommandType.Text;
-         readCmd.Connection = this.moConn;
-         oResult = readCmd.ExecuteScalar();
-         this.CloseConn();
-         if (oResult != null)
+         try
+         {
+            DbCommand readCmd = this.moConn.CreateCommand();
+            readCmd.CommandText = psQuery;
+            readCmd.CommandType = CommandType.Text;
+            readCmd.Connection = this.moConn;
+            oResult = readCmd.ExecuteScalar();
+         } finally
+         {
+            this.CloseConn();
+         }
+         if (oResult != null && oResult != System.DBNull.Value)
          {
             sRetVal = System.Convert.ToString(oResult);
          } else
@@ -187,10 +202,15 @@ namespace wkfmysql
          this.OpenConn();
          modGeneral.Log( LogType.LOGTYP_FULL, "SQL=" + psSQL );
          DataTable oRs = new DataTable();
-         DbDataAdapter adapter = AdoFactoryManager.GetFactory("MySQL").CreateDataAdapter();
-         adapter.SelectCommand = this.CreateCommand(psSQL, poParams);
-         adapter.Fill(oRs);
-         this.CloseConn();
+         try
+         {
+            DbDataAdapter adapter = AdoFactoryManager.GetFactory("MySQL").CreateDataAdapter();
+            adapter.SelectCommand = this.CreateCommand(psSQL, poParams);
+            adapter.Fill(oRs);
+         } finally
+         {
+            this.CloseConn();
+         }
          CRSList oListIterator = new CRSList();
          oListIterator.Init(oRs);
          return oListIterator;
@@ -200,8 +220,14 @@ namespace wkfmysql
       {
          this.OpenConn();
          modGeneral.Log( LogType.LOGTYP_FULL, "SQL=" + psQuery );
-         Int32 l = this.CreateCommand(psQuery, poParams).ExecuteNonQuery();
-         this.CloseConn();
+         Int32 l = 0;
+         try
+         {
+            l = this.CreateCommand(psQuery, poParams).ExecuteNonQuery();
+         } finally
+         {
+            this.CloseConn();
+         }
          return l;
       }
 
@@ -209,8 +235,14 @@ namespace wkfmysql
       {
          this.OpenConn();
          modGeneral.Log( LogType.LOGTYP_FULL, "SQL=" + psQuery );
-         System.Object oResult = this.CreateCommand(psQuery, poParams).ExecuteScalar();
-         this.CloseConn();
+         System.Object oResult = null;
+         try
+         {
+            oResult = this.CreateCommand(psQuery, poParams).ExecuteScalar();
+         } finally
+         {
+            this.CloseConn();
+         }
          return (oResult != null && oResult != System.DBNull.Value) ? System.Convert.ToString(oResult) : psDefaultValue;
       }
    }

@@ -138,18 +138,23 @@ namespace wkfmssql
 
             modGeneral.Log(LogHelper.LogType.ltVerbose, "SQL=" + psSQL);
 
-            moCmd = moConn.CreateCommand();
-            moCmd.CommandType = System.Data.CommandType.Text;
-            moCmd.CommandText = psSQL;
-            moCmd.Connection = moConn;
+            try
+            {
+                moCmd = moConn.CreateCommand();
+                moCmd.CommandType = System.Data.CommandType.Text;
+                moCmd.CommandText = psSQL;
+                moCmd.Connection = moConn;
 
-            oDA = AdoFactoryManager.GetFactory("SQLServer").CreateDataAdapter();
-            moRS = new DataTable(String.Empty);
+                oDA = AdoFactoryManager.GetFactory("SQLServer").CreateDataAdapter();
+                moRS = new DataTable(String.Empty);
 
-            oDA.SelectCommand = moCmd;
-            oDA.Fill(moRS);
-
-            CloseConn();
+                oDA.SelectCommand = moCmd;
+                oDA.Fill(moRS);
+            }
+            finally
+            {
+                CloseConn();
+            }
 
             oRSList = new CRSList();
             oRSList.Init(moRS);
@@ -172,16 +177,21 @@ namespace wkfmssql
 
             OpenConn();
 
-            DbCommand objCmd = moConn.CreateCommand();
-            objCmd.CommandText = psQuery;
-            objCmd.CommandType = System.Data.CommandType.Text;
-            objCmd.Connection = moConn;
+            try
+            {
+                DbCommand objCmd = moConn.CreateCommand();
+                objCmd.CommandText = psQuery;
+                objCmd.CommandType = System.Data.CommandType.Text;
+                objCmd.Connection = moConn;
 
-            lRowsAffected = objCmd.ExecuteNonQuery();
+                lRowsAffected = objCmd.ExecuteNonQuery();
 
-            modGeneral.Log(LogHelper.LogType.ltVerbose, String.Format("RowsAffected={0}", lRowsAffected));
-
-            CloseConn();
+                modGeneral.Log(LogHelper.LogType.ltVerbose, String.Format("RowsAffected={0}", lRowsAffected));
+            }
+            finally
+            {
+                CloseConn();
+            }
 
             return lRowsAffected;
         }
@@ -195,16 +205,21 @@ namespace wkfmssql
 
             OpenConn();
 
-            DbCommand objCmd = moConn.CreateCommand();
-            objCmd.CommandText = psQuery;
-            objCmd.CommandType = System.Data.CommandType.Text;
-            objCmd.Connection = moConn;
+            try
+            {
+                DbCommand objCmd = moConn.CreateCommand();
+                objCmd.CommandText = psQuery;
+                objCmd.CommandType = System.Data.CommandType.Text;
+                objCmd.Connection = moConn;
 
-            varScalar = objCmd.ExecuteScalar();
+                varScalar = objCmd.ExecuteScalar();
+            }
+            finally
+            {
+                CloseConn();
+            }
 
-            CloseConn();
-
-            if (varScalar != null)
+            if (varScalar != null && varScalar != DBNull.Value)
                 sResult = Convert.ToString(varScalar);
             else
                 sResult = psDefaultValue;
@@ -255,10 +270,15 @@ namespace wkfmssql
 
             DbDataAdapter oDA = AdoFactoryManager.GetFactory("SQLServer").CreateDataAdapter();
             DataTable moRS = new DataTable(String.Empty);
-            oDA.SelectCommand = CreateCommand(psSQL, paValues);
-            oDA.Fill(moRS);
-
-            CloseConn();
+            try
+            {
+                oDA.SelectCommand = CreateCommand(psSQL, paValues);
+                oDA.Fill(moRS);
+            }
+            finally
+            {
+                CloseConn();
+            }
 
             CRSList oRSList = new CRSList();
             oRSList.Init(moRS);
@@ -270,9 +290,16 @@ namespace wkfmssql
         {
             modGeneral.Log(LogHelper.LogType.ltVerbose, "SQL=" + psQuery);
             OpenConn();
-            int lRowsAffected = CreateCommand(psQuery, paValues).ExecuteNonQuery();
-            modGeneral.Log(LogHelper.LogType.ltVerbose, String.Format("RowsAffected={0}", lRowsAffected));
-            CloseConn();
+            int lRowsAffected = 0;
+            try
+            {
+                lRowsAffected = CreateCommand(psQuery, paValues).ExecuteNonQuery();
+                modGeneral.Log(LogHelper.LogType.ltVerbose, String.Format("RowsAffected={0}", lRowsAffected));
+            }
+            finally
+            {
+                CloseConn();
+            }
             return lRowsAffected;
         }
 
@@ -280,8 +307,15 @@ namespace wkfmssql
         {
             modGeneral.Log(LogHelper.LogType.ltVerbose, "SQL=" + psQuery);
             OpenConn();
-            object varScalar = CreateCommand(psQuery, paValues).ExecuteScalar();
-            CloseConn();
+            object varScalar = null;
+            try
+            {
+                varScalar = CreateCommand(psQuery, paValues).ExecuteScalar();
+            }
+            finally
+            {
+                CloseConn();
+            }
             string sResult = (varScalar != null && varScalar != DBNull.Value) ? Convert.ToString(varScalar) : psDefaultValue;
             modGeneral.Log(LogHelper.LogType.ltVerbose, "Result=" + sResult);
             return sResult;
