@@ -15,15 +15,21 @@ public class CActivitiesDP : IActivitiesDP, IDataSource
     public bool Delete(int piwkfDefinitionID, string psActivityID)
     {
         moConn.StartSession();
-        string sSQLDel;
-        sSQLDel = "DELETE FROM tblActivityParamBag WHERE FKActivityID = '" + modGeneral.GetQuotedString(psActivityID) + "'";
-        moConn.ExecuteNonQuery(sSQLDel);
-        sSQLDel = "DELETE FROM tblActivityPropertyBag WHERE FKActivityID = '" + modGeneral.GetQuotedString(psActivityID) + "'";
-        moConn.ExecuteNonQuery(sSQLDel);
-        sSQLDel = "DELETE FROM tblActivities WHERE ActivityID = '" + modGeneral.GetQuotedString(psActivityID) + "'";
-        moConn.ExecuteNonQuery(sSQLDel);
+        try
+        {
+            string sSQLDel;
+            sSQLDel = "DELETE FROM tblActivityParamBag WHERE FKActivityID = '" + modGeneral.GetQuotedString(psActivityID) + "'";
+            moConn.ExecuteNonQuery(sSQLDel);
+            sSQLDel = "DELETE FROM tblActivityPropertyBag WHERE FKActivityID = '" + modGeneral.GetQuotedString(psActivityID) + "'";
+            moConn.ExecuteNonQuery(sSQLDel);
+            sSQLDel = "DELETE FROM tblActivities WHERE ActivityID = '" + modGeneral.GetQuotedString(psActivityID) + "'";
+            moConn.ExecuteNonQuery(sSQLDel);
 
-        moConn.EndSession(true);
+        }
+        finally
+        {
+            moConn.EndSession(true);
+        }
         return true;
     }
 
@@ -121,18 +127,24 @@ public class CActivitiesDP : IActivitiesDP, IDataSource
         string sClassID = "'" + modGeneral.GetQuotedString((string)poParams[15] ?? string.Empty) + "'";
 
         this.moConn.StartSession();
-        iID = int.Parse(modGeneral.GetNextID(this.moConn, -7));
-
-        string sSQLString = "INSERT INTO tblActivities " +
-            " (`ActivityID`,`ActivityName`,`Description`,`ActivityType`,`StartTime`,`StartTimeUnit`," +
-            "`Duration`,`DurationUnit`,`Timeout`,`TimeoutUnit`,`FKProcDefinitionID`,`Priority`,`Subject`," +
-            "`Message`,`ActivityProcDefID`,`ActivityTypeMask`,ClassID) " +
-            " VALUES (" + iID + "," + sName + "," + sDescription + "," + iActivityType + "," + iStartTime + "," + iStartTimeUnit + "," + iDuration + "," + iDurationUnit + "," + iTimeout + "," + iTimeoutUnit + "," + iKeyHandle + "," + iPriority + "," + sSubject + "," + sMessage + "," + sActivityProcDefID + "," + iActivitiesTypeMask + "," + sClassID + ")";
-        if (this.moConn.ExecuteNonQuery(sSQLString) == 0)
+        try
         {
-            iID = -1;
+            iID = int.Parse(modGeneral.GetNextID(this.moConn, -7));
+
+            string sSQLString = "INSERT INTO tblActivities " +
+                " (`ActivityID`,`ActivityName`,`Description`,`ActivityType`,`StartTime`,`StartTimeUnit`," +
+                "`Duration`,`DurationUnit`,`Timeout`,`TimeoutUnit`,`FKProcDefinitionID`,`Priority`,`Subject`," +
+                "`Message`,`ActivityProcDefID`,`ActivityTypeMask`,ClassID) " +
+                " VALUES (" + iID + "," + sName + "," + sDescription + "," + iActivityType + "," + iStartTime + "," + iStartTimeUnit + "," + iDuration + "," + iDurationUnit + "," + iTimeout + "," + iTimeoutUnit + "," + iKeyHandle + "," + iPriority + "," + sSubject + "," + sMessage + "," + sActivityProcDefID + "," + iActivitiesTypeMask + "," + sClassID + ")";
+            if (this.moConn.ExecuteNonQuery(sSQLString) == 0)
+            {
+                iID = -1;
+            }
         }
-        this.moConn.EndSession(true);
+        finally
+        {
+            this.moConn.EndSession(true);
+        }
         return iID;
     }
 

@@ -93,20 +93,26 @@ namespace wkfmysql
 
 
             moConn.StartSession();
-            result = System.Int32.Parse(modGeneral.GetNextID(moConn, -9));
-            string sql = "INSERT INTO tblActivityInstanceData " +
-                        " (AIParameterID,FKActivityInstanceID,ParameterName," +
-                        "TextValue, DataType,`Attributes`,`Min`,`Max`,ParameterType,NumericValue,TaskIndex,LookupTypeCode,ListAttribute,Relevance)" +
-                        " VALUES (" + result.ToString() + "," + piTaskID.ToString() + "," + psName + "," + sValue + "," +
-                        piValueType.ToString() + "," + piAttributes.ToString() + "," + piMin.ToString() + "," + piMax.ToString() + "," +
-                        piParameterType.ToString() + "," + sNumericValue + "," + piTaskIndex.ToString() + "," + psLookupTypeCode + "," + psListAttribute +
-                        "," + psRelevance + ")";
-
-            if (moConn.ExecuteNonQuery(sql) == 0)
+            try
             {
-                result = -1;
+                result = System.Int32.Parse(modGeneral.GetNextID(moConn, -9));
+                string sql = "INSERT INTO tblActivityInstanceData " +
+                            " (AIParameterID,FKActivityInstanceID,ParameterName," +
+                            "TextValue, DataType,`Attributes`,`Min`,`Max`,ParameterType,NumericValue,TaskIndex,LookupTypeCode,ListAttribute,Relevance)" +
+                            " VALUES (" + result.ToString() + "," + piTaskID.ToString() + "," + psName + "," + sValue + "," +
+                            piValueType.ToString() + "," + piAttributes.ToString() + "," + piMin.ToString() + "," + piMax.ToString() + "," +
+                            piParameterType.ToString() + "," + sNumericValue + "," + piTaskIndex.ToString() + "," + psLookupTypeCode + "," + psListAttribute +
+                            "," + psRelevance + ")";
+
+                if (moConn.ExecuteNonQuery(sql) == 0)
+                {
+                    result = -1;
+                }
             }
-            moConn.EndSession(true);
+            finally
+            {
+                moConn.EndSession(true);
+            }
             return result;
         }
 

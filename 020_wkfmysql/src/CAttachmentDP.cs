@@ -79,13 +79,19 @@ namespace wkfmysql
          }
          System.Int32 iAttachmentNo = ((System.Int32)(poParams[4]));
          this.moConn.StartSession();
-         iAttachmentID = Int32.Parse(modGeneral.GetNextID(this.moConn, -19));
-         System.String sSQL = " INSERT INTO tblAttachments (AttachmentID,FKMessageID,AttachmentNumber,MimeType,FileName,Body) VALUES (" + iAttachmentID + "," + iMessageID + "," + iAttachmentNo + "," + sMimeType + "," + sFileName + "," + oBodyDataBlock + ")";
-         if (this.moConn.ExecuteNonQuery(sSQL) == 0)
+         try
          {
-            iAttachmentID = -1;
+            iAttachmentID = Int32.Parse(modGeneral.GetNextID(this.moConn, -19));
+            System.String sSQL = " INSERT INTO tblAttachments (AttachmentID,FKMessageID,AttachmentNumber,MimeType,FileName,Body) VALUES (" + iAttachmentID + "," + iMessageID + "," + iAttachmentNo + "," + sMimeType + "," + sFileName + "," + oBodyDataBlock + ")";
+            if (this.moConn.ExecuteNonQuery(sSQL) == 0)
+            {
+               iAttachmentID = -1;
+            }
          }
-         this.moConn.EndSession(true);
+         finally
+         {
+            this.moConn.EndSession(true);
+         }
          return iAttachmentID;
       }
 

@@ -203,34 +203,40 @@ namespace wkfmysql
             int iFKProcInstanceID = (int)poParams[12];
             int iEntityType = (int)poParams[13];
             this.moConn.StartSession();
-            stiPIReleventDataID = int.Parse(modGeneral.GetNextID(moConn, -21));
-            // MySQL.
-            string lsSQL = "INSERT INTO tblPIReleventData "
-                            + " (PIReleventDataID,FKProcInstanceID,ParameterName,TextValue,"
-                            + " DataType,`Attributes`,`Min`,`Max`,ParameterType,NumericValue,EntityID,"
-                            + " EntityType, TaskIndex, ResourceID, ResourceType, ResourceName)"
-                            + " VALUES ("
-                            + stiPIReleventDataID.ToString() + ","
-                            + iFKProcInstanceID.ToString() + ","
-                            + sName_QUOTED + ","
-                            + sTextValueDB + ","
-                            + iDataType.ToString() + ","
-                            + iAttributes.ToString() + ","
-                            + dMin.ToString() + ","
-                            + dMax.ToString() + ","
-                            + iparType.ToString() + ","
-                            + sTextValue + ","
-                            + iEntityID.ToString() + ","
-                            + iEntityType.ToString() + ","
-                            + parIndex.ToString() + ","
-                            + parValue + ","
-                            + parRefType + ","
-                            + parRefName + ")";
+            try
+            {
+                stiPIReleventDataID = int.Parse(modGeneral.GetNextID(moConn, -21));
+                // MySQL.
+                string lsSQL = "INSERT INTO tblPIReleventData "
+                                + " (PIReleventDataID,FKProcInstanceID,ParameterName,TextValue,"
+                                + " DataType,`Attributes`,`Min`,`Max`,ParameterType,NumericValue,EntityID,"
+                                + " EntityType, TaskIndex, ResourceID, ResourceType, ResourceName)"
+                                + " VALUES ("
+                                + stiPIReleventDataID.ToString() + ","
+                                + iFKProcInstanceID.ToString() + ","
+                                + sName_QUOTED + ","
+                                + sTextValueDB + ","
+                                + iDataType.ToString() + ","
+                                + iAttributes.ToString() + ","
+                                + dMin.ToString() + ","
+                                + dMax.ToString() + ","
+                                + iparType.ToString() + ","
+                                + sTextValue + ","
+                                + iEntityID.ToString() + ","
+                                + iEntityType.ToString() + ","
+                                + parIndex.ToString() + ","
+                                + parValue + ","
+                                + parRefType + ","
+                                + parRefName + ")";
 
-            if (moConn.ExecuteNonQuery(lsSQL) == 0)
-                stiPIReleventDataID = -1;
+                if (moConn.ExecuteNonQuery(lsSQL) == 0)
+                    stiPIReleventDataID = -1;
             
-            this.moConn.EndSession(true);
+            }
+            finally
+            {
+                this.moConn.EndSession(true);
+            }
             return stiPIReleventDataID;
         }
         #endregion

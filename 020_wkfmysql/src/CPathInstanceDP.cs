@@ -123,23 +123,28 @@ namespace wkfmysql
 				
 			
 			moConn.StartSession();
-			
-			//Get the next ID
-			iOutPathInstanceID = Int32.Parse(modGeneral.GetNextID(moConn,EnumLongIDIndexes.lngPathInstanceId));
-		 
-			//Insert in DB
-			string sSQL = "INSERT INTO tblProcPathInstance  (PathID,FKSplitInstanceID,FKProcInstanceID,`State`) VALUES " + 
-				"(" + iOutPathInstanceID.ToString() + "," + iSplitInstanceID.ToString() + "," + iwkfInstanceID.ToString() + 
-				"," + iState.ToString() + ")";
-			
-			if(moConn.ExecuteNonQuery(sSQL)==0)
+			try
 			{
-				iOutPathInstanceID = -1;
-			} 
+				//Get the next ID
+				iOutPathInstanceID = Int32.Parse(modGeneral.GetNextID(moConn,EnumLongIDIndexes.lngPathInstanceId));
+		 
+				//Insert in DB
+				string sSQL = "INSERT INTO tblProcPathInstance  (PathID,FKSplitInstanceID,FKProcInstanceID,`State`) VALUES " + 
+					"(" + iOutPathInstanceID.ToString() + "," + iSplitInstanceID.ToString() + "," + iwkfInstanceID.ToString() + 
+					"," + iState.ToString() + ")";
+			
+				if(moConn.ExecuteNonQuery(sSQL)==0)
+				{
+					iOutPathInstanceID = -1;
+				} 
 
 
 
-			moConn.EndSession(true); 
+			}
+			finally
+			{
+				moConn.EndSession(true);
+			}
 			
 			return iOutPathInstanceID;
 		}

@@ -194,15 +194,21 @@ namespace wkfmysql
             }
 
             moConn.StartSession();
-            liReturnID = int.Parse(modGeneral.GetNextID(moConn, (int)EnumObjects.ctProcessInstance));
-            lsSQLStatement = "INSERT INTO tblProcessInstance ";
-            lsSQLStatement += " (ProcInstanceID,`ProcInstanceName`,`FKProcDefID`,`ScheduledStartTime`,`CreatorID`,`CreatorType`,`CreatorName`,`ScheduledEndTime`,`State`,`Priority`,`ScheduledTimeOut`,`Guid`,FKParentProcInstanceID,TreeID,CreatedOn,StartedOn,FinishedOn,`Note`)";
-            lsSQLStatement += " VALUES (" + liReturnID.ToString() + "," + lsProcInstanceName + "," + liFKProcDefID.ToString() + "," + lsScheduledStartTime + "," + lsCreatorID + "," + lsCreatorType + "," + lsCreatorName + "," + lsScheduledEndTime + "," + liState.ToString()  + "," + liPriority.ToString() + "," + lsScheduledTimeOut + "," + lsGUID1 + "," + liFKParentProcInstanceID.ToString() + "," + lsGUID + "," + lsCreatedOn + "," + lsStartedOn + "," + lsFinishedOn + "," + lsNote+")";
-            if (moConn.ExecuteNonQuery(lsSQLStatement) == 0)
+            try
             {
-                liReturnID = -1;
+                liReturnID = int.Parse(modGeneral.GetNextID(moConn, (int)EnumObjects.ctProcessInstance));
+                lsSQLStatement = "INSERT INTO tblProcessInstance ";
+                lsSQLStatement += " (ProcInstanceID,`ProcInstanceName`,`FKProcDefID`,`ScheduledStartTime`,`CreatorID`,`CreatorType`,`CreatorName`,`ScheduledEndTime`,`State`,`Priority`,`ScheduledTimeOut`,`Guid`,FKParentProcInstanceID,TreeID,CreatedOn,StartedOn,FinishedOn,`Note`)";
+                lsSQLStatement += " VALUES (" + liReturnID.ToString() + "," + lsProcInstanceName + "," + liFKProcDefID.ToString() + "," + lsScheduledStartTime + "," + lsCreatorID + "," + lsCreatorType + "," + lsCreatorName + "," + lsScheduledEndTime + "," + liState.ToString()  + "," + liPriority.ToString() + "," + lsScheduledTimeOut + "," + lsGUID1 + "," + liFKParentProcInstanceID.ToString() + "," + lsGUID + "," + lsCreatedOn + "," + lsStartedOn + "," + lsFinishedOn + "," + lsNote+")";
+                if (moConn.ExecuteNonQuery(lsSQLStatement) == 0)
+                {
+                    liReturnID = -1;
+                }
             }
-            moConn.EndSession(true);
+            finally
+            {
+                moConn.EndSession(true);
+            }
             return liReturnID;
         }
 
@@ -325,29 +331,34 @@ namespace wkfmysql
             string lsSQLStatement = string.Empty;
 
             moConn.StartSession();
-          
-            if (piPreserveOldState == false)
+            try
             {
-                lsSQLStatement = "UPDATE tblProcessInstance SET `State` = " + piSubState.ToString();
-            }
-            else
-            {
-                lsSQLStatement = "UPDATE tblProcessInstance SET `State` = `State` + " + piSubState.ToString();
-            }
+                if (piPreserveOldState == false)
+                {
+                    lsSQLStatement = "UPDATE tblProcessInstance SET `State` = " + piSubState.ToString();
+                }
+                else
+                {
+                    lsSQLStatement = "UPDATE tblProcessInstance SET `State` = `State` + " + piSubState.ToString();
+                }
 
-            //if case has been started
-            if ((piState & 0x4000000) == 0x4000000 && (piSubState & 0x4000004) == 0x4000004)
-            {
-                lsSQLStatement += " ,StartedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now);
-            }
+                //if case has been started
+                if ((piState & 0x4000000) == 0x4000000 && (piSubState & 0x4000004) == 0x4000004)
+                {
+                    lsSQLStatement += " ,StartedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now);
+                }
 
-            lsSQLStatement += " WHERE ProcInstanceID = " + piCaseID.ToString();
+                lsSQLStatement += " WHERE ProcInstanceID = " + piCaseID.ToString();
 
-            if (moConn.ExecuteNonQuery(lsSQLStatement) > 0)
-            {
-                isOK = true;
+                if (moConn.ExecuteNonQuery(lsSQLStatement) > 0)
+                {
+                    isOK = true;
+                }
             }
-            moConn.EndSession(true);
+            finally
+            {
+                moConn.EndSession(true);
+            }
             return isOK;
         }
 

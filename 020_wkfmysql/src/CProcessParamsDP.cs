@@ -234,17 +234,23 @@ public class CProcessParamsDP : IProcessParamsDP, IDataSource
         }
 
         this.moConn.StartSession();
-        iID = int.Parse(modGeneral.GetNextID(this.moConn, -24));
-        string sSQLString = "INSERT INTO tblProcessParams " +
-            " (ParameterID,FKProcDefID,`ParameterName`,`DisplayName`, " +
-            "`DataType`,`DefaultValue`,`Attributes`,`ParameterType`,`Min`,`Max`, " +
-            "CreatorType,ExtendedAttributes,Relevance,LookupTypeCode,ListAttribute) " +
-            " VALUES (" + iID + "," + iProcDefID + "," + sParameterName + "," + sDisplayName + "," + iDataType + "," + sDefaultValue + "," + iAttributes + "," + iParameterType + "," + dMin + "," + dMax + "," + iCreatorType + "," + sExtendedAttributes + "," + psRelevance + "," + psLookUpTypeCode + "," + psListAttribute + ")";
-        if (this.moConn.ExecuteNonQuery(sSQLString) == 0)
+        try
         {
-            iID = -1;
+            iID = int.Parse(modGeneral.GetNextID(this.moConn, -24));
+            string sSQLString = "INSERT INTO tblProcessParams " +
+                " (ParameterID,FKProcDefID,`ParameterName`,`DisplayName`, " +
+                "`DataType`,`DefaultValue`,`Attributes`,`ParameterType`,`Min`,`Max`, " +
+                "CreatorType,ExtendedAttributes,Relevance,LookupTypeCode,ListAttribute) " +
+                " VALUES (" + iID + "," + iProcDefID + "," + sParameterName + "," + sDisplayName + "," + iDataType + "," + sDefaultValue + "," + iAttributes + "," + iParameterType + "," + dMin + "," + dMax + "," + iCreatorType + "," + sExtendedAttributes + "," + psRelevance + "," + psLookUpTypeCode + "," + psListAttribute + ")";
+            if (this.moConn.ExecuteNonQuery(sSQLString) == 0)
+            {
+                iID = -1;
+            }
         }
-        this.moConn.EndSession(true);
+        finally
+        {
+            this.moConn.EndSession(true);
+        }
 
         return iID;
     }

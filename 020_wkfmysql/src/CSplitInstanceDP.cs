@@ -164,22 +164,28 @@ namespace wkfmysql
             int liState = (int)poParams[4];
             int liSplitType = (int)poParams[5];            
             this.moConn.StartSession();
-            stiSplitInstanceID = int.Parse(modGeneral.GetNextID(moConn, -15));
-            // MySQL.
-            string lsSQL = "INSERT INTO tblProcSplitInstance "
-                            + " (SplitInstanceID,ParentID,FKThreadInstanceID,FKPathInstanceID,FKProcInstanceID,`State`,SplitType)"
-                            + " VALUES ("
-                            + stiSplitInstanceID.ToString() + ","
-                            + liFKParentID.ToString() + ","
-                            + liFKThreadInstanceID_QUOTED + ","
-                            + liFKPathInstanceID.ToString() + ","
-                            + liFKProcInstanceID.ToString() + ","
-                            + liState.ToString() + ","
-                            + liSplitType.ToString() + ")" ;
-            if (this.moConn.ExecuteNonQuery(lsSQL) == 0)
-                stiSplitInstanceID = -1;
+            try
+            {
+                stiSplitInstanceID = int.Parse(modGeneral.GetNextID(moConn, -15));
+                // MySQL.
+                string lsSQL = "INSERT INTO tblProcSplitInstance "
+                                + " (SplitInstanceID,ParentID,FKThreadInstanceID,FKPathInstanceID,FKProcInstanceID,`State`,SplitType)"
+                                + " VALUES ("
+                                + stiSplitInstanceID.ToString() + ","
+                                + liFKParentID.ToString() + ","
+                                + liFKThreadInstanceID_QUOTED + ","
+                                + liFKPathInstanceID.ToString() + ","
+                                + liFKProcInstanceID.ToString() + ","
+                                + liState.ToString() + ","
+                                + liSplitType.ToString() + ")" ;
+                if (this.moConn.ExecuteNonQuery(lsSQL) == 0)
+                    stiSplitInstanceID = -1;
             
-            this.moConn.EndSession(true);
+            }
+            finally
+            {
+                this.moConn.EndSession(true);
+            }
             return stiSplitInstanceID;
         }
         #endregion

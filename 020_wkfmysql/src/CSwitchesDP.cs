@@ -126,15 +126,21 @@ public class CSwitchesDP : ISwitchesDP, IDataSource
         string psSwitchProcDefID = "'" + modGeneral.GetQuotedString((string)poParams[3] ?? string.Empty) + "'";
 
         this.moConn.StartSession();
-        iID = int.Parse(modGeneral.GetNextID(this.moConn, -6));
-        string sSQLString = "INSERT INTO tblSwitches " +
-            " (SwitchID,SwitchType,DisplayName,FKProcDefinitionID,SwitchProcDefID) " +
-            " VALUES (" + iID + "," + iSwitchType + "," + sDisplayName + "," + psProcDefinitionID + "," + psSwitchProcDefID + ")";
-        if (this.moConn.ExecuteNonQuery(sSQLString) == 0)
+        try
         {
-            iID = -1;
+            iID = int.Parse(modGeneral.GetNextID(this.moConn, -6));
+            string sSQLString = "INSERT INTO tblSwitches " +
+                " (SwitchID,SwitchType,DisplayName,FKProcDefinitionID,SwitchProcDefID) " +
+                " VALUES (" + iID + "," + iSwitchType + "," + sDisplayName + "," + psProcDefinitionID + "," + psSwitchProcDefID + ")";
+            if (this.moConn.ExecuteNonQuery(sSQLString) == 0)
+            {
+                iID = -1;
+            }
         }
-        this.moConn.EndSession(true);
+        finally
+        {
+            this.moConn.EndSession(true);
+        }
 
         return iID;
     }

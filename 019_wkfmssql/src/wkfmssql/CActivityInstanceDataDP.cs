@@ -102,19 +102,24 @@ namespace wkfmssql
 			}
 
 			moConn.StartSession();
+			try
+			{
+				iParameterID = Convert.ToInt32(modGeneral.GetNextID(moConn, -9));
 			
-			iParameterID = Convert.ToInt32(modGeneral.GetNextID(moConn, -9));
-			
-			string sSql = "INSERT INTO tblActivityInstanceData " +
-				" (AIParameterID,FKActivityInstanceID,ParameterName,TextValue, DataType,[Attributes],[Min],[Max],ParameterType,NumericValue,TaskIndex,LookupTypeCode,ListAttribute,Relevance) " +
-				" VALUES (" + iParameterID + "," + iActivityInstanceID + "," + sParameterName + "," + sTextValue + "," + iDataType + "," + iAttributes + "," + dMin + "," + dMax + "," + iParameterType + "," + sDecimalValue + "," + iTaskindex + "," + sLookupListType + "," + sListNodeValue + "," + sRelevance + ")";
+				string sSql = "INSERT INTO tblActivityInstanceData " +
+					" (AIParameterID,FKActivityInstanceID,ParameterName,TextValue, DataType,[Attributes],[Min],[Max],ParameterType,NumericValue,TaskIndex,LookupTypeCode,ListAttribute,Relevance) " +
+					" VALUES (" + iParameterID + "," + iActivityInstanceID + "," + sParameterName + "," + sTextValue + "," + iDataType + "," + iAttributes + "," + dMin + "," + dMax + "," + iParameterType + "," + sDecimalValue + "," + iTaskindex + "," + sLookupListType + "," + sListNodeValue + "," + sRelevance + ")";
 
 			
-			if (moConn.ExecuteNonQuery(sSql) == 0)
-			{
-				iParameterID = -1;
+				if (moConn.ExecuteNonQuery(sSql) == 0)
+				{
+					iParameterID = -1;
+				}
 			}
-			moConn.EndSession(true);
+			finally
+			{
+				moConn.EndSession(true);
+			}
 			
 			return iParameterID;
 		}

@@ -38,17 +38,23 @@ namespace wkfmssql
             int lAttachmentNumber = (int)Params[4];
 
             moConn.StartSession();
-            lAttachmentID = Convert.ToInt32(modGeneral.GetNextID(moConn, -(int)DataSourceEnum.dsATTACHMENTS));
+            try
+            {
+                lAttachmentID = Convert.ToInt32(modGeneral.GetNextID(moConn, -(int)DataSourceEnum.dsATTACHMENTS));
 
 
-            string sSQL = " INSERT INTO tblAttachments (AttachmentID,FKMessageID,AttachmentNumber,MimeType,FileName,Body) VALUES (" +
-                            lAttachmentID.ToString() + "," + lMessageID.ToString() + "," + lAttachmentNumber.ToString() + "," +
-                            sMimeType_nvarchar + "," + sFileName_varchar + "," + sBody_ntext + ")";
+                string sSQL = " INSERT INTO tblAttachments (AttachmentID,FKMessageID,AttachmentNumber,MimeType,FileName,Body) VALUES (" +
+                                lAttachmentID.ToString() + "," + lMessageID.ToString() + "," + lAttachmentNumber.ToString() + "," +
+                                sMimeType_nvarchar + "," + sFileName_varchar + "," + sBody_ntext + ")";
 
-            if (moConn.ExecuteNonQuery(sSQL) == 0)
-                lAttachmentID = -1;
+                if (moConn.ExecuteNonQuery(sSQL) == 0)
+                    lAttachmentID = -1;
 
-            moConn.EndSession(true);
+            }
+            finally
+            {
+                moConn.EndSession(true);
+            }
             return lAttachmentID;
         }
 

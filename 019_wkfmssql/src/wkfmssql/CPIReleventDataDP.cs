@@ -244,19 +244,24 @@ namespace wkfmssql
 #endregion
 			
 			moConn.StartSession();
-			
-			result = Convert.ToInt32(modGeneral.GetNextID(moConn, OBJECT_TYPE_ENUM.otPIReleventData));
-			
-			string sSQL = "INSERT INTO tblPIReleventData " + 
-				" (PIReleventDataID,FKProcInstanceID,ParameterName,TextValue, DataType,[Attributes],[Min],[Max],ParameterType,NumericValue,EntityID, EntityType, TaskIndex, ResourceID, ResourceType, ResourceName) VALUES (" + 
-				result.ToString() + "," + lProcessID.ToString() + "," + sParameterName + "," + sTextValue + "," + lDataType.ToString() + "," + lAttributes.ToString() + "," + dbMin.ToString() + "," + dbMax.ToString() + "," + lParameterType.ToString() + "," + sNumericValue + "," + lEntityId.ToString() + "," + lEntityType.ToString() + "," + TaskIndex.ToString() + "," + sResourceID + "," + sResourceType + "," + sResourceName + ")";
-			
-			if (moConn.ExecuteNonQuery(sSQL) == 0)
+			try
 			{
-				result = -1;
-			}
+				result = Convert.ToInt32(modGeneral.GetNextID(moConn, OBJECT_TYPE_ENUM.otPIReleventData));
 			
-			moConn.EndSession(true);
+				string sSQL = "INSERT INTO tblPIReleventData " + 
+					" (PIReleventDataID,FKProcInstanceID,ParameterName,TextValue, DataType,[Attributes],[Min],[Max],ParameterType,NumericValue,EntityID, EntityType, TaskIndex, ResourceID, ResourceType, ResourceName) VALUES (" + 
+					result.ToString() + "," + lProcessID.ToString() + "," + sParameterName + "," + sTextValue + "," + lDataType.ToString() + "," + lAttributes.ToString() + "," + dbMin.ToString() + "," + dbMax.ToString() + "," + lParameterType.ToString() + "," + sNumericValue + "," + lEntityId.ToString() + "," + lEntityType.ToString() + "," + TaskIndex.ToString() + "," + sResourceID + "," + sResourceType + "," + sResourceName + ")";
+			
+				if (moConn.ExecuteNonQuery(sSQL) == 0)
+				{
+					result = -1;
+				}
+			
+			}
+			finally
+			{
+				moConn.EndSession(true);
+			}
 			
 			return result;
 		}

@@ -112,20 +112,25 @@ namespace wkfmssql
 #endregion
 			
 			moConn.StartSession();
-			
-			result = Convert.ToInt32(modGeneral.GetNextID(moConn, OBJECT_TYPE_ENUM.otProcPathInstance));
-			
-			string sSQL = "INSERT INTO tblProcPathInstance " +
-				" (PathID,FKSplitInstanceID,FKProcInstanceID,[State]) VALUES (" +
-				result.ToString() + "," + lFKSplitInstanceID.ToString() + "," +
-				lFKProcInstanceID.ToString() + "," + lState.ToString() + ")";
-			
-			if (moConn.ExecuteNonQuery(sSQL) == 0)
+			try
 			{
-				result = -1;
-			}
+				result = Convert.ToInt32(modGeneral.GetNextID(moConn, OBJECT_TYPE_ENUM.otProcPathInstance));
 			
-			moConn.EndSession(true);
+				string sSQL = "INSERT INTO tblProcPathInstance " +
+					" (PathID,FKSplitInstanceID,FKProcInstanceID,[State]) VALUES (" +
+					result.ToString() + "," + lFKSplitInstanceID.ToString() + "," +
+					lFKProcInstanceID.ToString() + "," + lState.ToString() + ")";
+			
+				if (moConn.ExecuteNonQuery(sSQL) == 0)
+				{
+					result = -1;
+				}
+			
+			}
+			finally
+			{
+				moConn.EndSession(true);
+			}
 			
 			return result;
 		}

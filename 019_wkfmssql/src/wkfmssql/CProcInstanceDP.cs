@@ -65,36 +65,42 @@ namespace wkfmssql
                 strNote = "NULL";
 
             moConn.StartSession();
-            NewID = Convert.ToInt32(modGeneral.GetNextID(moConn, -11));
-            //Try to insert the new workflow.
-            string SQLCmd = "INSERT INTO tblProcessInstance "
-                              + " (ProcInstanceID,[ProcInstanceName],[FKProcDefID],[ScheduledStartTime],"
-                             + "[CreatorID],[CreatorType],[CreatorName],[ScheduledEndTime],"
-                             + "[State],[Priority],[ScheduledTimeOut],[Guid],FKParentProcInstanceID,TreeID,CreatedOn,StartedOn,FinishedOn,[Note]) "
-                             +
-                             " VALUES (" + NewID.ToString()
-                            + "," + strProcInstanceName
-                            + "," + intFKProcDefId.ToString()
-                            + "," + strScheduledStartTime
-                            + "," + strCreatorID
-                            + "," + strCreatorType
-                            + "," + strCreatorName
-                            + "," + strScheduledEndTime
-                            + "," + intState.ToString()
-                            + "," + intPriority.ToString()
-                            + "," + strScheduledTimeOut
-                            + "," + strGuid
-                            + "," + intFKParentProcInstanceID.ToString()
-                           + "," + sGuid
-                           + "," + strCreatedOn
-                           + "," + strStartedOn
-                           + "," + strFinishedOn
-                           + "," + strNote
-                           + ")";
-            if (moConn.ExecuteNonQuery(SQLCmd) == 0)
-                NewID = -1;
+            try
+            {
+                NewID = Convert.ToInt32(modGeneral.GetNextID(moConn, -11));
+                //Try to insert the new workflow.
+                string SQLCmd = "INSERT INTO tblProcessInstance "
+                                  + " (ProcInstanceID,[ProcInstanceName],[FKProcDefID],[ScheduledStartTime],"
+                                 + "[CreatorID],[CreatorType],[CreatorName],[ScheduledEndTime],"
+                                 + "[State],[Priority],[ScheduledTimeOut],[Guid],FKParentProcInstanceID,TreeID,CreatedOn,StartedOn,FinishedOn,[Note]) "
+                                 +
+                                 " VALUES (" + NewID.ToString()
+                                + "," + strProcInstanceName
+                                + "," + intFKProcDefId.ToString()
+                                + "," + strScheduledStartTime
+                                + "," + strCreatorID
+                                + "," + strCreatorType
+                                + "," + strCreatorName
+                                + "," + strScheduledEndTime
+                                + "," + intState.ToString()
+                                + "," + intPriority.ToString()
+                                + "," + strScheduledTimeOut
+                                + "," + strGuid
+                                + "," + intFKParentProcInstanceID.ToString()
+                               + "," + sGuid
+                               + "," + strCreatedOn
+                               + "," + strStartedOn
+                               + "," + strFinishedOn
+                               + "," + strNote
+                               + ")";
+                if (moConn.ExecuteNonQuery(SQLCmd) == 0)
+                    NewID = -1;
 
-            moConn.EndSession(true);
+            }
+            finally
+            {
+                moConn.EndSession(true);
+            }
             return NewID;
         }
 
@@ -273,26 +279,32 @@ namespace wkfmssql
             string lsSQl = string.Empty;
 
             moConn.StartSession();
-            if (!pPreserveOldState)
+            try
             {
-                lsSQl = "UPDATE tblProcessInstance SET [State] = " + pSubState.ToString();
-            }
-            else
-            {
-                lsSQl = "UPDATE tblProcessInstance SET [State] = [State] + " + pSubState.ToString();
-            }
+                if (!pPreserveOldState)
+                {
+                    lsSQl = "UPDATE tblProcessInstance SET [State] = " + pSubState.ToString();
+                }
+                else
+                {
+                    lsSQl = "UPDATE tblProcessInstance SET [State] = [State] + " + pSubState.ToString();
+                }
 
-            if (((pState & (int)EnumCaseState.csRunning) == (int)EnumCaseState.csRunning) && ((pSubState & (int)EnumCaseState.csSubStateRunning) == (int)EnumCaseState.csSubStateRunning ))
-            {
-                lsSQl = lsSQl + " ," + "StartedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now);
-            }
-            lsSQl = lsSQl + " WHERE ProcInstanceID = " + pCaseID.ToString();
+                if (((pState & (int)EnumCaseState.csRunning) == (int)EnumCaseState.csRunning) && ((pSubState & (int)EnumCaseState.csSubStateRunning) == (int)EnumCaseState.csSubStateRunning ))
+                {
+                    lsSQl = lsSQl + " ," + "StartedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now);
+                }
+                lsSQl = lsSQl + " WHERE ProcInstanceID = " + pCaseID.ToString();
            
 
-            if (moConn.ExecuteNonQuery(lsSQl) > 0)
-                lbRetVal = true;
+                if (moConn.ExecuteNonQuery(lsSQl) > 0)
+                    lbRetVal = true;
 
-            moConn.EndSession(true);
+            }
+            finally
+            {
+                moConn.EndSession(true);
+            }
             return lbRetVal;
         }
     }

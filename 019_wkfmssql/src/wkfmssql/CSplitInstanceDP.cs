@@ -140,21 +140,26 @@ namespace wkfmssql
 #endregion
 			
 			moConn.StartSession();
-			
-			result = Convert.ToInt32(modGeneral.GetNextID(moConn, OBJECT_TYPE_ENUM.otProcSplitInstance));
-			
-			string sSQL = "INSERT INTO tblProcSplitInstance " +
-				" (SplitInstanceID,ParentID,FKThreadInstanceID,FKPathInstanceID,FKProcInstanceID,[State],SplitType) VALUES (" +
-				result.ToString() + "," + lParentID.ToString() + "," + sThreadInstanceID + "," +
-				lFKPathInstanceID.ToString() + "," + lFKProcInstanceID.ToString() + "," +
-				lState.ToString() + "," + lSplitType.ToString() + ")";
-			
-			if (moConn.ExecuteNonQuery(sSQL) == 0)
+			try
 			{
-				result = -1;
-			}
+				result = Convert.ToInt32(modGeneral.GetNextID(moConn, OBJECT_TYPE_ENUM.otProcSplitInstance));
 			
-			moConn.EndSession(true);
+				string sSQL = "INSERT INTO tblProcSplitInstance " +
+					" (SplitInstanceID,ParentID,FKThreadInstanceID,FKPathInstanceID,FKProcInstanceID,[State],SplitType) VALUES (" +
+					result.ToString() + "," + lParentID.ToString() + "," + sThreadInstanceID + "," +
+					lFKPathInstanceID.ToString() + "," + lFKProcInstanceID.ToString() + "," +
+					lState.ToString() + "," + lSplitType.ToString() + ")";
+			
+				if (moConn.ExecuteNonQuery(sSQL) == 0)
+				{
+					result = -1;
+				}
+			
+			}
+			finally
+			{
+				moConn.EndSession(true);
+			}
 			
 			return result;
 		}

@@ -653,13 +653,19 @@ namespace wkfmssql
 				sListAttribute = "NULL";
 			}
 			this.moConn.StartSession();
-			Function = System.Convert.ToInt32(modGeneral.GetNextID(this.moConn, CPROCESSPARAM));
-			System.String sBSql = "INSERT INTO tblProcessParams " + " (ParameterID,FKProcDefID,[ParameterName],[DisplayName], [DataType],[DefaultValue],[Attributes],[ParameterType],[Min],[Max], CreatorType,ExtendedAttributes,Relevance,LookupTypeCode,ListAttribute)" + " VALUES (" + Function.ToString() + "," + lFKProcDefID + "," + sParameterName + "," + sDisplayName + "," + lDataType + "," + sDefaultValue + "," + lAttributes + "," + lParameterType + "," + lMin + "," + lMax + "," + lCreatorType + "," + sExtendedAttributes + "," + sRelevance + "," + sLookupTypeCode + "," + sListAttribute + ")";
-			if (this.moConn.ExecuteNonQuery(sBSql) == 0)
+			try
 			{
-				Function = -1;
+				Function = System.Convert.ToInt32(modGeneral.GetNextID(this.moConn, CPROCESSPARAM));
+				System.String sBSql = "INSERT INTO tblProcessParams " + " (ParameterID,FKProcDefID,[ParameterName],[DisplayName], [DataType],[DefaultValue],[Attributes],[ParameterType],[Min],[Max], CreatorType,ExtendedAttributes,Relevance,LookupTypeCode,ListAttribute)" + " VALUES (" + Function.ToString() + "," + lFKProcDefID + "," + sParameterName + "," + sDisplayName + "," + lDataType + "," + sDefaultValue + "," + lAttributes + "," + lParameterType + "," + lMin + "," + lMax + "," + lCreatorType + "," + sExtendedAttributes + "," + sRelevance + "," + sLookupTypeCode + "," + sListAttribute + ")";
+				if (this.moConn.ExecuteNonQuery(sBSql) == 0)
+				{
+					Function = -1;
+				}
 			}
-			this.moConn.EndSession(true);
+			finally
+			{
+				this.moConn.EndSession(true);
+			}
 			return Function;
 		}
 		#endregion
@@ -694,19 +700,24 @@ namespace wkfmssql
         {
             //Delete first all the parameters that are linked to the Activity
             this.moConn.StartSession();
+            try
+            {
+                string sActivityID = "N'" + modGeneral.GetQuotedString(psActivityID) + "'";
+                string sBSql = "DELETE FROM tblActivityParamBag WHERE FKActivityID = " + sActivityID;
+                this.moConn.ExecuteNonQuery(sBSql);
 
-            string sActivityID = "N'" + modGeneral.GetQuotedString(psActivityID) + "'";
-            string sBSql = "DELETE FROM tblActivityParamBag WHERE FKActivityID = " + sActivityID;
-            this.moConn.ExecuteNonQuery(sBSql);
+                //Delete then the properties
+                sBSql = "DELETE FROM tblActivityPropertyBag WHERE FKActivityID = " + sActivityID;
+                this.moConn.ExecuteNonQuery(sBSql);
 
-            //Delete then the properties
-            sBSql = "DELETE FROM tblActivityPropertyBag WHERE FKActivityID = " + sActivityID;
-            this.moConn.ExecuteNonQuery(sBSql);
-
-            //Delete the Activity itself
-            sBSql = "DELETE FROM tblActivities WHERE ActivityID = " + sActivityID;
-            this.moConn.ExecuteNonQuery(sBSql);
-            this.moConn.EndSession(true);
+                //Delete the Activity itself
+                sBSql = "DELETE FROM tblActivities WHERE ActivityID = " + sActivityID;
+                this.moConn.ExecuteNonQuery(sBSql);
+            }
+            finally
+            {
+                this.moConn.EndSession(true);
+            }
             return true;
         }
         public WkfHelper.IListIterator GetActivitiesForProcess(int piProcessID)
@@ -781,15 +792,21 @@ namespace wkfmssql
             System.String sClassID = "N'" + modGeneral.GetQuotedString((string)Params[15] ?? string.Empty) + "'";
 
             this.moConn.StartSession();
-            Activityfunction = System.Convert.ToInt32(modGeneral.GetNextID(this.moConn, CACTIVITY));
-            
-            System.String sBSql = "INSERT INTO tblActivities " + " ([ActivityID],[ActivityName],[Description],[ActivityType],[StartTime],[StartTimeUnit],[Duration],[DurationUnit],[Timeout],[TimeoutUnit],[FKProcDefinitionID],[Priority],[Subject],[Message],[ActivityProcDefID],[ActivityTypeMask],ClassID)" + " VALUES (" + Activityfunction.ToString() + "," + sActivityName + "," + sDescription + "," + lActivityType.ToString() + "," + lStartTime.ToString() + "," + lStartTimeUnit.ToString() + "," + lDuration.ToString() + "," + lDurationUnit.ToString() + "," + lTimeout.ToString() + "," + lTimeoutUnit.ToString() + "," + lFKProcDefinitionID.ToString() + "," + lPriority.ToString() + "," + sSubject + "," + sMessages + "," + sActivityProcDefId + "," + lActivityTypeMask.ToString() + "," + sClassID + ")";
-
-            if (this.moConn.ExecuteNonQuery(sBSql) == 0)
+            try
             {
-                Activityfunction = -1;
+                Activityfunction = System.Convert.ToInt32(modGeneral.GetNextID(this.moConn, CACTIVITY));
+            
+                System.String sBSql = "INSERT INTO tblActivities " + " ([ActivityID],[ActivityName],[Description],[ActivityType],[StartTime],[StartTimeUnit],[Duration],[DurationUnit],[Timeout],[TimeoutUnit],[FKProcDefinitionID],[Priority],[Subject],[Message],[ActivityProcDefID],[ActivityTypeMask],ClassID)" + " VALUES (" + Activityfunction.ToString() + "," + sActivityName + "," + sDescription + "," + lActivityType.ToString() + "," + lStartTime.ToString() + "," + lStartTimeUnit.ToString() + "," + lDuration.ToString() + "," + lDurationUnit.ToString() + "," + lTimeout.ToString() + "," + lTimeoutUnit.ToString() + "," + lFKProcDefinitionID.ToString() + "," + lPriority.ToString() + "," + sSubject + "," + sMessages + "," + sActivityProcDefId + "," + lActivityTypeMask.ToString() + "," + sClassID + ")";
+
+                if (this.moConn.ExecuteNonQuery(sBSql) == 0)
+                {
+                    Activityfunction = -1;
+                }
             }
-            this.moConn.EndSession(true);
+            finally
+            {
+                this.moConn.EndSession(true);
+            }
             return Activityfunction;
         }
         public bool Update(int piwkfDefinitionID, string psActivityID, params object[] Params)
@@ -941,13 +958,19 @@ namespace wkfmssql
 			System.String vSwitchProcDefID = "N'" + modGeneral.GetQuotedString((string)Params[3] ?? string.Empty) + "'";
 
 			this.moConn.StartSession();
-			Function = System.Convert.ToInt32(modGeneral.GetNextID(this.moConn, CSWITCH));
-			System.String sBSql = "INSERT INTO tblSwitches " + " (SwitchID,SwitchType,DisplayName,FKProcDefinitionID,SwitchProcDefID)" + " VALUES (" + Function.ToString() + "," + lSwitchType.ToString() + "," + sDisplayName + ",N'" + modGeneral.GetQuotedString(vFKProcDefinitionID) + "'," + vSwitchProcDefID + ")";
-			if (this.moConn.ExecuteNonQuery(sBSql) == 0)
+			try
 			{
-				Function = -1;
+				Function = System.Convert.ToInt32(modGeneral.GetNextID(this.moConn, CSWITCH));
+				System.String sBSql = "INSERT INTO tblSwitches " + " (SwitchID,SwitchType,DisplayName,FKProcDefinitionID,SwitchProcDefID)" + " VALUES (" + Function.ToString() + "," + lSwitchType.ToString() + "," + sDisplayName + ",N'" + modGeneral.GetQuotedString(vFKProcDefinitionID) + "'," + vSwitchProcDefID + ")";
+				if (this.moConn.ExecuteNonQuery(sBSql) == 0)
+				{
+					Function = -1;
+				}
 			}
-			this.moConn.EndSession(true);
+			finally
+			{
+				this.moConn.EndSession(true);
+			}
 			return Function;
 		}
 		#endregion
