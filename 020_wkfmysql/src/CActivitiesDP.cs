@@ -215,7 +215,7 @@ public class CActivitiesDP : IActivitiesDP, IDataSource
             "`Subject` = " + sSubject + "," +
             "`Message` = " + sMessage +
             " WHERE FKProcDefinitionID = " + iKeyHandle +
-            " AND ActivityProcDefID LIKE " + sActivityProcDefID;
+            " AND ActivityProcDefID = " + sActivityProcDefID;
 
         if (moConn.ExecuteNonQuery(sSQLString) > 0)
         {

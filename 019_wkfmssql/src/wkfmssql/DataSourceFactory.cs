@@ -863,7 +863,7 @@ namespace wkfmssql
                                                                 ",[Subject] = " + sSubject + 
                                                                 ",[Message] = " + sMessages + 
                                                                 " WHERE FKProcDefinitionID = " + lFKProcDefinitionID.ToString() +
-                                                                " AND ActivityProcDefID LIKE " + sActivityProcDefId;
+                                                                " AND ActivityProcDefID = " + sActivityProcDefId;
 
             if (this.moConn.ExecuteNonQuery(sBSql) > 0)
             {
