@@ -54,6 +54,7 @@ namespace wkfmysql
             if (loListIterator.Count() == 0)
             {
                 loListIterator = null;
+                psProcInstanceIDs = piParentProcInstanceID.ToString();
                 return;
             }
 
@@ -302,7 +303,7 @@ namespace wkfmysql
                 moConn.ExecuteNonQuery(lsSQLStatement);
             }
             moConn.EndSession(true);
-            return false;
+            return true;
         }
 
         public bool PauseProcess(int piProcInstanceID)

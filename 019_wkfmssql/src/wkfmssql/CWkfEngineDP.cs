@@ -124,7 +124,7 @@ namespace wkfmssql
 
 
             this.moConn.EndSession(true);
-            return false;
+            return true;
         }
 
         /// <summary>
@@ -243,6 +243,7 @@ namespace wkfmssql
             if (Procs.Count() == 0)
             {
                 Procs = null;
+                vProcInstanceIDs = vParentProcInstanceID.ToString();
                 return;
             }
             Procs.Reset();
