@@ -99,7 +99,14 @@ namespace wkfmysql
          if (this.moRS != null && this.moRS.Rows.Count > 0 )
          {
             this.miIndex = (plSkipCount > this.moRS.Rows.Count) ? (this.moRS.Rows.Count - 1) : (plSkipCount - 1);
+            if (this.miIndex < 0)
+            {
+               this.miIndex = 0;
+               this.mbNextItem = false;
+               return;
+            }
             this.moListItem.Init(this.moRS.Rows[this.miIndex]);
+            this.miIndex = this.miIndex + 1;
             this.mbNextItem = true;
             return;
          }

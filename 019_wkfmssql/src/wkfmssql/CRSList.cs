@@ -107,7 +107,14 @@ namespace wkfmssql
             if (moRS != null && moRS.Rows.Count > 0)
             {
                 miIndex = plSkipCount > moRS.Rows.Count ? moRS.Rows.Count-1 : plSkipCount - 1;
+                if (miIndex < 0)
+                {
+                    miIndex = 0;
+                    mbNextItem = false;
+                    return;
+                }
                 moListItem.Init(moRS.Rows[miIndex]);
+                miIndex = miIndex + 1;
 
                 mbNextItem = true;
             }
