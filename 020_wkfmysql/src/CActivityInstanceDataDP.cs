@@ -305,6 +305,10 @@ namespace wkfmysql
         public IListIterator GetActivityInstanceData(string QueryXml, bool ExcludeDefaultIndex)
         {
             string sql = ParseFilter(QueryXml);
+            if (ExcludeDefaultIndex)
+            {
+                sql = sql.Replace("(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)", "(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID) AND tblActivityInstanceData.TaskIndex != 0");
+            }
             return moConn.Execute(sql);
         }
 

@@ -347,6 +347,10 @@ namespace wkfmssql
 			string sSQLString;
 
 			sSQLString = this.ParseFilter(QueryXml);
+			if (ExcludeDefaultIndex)
+			{
+				sSQLString = sSQLString.Replace("(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)", "(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID) AND tblActivityInstanceData.TaskIndex != 0");
+			}
 
 			return moConn.Execute(sSQLString);
 		}
