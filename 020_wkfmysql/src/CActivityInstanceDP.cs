@@ -198,7 +198,7 @@ namespace wkfmysql
 
 			Int32 _0_state = ((Int32)poParams[0]);
 			String _1_ScheduledStartTime = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)poParams[1]);
-			String _2_ScheduledTimeout = modGeneral.ConvertDateIntoSQLFormat((DateTime)poParams[2]);
+			String _2_ScheduledTimeout = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)poParams[2]);
 			String _3_DisplayName = "'" + modGeneral.GetQuotedString((String)poParams[3], true) + "'";
 			Int32 _4_FKActivityID = ((Int32)poParams[4]);
 			Int32 _5_FKProcInstanceID = ((Int32)poParams[5]);

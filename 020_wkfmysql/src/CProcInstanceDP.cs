@@ -143,7 +143,7 @@ namespace wkfmysql
             string lsScheduledEndTime = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)poParams[4]);
             int liState = (int)poParams[5];
             int liPriority = (int)poParams[6];
-            string lsScheduledTimeOut = modGeneral.ConvertDateIntoSQLFormat((DateTime)poParams[7]);
+            string lsScheduledTimeOut = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)poParams[7]);
             string lsGUID1 = "'" + modGeneral.GetQuotedString((string)poParams[8], true) + "'";
 
             int liFKParentProcInstanceID = (int)poParams[9];
@@ -258,7 +258,7 @@ namespace wkfmysql
             string lsScheduledEndTime = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)poParams[4]);
             int liState = (int)poParams[5];
             int liPriority = (int)poParams[6];
-            string lsScheduledTimeOut = modGeneral.ConvertDateIntoSQLFormat((DateTime)poParams[7]);
+            string lsScheduledTimeOut = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)poParams[7]);
             string lsGUID = "'" + modGeneral.GetQuotedString((string)poParams[8], true) + "'";
 
             int liFKParentProcInstanceID = (int)poParams[9];

@@ -176,7 +176,7 @@ namespace wkfmssql
 
 			int State = (int)Params[0];
 			string SST = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)Params[1]);
-			string SST2 = modGeneral.ConvertDateIntoSQLFormat((DateTime)Params[2]);
+			string SST2 = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)Params[2]);
 			string DN = "N'" + modGeneral.GetQuotedString((string)Params[3], true) + "'";
 			int FKAid = (int)Params[4];
 			int FKPid = (int)Params[5];

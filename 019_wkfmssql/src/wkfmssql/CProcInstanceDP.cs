@@ -33,7 +33,7 @@ namespace wkfmssql
             string strScheduledEndTime = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)Params[4]);
             int intState                = (int)Params[5];
             int intPriority             = (int)Params[6];
-            string strScheduledTimeOut = modGeneral.ConvertDateIntoSQLFormat((DateTime)Params[7]);
+            string strScheduledTimeOut = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)Params[7]);
             string strGuid = "N'" + modGeneral.GetQuotedString((string)Params[8]) + "'";
             int intFKParentProcInstanceID = (int)Params[9];
             if (intFKParentProcInstanceID <= 0)
@@ -43,7 +43,7 @@ namespace wkfmssql
             else
             {
                 string SqlCmd = "SELECT TreeID FROM tblProcessInstance WHERE ProcInstanceID = " + intFKParentProcInstanceID.ToString();
-                sGuid = moConn.ExecuteScalar(SqlCmd, "");
+                sGuid = "N'" + modGeneral.GetQuotedString(moConn.ExecuteScalar(SqlCmd, "")) + "'";
             }
             string strCreatorType = (string)Params[10];
             if (strCreatorType.Length > 0)
@@ -226,7 +226,7 @@ namespace wkfmssql
             string strScheduledEndTime = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)Params[4]);
             int intState = (int)Params[5];
             int intPriority = (int)Params[6];
-            string strScheduledTimeOut = modGeneral.ConvertDateIntoSQLFormat((DateTime)Params[7]);
+            string strScheduledTimeOut = modGeneral.ConvertDateTimeIntoSQLFormat((DateTime)Params[7]);
             string strGuid = "N'" + modGeneral.GetQuotedString((string)Params[8]) + "'";
             int intFKParentProcInstanceID = (int)Params[9];
             string strCreatorType = (string)Params[10];
