@@ -86,7 +86,7 @@ namespace wkfmysql
             double dMin = (double)poParams[5];
             double dMax = (double)poParams[6];
             int iparType = (int)poParams[7];
-            if (!string.IsNullOrEmpty(sValue) && (sValue.Trim().Length == 0))
+            if (string.IsNullOrEmpty(sValue) || (sValue.Trim().Length == 0))
             {
                 sTextValueDB = "NULL";
                 sTextValue = "NULL";
@@ -164,7 +164,7 @@ namespace wkfmysql
             double dMin = (double)poParams[5];
             double dMax = (double)poParams[6];
             int iparType = (int)poParams[7];
-            if ((!string.IsNullOrEmpty(sValue)) && (sValue.Trim().Length == 0))
+            if ((string.IsNullOrEmpty(sValue)) || (sValue.Trim().Length == 0))
             {
                 sTextValueDB = "NULL";
                 sTextValue = "NULL";

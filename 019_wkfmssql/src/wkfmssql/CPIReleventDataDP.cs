@@ -83,7 +83,7 @@ namespace wkfmssql
 			double dbMax = (double) Params[6];
 			int lParameterType = (int) Params[7];
 			
-			if (!string.IsNullOrEmpty(sValue) && sValue.Trim().Length == 0)
+			if (string.IsNullOrEmpty(sValue) || sValue.Trim().Length == 0)
 			{
 				sTextValue = "NULL";
 				sNumericValue = "NULL";
@@ -184,7 +184,7 @@ namespace wkfmssql
 			double dbMax = (double) Params[6];
 			int lParameterType = (int) Params[7];
 			
-			if (!string.IsNullOrEmpty(sValue) && sValue.Trim().Length == 0)
+			if (string.IsNullOrEmpty(sValue) || sValue.Trim().Length == 0)
 			{
 				sTextValue = "NULL";
 				sNumericValue = "NULL";
