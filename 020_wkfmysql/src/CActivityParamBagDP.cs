@@ -156,8 +156,8 @@ public class CActivityParamBagDP : IParameterValueDP, IDataSource
                             "`Value` = " + sValue + "," +
                             "`DataType` = " + iDataType + "," +
                             "`Attributes` = " + iAttributes + "," +
-                            "`Min` = " + dMin + "," +
-                            "`Max` = " + dMax + "," +
+                            "`Min` = " + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
+                            "`Max` = " + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
                             "`ParameterType` = " + iParameterType + "," +
                             "`ExtendedAttributes` = " + sExtendedAttributes + "," +
                             "Mapping = " + sMapping + "," +
@@ -263,7 +263,7 @@ public class CActivityParamBagDP : IParameterValueDP, IDataSource
                             " (ActivityParameterID,FKActivityID,`ParameterName`,`DisplayName`,`Value`, " +
                             "`DataType`,`Attributes`,`Min`,`Max`,`ParameterType`,`ExtendedAttributes`," +
                             "Mapping,Relevance,LookupTypeCode,ListAttribute,CreatorType) " +
-                            " VALUES (" + iID + "," + iActivityID + "," + sParameterName + "," + psDisplayName + "," + sValue + "," + iDataType + "," + iAttributes + "," + dMin + "," + dMax + "," + iParameterType + "," + sExtendedAttributes + "," + psMapping + "," + psRelevance + "," + psLookUpTypeCode + "," + psListAttribute + "," + intCreatorType + ")";
+                            " VALUES (" + iID + "," + iActivityID + "," + sParameterName + "," + psDisplayName + "," + sValue + "," + iDataType + "," + iAttributes + "," + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + iParameterType + "," + sExtendedAttributes + "," + psMapping + "," + psRelevance + "," + psLookUpTypeCode + "," + psListAttribute + "," + intCreatorType + ")";
 
         if (this.moConn.ExecuteNonQuery(sSQLString) == 0)
         {

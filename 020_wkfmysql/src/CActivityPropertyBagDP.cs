@@ -162,8 +162,8 @@ public class CActivityPropertyBagDP : IPropertyValueDP, IDataSource
                             "`Value` = " + sValue + "," +
                             "`DataType` = " + iDataType + "," +
                             "`Attributes` = " + iAttributes + "," +
-                            "`Min` = " + dMin + "," +
-                            "`Max` = " + dMax + "," +
+                            "`Min` = " + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
+                            "`Max` = " + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
                             "`ExtendedAttributes` = " + sExtendedAttributes + "," +
                             "`CreatorType` = '" + modGeneral.GetQuotedString(pCreatorType) + "'," +
                             "`Mapping` = " + psMapping + "," +
@@ -267,7 +267,7 @@ public class CActivityPropertyBagDP : IPropertyValueDP, IDataSource
                             "`DataType`,`Attributes`,`Min`,`Max`,ExtendedAttributes,CreatorType,Mapping," +
                             "relevance,LookupTypeCode,ListAttribute) " +
                             " VALUES  " +
-                            " (" + iID + "," + iActivityID + "," + sPropertyName + "," + sDisplayName + "," + sPropertyDescription + "," + sValue + "," + iDataType + "," + iAttributes + "," + dMin + "," + dMax + "," + sExtendedAttributes + "," + sCreatorType + "," + psMapping + "," + psRelevance + "," + psLookUpTypeCode + "," + psListAttribute + ")";
+                            " (" + iID + "," + iActivityID + "," + sPropertyName + "," + sDisplayName + "," + sPropertyDescription + "," + sValue + "," + iDataType + "," + iAttributes + "," + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + sExtendedAttributes + "," + sCreatorType + "," + psMapping + "," + psRelevance + "," + psLookUpTypeCode + "," + psListAttribute + ")";
         if (this.moConn.ExecuteNonQuery(sSQLString) == 0)
         {
             iID = -1;

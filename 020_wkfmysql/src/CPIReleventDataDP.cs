@@ -132,8 +132,8 @@ namespace wkfmysql
                             + " ,TextValue = " + sTextValueDB
                             + " ,DataType = " + iDataType.ToString()
                             + " ,`Attributes` = " + iAttributes.ToString()
-                            + " ,`Min` = " + dMin.ToString()
-                            + " ,`Max` = " + dMax.ToString()
+                            + " ,`Min` = " + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                            + " ,`Max` = " + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture)
                             + " ,ParameterType = " + iparType.ToString()
                             + " ,NumericValue = " + sTextValue
                             + " ,EntityID = " + iEntityID.ToString()
@@ -218,8 +218,8 @@ namespace wkfmysql
                                 + sTextValueDB + ","
                                 + iDataType.ToString() + ","
                                 + iAttributes.ToString() + ","
-                                + dMin.ToString() + ","
-                                + dMax.ToString() + ","
+                                + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","
+                                + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","
                                 + iparType.ToString() + ","
                                 + sTextValue + ","
                                 + iEntityID.ToString() + ","

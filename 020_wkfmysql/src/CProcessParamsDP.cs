@@ -139,8 +139,8 @@ public class CProcessParamsDP : IProcessParamsDP, IDataSource
             "`DefaultValue` =" + sDefaultValue + "," +
             "`Attributes` =" + iAttributes + "," +
             "`ParameterType` =" + iParameterType + "," +
-            "`Min` =" + dMin + "," +
-            "`Max` =" + dMax + "," +
+            "`Min` =" + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
+            "`Max` =" + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
             "CreatorType =" + iCreatorType + "," +
             "ExtendedAttributes =" + sExtendedAttributes + "," +
             "Relevance = " + sRelevance + "," +
@@ -241,7 +241,7 @@ public class CProcessParamsDP : IProcessParamsDP, IDataSource
                 " (ParameterID,FKProcDefID,`ParameterName`,`DisplayName`, " +
                 "`DataType`,`DefaultValue`,`Attributes`,`ParameterType`,`Min`,`Max`, " +
                 "CreatorType,ExtendedAttributes,Relevance,LookupTypeCode,ListAttribute) " +
-                " VALUES (" + iID + "," + iProcDefID + "," + sParameterName + "," + sDisplayName + "," + iDataType + "," + sDefaultValue + "," + iAttributes + "," + iParameterType + "," + dMin + "," + dMax + "," + iCreatorType + "," + sExtendedAttributes + "," + psRelevance + "," + psLookUpTypeCode + "," + psListAttribute + ")";
+                " VALUES (" + iID + "," + iProcDefID + "," + sParameterName + "," + sDisplayName + "," + iDataType + "," + sDefaultValue + "," + iAttributes + "," + iParameterType + "," + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + iCreatorType + "," + sExtendedAttributes + "," + psRelevance + "," + psLookUpTypeCode + "," + psListAttribute + ")";
             if (this.moConn.ExecuteNonQuery(sSQLString) == 0)
             {
                 iID = -1;

@@ -146,8 +146,8 @@ namespace wkfmssql
 				" ,TextValue = " + sTextValue + 
 				" ,DataType = " + lDataType.ToString() + 
 				" ,[Attributes] = " + lAttributes.ToString() + 
-				" ,[Min] = " + dbMin.ToString() + 
-				" ,[Max] = " + dbMax.ToString() + 
+				" ,[Min] = " + dbMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + 
+				" ,[Max] = " + dbMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + 
 				" ,ParameterType = " + lParameterType.ToString() + 
 				" ,NumericValue = " + sNumericValue + 
 				" ,EntityID = " + lEntityId.ToString() + 
@@ -250,7 +250,7 @@ namespace wkfmssql
 			
 				string sSQL = "INSERT INTO tblPIReleventData " + 
 					" (PIReleventDataID,FKProcInstanceID,ParameterName,TextValue, DataType,[Attributes],[Min],[Max],ParameterType,NumericValue,EntityID, EntityType, TaskIndex, ResourceID, ResourceType, ResourceName) VALUES (" + 
-					result.ToString() + "," + lProcessID.ToString() + "," + sParameterName + "," + sTextValue + "," + lDataType.ToString() + "," + lAttributes.ToString() + "," + dbMin.ToString() + "," + dbMax.ToString() + "," + lParameterType.ToString() + "," + sNumericValue + "," + lEntityId.ToString() + "," + lEntityType.ToString() + "," + TaskIndex.ToString() + "," + sResourceID + "," + sResourceType + "," + sResourceName + ")";
+					result.ToString() + "," + lProcessID.ToString() + "," + sParameterName + "," + sTextValue + "," + lDataType.ToString() + "," + lAttributes.ToString() + "," + dbMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + dbMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + lParameterType.ToString() + "," + sNumericValue + "," + lEntityId.ToString() + "," + lEntityType.ToString() + "," + TaskIndex.ToString() + "," + sResourceID + "," + sResourceType + "," + sResourceName + ")";
 			
 				if (moConn.ExecuteNonQuery(sSQL) == 0)
 				{

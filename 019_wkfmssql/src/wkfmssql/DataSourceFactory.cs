@@ -128,8 +128,8 @@ namespace wkfmssql
 			" ,[Value] = " + sValue + 
 			" ,[DataType] = " + lDataType.ToString() + 
 			" ,[Attributes] = " + lAttributes.ToString() + 
-			" ,[Min] = " + lMin.ToString() + 
-			" ,[Max] = " + lMax.ToString() + 
+			" ,[Min] = " + lMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + 
+			" ,[Max] = " + lMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + 
 			" ,[ParameterType] = " + lParameterType.ToString() + 
 			" ,[ExtendedAttributes] = " + sExtendedAttributes +
 			" ,Mapping = " + lMapping +
@@ -224,7 +224,7 @@ namespace wkfmssql
 			this.moConn.StartSession();
 			Function = System.Convert.ToInt32(modGeneral.GetNextID(this.moConn, CACTIVITYPARAM));
 			
-			System.String sBSql = "INSERT INTO tblActivityParamBag " + " (ActivityParameterID,FKActivityID," + "[ParameterName],[DisplayName],[Value], [DataType],[Attributes],[Min],[Max],[ParameterType],[ExtendedAttributes],Mapping,Relevance,LookupTypeCode,ListAttribute" + ",CreatorType)" + " VALUES (" + Function.ToString() + "," + lFKActivityID.ToString() + "," + sParameterName + "," + lDisplayName + "," + sValue + "," + lDataType.ToString() + "," + lAttributes.ToString() + "," + lMin.ToString() + "," + lMax.ToString() + "," + lParameterType.ToString() + "," + sExtendedAttributes + "," + lMapping + "," + lRelevance + "," + llLookups + "," + llListAttribute + "," + lCreatorType.ToString() + ")";
+			System.String sBSql = "INSERT INTO tblActivityParamBag " + " (ActivityParameterID,FKActivityID," + "[ParameterName],[DisplayName],[Value], [DataType],[Attributes],[Min],[Max],[ParameterType],[ExtendedAttributes],Mapping,Relevance,LookupTypeCode,ListAttribute" + ",CreatorType)" + " VALUES (" + Function.ToString() + "," + lFKActivityID.ToString() + "," + sParameterName + "," + lDisplayName + "," + sValue + "," + lDataType.ToString() + "," + lAttributes.ToString() + "," + lMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + lMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + lParameterType.ToString() + "," + sExtendedAttributes + "," + lMapping + "," + lRelevance + "," + llLookups + "," + llListAttribute + "," + lCreatorType.ToString() + ")";
 
 			if (this.moConn.ExecuteNonQuery(sBSql) == 0)
 			{
@@ -360,8 +360,8 @@ namespace wkfmssql
 					" ,[Value] = " + sValue + 
 					" ,[DataType] = " + lDataType.ToString() + 
 					" ,[Attributes] = " + lAttributes.ToString() + 
-					" ,[Min] = " + lMin.ToString() + 
-					" ,[Max] = " + lMax.ToString() + 
+					" ,[Min] = " + lMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + 
+					" ,[Max] = " + lMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + 
 					" ,[ExtendedAttributes] = " + sExtendedAttributes + 
 					" ,[CreatorType] = " + lCreatorType +
 					" ,[Mapping] = " + lMapping + 
@@ -446,7 +446,7 @@ namespace wkfmssql
 			this.moConn.StartSession();
 			Function = System.Convert.ToInt32(modGeneral.GetNextID(this.moConn, CACTIVITYPROPERTY));
 			
-			System.String sBSql = "INSERT INTO tblActivityPropertyBag " + " (ActivityPropertyID,FKActivityID," + "[PropertyName],[DisplayName],PropertyDescription,[Value], [DataType],[Attributes],[Min],[Max],ExtendedAttributes,CreatorType,Mapping,relevance,LookupTypeCode,ListAttribute)" + " VALUES " + " (" + Function.ToString() + "," + lFKActivityID.ToString() + "," + sPropertyName + "," + sDisplayName + "," + sPropertyDescription + "," + sValue + "," + lDataType.ToString() + "," + lAttributes.ToString() + "," + lMin.ToString() + "," + lMax.ToString() + "," + sExtendedAttributes + "," + lCreatorType + "," + lMapping + "," + lRelevance + "," + lLookupTypeCode + "," + lListAttribute + ")";
+			System.String sBSql = "INSERT INTO tblActivityPropertyBag " + " (ActivityPropertyID,FKActivityID," + "[PropertyName],[DisplayName],PropertyDescription,[Value], [DataType],[Attributes],[Min],[Max],ExtendedAttributes,CreatorType,Mapping,relevance,LookupTypeCode,ListAttribute)" + " VALUES " + " (" + Function.ToString() + "," + lFKActivityID.ToString() + "," + sPropertyName + "," + sDisplayName + "," + sPropertyDescription + "," + sValue + "," + lDataType.ToString() + "," + lAttributes.ToString() + "," + lMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + lMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + sExtendedAttributes + "," + lCreatorType + "," + lMapping + "," + lRelevance + "," + lLookupTypeCode + "," + lListAttribute + ")";
 
 			if (this.moConn.ExecuteNonQuery(sBSql) == 0)
 			{
@@ -572,7 +572,7 @@ namespace wkfmssql
 			System.String sBSql = "UPDATE tblProcessParams SET " + " FKProcDefID =" + 
 				lFKProcDefID + " ,[ParameterName] =" + sParameterName + " ,[DisplayName] =" + sDisplayName + 
 				" ,[DataType] =" + lDataType + " ,[DefaultValue] =" + sDefaultValue + " ,[Attributes] =" + 
-				lAttributes + " ,[ParameterType] =" + lParameterType + " ,[Min] =" + lMin + " ,[Max] =" + lMax+
+				lAttributes + " ,[ParameterType] =" + lParameterType + " ,[Min] =" + lMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ,[Max] =" + lMax.ToString(System.Globalization.CultureInfo.InvariantCulture)+
 				" ,CreatorType =" + lCreatorType + " ,ExtendedAttributes =" + sExtendedAttributes + 
 				" ,Relevance = " + sRelevance +
 				" ,LookupTypeCode = " + sLookupTypeCode +
@@ -656,7 +656,7 @@ namespace wkfmssql
 			try
 			{
 				Function = System.Convert.ToInt32(modGeneral.GetNextID(this.moConn, CPROCESSPARAM));
-				System.String sBSql = "INSERT INTO tblProcessParams " + " (ParameterID,FKProcDefID,[ParameterName],[DisplayName], [DataType],[DefaultValue],[Attributes],[ParameterType],[Min],[Max], CreatorType,ExtendedAttributes,Relevance,LookupTypeCode,ListAttribute)" + " VALUES (" + Function.ToString() + "," + lFKProcDefID + "," + sParameterName + "," + sDisplayName + "," + lDataType + "," + sDefaultValue + "," + lAttributes + "," + lParameterType + "," + lMin + "," + lMax + "," + lCreatorType + "," + sExtendedAttributes + "," + sRelevance + "," + sLookupTypeCode + "," + sListAttribute + ")";
+				System.String sBSql = "INSERT INTO tblProcessParams " + " (ParameterID,FKProcDefID,[ParameterName],[DisplayName], [DataType],[DefaultValue],[Attributes],[ParameterType],[Min],[Max], CreatorType,ExtendedAttributes,Relevance,LookupTypeCode,ListAttribute)" + " VALUES (" + Function.ToString() + "," + lFKProcDefID + "," + sParameterName + "," + sDisplayName + "," + lDataType + "," + sDefaultValue + "," + lAttributes + "," + lParameterType + "," + lMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + lMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + lCreatorType + "," + sExtendedAttributes + "," + sRelevance + "," + sLookupTypeCode + "," + sListAttribute + ")";
 				if (this.moConn.ExecuteNonQuery(sBSql) == 0)
 				{
 					Function = -1;
