@@ -148,6 +148,16 @@ public class CActivityParamBagDP : IParameterValueDP, IDataSource
             psListAttribute = "NULL";
         }
 
+        string psDisplayName = (string)poParams[13];
+        if (psDisplayName.Length > 0)
+        {
+            psDisplayName = "'" + modGeneral.GetQuotedString(psDisplayName) + "'";
+        }
+        else
+        {
+            psDisplayName = "NULL";
+        }
+
         int pCreatorType = (int)poParams[14];
 
         string sSQLString = "UPDATE tblActivityParamBag SET " +
@@ -163,7 +173,8 @@ public class CActivityParamBagDP : IParameterValueDP, IDataSource
                             "Mapping = " + sMapping + "," +
                             "Relevance = " + sRelevance + "," +
                             "LookupTypeCode = " + psLookUpTypeCode + "," +
-                            "ListAttribute = " + psListAttribute +
+                            "ListAttribute = " + psListAttribute + "," +
+                            "`DisplayName` = " + psDisplayName +
                             " WHERE ActivityParameterID = " + piParameterID;
 
 

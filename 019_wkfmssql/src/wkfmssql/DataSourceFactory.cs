@@ -120,6 +120,15 @@ namespace wkfmssql
 			{
 				llListAttribute = "NULL";
 			}
+			System.String lDisplayName = (string)Params[13];
+			if (lDisplayName.Length > 0)
+			{
+				lDisplayName = "N'" + modGeneral.GetQuotedString(lDisplayName, true) + "'";
+			}
+			else
+			{
+				lDisplayName = "NULL";
+			}
 
             int lCreatorType = (int)Params[14];
 
@@ -136,6 +145,7 @@ namespace wkfmssql
 			" ,Relevance = " + lRelevance +
 			" ,LookupTypeCode = " + llLookups +
 			" ,ListAttribute = " + llListAttribute +
+			" ,[DisplayName] = " + lDisplayName +
 			" WHERE ActivityParameterID = " + piParameterID.ToString();
 			if (this.moConn.ExecuteNonQuery(sBSql) > 0)
 			{
