@@ -55,14 +55,14 @@ internal class CCalloutFilterAnalyser : IVisitor
 			if (moObjChangeList.Exist(poAttributeChange.AttributeName)) {
 				objAttributeChange = moObjChangeList.Item(poAttributeChange.AttributeName);
 				if (!poAttributeChange.IsFromValueNull) {
-					lbTmp = objAttributeChange.FromValue == poAttributeChange.FromValue;
+					lbTmp = object.Equals(objAttributeChange.FromValue, poAttributeChange.FromValue);
 				} else {
 					lbTmp = true;
 				}
 				if (lbTmp) {
 					if (poAttributeChange.IsToValueNull) {
 						retAttributeChangeMatch = true;
-					} else if (objAttributeChange.ToValue == poAttributeChange.ToValue) {
+					} else if (object.Equals(objAttributeChange.ToValue, poAttributeChange.ToValue)) {
 						retAttributeChangeMatch = true;
 					}
 				}
