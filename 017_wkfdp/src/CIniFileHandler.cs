@@ -24,10 +24,10 @@ namespace wkfdp
             // Retrieves all of the keys in a section of an INI file.
             int iAnswer = kernel32.GetPrivateProfileSection(ref psSection, ref scSection, MAX_PATH, ref psIniFileName);
 
-            if (iAnswer > MAX_PATH)
+            while (iAnswer == scSection.Length - 2)
             {
-                scSection = new string(' ', iAnswer);
-                iAnswer = kernel32.GetPrivateProfileSection(ref psSection, ref scSection, iAnswer, ref psIniFileName);
+                scSection = new string(' ', scSection.Length * 2);
+                iAnswer = kernel32.GetPrivateProfileSection(ref psSection, ref scSection, scSection.Length, ref psIniFileName);
             }
 
             return scSection;
@@ -42,10 +42,10 @@ namespace wkfdp
 
             int iAnswer = kernel32.GetPrivateProfileString(ref Section, Key, ref Default, ref strTmp, MAX_PATH, ref IniFileName);
 
-            if (iAnswer > MAX_PATH)
+            while (iAnswer == strTmp.Length - 1)
             {
-                strTmp = new string(' ', iAnswer);
-                iAnswer = kernel32.GetPrivateProfileString(ref Section, Key, ref Default, ref strTmp, iAnswer, ref IniFileName);
+                strTmp = new string(' ', strTmp.Length * 2);
+                iAnswer = kernel32.GetPrivateProfileString(ref Section, Key, ref Default, ref strTmp, strTmp.Length, ref IniFileName);
             }
 
             return TrimNull(strTmp);

@@ -31,10 +31,10 @@ namespace wkfeng
         {
             byte[] vRet = new byte[MAX_PATH];
             int lRet = GetPrivateProfileSection(psSection, vRet, MAX_PATH, psIniFileName);
-            if (lRet > MAX_PATH)
+            while (lRet == vRet.Length - 2)
             {
-                vRet = new byte[lRet];
-                lRet = GetPrivateProfileSection(psSection, vRet, lRet, psIniFileName);
+                vRet = new byte[vRet.Length * 2];
+                lRet = GetPrivateProfileSection(psSection, vRet, vRet.Length, psIniFileName);
             }
 
             return Encoding.Default.GetString(vRet, 0, lRet);
@@ -42,12 +42,14 @@ namespace wkfeng
 
         private string GetSettings(string IniFileName, string Section, string Key, string Default = "")
         {
-            StringBuilder vRet = new StringBuilder(MAX_PATH);
-            int lRet = GetPrivateProfileString(Section, Key, Default, vRet, MAX_PATH, IniFileName);
-            if (lRet > MAX_PATH)
+            int lSize = MAX_PATH;
+            StringBuilder vRet = new StringBuilder(lSize);
+            int lRet = GetPrivateProfileString(Section, Key, Default, vRet, lSize, IniFileName);
+            while (lRet == lSize - 1)
             {
-                vRet = new StringBuilder(lRet);
-                lRet = GetPrivateProfileString(Section, Key, Default, vRet, lRet, IniFileName);
+                lSize *= 2;
+                vRet = new StringBuilder(lSize);
+                lRet = GetPrivateProfileString(Section, Key, Default, vRet, lSize, IniFileName);
             }
 
             return vRet.ToString();

@@ -36,5 +36,17 @@ namespace WkfProviderTests
             Assert.Equal(new[] { "dbtype=XML", "dbname = renrato_wkf", "dbport=3307" }, new[] { laEntries[0], laEntries[1], laEntries[2] });
             Assert.Equal("", laEntries[3]);
         }
+
+        [Fact]
+        public void Settings_ALongValueIsReadWhole()
+        {
+            string lsIni = Path.Combine(Path.GetTempPath(), "wkfdp-" + Guid.NewGuid().ToString("N") + ".ini");
+            string lsValue = "Driver={RENRATO-MySQL Unicode};Server=127.0.0.1;" + new string('x', 300);
+            File.WriteAllText(lsIni, "[general]\nconnection=" + lsValue + "\n");
+            CIniFileHandler loHandler = new CIniFileHandler();
+            loHandler.Mount(lsIni);
+            Assert.Equal(lsValue, ((wkflib.IConfigurationHandler)loHandler).GetSettings("general", "connection", ""));
+            File.Delete(lsIni);
+        }
     }
 }
