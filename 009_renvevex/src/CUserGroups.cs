@@ -255,7 +255,7 @@ namespace renvevex
 			}
 			// The cached string is rebuilt only after this method triggers a load. With GroupIDs 4
 			// and 7 it builds ",4,7" and trims the leading comma to "4,7".
-			if (string.IsNullOrEmpty(msToString) && mrsUserGroup.Rows.Count > 0)
+			if (string.IsNullOrEmpty(msToString) && mrsUserGroup != null && mrsUserGroup.Rows.Count > 0)
 			{
 				foreach (DataRow drGroup in mrsUserGroup.Rows)
 				{
