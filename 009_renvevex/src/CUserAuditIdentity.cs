@@ -234,7 +234,7 @@ namespace renvevex
 				// Draws the next ID from CAutoValueGenerator under 46, the same number later
 				// passed to the replication log.
 				lsAuditID = loAutoValueGenerator.GetNextID(moPersistCtx, 46);
-				ltTime = DateTime.Now;
+				ltTime = modDateTime.UTCNow();
 			}
 			else
 			{

@@ -496,7 +496,7 @@ namespace renvevex
 			CPassThroughQuery loQuery = new CPassThroughQuery();
 			// Only the hash of the new password is written, formatted by the adaptor's string
 			// helper with a 255 limit. The row is matched on the resolved user's ID.
-			loQuery.SQL = "UPDATE tblUsers SET UserPassword = " + moPersistCtx.Adaptor().DBStringW(modEncryptDecryptDocument.HashText(psNewPassword), false,255) + ",PasswordLastModified = " + moPersistCtx.Adaptor().DBDate(DateTime.Today)+",LogonAttempts = 0,ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(DateTime.Now) + " WHERE UserID = " + loPersistData.ID;
+			loQuery.SQL = "UPDATE tblUsers SET UserPassword = " + moPersistCtx.Adaptor().DBStringW(modEncryptDecryptDocument.HashText(psNewPassword), false,255) + ",PasswordLastModified = " + moPersistCtx.Adaptor().DBDate(DateTime.Today)+",LogonAttempts = 0,ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(modDateTime.UTCNow()) + " WHERE UserID = " + loPersistData.ID;
 
 			// A row count above zero is success. If no row matches the ID, the method returns
 			// false with no audit entry.
@@ -572,7 +572,7 @@ namespace renvevex
 			// The WHERE clause also matches the hash of the old password, so a wrong old password
 			// matches no row and the update reports zero rows. A successful change also clears
 			// MustChangePassword.
-			loQuery.SQL = "UPDATE tblUsers SET UserPassword = " + moPersistCtx.Adaptor().DBStringW(lsPassword,false,255) + ",PasswordLastModified = " + moPersistCtx.Adaptor().DBDate(DateTime.Today) + ",LogonAttempts = 0,ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(DateTime.Now) + ",MustChangePassword = " + moPersistCtx.Adaptor().DBBool(false) + " WHERE UserID = " + System.Convert.ToString(moSession.WhoAmI.UserID) + " AND UserPassword = " + moPersistCtx.Adaptor().DBStringW(modEncryptDecryptDocument.HashText(psOldPassword),false,255);
+			loQuery.SQL = "UPDATE tblUsers SET UserPassword = " + moPersistCtx.Adaptor().DBStringW(lsPassword,false,255) + ",PasswordLastModified = " + moPersistCtx.Adaptor().DBDate(DateTime.Today) + ",LogonAttempts = 0,ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",MustChangePassword = " + moPersistCtx.Adaptor().DBBool(false) + " WHERE UserID = " + System.Convert.ToString(moSession.WhoAmI.UserID) + " AND UserPassword = " + moPersistCtx.Adaptor().DBStringW(modEncryptDecryptDocument.HashText(psOldPassword),false,255);
 			fSuccess = moPersistCtx.ExecuteNonQuery(loQuery) > 0;
 
 			// Replication, audit, event and session refresh happen only after a row actually
