@@ -37,6 +37,52 @@ namespace DmsAdminTests
         }
 
         [Fact]
+        public void A_user_without_roles_lists_none()
+        {
+            CSessionContext loSession = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loSession);
+            CUser loUser = Admin.NewUser(loUserMgr, "n" + Admin.Tag(), "Start#123");
+            Assert.Empty(loUserMgr.RetriveUser(loUser.OID).Roles.Cast<CRole>());
+            Admin.Logout(loSession);
+        }
+
+        [Fact]
+        public void A_users_system_privileges_are_walked_row_by_row()
+        {
+            CSessionContext loSession = Admin.Login();
+            CUserPrivileges loPrivileges = loSession.WhoAmI.SystemPrivileges;
+            string[] laWalked = loPrivileges.Cast<CUserPrivilege>().Select(p => p.PrivilegeID + ":" + p.AccessLevel).ToArray();
+            Assert.NotEmpty(laWalked);
+            Assert.Equal(Enumerable.Range(0, loPrivileges.Count).Select(i => loPrivileges.Item(i)).Select(p => p.PrivilegeID + ":" + p.AccessLevel).ToArray(), laWalked);
+            Admin.Logout(loSession);
+        }
+
+        [Fact]
+        public void A_link_saved_as_primary_takes_the_mark_from_the_users_other_links()
+        {
+            CSessionContext loSession = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loSession);
+            string lsTag = Admin.Tag();
+            CUser loUser = Admin.NewUser(loUserMgr, "k" + lsTag, "Start#123");
+            CGroup loGroup = new CGroup();
+            loGroup.Name = "g" + lsTag;
+            loGroup.Description = "test group";
+            Assert.NotEqual(0, loUserMgr.SaveGroup(loGroup));
+
+            CUserGroupLink loLink = new CUserGroupLink();
+            loLink.UserID = loUser.OID;
+            loLink.GroupID = loGroup.OID;
+            loLink.PrimaryGroupLink = true;
+            ((IPersistData)loLink).PersistContext = (IPersistContext)loSession.MasterDB;
+            ((IPersistData)loLink).Insert(true);
+
+            // only a primary link is refused removal: the new one now, the Administrators one no longer
+            Assert.False(loUserMgr.RemoveUserGroupLink(loUser, loGroup));
+            Assert.True(loUserMgr.RemoveUserGroupLink(loUser, loUserMgr.RetriveGroup(1)));
+            Admin.Logout(loSession);
+        }
+
+        [Fact]
         public void A_deactivated_user_cannot_log_in_until_reactivated_and_a_locked_one_until_unlocked()
         {
             CSessionContext loSession = Admin.Login();
