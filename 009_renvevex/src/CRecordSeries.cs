@@ -309,7 +309,7 @@ namespace renvevex
             moStatus.Value = (int)eStatus;
             if (eStatus == RecordSeriesStatusEnum.rsMarkedAsArchived)
             {
-                mtArchivedOn = System.DateTime.Now;
+                mtArchivedOn = modDateTime.UTCNow();
             }
             this.meEditFlag |= RecordSeriesObjEditFlags.efIsDirty;
         }
@@ -647,6 +647,7 @@ namespace renvevex
 			}
 			else
 			{
+				moPersistCtx.EndTrans(TransactionEnum.teRollback);
 				modErrorHandling.RaiseError(4232, "CRecordSeries:Delete");
 				return;
 			}
