@@ -361,11 +361,13 @@ namespace renvevex
 
 				if (oDocument.OnHold)
 				{
+					moPersistCtx.EndTrans(TransactionEnum.Rollback);
 					modErrorHandling.RaiseError(8457, "CRelatedDocument:IPersistData_Insert ");
 					return;
 				}
 				else if (oDocument.IsMarkedForDeletion)
 				{
+					moPersistCtx.EndTrans(TransactionEnum.Rollback);
 					modErrorHandling.RaiseError(8628, "CRelatedDocument:IPersistData_Insert ");
 					return;
 				}
