@@ -22,9 +22,9 @@ namespace renvevex
 			IQuery IObjectRepository.Filter 
 			{
 				get{return moQuery;}
-				// Assigning a new filter does not clear the loaded state, so a dataset loaded
-				// earlier stays in use.
-				set{if (moQuery != null) {moQuery = null;} moQuery = value;}
+				// Assigning a new filter clears the loaded state, so the next access runs the new
+				// query.
+				set{if (moQuery != null) {moQuery = null;} moQuery = value; mbDatasetLoaded = false;}
 			}
 
 			void IObjectRepository.Init(IPersistContext poPersistContext, 
