@@ -916,7 +916,7 @@ namespace renvevex
 
             //fetch the current user
             var loUser = loDB.Session.WhoAmI;
-            sAccessCheck = moPersistCtx.Adaptor().AccessCheckCondition(loUser.UserID, loUser.PrimaryGroup.ID, loUser.OUGroups.GetString(), loUser.UserGroups.GetString(), (int)loDB.Schema.Entities.GetEntityByTypeCode(11).UserPrivileges.GetPrivilegeByGroup(39).AccessLevel, 8, "tblQueries", "QueryID", 11);
+            sAccessCheck = moPersistCtx.Adaptor().AccessCheckCondition(loUser.UserID, loUser.PrimaryGroup.ID, loUser.OUGroups.GetString(), loUser.UserGroups.GetString(), (int)loDB.Schema.Entities.GetEntityByTypeCode(55).UserPrivileges.GetPrivilegeByGroup(39).AccessLevel, 8, "tblReports", "ReportID", 55);
 
             // An empty condition means no restriction, so the base DELETE runs as it is. A
             // non-empty condition is ANDed in parentheses, so its OR terms cannot widen the match.
@@ -1044,14 +1044,14 @@ namespace renvevex
         {
             string sAccessCheck = string.Empty;
 
-            if (pbValidate)
-                ((IPersistData)this).Validate();
+            if (pbValidate && !((IPersistData)this).Validate())
+                return;
             
             var loDB = (IDB)moPersistCtx;
 
-            // The XML written is always rebuilt from moReport, which must be non-null at this
-            // point. Reading Report on a persistent item fills it.
-            DeserializeReport(moReport);
+            // The XML written is always rebuilt from the report; reading Report fills it on a
+            // persistent item whose report was never read.
+            DeserializeReport(Report);
             miEntityTypeCode = loDB.Schema.Entities.GetEntityBySchemaName(moReport.MasterView.EntityName).EntityTypeCode;
 
             DateTime tdtNow = modDateTime.UTCNow();
@@ -1087,7 +1087,7 @@ namespace renvevex
             // raises an error and leaves the dirty flags set.
             if (moPersistCtx.ExecuteNonQuery(loQuery) > 0)
             {
-                moModifiedBy.ID = moPersistCtx.UserID;
+                moModifiedBy.ID = moPersistCtx.UserAuditID;
                 mdtModifiedDate = tdtNow;
 
                 // Clears the other defaults only when IsDefault is true and was assigned since the
