@@ -130,10 +130,12 @@ namespace renvevex
 			// stObjectDeleted, only when the job reports stObjectDeleted, so a failed job delete
 			// leaves both parts in place.
 			IPersistData poPersist = moJobMetadata;
+			poPersist.PersistContext = moPersistCtx;
 			poPersist.Delete();
 			// if the job metadata is deleted then delete the trigger.
 			if (poPersist.Status == ObjectStatus.stObjectDeleted)
 			{
+				((IPersistData)moTrigger).PersistContext = moPersistCtx;
 				((IPersistData)moTrigger).Delete();
 				meObjectStatus = ObjectStatus.stObjectDeleted;
 				meEditFlag = EditObjFlags.efNoChange;
@@ -399,11 +401,13 @@ namespace renvevex
 		void IPersistData.Delete()
 		{
 			IPersistData poPersist = moJobMetadata;
+			poPersist.PersistContext = moPersistCtx;
 			poPersist.Delete();
 
 			// if the job metadata is deleted then delete the trigger.
 			if (poPersist.Status == ObjectStatus.stObjectDeleted)
 			{
+				((IPersistData)moTrigger).PersistContext = moPersistCtx;
 				((IPersistData)moTrigger).Delete();
 				meObjectStatus = ObjectStatus.stObjectDeleted;
 				meEditFlag = EditObjFlags.efNoChange;
