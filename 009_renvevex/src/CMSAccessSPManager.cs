@@ -804,7 +804,7 @@ namespace renvevex
             loSQLCommand.SQL = loSQLCommand.SQL + " SELECT " + lsDraftID + ",DocTypeCode,ParentDataEntityTypeCode,ParentDataEntityObjectID,ParentDataEntityObjectIDName," + poArguments.EntityID.ToString() + ",DocumentTitle,0," + poPersistCtx.UserAuditID.ToString() + "," + poPersistCtx.UserID.ToString() + "," + poPersistCtx.PrimaryGroupID.ToString() + "," + ((int)BaseObjectStateEnum.bsPublished).ToString() + ",MajorVersion,MinorVersion," + lsCurDateTime + "," + lsCurDateTime + ",ModifiedByUserID,VersionsLimit,NULL," + poPersistCtx.Adaptor().DBBool(false) + ",ExpiryDate,OnHold,IsVital,MarkForDeletion ";
             loSQLCommand.SQL = loSQLCommand.SQL + " FROM tblDocument WHERE DocumentID = " + poArguments.EntityID.ToString();
             poPersistCtx.ExecuteNonQuery(loSQLCommand);
-            loSQLCommand.SQL = "SELECT DocTypeCode FROM tblDocument WHERE DocumentID = " + (-1 * poArguments.EntityID).ToString();
+            loSQLCommand.SQL = "SELECT DocTypeCode FROM tblDocument WHERE DocumentID = " + lsDraftID;
             string lsDocTypeCode = poPersistCtx.ExecuteScalar(loSQLCommand, "");
             if ((lsDocTypeCode.Length != 0)) {
                 loSQLCommand.SQL = "SELECT tblEntity.SchemaName AS EntityName,tblFieldList.SchemaName,IsPrimaryKey FROM tblFieldList INNER JOIN tblEntity ON (tblEntity.EntityID = tblFieldList.EntityID AND tblFieldList.IsVirtual = 0) WHERE tblEntity.EntityTypeCode = " + lsDocTypeCode;
