@@ -112,7 +112,7 @@ namespace renvevex
 			else
 			{
 				// Non-interactive login with nothing set produces "User ID=;Password=;".
-				sAuthenticationMode = "User ID=" + sUserName + ";Password=" + sPassWord + ";";
+				sAuthenticationMode = "User ID=" + QuoteValue(sUserName) + ";Password=" + QuoteValue(sPassWord) + ";";
 			}
 
 			// Create Connection String
@@ -122,6 +122,17 @@ namespace renvevex
 			sReturn = sReturn + sAuthenticationMode + "Initial Catalog=" + poConnector.DBName + ";Data Source=" + poConnector.DBLocation + sPort + ";";
 
 			return sReturn;
+		}
+
+		// Encloses a value in double quotes, doubling any double quote inside, when it holds
+		// characters that would otherwise break the attribute list.
+		private static string QuoteValue(string value)
+		{
+			if (value.IndexOfAny(new char[] { ';', '"', '\'' }) < 0 && value.Trim() == value)
+			{
+				return value;
+			}
+			return "\"" + value.Replace("\"", "\"\"") + "\"";
 		}
 	}
 }
