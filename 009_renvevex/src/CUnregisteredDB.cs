@@ -655,7 +655,7 @@ namespace renvevex
 		/// Reads column 0 of each row in 100-unit chunks. It keeps reading while a full chunk comes
 		/// back and then writes the last partial chunk. For example, 250 bytes are read as 100, 100
 		/// and 50. At exactly 200 bytes, the third read returns 0 and writes nothing. Each row is
-		/// loaded into the same oImage, and the image is disposed at the end.
+		/// loaded into the same oImage, and the image is left for the caller to use.
 		/// </summary>
 		void IPersistContext.RetriveBlob(IQuery poQuery, object poBlob, BlobTypeEnum peBlobType)
 		{
@@ -751,8 +751,6 @@ namespace renvevex
 				}
 
 			}
-
-			oImage.Dispose();
 			}
 			finally
 			{
@@ -764,7 +762,7 @@ namespace renvevex
 
 		/// <summary>
 		/// Binds one unnamed parameter, so the query text must hold the single placeholder the
-		/// provider binds it to. An image of size 0 sets the value to null. A memo whose image did
+		/// provider binds it to. An image of size 0 sets the value to a database null. A memo whose image did
 		/// not come from text is stored as binary instead of a string. The image is disposed after
 		/// the write.
 		/// </summary>
@@ -789,7 +787,7 @@ namespace renvevex
 
 			if (oImage.ImageSize == 0)
 			{
-				oParam.Value = null;
+				oParam.Value = DBNull.Value;
 			}
 			else if (peBlobType == BlobTypeEnum.blobMemo)
 			{
