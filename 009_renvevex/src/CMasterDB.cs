@@ -1166,11 +1166,11 @@ namespace renvevex
             modGeneral.Log(LogType.TQuery, null, null, "User=" + moSessionCtx.WhoAmI.UserName + "|Ticket=" + moSessionCtx.Ticket.TicketID + "|ImageSize=" + loImage.ImageSize.ToString());
             modGeneral.Log(LogType.TQuery, null, null, "User=" + moSessionCtx.WhoAmI.UserName + "|Ticket=" + moSessionCtx.Ticket.TicketID + "|ImageFileSource=" + loImage.FileSource.ToString());
 
-            // An empty image always writes a null value whatever the blob type. A memo writes text
+            // An empty image always writes a database null whatever the blob type. A memo writes text
             // when the image came from text and bytes otherwise. Base64 writes the encoded string,
             // and any other type writes the raw byte array.
             if (loImage.ImageSize == 0)
-                loparam.Value = null;
+                loparam.Value = DBNull.Value;
             else
               if (peBlobType == BlobTypeEnum.btMemo)
             {
