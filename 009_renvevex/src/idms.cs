@@ -222,7 +222,7 @@ namespace renvevex
 					}
 				}
 			}
-			return ((CElement)item).Label;
+			return ((CElement)item)?.Label;
 			
 		}
 
@@ -923,6 +923,8 @@ namespace renvevex
 				}
 			}
 
+			try
+			{
 			System.DateTime tEventDate = modDateTime.UTCNow();
 
 			CAutoValueGenerator loAutoValueGenerator = new CAutoValueGenerator();
@@ -998,6 +1000,13 @@ namespace renvevex
 				moAuditUser.ID = moPersistCtx.UserAuditID;
 				((dmsHelper.IPersistData)this).ResetDirty();
 				meObjectStatus = dmsHelper.ObjectStatus.osLoaded;			
+			}
+
+			}
+			catch
+			{
+				moPersistCtx.EndTrans(dmsHelper.TransactionEnum.teRollback);
+				throw;
 			}
 
 			moPersistCtx.EndTrans(dmsHelper.TransactionEnum.teCommit);
