@@ -395,7 +395,7 @@ namespace renvevex
 				{
 					sConditionJoin = s;
 				}
-				else
+				else if (!string.IsNullOrEmpty(s))
 				{
 					sConditionJoin = s + sConditionLogicalOperator + sConditionJoin;
 				}
@@ -1717,39 +1717,35 @@ namespace renvevex
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddDays(Convert.ToInt32(sValue));
 					dtFrom = dtFrom.Date;
-					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
-					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
+					sCondition = msAlias + ".`" + poCondition.AttributeName + "` >= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXWeeks:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddDays(7 * int.Parse(sValue));
 					dtFrom = dtFrom.Date;
-					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
-					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
+					sCondition = msAlias + ".`" + poCondition.AttributeName + "` >= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXMonths:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddMonths(int.Parse(sValue));
 					dtFrom = dtFrom.Date;
-					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
-					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
+					sCondition = msAlias + ".`" + poCondition.AttributeName + "` >= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXYears:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddYears(int.Parse(sValue));
 					dtFrom = dtFrom.Date;
-					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
-					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
+					sCondition = msAlias + ".`" + poCondition.AttributeName + "` >= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXHours:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddHours(Convert.ToInt32(sValue));
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
-					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
+					sCondition = msAlias + ".`" + poCondition.AttributeName + "` >= " + sFrom;
 					break;
 
 				/* On or After */
@@ -2127,28 +2123,28 @@ namespace renvevex
 					dtFrom = dtFrom.AddDays(Convert.ToInt32(sValue));
 					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
-					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
+					sCondition = msAlias + ".`" + poCondition.AttributeName + "` >= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXWeeks:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddDays(7 * int.Parse(sValue));
 					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
-					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
+					sCondition = msAlias + ".`" + poCondition.AttributeName + "` >= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXMonths:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddMonths(Convert.ToInt32(sValue));
 					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
-					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
+					sCondition = msAlias + ".`" + poCondition.AttributeName + "` >= " + sFrom;
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXYears:
 					dtFrom = DateTime.Now;
 					dtFrom = dtFrom.AddYears(int.Parse(sValue));
 					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
-					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
+					sCondition = msAlias + ".`" + poCondition.AttributeName + "` >= " + sFrom;
 					break;
 
 				/* After */

@@ -144,6 +144,46 @@ namespace DmsRecordsTests
             }
         }
 
+        [Fact]
+        public void DateTimeOnOrAfterXDays_MatchesItemsFromThatDayOn()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEntity loEntity = null;
+                try
+                {
+                    loEntity = DataItemTests.EntityWithTitle(loSession, "After");
+                    CFieldDateTime loWhen = new CFieldDateTime();
+                    loWhen.FieldName = "When";
+                    loEntity.SaveAttribute(loWhen);
+                    CDataManager loDataMgr = new CDataManager();
+                    loDataMgr.DB = loSession.DB;
+                    foreach (int liDaysAhead in new[] { -3, 0, 3 })
+                    {
+                        CDataListItem loItem = loDataMgr.CreateDataListItem(loEntity.EntityTypeCode);
+                        ((CStringValue)loItem.Columns["gxTitle"]).Value = liDaysAhead + " days ahead";
+                        ((CDateTimeValue)loItem.Columns["gxWhen"]).Value = DateTime.Now.AddDays(liDaysAhead);
+                        loDataMgr.SaveDataListItem(loItem);
+                    }
+
+                    CQuery loQuery = new CQuery();
+                    loQuery.EntityName = loEntity.SchemaName;
+                    loQuery.MaxRows = -1;
+                    loQuery.ColumnSet = ColumnSetEnum.csCount;
+                    loQuery.Criteria = new ConditionExpression();
+                    loQuery.Criteria.Conditions.Add(new Condition() { AttributeName = "gxWhen", Operator = ConditionOperatorEnum.dcoOnOrAfterXDays, Value = "1", ValueType = ConditionFieldValueTypeEnum.dcfvtConstant, AttributeType = DBFieldTypeEnum.ftDateTime });
+                    CQueryManager loQueryMgr = new CQueryManager();
+                    loQueryMgr.DB = loSession.DB;
+                    // On or after 1 day: from tomorrow 00:00:00 on, so only the item 3 days ahead.
+                    Assert.Equal("1", loQueryMgr.ExecuteScalarQuery(loQuery));
+                }
+                finally
+                {
+                    loSession.DropEntity(loEntity);
+                }
+            }
+        }
+
         private static CQuery TitleQuery(CEntity poEntity, string psBeginsWith)
         {
             CQuery loQuery = new CQuery();
