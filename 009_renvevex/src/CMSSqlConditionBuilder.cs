@@ -219,6 +219,12 @@ namespace renvevex {
                         oIDB = (IDB)moPersistCtx;
                         
                         string AttributeValue = Convert.ToString(oCondition.Value);
+                        CParameter oFullTextParameter = null;
+                        if (oCondition.ValueType == ConditionFieldValueTypeEnum.dcfvtUserDefined
+                            && moParameters.Exist(AttributeValue)) {
+                            oFullTextParameter = moParameters.Item(AttributeValue);
+                            AttributeValue = Convert.ToString(oFullTextParameter.Value);
+                        }
 
                         CPassThroughQuery poQuery = new CPassThroughQuery();
                         poQuery.SQL = "SELECT string_agg(display_term, ' OR ') FROM sys.dm_fts_index_keywords(DB_ID('" + oIDB.DBName + "'), object_id('tblDocVersions')) WHERE display_term LIKE '%" + AttributeValue.Replace("'", "''") + "%'";
@@ -226,10 +232,26 @@ namespace renvevex {
 
                         string oValue = moPersistCtx.ExecuteScalar(poQuery, AttributeValue);
 
-                        oCondition.Value = oValue;
+                        object oOriginalValue = (oFullTextParameter != null) ? (object) oFullTextParameter.Value : (object) oCondition.Value;
+                        if (oFullTextParameter != null) {
+                            oFullTextParameter.Value = oValue;
+                        }
+                        else {
+                            oCondition.Value = oValue;
+                        }
                         moPersistCtx.Close();
 
-                        lsCondition = GetFullTextSearchCondition(oCondition);
+                        try {
+                            lsCondition = GetFullTextSearchCondition(oCondition);
+                        }
+                        finally {
+                            if (oFullTextParameter != null) {
+                                oFullTextParameter.Value = oOriginalValue;
+                            }
+                            else {
+                                oCondition.Value = oOriginalValue;
+                            }
+                        }
                     }
                     else {
                         lsCondition = GetStringCondition(oCondition, true);
@@ -319,7 +341,7 @@ namespace renvevex {
                 if (string.IsNullOrEmpty(lsValue)) {
                     lsValue = lsState;
                 }
-                else {
+                else if (!string.IsNullOrEmpty(lsState)) {
                     lsValue = lsState + lsAnd + lsValue;
                 } 
                 lsState = Pop();
@@ -793,7 +815,7 @@ namespace renvevex {
                 }
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoContainsSimilar) {
-                    lsCondition = " FORMSOF(INFLECTIONAL, " + lsStringValue + CLOSE_EXPRESSION;
+                    lsCondition = " CONTAINS ([" + poCondition.AttributeName + "], ' FORMSOF(INFLECTIONAL, \"" + lsStringValue.Replace("'", "''") + "\") ') ";
             }
             else {
                 modErrorHandling.RaiseError(
@@ -936,7 +958,11 @@ namespace renvevex {
                         lsNumericValue = "NULL";
                     }
                     else {
-                        lsNumericValue = Convert.ToInt32(oParameter.Value).ToString();
+                        lsNumericValue = (poCondition.Operator == ConditionOperatorEnum.dcoIn
+                            || poCondition.Operator == ConditionOperatorEnum.dcoDoesNotContain
+                            || poCondition.Operator == ConditionOperatorEnum.dcoContains)
+                            ? ToIntegerList(Convert.ToString(oParameter.Value))
+                            : Convert.ToInt32(oParameter.Value).ToString();
                     }
                 }
                 else if (poCondition.IsNullValue) {
@@ -1174,7 +1200,7 @@ namespace renvevex {
                 //last week start_day (last Sunday) - 00:00:00.000 to next_week + 6 (last Saturday) - 23:59:59.999
 
                 EndRange = DateTime.Today;
-                EndRange = EndRange.AddDays(-1 * (int) DateTime.Today.DayOfWeek);
+                EndRange = EndRange.AddDays(-1 - (int) DateTime.Today.DayOfWeek);
                 EndRange = EndRange.AddSeconds(SecondsLimit.SecondsInDay - 1);
 
                 StartRange = EndRange.Date;
@@ -1681,7 +1707,7 @@ namespace renvevex {
                 //last week start_day (last Sunday) - 00:00:00.000 to next_week + 6 (last Saturday) - 23:59:59.999
 
                 EndRange = DateTime.Today;
-                EndRange = EndRange.AddDays(-1 * (int) DateTime.Today.DayOfWeek);
+                EndRange = EndRange.AddDays(-1 - (int) DateTime.Today.DayOfWeek);
                 EndRange = EndRange.AddSeconds(SecondsLimit.SecondsInDay - 1);
 
                 StartRange = EndRange.Date;
@@ -1693,7 +1719,7 @@ namespace renvevex {
                 lsCondition = msAlias + ".[" + poCondition.AttributeName + "] BETWEEN " + lsDateTime1 + " AND " + lsDateTime2;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoThisWeek) {
-                //this week firstday (Sunday) - 00:00:00.000 to this week + 6 (Saturday) - 23:59:59.999
+                //this week firstday (Monday) to this week + 6 (Sunday) - 23:59:59.999
 
                 StartRange = DateTime.Now;
                 StartRange = StartRange.AddDays(-1 * (((int) DateTime.Now.DayOfWeek + NUMBER_OF_DAYS_IN_WEEK - 1) % NUMBER_OF_DAYS_IN_WEEK));
