@@ -398,13 +398,13 @@ namespace renvevex
             sCondition = Pop();
             while(sCondition != OPEN_EXPRESSION && sCondition != START_TOKEN)
             {
-                // While the result is still empty, the popped entry replaces it. An empty fragment
-                // popped first therefore adds nothing.
+                // While the result is still empty, the popped entry replaces it; an empty fragment
+                // adds nothing, wherever it stands.
                 if (string.IsNullOrEmpty(sResult))
                 {
                     sResult = sCondition;
                 }
-                else
+                else if (!string.IsNullOrEmpty(sCondition))
                 {
                     // Prepending restores push order. With a, b and c pushed under OR, the pops
                     // give c, then b OR c, then a OR b OR c.
