@@ -134,6 +134,36 @@ namespace WkfProviderTests
         }
 
         [Fact]
+        public void PauseProcess_OfAnIdWithoutProcessRow_ChangesNothing()
+        {
+            IWkfDataHandler loProvider = OpenProvider();
+            IWkfEngineDP loEngineDP = (IWkfEngineDP)loProvider.GetDataSource(DataSourceEnum.DS_WKFENGINE);
+            Assert.False(loEngineDP.PauseProcess(-4711));
+            Assert.False(loEngineDP.ResumeProcess(-4711));
+        }
+
+        [Fact]
+        public void ActivityUpdate_ChangesOnlyTheActivityWithThatProcDefID()
+        {
+            IWkfDataHandler loProvider = OpenProvider();
+            IActivitiesDP loDP = (IActivitiesDP)loProvider.GetDataSource(DataSourceEnum.dsACTIVITIES);
+            int liProcDefID = 900000 + new Random().Next(99999);
+            int liUnderscoreID = loDP.Add("Check", "", 1, 0, 0, 0, 0, liProcDefID, 0, "", "", "A_1", 0, 0, 0, "Activities.EndWorkflow");
+            int liOtherID = loDP.Add("Archive", "", 1, 0, 0, 0, 0, liProcDefID, 0, "", "", "AB1", 0, 0, 0, "Activities.EndWorkflow");
+
+            Assert.True(loDP.Update(liProcDefID, "A_1", "Check again", "", 1, 0, 0, 0, 0, liProcDefID, 0, "", "", "A_1", 0, 0, 0, "Activities.EndWorkflow"));
+
+            IListIterator loList = loDP.GetActivityByID(liOtherID);
+            loList.Reset();
+            loList.GetNext();
+            Assert.Equal("Archive", loList.CurrentItem().GetValue("ActivityName"));
+            loList = loDP.GetActivityByID(liUnderscoreID);
+            loList.Reset();
+            loList.GetNext();
+            Assert.Equal("Check again", loList.CurrentItem().GetValue("ActivityName"));
+        }
+
+        [Fact]
         public void ProcessInstanceQuery_SelectsByStateBitNameAndDay()
         {
             IWkfDataHandler loProvider = OpenProvider();
