@@ -39,13 +39,10 @@ namespace wkfAccess
                 lsSQL = "DELETE FROM tblActivities WHERE ActivityID = " + lsActivityID;
                 moConn.ExecuteNonQuery(lsSQL);
             }
-            catch
+            finally
             {
-                moConn.EndSession(false);
-                throw;
+                moConn.EndSession(true);
             }
-
-            moConn.EndSession(true);
             return true;
         }
 
@@ -130,13 +127,10 @@ namespace wkfAccess
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
                 liNewID = -1; //insert failed
             }
-            catch
+            finally
             {
-                moConn.EndSession(false);
-                throw;
+                moConn.EndSession(true);
             }
-            
-            moConn.EndSession(true);
             return liNewID;
         }
 

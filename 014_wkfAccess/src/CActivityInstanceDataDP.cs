@@ -166,12 +166,9 @@ namespace wkfAccess
 			if (moConn.ExecuteNonQuery(strSQL) == 0) {
 				iReturnValue = -1;
 			}
-			} catch {
-				moConn.EndSession(false);
-				throw;
+			} finally {
+				moConn.EndSession(true);
 			}
-			
-			moConn.EndSession(true);
 			
 			return iReturnValue;
 		}

@@ -181,12 +181,10 @@ namespace wkfAccess
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
                 liNewID = NEW_OBJECT_ID; //insert failed                
             }
-            catch
+            finally
             {
-                moConn.EndSession(false);
-                throw;
+                moConn.EndSession(true);
             }
-            moConn.EndSession(true);
             return liNewID;
         }
 

@@ -232,13 +232,10 @@ namespace wkfAccess
 				iSplitInstanceID = -1;
 			}
 			}
-			catch
+			finally
 			{
-				moConn.EndSession(false);
-				throw;
+				moConn.EndSession(true);
 			}
-
-			moConn.EndSession(true);
 			return iSplitInstanceID;
 		}
 		//// ]]></body>

@@ -94,7 +94,6 @@ namespace wkfAccess
             string _proc_def_id = "'" + modGeneral.GetQuotedString((string)Params[3], true) + "'";
 
             moConn.StartSession();
-            bool lbCompleted = false;
             try
             {
             //Use the generic object ID generator to create a new unique object id
@@ -104,11 +103,10 @@ namespace wkfAccess
                         " VALUES (" + liNewID.ToString() + "," + islct_type.ToString() + "," + dispname + "," + progID + "," + _proc_def_id + ")";
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
                 liNewID = -1; //insert failed
-            lbCompleted = true;
             }
             finally
             {
-                moConn.EndSession(lbCompleted);
+                moConn.EndSession(true);
             }
             return liNewID;
 
