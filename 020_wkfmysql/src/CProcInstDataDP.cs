@@ -107,7 +107,7 @@ namespace wkfmysql
             liReturnID = int.Parse(modGeneral.GetNextID(moConn, (int)EnumObjects.ctProcessInstanceData));
             lsSQLStatement = "INSERT INTO tblProcInstanceData ";
             lsSQLStatement += " (ProcInstanceDataID,FKProcInstanceID,ParameterName,TextValue, DataType,`Attributes`,`Min`,`Max`,ParameterType,NumericValue,LookupTypeCode,ListAttribute,Relevance)";
-            lsSQLStatement += " VALUES (" + liReturnID.ToString() + "," + liProcInstID.ToString() + "," + lsParameterName + "," + lsValueText + "," + liDataType.ToString() + "," + liAttributes.ToString() + "," + ldMin.ToString() + "," + ldMax.ToString() + "," + liParameterType.ToString() + "," + lsValueNumber + "," + lsLookupTypeCode + "," + lsListAttribute + "," + lsRelevance + ")";
+            lsSQLStatement += " VALUES (" + liReturnID.ToString() + "," + liProcInstID.ToString() + "," + lsParameterName + "," + lsValueText + "," + liDataType.ToString() + "," + liAttributes.ToString() + "," + ldMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + ldMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + liParameterType.ToString() + "," + lsValueNumber + "," + lsLookupTypeCode + "," + lsListAttribute + "," + lsRelevance + ")";
             if (moConn.ExecuteNonQuery(lsSQLStatement) == 0)
             {
                 liReturnID = -1;
@@ -275,8 +275,8 @@ namespace wkfmysql
             lsSQLStatement += ",TextValue = " + lsValueText + " ";
             lsSQLStatement += ",DataType = " + liDataType.ToString() + " ";
             lsSQLStatement += ",`Attributes` = " + liAttributes.ToString() + " ";
-            lsSQLStatement += ",`Min` = " + ldMin.ToString() + " ";
-            lsSQLStatement += ",`Max` = " + ldMax.ToString() + " ";
+            lsSQLStatement += ",`Min` = " + ldMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ";
+            lsSQLStatement += ",`Max` = " + ldMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ";
             lsSQLStatement += ",ParameterType = " + liParameterType.ToString() + " ";
             lsSQLStatement += ",NumericValue = " + lsValueNumber + " ";
             lsSQLStatement += ",LookupTypeCode = " + lsLookupTypeCode + " ";

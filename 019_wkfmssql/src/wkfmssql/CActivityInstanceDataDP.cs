@@ -108,7 +108,7 @@ namespace wkfmssql
 			
 				string sSql = "INSERT INTO tblActivityInstanceData " +
 					" (AIParameterID,FKActivityInstanceID,ParameterName,TextValue, DataType,[Attributes],[Min],[Max],ParameterType,NumericValue,TaskIndex,LookupTypeCode,ListAttribute,Relevance) " +
-					" VALUES (" + iParameterID + "," + iActivityInstanceID + "," + sParameterName + "," + sTextValue + "," + iDataType + "," + iAttributes + "," + dMin + "," + dMax + "," + iParameterType + "," + sDecimalValue + "," + iTaskindex + "," + sLookupListType + "," + sListNodeValue + "," + sRelevance + ")";
+					" VALUES (" + iParameterID + "," + iActivityInstanceID + "," + sParameterName + "," + sTextValue + "," + iDataType + "," + iAttributes + "," + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + iParameterType + "," + sDecimalValue + "," + iTaskindex + "," + sLookupListType + "," + sListNodeValue + "," + sRelevance + ")";
 
 			
 				if (moConn.ExecuteNonQuery(sSql) == 0)
@@ -255,8 +255,8 @@ namespace wkfmssql
 				+ " ,TextValue = " + sTextValue
 				+ " ,DataType = " + iDataType
 				+ " ,[Attributes] = " + iAttributes
-				+ " ,[Min] = " + dMin
-				+ " ,[Max] = " + dMax
+				+ " ,[Min] = " + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture)
+				+ " ,[Max] = " + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture)
 				+ " ,ParameterType = " + iParameterType
 				+ " ,NumericValue = " + sDecimalValue 
 				+ " ,TaskIndex = " + iTaskindex
