@@ -32,7 +32,7 @@ namespace wkfmysql
             double piMax = (Double)poParams[6];
             int piParameterType = (Int32)poParams[7];
 
-            if (!string.IsNullOrEmpty(psValue) && psValue.Trim().Length == 0)
+            if (string.IsNullOrEmpty(psValue) || psValue.Trim().Length == 0)
             {
                 sValue = "NULL";
                 sNumericValue = "NULL";
@@ -100,7 +100,7 @@ namespace wkfmysql
                             " (AIParameterID,FKActivityInstanceID,ParameterName," +
                             "TextValue, DataType,`Attributes`,`Min`,`Max`,ParameterType,NumericValue,TaskIndex,LookupTypeCode,ListAttribute,Relevance)" +
                             " VALUES (" + result.ToString() + "," + piTaskID.ToString() + "," + psName + "," + sValue + "," +
-                            piValueType.ToString() + "," + piAttributes.ToString() + "," + piMin.ToString() + "," + piMax.ToString() + "," +
+                            piValueType.ToString() + "," + piAttributes.ToString() + "," + piMin.ToString(CultureInfo.InvariantCulture) + "," + piMax.ToString(CultureInfo.InvariantCulture) + "," +
                             piParameterType.ToString() + "," + sNumericValue + "," + piTaskIndex.ToString() + "," + psLookupTypeCode + "," + psListAttribute +
                             "," + psRelevance + ")";
 
@@ -174,7 +174,7 @@ namespace wkfmysql
             double piMax = (Double)poParams[6];
             int piParameterType = (Int32)poParams[7];
 
-            if (!string.IsNullOrEmpty(psValue) && psValue.Trim().Length == 0)
+            if (string.IsNullOrEmpty(psValue) || psValue.Trim().Length == 0)
             {
                 sValue = "NULL";
                 sNumericValue = "NULL";
@@ -233,8 +233,8 @@ namespace wkfmysql
                 ",TextValue = " + sValue + " " +
                 ",DataType = " + piValueType.ToString() + " " +
                 ",`Attributes` = " + piAttributes.ToString() + " " +
-                ",`Min` = " + piMin.ToString() + " " +
-                ",`Max` = " + piMax.ToString() + " " +
+                ",`Min` = " + piMin.ToString(CultureInfo.InvariantCulture) + " " +
+                ",`Max` = " + piMax.ToString(CultureInfo.InvariantCulture) + " " +
                 ",ParameterType = " + piParameterType.ToString() + " " +
                 ",NumericValue = " + sNumericValue + " " +
                 ",TaskIndex = " + piTaskIndex.ToString() + " " +
