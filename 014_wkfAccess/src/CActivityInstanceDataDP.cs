@@ -53,7 +53,7 @@ namespace wkfAccess
 			return oReturnValue;
 		}
 		
-		string ParseFilter(string psQueryXML)
+		string ParseFilter(string psQueryXML, bool pbExcludeDefaultIndex = false)
 		{
 			string sReturnValue = string.Empty;
 			string sWhere = string.Empty;
@@ -79,6 +79,9 @@ namespace wkfAccess
 				sWhere = " WHERE (tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)";
 			} else {
 				sWhere += " AND (tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)";
+			}
+			if (pbExcludeDefaultIndex) {
+				sWhere += " AND tblActivityInstanceData.TaskIndex <> 0";
 			}
 			
 			if (oQuery.OrderBy.Count > 0) {
@@ -336,10 +339,7 @@ namespace wkfAccess
 		
 		public IListIterator GetActivityInstanceData(string QueryXml, bool ExcludeDefaultIndex)
 		{
-			string strSQL = ParseFilter(QueryXml);
-			if (ExcludeDefaultIndex) {
-				strSQL = strSQL.Replace("(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)", "(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID) AND tblActivityInstanceData.TaskIndex <> 0");
-			}
+			string strSQL = ParseFilter(QueryXml, ExcludeDefaultIndex);
 			return moConn.Execute(strSQL);
 		}
 	}

@@ -304,11 +304,7 @@ namespace wkfmysql
 
         public IListIterator GetActivityInstanceData(string QueryXml, bool ExcludeDefaultIndex)
         {
-            string sql = ParseFilter(QueryXml);
-            if (ExcludeDefaultIndex)
-            {
-                sql = sql.Replace("(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)", "(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID) AND tblActivityInstanceData.TaskIndex != 0");
-            }
+            string sql = ParseFilter(QueryXml, ExcludeDefaultIndex);
             return moConn.Execute(sql);
         }
 
@@ -347,7 +343,7 @@ namespace wkfmysql
             return result;
         }
 
-        private string ParseFilter(string psQueryXML)
+        private string ParseFilter(string psQueryXML, bool pbExcludeDefaultIndex = false)
         {
             string result = string.Empty;
             string sWhereClause = string.Empty;
@@ -381,6 +377,10 @@ namespace wkfmysql
             else
             {
                 sWhereClause += " AND (tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)";
+            }
+            if (pbExcludeDefaultIndex)
+            {
+                sWhereClause += " AND tblActivityInstanceData.TaskIndex != 0";
             }
             if (query.OrderBy.Count > 0)
             {

@@ -346,11 +346,7 @@ namespace wkfmssql
 		{
 			string sSQLString;
 
-			sSQLString = this.ParseFilter(QueryXml);
-			if (ExcludeDefaultIndex)
-			{
-				sSQLString = sSQLString.Replace("(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)", "(tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID) AND tblActivityInstanceData.TaskIndex != 0");
-			}
+			sSQLString = this.ParseFilter(QueryXml, ExcludeDefaultIndex);
 
 			return moConn.Execute(sSQLString);
 		}
@@ -396,7 +392,7 @@ namespace wkfmssql
 
 		}
 
-		private string ParseFilter(string psQueryXML)
+		private string ParseFilter(string psQueryXML, bool pbExcludeDefaultIndex = false)
 		{
 			string sSQLString = string.Empty;
 			string sWhereClause = string.Empty;
@@ -435,6 +431,10 @@ namespace wkfmssql
 			else
 			{
 				sWhereClause = sWhereClause + " AND (tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)";
+			}
+			if (pbExcludeDefaultIndex)
+			{
+				sWhereClause = sWhereClause + " AND tblActivityInstanceData.TaskIndex != 0";
 			}
 
 
