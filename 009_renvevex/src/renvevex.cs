@@ -1136,7 +1136,7 @@ public class CAuditManager
         if (oAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageAuditEvents) == 0)
         {
             // user does not have permissions to alter audit events, report previously recorded event code.
-            modAuditTrail.AuditEvent(moDB, 5040.ToString(), EventGroupEnum.egOthers, 0, 47, EventResultEnum.erPermissionDenied);
+            modAuditTrail.AuditEvent(moDB, 5040.ToString(), EventGroupEnum.egOthers, 47, poAuditEvent.EntityID, EventResultEnum.erPermissionDenied);
             modErrorHandling.RaiseError(4202, "CAuditManager:DeleteAuditEvent");
             return false;
         }
