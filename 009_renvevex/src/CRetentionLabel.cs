@@ -444,7 +444,7 @@ namespace renvevex
         }
 
         /// <summary>
-        /// Hands the trigger snapshot taken at Load to the policy's own Load, so the policy
+        /// Hands the trigger snapshot taken at Load, Insert or Update to the policy's own Load, so the policy
         /// receives the previous trigger details before Update saves it. The same object is then
         /// stored back. Update calls this before validating and saving the policy.
         /// </summary>
@@ -761,11 +761,7 @@ namespace renvevex
                 ((IPersistData)moDisposalPolicy).Load((dmsHelper.IArguments)(CLoadFromDataset)loDataSetArgs);
                 // Records the freshly loaded trigger and job metadata IDs so Update can later tell
                 // whether the disposal type or trigger has changed.
-                moCurrentDisposalPolicy = new CLoadUpdateDisposalPolicyObj();
-                moCurrentDisposalPolicy.TriggerID = moDisposalPolicy.Trigger.OID;
-                moCurrentDisposalPolicy.TriggerType = (int)moDisposalPolicy.Trigger.TriggerType;
-                moCurrentDisposalPolicy.JobMetadataID = moDisposalPolicy.JobMetadata.OID;
-                moCurrentDisposalPolicy.DisposalPolicyType = moDisposalPolicy.DisposalType;
+                TakeDisposalPolicySnapshot();
 
                 // A dataset load is never treated as a replica, so the next save writes its own
                 // dates and a replication-log entry.
