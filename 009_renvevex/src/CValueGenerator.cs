@@ -268,13 +268,8 @@ namespace renvevex
                     ExtraSpace = psValue.Length - psTemplate.Length;
                     psTemplate = psTemplate.Substring(0, y) + new string(oWildCard[0], ExtraSpace) + psTemplate.Substring(y, psTemplate.Length - y);
                 }
-                if (psValue.Length < psTemplate.Length)
-                {
-                    psErrorMessage = modErrorHandling.GetTextFromResource(8210);
-                    return retValue;
-                }
             }
-            else if (psValue.Length != psTemplate.Length)
+            if (psValue.Length != psTemplate.Length)
 	        {
 
                 psErrorMessage = modErrorHandling.GetTextFromResource(8210);
