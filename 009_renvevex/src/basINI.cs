@@ -11,9 +11,7 @@ namespace renvevex
 	internal static class BASIni
 	{
 		[DllImport("kernel32.dll", EntryPoint = "GetPrivateProfileSectionA", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
-		public static extern int GetPrivateProfileSection(string lpAppName, StringBuilder lpReturnedString, int nSize, string lpFileName);
-		[DllImport("kernel32.dll", EntryPoint = "GetPrivateProfileSectionA", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
-		private static extern int GetPrivateProfileSectionChars(string lpAppName, [Out] char[] lpReturnedString, int nSize, string lpFileName);
+		public static extern int GetPrivateProfileSection(string lpAppName, [Out] char[] lpReturnedString, int nSize, string lpFileName);
 		[DllImport("kernel32.dll", EntryPoint = "GetPrivateProfileStringA", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
 		public static extern int GetPrivateProfileString(string lpApplicationName, string lsKeyName, string lpDefault, StringBuilder lpReturnedString, int nSize, string lpFileName);
 		[DllImport("kernel32.dll", EntryPoint = "WritePrivateProfileStringA", CharSet = CharSet.Ansi, SetLastError = true, ExactSpelling = true, CallingConvention = CallingConvention.StdCall)]
@@ -38,14 +36,14 @@ namespace renvevex
 			lsBuff = new char[MAX_PATH];
 			//'Get Section Values
 
-			lRet = GetPrivateProfileSectionChars(psSection, lsBuff, lSize, psIniFileName);
+			lRet = GetPrivateProfileSection(psSection, lsBuff, lSize, psIniFileName);
 			// When the call reports that the buffer was filled, the buffer is doubled
 			// and the read repeated.
 			while (lRet == lSize - 2)
 			{
 				lSize *= 2;
 				lsBuff = new char[lSize];
-				lRet = GetPrivateProfileSectionChars(psSection, lsBuff, lSize, psIniFileName);
+				lRet = GetPrivateProfileSection(psSection, lsBuff, lSize, psIniFileName);
 			}
 			return new string(lsBuff, 0, lRet);
 		}
