@@ -1704,10 +1704,10 @@ namespace renvevex {
                 lsCondition = msAlias + ".[" + poCondition.AttributeName + "] BETWEEN " + lsDateTime1 + " AND " + lsDateTime2;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoLastWeek) {
-                //last week start_day (last Sunday) - 00:00:00.000 to next_week + 6 (last Saturday) - 23:59:59.999
+                //last week (last Monday) - 00:00:00.000 to the day before this week's Monday (last Sunday) - 23:59:59.999
 
                 EndRange = DateTime.Today;
-                EndRange = EndRange.AddDays(-1 - (int) DateTime.Today.DayOfWeek);
+                EndRange = EndRange.AddDays(-1 - (((int) DateTime.Today.DayOfWeek + NUMBER_OF_DAYS_IN_WEEK - 1) % NUMBER_OF_DAYS_IN_WEEK));
                 EndRange = EndRange.AddSeconds(SecondsLimit.SecondsInDay - 1);
 
                 StartRange = EndRange.Date;
