@@ -1387,7 +1387,6 @@ namespace renvevex
 
             catch
             {
-                // ignore
                 poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransRollback));
                 return false;
             }
@@ -1688,7 +1687,6 @@ namespace renvevex
 
             catch
             {
-                // ignore
                 poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransRollback));
                 return false;
             }
@@ -1784,7 +1782,6 @@ namespace renvevex
 
             catch
             {
-                // ignore
                 poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransRollback));
                 return false;
             }
