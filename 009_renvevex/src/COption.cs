@@ -446,7 +446,7 @@ namespace renvevex
         /// <summary>
         /// Runs only for an initialized option. It skips a clean option, and when pbValidate is true it stops if
         /// validation fails. It writes only ModifiedDate and ListLabel, found by ListDataID, then
-        /// marks the option initialized and clears the pending state.
+        /// clears the pending state.
         /// </summary>
         void IPersistData.Update(bool pbValidate)
         {
@@ -467,7 +467,6 @@ namespace renvevex
             // ResetDirty, which empties msOldListLabel.
             if ((meEditFlag & ListOptionEditFlags.efLabelChanged) == ListOptionEditFlags.efLabelChanged)
                 UpdateAttributeInstanceValue();
-            meObjectStatus = ObjectStatus.osInitialized; ;
             ((IPersistData)this).ResetDirty();
         }
         /// <summary>
