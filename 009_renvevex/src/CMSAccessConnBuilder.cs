@@ -33,18 +33,7 @@ namespace renvevex
 				modErrorHandling.RaiseError(8297, "CMSAccessConnBuilder:GetConnectionString");
 				return string.Empty;
 			}
-			return "Provider=" + "Microsoft.Jet.OLEDB.4.0" + ";Data Source=" + (poConnector.DBLocation + "\\" + poConnector.DBName) + ";Persist Security Info=" + "False" + ";Jet OLEDB:Database Password=" + QuoteValue(password) + ";Jet OLEDB:Database Locking Mode=" + "1" + ";OLE DB Services = -1";
-		}
-
-		// Encloses a value in double quotes, doubling any double quote inside, when it holds
-		// characters that would otherwise break the attribute list.
-		private static string QuoteValue(string value)
-		{
-			if (value.IndexOfAny(new char[] { ';', '"', '\'' }) < 0 && value.Trim() == value)
-			{
-				return value;
-			}
-			return "\"" + value.Replace("\"", "\"\"") + "\"";
+			return "Provider=" + "Microsoft.Jet.OLEDB.4.0" + ";Data Source=" + (poConnector.DBLocation + "\\" + poConnector.DBName) + ";Persist Security Info=" + "False" + ";Jet OLEDB:Database Password=" + CMSSQLConnBuilder.QuoteValue(password) + ";Jet OLEDB:Database Locking Mode=" + "1" + ";OLE DB Services = -1";
 		}
 	}
 }

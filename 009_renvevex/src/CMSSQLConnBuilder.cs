@@ -126,7 +126,7 @@ namespace renvevex
 
 		// Encloses a value in double quotes, doubling any double quote inside, when it holds
 		// characters that would otherwise break the attribute list.
-		private static string QuoteValue(string value)
+		internal static string QuoteValue(string value)
 		{
 			if (value.IndexOfAny(new char[] { ';', '"', '\'' }) < 0 && value.Trim() == value)
 			{
