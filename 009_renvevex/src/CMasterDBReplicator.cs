@@ -362,8 +362,8 @@ namespace renvevex
 						" SELECT  " + loEntity.SchemaName + ".*," 
 						+ 1 + " AS EventType,0 AS EditMask "
 						+ " FROM " + loEntity.SchemaName
-						+ " WHERE " + loEntity.SchemaName + ".CreatedDate BETWEEN " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
-						+ " AND " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn);
+						+ " WHERE " + loEntity.SchemaName + ".CreatedDate >= " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
+						+ " AND " + loEntity.SchemaName + ".CreatedDate < " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn);
 		
 					ldtbl = loSrcCon.Execute(lqQuery);
 
@@ -446,8 +446,8 @@ namespace renvevex
 						" SELECT  " + loEntity.SchemaName + ".*,"
 						+ 1 + " AS EventType,0 AS EditMask "
 						+ " FROM " + loEntity.SchemaName
-						+ " WHERE " + loEntity.SchemaName + ".CreatedDate BETWEEN " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
-						+ " AND " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn);
+						+ " WHERE " + loEntity.SchemaName + ".CreatedDate >= " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
+						+ " AND " + loEntity.SchemaName + ".CreatedDate < " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn);
 		
 					ldtbl = loSrcCon.Execute(lqQuery);
 
