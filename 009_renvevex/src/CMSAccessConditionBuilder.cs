@@ -1620,43 +1620,39 @@ namespace renvevex
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddDays(int.Parse(sTemp));
                     dtDateTimeLower = dtDateTimeLower.Date;
-                    dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
-                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
+                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] >= " + sLower;
                 }
                 else if (lcOperator == ConditionOperatorEnum.dcoOnOrAfterXWeeks)
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK * int.Parse(sTemp));
                     dtDateTimeLower = dtDateTimeLower.Date;
-                    dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
-                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
+                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] >= " + sLower;
                 }
                 else if (lcOperator == ConditionOperatorEnum.dcoOnOrAfterXMonths)
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddMonths(int.Parse(sTemp));
                     dtDateTimeLower = dtDateTimeLower.Date;
-                    dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
-                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
+                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] >= " + sLower;
                 }
                 else if (lcOperator == ConditionOperatorEnum.dcoOnOrAfterXYears)
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddYears(int.Parse(sTemp));
                     dtDateTimeLower = dtDateTimeLower.Date;
-                    dtDateTimeLower = dtDateTimeLower.AddSeconds(60 * 60 * 24 - 1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
-                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
+                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] >= " + sLower;
                 }
                 else if (lcOperator == ConditionOperatorEnum.dcoOnOrAfterXHours)
                 {
                     dtDateTimeLower = DateTime.Now;
                     dtDateTimeLower = dtDateTimeLower.AddHours(int.Parse(sTemp));
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
-                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
+                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] >= " + sLower;
                 }
                 else if (lcOperator == ConditionOperatorEnum.dcoOnOrAfter || lcOperator == ConditionOperatorEnum.dcoGreaterThanEqualTo)
                 {
@@ -2048,21 +2044,21 @@ namespace renvevex
                     dtDateTimeLower = DateTime.Today;
                     dtDateTimeLower = dtDateTimeLower.AddDays(System.Convert.ToInt32(sTemp));
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
-                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
+                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] >= " + sLower;
                 }
                 else if (lcOperator == ConditionOperatorEnum.dcoOnOrAfterXWeeks)
                 {
                     dtDateTimeLower = DateTime.Today;
                     dtDateTimeLower = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK * System.Convert.ToInt32(sTemp));
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
-                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
+                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] >= " + sLower;
                 }
                 else if (lcOperator == ConditionOperatorEnum.dcoOnOrAfterXMonths)
                 {
                     dtDateTimeLower = DateTime.Today;
                     dtDateTimeLower = dtDateTimeLower.AddMonths(System.Convert.ToInt32(sTemp));
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
-                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
+                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] >= " + sLower;
                 }
                 else if (lcOperator == ConditionOperatorEnum.dcoOnOrAfterXYears)
                 {
@@ -2070,7 +2066,7 @@ namespace renvevex
                     dtDateTimeLower = dtDateTimeLower.AddYears(int.Parse(sTemp));
                     dtDateTimeLower = dtDateTimeLower.Date;
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
-                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] <= " + sLower;
+                    sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] >= " + sLower;
                 }
                 else if (lcOperator == ConditionOperatorEnum.dconotequalto)
                 {

@@ -1508,41 +1508,41 @@ namespace renvevex {
             else if (operatorEnum == ConditionOperatorEnum.dcoOnOrAfterXDays) {
                 EndRange = DateTime.Now;
                 EndRange = EndRange.AddDays(Convert.ToInt32(lsDateTime));
-                EndRange = EndRange.AddSeconds(SecondsLimit.SecondsInDay - 1);
+                EndRange = EndRange.Date;
 
                 lsDateTime1 = moPersistCtx.Adaptor().DBDateTime(EndRange);
-                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] <= " + lsDateTime1;
+                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] >= " + lsDateTime1;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoOnOrAfterXWeeks) {
                 EndRange = DateTime.Now;
                 EndRange = EndRange.AddDays(NUMBER_OF_DAYS_IN_WEEK * Int32.Parse(lsDateTime));
-                EndRange = EndRange.AddSeconds(SecondsLimit.SecondsInDay - 1);
+                EndRange = EndRange.Date;
 
                 lsDateTime1 = moPersistCtx.Adaptor().DBDateTime(EndRange);
-                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] <= " + lsDateTime1;
+                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] >= " + lsDateTime1;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoOnOrAfterXMonths) {
                 EndRange = DateTime.Now;
                 EndRange = EndRange.AddMonths(Convert.ToInt32(lsDateTime));
-                EndRange = EndRange.AddSeconds(SecondsLimit.SecondsInDay - 1);
+                EndRange = EndRange.Date;
 
                 lsDateTime1 = moPersistCtx.Adaptor().DBDateTime(EndRange);
-                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] <= " + lsDateTime1;
+                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] >= " + lsDateTime1;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoOnOrAfterXYears) {
                 EndRange = DateTime.Now;
                 EndRange = EndRange.AddYears(Convert.ToInt32(lsDateTime));
-                EndRange = EndRange.AddSeconds(SecondsLimit.SecondsInDay - 1);
+                EndRange = EndRange.Date;
 
                 lsDateTime1 = moPersistCtx.Adaptor().DBDateTime(EndRange);
-                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] <= " + lsDateTime1;
+                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] >= " + lsDateTime1;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoOnOrAfterXHours) {
                 EndRange = DateTime.Now;
                 EndRange = EndRange.AddHours(Convert.ToInt32(lsDateTime));
 
                 lsDateTime1 = moPersistCtx.Adaptor().DBDateTime(EndRange);
-                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] <= " + lsDateTime1;
+                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] >= " + lsDateTime1;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoOnOrAfter
                     || operatorEnum == ConditionOperatorEnum.dcoGreaterThanEqualTo) {
@@ -1942,32 +1942,32 @@ namespace renvevex {
                 lsCondition = msAlias + ".[" + poCondition.AttributeName + "] <= " + lsDateTime1;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoOnOrAfterXDays) {
-                EndRange = DateTime.Now;
+                EndRange = DateTime.Today;
                 EndRange = EndRange.AddDays(Convert.ToInt32(lsDateTime));
 
                 lsDateTime1 = moPersistCtx.Adaptor().DBDateTime(EndRange);
-                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] <= " + lsDateTime1;
+                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] >= " + lsDateTime1;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoOnOrAfterXWeeks) {
-                EndRange = DateTime.Now;
+                EndRange = DateTime.Today;
                 EndRange = EndRange.AddDays(NUMBER_OF_DAYS_IN_WEEK * Int32.Parse(lsDateTime));
 
                 lsDateTime1 = moPersistCtx.Adaptor().DBDateTime(EndRange);
-                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] <= " + lsDateTime1;
+                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] >= " + lsDateTime1;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoOnOrAfterXMonths) {
                 EndRange = DateTime.Today;
                 EndRange = EndRange.AddMonths(Convert.ToInt32(lsDateTime));
 
                 lsDateTime1 = moPersistCtx.Adaptor().DBDateTime(EndRange);
-                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] <= " + lsDateTime1;
+                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] >= " + lsDateTime1;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoOnOrAfterXYears) {
                 EndRange = DateTime.Today;
                 EndRange = EndRange.AddYears(Convert.ToInt32(lsDateTime));
 
                 lsDateTime1 = moPersistCtx.Adaptor().DBDateTime(EndRange);
-                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] <= " + lsDateTime1;
+                lsCondition = msAlias + ".[" + poCondition.AttributeName + "] >= " + lsDateTime1;
             }
             else if (operatorEnum == ConditionOperatorEnum.dcoAfter
                     || operatorEnum == ConditionOperatorEnum.dcoGreaterThan) {
