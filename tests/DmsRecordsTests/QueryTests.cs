@@ -107,62 +107,37 @@ namespace DmsRecordsTests
         [Fact]
         public void DateTimeOnOrBeforeXDays_MatchesItemsUpToTheEndOfThatDay()
         {
-            using (DmsSession loSession = new DmsSession())
-            {
-                CEntity loEntity = null;
-                try
-                {
-                    loEntity = DataItemTests.EntityWithTitle(loSession, "When");
-                    CFieldDateTime loWhen = new CFieldDateTime();
-                    loWhen.FieldName = "When";
-                    loEntity.SaveAttribute(loWhen);
-                    CDataManager loDataMgr = new CDataManager();
-                    loDataMgr.DB = loSession.DB;
-                    foreach (int liDaysAgo in new[] { 3, 0 })
-                    {
-                        CDataListItem loItem = loDataMgr.CreateDataListItem(loEntity.EntityTypeCode);
-                        ((CStringValue)loItem.Columns["gxTitle"]).Value = liDaysAgo + " days ago";
-                        ((CDateTimeValue)loItem.Columns["gxWhen"]).Value = DateTime.Now.AddDays(-liDaysAgo);
-                        loDataMgr.SaveDataListItem(loItem);
-                    }
-
-                    CQuery loQuery = new CQuery();
-                    loQuery.EntityName = loEntity.SchemaName;
-                    loQuery.MaxRows = -1;
-                    loQuery.ColumnSet = ColumnSetEnum.csCount;
-                    loQuery.Criteria = new ConditionExpression();
-                    loQuery.Criteria.Conditions.Add(new Condition() { AttributeName = "gxWhen", Operator = ConditionOperatorEnum.dcoOnOrBeforeXDays, Value = "1", ValueType = ConditionFieldValueTypeEnum.dcfvtConstant, AttributeType = DBFieldTypeEnum.ftDateTime });
-                    CQueryManager loQueryMgr = new CQueryManager();
-                    loQueryMgr.DB = loSession.DB;
-                    // On or before 1 day: up to yesterday 23:59:59, so only the item of 3 days ago.
-                    Assert.Equal("1", loQueryMgr.ExecuteScalarQuery(loQuery));
-                }
-                finally
-                {
-                    loSession.DropEntity(loEntity);
-                }
-            }
+            // On or before 1 day: up to yesterday 23:59:59, so only the item of 3 days ago.
+            Assert.Equal("1", CountOfDateTimeItems("When", new[] { -3, 0 }, ConditionOperatorEnum.dcoOnOrBeforeXDays));
         }
 
         [Fact]
         public void DateTimeOnOrAfterXDays_MatchesItemsFromThatDayOn()
+        {
+            // On or after 1 day: from tomorrow 00:00:00 on, so only the item 3 days ahead.
+            Assert.Equal("1", CountOfDateTimeItems("After", new[] { -3, 0, 3 }, ConditionOperatorEnum.dcoOnOrAfterXDays));
+        }
+
+        // Saves an item of a new entity with a date-time field at each day offset from now, and
+        // counts the items that the operator selects with the value 1.
+        private static string CountOfDateTimeItems(string psWhat, int[] paDayOffsets, ConditionOperatorEnum peOperator)
         {
             using (DmsSession loSession = new DmsSession())
             {
                 CEntity loEntity = null;
                 try
                 {
-                    loEntity = DataItemTests.EntityWithTitle(loSession, "After");
+                    loEntity = DataItemTests.EntityWithTitle(loSession, psWhat);
                     CFieldDateTime loWhen = new CFieldDateTime();
                     loWhen.FieldName = "When";
                     loEntity.SaveAttribute(loWhen);
                     CDataManager loDataMgr = new CDataManager();
                     loDataMgr.DB = loSession.DB;
-                    foreach (int liDaysAhead in new[] { -3, 0, 3 })
+                    foreach (int liDays in paDayOffsets)
                     {
                         CDataListItem loItem = loDataMgr.CreateDataListItem(loEntity.EntityTypeCode);
-                        ((CStringValue)loItem.Columns["gxTitle"]).Value = liDaysAhead + " days ahead";
-                        ((CDateTimeValue)loItem.Columns["gxWhen"]).Value = DateTime.Now.AddDays(liDaysAhead);
+                        ((CStringValue)loItem.Columns["gxTitle"]).Value = liDays + " days";
+                        ((CDateTimeValue)loItem.Columns["gxWhen"]).Value = DateTime.Now.AddDays(liDays);
                         loDataMgr.SaveDataListItem(loItem);
                     }
 
@@ -171,11 +146,10 @@ namespace DmsRecordsTests
                     loQuery.MaxRows = -1;
                     loQuery.ColumnSet = ColumnSetEnum.csCount;
                     loQuery.Criteria = new ConditionExpression();
-                    loQuery.Criteria.Conditions.Add(new Condition() { AttributeName = "gxWhen", Operator = ConditionOperatorEnum.dcoOnOrAfterXDays, Value = "1", ValueType = ConditionFieldValueTypeEnum.dcfvtConstant, AttributeType = DBFieldTypeEnum.ftDateTime });
+                    loQuery.Criteria.Conditions.Add(new Condition() { AttributeName = "gxWhen", Operator = peOperator, Value = "1", ValueType = ConditionFieldValueTypeEnum.dcfvtConstant, AttributeType = DBFieldTypeEnum.ftDateTime });
                     CQueryManager loQueryMgr = new CQueryManager();
                     loQueryMgr.DB = loSession.DB;
-                    // On or after 1 day: from tomorrow 00:00:00 on, so only the item 3 days ahead.
-                    Assert.Equal("1", loQueryMgr.ExecuteScalarQuery(loQuery));
+                    return loQueryMgr.ExecuteScalarQuery(loQuery);
                 }
                 finally
                 {
