@@ -156,6 +156,23 @@ namespace MrgTests
             Assert.Equal(new[] { "IX_Name:False:False", "PRIMARY:True:True" }, laIndexes);
         }
 
+        // A query on tblItem with one literal condition.
+        static DbQuery ItemQuery(string psAttribute, DbConditionOperatorEnum peOperator, DataTypeGroupEnum peType, object pvValue)
+        {
+            var loQuery = new DbQuery();
+            loQuery.TableName = "tblItem";
+            var loExpr = new DbConditionExpression();
+            var loCondition = new DbCondition();
+            loCondition.AttributeName = psAttribute;
+            loCondition.Operator = peOperator;
+            loCondition.AttributeDataType = peType;
+            loCondition.ValueType = DbConditionValueTypeEnum.dcvLiteral;
+            loCondition.Value = pvValue;
+            loExpr.Conditions.Add(loCondition);
+            loQuery.Criteria = loExpr;
+            return loQuery;
+        }
+
         [Fact]
         public void ExportDataByQuery_ImportData_CopiesFilteredRowsToOtherDatabase()
         {
@@ -163,17 +180,7 @@ namespace MrgTests
             DbCatalog loTarget = Open(moDb.Target);
 
             // as CDataDBCompact copies the rows created since a date
-            var loQuery = new DbQuery();
-            loQuery.TableName = "tblItem";
-            var loExpr = new DbConditionExpression();
-            var loCondition = new DbCondition();
-            loCondition.AttributeName = "CreatedDate";
-            loCondition.Operator = DbConditionOperatorEnum.dcoGreaterThan;
-            loCondition.AttributeDataType = DataTypeGroupEnum.dtgDateTime;
-            loCondition.ValueType = DbConditionValueTypeEnum.dcvLiteral;
-            loCondition.Value = MariaDbFixture.Since;
-            loExpr.Conditions.Add(loCondition);
-            loQuery.Criteria = loExpr;
+            DbQuery loQuery = ItemQuery("CreatedDate", DbConditionOperatorEnum.dcoGreaterThan, DataTypeGroupEnum.dtgDateTime, MariaDbFixture.Since);
 
             DbDataSet loData = loSource.ExportDataByQuery(loQuery);
             Assert.Equal(2, loData.Rows.Count);
@@ -203,17 +210,7 @@ namespace MrgTests
                 3, "stale", new DateTime(2020, 1, 1), "stale notes", 0);
 
             // as CDataDBCompact writes each changed row to the target by its primary key
-            var loQuery = new DbQuery();
-            loQuery.TableName = "tblItem";
-            var loExpr = new DbConditionExpression();
-            var loCondition = new DbCondition();
-            loCondition.AttributeName = "ItemID";
-            loCondition.Operator = DbConditionOperatorEnum.dcoEqual;
-            loCondition.AttributeDataType = DataTypeGroupEnum.dtgNumber;
-            loCondition.ValueType = DbConditionValueTypeEnum.dcvLiteral;
-            loCondition.Value = 3;
-            loExpr.Conditions.Add(loCondition);
-            loQuery.Criteria = loExpr;
+            DbQuery loQuery = ItemQuery("ItemID", DbConditionOperatorEnum.dcoEqual, DataTypeGroupEnum.dtgNumber, 3);
             DbDataSet loData = loSource.ExportDataByQuery(loQuery);
             foreach (DbDataRow loRow in loData.Rows)
                 Assert.True(loTarget.UpdateDataByAttribute("tblItem", loData, loRow, "ItemID", Convert.ToString(loRow["ItemID"])));
@@ -230,17 +227,7 @@ namespace MrgTests
         {
             DbCatalog loSource = Open(moDb.Source);
 
-            var loQuery = new DbQuery();
-            loQuery.TableName = "tblItem";
-            var loExpr = new DbConditionExpression();
-            var loCondition = new DbCondition();
-            loCondition.AttributeName = "ItemID";
-            loCondition.Operator = DbConditionOperatorEnum.dcoContains;
-            loCondition.AttributeDataType = DataTypeGroupEnum.dtgNumber;
-            loCondition.ValueType = DbConditionValueTypeEnum.dcvLiteral;
-            loCondition.Value = 2;
-            loExpr.Conditions.Add(loCondition);
-            loQuery.Criteria = loExpr;
+            DbQuery loQuery = ItemQuery("ItemID", DbConditionOperatorEnum.dcoContains, DataTypeGroupEnum.dtgNumber, 2);
 
             // ItemID 2 and 3 have the bit of 2 set, ItemID 1 has not
             Assert.Equal(2, loSource.ExportDataByQuery(loQuery).Rows.Count);
@@ -251,17 +238,7 @@ namespace MrgTests
         {
             DbCatalog loSource = Open(moDb.Source);
 
-            var loQuery = new DbQuery();
-            loQuery.TableName = "tblItem";
-            var loExpr = new DbConditionExpression();
-            var loCondition = new DbCondition();
-            loCondition.AttributeName = "ItemID";
-            loCondition.Operator = DbConditionOperatorEnum.dcoLessThan;
-            loCondition.AttributeDataType = DataTypeGroupEnum.dtgNumber;
-            loCondition.ValueType = DbConditionValueTypeEnum.dcvLiteral;
-            loCondition.Value = 3000000000L;
-            loExpr.Conditions.Add(loCondition);
-            loQuery.Criteria = loExpr;
+            DbQuery loQuery = ItemQuery("ItemID", DbConditionOperatorEnum.dcoLessThan, DataTypeGroupEnum.dtgNumber, 3000000000L);
 
             Assert.Equal(3, loSource.ExportDataByQuery(loQuery).Rows.Count);
         }
