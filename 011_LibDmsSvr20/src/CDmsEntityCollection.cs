@@ -30,8 +30,8 @@ namespace LibDmsSvr20
 					moIterator.MoveNext();
 				if (moIterator.IsDone())
 					return null;
-				moFillStrategy.FillObject(moIterator.CurrentItem(), (CDmsEntity)moTemplate);
-				return moTemplate;
+				moFillStrategy.FillObject(moIterator.CurrentItem(), (CDmsEntity)moTemplateInit);
+				return moTemplateInit;
 			}
 		}
 		
