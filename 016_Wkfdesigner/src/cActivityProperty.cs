@@ -237,7 +237,7 @@ namespace Wkfdesigner
                 else
                 {
                     // we haven't had an error man datatype, so ok set null status
-                    this.IsNullValue = object.Equals(mvValue, null);
+                    this.IsNullValue = object.Equals(mvValue, null) || (value is string && ((string)value).Length > 0 && ((string)value).Trim().Length == 0);
 
                 }
 
