@@ -979,7 +979,7 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextWeek:
-					ldPeriodStartDate = DateTime.Now.AddDays(NUMBER_OF_DAYS_IN_WEEK - (int)DateTime.Now.DayOfWeek + 1);
+					ldPeriodStartDate = DateTime.Today.AddDays(NUMBER_OF_DAYS_IN_WEEK - (int)DateTime.Today.DayOfWeek + 1);
 					ldPeriodEndDate = ldPeriodStartDate.AddDays(NUMBER_OF_DAYS_IN_WEEK);
 					ldPeriodEndDate = ldPeriodEndDate.AddSeconds(-1);
 
@@ -989,9 +989,9 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoLastWeek:
-					ldPeriodStartDate = DateTime.Now.AddDays(-1 * (int)DateTime.Now.DayOfWeek);
-					ldPeriodEndDate = ldPeriodStartDate.AddSeconds(86399);
-					ldPeriodStartDate = ldPeriodStartDate.AddDays(-6); // For US WEEK start with sunday add 
+					ldPeriodStartDate = DateTime.Today.AddDays(-1 * (int)DateTime.Today.DayOfWeek);
+					ldPeriodEndDate = ldPeriodStartDate.AddSeconds(-1);
+					ldPeriodStartDate = ldPeriodStartDate.AddDays(-7); // For US WEEK start with sunday add 
 
 					lsFilterStartDate = DBDateTime(ldPeriodStartDate);
 					lsFilterEndDate = DBDateTime(ldPeriodEndDate);
@@ -1000,7 +1000,7 @@ namespace mrg
 					break;
 				case DbConditionOperatorEnum.dcoThisWeek:
 					// for US WEEK start Adding 1 for sunday, for ROW we need to remove 1 akaa +2
-					ldPeriodStartDate = DateTime.Now.AddDays(1 - (int)DateTime.Now.DayOfWeek);
+					ldPeriodStartDate = DateTime.Today.AddDays(1 - (int)DateTime.Today.DayOfWeek);
 					ldPeriodEndDate = ldPeriodStartDate.AddDays(NUMBER_OF_DAYS_IN_WEEK);
 					ldPeriodEndDate = ldPeriodEndDate.AddSeconds(-1);
 
@@ -1031,7 +1031,7 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				case DbConditionOperatorEnum.dcoNextMonth:
-					ldPeriodStartDate = DateTime.Now.AddMonths(1);
+					ldPeriodStartDate = DateTime.Today.AddMonths(1);
 					ldPeriodStartDate = ldPeriodStartDate.AddDays(1 - ldPeriodStartDate.Day);
 					ldPeriodEndDate = ldPeriodStartDate.AddMonths(1);
 					ldPeriodEndDate = ldPeriodEndDate.AddSeconds(-1);
