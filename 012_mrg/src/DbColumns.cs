@@ -155,6 +155,7 @@ namespace mrg
             {
 				if(miIndex < moRSColumnsTable.Rows.Count)
                 {
+					moColumn = new DbColumn();
 					moColumn.Init(
 						Convert.ToString(moRSColumnsTable.Rows[miIndex]["table_name"]),
 						Convert.ToString(moRSColumnsTable.Rows[miIndex]["column_name"]),
