@@ -6,7 +6,6 @@ namespace mrg
 	using System.Data;
 	using System.Data.OleDb;
 	using System.Text;
-	using System.Data.SqlClient;
 	using mrg;
 	using LogHelper;
 	using Renrato.Sdk.Base;
