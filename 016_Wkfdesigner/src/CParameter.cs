@@ -392,11 +392,11 @@ namespace Wkfdesigner
                 else if (meDataType == wkfDataTypeEnum.dtDateTime || meDataType == wkfDataTypeEnum.dtDate ||
                          meDataType == wkfDataTypeEnum.dtTime)
                 {
-                    Value = (DateTime) listItem.GetValue("DefaultValue");
+                    Value = DateTime.FromOADate(Convert.ToDouble(listItem.GetValue("DefaultValue")));
                 }
                 else if (meDataType == wkfDataTypeEnum.dtNumber)
                 {
-                    Value = (Double) listItem.GetValue("DefaultValue");
+                    Value = Convert.ToDouble(listItem.GetValue("DefaultValue"));
                 }
                 else if (meDataType == wkfDataTypeEnum.dtBoolean)
                 {
@@ -448,7 +448,7 @@ namespace Wkfdesigner
             }
             else
             {
-                sValue = (String) mvValue;
+                sValue = (mvValue is DateTime) ? ((DateTime)mvValue).ToOADate().ToString() : Convert.ToString(mvValue);
 
             }
 

@@ -349,6 +349,35 @@ namespace DesignerTests
             loDesigner.DeleteWorkflowDefinition(loImported.ID);
         }
 
+        // Process parameters with a number and a date for their value are saved and loaded back.
+        [Fact]
+        public void TypedParameterValuesAreSavedAndLoaded()
+        {
+            CWkfDesigner loDesigner = Mount();
+            CWkfDefinition loDef = NewDefinition(loDesigner, NewName("Typed "));
+            CParameter loAmount = new CParameter();
+            loAmount.Name = "Amount";
+            loAmount.DisplayName = "Amount";
+            loAmount.Datatype = wkfDataTypeEnum.dtNumber;
+            loAmount.ParameterType = wkfParameterTypeEnum.ptIn;
+            loAmount.Value = 150.5;
+            loDef.Parameters.Add(loAmount);
+            CParameter loDue = new CParameter();
+            loDue.Name = "Due";
+            loDue.DisplayName = "Due";
+            loDue.Datatype = wkfDataTypeEnum.dtDate;
+            loDue.ParameterType = wkfParameterTypeEnum.ptIn;
+            loDue.Value = new DateTime(2026, 12, 31);
+            loDef.Parameters.Add(loDue);
+            loDef = loDesigner.SaveWorkflowDefinition(loDef);
+            Assert.True(loDef.ID > 0);
+
+            CWkfDefinition loLoaded = Mount().WorkflowDefinitions().Item(loDef.ID.ToString());
+            Assert.Equal(150.5, loLoaded.Parameters.Item("Amount").Value);
+            Assert.Equal(new DateTime(2026, 12, 31), loLoaded.Parameters.Item("Due").Value);
+            loDesigner.DeleteWorkflowDefinition(loDef.ID);
+        }
+
         // A definition without its creator, or named like another one, is not saved.
         [Fact]
         public void DefinitionWithoutCreatorOrWithATakenNameIsNotSaved()
