@@ -68,7 +68,7 @@ namespace Wkfdesigner
         {
             if (meEditMode == wkfEditModeEnum.emReadOnly)
                 Renrato.Common.modErrorHandling.RaiseError(8192, "CParameterCollection:Add");
-            mcolATParameters.Add(poParameter.Name.ToLower(), poParameter);
+            mcolATParameters.Add(poParameter.Name, poParameter);
             mbIsDirty = true;
 
         }
