@@ -87,6 +87,9 @@ namespace Wkfdesigner
                         moConditionExp = null;
 
                     }
+                    msTransitionCondition = "";
+                    msIntermediateTransitionCondition = "";
+                    mbIsDirty = true;
 
                     if (value.Trim().Length > 0)
                     {
@@ -175,7 +178,7 @@ namespace Wkfdesigner
                 return loConditionExpression;
             }
 
-            if (System.Text.RegularExpressions.Regex.IsMatch(psCondition.Trim(), "NOT (.*)"))
+            if (System.Text.RegularExpressions.Regex.IsMatch(psCondition.Trim(), "^NOT \\(.*\\)$"))
             {
 
                 lsCondition = psCondition.Trim();
@@ -236,7 +239,7 @@ namespace Wkfdesigner
             {
                 case ActionTypeEnum.actionError:
                 case ActionTypeEnum.actionTokenError:
-                    break;
+                    throw new System.FormatException("Invalid condition: " + lsCondition);
                 case ActionTypeEnum.actionAccept:
                     loExpression = (ConditionExpression)loParser.Data.Pop();
                     break;

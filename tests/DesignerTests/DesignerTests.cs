@@ -378,6 +378,22 @@ namespace DesignerTests
             loDesigner.DeleteWorkflowDefinition(loDef.ID);
         }
 
+        // The condition of a saved transition is removed, and stays removed once saved.
+        [Fact]
+        public void RemovedConditionIsSaved()
+        {
+            CWkfDesigner loDesigner = Mount();
+            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, NewName("Unconditioned ")));
+            CWkfDefinition loLoaded = Mount().WorkflowDefinitions().Item(loDef.ID.ToString());
+            foreach (CTransition loTransition in loLoaded.Transitions)
+                if (loTransition.Condition.Trim() == "Check.Value > 100")
+                    loTransition.Condition = "";
+            loDesigner.SaveWorkflowDefinition(loLoaded);
+
+            Assert.Equal(new[] { "Check.Value <= 100" }, Conditions(Mount().WorkflowDefinitions().Item(loDef.ID.ToString())));
+            loDesigner.DeleteWorkflowDefinition(loDef.ID);
+        }
+
         // A definition without its creator, or named like another one, is not saved.
         [Fact]
         public void DefinitionWithoutCreatorOrWithATakenNameIsNotSaved()
