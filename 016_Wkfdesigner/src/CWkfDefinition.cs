@@ -430,7 +430,12 @@ namespace Wkfdesigner
             }
             set
             {
+                if (meEditMode == wkfEditModeEnum.emReadOnly)
+                {
+                    modErrorHandling.RaiseError(8192, "CWkfDefinition: Priority");
+                }
                 mePriority = value;
+                mIsDirty = true;
             }
         }
 
