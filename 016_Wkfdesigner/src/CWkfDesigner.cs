@@ -272,7 +272,7 @@ namespace Wkfdesigner
                                                 double dVal = 0;
                                                 if (Double.TryParse(sValue, System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.CurrentCulture.NumberFormat, out dVal))
                                                 {
-                                                    oActivity.Properties.Item(xmlPropNode.Attributes.GetNamedItem("name").InnerText).Value = Convert.ToInt32(sValue);
+                                                    oActivity.Properties.Item(xmlPropNode.Attributes.GetNamedItem("name").InnerText).Value = Convert.ToInt32(dVal);
                                                 }
                                                 else
                                                 {
@@ -353,6 +353,7 @@ namespace Wkfdesigner
 		        {
                     oNode = oNodeList.Item(i-1);
 			        oTransition = new CTransition();
+			        sCondition = string.Empty;
 			
 			        IEnumerator enumerator = oNode.ChildNodes.GetEnumerator();
 			        while (enumerator.MoveNext())
@@ -412,7 +413,7 @@ namespace Wkfdesigner
 	        strXMLDef.Append("<description><![CDATA[" + poWkfDefinition.Description + "]]></description>" + System.Environment.NewLine);
 	        strXMLDef.Append("<duration durationtype=\"" + ((int)poWkfDefinition.DurationUnit).ToString() + "\" >" + (poWkfDefinition.Duration) + "</duration>");
             strXMLDef.Append("<accesslevel>" + ((int)(poWkfDefinition.AccessLevel)).ToString() + "</accesslevel>");
-	        strXMLDef.Append("<creator id=\"" + poWkfDefinition.CreatorID + "\" creatortype=\"" + poWkfDefinition.CreatorType + "\" >" + poWkfDefinition.CreatorName + "</creator>");
+	        strXMLDef.Append("<creator id=\"" + System.Security.SecurityElement.Escape(poWkfDefinition.CreatorID) + "\" creatortype=\"" + System.Security.SecurityElement.Escape(poWkfDefinition.CreatorType) + "\" >" + System.Security.SecurityElement.Escape(poWkfDefinition.CreatorName) + "</creator>");
                         
 	        strXMLDef.Append("<layout><![CDATA[" + poWkfDefinition.Layout + "]]></layout>" + System.Environment.NewLine);
     	
@@ -493,7 +494,7 @@ namespace Wkfdesigner
 								sPropVal = Convert.ToString(oProp.Value).Replace(System.Environment.NewLine, "\\r\\n");
 					            break;    
                     }
-                    strXMLDef.Append("<property name=\"" + oProp.Name + "\" propertytype=\"" + ((int)oProp.Datatype).ToString() + "\" >" + sPropVal + "</property>" + System.Environment.NewLine);   
+                    strXMLDef.Append("<property name=\"" + oProp.Name + "\" propertytype=\"" + ((int)oProp.Datatype).ToString() + "\" >" + System.Security.SecurityElement.Escape(sPropVal) + "</property>" + System.Environment.NewLine);   
                 }
 		        strXMLDef.Append("</properties>" + System.Environment.NewLine);
 		        
@@ -652,7 +653,15 @@ namespace Wkfdesigner
             WkfHelper.ISerializable oSersble = pWkfDefinition;
 	        oSA = (WkfHelper.IWkfDataHandler)(moProvider);
 	        oSA.StartSession();
-	        oSersble.Serialize((WkfHelper.IWkfDataHandler)moProvider, true);
+	        try
+	        {
+	            oSersble.Serialize((WkfHelper.IWkfDataHandler)moProvider, true);
+	        }
+	        catch
+	        {
+	            oSA.EndSession(false);
+	            throw;
+	        }
 	        oSA.EndSession(true);
             CWkfDefinition oDef = (pWkfDefinition);
             oSersble = null;

@@ -394,6 +394,20 @@ namespace DesignerTests
             loDesigner.DeleteWorkflowDefinition(loDef.ID);
         }
 
+        // A text property value with an ampersand and angle brackets is exported and imported as it is.
+        [Fact]
+        public void PropertyTextWithMarkupCharactersIsExportedAndImported()
+        {
+            CWkfDesigner loDesigner = Mount();
+            CWkfDefinition loDef = NewDefinition(loDesigner, NewName("Marked "));
+            ActivityNamed(loDef, "Archive").Properties.Item("REASON").Value = "small & <cheap>";
+            loDef = loDesigner.SaveWorkflowDefinition(loDef);
+
+            CWkfDefinition loImported = loDesigner.ImportWorkflowDefinition(loDesigner.ExportWorkflowDefinition(Mount().WorkflowDefinitions().Item(loDef.ID.ToString())));
+            Assert.Equal("small & <cheap>", ActivityNamed(loImported, "Archive").Properties.Item("REASON").Value);
+            loDesigner.DeleteWorkflowDefinition(loDef.ID);
+        }
+
         // A definition without its creator, or named like another one, is not saved.
         [Fact]
         public void DefinitionWithoutCreatorOrWithATakenNameIsNotSaved()
