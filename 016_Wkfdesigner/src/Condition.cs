@@ -100,13 +100,13 @@ namespace Wkfdesigner
 							}
 							break;
 						case wkfDataTypeEnum.dtDate:
-							sRetVal += ((DateTime)mvValue).ToString(@"\#m\/d\/yyyy\# ");
+							sRetVal += ((DateTime)mvValue).ToString(@"\#M\/d\/yyyy\# ");
 							break;
 						case wkfDataTypeEnum.dtTime:
-							sRetVal += ((DateTime)mvValue).ToString(@"\#h\:m\:s\# ");
+							sRetVal += ((DateTime)mvValue).ToString(@"\#HH\:mm\:ss\# ");
 							break;
 						case wkfDataTypeEnum.dtDateTime:
-							sRetVal += ((DateTime)mvValue).ToString(@"\#m\/d\/yyyy h\:m\:s\# ");
+							sRetVal += ((DateTime)mvValue).ToString(@"\#M\/d\/yyyy HH\:mm\:ss\# ");
 							break;
 						case wkfDataTypeEnum.dtNumber:
 							sRetVal += ((double)mvValue).ToString();
