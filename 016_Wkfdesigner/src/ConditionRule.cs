@@ -15,7 +15,6 @@ namespace Wkfdesigner
 			// Get the literal value and type from the first token on the stack.
 			Condition coCondition = new Condition();
 			ParseObject TempParseObjVar = (ParseObject)(poParser.Data.Pop());
-			string sTempVar = string.Empty;
 			switch (TempParseObjVar.TokenSubType.ToUpper())
 			{
 				case "STRING" :
@@ -35,9 +34,7 @@ namespace Wkfdesigner
 					coCondition.ValueDataType = wkfDataTypeEnum.dtDateTime;
 					break;
 				case "NUMERIC" :
-					sTempVar = TempParseObjVar.TokenValue.Replace(".", modgeneral.GetDecimalSeparator());
-					sTempVar = sTempVar.Replace(",", modgeneral.GetThousandSeparator());
-					coCondition.Value = Double.Parse(sTempVar);
+					coCondition.Value = Double.Parse(TempParseObjVar.TokenValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture);
 					coCondition.ValueDataType = wkfDataTypeEnum.dtNumber;
 					break;
 				case "BOOLEAN" :
@@ -119,7 +116,7 @@ namespace Wkfdesigner
 						sString = "date";
 						break;
 					case wkfDataTypeEnum.dtTime :
-						bFlag = (poCondition.ValueDataType != wkfDataTypeEnum.dtDate);
+						bFlag = (poCondition.ValueDataType != wkfDataTypeEnum.dtTime);
 						sString = "time";
 						break;
 					case wkfDataTypeEnum.dtNumber :
@@ -225,6 +222,14 @@ namespace Wkfdesigner
 			bool bFoundFlag = false;
 			if (poAttribute.ActivityID == "document")
 			{
+				if (String.IsNullOrEmpty(poAttribute.AttributeName))
+				{
+					poAttribute.AttributeName = poAttribute.AttributeSchemaName;
+				}
+				if (String.IsNullOrEmpty(poAttribute.AttributeSchemaName))
+				{
+					poAttribute.AttributeSchemaName = poAttribute.AttributeName;
+				}
 				if (OWNER_TYPE.ToLower() == poAttribute.AttributeName.ToLower())
 				{
 					bFoundFlag = true;

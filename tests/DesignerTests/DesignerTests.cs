@@ -408,6 +408,22 @@ namespace DesignerTests
             loDesigner.DeleteWorkflowDefinition(loDef.ID);
         }
 
+        // A condition on a date keeps its date once saved and loaded back.
+        [Fact]
+        public void DateConditionIsSavedAndLoaded()
+        {
+            CWkfDesigner loDesigner = Mount();
+            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, NewName("Dated ")));
+            CWkfDefinition loLoaded = Mount().WorkflowDefinitions().Item(loDef.ID.ToString());
+            foreach (CTransition loTransition in loLoaded.Transitions)
+                if (loTransition.Condition.Trim() == "Check.Value > 100")
+                    loTransition.Condition = "document.CreatedDate > #12/31/2026#";
+            loDesigner.SaveWorkflowDefinition(loLoaded);
+
+            Assert.Equal(new[] { "Check.Value <= 100", "document.CreatedDate > #12/31/2026#" }, Conditions(Mount().WorkflowDefinitions().Item(loDef.ID.ToString())));
+            loDesigner.DeleteWorkflowDefinition(loDef.ID);
+        }
+
         // A definition without its creator, or named like another one, is not saved.
         [Fact]
         public void DefinitionWithoutCreatorOrWithATakenNameIsNotSaved()
