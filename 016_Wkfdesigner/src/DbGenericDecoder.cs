@@ -100,7 +100,7 @@ namespace Wkfdesigner
         /// <summary>Gets the decimal separator as defined in the current thread culture.</summary>
         private string GetDecimalSeparator()
         {
-            return Thread.CurrentThread.CurrentUICulture.NumberFormat.CurrencyDecimalSeparator;
+            return Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         }
     }
 }
