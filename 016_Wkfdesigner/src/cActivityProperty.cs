@@ -251,7 +251,7 @@ namespace Wkfdesigner
         // property: IsMapped (Boolean)
         public bool IsMapped
         {
-            get { return (maAttributes & 0x4) == 0; }
+            get { return (maAttributes & 0x4) != 0; }
         }
 
         // property: IsNullValue (Boolean) 
@@ -714,7 +714,7 @@ namespace Wkfdesigner
             }
             else
             {
-                sNewCode = "";
+                sNewCode = msExtendedAttributes;
             }
 
             IPropertyValueDP oDataProvider;
