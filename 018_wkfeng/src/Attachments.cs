@@ -98,7 +98,7 @@ namespace wkfeng
                 return;
             }
             // With mlListCount at 4, the new item gets list position 5.
-            poAttachment.ListPosition = mlListCount + 1;
+            poAttachment.ListPosition = ++mlListCount;
             mcolAttachments.Add(Guid.NewGuid().ToString().ToLower(), poAttachment);
             mbIsDirty = true;
         }
@@ -235,14 +235,14 @@ namespace wkfeng
             //Save the children
             oArg = new CLoadParentInfo();
             // Each child first receives the message ID through a parent-info argument and is then
-            // saved. Both calls use the handler captured by the last Deserialize, not the provider
-            // passed in.
+            // saved. Both calls use the handler captured by the last Deserialize, or the provider
+            // passed in when none was captured.
             oArg.Parent = mlMessageId.ToString();
             foreach (WkfHelper.ISerializable oObject in this.mcolAttachments.Values)
             {
                 //init the child with the parent Id, deserialize then serialize
-                oObject.Deserialize(this.moDataHandler, oArg);
-                oObject.Serialize(this.moDataHandler, pbResetDirtyFlag);
+                oObject.Deserialize(this.moDataHandler ?? poProvider, oArg);
+                oObject.Serialize(this.moDataHandler ?? poProvider, pbResetDirtyFlag);
             }
 
             if (pbResetDirtyFlag) this.ResetDirty();    //Reset this object's dirty only
