@@ -126,7 +126,7 @@ namespace wkfeng
 
         public CExtAttributesCollection()
         {
-            mCol = new OrderedDictionary();
+            mCol = new OrderedDictionary(StringComparer.OrdinalIgnoreCase);
             meEditMode = wkfEditModeEnum.emEdit;
         }
 
