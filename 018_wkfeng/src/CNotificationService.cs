@@ -106,9 +106,12 @@ namespace wkfeng
                     SendMail.Message = poMessage.MessageBody;
 
                 if (SendMail.Recipients.Length > 0)
+                {
                     SendMail.Send(SmtpServer, SmtpPort, SmtpUserName, SmtpPassword);
+                    return true;
+                }
             }
-            return true;
+            return false;
         }
 
         public bool SendMessage(int plMessageID)
