@@ -238,7 +238,7 @@ namespace wkfeng
 		private void ResetDirty()
 		{
 			mbIsDirty		= false;
-			mbStateChanged  = true;
+			mbStateChanged  = false;
 		}
 
 		private bool Validate()
@@ -299,7 +299,7 @@ namespace wkfeng
 		{
 			get
 			{
-				return mtScheduledStartTime;
+				return mtStartedOn;
 			}
 		}
 
