@@ -110,7 +110,6 @@ namespace wkfeng
                 {
                     lbThrow = false;
                     this.mvValue = (System.String)value;
-                    return;
                 }
                 else
                 {
@@ -641,7 +640,7 @@ namespace wkfeng
                 moString = (Convert.ToDecimal(mvValue)).ToString();
             }
 
-            WkfHelper.IProcInstanceParamsDP oDP = (WkfHelper.IProcInstanceParamsDP)moDataHandler.GetDataSource(WkfHelper.DataSourceEnum.wkfProcInstParams);
+            WkfHelper.IProcInstanceParamsDP oDP = (WkfHelper.IProcInstanceParamsDP)(moDataHandler ?? poProvider).GetDataSource(WkfHelper.DataSourceEnum.wkfProcInstParams);
 
             if (meEditMode == wkfEditModeEnum.emNew || mlProcDataID <= 0)
             {

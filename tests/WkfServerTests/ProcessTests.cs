@@ -78,6 +78,16 @@ namespace WkfServerTests
             Assert.Matches("(?m)^param Price=\\r?$", sShow);
         }
 
+        // A text parameter given as a variable reference ("[name]") at the start is stored with its value
+        // and read back.
+        [Fact]
+        public void VariableReferenceParameterIsReadBack()
+        {
+            string sIni = NewIni("wkfsrv_job2v");
+            string sShow = Run(sIni, "show " + StartProcess(sIni, "start 8 Order Buyer=[Requester]")).Output;
+            Assert.Contains("param Buyer=[Requester]", sShow);
+        }
+
         // An unknown process parameter is refused and no instance is made.
         [Fact]
         public void UnknownParameterIsRefused()
