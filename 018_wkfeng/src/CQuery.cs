@@ -60,13 +60,10 @@ namespace wkfeng
 
 		public void FromXML(string psXML)
 		{
-			if (psXML != null   && 
-				psXML.Length > 0)
+			if (psXML == null   || 
+				psXML.Trim().Length == 0)
 			{
-				if (psXML.Trim().Length == 0)
-				{
-					return;
-				}
+				return;
 			}
 			COrderExpression poOrderExpression = null;
 			XmlDocument poDoc = new XmlDocument();
@@ -243,7 +240,7 @@ namespace wkfeng
 		private string XMLEscape(string psXMLStr)
 		{
 			// replace the special char before ' <' and '>' ,Const_Defect_1825
-			return psXMLStr.Replace("\\","\\\\").Replace("\t","\\t").Replace("\r","\\n").Replace(Environment.NewLine, "").Replace("&", "&amp;").Replace("\"", "&quot;").Replace("<", "&lt;").Replace(">", "&gt;");
+			return psXMLStr.Replace("\\","\\\\").Replace("\t","\\t").Replace(Environment.NewLine, "").Replace("\r","\\n").Replace("&", "&amp;").Replace("\"", "&quot;").Replace("<", "&lt;").Replace(">", "&gt;");
 
 		}
 	}
