@@ -155,7 +155,7 @@ namespace wkfeng
 		{
 			get
 			{
-				return mbIsDirty;
+				return mbIsDirty || mbStateChanged;
 			}
 		}
 
