@@ -477,7 +477,7 @@ namespace wkfeng
 			get
 			{
 				bool lbIsDirty;
-				lbIsDirty = mbIsDirty;
+				lbIsDirty = mbIsDirty || mbStateChanged;
 				if (!lbIsDirty)
 				{
 					if (this.mcolParameterValue != null)
