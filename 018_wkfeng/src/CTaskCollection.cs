@@ -119,8 +119,8 @@ namespace wkfeng
 				oArg.Parent = this.mlProcessID.ToString();
 				foreach(ISerializable voTask in this.mcolActivityInstance.Values)
 				{
-					voTask.Deserialize(this.moDataHandler, oArg);
-					voTask.Serialize(moDataHandler, pbResetDirtyFlag);
+					voTask.Deserialize(poProvider, oArg);
+					voTask.Serialize(poProvider, pbResetDirtyFlag);
 				}
 			}
 		}
