@@ -752,10 +752,10 @@ namespace wkfeng
                         }
                     }
                 }
-                // Bounds are rounded to whole numbers before the setters convert them, so a
-                // date-time bound of 45000.75 becomes 45001. A null column gives 0.
-                this.Min = Convert.ToInt32(oItem.GetValue("Min"));
-                this.Max = Convert.ToInt32(oItem.GetValue("Max"));
+                // Bounds keep their fractional part before the setters convert them, so a
+                // date-time bound of 45000.75 stays 45000.75. A null column gives 0.
+                this.Min = Convert.ToDouble(oItem.GetValue("Min"));
+                this.Max = Convert.ToDouble(oItem.GetValue("Max"));
                 this.msExtendedAttributes = (oItem.GetValue("ExtendedAttributes"))?.ToString()??"";
                 // CreatorType and ParameterType must be present Int32 values.
                 this.meCreatorType = (modEnumerator.CreatorTypeEnum)(Int32)oItem.GetValue("CreatorType");
@@ -822,6 +822,10 @@ namespace wkfeng
                                 this.msLookupTypeCode,
                                 this.msListAttribute,  
                                 this.msRelevance});
+                if (this.mlTaskParamID > 0)
+                {
+                    this.meEditMode = wkfEditModeEnum.emEdit;
+                }
             }
             else
             {
@@ -840,8 +844,8 @@ namespace wkfeng
                                 this.msListAttribute,
                                 this.msRelevance});
             }
-            // The object becomes clean only when the flag is set, and its edit mode stays as it
-            // was.
+            // The object becomes clean only when the flag is set; a successful insert moves it
+            // into edit mode.
             if (pbResetDirtyFlag)
                 this.ResetDirty();
         }

@@ -88,6 +88,16 @@ namespace WkfServerTests
             Assert.Contains("param Buyer=[Requester]", sShow);
         }
 
+        // An activity parameter keeps the fractional bounds of its definition in the activity instance.
+        [Fact]
+        public void ActivityParameterKeepsFractionalBounds()
+        {
+            string sIni = NewIni("wkfsrv_job2m");
+            ServerRun.Sql("wkfsrv_job2m", "UPDATE tblActivityParamBag SET `Min` = 0.5, `Max` = 999.75 WHERE FKActivityID = 11 AND ParameterName = 'Amount';");
+            StartProcess(sIni, "start 1 Order Amount=120 Requester=ann");
+            Assert.Equal("0.5\t999.75", ServerRun.Sql("wkfsrv_job2m", "SELECT DISTINCT `Min`, `Max` FROM tblActivityInstanceData WHERE ParameterName = 'Amount';"));
+        }
+
         // An unknown process parameter is refused and no instance is made.
         [Fact]
         public void UnknownParameterIsRefused()
