@@ -77,7 +77,7 @@ namespace wkfeng
 
         bool ISerializable.IsDirty
         {
-            get { return mbIsDirty; }
+            get { return mbIsDirty || mbStateChanged; }
         }
 
         void ISerializable.Deserialize(IWkfDataHandler poProvider, IArgument poArgument)
