@@ -209,8 +209,8 @@ namespace wkfeng
 
 			foreach (ISerializable oObject in this.mColParameter.Values)
 			{
-				oObject.Deserialize(moDataHandler, oArg);
-				oObject.Serialize(moDataHandler, true);
+				oObject.Deserialize(poProvider, oArg);
+				oObject.Serialize(poProvider, pbResetDirtyFlag);
 			}
 
 			meEditMode = wkfEditModeEnum.emEdit;
