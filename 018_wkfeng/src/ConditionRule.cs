@@ -33,8 +33,8 @@ namespace wkfeng
                     loCond.ValueDataType = wkfDataTypeEnum.dtDateTime;
                     break;
                 case "NUMERIC":
-                    lsNumericString = loValueToken.TokenValue.Replace(".", modGeneral.GetDecimalSeparator());
-                    lsNumericString = lsNumericString.Replace(",", modGeneral.GetThousandSeparator());
+                    lsNumericString = loValueToken.TokenValue.Replace(".", "\u0001").Replace(",", modGeneral.GetThousandSeparator());
+                    lsNumericString = lsNumericString.Replace("\u0001", modGeneral.GetDecimalSeparator());
                     loCond.Value = decimal.Parse(lsNumericString);
                     loCond.ValueDataType = wkfDataTypeEnum.dtNumber;
                     break;

@@ -44,6 +44,22 @@ namespace WkfEngineTests
         }
 
         [Fact]
+        public void FractionalValueIsReadUnderADecimalCommaCulture()
+        {
+            var loStore = new WorkflowStore(2m, "done");
+            System.Globalization.CultureInfo loCulture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                Assert.Equal(true, EvaluateOnEngine(loStore, "Approve.Amount > 1.5"));
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = loCulture;
+            }
+        }
+
+        [Fact]
         public void LikeAndMixedOperatorsFollowTheParsedTree()
         {
             var loStore = new WorkflowStore(80m, "done");
