@@ -201,7 +201,7 @@ namespace wkfeng
 		////////////////////////////////////////////////////////////////////////////////////////
 		bool wkflib.IService.Stop()
 		{
-			mcolEventMgr = null;
+			mcolEventMgr = new EventManagerCollection();
 
 			meState = EnumServiceState.sInactive;
 
@@ -263,7 +263,7 @@ namespace wkfeng
 			}
 			catch
 			{
-				return null;
+				throw;
 			}
 
 			return oInstance;
@@ -284,9 +284,7 @@ namespace wkfeng
 
 		bool wkflib.IEventHandler.Subscribe (wkflib.ISubscriber poSubscriber, string psEvent )
 		{
-			//Remove any whitespaces results in doing:
-			//   psEvent = "test1,  test2"
-			//   psEvent.Split(',') = "test1",' test2'
+			//Remove any whitespaces around the list; each event ID is trimmed below
 			psEvent = psEvent.Trim();
 
 			//Obtain individual parts of the event string
@@ -301,7 +299,7 @@ namespace wkfeng
 			//Loop through list of event IDs and register them with the subscriber
 			for ( int i = 0; i < arrEventIDs.Length; i++ )
 			{
-				EventManager objEventMgr = mcolEventMgr.Item(arrEventIDs [i]);
+				EventManager objEventMgr = mcolEventMgr.Item(arrEventIDs [i].Trim());
 				if (objEventMgr != null)
 				{
 					objEventMgr.Register(poSubscriber);
