@@ -77,6 +77,8 @@ namespace wkfeng
 			string sValue;
 
 			poDataHandler.StartSession();
+			try
+			{
 
 			oList = oActivitiesDP.GetActivitiesForProcess(plProcDefID);
 			oList.Reset();
@@ -211,7 +213,11 @@ namespace wkfeng
 				}
 			}
 			
-			poDataHandler.EndSession(true);
+			}
+			finally
+			{
+				poDataHandler.EndSession(true);
+			}
 
 			return true;
 		}
