@@ -291,7 +291,6 @@ namespace wkfeng
 		{
 			get
 			{
-				mbIsDirty=true;
 				return msSenderType;
 			}
 			set
@@ -342,6 +341,7 @@ namespace wkfeng
 			{
 				meState = (EnumMessageState)liStatus;
 				mbStateChanged = true;
+				mbIsDirty = true;
 			}
 			else
 			{
@@ -416,7 +416,7 @@ namespace wkfeng
             }
             set
             {
-                meDirection = value;
+                this.Direction = (WkfMsgDirection)value;
             }
         }
 
@@ -583,7 +583,6 @@ namespace wkfeng
         {
             get
             {
-                mbIsDirty = true;
                 return msSenderType;
                
             }
@@ -631,6 +630,9 @@ namespace wkfeng
 
         void wkflib.IMessage.AddAttachment(string psMimeType, string psPath, string psBody)
         {
+            if (meEditMode == wkfEditModeEnum.emReadOnly)
+                return;
+
             if (!mbAttachmentsLoadedFromCache)
                 mbAttachmentsLoadedFromCache = LoadAttachments(mlMessageOID);
 
