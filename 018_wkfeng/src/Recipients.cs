@@ -70,7 +70,7 @@ namespace wkfeng
             if (meEditMode == wkfEditModeEnum.emReadOnly)
                 return;
             string lsID = Item(piIndexKey).ResourceID;
-            if (!msDeleted.Contains(lsID))
+            if (!maDeleted.ContainsKey(lsID))
             {
                 maDeleted.Add(lsID, Item(piIndexKey).ResourceName);
             }
@@ -84,7 +84,7 @@ namespace wkfeng
             if (meEditMode == wkfEditModeEnum.emReadOnly)
                 return;
             string lsID = Item(psIndexKey).ResourceID;
-            if (!msDeleted.Contains(lsID))
+            if (!maDeleted.ContainsKey(lsID))
             {
                 maDeleted.Add(lsID, Item(psIndexKey).ResourceName);
             }
