@@ -107,6 +107,7 @@ namespace Renrato.Common
 			
 			returnStr = GetTextFromResource(plResourceId);
 			int i = 0;
+			if (returnStr != null)
 			foreach (string item in psParams)
 			{
 				returnStr = returnStr.Replace("%" + i.ToString(), item);
