@@ -35,7 +35,7 @@ namespace wkfeng
                 case "NUMERIC":
                     lsNumericString = loValueToken.TokenValue.Replace(".", "\u0001").Replace(",", modGeneral.GetThousandSeparator());
                     lsNumericString = lsNumericString.Replace("\u0001", modGeneral.GetDecimalSeparator());
-                    loCond.Value = decimal.Parse(lsNumericString);
+                    loCond.Value = decimal.Parse(lsNumericString, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent);
                     loCond.ValueDataType = wkfDataTypeEnum.dtNumber;
                     break;
 

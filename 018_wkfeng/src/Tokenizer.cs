@@ -107,7 +107,7 @@ namespace wkfeng
                     msStr = msStr.Substring(1);
                     do
                     {
-                        lsChar = msStr.Substring(0, 1);
+                        lsChar = msStr.Length > 0 ? msStr.Substring(0, 1) : "";
                         lsStr = lsStr + lsChar;
                         msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
                     }
@@ -142,7 +142,7 @@ namespace wkfeng
                     msStr = msStr.Substring(1);
                     do
                     {
-                        lsChar = msStr.Substring(0, 1);
+                        lsChar = msStr.Length > 0 ? msStr.Substring(0, 1) : "";
                         lbCharString2 = lsChar == "\\";
                         if (lbCharString2)
                         {
@@ -192,11 +192,11 @@ namespace wkfeng
                 if (lsStr == "[" && lsStr.Length == 1)
                 {
                     //tag
-                    msStr = msStr.Substring(2);
+                    msStr = msStr.Substring(1);
                     lbTag = false;
                     do
                     {
-                        lsChar = msStr.Substring(1);
+                        lsChar = msStr.Length > 0 ? msStr.Substring(0, 1) : "";
                         if (Regex.IsMatch(lsChar, "[`![#.]"))
                         {
                             lbTag = true;
@@ -204,7 +204,7 @@ namespace wkfeng
                         else
                         {
                             lsStr = lsStr + lsChar;
-                            msStr = msStr.Length > 1 ? msStr.Substring(2) : "";
+                            msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
                         }
                         lbComplete = lsChar == "]" || string.IsNullOrEmpty(msStr);
                     }
@@ -224,11 +224,11 @@ namespace wkfeng
 
                     if (lsStr.Length > 1)
                     {
-                        lsStr = lsStr.Substring(2);
+                        lsStr = lsStr.Substring(1);
                     }
                     if (lsStr.Length > 1)
                     {
-                        lsStr = lsStr.Substring(1, lsStr.Length - 1);
+                        lsStr = lsStr.Substring(0, lsStr.Length - 1);
                     }
                     lsStr = lsStr.Trim();
                     llType = 5;
@@ -240,7 +240,7 @@ namespace wkfeng
                     llType = 4;
                     lsSubType = "NUMERIC";
                 }
-                else if (" !~@#$%^&*()_+/`\":;,.?<>][{}|\\".IndexOf(lsChar) == -1)
+                else if (" !~@#$%^&*()_+=/`\"':;,.?<>][{}|\\".IndexOf(lsChar) == -1)
                 {
                     llType = 5;
                     lsSubType = "";
@@ -424,7 +424,7 @@ namespace wkfeng
 
         public bool hasMoreElements()
         {
-            return this.mbEof;
+            return this.msStr.Length > 0;
         }
 
         public bool BOF
@@ -568,13 +568,13 @@ namespace wkfeng
                                     {
                                         throw new Exception();
                                     }
-                                    else if (i != 0 | exponentUsed && withBlock.Substring(i - 1, 1) != "E")
+                                    else if (schar == "E" ? exponentUsed : i != 0 && withBlock.Substring(i - 1, 1) != "E")
                                     {
                                         throw new Exception();
                                     }
                                     else
                                     {
-                                        exponentUsed = true;
+                                        exponentUsed = exponentUsed || schar == "E";
                                     }
                                 }
                                 else

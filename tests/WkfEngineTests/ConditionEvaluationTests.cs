@@ -77,6 +77,14 @@ namespace WkfEngineTests
             Assert.Null(EvaluateOnEngine(loStore, "Approve.Amount >"));
         }
 
+        [Fact]
+        public void BracketedParameterNameIsReadAsTheParameter()
+        {
+            var loStore = new WorkflowStore(150m, "done");
+
+            Assert.Equal(true, EvaluateOnEngine(loStore, "Approve.[Amount] > 100"));
+        }
+
         // Designer side: a transition of a new definition holding the stored activity.
         private static string DesignCondition(WorkflowStore poStore, string psCondition)
         {
