@@ -15,12 +15,12 @@ namespace wkfeng
 
         internal static string GetDecimalSeparator()
         {
-            return Thread.CurrentThread.CurrentUICulture.NumberFormat.CurrencyDecimalSeparator;
+            return Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
         }
 
         internal static string GetThousandSeparator()
         {
-            return Thread.CurrentThread.CurrentUICulture.NumberFormat.CurrencyGroupSeparator;
+            return Thread.CurrentThread.CurrentCulture.NumberFormat.NumberGroupSeparator;
         }
     }
 }
