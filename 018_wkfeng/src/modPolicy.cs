@@ -232,7 +232,7 @@ namespace wkfeng
 		internal static int EnforceSplitStateChangePolicy(int peCurrentState, int peNewState)
 		{
 			EnumSplitState s = EnumSplitState.aisClose;
-			if ((peCurrentState & INVALID_STATE) == INVALID_STATE)
+			if (peCurrentState == INVALID_STATE)
 			{
 				if ((peNewState & VALID_ACTION) == VALID_ACTION)
 				{
@@ -372,7 +372,7 @@ namespace wkfeng
 			IProcInstanceDP oDP = (IProcInstanceDP)poDataProvider.GetDataSource(DataSourceEnum.dsProcessInstance);
 			if ((peState & (int)EnumProcessState.wisPause) == (int)EnumProcessState.wisPause || (peState & (int)EnumProcessState.wisError) == (int)EnumProcessState.wisError)
 			{
-				if ((peState ^ (int)EnumProcessState.wisPause) != 0 || (peState ^ (int)EnumProcessState.wisError) != 0)
+				if ((peState ^ (int)EnumProcessState.wisPause) != 0 && (peState ^ (int)EnumProcessState.wisError) != 0)
 				{
 					s = oDP.ChangeWIState(plProcessID, peState & STATE_MASK, peState, false);
 				}
@@ -393,7 +393,7 @@ namespace wkfeng
 			IActivityInstanceDP oDP = (IActivityInstanceDP) poDataProvider.GetDataSource( DataSourceEnum.dsActivityInstance);
 			if ((peState & (int)EnumTaskState.aisPause) == (int)EnumTaskState.aisPause || (peState & (int)EnumTaskState.aisError) == (int)EnumTaskState.aisError)
 			{
-				if ((peState ^ (int)EnumTaskState.aisPause) != 0 || (peState ^ (int)EnumTaskState.aisError) != 0)
+				if ((peState ^ (int)EnumTaskState.aisPause) != 0 && (peState ^ (int)EnumTaskState.aisError) != 0)
 				{
 					s = oDP.ChangeAIState(plTaskID, peState & STATE_MASK, peState, false, psNote);
 				}
@@ -414,7 +414,7 @@ namespace wkfeng
 			IWorkitemsDP oDP = (IWorkitemsDP)poDataProvider.GetDataSource(DataSourceEnum.dsWorkitems);
 			if ((peState & (int)EnumWorkitemState.wsPause) == (int)EnumWorkitemState.wsPause || (peState & (int)EnumWorkitemState.wsError) == (int)EnumWorkitemState.wsError)
 			{
-				if ((peState ^ (int)EnumWorkitemState.wsPause) != 0 || (peState ^ (int)EnumWorkitemState.wsError) != 0)
+				if ((peState ^ (int)EnumWorkitemState.wsPause) != 0 && (peState ^ (int)EnumWorkitemState.wsError) != 0)
 				{
 					s = oDP.ChangeWorkitemState(plWorkitemID, peState & STATE_MASK, peState, false);
 				}
