@@ -221,7 +221,7 @@ namespace wkfeng
                         string sValue = string.Empty;
                         if (eDataType == DataTypeEnum.dtText || eDataType == DataTypeEnum.dtLookup)
                         {
-                            sValue = "<![CDATA[" + System.Convert.ToString((oListItem.GetValue("TextValue")?.ToString()) ?? "") + "]]>";
+                            sValue = System.Convert.ToString((oListItem.GetValue("TextValue")?.ToString()) ?? "");
                         }
                         else if (oListItem.GetValue("NumericValue") != null)
                         {
@@ -232,7 +232,8 @@ namespace wkfeng
                         {
 
                             case DataTypeEnum.dtBoolean:
-                                sValue = Convert.ToBoolean(int.Parse(sValue)).ToString();
+                                if (!string.IsNullOrEmpty(sValue))
+                                    sValue = Convert.ToBoolean(int.Parse(sValue)).ToString();
                                 break;
                             //dtNumber: leave as is
                             //dtText: leave as is
@@ -242,7 +243,10 @@ namespace wkfeng
                                 sValue = DateTime.FromOADate(System.Convert.ToDouble(oListItem.GetValue("NumericValue"))).ToString(DEFAULT_DATETIME_FORMAT);
                                 break;
                         }
-                        oWriter.WriteValue(sValue);
+                        if (eDataType == DataTypeEnum.dtText || eDataType == DataTypeEnum.dtLookup)
+                            oWriter.WriteCData(sValue);
+                        else
+                            oWriter.WriteValue(sValue);
                     }
                     oWriter.WriteFullEndElement();
 
