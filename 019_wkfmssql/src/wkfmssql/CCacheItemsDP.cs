@@ -128,6 +128,8 @@ namespace wkfmssql
             nRetVal = -1;
 
             moConn.StartSession();
+            try
+            {
 
             nRetVal = Convert.ToInt32(modGeneral.GetNextID(moConn, 48));
 
@@ -138,7 +140,11 @@ namespace wkfmssql
             {
                 nRetVal = -1;
             }
-            moConn.EndSession(true);
+            }
+            finally
+            {
+                moConn.EndSession(true);
+            }
             return nRetVal;
         }
 
@@ -199,6 +205,8 @@ namespace wkfmssql
             string inModifiedDate = modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now);
 
             moConn.StartSession();
+            try
+            {
 
             string lsSQLCmd = " UPDATE tblClientCache SET " +
                 " [ItemType] = " + inItemType + "," +
@@ -212,7 +220,11 @@ namespace wkfmssql
             {
                 bRetVal = true;
             }
-            moConn.EndSession(true);
+            }
+            finally
+            {
+                moConn.EndSession(true);
+            }
 
 			return bRetVal;
 		}
