@@ -62,7 +62,7 @@ namespace wkfmssql
             if (poCriteria.Accept(this))
             {
                 Result = this.Pop();
-                string top = this.Pop();
+                string top = this.maStack.Count > 0 ? this.Pop() : string.Empty;
 
                 if (top != START_TOKEN)
                 {
@@ -551,7 +551,7 @@ namespace wkfmssql
 
                 case ConditionOperatorEnum.dcoNextWeek:
 
-                    oFromDate = DateTime.Now;
+                    oFromDate = DateTime.Today;
                     oFromDate = oFromDate.AddDays(NUMBER_OF_DAYS_IN_WEEK - ((int)DateTime.Now.DayOfWeek) + 1);
                     oToDate = oFromDate.AddDays(NUMBER_OF_DAYS_IN_WEEK);
                     oToDate = oToDate.AddSeconds(-1);
@@ -564,7 +564,7 @@ namespace wkfmssql
 
                 case ConditionOperatorEnum.dcoLastWeek:
 
-                    oFromDate = DateTime.Now;
+                    oFromDate = DateTime.Today;
                     oFromDate = oFromDate.AddDays(-1 * ((int)DateTime.Now.DayOfWeek));
                     oToDate = oFromDate.AddSeconds(86399);
                     oFromDate = oFromDate.AddDays(-6);                    
@@ -577,7 +577,7 @@ namespace wkfmssql
 
                 case ConditionOperatorEnum.dcoThisWeek:
 
-                    oFromDate = DateTime.Now;
+                    oFromDate = DateTime.Today;
                     oFromDate = oFromDate.AddDays(1 - ((int)DateTime.Now.DayOfWeek));
                     oToDate = oFromDate.AddDays(NUMBER_OF_DAYS_IN_WEEK);
                     oToDate = oToDate.AddSeconds(-1);
@@ -685,7 +685,7 @@ namespace wkfmssql
 
                 case ConditionOperatorEnum.dcoNextXDays:
                     oFromDate = DateTime.Now;
-                    oToDate = oFromDate.AddDays(Convert.ToInt32(sCondVal));
+                    oToDate = DateTime.Today.AddDays(Convert.ToInt32(sCondVal));
                     oToDate = oToDate.AddSeconds(86399);
 
                     TodayDateString = modGeneral.ConvertDateTimeIntoSQLFormat(oFromDate);
@@ -724,7 +724,7 @@ namespace wkfmssql
 
                 case ConditionOperatorEnum.dcoLastXMonths:
 
-                    oFromDate = DateTime.Now;
+                    oFromDate = DateTime.Today;
                     oFromDate = oFromDate.AddMonths(-1 * int.Parse(sCondVal));
                     oFromDate = oFromDate.AddDays(1 - oFromDate.Day);
 
@@ -1231,6 +1231,11 @@ namespace wkfmssql
                 case ConditionOperatorEnum.dcoLessThan:
                 case ConditionOperatorEnum.dcoBefore:
 
+                    if (sCondVal == "NULL")
+                    {
+                        Result = this.msAlias + ".[" + poAttribute.SchemaName + "] IS NULL ";
+                        break;
+                    }
                     oFromDate = DateTime.Parse(sCondVal);
                     TodayDateString = modGeneral.ConvertDateIntoSQLFormat(oFromDate);
                     
@@ -1324,6 +1329,10 @@ namespace wkfmssql
                 if (string.IsNullOrEmpty(poCondition.Value))
                 {
                     sCondVal = string.Empty;
+                }
+                else if (poCondition.Operator == ConditionOperatorEnum.dcoLastXHours)
+                {
+                    sCondVal = poCondition.Value;
                 }
                 else
                 {
