@@ -146,6 +146,7 @@ namespace wkfmssql
                 lnID = -1;
             }
 
+            moConn.EndSession(true);
             return lnID;
         }
 
@@ -282,6 +283,7 @@ namespace wkfmssql
             // Build the FROM clause
             if (string.IsNullOrEmpty(laFilterInfo.FromClause))
             {
+                if (loQuery.Criteria != null)
                 foreach (CCondition loCondition in loQuery.Criteria.Conditions)
                 {
                     if (laAttributes.Item(loCondition.AttributeName).EntityAlias.ToLower() != loQuery.EntityName.ToLower())
@@ -292,7 +294,7 @@ namespace wkfmssql
                     }
                 }
 
-                if (string.IsNullOrEmpty(laFilterInfo.FromClause))
+                if (string.IsNullOrEmpty(laFilterInfo.FromClause) && loQuery.Criteria != null)
                 {
                     foreach (CConditionExpression poCondExp in loQuery.Criteria.ConditionExpressions)
                     {
