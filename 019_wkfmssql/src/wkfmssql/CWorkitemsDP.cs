@@ -63,6 +63,7 @@ namespace wkfmssql
 
             switch (psViewName)
             {
+                case "":
                 case "tblWorkitems":
                     if (this.moAttributes == null)
                     {
@@ -204,6 +205,8 @@ namespace wkfmssql
                         orderByAttrbuteName = "ProcInstanceName";
                     }
                     loAttribute = loEntityAttributes.Item(orderByAttrbuteName);
+                    if (loAttribute == null)
+                        continue;
 
                     if (loOrderExpression.SortOrder == EnumSortOrder.soAscending)
                         lsOrderBy = lsOrderBy + "," + loAttribute.EntityAlias + "." + loAttribute.SchemaName + " ASC";
@@ -379,6 +382,8 @@ namespace wkfmssql
             int vDisplayMask = (int)Params[18];
 
             this.moConn.StartSession();
+            try
+            {
             liRes = Convert.ToInt32(modGeneral.GetNextID(moConn, -10));
 
             string lsSQL = " INSERT INTO tblWorkitems " +
@@ -388,6 +393,12 @@ namespace wkfmssql
             if (this.moConn.ExecuteNonQuery(lsSQL) == 0)
                 liRes = -1;
 
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
+            }
             this.moConn.EndSession(true);
 
             return liRes;
