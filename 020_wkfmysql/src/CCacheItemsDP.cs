@@ -211,6 +211,7 @@ namespace wkfmysql
 			{
 				lbReturnCode = true;
 			}
+			moConn.EndSession(true);
 			return lbReturnCode;
 		}
 		public IListIterator Load(string QueryXML)
