@@ -128,6 +128,7 @@ namespace wkfmysql
 
 			if(string.IsNullOrEmpty(oFilterInfo.FromClause))
 			{
+				if(oQuery.Criteria!=null)
 				foreach(CCondition condition in oQuery.Criteria.Conditions)
 				{
 					if(oAttributes.Item(condition.AttributeName).EntityAlias.ToLower()!=oQuery.EntityName.ToLower())
@@ -137,7 +138,7 @@ namespace wkfmysql
 						break;
 					}
 				}
-				if(string.IsNullOrEmpty(oFilterInfo.FromClause))
+				if(oQuery.Criteria!=null && string.IsNullOrEmpty(oFilterInfo.FromClause))
 				{
 					foreach(CConditionExpression expr in oQuery.Criteria.ConditionExpressions)
 					{
@@ -427,6 +428,8 @@ namespace wkfmysql
 			IListIterator oIterator = null;
 			IListItem oItem = null;
 			string sID = string.Empty;
+
+			moConn.StartSession();
 
 			string sSQL = "UPDATE tblMessages SET State = " 
 											+ STATE_CLOSE.ToString() + " WHERE MessageID = " 
