@@ -26,6 +26,7 @@ namespace wkfmysql
             switch (psViewName)
             {
                 case "tblWorkitems":
+                case "":
                     if (this.moAttributes == null)
                     {
                         this.moAttributes = new Renrato.Workflow.Common.CAttributes();
@@ -215,7 +216,7 @@ namespace wkfmysql
             }
             else
             {
-                sql = "UPDATE tblWorkitems SET `State` = `State` + " + pSubState.ToString();
+                sql = "UPDATE tblWorkitems SET `State` = `State` | " + pSubState.ToString();
             }
 
             if (((pState & (int)CWorkitem.EnumWorkitemState.sOpen) == (int)CWorkitem.EnumWorkitemState.sOpen) && ((pSubState & (int)CWorkitem.EnumSubWorkitemState.ssStarted) == (int)CWorkitem.EnumSubWorkitemState.ssStarted))
