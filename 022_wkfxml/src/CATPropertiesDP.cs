@@ -128,6 +128,7 @@ namespace wkfxml
 			double dbMin = ((double)Params[8]);
 			double dbMax = ((double)Params[9]);
 			string LookupType = modGeneral.GetQuotedString(((string)Params[10]),true);
+			bool bIsHidden = (bool)Params[11];
 
 
 			XmlElement oNewElement = null;
@@ -157,6 +158,7 @@ namespace wkfxml
 			oNewElement.SetAttribute("min", Convert.ToString(dbMin));
 			oNewElement.SetAttribute("max", Convert.ToString(dbMax));
 			oNewElement.SetAttribute("lookuptype", LookupType);
+			oNewElement.SetAttribute("IsHidden", Convert.ToString(Convert.ToInt32(bIsHidden)));
 
 			
 			moXml.Save();

@@ -55,5 +55,33 @@ namespace WkfProviderTests
             Assert.Equal("Archive", loList.CurrentItem().GetValue("category"));
             Assert.True(((IActivityCategoryDP)loReopened.GetDataSource(DataSourceEnum.CATEGORYDP)).IsLinkedToActivity("Archive"));
         }
+
+        // the designer saves a changed hidden flag of a template property (CATProperty.Serialize's arguments)
+        [Fact]
+        public void PropertyUpdate_SavesTheHiddenFlag()
+        {
+            string lsFolder = Path.Combine(Path.GetTempPath(), "wkfxml-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(lsFolder);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "at.xml"), Path.Combine(lsFolder, "at.xml"));
+            CIniFileHandler loIni = new CIniFileHandler();
+            loIni.Mount(Path.Combine(lsFolder, "wkfxml.ini"));
+            ((wkflib.IConfigurationHandler)loIni).SaveSettings("general", "dbtype", "XML");
+            ((wkflib.IConfigurationHandler)loIni).SaveSettings("general", "dblocation", lsFolder);
+            ((wkflib.IConfigurationHandler)loIni).SaveSettings("general", "dbname", "at.xml");
+            CGenericDPConnector loConnector = new CGenericDPConnector();
+            loConnector.Init(loIni);
+
+            IWkfDataHandler loProvider = (IWkfDataHandler)new CDataProvideClassFactory().GetDataProvider(loConnector);
+            IATPropertiesDP loProperties = (IATPropertiesDP)loProvider.GetDataSource(DataSourceEnum.dsActiveTemplateProperties);
+            Assert.True(loProperties.Update("OFFSET", new object[] { "Activities.Wait", "OFFSET", "Offset", "", "integer",
+                false, false, "0", 0.0, 0.0, "", true }));
+
+            loProvider = (IWkfDataHandler)new CDataProvideClassFactory().GetDataProvider(loConnector);
+            IListIterator loList = ((IATPropertiesDP)loProvider.GetDataSource(DataSourceEnum.dsActiveTemplateProperties)).GetPropertyForActivity("Activities.Wait");
+            loList.Reset();
+            while (loList.GetNext() && (string)loList.CurrentItem().GetValue("name") != "OFFSET") { }
+            Assert.Equal("1", loList.CurrentItem().GetValue("IsHidden"));
+            Directory.Delete(lsFolder, true);
+        }
     }
 }
