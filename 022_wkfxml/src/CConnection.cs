@@ -1,5 +1,6 @@
 using Renrato.Workflow.Common;
 using System.IO;
+using System.Linq;
 using System.Text;
 using System.Xml;
 using System.Xml.Xsl;
@@ -76,7 +77,7 @@ namespace wkfxml
 		{
 
 			XmlNodeList oNodeList = moDOM.SelectNodes(psXPathQuery) ;
-			foreach(XmlNode oNode in oNodeList)
+			foreach(XmlNode oNode in oNodeList.Cast<XmlNode>().ToList())
 			{
 				oNode.ParentNode.RemoveChild(oNode);
 			}
