@@ -125,16 +125,23 @@ namespace wkfxml
 			if(! (moNodeList.Count==0))
 			{
 
+				if(moIterator == null)
+				{
+					moIterator = moNodeList.GetEnumerator();
+				}
 				i = 0;
 				do
 				{
-					oNode = (XmlNode)(moNodeList.GetEnumerator().Current);
+					oNode = moIterator.MoveNext() ? (XmlNode)(moIterator.Current) : null;
 					i++;
-				} while(oNode != null || i < plSkipCount);
+				} while(oNode != null && i < plSkipCount);
 
-				moListItem.Init(oNode);
+				if(oNode != null)
+				{
+					moListItem.Init(oNode);
+				}
+				mbNextItem = (oNode != null);
 				oNode = null;
-				mbNextItem = true;
 			}
 			else
 			{
