@@ -38,6 +38,10 @@ namespace wkfxml
 			else
 			{
 
+				for(int j = 0; j < moProperties.Count; j++)
+				{
+					moProperties[j] = null;
+				}
 				foreach(XmlAttribute oAttribute in poXmlNode.Attributes)
 				{
 					moProperties[oAttribute.Name.ToLower()]=oAttribute.Value.ToString();
