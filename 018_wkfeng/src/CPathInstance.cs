@@ -119,7 +119,7 @@ namespace wkfeng
         {
             get
             {
-                return mbIsDirty;
+                return mbIsDirty || mbStateChanged;
             }
         }
         void ISerializable.Deserialize(IWkfDataHandler poProvider, IArgument poArgument)
