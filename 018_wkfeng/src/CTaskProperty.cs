@@ -634,8 +634,8 @@ namespace wkfeng
                     else if (mvValue == null)
                         IsNullValue = true;
                 }
-            Min = Convert.ToInt32(oListItem.GetValue("Min"));
-            Max = Convert.ToInt32(oListItem.GetValue("Max"));
+            Min = Convert.ToDouble(oListItem.GetValue("Min"));
+            Max = Convert.ToDouble(oListItem.GetValue("Max"));
             msExtendedAttributes = oListItem.GetValue("ExtendedAttributes")?.ToString() ?? "";
             meCreatorType = (modEnumerator.CreatorTypeEnum)oListItem.GetValue("CreatorType");
             msLookupTypeCode = oListItem.GetValue("LookupTypeCode")?.ToString() ?? "";
