@@ -663,6 +663,8 @@ namespace wkfeng
             {
                mlAIPopertyID= oDP.Add(mlTaskID, msName, lsValue,
                 meDatatype, maAttributes, mdMin, mdMax, msLookupTypeCode, msListAttribute,msRelevance); 
+                if(mlAIPopertyID > 0)
+                    meEditMode = wkfEditModeEnum.emEdit;
             }
             else
             {
