@@ -802,9 +802,9 @@ namespace wkfeng
                 psValue = (Convert.ToDecimal(this.mvValue)).ToString();
             }
 
-            // The data source comes from the handler stored at load time, not from the provider
-            // passed in.
-            WkfHelper.ITaskParamsDP oDataProvider = (WkfHelper.ITaskParamsDP)moDataHandler.GetDataSource(DataSourceEnum.edsTaskParams);
+            // The data source comes from the handler stored at load time, or from the provider
+            // passed in when none was stored.
+            WkfHelper.ITaskParamsDP oDataProvider = (WkfHelper.ITaskParamsDP)(moDataHandler ?? poProvider).GetDataSource(DataSourceEnum.edsTaskParams);
             if (this.meEditMode == wkfEditModeEnum.emNew)
             {
                 // The fields are positional as in Save, with the task ID first and a 0 placed

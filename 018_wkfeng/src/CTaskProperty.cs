@@ -658,7 +658,7 @@ namespace wkfeng
                 lsValue = (string)mvValue; 
             else lsValue =mvValue.ToString();
 
-            ITaskPropertyDP oDP = (ITaskPropertyDP)moDataHandler.GetDataSource(DataSourceEnum.dsTaskProperties);
+            ITaskPropertyDP oDP = (ITaskPropertyDP)(moDataHandler ?? poProvider).GetDataSource(DataSourceEnum.dsTaskProperties);
             if(meEditMode == wkfEditModeEnum.emNew)
             {
                mlAIPopertyID= oDP.Add(mlTaskID, msName, lsValue,
