@@ -156,8 +156,8 @@ namespace wkfeng
                 foreach (object oParam in mColParameter.Values)
                 {
                     oSer = (WkfHelper.ISerializable)oParam;
-                    oSer.Deserialize(moDataHandler, loLoad);
-                    oSer.Serialize(moDataHandler, pbResetDirtyFlag);
+                    oSer.Deserialize(poProvider, loLoad);
+                    oSer.Serialize(poProvider, pbResetDirtyFlag);
                 }
             }
         }

@@ -2,8 +2,8 @@
  * Holds a task's parameters in load order, keyed by parameter name, and passes loading and saving
  * down to each CTaskParameter. Deserialize chooses by argument type: parent info records the task
  * ID, a filter argument clears and reloads from the task-parameter source, and a list argument
- * appends rows. Serialize gives every child the task ID and then saves it through the handler
- * captured at load time. The collection never reports itself dirty; only each parameter tracks
+ * appends rows. Serialize gives every child the task ID and then saves it through the provider
+ * passed in. The collection never reports itself dirty; only each parameter tracks
  * changes.
  */
 using System;
@@ -219,8 +219,8 @@ namespace wkfeng
                 foreach (WkfHelper.ISerializable oObject in this.mColParameter.Values)
                 {
                     //init the child with the parent Id, deserialize then serialize
-                    oObject.Deserialize(this.moDataHandler, oArg);
-                    oObject.Serialize(this.moDataHandler, pbResetDirtyFlag);
+                    oObject.Deserialize(poProvider, oArg);
+                    oObject.Serialize(poProvider, pbResetDirtyFlag);
                 }
             }
         }

@@ -159,8 +159,8 @@ namespace wkfeng
             oParentArg.Parent = mlTaskID.ToString();
             foreach(ISerializable oSer in mColPrpoperty.Values)
                 {
-                   oSer.Deserialize(moDataHandler, oParentArg);
-                   oSer.Serialize(moDataHandler, true);
+                   oSer.Deserialize(poProvider, oParentArg);
+                   oSer.Serialize(poProvider, true);
                 }
             oParentArg = null;
             meEditMode = wkfEditModeEnum.emEdit;
