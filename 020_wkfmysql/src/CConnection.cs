@@ -20,6 +20,7 @@ namespace wkfmysql
       private DbConnection moConn;
       private System.String msConnStr = System.String.Empty;
       private System.Int32 mlTransaction;
+      private DbTransaction moTrans;
 
       private System.String ConnectionString(wkflib.IDPConnector poDPConnector)
       {
@@ -81,6 +82,7 @@ namespace wkfmysql
          if (this.mlTransaction == 0)
          {
             this.OpenConn();
+            this.moTrans = this.moConn.BeginTransaction(IsolationLevel.ReadCommitted);
          }
          this.mlTransaction = this.mlTransaction + 1;
       }
@@ -95,7 +97,21 @@ namespace wkfmysql
          if (this.mlTransaction == 1)
          {
             this.mlTransaction = this.mlTransaction - 1;
-            this.CloseConn();
+            try
+            {
+               if (Commit)
+               {
+                  this.moTrans.Commit();
+               } else
+               {
+                  this.moTrans.Rollback();
+               }
+            } finally
+            {
+               this.moTrans.Dispose();
+               this.moTrans = null;
+               this.CloseConn();
+            }
          }
       }
 
@@ -116,6 +132,7 @@ namespace wkfmysql
             selectCmd.CommandType = CommandType.Text;
             selectCmd.CommandText = psSQL;
             selectCmd.Connection = this.moConn;
+            selectCmd.Transaction = this.moTrans;
 
             DbDataAdapter adapter = AdoFactoryManager.GetFactory("MySQL").CreateDataAdapter();
             adapter.SelectCommand = selectCmd;
@@ -143,6 +160,7 @@ namespace wkfmysql
             updateCmd.CommandText = psQuery;
             updateCmd.CommandType = CommandType.Text;
             updateCmd.Connection = this.moConn;
+            updateCmd.Transaction = this.moTrans;
             l = updateCmd.ExecuteNonQuery();
             modGeneral.Log( LogType.LOGTYP_FULL, String.Format("RowsAffected={0}", l) );
          } finally
@@ -164,6 +182,7 @@ namespace wkfmysql
             readCmd.CommandText = psQuery;
             readCmd.CommandType = CommandType.Text;
             readCmd.Connection = this.moConn;
+            readCmd.Transaction = this.moTrans;
             oResult = readCmd.ExecuteScalar();
          } finally
          {
@@ -188,6 +207,7 @@ namespace wkfmysql
          oCmd.CommandType = CommandType.Text;
          oCmd.CommandText = psSQL;
          oCmd.Connection = this.moConn;
+         oCmd.Transaction = this.moTrans;
          foreach (System.Object oValue in poParams)
          {
             DbParameter oParam = oCmd.CreateParameter();

@@ -134,6 +134,19 @@ namespace WkfProviderTests
         }
 
         [Fact]
+        public void SessionEndedWithoutCommit_KeepsNothingOfItsWrites()
+        {
+            IWkfDataHandler loProvider = OpenProvider();
+            IProcInstanceDP loDP = (IProcInstanceDP)loProvider.GetDataSource(DataSourceEnum.dsProcessInstance);
+            loProvider.StartSession();
+            int liID = AddProcessInstance(loDP, "Saved, then cancelled", Now());
+            Assert.True(liID > 0);
+            loProvider.EndSession(false);
+
+            Assert.Equal(0, loDP.GetProcessByID(liID).Count());
+        }
+
+        [Fact]
         public void PauseProcess_OfAnIdWithoutProcessRow_ChangesNothing()
         {
             IWkfDataHandler loProvider = OpenProvider();
