@@ -37,9 +37,9 @@ namespace wkfmysql
 			string sSQLStatement;
 			moConn.StartSession();
 			sSQLStatement = "DELETE FROM tblActivityInstance WHERE ActivityInstanceID = " + piActivityInstanceID.ToString();
-			moConn.ExecuteNonQuery(sSQLStatement);
+			bool bDeleted = moConn.ExecuteNonQuery(sSQLStatement) > 0;
 	        moConn.EndSession(true);
-			return true;
+			return bDeleted;
 		}
 
 		///<summary>
