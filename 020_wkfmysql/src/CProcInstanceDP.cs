@@ -339,7 +339,7 @@ namespace wkfmysql
                 }
                 else
                 {
-                    lsSQLStatement = "UPDATE tblProcessInstance SET `State` = `State` + " + piSubState.ToString();
+                    lsSQLStatement = "UPDATE tblProcessInstance SET `State` = `State` | " + piSubState.ToString();
                 }
 
                 //if case has been started
