@@ -299,7 +299,7 @@ namespace wkfmysql
 			}
 			else
 			{
-				sSQLStatement = "UPDATE tblActivityInstance SET `State` = `State` + " + pSubState.ToString();
+				sSQLStatement = "UPDATE tblActivityInstance SET `State` = `State` | " + pSubState.ToString();
 			}
 
 			if ((pState & AI_STARTED) == AI_STARTED 
