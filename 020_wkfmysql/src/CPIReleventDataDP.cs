@@ -69,6 +69,9 @@ namespace wkfmysql
             string lsSQL = "SELECT  tblPIReleventData.*,tblActivities.ActivityName "
                             + " FROM (tblPIReleventData INNER JOIN tblActivityInstance ON tblPIReleventData.EntityID = tblActivityInstance.ActivityInstanceID)"
                             + " INNER JOIN tblActivities ON tblActivityInstance.FKActivityID = tblActivities.ActivityID ";
+            String lsFilter = ParseFilter(psQueryXML);
+            if (!string.IsNullOrEmpty(lsFilter))
+                lsSQL = lsSQL + " " + lsFilter;
             lsSQL += " ORDER BY tblPIReleventData.PIReleventDataID ASC ";
             return moConn.Execute(lsSQL);
         }
@@ -289,7 +292,7 @@ namespace wkfmysql
             string lsSQL = " SELECT tblActivityPropertyBag.ActivityPropertyID,tblActivityPropertyBag.`PropertyName`,tblActivityPropertyBag.`DisplayName`,tblActivityPropertyBag.PropertyDescription,tblActivityPropertyBag.`Value` AS TemplateValue,tblActivityPropertyBag.`DataType`,tblActivityPropertyBag.`Attributes` AS TemplateAttributes,tblActivityPropertyBag.`Min`,tblActivityPropertyBag.`Max`,tblActivityPropertyBag.ExtendedAttributes,tblActivityPropertyBag.CreatorType,tblActivityPropertyBag.Relevance,tblActivityPropertyBag.LookupTypeCode,tblActivityPropertyBag.ListAttribute,tblActivityPropertyBag.Mapping ";
             lsSQL += ",tblActivityInstance.ActivityInstanceID AS ActivityInstanceID,tblAIPropertyData.`AIPropertyID`, tblAIPropertyData.`Value` AS `Value`, tblAIPropertyData.Attributes AS Attributes ";
             lsSQL += " FROM (tblActivityPropertyBag INNER JOIN tblActivityInstance ON tblActivityPropertyBag.FKActivityID=tblActivityInstance.FKActivityID) INNER JOIN tblAIPropertyData ON (tblAIPropertyData.PropertyName=tblActivityPropertyBag.PropertyName OR tblAIPropertyData.PropertyName IS NULL) ";
-            lsSQL = lsSQL + " WHERE AIPropertyID = " + piPropertyID.ToString();
+            lsSQL = lsSQL + " WHERE AIPropertyID = " + piPropertyID.ToString() + " AND (tblActivityInstance.ActivityInstanceID=tblAIPropertyData.FKActivityInstanceID OR tblAIPropertyData.FKActivityInstanceID IS NULL)";
             return moConn.Execute(lsSQL);
         }
 
@@ -413,6 +416,8 @@ namespace wkfmysql
             else
                 lsRelevance_QUOTED = "NULL";
             this.moConn.StartSession();
+            try
+            {
             liAIPropertyID = int.Parse(modGeneral.GetNextID(moConn, -8));
             // MySQL.
             string lsSQL = "INSERT INTO tblAIPropertyData "
@@ -432,7 +437,11 @@ namespace wkfmysql
                             + lsRelevance_QUOTED + ")";
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
                 liAIPropertyID = -1;
-            this.moConn.EndSession(true);
+            }
+            finally
+            {
+                this.moConn.EndSession(true);
+            }
 
             return liAIPropertyID;
         }
