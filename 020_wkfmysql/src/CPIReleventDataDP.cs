@@ -368,8 +368,8 @@ namespace wkfmysql
                             + " ,`Value` = " + lsValue
                             + " ,`DataType` = " + liDataType.ToString()
                             + " ,`Attributes` = " + liAttributes.ToString()
-                            + " ,`Min` = " + dblMin.ToString()
-                            + " ,`Max` = " + dblMax.ToString()
+                            + " ,`Min` = " + dblMin.ToString(System.Globalization.CultureInfo.InvariantCulture)
+                            + " ,`Max` = " + dblMax.ToString(System.Globalization.CultureInfo.InvariantCulture)
                             + " ,LookupTypeCode = " + lsLookupTypeCode_QUOTED
                             + " ,ListAttribute = " + lsListAttribute_QUOTED
                             + " ,Relevance = " + lsRelevance_QUOTED
@@ -430,8 +430,8 @@ namespace wkfmysql
                             + lsValue + ","
                             + liDataType.ToString() + ","
                             + liAttributes.ToString() + ","
-                            + dblMin.ToString() + ","
-                            + dblMax.ToString() + ","
+                            + dblMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","
+                            + dblMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + ","
                             + lsLookupTypeCode_QUOTED + ","
                             + lsListAttribute_QUOTED + ","
                             + lsRelevance_QUOTED + ")";
