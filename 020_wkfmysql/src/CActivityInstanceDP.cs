@@ -35,9 +35,18 @@ namespace wkfmysql
 		public bool Delete(int piActivityInstanceID)
 		{
 			string sSQLStatement;
+			bool bDeleted;
 			moConn.StartSession();
+			try
+			{
 			sSQLStatement = "DELETE FROM tblActivityInstance WHERE ActivityInstanceID = " + piActivityInstanceID.ToString();
-			bool bDeleted = moConn.ExecuteNonQuery(sSQLStatement) > 0;
+			bDeleted = moConn.ExecuteNonQuery(sSQLStatement) > 0;
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
+			}
 	        moConn.EndSession(true);
 			return bDeleted;
 		}
@@ -167,6 +176,8 @@ namespace wkfmysql
 			}
 
 			moConn.StartSession();
+			try
+			{
 			ActivityInstanceID = int.Parse(modGeneral.GetNextID(moConn, -14));
 
 			string SqlStatement;
@@ -182,6 +193,12 @@ namespace wkfmysql
 				ActivityInstanceID = -1;
 			}
 
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
+			}
 			moConn.EndSession(true);
 			return ActivityInstanceID;
 		}

@@ -269,6 +269,8 @@ public class CActivityParamBagDP : IParameterValueDP, IDataSource
         int intCreatorType = (int)poParams[14];
 
         this.moConn.StartSession();
+        try
+        {
         iID = int.Parse(modGeneral.GetNextID(this.moConn, -20));
         string sSQLString = "INSERT INTO tblActivityParamBag " +
                             " (ActivityParameterID,FKActivityID,`ParameterName`,`DisplayName`,`Value`, " +
@@ -279,6 +281,12 @@ public class CActivityParamBagDP : IParameterValueDP, IDataSource
         if (this.moConn.ExecuteNonQuery(sSQLString) == 0)
         {
             iID = -1;
+        }
+        }
+        catch
+        {
+            this.moConn.EndSession(false);
+            throw;
         }
         this.moConn.EndSession(true);
 

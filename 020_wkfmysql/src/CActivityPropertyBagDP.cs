@@ -260,6 +260,8 @@ public class CActivityPropertyBagDP : IPropertyValueDP, IDataSource
         string sCreatorType = "'" + modGeneral.GetQuotedString(poParams[14].ToString()) + "'";
 
         this.moConn.StartSession();
+        try
+        {
         iID = int.Parse(modGeneral.GetNextID(this.moConn, -23));
 
         string sSQLString = "INSERT INTO tblActivityPropertyBag " +
@@ -271,6 +273,12 @@ public class CActivityPropertyBagDP : IPropertyValueDP, IDataSource
         if (this.moConn.ExecuteNonQuery(sSQLString) == 0)
         {
             iID = -1;
+        }
+        }
+        catch
+        {
+            this.moConn.EndSession(false);
+            throw;
         }
         this.moConn.EndSession(true);
 

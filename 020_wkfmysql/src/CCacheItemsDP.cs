@@ -134,6 +134,8 @@ namespace wkfmysql
 
             liReturnCode = -1;
 			moConn.StartSession();
+			try
+			{
             
             liReturnCode = System.Convert.ToInt32(modGeneral.GetNextID(moConn,48));
             string sqlInsert=" INSERT INTO tblClientCache (`CacheItemID`,`ItemType`,`ItemID`,`ItemKey`,`ItemValue`,`CreatedDate`,`ModifiedDate`)VALUES(" + liReturnCode.ToString() + "," + lsItemType + "," + lsItemID + "," + lsItemKey + "," + lsItemValue + "," + lsModifiedDate + "," + lsModifiedDate + ")";
@@ -142,6 +144,12 @@ namespace wkfmysql
 			{
 				liReturnCode = -1;
 			}
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
+			}
 			moConn.EndSession(true);
 			return(liReturnCode);
 		}
@@ -149,10 +157,18 @@ namespace wkfmysql
 		public bool Delete(int cacheItemID)
 		{
 			moConn.StartSession();
+			try
+			{
 			
             string sqlDelete="DELETE FROM tblClientCache WHERE CacheItemID = " + cacheItemID.ToString();
 
 			moConn.ExecuteNonQuery(sqlDelete);
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
+			}
 			moConn.EndSession(true);
 			return true;
 		}
@@ -206,10 +222,18 @@ namespace wkfmysql
 			//ModifiedDate
 			string lsModifiedDate = modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now);
 			moConn.StartSession();
+			try
+			{
             string sqlUpdate=" UPDATE tblClientCache SET  `ItemType` = " + lsItemType + ",`ItemID` = " + lsItemID + ",`ItemKey` = " + lsItemKey + ",`ItemValue` = " + lsItemValue + ",`ModifiedDate` = " + lsModifiedDate + " WHERE CacheItemID = " + cacheItemID.ToString();
 			if(moConn.ExecuteNonQuery(sqlUpdate)>0)
 			{
 				lbReturnCode = true;
+			}
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
 			}
 			moConn.EndSession(true);
 			return lbReturnCode;

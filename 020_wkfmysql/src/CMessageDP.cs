@@ -231,6 +231,8 @@ namespace wkfmysql
 			int iState = (int)poParams[12];
 
 			moConn.StartSession();
+			try
+			{
 
 
 			//Get the next ID
@@ -256,6 +258,12 @@ namespace wkfmysql
 				iOutMessageID = -1;
 			}
 
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
+			}
 			moConn.EndSession(true);
 			
 			return iOutMessageID;
@@ -271,6 +279,8 @@ namespace wkfmysql
 			int iDisplayMask = (int)(poParams[4]);
 
 			moConn.StartSession();
+			try
+			{
 			
 			//Get the next ID
 			iOutMessageID = Int32.Parse(modGeneral.GetNextID(moConn,EnumLongIDIndexes.lngMsgRecepintId));
@@ -285,6 +295,12 @@ namespace wkfmysql
 				iOutMessageID = -1;
 			}
 
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
+			}
 			moConn.EndSession(true);
 				   	
 			return iOutMessageID;
@@ -293,12 +309,20 @@ namespace wkfmysql
 		public bool DeleteReceipent(int piMessageID, string RecepientName)
 		{
 			moConn.StartSession();
+			try
+			{
 
 			string sSQL =  "DELETE FROM tblMsgReceipent WHERE FKMessageID = " + piMessageID.ToString() + " AND RecepientName = '" + 
 				modGeneral.GetQuotedString(RecepientName,true) + "'";
 
 			moConn.ExecuteNonQuery(sSQL);
 
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
+			}
 			moConn.EndSession(true);
 
 			return true;
@@ -364,6 +388,8 @@ namespace wkfmysql
 			int iCurrentID = 0;
 		 
 			moConn.StartSession();
+			try
+			{
 			if(piMessageID<0)
 			{
 				iCurrentID = piMessageID * (-1);
@@ -393,6 +419,12 @@ namespace wkfmysql
 			{
 				sSQL = "DELETE FROM tblMsgReceipent WHERE PartyID = "+ iCurrentID.ToString();
 				moConn.ExecuteNonQuery(sSQL);
+			}
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
 			}
 			moConn.EndSession(true);
 
@@ -430,6 +462,8 @@ namespace wkfmysql
 			string sID = string.Empty;
 
 			moConn.StartSession();
+			try
+			{
 
 			string sSQL = "UPDATE tblMessages SET State = " 
 											+ STATE_CLOSE.ToString() + " WHERE MessageID = " 
@@ -653,6 +687,12 @@ namespace wkfmysql
 				bOutResult = true;
 			}
 
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
+			}
 			moConn.EndSession(true);
 
 			return bOutResult;

@@ -104,6 +104,8 @@ namespace wkfmysql
 
           
             moConn.StartSession();
+            try
+            {
             liReturnID = int.Parse(modGeneral.GetNextID(moConn, (int)EnumObjects.ctProcessInstanceData));
             lsSQLStatement = "INSERT INTO tblProcInstanceData ";
             lsSQLStatement += " (ProcInstanceDataID,FKProcInstanceID,ParameterName,TextValue, DataType,`Attributes`,`Min`,`Max`,ParameterType,NumericValue,LookupTypeCode,ListAttribute,Relevance)";
@@ -111,6 +113,12 @@ namespace wkfmysql
             if (moConn.ExecuteNonQuery(lsSQLStatement) == 0)
             {
                 liReturnID = -1;
+            }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
             }
             moConn.EndSession(true);
             return liReturnID;

@@ -192,6 +192,8 @@ namespace wkfmysql
             }
 
             moConn.StartSession();
+            try
+            {
             IListIterator loListIterator = moConn.Execute(lsSQLStatement);
             loListIterator.Reset();
             while (loListIterator.GetNext())
@@ -302,6 +304,12 @@ namespace wkfmysql
 
                 moConn.ExecuteNonQuery(lsSQLStatement);
             }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return true;
         }
@@ -315,6 +323,8 @@ namespace wkfmysql
 
 
             moConn.StartSession();
+            try
+            {
 
             string lsSQLStatement = string.Empty;
 
@@ -364,6 +374,12 @@ namespace wkfmysql
 
 
 
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return (liRecordAffected > 0);
         }
@@ -377,6 +393,8 @@ namespace wkfmysql
 
 
             moConn.StartSession();
+            try
+            {
 
 
             string lsSQLStatement = string.Empty;
@@ -495,6 +513,12 @@ namespace wkfmysql
                 liRecordAffected = moConn.ExecuteNonQuery(lsSQLStatement);
 
             }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return (liRecordAffected > 0);
         }
@@ -514,6 +538,8 @@ namespace wkfmysql
 
 
             moConn.StartSession();
+            try
+            {
 
             string psSQLStatement = " SELECT tblActivityInstance.ActivityInstanceID " +
                                                         " FROM tblActivityInstance WHERE " +
@@ -556,6 +582,12 @@ namespace wkfmysql
 
                 moConn.ExecuteNonQuery(psSQLStatement);
             }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             lbRetVal = true;
             return lbRetVal;
@@ -582,6 +614,8 @@ namespace wkfmysql
 
 
             moConn.StartSession();
+            try
+            {
             if (moConn.ExecuteNonQuery(lsSQLStatement) <= 0)
             {
                 moConn.EndSession(true);
@@ -595,6 +629,12 @@ namespace wkfmysql
 
                 ClearLog(lsProcInstanceIDs);
 
+            }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
             }
             moConn.EndSession(true);
             return true;
@@ -617,6 +657,8 @@ namespace wkfmysql
         //Start the transaction
 
             moConn.StartSession();
+            try
+            {
             IListIterator loListIterator = moConn.Execute(psSQLStatement);
             if (loListIterator.Count() == 0)
             {
@@ -652,6 +694,12 @@ namespace wkfmysql
 
                 moConn.ExecuteNonQuery(psSQLStatement);
             }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
 
             return true;
@@ -669,6 +717,8 @@ namespace wkfmysql
         //Start the transaction
 
             moConn.StartSession();
+            try
+            {
             lsSQLStatement = " UPDATE tblWorkitems SET tblWorkitems.State = " +
                                         ((int)WkfHelper.EnumWorkItemState.WSTERMINATED).ToString() +
                                         " ,tblWorkitems.FinishedOn = " +
@@ -723,6 +773,12 @@ namespace wkfmysql
             {
                 ClearLog(lsProcInstanceIDs);
             }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return (liRecordAffected > 0);
         }
@@ -735,6 +791,8 @@ namespace wkfmysql
 
         //Start the transaction
             moConn.StartSession();
+            try
+            {
             if (string.IsNullOrEmpty(psProcInstanceID) || (psProcInstanceID.Trim().Length == 0))
             {
                 lsSQLStatement = " SELECT ProcInstanceID FROM tblProcessInstance WHERE (tblProcessInstance.State & " +
@@ -821,6 +879,12 @@ namespace wkfmysql
             lsSQLStatement = " DELETE FROM tblProcessInstance WHERE ProcInstanceID IN (" + psProcInstanceID + ")";
             moConn.ExecuteNonQuery(lsSQLStatement);
 
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return true;
         }

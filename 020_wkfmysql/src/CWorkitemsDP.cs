@@ -442,6 +442,8 @@ namespace wkfmysql
 
             //start transaction
             this.moConn.StartSession();
+            try
+            {
 
             //get next instance ID
             viWorkitemID = Int32.Parse(modGeneral.GetNextID(moConn, (int)EnumResetPoint.rpOnNone));
@@ -474,6 +476,12 @@ namespace wkfmysql
             if ((this.moConn.ExecuteNonQuery(sql)) == 0)
             {
                 viWorkitemID = -1;
+            }
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
             }
             this.moConn.EndSession(true);
             return viWorkitemID;
