@@ -615,7 +615,7 @@ namespace Wkfdesigner
 			}
 			else
 			{
-				lsExt = "";
+				lsExt = msExtendedAttributes;
 			}
 
 			IParameterValueDP loDP = (IParameterValueDP)poProvider.GetDataSource(DataSourceEnum.dsParameterValue);

@@ -481,7 +481,7 @@ namespace Wkfdesigner
             }
             else
             {
-                sExt = "";
+                sExt = msExtendedAttributes;
             }
 
             IProcessParamsDP parameterDataSource = (IProcessParamsDP)poProvider.GetDataSource(DataSourceEnum.dsProcessParameters);
