@@ -109,7 +109,7 @@ namespace Wkfdesigner
 							sRetVal += ((DateTime)mvValue).ToString(@"\#M\/d\/yyyy HH\:mm\:ss\# ");
 							break;
 						case wkfDataTypeEnum.dtNumber:
-							sRetVal += ((double)mvValue).ToString();
+							sRetVal += ((double)mvValue).ToString(System.Globalization.CultureInfo.InvariantCulture);
 							break;
 						default:
 							sRetVal += @"'" + (string)mvValue + "'";
