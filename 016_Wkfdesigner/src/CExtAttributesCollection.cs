@@ -218,8 +218,9 @@ namespace Wkfdesigner
                     lExtAttr = new CExtendedAttribute();
                     lExtAttr.Name = arrAttributes[0];
                     lExtAttr.Value = arrAttributes[1];
+                    lExtAttr.Save();
                     lExtAttr.EditMode = vEditMode;
-                    mCol.Add(lExtAttr.Name.ToLower(), lExtAttr);
+                    mCol.Add(lExtAttr.Name, lExtAttr);
                     lExtAttr = null;
                 }
             }
