@@ -334,9 +334,9 @@ namespace wkfeng
 
 			for ( int i = 0; i < arrEventIDs.Length; i++ )
 			{
-				if ( mcolEventMgr.Exist(arrEventIDs[i].ToUpper()) == true )
+				if ( mcolEventMgr.Exist(arrEventIDs[i].Trim().ToUpper()) == true )
 				{
-					if (mcolEventMgr.Item(arrEventIDs [i].ToUpper()).Unregister(psSubscriberName) == true)
+					if (mcolEventMgr.Item(arrEventIDs [i].Trim().ToUpper()).Unregister(psSubscriberName) == true)
 					{
 						this.mlSubscriberCount--;
 					}
