@@ -128,6 +128,7 @@ namespace Renrato.Common
 			string strError = GetTextFromResource(plErrorNumber);
 			
 			int i = 0;
+			if (strError != null)
 			foreach (string item in psParams)
 			{
 				strError = strError.Replace("%" + i.ToString(), item);
