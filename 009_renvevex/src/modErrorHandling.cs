@@ -85,6 +85,7 @@ namespace renvevex
 			string strFormattedStr = GetTextFromResource(plResourceId);
 
 			int iCounter = 0;
+			if (strFormattedStr != null)
 			foreach (string p in psParams)
 			{
 				strFormattedStr = strFormattedStr.Replace("%" + iCounter.ToString(), p);

@@ -234,6 +234,7 @@ namespace mrg
             lsText = GetTextFromResource(plResourceId);
             int liVarNum = 0;
 
+            if (lsText != null)
             foreach (string loParam in psParams)
             {
                 lsText = lsText.Replace("%" + liVarNum.ToString(), loParam);

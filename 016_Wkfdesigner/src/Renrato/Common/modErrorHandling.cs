@@ -98,6 +98,7 @@ namespace Renrato.Common
 		{
 			String str          = GetTextFromResource(plResourceId);
 			Int32  iPos         = 0;
+			if (str != null)
 			foreach (String sParam in psParams)
 			{
 				str = str.Replace("%" + iPos.ToString(), sParam);

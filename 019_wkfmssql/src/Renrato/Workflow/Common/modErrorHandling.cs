@@ -165,12 +165,11 @@ namespace Renrato.Workflow.Common
 			
 			string strFormattedStr = string.Empty;
 
-			// There is no fallback here: a missing key leaves null, which is returned as is when
-			// psParams is empty. With parameters, the first Replace call on it throws, so callers
-			// must pass an ID that exists in the resources.
+			// There is no fallback here: a missing key leaves null, which is returned as is.
 			strFormattedStr = GetTextFromResource(plResourceId);
 
 			int iCounter = 0;
+			if (strFormattedStr != null)
 			foreach(string p in psParams)
 			{
 				strFormattedStr = strFormattedStr.Replace("%" + iCounter.ToString(), p);
