@@ -163,7 +163,7 @@ namespace wkfmssql
 		{
             string sFilter = modQueryHelper.EscapeLikeExpression(psName);
 
-            return modQueryHelper.Exists(moConn, "tblActivityInstanceData", ("FKActivityInstanceID = " + piTaskID + " AND PropertyName LIKE N'" + modGeneral.GetQuotedString(sFilter, true) + "'"));
+            return modQueryHelper.Exists(moConn, "tblActivityInstanceData", ("FKActivityInstanceID = " + piTaskID + " AND ParameterName LIKE N'" + modGeneral.GetQuotedString(sFilter, true) + "'"));
 		
 		}
 
