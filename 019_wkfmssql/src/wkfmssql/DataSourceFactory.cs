@@ -941,9 +941,8 @@ namespace wkfmssql
 				sDisplayName = "NULL";
 			}
 			string vFKProcDefinitionID = Params[2].ToString();
-			int vSwitchProcDefID = (int)Params[3];
 
-			sBSql = " UPDATE tblSwitches SET " + " SwitchType = " + lSwitchType.ToString() + ",DisplayName = " + sDisplayName + " WHERE SwitchID = " + vSwitchProcDefID.ToString() + " AND FKProcDefinitionID = N'" + modGeneral.GetQuotedString(vFKProcDefinitionID) + "'";
+			sBSql = " UPDATE tblSwitches SET " + " SwitchType = " + lSwitchType.ToString() + ",DisplayName = " + sDisplayName + " WHERE SwitchID = N'" + modGeneral.GetQuotedString(SwitchID) + "' AND FKProcDefinitionID = N'" + modGeneral.GetQuotedString(vFKProcDefinitionID) + "'";
 			if (this.moConn.ExecuteNonQuery(sBSql) > 0)
 			{
 				Function = true;
