@@ -213,6 +213,7 @@ namespace wkfmssql
             if (Acts.Count() == 0)
             {
                 Acts = null;
+                this.moConn.EndSession(true);
                 functionReturnValue = true;
                 return functionReturnValue; //Mean there is no items to skip activities it's fine.
             }
@@ -305,6 +306,7 @@ namespace wkfmssql
             if (Acts.Count() == 0)
             {
                 Acts = null;
+                this.moConn.EndSession(true);
                 return true; //Mean there is no items to skip activities it's fine.
             }
             string CurrDate = modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Today);
@@ -365,7 +367,7 @@ namespace wkfmssql
 
             this.moConn.StartSession();
 
-            if (!string.IsNullOrEmpty(vProcInstanceID) && vProcInstanceID.Trim().Length == 0)
+            if (string.IsNullOrEmpty(vProcInstanceID) || vProcInstanceID.Trim().Length == 0)
             {
                 lsSql = " SELECT ProcInstanceID FROM tblProcessInstance WHERE (tblProcessInstance.State & " + 134217728.ToString() + ") = " + 134217728.ToString();
                 Procs = this.moConn.Execute(lsSql);
@@ -377,7 +379,7 @@ namespace wkfmssql
                     {
                         vProcInstanceID = vProcInstanceID + "," + (string)Procs.CurrentItem().GetValue("ProcInstanceID");
                     }
-                    vProcInstanceID = vProcInstanceID.Substring(2);
+                    vProcInstanceID = vProcInstanceID.Substring(1);
                 }
                 else
                 {
