@@ -71,7 +71,8 @@ namespace wkfAccess
             int liProcID;
             int.TryParse(Params[2].ToString(), out liProcID);
             string progID = liProcID.ToString();
-            int ilSwitchID = (int)Params[3];
+            int ilSwitchID;
+            int.TryParse(psSwitchID, out ilSwitchID);
             lsSQL = " UPDATE tblSwitches SET  SwitchType = " + iswitch_type.ToString() + ",DisplayName = " + dispname + " WHERE SwitchID = " + ilSwitchID.ToString() + " AND FKProcDefinitionID = " + progID;
             if (moConn.ExecuteNonQuery(lsSQL) > 0)
                 lbResult = true;

@@ -66,5 +66,22 @@ namespace WkfProviderTests
                 "tblProcessInstance.[CreatedOn] BETWEEN #" + lsToday + " 00:00:00# AND #" + lsToday + " 23:59:59#) ", lsSQL);
             Assert.EndsWith("ORDER BY  tblProcessInstance.CreatedOn DESC", lsSQL);
         }
+
+        // The designer saves an edited switch: its id, then type, name, definition and GUID.
+        [Fact]
+        public void SwitchUpdateMatchesTheSwitchId()
+        {
+            foreach (IWkfDataHandler loProvider in new IWkfDataHandler[] { new wkfmssql.CMSSqlDP(), new wkfAccess.CMSAccessDP() })
+            {
+                loProvider.Init(new Connector());
+                var loDP = (ISwitchesDP)loProvider.GetDataSource(DataSourceEnum.dsSwitches);
+                lock (CaptureFactory.Commands)
+                {
+                    CaptureFactory.Commands.Clear();
+                    Assert.True(loDP.Update(3, "7", 4, "Review", 3, "4f1c2d"));
+                    Assert.Matches(" WHERE SwitchID = N?'?7'? AND ", CaptureFactory.Commands.Single());
+                }
+            }
+        }
     }
 }
