@@ -13,6 +13,7 @@ namespace wkfmssql
         string msConnStr = string.Empty;
 
         private DbConnection moConn;
+        private DbTransaction moTrans = null;
         private int mlTransaction = 0;
 
         enum NetworkProtocolEnum
@@ -121,7 +122,19 @@ namespace wkfmssql
             if (mlTransaction == 1)
             {
                 mlTransaction = mlTransaction - 1;
-                CloseConn();
+                try
+                {
+                    if (Commit)
+                        moTrans.Commit();
+                    else
+                        moTrans.Rollback();
+                    moTrans.Dispose();
+                }
+                finally
+                {
+                    moTrans = null;
+                    CloseConn();
+                }
             }
 
         }
@@ -144,6 +157,7 @@ namespace wkfmssql
                 moCmd.CommandType = System.Data.CommandType.Text;
                 moCmd.CommandText = psSQL;
                 moCmd.Connection = moConn;
+                moCmd.Transaction = moTrans;
 
                 oDA = AdoFactoryManager.GetFactory("SQLServer").CreateDataAdapter();
                 moRS = new DataTable(String.Empty);
@@ -183,6 +197,7 @@ namespace wkfmssql
                 objCmd.CommandText = psQuery;
                 objCmd.CommandType = System.Data.CommandType.Text;
                 objCmd.Connection = moConn;
+                objCmd.Transaction = moTrans;
 
                 lRowsAffected = objCmd.ExecuteNonQuery();
 
@@ -211,6 +226,7 @@ namespace wkfmssql
                 objCmd.CommandText = psQuery;
                 objCmd.CommandType = System.Data.CommandType.Text;
                 objCmd.Connection = moConn;
+                objCmd.Transaction = moTrans;
 
                 varScalar = objCmd.ExecuteScalar();
             }
@@ -232,7 +248,10 @@ namespace wkfmssql
         void IConnection.StartSession()
         {
             if (mlTransaction == 0)
+            {
                 OpenConn();
+                moTrans = moConn.BeginTransaction();
+            }
 
             mlTransaction = mlTransaction + 1;
         }
@@ -254,6 +273,7 @@ namespace wkfmssql
             loCmd.CommandText = psQuery;
             loCmd.CommandType = System.Data.CommandType.Text;
             loCmd.Connection = moConn;
+            loCmd.Transaction = moTrans;
             foreach (object loValue in paValues)
             {
                 DbParameter loParam = loCmd.CreateParameter();
