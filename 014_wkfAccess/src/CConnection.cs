@@ -13,6 +13,7 @@ namespace wkfAccess {
 		private string msConnStr = string.Empty;
 		/// <summary>reference connection to the DB is maintained in this class member</summary>
 		private DbConnection moConn;
+		private DbTransaction moTrans;
 
 		// a counter for if the current connection. If its " zero" it means that there are no
 		//   active connections. If its more than zero, there is one or more pending active
@@ -61,6 +62,7 @@ namespace wkfAccess {
 		public void StartSession() {
 			if (mlTransaction == 0) {
 				OpenConn();
+				moTrans = moConn.BeginTransaction();
 			}
 			mlTransaction++;
 		}
@@ -72,7 +74,17 @@ namespace wkfAccess {
 				mlTransaction--;
 			} else if (mlTransaction == 1) {
 				mlTransaction--;
-				CloseConn();
+				try {
+					if (pbCommit) {
+						moTrans.Commit();
+					} else {
+						moTrans.Rollback();
+					}
+					moTrans.Dispose();
+				} finally {
+					moTrans = null;
+					CloseConn();
+				}
 			}
 		}
 
@@ -98,6 +110,7 @@ namespace wkfAccess {
 				oCmd.CommandType = CommandType.Text;
 				oCmd.CommandText = psSQL;
 				oCmd.Connection = moConn;
+				oCmd.Transaction = moTrans;
 
 				var da = AdoFactoryManager.GetFactory("Access").CreateDataAdapter();
 				da.SelectCommand = oCmd;
@@ -127,6 +140,7 @@ namespace wkfAccess {
 				oCmd.CommandText = psQuery;
 				oCmd.CommandType = CommandType.Text;
 				oCmd.Connection = moConn;
+				oCmd.Transaction = moTrans;
 
 				lRetVal = oCmd.ExecuteNonQuery();
 				modGeneral.Log( LogType.INFO, string.Format( "RowsAffected={0}", lRetVal ) );
@@ -151,6 +165,7 @@ namespace wkfAccess {
 				oCmd.CommandText = psQuery;
 				oCmd.CommandType = System.Data.CommandType.Text;
 				oCmd.Connection = moConn;
+				oCmd.Transaction = moTrans;
 				oRetVal = oCmd.ExecuteScalar();
 			} finally {
 				CloseConn();
@@ -173,6 +188,7 @@ namespace wkfAccess {
 			oCmd.CommandText = psQuery;
 			oCmd.CommandType = CommandType.Text;
 			oCmd.Connection = moConn;
+			oCmd.Transaction = moTrans;
 			foreach (object oValue in paValues) {
 				DbParameter oParam = oCmd.CreateParameter();
 				if (oValue is DateTime) {
