@@ -741,7 +741,7 @@ namespace wkfmssql
 
                     oFromDate = DateTime.Now;
 
-                    oToDate = oFromDate.AddMonths(int.Parse(sCondVal));
+                    oToDate = DateTime.Today.AddMonths(int.Parse(sCondVal));
                     oToDate = oToDate.AddDays(1 - oToDate.Day);
                     oToDate = oToDate.AddMonths(1);
                     oToDate = oToDate.AddSeconds(-1);
@@ -1004,7 +1004,7 @@ namespace wkfmssql
 
                 case ConditionOperatorEnum.dcoLastWeek:
 
-                    oFromDate = DateTime.Now;
+                    oFromDate = DateTime.Today;
                     oFromDate = oFromDate.AddDays(-1 * ((int)DateTime.Now.DayOfWeek));
                     oToDate = oFromDate.AddSeconds(86399);
                     oFromDate = oFromDate.AddDays(-6);
@@ -1133,7 +1133,7 @@ namespace wkfmssql
 
                 case ConditionOperatorEnum.dcoNextXDays:
                     oFromDate = DateTime.Now;
-                    oToDate = oFromDate.AddDays(Convert.ToInt32(sCondVal));
+                    oToDate = DateTime.Today.AddDays(Convert.ToInt32(sCondVal));
                     oToDate = oToDate.AddSeconds(86399);
 
                     TodayDateString = modGeneral.ConvertDateIntoSQLFormat(oFromDate);
@@ -1189,7 +1189,7 @@ namespace wkfmssql
 
                     oFromDate = DateTime.Now;
 
-                    oToDate = oFromDate.AddMonths(int.Parse(sCondVal));
+                    oToDate = DateTime.Today.AddMonths(int.Parse(sCondVal));
                     oToDate = oToDate.AddDays(1 - oToDate.Day);
                     oToDate = oToDate.AddMonths(1);
                     oToDate = oToDate.AddSeconds(-1);
@@ -1247,6 +1247,11 @@ namespace wkfmssql
                 case ConditionOperatorEnum.dcoAfter:
 
 
+                    if (sCondVal == "NULL")
+                    {
+                        Result = this.msAlias + ".[" + poAttribute.SchemaName + "] IS NULL ";
+                        break;
+                    }
                     oFromDate = DateTime.Parse(sCondVal);
                     oFromDate = oFromDate.AddSeconds(86399);
                     TodayDateString = modGeneral.ConvertDateIntoSQLFormat(oFromDate);
@@ -1259,6 +1264,11 @@ namespace wkfmssql
                 case ConditionOperatorEnum.dcoOn:
 
 
+                    if (sCondVal == "NULL")
+                    {
+                        Result = this.msAlias + ".[" + poAttribute.SchemaName + "] IS NULL ";
+                        break;
+                    }
                     oFromDate = DateTime.Parse(sCondVal);
                     
                     TodayDateString = modGeneral.ConvertDateIntoSQLFormat(oFromDate);
@@ -1271,6 +1281,11 @@ namespace wkfmssql
                 case ConditionOperatorEnum.dcoOnOrBefore:
 
 
+                    if (sCondVal == "NULL")
+                    {
+                        Result = this.msAlias + ".[" + poAttribute.SchemaName + "] IS NULL ";
+                        break;
+                    }
                     oFromDate = DateTime.Parse(sCondVal);
                     oFromDate = oFromDate.AddSeconds(86399);
                     TodayDateString = modGeneral.ConvertDateIntoSQLFormat(oFromDate);
@@ -1283,6 +1298,11 @@ namespace wkfmssql
                 case ConditionOperatorEnum.dcoOnOrAfter:
 
 
+                    if (sCondVal == "NULL")
+                    {
+                        Result = this.msAlias + ".[" + poAttribute.SchemaName + "] IS NULL ";
+                        break;
+                    }
                     oFromDate = DateTime.Parse(sCondVal);
                     TodayDateString = modGeneral.ConvertDateIntoSQLFormat(oFromDate);
 
@@ -1294,6 +1314,11 @@ namespace wkfmssql
 
                 case ConditionOperatorEnum.dconotequalto:
                     
+                    if (sCondVal == "NULL")
+                    {
+                        Result = this.msAlias + ".[" + poAttribute.SchemaName + "] IS NOT NULL ";
+                        break;
+                    }
                     oFromDate = DateTime.Parse(sCondVal);
                     TodayDateString = modGeneral.ConvertDateIntoSQLFormat(oFromDate);
 
@@ -1330,7 +1355,7 @@ namespace wkfmssql
                 {
                     sCondVal = string.Empty;
                 }
-                else if (poCondition.Operator == ConditionOperatorEnum.dcoLastXHours)
+                else if (poCondition.Operator == ConditionOperatorEnum.dcoLastXHours || poCondition.Operator == ConditionOperatorEnum.dcoNextXHours || poCondition.Value == "NULL")
                 {
                     sCondVal = poCondition.Value;
                 }
