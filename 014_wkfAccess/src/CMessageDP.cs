@@ -108,6 +108,7 @@ namespace wkfAccess
 
             if (string.IsNullOrEmpty(Filter.FromClause))
             {
+                if (Query.Criteria != null)
                 foreach (CCondition oCriteria in Query.Criteria.Conditions)
                 {
                     if (Query.EntityName.ToLower() != Attributes.Item(oCriteria.AttributeName).EntityAlias.ToLower())
@@ -117,7 +118,7 @@ namespace wkfAccess
                         break;
                     }
                 }
-                if (string.IsNullOrEmpty(Filter.FromClause))
+                if (string.IsNullOrEmpty(Filter.FromClause) && Query.Criteria != null)
                 {
                     foreach (CConditionExpression oCriteriaExpression in Query.Criteria.ConditionExpressions)
                     {
