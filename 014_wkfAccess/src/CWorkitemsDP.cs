@@ -144,6 +144,8 @@ namespace wkfAccess
                         lsAttributeName = "ProcInstanceName";
                     }
                     loAttribute = loEntityAttributes.Item(lsAttributeName);
+                    if (loAttribute == null)
+                        continue;
 
                     if (loOrderExpression.SortOrder == EnumSortOrder.soAscending)
                         lsOrderBy = lsOrderBy + "," + loAttribute.EntityAlias + "." + loAttribute.SchemaName + " ASC";
@@ -242,7 +244,10 @@ namespace wkfAccess
             object[] laInsert = new object[laValues.Length + 1];
 
             moConn.StartSession();
-            int liResult = Convert.ToInt32(modGeneral.GetNextID(moConn, -10));
+            int liResult;
+            try
+            {
+            liResult = Convert.ToInt32(modGeneral.GetNextID(moConn, -10));
             laInsert[0] = liResult;
             laValues.CopyTo(laInsert, 1);
 
@@ -253,7 +258,11 @@ namespace wkfAccess
             {
                 liResult = -1;
             }
-            moConn.EndSession(true);
+            }
+            finally
+            {
+                moConn.EndSession(true);
+            }
             return liResult;
         }
     }
