@@ -74,14 +74,21 @@ namespace wkfAccess
             DateTime ldtCreated = DateTime.Now;
 
             moConn.StartSession();
-            int liResult = Convert.ToInt32(modGeneral.GetNextID(moConn, 48));
+            int liResult;
+            try
+            {
+            liResult = Convert.ToInt32(modGeneral.GetNextID(moConn, 48));
 
             string lsSQL = "INSERT INTO tblClientCache ([CacheItemID],[ItemType],[ItemID],[ItemKey],[ItemValue],[CreatedDate],[ModifiedDate]) VALUES (?,?,?,?,?,?,?)";
             if (moConn.ExecuteNonQuery(lsSQL, liResult, modGeneral.NullIfEmpty(poParams[0]), modGeneral.NullIfEmpty(poParams[1]), modGeneral.NullIfEmpty(poParams[2]), modGeneral.NullIfEmpty(poParams[3]), ldtCreated, ldtCreated) == 0)
             {
                 liResult = -1;
             }
-            moConn.EndSession(true);
+            }
+            finally
+            {
+                moConn.EndSession(true);
+            }
             return liResult;
         }
 
