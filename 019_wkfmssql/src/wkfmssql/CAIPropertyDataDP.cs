@@ -203,6 +203,8 @@ namespace wkfmssql
 #endregion
 			
 			moConn.StartSession();
+			try
+			{
 			
 			result = Convert.ToInt32(modGeneral.GetNextID(moConn, OBJECT_TYPE_ENUM.otAIPropertyData));
 			
@@ -215,6 +217,12 @@ namespace wkfmssql
 				result = -1;
 			}
 			
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
+			}
 			moConn.EndSession(true);
 			
 			return result;

@@ -12,8 +12,16 @@ namespace wkfmssql
 		public bool Delete(int piActivityInstanceID)
 		{
 			this.moConn.StartSession();
+			try
+			{
 			string sSQL = "DELETE FROM tblActivityInstance WHERE ActivityInstanceID = " + piActivityInstanceID.ToString();
 			this.moConn.ExecuteNonQuery(sSQL);
+			}
+			catch
+			{
+				this.moConn.EndSession(false);
+				throw;
+			}
 			this.moConn.EndSession(true);
 			return true;
 		}
@@ -119,6 +127,8 @@ namespace wkfmssql
 				ActivityNote = "N'" + modGeneral.GetQuotedString(ActivityNote, false) + "'";
 			}
 			this.moConn.StartSession();
+			try
+			{
 			ai = Convert.ToInt32(modGeneral.GetNextID(this.moConn, -14));
 			string sSQL = "INSERT INTO tblActivityInstance " +
 				" (ActivityInstanceID," +
@@ -165,6 +175,12 @@ namespace wkfmssql
 			if (this.moConn.ExecuteNonQuery(sSQL) == 0)
 			{
 				ai = -1;
+			}
+			}
+			catch
+			{
+				this.moConn.EndSession(false);
+				throw;
 			}
 			this.moConn.EndSession(true);
 			return ai;

@@ -152,11 +152,19 @@ namespace wkfmssql
 		public bool Delete(int cacheItemID)
 		{
             moConn.StartSession();
+            try
+            {
             string lsSQLCmd = "DELETE FROM tblClientCache" +
                 " WHERE CacheItemID = " + cacheItemID.ToString();
 
             moConn.ExecuteNonQuery(lsSQLCmd);
             
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
 
             return true;

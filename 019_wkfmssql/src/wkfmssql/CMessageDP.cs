@@ -125,6 +125,8 @@ namespace wkfmssql
             //InSert Message in the TableWait for the ID
 
             moConn.StartSession();
+            try
+            {
 
             lnID = Convert.ToInt32(modGeneral.GetNextID(moConn, (int)enYWCounter.OT_MESSAGE));
 
@@ -146,6 +148,12 @@ namespace wkfmssql
                 lnID = -1;
             }
 
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return lnID;
         }
@@ -180,6 +188,8 @@ namespace wkfmssql
             //InSert Message in the TableWait for the ID
 
             moConn.StartSession();
+            try
+            {
 
             lnID = Convert.ToInt32(modGeneral.GetNextID(moConn, (int)enYWCounter.OT_MESSAGERECEPIENT));
 
@@ -191,6 +201,12 @@ namespace wkfmssql
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
             {
                 lnID = -1;
+            }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
             }
             moConn.EndSession(true);
             return lnID;
@@ -360,11 +376,19 @@ namespace wkfmssql
         {
 
             moConn.StartSession();
+            try
+            {
             // Delete Reciepent
             String lsSQL = "DELETE FROM tblMsgReceipent WHERE FKMessageID = " + MessageID.ToString() +
                 " AND RecepientName = N'" + modGeneral.GetQuotedString(RecepientName) + "'";
 
             moConn.ExecuteNonQuery(lsSQL);
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
 
             return true;
@@ -442,6 +466,8 @@ namespace wkfmssql
             int lnMessageID = 0;
 
             moConn.StartSession();
+            try
+            {
 
             if (plMessageID < 0)
             {
@@ -477,6 +503,12 @@ namespace wkfmssql
                 moConn.ExecuteNonQuery(lsSQL);
             }
 
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
 
             return true;
@@ -520,6 +552,8 @@ namespace wkfmssql
             IListItem loResItem = null;
 
             moConn.StartSession();
+            try
+            {
 
             lsSQL = "UPDATE tblMessages SET State = " + STATE_CLOSE.ToString() + " WHERE MessageID = " + plMessageID.ToString()
                 + " AND State = " + STATE_OPEN.ToString() + " AND Direction = " + DIR_OUT.ToString();
@@ -728,6 +762,12 @@ namespace wkfmssql
                 result = true;
             }
 
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return result;
         }

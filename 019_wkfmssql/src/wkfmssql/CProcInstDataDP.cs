@@ -93,6 +93,8 @@ namespace wkfmssql
             }
 
             moConn.StartSession();
+            try
+            {
             NewID = Convert.ToInt32(modGeneral.GetNextID(moConn, -22));
             //Try to insert the new parameter.
             string SQLCmd = @"INSERT INTO tblProcInstanceData " +
@@ -106,6 +108,12 @@ namespace wkfmssql
             if (moConn.ExecuteNonQuery(SQLCmd) == 0)
                 NewID = -1;
 
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return NewID;
         }

@@ -70,6 +70,8 @@ namespace wkfmssql
             }
 
             this.moConn.StartSession();
+            try
+            {
 
             IListIterator Items = this.moConn.Execute(sql);
             Items.Reset();
@@ -123,6 +125,12 @@ namespace wkfmssql
             }
 
 
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
+            }
             this.moConn.EndSession(true);
             return true;
         }
@@ -135,7 +143,10 @@ namespace wkfmssql
         public bool PauseProcess(int vProcInstanceID)
         {
             string lsSql = string.Empty;
+            bool functionReturnValue;
             this.moConn.StartSession();
+            try
+            {
             string lsProcInstanceID = "";
             GetAllProcInstanceSiblings(ref lsProcInstanceID, vProcInstanceID);
             lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State | " + 536870912.ToString() + " WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblWorkitems.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " AND (tblWorkitems.State & " + 536870912.ToString() + ") = 0";
@@ -145,7 +156,13 @@ namespace wkfmssql
             this.moConn.ExecuteNonQuery(lsSql);
 
             lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State | " + 536870912.ToString() + " WHERE tblProcessInstance.ProcInstanceID IN (" + lsProcInstanceID + ") AND (tblProcessInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " AND (tblProcessInstance.State & " + 536870912.ToString() + ") = 0";
-            bool functionReturnValue = this.moConn.ExecuteNonQuery(lsSql) > 0;
+            functionReturnValue = this.moConn.ExecuteNonQuery(lsSql) > 0;
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
+            }
             this.moConn.EndSession(true);
             return functionReturnValue;
         }
@@ -158,7 +175,10 @@ namespace wkfmssql
         public bool ResumeProcess(int vProcInstanceID)
         {
             string lsSql = string.Empty;
+            bool functionReturnValue;
             this.moConn.StartSession();
+            try
+            {
             string lsProcInstanceID = "";
             GetAllProcInstanceSiblings(ref lsProcInstanceID, vProcInstanceID);
 
@@ -190,7 +210,13 @@ namespace wkfmssql
             }
 
 
-            bool functionReturnValue = recordsAffected > 0;
+            functionReturnValue = recordsAffected > 0;
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
+            }
             this.moConn.EndSession(true);
             return functionReturnValue;
         }
@@ -209,6 +235,8 @@ namespace wkfmssql
                 return functionReturnValue; //Failed
             string lsSql = " SELECT tblActivityInstance.ActivityInstanceID FROM tblActivityInstance WHERE " + FilterStr;
             this.moConn.StartSession();
+            try
+            {
             IListIterator Acts = this.moConn.Execute(lsSql);
             if (Acts.Count() == 0)
             {
@@ -230,6 +258,12 @@ namespace wkfmssql
                 lsSql = " UPDATE tblActivityInstance SET  [State] = " + 134217732.ToString() + " WHERE ActivityInstanceID = " + ActivityInstanceID;
                 this.moConn.ExecuteNonQuery(lsSql);
 
+            }
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
             }
             this.moConn.EndSession(true);
             return true;
@@ -266,6 +300,8 @@ namespace wkfmssql
             string lsProcInstanceID = string.Empty;
             lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217729.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now) + " WHERE tblProcessInstance.ProcInstanceID = " + vProcInstanceID.ToString() + " AND NOT EXISTS ( SELECT 1 FROM tblActivityInstance  WHERE FKProcInstanceID = " + vProcInstanceID.ToString() + " AND (tblActivityInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + ")";
             this.moConn.StartSession();
+            try
+            {
             if (this.moConn.ExecuteNonQuery(lsSql) <= 0)
             {
                 this.moConn.EndSession(true);
@@ -276,6 +312,12 @@ namespace wkfmssql
                 lsProcInstanceID = "";
                 GetAllProcInstanceSiblings(ref lsProcInstanceID, vProcInstanceID);
                 ClearLog(lsProcInstanceID);
+            }
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
             }
             bool functionReturnValue = true;
             this.moConn.EndSession(true);
@@ -302,6 +344,8 @@ namespace wkfmssql
                                     " FROM tblProcPathInstance " +
                                     " WHERE tblProcPathInstance.PathID = " + plSplitPathID.ToString() + ") AND (tblActivityInstance.State & 134217728) = 0";
             this.moConn.StartSession();
+            try
+            {
             IListIterator Acts = this.moConn.Execute(lsSql);
             if (Acts.Count() == 0)
             {
@@ -322,6 +366,12 @@ namespace wkfmssql
                 + " WHERE ActivityInstanceID = " + ActivityInstanceID;
                 this.moConn.ExecuteNonQuery(lsSql);
             }
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
+            }
             this.moConn.EndSession(true);
             return true;
         }
@@ -338,7 +388,10 @@ namespace wkfmssql
             GetAllProcInstanceSiblings(ref lsProcInstanceID, vProcInstanceID);
 
             lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = " + 134217730.ToString() + " ,tblWorkitems.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now) + " WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND ((tblWorkitems.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " OR (tblWorkitems.State & " + 536870912.ToString() + ") = " + 536870912.ToString() + ")";
+            bool functionReturnValue;
             this.moConn.StartSession();
+            try
+            {
             this.moConn.ExecuteNonQuery(lsSql);
 
             lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = " + 134217730.ToString() + " ,tblActivityInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now) + "  WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND ((tblActivityInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " OR (tblActivityInstance.State & " + 536870912.ToString() + ") = " + 536870912.ToString() + ")";
@@ -348,7 +401,13 @@ namespace wkfmssql
             int recordsAffected = this.moConn.ExecuteNonQuery(lsSql);
             if (vClearLog)
                 ClearLog(lsProcInstanceID);
-            bool functionReturnValue = recordsAffected > 0;
+            functionReturnValue = recordsAffected > 0;
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
+            }
             this.moConn.EndSession(true);
             return functionReturnValue;
         }
@@ -366,6 +425,8 @@ namespace wkfmssql
             IListIterator Procs = null;
 
             this.moConn.StartSession();
+            try
+            {
 
             if (string.IsNullOrEmpty(vProcInstanceID) || vProcInstanceID.Trim().Length == 0)
             {
@@ -436,6 +497,12 @@ namespace wkfmssql
             lsSql = " DELETE FROM tblProcessInstance WHERE ProcInstanceID IN (" + vProcInstanceID + ")";
             this.moConn.ExecuteNonQuery(lsSql);
 
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
+            }
             bool functionReturnValue = true;
             this.moConn.EndSession(true);
             return functionReturnValue;

@@ -232,6 +232,8 @@ namespace wkfmssql
 			int lCreatorType = (int)Params[14];
 			
 			this.moConn.StartSession();
+			try
+			{
 			Function = System.Convert.ToInt32(modGeneral.GetNextID(this.moConn, CACTIVITYPARAM));
 			
 			System.String sBSql = "INSERT INTO tblActivityParamBag " + " (ActivityParameterID,FKActivityID," + "[ParameterName],[DisplayName],[Value], [DataType],[Attributes],[Min],[Max],[ParameterType],[ExtendedAttributes],Mapping,Relevance,LookupTypeCode,ListAttribute" + ",CreatorType)" + " VALUES (" + Function.ToString() + "," + lFKActivityID.ToString() + "," + sParameterName + "," + lDisplayName + "," + sValue + "," + lDataType.ToString() + "," + lAttributes.ToString() + "," + lMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + lMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + lParameterType.ToString() + "," + sExtendedAttributes + "," + lMapping + "," + lRelevance + "," + llLookups + "," + llListAttribute + "," + lCreatorType.ToString() + ")";
@@ -239,6 +241,12 @@ namespace wkfmssql
 			if (this.moConn.ExecuteNonQuery(sBSql) == 0)
 			{
 				Function = -1;
+			}
+			}
+			catch
+			{
+				this.moConn.EndSession(false);
+				throw;
 			}
 			this.moConn.EndSession(true);
 			return Function;
@@ -454,6 +462,8 @@ namespace wkfmssql
 			string lCreatorType = Params[14].ToString();
 
 			this.moConn.StartSession();
+			try
+			{
 			Function = System.Convert.ToInt32(modGeneral.GetNextID(this.moConn, CACTIVITYPROPERTY));
 			
 			System.String sBSql = "INSERT INTO tblActivityPropertyBag " + " (ActivityPropertyID,FKActivityID," + "[PropertyName],[DisplayName],PropertyDescription,[Value], [DataType],[Attributes],[Min],[Max],ExtendedAttributes,CreatorType,Mapping,relevance,LookupTypeCode,ListAttribute)" + " VALUES " + " (" + Function.ToString() + "," + lFKActivityID.ToString() + "," + sPropertyName + "," + sDisplayName + "," + sPropertyDescription + "," + sValue + "," + lDataType.ToString() + "," + lAttributes.ToString() + "," + lMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + lMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + sExtendedAttributes + "," + lCreatorType + "," + lMapping + "," + lRelevance + "," + lLookupTypeCode + "," + lListAttribute + ")";
@@ -461,6 +471,12 @@ namespace wkfmssql
 			if (this.moConn.ExecuteNonQuery(sBSql) == 0)
 			{
 				Function = -1;
+			}
+			}
+			catch
+			{
+				this.moConn.EndSession(false);
+				throw;
 			}
 			this.moConn.EndSession(true);
 			return Function;
