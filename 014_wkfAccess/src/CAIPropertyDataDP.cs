@@ -234,6 +234,8 @@ namespace wkfAccess
 			}
 
 			moConn.StartSession();
+			try
+			{
 			lAIPropertyID = System.Convert.ToInt32(modGeneral.GetNextID(moConn, -8));
 			string sSQL = "INSERT INTO tblAIPropertyData " +
 				" (AIPropertyID,[FKActivityInstanceID],[PropertyName],[Value]," +
@@ -247,6 +249,12 @@ namespace wkfAccess
 				lAIPropertyID = -1 ;
 			}
 
+			}
+			catch
+			{
+				moConn.EndSession(false);
+				throw;
+			}
 			moConn.EndSession(true);
 			return lAIPropertyID;
 

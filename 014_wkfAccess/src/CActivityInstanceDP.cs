@@ -131,8 +131,11 @@ namespace wkfAccess
             object[] laValues = GetValues(Params);
             object[] laInsert = new object[laValues.Length + 1];
 
+            int liResult;
             moConn.StartSession();
-            int liResult = Convert.ToInt32(modGeneral.GetNextID(moConn, -14));
+            try
+            {
+            liResult = Convert.ToInt32(modGeneral.GetNextID(moConn, -14));
             laInsert[0] = liResult;
             laValues.CopyTo(laInsert, 1);
 
@@ -143,6 +146,12 @@ namespace wkfAccess
             if (moConn.ExecuteNonQuery(lsSQL, laInsert) == 0)
             {
                 liResult = -1;
+            }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
             }
             moConn.EndSession(true);
             return liResult;

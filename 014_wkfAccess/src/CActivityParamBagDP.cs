@@ -189,6 +189,8 @@ namespace wkfAccess
             int liCreatorType = (int)Params[14];
 
             moConn.StartSession();
+            try
+            {
             //Use the generic object ID generator to create a new unique object id
             liNewID = System.Convert.ToInt32(modGeneral.GetNextID(moConn, (int)ObjectIdResource.okWkfActivityParameterValue));
             string lsSQL = "INSERT INTO tblActivityParamBag "
@@ -201,6 +203,12 @@ namespace wkfAccess
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
                 liNewID = -1; //insert failed                       
 
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return liNewID;
         }

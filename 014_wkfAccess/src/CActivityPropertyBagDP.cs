@@ -179,6 +179,8 @@ namespace wkfAccess
             string lsCreatorType = Params[14].ToString();
 
             moConn.StartSession();
+            try
+            {
             //Use the generic object ID generator to create a new unique object id
             liNewID = System.Convert.ToInt32(modGeneral.GetNextID(moConn, (int)ObjectIdResource.okWkfActivityPropertyValue));
             string lsSQL = "INSERT INTO tblActivityPropertyBag "
@@ -192,6 +194,12 @@ namespace wkfAccess
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
                 liNewID = -1; //insert failed                       
 
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return liNewID;
         }

@@ -216,6 +216,8 @@ namespace wkfAccess
             int liPriority = (int)Params[11];
             int liState = (int)Params[12];
             this.moConn.StartSession();
+            try
+            {
             liMessageID = Convert.ToInt32(modGeneral.GetNextID(this.moConn, -18));
             string sQuery = " INSERT INTO tblMessages (MessageID,SenderID,Subject,Message,SenderType,SenderName,SenderEmailID,MessageType,MessageToken,MessageDate,HasAttachments,Direction,Priority,State) VALUES (" +
                 liMessageID + "," + lsSenderID + "," + lsSubject + "," + lsMessage + "," + lsSenderType + "," + lsSenderName + "," + lsSenderEmailID + "," + liMessageType + "," + lsMessageToken + "," + lsDate + "," + liHasAttachments + "," + liDirection + "," + liPriority + "," + liState + ")";
@@ -232,6 +234,12 @@ namespace wkfAccess
                 liMessageID = -1;
             }
 
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
+            }
             this.moConn.EndSession(true);
 
             return liMessageID;
@@ -251,6 +259,8 @@ namespace wkfAccess
             int liDisplayMask = (int)Params[4];
 
             this.moConn.StartSession();
+            try
+            {
 
             liRecpPartyID = Convert.ToInt32(modGeneral.GetNextID(this.moConn, -25));
 
@@ -262,6 +272,12 @@ namespace wkfAccess
                 liRecpPartyID = -1;
             }
 
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
+            }
             this.moConn.EndSession(true);
 
             return liRecpPartyID;
@@ -270,9 +286,17 @@ namespace wkfAccess
         public bool DeleteReceipent(int piMessageID, string psRecepientName)
         {
             this.moConn.StartSession();
+            try
+            {
             string sQuery = "DELETE FROM tblMsgReceipent WHERE FKMessageID = " + piMessageID + " AND RecepientName = '" + modGeneral.GetQuotedString(psRecepientName, true) + "'";
             this.moConn.ExecuteNonQuery(sQuery);
 
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
+            }
             this.moConn.EndSession(true);
 
             return true;
@@ -343,6 +367,8 @@ namespace wkfAccess
             int liFKMessageID = 0;
             int liPartyID = 0;
             this.moConn.StartSession();
+            try
+            {
             if (plMessageID < 0)
             {
                 plMessageID *= -1;
@@ -375,6 +401,12 @@ namespace wkfAccess
             {
                 sQuery = "DELETE FROM tblMsgReceipent WHERE PartyID = " + liPartyID;
                 this.moConn.ExecuteNonQuery(sQuery);
+            }
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
             }
             this.moConn.EndSession(true);
 
@@ -424,6 +456,8 @@ namespace wkfAccess
             string sLinkId = string.Empty;
 
             this.moConn.StartSession();
+            try
+            {
 
             //Mark as sent, chk if it is already sent
             string sQuery = "UPDATE tblMessages SET State = " + STATE_CLOSE + " WHERE MessageID = " + plMessageID + " AND State = " + STATE_OPEN + " AND Direction = " + DIR_OUT;
@@ -601,6 +635,12 @@ namespace wkfAccess
                 bReturn = true;
             }
 
+            }
+            catch
+            {
+                this.moConn.EndSession(false);
+                throw;
+            }
             this.moConn.EndSession(true);
 
             return bReturn;

@@ -81,6 +81,8 @@ namespace wkfAccess
                 lsRelevance = "NULL";
 
             moConn.StartSession();
+            try
+            {
             liResult = Convert.ToInt32(modGeneral.GetNextID(moConn, -22));
             lsSQL = "INSERT INTO tblProcInstanceData " +
                     " (ProcInstanceDataID,FKProcInstanceID,ParameterName,TextValue, " +
@@ -103,6 +105,12 @@ namespace wkfAccess
             if (moConn.ExecuteNonQuery(lsSQL) == 0)
             {
                 liResult = -1;
+            }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
             }
             moConn.EndSession(true);
 

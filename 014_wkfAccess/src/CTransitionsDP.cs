@@ -85,14 +85,23 @@ namespace wkfAccess
         // Params: from node id, from node type, to node id, to node type, condition, definition id, GUID.
         public int Add(params object[] Params)
         {
+            int liNewID;
             moConn.StartSession();
-            int liNewID = Convert.ToInt32(modGeneral.GetNextID(moConn, -(int)DataSourceEnum.DS_TABLE_TRANSITIONS));
+            try
+            {
+            liNewID = Convert.ToInt32(modGeneral.GetNextID(moConn, -(int)DataSourceEnum.DS_TABLE_TRANSITIONS));
 
             string lsSQL = "INSERT INTO tblTransitions (TransitionID,FKFromNodeID,FromNodeType,FKToNodeID,ToNodeType,TransitionCondition,FKProcDefinitionID,TransitionProcDefID) VALUES (?,?,?,?,?,?,?,?)";
             if (moConn.ExecuteNonQuery(lsSQL, liNewID, Convert.ToInt32(Params[0]), Convert.ToInt32(Params[1]), Convert.ToInt32(Params[2]),
                     Convert.ToInt32(Params[3]), Params[4], Convert.ToInt32(Params[5]), Params[6]) == 0)
             {
                 liNewID = -1;
+            }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
             }
             moConn.EndSession(true);
             return liNewID;

@@ -118,8 +118,11 @@ namespace wkfAccess
             object[] laValues = GetValues(Params);
             object[] laInsert = new object[laValues.Length + 1];
 
+            int liNewID;
             moConn.StartSession();
-            int liNewID = Convert.ToInt32(modGeneral.GetNextID(moConn, -(int)DataSourceEnum.DS_WORKFLOWDEF));
+            try
+            {
+            liNewID = Convert.ToInt32(modGeneral.GetNextID(moConn, -(int)DataSourceEnum.DS_WORKFLOWDEF));
             laInsert[0] = liNewID;
             laValues.CopyTo(laInsert, 1);
 
@@ -128,6 +131,12 @@ namespace wkfAccess
             if (moConn.ExecuteNonQuery(lsSQL, laInsert) == 0)
             {
                 liNewID = -1;
+            }
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
             }
             moConn.EndSession(true);
             return liNewID;
@@ -155,14 +164,23 @@ namespace wkfAccess
                 return false;
             }
 
+            bool lbResult;
             moConn.StartSession();
+            try
+            {
             moConn.ExecuteNonQuery("DELETE FROM tblTransitions WHERE FKProcDefinitionID = ?", piWkfDefinitionID);
             moConn.ExecuteNonQuery("DELETE FROM tblSwitches WHERE FKProcDefinitionID = ?", piWkfDefinitionID);
             moConn.ExecuteNonQuery("DELETE FROM tblActivityParamBag WHERE FKActivityID IN (SELECT ActivityID FROM tblActivities WHERE FKProcDefinitionID = ?)", piWkfDefinitionID);
             moConn.ExecuteNonQuery("DELETE FROM tblActivityPropertyBag WHERE FKActivityID IN (SELECT ActivityID FROM tblActivities WHERE FKProcDefinitionID = ?)", piWkfDefinitionID);
             moConn.ExecuteNonQuery("DELETE FROM tblActivities WHERE FKProcDefinitionID = ?", piWkfDefinitionID);
             moConn.ExecuteNonQuery("DELETE FROM tblProcessParams WHERE FKProcDefID = ?", piWkfDefinitionID);
-            bool lbResult = moConn.ExecuteNonQuery("DELETE FROM tblProcessDef WHERE ProcessDefID = ?", piWkfDefinitionID) > 0;
+            lbResult = moConn.ExecuteNonQuery("DELETE FROM tblProcessDef WHERE ProcessDefID = ?", piWkfDefinitionID) > 0;
+            }
+            catch
+            {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return lbResult;
         }

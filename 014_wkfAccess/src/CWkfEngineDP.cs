@@ -60,6 +60,7 @@ namespace wkfAccess {
                 sql = " SELECT tblActivityInstanceData.ParameterName,  tblActivityInstanceData.TextValue, " + "tblActivityInstanceData.DataType,  tblActivityInstanceData.Attributes, " + "tblActivityInstanceData.Min,  tblActivityInstanceData.Max, " + "tblActivityInstanceData.ParameterType,  " + "tblActivityInstanceData.NumericValue,tblActivityInstanceData.FKActivityInstanceID AS EID, " + piObjectTypeCode.ToString() + " AS EType," + "tblActivityInstanceData.TaskIndex AS IIndex," + piCaseID.ToString() + " AS CaseID,tblWorkitems.ResourceID,tblWorkitems.ResourceType,tblWorkitems.ResourceName,LookupTypeCode,ListAttribute,Relevance " + " FROM tblActivityInstanceData,tblWorkitems " + "  WHERE " + "tblActivityInstanceData.FKActivityInstanceID = tblWorkitems.FKActivityInstanceID " + " AND tblActivityInstanceData.TaskIndex = tblWorkitems.TaskIndex " + " AND tblActivityInstanceData.FKActivityInstanceID = " + piObjectID.ToString();
             }
             moConn.StartSession();
+            try {
             IListIterator listIterator = moConn.Execute(sql);
             listIterator.Reset();
             while (listIterator.GetNext()) {
@@ -127,12 +128,18 @@ namespace wkfAccess {
                       + ")";
                 moConn.ExecuteNonQuery(sql);
             }
+            } catch {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return true;
         }
 
         public bool PauseProcess(int pivProcInstanceID) {
+            bool flag;
             moConn.StartSession();
+            try {
             string vProcInstanceIDs = "";
             GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
             string str2 = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State + " + 536870912.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 0";
@@ -140,13 +147,19 @@ namespace wkfAccess {
             str2 = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State + " + 536870912.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 0";
             moConn.ExecuteNonQuery(str2);
             str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State + " + 536870912.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 0";
-            bool flag = moConn.ExecuteNonQuery(str2) > 0;
+            flag = moConn.ExecuteNonQuery(str2) > 0;
+            } catch {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return flag;
         }
 
         public bool ResumeProcess(int pivProcInstanceID) {
+            bool flag;
             moConn.StartSession();
+            try {
             string vProcInstanceIDs = "";
             GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
             string str2 = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + 536870912.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\1073741824) mod 2 = 0";
@@ -167,7 +180,11 @@ namespace wkfAccess {
                 str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + 1610612736.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State\\1073741824) mod 2 = 1";
                 vReturnValue = moConn.ExecuteNonQuery(str2);
             }
-            bool flag = vReturnValue > 0;
+            flag = vReturnValue > 0;
+            } catch {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return flag;
         }
@@ -181,6 +198,7 @@ namespace wkfAccess {
             }
             string str3 = " SELECT tblActivityInstance.ActivityInstanceID FROM tblActivityInstance WHERE " + psFilterStr;
             moConn.StartSession();
+            try {
             IListIterator listIterator = moConn.Execute(str3);
             if (listIterator.Count() == 0) {
                 listIterator = null;
@@ -198,6 +216,10 @@ namespace wkfAccess {
                 str3 = " UPDATE tblActivityInstance SET " + " [State] = " + 134217732.ToString() + " WHERE ActivityInstanceID = " + str2;
                 moConn.ExecuteNonQuery(str3);
             }
+            } catch {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return true;
         }
@@ -206,6 +228,7 @@ namespace wkfAccess {
             string vProcInstanceIDs = string.Empty;
             string str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217729.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE tblProcessInstance.ProcInstanceID = " + pivProcInstanceID.ToString() + " AND NOT EXISTS ( SELECT 1 FROM tblActivityInstance " + " WHERE FKProcInstanceID = " + pivProcInstanceID.ToString() + " AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1)";
             moConn.StartSession();
+            try {
             if (moConn.ExecuteNonQuery(str2) <= 0) {
                 moConn.EndSession(true);
                 return false;
@@ -214,6 +237,10 @@ namespace wkfAccess {
                 vProcInstanceIDs = "";
                 GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
                 ClearLog(vProcInstanceIDs);
+            }
+            } catch {
+                moConn.EndSession(false);
+                throw;
             }
             bool flag = true;
             moConn.EndSession(true);
@@ -225,6 +252,7 @@ namespace wkfAccess {
             string str2 = string.Empty;
             string str3 = " SELECT tblActivityInstance.ActivityInstanceID FROM " + "tblActivityInstance WHERE " + " tblActivityInstance.FKsplitInstanceID IN " + " (  SELECT tblProcPathInstance.FKSplitInstanceID " + " FROM tblProcPathInstance WHERE " + "tblProcPathInstance.PathID = " + plSplitPathID.ToString() + ") AND (tblActivityInstance.State \\ 134217728) mod 2 = 0";
             moConn.StartSession();
+            try {
             IListIterator listIterator = moConn.Execute(str3);
             if (listIterator.Count() == 0) {
                 listIterator = null;
@@ -241,6 +269,10 @@ namespace wkfAccess {
                 str3 = " UPDATE tblActivityInstance SET " + " [State] = " + 134217732.ToString() + " WHERE ActivityInstanceID = " + str2;
                 moConn.ExecuteNonQuery(str3);
             }
+            } catch {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return true;
         }
@@ -249,7 +281,9 @@ namespace wkfAccess {
             string vProcInstanceIDs = "";
             GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
             string str2 = " UPDATE tblWorkitems SET tblWorkitems.State = " + 134217730.ToString() + " ,tblWorkitems.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ")" + " AND ((tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
+            bool flag;
             moConn.StartSession();
+            try {
             moConn.ExecuteNonQuery(str2);
             str2 = " UPDATE tblActivityInstance SET tblActivityInstance.State = " + 134217730.ToString() + " ,tblActivityInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + "  WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND ((tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
             moConn.ExecuteNonQuery(str2);
@@ -258,7 +292,11 @@ namespace wkfAccess {
             if (pbvClearLog) {
                 ClearLog(vProcInstanceIDs);
             }
-            bool flag = vReturnValue > 0;
+            flag = vReturnValue > 0;
+            } catch {
+                moConn.EndSession(false);
+                throw;
+            }
             moConn.EndSession(true);
             return flag;
         }
@@ -267,6 +305,7 @@ namespace wkfAccess {
             string str1 = string.Empty;
             IListIterator listIterator = null;
             moConn.StartSession();
+            try {
             if (string.IsNullOrEmpty(psvProcInstanceID) || psvProcInstanceID.Trim().Length == 0) {
                 str1 = " SELECT ProcInstanceID FROM tblProcessInstance WHERE " + "(tblProcessInstance.State \\ " + 134217728.ToString() + ") mod 2 = 1";
                 listIterator = moConn.Execute(str1);
@@ -314,6 +353,10 @@ namespace wkfAccess {
             moConn.ExecuteNonQuery(str1);
             str1 = " DELETE FROM tblProcessInstance WHERE ProcInstanceID IN (" + psvProcInstanceID + ")";
             moConn.ExecuteNonQuery(str1);
+            } catch {
+                moConn.EndSession(false);
+                throw;
+            }
             bool flag = true;
             moConn.EndSession(true);
             return flag;
