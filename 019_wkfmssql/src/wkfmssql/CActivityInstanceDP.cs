@@ -310,7 +310,7 @@ namespace wkfmssql
 			else
 			{
 				sSQL = "UPDATE tblActivityInstance SET " +
-					"[State] = " + "[State]" + " + " + pSubState;
+					"[State] = " + "[State]" + " | " + pSubState;
 			}
 			if ((pState & 67108864) == 67108864 && (pSubState & 67108868) == 67108868)
 			{

@@ -287,7 +287,7 @@ namespace wkfmssql
                 }
                 else
                 {
-                    lsSQl = "UPDATE tblProcessInstance SET [State] = [State] + " + pSubState.ToString();
+                    lsSQl = "UPDATE tblProcessInstance SET [State] = [State] | " + pSubState.ToString();
                 }
 
                 if (((pState & (int)EnumCaseState.csRunning) == (int)EnumCaseState.csRunning) && ((pSubState & (int)EnumCaseState.csSubStateRunning) == (int)EnumCaseState.csSubStateRunning ))

@@ -27,7 +27,7 @@ namespace wkfmssql
             if (!pPreserveOldState)
                 lsSQL = "UPDATE tblWorkitems SET [State] = " + pSubState;
             else
-                lsSQL = "UPDATE tblWorkitems SET [State] = [State] + " + pSubState;
+                lsSQL = "UPDATE tblWorkitems SET [State] = [State] | " + pSubState;
             
 
             if (((pState & 67108864) == 67108864) &&
