@@ -687,8 +687,8 @@ namespace Renrato.Workflow.Common
 		{
 			return psXMLStr.Replace("\\", @"\\")
 					.Replace("\t", @"\t")
-					.Replace("\r", @"\n")
 					.Replace(Environment.NewLine, "")
+					.Replace("\r", @"\n")
 					.Replace("&", "&amp;")
 					.Replace("\"", "&quot;")
 					.Replace("<", "&lt;")
