@@ -90,7 +90,7 @@ public class CSwitchesDP : ISwitchesDP, IDataSource
             sDisplayName = "NULL";
         }
         string sKeyHandle2 = poParams[2].ToString();
-        int iSwitchID = (int)poParams[3];
+        int iSwitchID = Convert.ToInt32(psSwitchID);
 
 
         string sSQLString = " UPDATE tblSwitches SET " +

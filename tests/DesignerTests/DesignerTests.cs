@@ -394,6 +394,25 @@ namespace DesignerTests
             loDesigner.DeleteWorkflowDefinition(loDef.ID);
         }
 
+        // A saved switch renamed is saved again under its own ID.
+        [Fact]
+        public void RenamedSwitchIsSaved()
+        {
+            CWkfDesigner loDesigner = Mount();
+            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, NewName("Switched ")));
+            CWkfDefinition loLoaded = Mount().WorkflowDefinitions().Item(loDef.ID.ToString());
+            foreach (CSwitch loSwitch in loLoaded.Switches)
+                if (loSwitch.DisplayName == "Choose")
+                    loSwitch.DisplayName = "Decide";
+            loDesigner.SaveWorkflowDefinition(loLoaded);
+
+            bool lbFound = false;
+            foreach (CSwitch loSwitch in Mount().WorkflowDefinitions().Item(loDef.ID.ToString()).Switches)
+                lbFound |= loSwitch.DisplayName == "Decide";
+            Assert.True(lbFound);
+            loDesigner.DeleteWorkflowDefinition(loDef.ID);
+        }
+
         // A text property value with an ampersand and angle brackets is exported and imported as it is.
         [Fact]
         public void PropertyTextWithMarkupCharactersIsExportedAndImported()
