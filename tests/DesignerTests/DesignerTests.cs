@@ -378,19 +378,21 @@ namespace DesignerTests
             loDesigner.DeleteWorkflowDefinition(loDef.ID);
         }
 
-        // The condition of a saved transition is removed, and stays removed once saved.
-        [Fact]
-        public void RemovedConditionIsSaved()
+        // The condition of a saved transition, removed or changed to one on a date, is saved as it is now.
+        [Theory]
+        [InlineData("", "Check.Value <= 100")]
+        [InlineData("document.CreatedDate > #12/31/2026#", "Check.Value <= 100|document.CreatedDate > #12/31/2026#")]
+        public void ChangedConditionIsSaved(string psCondition, string psExpected)
         {
             CWkfDesigner loDesigner = Mount();
-            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, NewName("Unconditioned ")));
+            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, NewName("Conditioned ")));
             CWkfDefinition loLoaded = Mount().WorkflowDefinitions().Item(loDef.ID.ToString());
             foreach (CTransition loTransition in loLoaded.Transitions)
                 if (loTransition.Condition.Trim() == "Check.Value > 100")
-                    loTransition.Condition = "";
+                    loTransition.Condition = psCondition;
             loDesigner.SaveWorkflowDefinition(loLoaded);
 
-            Assert.Equal(new[] { "Check.Value <= 100" }, Conditions(Mount().WorkflowDefinitions().Item(loDef.ID.ToString())));
+            Assert.Equal(psExpected.Split('|'), Conditions(Mount().WorkflowDefinitions().Item(loDef.ID.ToString())));
             loDesigner.DeleteWorkflowDefinition(loDef.ID);
         }
 
@@ -424,22 +426,6 @@ namespace DesignerTests
 
             CWkfDefinition loImported = loDesigner.ImportWorkflowDefinition(loDesigner.ExportWorkflowDefinition(Mount().WorkflowDefinitions().Item(loDef.ID.ToString())));
             Assert.Equal("small & <cheap>", ActivityNamed(loImported, "Archive").Properties.Item("REASON").Value);
-            loDesigner.DeleteWorkflowDefinition(loDef.ID);
-        }
-
-        // A condition on a date keeps its date once saved and loaded back.
-        [Fact]
-        public void DateConditionIsSavedAndLoaded()
-        {
-            CWkfDesigner loDesigner = Mount();
-            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, NewName("Dated ")));
-            CWkfDefinition loLoaded = Mount().WorkflowDefinitions().Item(loDef.ID.ToString());
-            foreach (CTransition loTransition in loLoaded.Transitions)
-                if (loTransition.Condition.Trim() == "Check.Value > 100")
-                    loTransition.Condition = "document.CreatedDate > #12/31/2026#";
-            loDesigner.SaveWorkflowDefinition(loLoaded);
-
-            Assert.Equal(new[] { "Check.Value <= 100", "document.CreatedDate > #12/31/2026#" }, Conditions(Mount().WorkflowDefinitions().Item(loDef.ID.ToString())));
             loDesigner.DeleteWorkflowDefinition(loDef.ID);
         }
 
