@@ -202,23 +202,5 @@ namespace Wkfdesigner
         {
             return System.Guid.NewGuid().ToString();
         }
- 
-        /// <summary>   Gets the decimal separator of the current UI culture. </summary>
-        ///
-        /// <returns>   The decimal separator. </returns>
-
-        internal static string GetDecimalSeparator()
-        {
-            return System.Threading.Thread.CurrentThread.CurrentUICulture.NumberFormat.CurrencyDecimalSeparator;
-        }
-
-        /// <summary>   Gets the thousand separator of the current UI culture. </summary>
-        ///
-        /// <returns>   The thousand separator. </returns>
-
-        internal static string GetThousandSeparator()
-        {
-            return System.Threading.Thread.CurrentThread.CurrentUICulture.NumberFormat.CurrencyGroupSeparator;
-        }
     }
 }
