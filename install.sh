@@ -25,7 +25,7 @@ if ! mysqladmin --protocol=socket ping >/dev/null 2>&1; then
 fi
 mysql --protocol=socket -e "CREATE USER IF NOT EXISTS 'renrato'@'127.0.0.1' IDENTIFIED BY 'renrato'; GRANT ALL ON *.* TO 'renrato'@'127.0.0.1' WITH GRANT OPTION; FLUSH PRIVILEGES;"
 
-# the workflow database that the MySQL data provider (020) works on
+# the workflow database that the MySQL data provider (wkfmysql) works on
 mysql --protocol=socket -e "CREATE DATABASE IF NOT EXISTS renrato_wkf"
 mysql --protocol=socket renrato_wkf < schema/workflow-mysql.sql
 
@@ -48,7 +48,7 @@ mysql --protocol=socket renrato_dms_data < schema/dms-data-mysql.sql
 DMS_ENC=$(python3 - "$DMS_DB_HOST" "$DMS_DB_PORT" "$DMS_DB_USER" "$DMS_DB_PASSWORD" <<'PYEOF'
 import base64, re, sys
 def const(f, n):
-    return re.search(n + r'\s*=\s*"([^"]*)"', open('009_renvevex/src/' + f, encoding='utf-8').read()).group(1)
+    return re.search(n + r'\s*=\s*"([^"]*)"', open('renvevex/src/' + f, encoding='utf-8').read()).group(1)
 def encrypt_decrypt(s, k1, k2):
     a1 = [ord(c) for c in k1] + [0]
     a2 = [ord(c) for c in k2] + [0]
@@ -74,14 +74,14 @@ PYEOF
 )
 mysql --protocol=socket renrato_dms_master -e "UPDATE tblDBList SET DBLocation='$DMS_DB_HOST', DBServerPort='$DMS_DB_PORT', DBUserName='$DMS_DB_USER', DBPassword='$DMS_ENC' WHERE DBListID=1"
 
-# The workflow designer's activity catalogue (022_wkfxml/at.xml) where its CATConnector opens it:
+# The workflow designer's activity catalogue (wkfxml/at.xml) where its CATConnector opens it:
 # CommonProgramFiles\RENRATO\Common\at.xml; under Mono CommonProgramFiles is empty, so the path is
 # \RENRATO\Common\at.xml, i.e. /RENRATO/Common/at.xml with MONO_IOMAP=all. A catalogue already there is kept.
 if [ ! -f /RENRATO/Common/at.xml ]; then
-  install -D -m 666 022_wkfxml/at.xml /RENRATO/Common/at.xml
+  install -D -m 666 wkfxml/at.xml /RENRATO/Common/at.xml
 fi
 
-# The FTP file store (009 CFTPAdaptor): vsftpd on 127.0.0.1 with a local user whose home is the write
+# The FTP file store (renvevex CFTPAdaptor): vsftpd on 127.0.0.1 with a local user whose home is the write
 # area and its FTP root "/" (passive ports 30000-30100), own config file so the system's vsftpd.conf stays as it is.
 DMS_FTP_PORT=${DMS_FTP_PORT:-2121}
 id dmsftp >/dev/null 2>&1 || useradd -m -d /srv/dmsftp -s /bin/bash dmsftp
@@ -112,7 +112,7 @@ if ! (exec 3<>/dev/tcp/127.0.0.1/$DMS_FTP_PORT) 2>/dev/null; then
   for i in $(seq 1 20); do (exec 3<>/dev/tcp/127.0.0.1/$DMS_FTP_PORT) 2>/dev/null && break; sleep 0.5; done
 fi
 
-# The S3 file store (009 CAWSS3Adaptor): moto's server on 127.0.0.1; the store's "serviceurl" setting
+# The S3 file store (renvevex CAWSS3Adaptor): moto's server on 127.0.0.1; the store's "serviceurl" setting
 # (PropertyBagXML) points it there. moto comes with the machine image (pip); it is not on Debian.
 DMS_S3_PORT=${DMS_S3_PORT:-5000}
 if ! command -v moto_server >/dev/null 2>&1 && ! python3 -c "import moto.server" >/dev/null 2>&1; then

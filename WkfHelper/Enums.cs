@@ -52,7 +52,7 @@ namespace WkfHelper
         dsTaskProperties = DS_AIPROPERTY,
         dsTaskProperty = DS_AIPROPERTY,
         dsTaskInstancePropertyValue = DS_AIPROPERTY,
-        // 019's GetDataSource hands out its activity instance property data under this name
+        // wkfmssql's GetDataSource hands out its activity instance property data under this name
         dsPROCESS_INSTANCES_DATA = DS_AIPROPERTY,
 
         // parameters of activity instances (tblActivityInstanceData)

@@ -2,7 +2,7 @@
  * The enumerations of the DMS contracts. The code spells many members several ways; the spellings
  * of one meaning share one value.
  * (Lead: DBFieldTypeEnum, ConditionOperatorEnum, ConditionFieldValueTypeEnum and FieldValueTypeEnum
- * belong to namespace renvevex — 011/007 name them renvevex.X; renD moves them there.)
+ * belong to namespace renvevex — LibDmsSvr20/SDKReport name them renvevex.X; renD moves them there.)
  */
 namespace dmsHelper
 {

@@ -1,4 +1,4 @@
--- DMS master/data DB tables (MySQL dialect), as the SQL of 009_renvevex reads and writes them.
+-- DMS master/data DB tables (MySQL dialect), as the SQL of renvevex reads and writes them.
 -- Loaded into both renrato_dms_master and renrato_dms_data (the data DB keeps copies of the
 -- security tables, CDataDBCompact). Keys come from tblKeyGen (CAutoValueGenerator), so no
 -- AUTO_INCREMENT. Yes/no columns are TINYINT (the adaptor writes 1/0).

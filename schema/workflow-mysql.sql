@@ -1,4 +1,4 @@
--- Workflow tables of the MySQL data provider (020_wkfmysql): the tables and columns its SQL reads
+-- Workflow tables of the MySQL data provider (wkfmysql): the tables and columns its SQL reads
 -- and writes, in their plainest form. Loaded by install.sh into the workflow database (renrato_wkf);
 -- safe to load again.
 

@@ -1,4 +1,4 @@
-// Stand-in for the remote DMS REST server that ApiClientBase (002) talks to. It is NOT that server:
+// Stand-in for the remote DMS REST server that ApiClientBase talks to. It is NOT that server:
 // a small HttpListener program on 127.0.0.1 that keeps its store in memory and answers the calls the
 // client makes (XML over HTTP, ".ashx" endpoints, the "Consumer-Token" header) from what clients sent it.
 // Users and databases are given on the command line:

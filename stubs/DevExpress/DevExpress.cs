@@ -1,5 +1,5 @@
 // Plain stand-in for the DevExpress reporting libraries (XtraReports): NOT the real libraries. It has only
-// the members that SDKReport (007) calls. A report's layout is the list of named strings that
+// the members that SDKReport calls. A report's layout is the list of named strings that
 // SerializeProperties writes, saved as a small XML document; LoadLayout reads them back through
 // DeserializeProperties. There is no designer, no preview and no printing.
 using System;

@@ -1,5 +1,5 @@
 // Plain stand-in for the CAD converter library (renrato_cad_converter_lib) that the document retrieval
-// service (005) calls: NOT the real library. There is no CAD renderer here; every conversion is refused.
+// service (RenratoDmsDocumentRetrieval) calls: NOT the real library. There is no CAD renderer here; every conversion is refused.
 using System;
 
 namespace renrato_cad_converter_lib

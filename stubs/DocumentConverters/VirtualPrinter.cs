@@ -1,4 +1,4 @@
-// Plain stand-in for the virtual-printer office-to-PDF conversion that the document retrieval service (005)
+// Plain stand-in for the virtual-printer office-to-PDF conversion that the document retrieval service (RenratoDmsDocumentRetrieval)
 // calls for "renderer3" requests: NOT the real component. There is no virtual printer here; every export is refused.
 using System;
 

@@ -1,5 +1,5 @@
 // Plain stand-in for the Foxit PDF SDK: NOT the real SDK. It has only the members that
-// pdf-to-png-converter (013) calls. There is no PDF engine here and no licence can be had:
+// pdf-to-png-converter (RENRATODMSConverter) calls. There is no PDF engine here and no licence can be had:
 // Library.Initialize refuses every key, so nothing past it runs.
 using System;
 using System.Drawing;

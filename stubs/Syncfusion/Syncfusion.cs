@@ -1,5 +1,5 @@
 // Stand-in for the Syncfusion office libraries (DocIO, XlsIO, Presentation, the PDF converters): NOT the
-// real libraries. It has only the members that OfficeFileToPDFConvertor (008) calls; opening a document
+// real libraries. It has only the members that OfficeFileToPDFConvertor calls; opening a document
 // remembers its file, and saving the PDF hands the conversion on to LibreOffice running headless
 // (`soffice`, or the program named by the SOFFICE setting in the environment).
 using System;

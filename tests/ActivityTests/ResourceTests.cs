@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ActivityTests
 {
-    /// <summary>The resource manager (003) as the server hands it out, here without the DMS service.</summary>
+    /// <summary>The resource manager (DmsUserMgr) as the server hands it out, here without the DMS service.</summary>
     public class ResourceTests
     {
         private static CDmsUserMgr NewManager()

@@ -11,7 +11,7 @@ namespace ActivityTests
     /// One activity run from the workflow server's start: the server (as WkfServer starts it: the DMS service logged in
     /// by its own service login, the DMS bridge) on a workflow DB of its own holding definition 1, start -> the activity
     /// -> end, whose properties and parameters are those of the activity's template in the shipped catalogue
-    /// (022_wkfxml/at.xml) with the values given; process parameter 0 is the dms.object XML, "process.X" values are
+    /// (wkfxml/at.xml) with the values given; process parameter 0 is the dms.object XML, "process.X" values are
     /// further process parameters. The process is started at once.
     /// </summary>
     internal sealed class ServerJob : IDisposable
@@ -105,7 +105,7 @@ namespace ActivityTests
             for (int i = 0; i < paValues.Length; i += 2)
                 colValues[(string)paValues[i]] = Text(paValues[i + 1]);
             XmlDocument oCatalogue = new XmlDocument();
-            oCatalogue.Load(Path.Combine(Dms.RepoRoot, "022_wkfxml", "at.xml"));
+            oCatalogue.Load(Path.Combine(Dms.RepoRoot, "wkfxml", "at.xml"));
             XmlElement oActivity = (XmlElement)oCatalogue.SelectSingleNode("//activity[@classid='" + psClassID + "']");
             Assert.NotNull(oActivity);
 

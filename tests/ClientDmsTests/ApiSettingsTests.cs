@@ -1,5 +1,5 @@
 /*
- * 004's APISettings: a user's settings written to and read back from HKCU\Software\RENRATO\<family>
+ * RENRATODMS's APISettings: a user's settings written to and read back from HKCU\Software\RENRATO\<family>
  * (Mono keeps the registry under ~/.mono/registry). Each test uses a family of its own and deletes it.
  */
 using System;

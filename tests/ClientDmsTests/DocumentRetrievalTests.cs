@@ -1,5 +1,5 @@
 /*
- * 005, the document retrieval service, run as its README starts it (mono RenratoDmsDocumentRetrieval.exe
+ * RenratoDmsDocumentRetrieval, the document retrieval service, run as its README starts it (mono RenratoDmsDocumentRetrieval.exe
  * <settings>) on folders of its own: a request dropped in the request folder is picked up and goes as far
  * as the code goes here (its sign-in decodes a hidden string, and no decoder is written, so sign-in fails
  * and is logged); a file whose name is no request goes to ExcludedFiles/Error.

@@ -1,5 +1,5 @@
 /*
- * 007's SDKReport on the DMS (as install.sh prepares it: data DB 1, login admin/admin, settings in
+ * SDKReport on the DMS (as install.sh prepares it: data DB 1, login admin/admin, settings in
  * config/): a report's layout saved to data DB 1 (tblReports) and loaded back. Saved reports are
  * deleted again.
  */

@@ -10,7 +10,7 @@ using Xunit;
 namespace DesignerTests
 {
     /// <summary>
-    /// The workflow designer (016) mounted on its own workflow database on MariaDB (made afresh from
+    /// The workflow designer (Wkfdesigner) mounted on its own workflow database on MariaDB (made afresh from
     /// schema/workflow-mysql.sql) and on the activity catalogue at.xml where the designer opens it.
     /// What a test adds to the catalogue it deletes again.
     /// </summary>

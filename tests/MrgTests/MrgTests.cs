@@ -9,7 +9,7 @@ namespace MrgTests
 {
     /// <summary>
     /// Two MariaDB databases made for the tests (source and target, same table layout), reached as
-    /// 009's CDataDBCompact reaches them: through DbCatalog on the ODBC driver "RENRATO-MySQL Unicode".
+    /// renvevex's CDataDBCompact reaches them: through DbCatalog on the ODBC driver "RENRATO-MySQL Unicode".
     /// The server comes from MRG_TEST_DB_HOST (default 127.0.0.1), login renrato/renrato.
     /// </summary>
     public sealed class MariaDbFixture : IDisposable

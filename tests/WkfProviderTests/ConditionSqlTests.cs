@@ -6,7 +6,7 @@ using Xunit;
 namespace WkfProviderTests
 {
     /// <summary>
-    /// The SQL Server (019) and Access (014) providers turn a query's criteria into the WHERE clause
+    /// The SQL Server (wkfmssql) and Access (wkfAccess) providers turn a query's criteria into the WHERE clause
     /// of their dialect; the statements are read from the recording ADO.NET stand-in.
     /// </summary>
     public class ConditionSqlTests

@@ -7,7 +7,7 @@ using Xunit;
 namespace WkfProviderTests
 {
     /// <summary>
-    /// The MySQL data provider (020) mounted the way a workflow host does it: the ini read by
+    /// The MySQL data provider (wkfmysql) mounted the way a workflow host does it: the ini read by
     /// CIniFileHandler, CGenericDPConnector over it, CDataProvideClassFactory choosing the provider
     /// by dbtype; process instances and workitems written to and read from MariaDB.
     /// </summary>

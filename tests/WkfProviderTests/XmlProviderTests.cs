@@ -7,7 +7,7 @@ using Xunit;
 namespace WkfProviderTests
 {
     /// <summary>
-    /// The XML data provider (022) over the activity catalogue at.xml, mounted through the ini
+    /// The XML data provider (wkfxml) over the activity catalogue at.xml, mounted through the ini
     /// (written with CIniFileHandler) and the data provider factory.
     /// </summary>
     public class XmlProviderTests

@@ -3,7 +3,7 @@
 -- parameters, transitions with their conditions). Node types: 1 activity, 2 switch; switch types:
 -- 2 start, 3 end, 4 AND split, 6 XOR split, 8 AND join, 10 XOR join. Activities are automatic
 -- (TRIGGER 1) or human (TRIGGER 0, ROLE) and name the class (ClassID) the activity adaptor creates from
--- Activities.dll, with the parameters and properties the catalogue (022_wkfxml/at.xml) gives them.
+-- Activities.dll, with the parameters and properties the catalogue (wkfxml/at.xml) gives them.
 
 -- 1: start -> Check -> (Check.Level = 'high') Archive -> end, (Check.Level <> 'high') end
 INSERT INTO tblProcessDef (ProcessDefID, ProcDefName, State, Priority, MajorVersion, MinorVersion) VALUES (1, 'Two steps', 2, 0, 1, 0);
