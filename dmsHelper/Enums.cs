@@ -1,8 +1,8 @@
 /*
  * The enumerations of the DMS contracts. The code spells many members several ways; the spellings
  * of one meaning share one value.
- * (Lead: DBFieldTypeEnum, ConditionOperatorEnum, ConditionFieldValueTypeEnum and FieldValueTypeEnum
- * belong to namespace renvevex — LibDmsSvr20/SDKReport name them renvevex.X; renD moves them there.)
+ * (DBFieldTypeEnum, ConditionOperatorEnum, ConditionFieldValueTypeEnum and FieldValueTypeEnum are not
+ * here: they belong to namespace renvevex, where LibDmsSvr20 and SDKReport name them.)
  */
 namespace dmsHelper
 {

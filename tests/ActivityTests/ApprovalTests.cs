@@ -6,7 +6,7 @@ namespace ActivityTests
 {
     public class ApprovalTests
     {
-        // Job 8 (a reviewer's workitem): the details of a repeated format list every document of the process
+        // A reviewer's workitem: the details of a repeated format list every document of the process
         // with the reviewer's answer (the answer is read where it was written, for each document).
         [Fact]
         public void The_repeated_detail_format_lists_each_document_with_the_answer()
@@ -22,7 +22,7 @@ namespace ActivityTests
             Assert.Equal("doc11=True;doc12=True;", Dms.Output(oTask, "DETAILS"));
         }
 
-        // Job 8 (a reviewer's workitem): Review fills the repeated detail format for every document too.
+        // A reviewer's workitem: Review fills the repeated detail format for every document too.
         [Fact]
         public void The_review_details_list_each_document()
         {

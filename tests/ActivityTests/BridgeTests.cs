@@ -78,7 +78,7 @@ namespace ActivityTests
                 "(SELECT IsInWorkflow FROM tblDocument WHERE DocumentID = " + plDocumentID + "))");
         }
 
-        // Job 10: at the process start the DMS document is registered to the workflow and linked, while the
+        // At the process start the DMS document is registered to the workflow and linked, while the
         // process waits for its human task.
         [Fact]
         public void The_document_is_registered_and_linked_at_the_start()
@@ -99,7 +99,7 @@ namespace ActivityTests
             }
         }
 
-        // Job 10: when the human task is done and the process ends, DmsSubscriber unregisters the document.
+        // When the human task is done and the process ends, DmsSubscriber unregisters the document.
         [Fact]
         public void The_document_leaves_the_workflow_at_the_end()
         {

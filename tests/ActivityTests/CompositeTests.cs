@@ -54,7 +54,7 @@ namespace ActivityTests
             }
         }
 
-        // Job 8: the workitems of an approval go to its users, each answers (details in the activity's format);
+        // The workitems of an approval go to its users, each answers (details in the activity's format);
         // when both answered the composite is evaluated, its output stored, and the process goes on to its end,
         // approved or rejected.
         [Fact]
@@ -64,7 +64,7 @@ namespace ActivityTests
             Assert.Equal("134217729 1 1 1 ann:True; 2 0 2 ann:True;bob:False;", Approve("acts_wkf_reject", true, false));
         }
 
-        // Job 8 from the server's start: a Review for a DMS group goes to the group's member users (group 1: admin;
+        // From the server's start: a Review for a DMS group goes to the group's member users (group 1: admin;
         // the service account, its other member, is no user of type 0); the member's answer ends it, the review
         // names its reviewer.
         [Fact]

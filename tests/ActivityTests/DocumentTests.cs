@@ -5,7 +5,7 @@ namespace ActivityTests
 {
     public class DocumentTests
     {
-        // Job 3 from the server's start: Delete removes the process's document from the DMS's lists.
+        // From the server's start: Delete removes the process's document from the DMS's lists.
         [Fact]
         public void A_listed_document_is_deleted()
         {
@@ -16,7 +16,7 @@ namespace ActivityTests
             Assert.Equal("", Dms.Sql("SELECT DocumentID FROM tblDocument WHERE DocumentID = " + lDoc + " AND MarkForDeletion = 0"));
         }
 
-        // Job 3 from the server's start: a document on legal hold is refused by the DMS, and DELETED says so.
+        // From the server's start: a document on legal hold is refused by the DMS, and DELETED says so.
         [Fact]
         public void A_document_on_hold_is_not_deleted_and_DELETED_is_false()
         {
@@ -31,7 +31,7 @@ namespace ActivityTests
             Assert.Equal(lDoc.ToString(), Dms.Sql("SELECT DocumentID FROM tblDocument WHERE DocumentID = " + lDoc + " AND MarkForDeletion = 0"));
         }
 
-        // Job 3 from the server's start: ExportToFolder exports every listed document (not only the last one) into
+        // From the server's start: ExportToFolder exports every listed document (not only the last one) into
         // the folder, and with EXPORT_DATA each document's data beside it as XML.
         [Fact]
         public void Every_listed_document_is_exported_with_its_data()

@@ -17,7 +17,7 @@ namespace ActivityTests
             }
         }
 
-        // Job 6 from the server's start: GetFieldValue reads a document's text and numeric fields and the process's
+        // From the server's start: GetFieldValue reads a document's text and numeric fields and the process's
         // own parameters.
         [Fact]
         public void Text_and_numeric_fields_of_the_document_and_the_process_are_read()
@@ -29,7 +29,7 @@ namespace ActivityTests
             Assert.Equal("ann", Get("Activities.GetFieldValue", sObject, "FIELDNAME", "process.Requester", "process.Requester", "ann"));
         }
 
-        // Job 6 from the server's start: SetFieldValue writes the task's value into the document's text field; the
+        // From the server's start: SetFieldValue writes the task's value into the document's text field; the
         // typed Get activities read a numeric and a date-time field of it.
         [Fact]
         public void A_text_field_is_set_and_numeric_and_date_fields_are_read()
@@ -45,7 +45,7 @@ namespace ActivityTests
                 Get("Activities.GetDateTimeFieldValue", sObject, "FIELDNAME", "self.Created Date"))).Date);
         }
 
-        // Job 6 from the server's start: a parent field (a dotted name) of a document that has no parent data item
+        // From the server's start: a parent field (a dotted name) of a document that has no parent data item
         // is set nowhere, not in the document's own field of that name.
         [Fact]
         public void A_parent_field_of_a_document_without_parent_is_not_set_on_the_document()
@@ -57,7 +57,7 @@ namespace ActivityTests
             Assert.Equal("actS no parent", Dms.Sql("SELECT DocumentTitle FROM tblDocument WHERE DocumentID = " + lDoc));
         }
 
-        // Job 6 from the server's start: a yes/no field (of a data item: a custom entity made through the SDK) changed
+        // From the server's start: a yes/no field (of a data item: a custom entity made through the SDK) changed
         // by Change (the property's value), read by Get and set by Set (the task's value); a text field changed by Change.
         [Fact]
         public void A_yes_no_field_is_changed_read_and_set()

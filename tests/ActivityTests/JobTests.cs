@@ -5,7 +5,7 @@ namespace ActivityTests
 {
     public class JobTests
     {
-        // Job 9 from the server's start: EndWorkflow queues its DMS job (a workflow job with its metadata naming the
+        // From the server's start: EndWorkflow queues its DMS job (a workflow job with its metadata naming the
         // process and task) and hands back its ID.
         [Fact]
         public void EndWorkflow_queues_the_job_of_its_task()
@@ -21,7 +21,7 @@ namespace ActivityTests
             }
         }
 
-        // Job 9 from the server's start: Wait counts its day from the task's start (STARTING_FROM empty), so the
+        // From the server's start: Wait counts its day from the task's start (STARTING_FROM empty), so the
         // process stays at the Wait with its job queued.
         [Fact]
         public void Wait_run_by_the_server_waits_a_day_from_the_task_start()

@@ -18,7 +18,7 @@ namespace ActivityTests
             "INSERT INTO tblTransitions (FKProcDefinitionID, TransitionID, TransitionProcDefID, FromNodeType, FKFromNodeID, ToNodeType, FKToNodeID, TransitionCondition) VALUES " +
             "(70, 71, 'T71', 2, 701, 1, 71, NULL), (70, 72, 'T72', 1, 71, 2, 702, NULL);";
 
-        // Job 7: the Notify activity of a process run by the server saves and sends an internal message to
+        // The Notify activity of a process run by the server saves and sends an internal message to
         // the listed user and e-mails it to the SMTP sink.
         [Fact]
         public void A_user_gets_an_internal_message_and_an_email()
@@ -48,7 +48,7 @@ namespace ActivityTests
             }
         }
 
-        // Job 7 from the server's start: a message body with a template and a plain brace of its own is filled in
+        // From the server's start: a message body with a template and a plain brace of its own is filled in
         // and the brace kept, not the activity stopped.
         [Fact]
         public void A_template_message_with_a_plain_brace_is_filled_in()
@@ -63,7 +63,7 @@ namespace ActivityTests
             }
         }
 
-        // Job 7: a repeated expression with a count (no loop object) repeats its variables' values in the message.
+        // A repeated expression with a count (no loop object) repeats its variables' values in the message.
         [Fact]
         public void A_repeated_expression_with_a_count_fills_its_values()
         {

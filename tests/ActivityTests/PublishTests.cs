@@ -6,7 +6,7 @@ namespace ActivityTests
 {
     public class PublishTests
     {
-        // Job 3 from the server's start: a draft made through the DMS's own API (a negative ID) is published by
+        // From the server's start: a draft made through the DMS's own API (a negative ID) is published by
         // the Publish activity of a process that lists it; the document is then no draft.
         [Fact]
         public void A_listed_draft_is_published()

@@ -17,7 +17,7 @@ namespace ActivityTests
             return Dms.Sql("SELECT CONCAT(DocState, ' vital=', IsVital) FROM tblDocument WHERE DocumentID = " + plDocumentID);
         }
 
-        // Job 1 from the server's start: the records marks of the process's document, each seen in the DMS.
+        // From the server's start: the records marks of the process's document, each seen in the DMS.
         [Fact]
         public void Documents_are_marked_and_unmarked_as_vital_record_and_archived()
         {
@@ -41,7 +41,7 @@ namespace ActivityTests
             return Dms.Sql("SELECT OnHold FROM tblDocument WHERE DocumentID = " + plDocumentID);
         }
 
-        // Job 2 from the server's start: a legal hold put on the process's documents and reset again.
+        // From the server's start: a legal hold put on the process's documents and reset again.
         [Fact]
         public void Documents_are_put_on_hold_and_released()
         {

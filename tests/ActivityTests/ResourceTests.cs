@@ -45,7 +45,7 @@ namespace ActivityTests
             Assert.False(oMgr.IsMemberOf("1", "dms.group", "Administrators", "6", "dms.user", "f"));
         }
 
-        // Jobs 7/8: with the DMS service a group's members are read from the DMS (its users of type 0: admin, not
+        // With the DMS service a group's members are read from the DMS (its users of type 0: admin, not
         // the service account), for membership and for allocation.
         [Fact]
         public void A_group_is_expanded_to_its_users_from_the_DMS()

@@ -19,7 +19,7 @@ namespace ActivityTests
                 " AND EntityTypeCode = 2 ORDER BY PrincipalType, PrincipalID").Replace("\n", ";");
         }
 
-        // Job 4 from the server's start: a document shared with a user (modify: every permission together) and a group (read and delete).
+        // From the server's start: a document shared with a user (modify: every permission together) and a group (read and delete).
         [Fact]
         public void Documents_are_shared_with_a_user_and_a_group()
         {
@@ -36,7 +36,7 @@ namespace ActivityTests
             Assert.Equal("1:1 " + (int)(PermissionEnum.Read | PermissionEnum.Delete), Aces(lDoc2));
         }
     
-        // Job 4 from the server's start: ApplySecurityLabel puts the named security label on the process's document.
+        // From the server's start: ApplySecurityLabel puts the named security label on the process's document.
         [Fact]
         public void The_named_security_label_is_applied()
         {
@@ -54,7 +54,7 @@ namespace ActivityTests
             Assert.Equal(lLabel.ToString(), Dms.Sql("SELECT SecurityLabelID FROM tblDocument WHERE DocumentID = " + lDoc));
         }
 
-        // Job 4: a document shared with a role is shared with the role's member users of type 0 (role 1: admin;
+        // A document shared with a role is shared with the role's member users of type 0 (role 1: admin;
         // its other member, the service account dmsservice, is of type 1).
         [Fact]
         public void A_role_is_shared_as_its_member_users()

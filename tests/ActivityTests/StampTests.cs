@@ -29,7 +29,7 @@ namespace ActivityTests
             return aAll;
         }
 
-        // Job 5 from the server's start: Autostamp puts the named stamp on page 1 of the process's document.
+        // From the server's start: Autostamp puts the named stamp on page 1 of the process's document.
         [Fact]
         public void The_named_stamp_is_put_on_the_document()
         {
@@ -45,7 +45,7 @@ namespace ActivityTests
             Assert.Equal("1 " + lStamp, Annotations(lDoc));
         }
 
-        // Job 5: a rejected signature (SIGN false) signs nothing.
+        // A rejected signature (SIGN false) signs nothing.
         [Fact]
         public void A_rejected_signature_signs_nothing()
         {
@@ -59,7 +59,7 @@ namespace ActivityTests
             Assert.Equal("", Annotations(lRejected));
         }
 
-        // Job 5 from the server's start: the signer's workitem, completed with SIGN, puts the user's signature
+        // From the server's start: the signer's workitem, completed with SIGN, puts the user's signature
         // stamp (StampTypeMask 1) on the process's document.
         [Fact]
         public void An_accepted_signature_puts_the_signature_stamp_on()

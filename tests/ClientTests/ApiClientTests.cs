@@ -9,7 +9,7 @@ using Xunit;
 
 namespace ClientTests
 {
-    /// <summary>Job 1: the API client (ApiClientBase) against the REST stand-in started here on 127.0.0.1.</summary>
+    /// <summary>The API client (ApiClientBase) against the REST stand-in started here on 127.0.0.1.</summary>
     public class ApiClientTests : IDisposable
     {
         private readonly ApiStandInServer moServer;

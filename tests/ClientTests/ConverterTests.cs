@@ -7,7 +7,7 @@ using Xunit;
 
 namespace ClientTests
 {
-    /// <summary>Jobs 4 and 5: the converter programs RENRATODMSConverter and OfficeFileToPDFConvertor, run under Mono as RenratoDmsDocumentRetrieval starts them.</summary>
+    /// <summary>The converter programs RENRATODMSConverter and OfficeFileToPDFConvertor, run under Mono as RenratoDmsDocumentRetrieval starts them.</summary>
     public class ConverterTests : IDisposable
     {
         private readonly string msDir = Path.Combine(Path.GetTempPath(), "convertertests-" + Guid.NewGuid().ToString("N"));

@@ -28,7 +28,7 @@ namespace ClientTests
         }
     }
 
-    /// <summary>Job 7: metadata XML of a file through RenratoExtractor's MetadataManager.</summary>
+    /// <summary>Metadata XML of a file through RenratoExtractor's MetadataManager.</summary>
     public class MetadataTests : IDisposable
     {
         private readonly string msDir = Path.Combine(Path.GetTempPath(), "metadatatests-" + Guid.NewGuid().ToString("N"));

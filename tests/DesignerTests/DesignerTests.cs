@@ -132,7 +132,7 @@ namespace DesignerTests
             return laConditions.ToArray();
         }
 
-        // Job 1: the catalogue lists its categories and templates; a category and a template are added,
+        // The catalogue lists its categories and templates; a category and a template are added,
         // changed and deleted.
         [Fact]
         public void CatalogueCategoriesAndTemplatesAreListedAddedChangedAndDeleted()
@@ -205,7 +205,7 @@ namespace DesignerTests
             }
         }
 
-        // Job 1: a saved template whose class ID is changed twice is saved under the last one.
+        // A saved template whose class ID is changed twice is saved under the last one.
         [Fact]
         public void TemplateClassIDChangedTwiceIsSaved()
         {
@@ -233,7 +233,7 @@ namespace DesignerTests
             }
         }
 
-        // Job 2: a definition with activities, switches, conditions, process and activity parameters and
+        // A definition with activities, switches, conditions, process and activity parameters and
         // properties is saved, loaded back by a second designer and deleted.
         [Fact]
         public void DefinitionIsSavedLoadedAndDeleted()
@@ -262,7 +262,7 @@ namespace DesignerTests
             Assert.False(Mount().WorkflowDefinitions().Exist(loDef.ID.ToString()));
         }
 
-        // Job 3: publishing checks the composite activities' THRESHOLD / MAX_RESOURCE_TO_BE_ALLOCATED /
+        // Publishing checks the composite activities' THRESHOLD / MAX_RESOURCE_TO_BE_ALLOCATED /
         // MIN_RESPONSE_TO_RECEIVE / ROLE and the ROLE of manual atomic ones (TRIGGER 0).
         [Fact]
         public void PublishChecksTheActivities()
@@ -317,7 +317,7 @@ namespace DesignerTests
             Assert.True(PublishWith(loDesigner, "Archive", "TRIGGER", 0, "ROLE", "Records"));
         }
 
-        // Job 4: a saved definition exported to XML and imported back is the same definition.
+        // A saved definition exported to XML and imported back is the same definition.
         [Fact]
         public void DefinitionIsExportedAndImported()
         {

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DmsAdminTests
 {
-    /// <summary>Job 4: audited events are configured, performed and read back from the audit trail.</summary>
+    /// <summary>Audited events are configured, performed and read back from the audit trail.</summary>
     public class AuditTests
     {
         private const int USER_ADD_EVENT = 4;   // tblAuditEvent row of event code 2006 (user added)

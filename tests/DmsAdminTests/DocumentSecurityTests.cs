@@ -6,7 +6,7 @@ using Xunit;
 namespace DmsAdminTests
 {
     /// <summary>
-    /// Job 3: who may see a document. The test user's role opens the data DB and views documents at
+    /// Who may see a document. The test user's role opens the data DB and views documents at
     /// the "shared" level only, so the user sees a document of the administrator once it is shared
     /// with the user or labelled with a label whose entries grant the user the view permission, and
     /// no longer once it is restricted for the user.

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace DmsAdminTests
 {
-    /// <summary>Job 1: users, groups, roles, membership and passwords under the password policy.</summary>
+    /// <summary>Users, groups, roles, membership and passwords under the password policy.</summary>
     public class PrincipalTests
     {
         [Fact]
@@ -181,7 +181,7 @@ namespace DmsAdminTests
         }
     }
 
-    /// <summary>Job 2: system privileges granted to and revoked from a role decide what its user may do.</summary>
+    /// <summary>System privileges granted to and revoked from a role decide what its user may do.</summary>
     public class PrivilegeTests
     {
         private static CGroup Group(string psName)

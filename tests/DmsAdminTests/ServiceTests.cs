@@ -8,7 +8,7 @@ using Xunit;
 namespace DmsAdminTests
 {
     /// <summary>
-    /// Job 5: file templates, reminders, client cache items, the workflow log of a document, and a
+    /// File templates, reminders, client cache items, the workflow log of a document, and a
     /// custom entity defined on the ID of a deleted one.
     /// </summary>
     public class ServiceTests

@@ -6,7 +6,7 @@ using Xunit;
 namespace DmsAdminTests
 {
     /// <summary>
-    /// Job 6: Windows authentication. The licence entry "activedirectory" decides whether the
+    /// Windows authentication. The licence entry "activedirectory" decides whether the
     /// authentication-mode policy may choose it; without a licence key it is denied, so logins stay
     /// with the application's own authentication. The Windows adaptor itself runs against the
     /// advapi32 stand-in, which maps no account.

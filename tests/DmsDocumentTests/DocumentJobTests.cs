@@ -1,4 +1,4 @@
-// Jobs 1-8 of issue 9 from the SDK's own start (as examples/SdkExample does): login as admin through
+// From the SDK's own start (as examples/SdkExample does): login as admin through
 // CAuthenticationManager with the repository's config folder (multi-user.gdx names the master DB that
 // install.sh loads), mount data DB 1, then the document, folder, tag, comment, annotation, link and
 // indexing managers on a Windows-folder file store in the temp folder; FTP and S3 stores on the
@@ -109,7 +109,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job1_AddDocumentWithFile_RetrieveFileAndProperties()
+        public void AddDocumentWithFile_RetrieveFileAndProperties()
         {
             CDocument loDoc = moDms.AddDocument("job 1", "first version text");
             Assert.NotNull(loDoc);
@@ -121,7 +121,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job2_CheckOutCheckInVersions_UndoCheckOut()
+        public void CheckOutCheckInVersions_UndoCheckOut()
         {
             CDocumentManager loDocMgr = moDms.Docs();
             CDocument loDoc = moDms.AddDocument("job 2", "first version text");
@@ -153,7 +153,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job3_PublishDraft_ChangeState()
+        public void PublishDraft_ChangeState()
         {
             CDocumentManager loDocMgr = moDms.Docs();
             CDocument loDraft = loDocMgr.CreateTypedDocument((int)EntityTypeCodeEnum.DraftDocument);
@@ -177,7 +177,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job3_DocumentTypeWithTwoFields_TypedDocumentAndDraft()
+        public void DocumentTypeWithTwoFields_TypedDocumentAndDraft()
         {
             // A document type with two fields, created through the schema manager as the SDK would.
             CEntity loType = new CEntity();
@@ -237,7 +237,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job3_DocumentType_TagLinksJoinOnTheirKeyFields()
+        public void DocumentType_TagLinksJoinOnTheirKeyFields()
         {
             // A new document type's tag relationships join the tag link table on its object and
             // tag fields, not on whichever field the lookup returned first.
@@ -260,7 +260,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job4_Delete_WithoutRecycleBin_MissingAndVital()
+        public void Delete_WithoutRecycleBin_MissingAndVital()
         {
             CDocumentManager loDocMgr = moDms.Docs();
             CDocument loDoc = moDms.AddDocument("job 4", "to delete");
@@ -278,7 +278,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job4_DeleteTypedDocument_TagLinksAndCommentsGoWithIt()
+        public void DeleteTypedDocument_TagLinksAndCommentsGoWithIt()
         {
             CEntity loType = new CEntity();
             loType.Name = "docS del " + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -312,7 +312,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job5_VirtualFolders_LinkUnlinkList()
+        public void VirtualFolders_LinkUnlinkList()
         {
             CVirtualFolderManager loVFMgr = new CVirtualFolderManager { DB = moDms.DB };
             CVirtualFolder loFolder = new CVirtualFolder { Name = "job 5 " + Guid.NewGuid().ToString("N").Substring(0, 6) };
@@ -329,7 +329,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job5_FolderListsItsDocuments_UnlinkedOneAfterTheOther()
+        public void FolderListsItsDocuments_UnlinkedOneAfterTheOther()
         {
             CVirtualFolderManager loVFMgr = new CVirtualFolderManager { DB = moDms.DB };
             int liFolder = loVFMgr.Save(new CVirtualFolder { Name = "job 5 list " + Guid.NewGuid().ToString("N").Substring(0, 6) });
@@ -348,7 +348,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job6_FtpAndS3Stores_ThroughTheFileStoreManager()
+        public void FtpAndS3Stores_ThroughTheFileStoreManager()
         {
             CDocumentManager loDocMgr = moDms.Docs();
             CFileStoreManager loFSMgr = new CFileStoreManager { DB = moDms.DB };
@@ -395,7 +395,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job7_CommentsTagsAnnotationsStampsLinks()
+        public void CommentsTagsAnnotationsStampsLinks()
         {
             CDocumentManager loDocMgr = moDms.Docs();
             CDocument loDoc = moDms.AddDocument("job 7", "annotated");
@@ -447,7 +447,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job7_StampImageReadBackWhole()
+        public void StampImageReadBackWhole()
         {
             // The image blob comes back from the data DB byte for byte ("stamp" is 10 bytes of UTF-16).
             CAnnotationManager loAnnotations = new CAnnotationManager { DB = moDms.DB };
@@ -461,7 +461,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job7_TagAndRelatedDocumentOnADataItem()
+        public void TagAndRelatedDocumentOnADataItem()
         {
             // A data entity of its own (admin's role 1 gets its privileges), seen by a new mount.
             CEntity loEntity = new CEntity();
@@ -514,7 +514,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job7_TagsOfADraft()
+        public void TagsOfADraft()
         {
             CDocumentManager loDocMgr = moDms.Docs();
             CDocument loDraft = loDocMgr.CreateTypedDocument((int)EntityTypeCodeEnum.DraftDocument);
@@ -530,7 +530,7 @@ namespace DmsDocumentTests
         }
 
         [Fact]
-        public void Job8_TextExtractionOfPlainText()
+        public void TextExtractionOfPlainText()
         {
             CDBRegistry loRegistry = moDms.DB.Registry;
             loRegistry.SetDBRegistryKey(DBRegKeysEnum.dbrkFulltextSearchFlag, "1");

@@ -1,4 +1,4 @@
-// Job 6 of issue 9: put/get/move files through the file store adaptors that CFileStore mounts
+// Put/get/move files through the file store adaptors that CFileStore mounts
 // (Windows folder, FTP on the vsftpd that install.sh starts, S3 on moto's server that install.sh
 // starts). Endpoints: DMS_FTP_PORT (2121) and DMS_S3_PORT (5000) on 127.0.0.1, as install.sh sets them.
 using System;

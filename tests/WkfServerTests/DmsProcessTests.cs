@@ -11,7 +11,7 @@ namespace WkfServerTests
     /// </summary>
     public class DmsProcessTests
     {
-        // Job 3: a human task allocated to a DMS group and a DMS role gets one workitem per member (read from the DMS
+        // A human task allocated to a DMS group and a DMS role gets one workitem per member (read from the DMS
         // by the resource manager); one member completes it, the others' workitems are skipped, the process goes on.
         [Fact]
         public void HumanTaskOfAGroupAndARoleGoesToTheirMembers()
@@ -50,7 +50,7 @@ namespace WkfServerTests
             Assert.Equal(ProcessTests.CLOSE_COMPLETED, ProcessTests.ProcessState(sIni, sID));
         }
 
-        // Job 7: a process started by a DMS user (@1:admin) on a DMS document is logged in the DMS with its initiator
+        // A process started by a DMS user (@1:admin) on a DMS document is logged in the DMS with its initiator
         // and the document is in the workflow; when its human task is done the process ends and the bridge
         // unregisters it cleanly.
         [Fact]

@@ -6,7 +6,7 @@ namespace WkfServerTests
 {
     public class NotificationTests
     {
-        // Job 6: a message with an attachment is saved, sent internally and e-mailed to the SMTP sink.
+        // A message with an attachment is saved, sent internally and e-mailed to the SMTP sink.
         [Fact]
         public void MessageWithAttachmentIsSavedSentAndMailed()
         {

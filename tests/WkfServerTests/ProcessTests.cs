@@ -49,7 +49,7 @@ namespace WkfServerTests
             return Regex.Match(Run(psIni, "tasks " + psID).Output, "^task ([0-9]+) activity=" + psActivity + " state=([0-9]+)", RegexOptions.Multiline);
         }
 
-        // Job 2: an instance of a published definition with two automatic activities and a condition
+        // An instance of a published definition with two automatic activities and a condition
         // (Check.Level = 'high', the value Check leaves) runs to its end; state and parameters read back.
         [Fact]
         public void ProcessRunsThroughTwoAutomaticActivitiesToItsEnd()
@@ -107,7 +107,7 @@ namespace WkfServerTests
             Assert.Contains("error no process 1", Run(sIni, "show 1").Output);
         }
 
-        // Job 3: a human task gets one workitem per allocated resource; one completes it (one response is
+        // A human task gets one workitem per allocated resource; one completes it (one response is
         // needed), the other workitem is skipped and the process goes on to its end.
         [Fact]
         public void HumanTaskIsCompletedByOneOfItsResources()
@@ -132,7 +132,7 @@ namespace WkfServerTests
                 Run(sIni, "complete " + oAnn.Groups[1].Value).Output);
         }
 
-        // Job 4: an XOR split takes the one transition whose condition holds; at the XOR join only pending
+        // An XOR split takes the one transition whose condition holds; at the XOR join only pending
         // tasks of the split are skipped, the one that ran stays completed.
         [Fact]
         public void XorSplitChoosesByCondition()
@@ -144,7 +144,7 @@ namespace WkfServerTests
             Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
         }
 
-        // Job 4: an AND split opens both paths; the AND join goes on only when both are done (Left waits
+        // An AND split opens both paths; the AND join goes on only when both are done (Left waits
         // until it is skipped).
         [Fact]
         public void AndJoinWaitsForBothPaths()
@@ -160,7 +160,7 @@ namespace WkfServerTests
             Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
         }
 
-        // Job 4: an XOR join goes on with the first path of an AND split that reaches it; the task still
+        // An XOR join goes on with the first path of an AND split that reaches it; the task still
         // pending on the other path is skipped, the one that ran stays completed.
         [Fact]
         public void XorJoinSkipsOnlyThePendingTasksOfItsSplit()
@@ -172,7 +172,7 @@ namespace WkfServerTests
             Assert.Equal(CLOSE_COMPLETED, ProcessState(sIni, sID));
         }
 
-        // Job 5: pause, resume and terminate a process instance.
+        // Pause, resume and terminate a process instance.
         [Fact]
         public void PauseResumeTerminate()
         {
@@ -190,7 +190,7 @@ namespace WkfServerTests
             Assert.Equal(CLOSE_TERMINATED, ProcessState(sIni, sID));
         }
 
-        // Job 5: skipping the waiting activity lets the process go on to its end; a closed activity
+        // Skipping the waiting activity lets the process go on to its end; a closed activity
         // instance is not skipped again.
         [Fact]
         public void SkippedActivityLetsTheProcessGoOn()
@@ -209,7 +209,7 @@ namespace WkfServerTests
             Assert.Contains("error Activity instance " + oHold.Groups[1].Value + " is not open", Run(sIni, "skip " + oHold.Groups[1].Value).Output);
         }
 
-        // Job 7: the DMS bridge's subscriber (the ini's [Subscribers]) is called at process start and before
+        // The DMS bridge's subscriber (the ini's [Subscribers]) is called at process start and before
         // the end (its events), not after the end.
         [Fact]
         public void SubscriberIsCalledAtStartAndEnd()

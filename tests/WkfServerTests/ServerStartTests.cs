@@ -5,7 +5,7 @@ namespace WkfServerTests
 {
     public class ServerStartTests
     {
-        // Job 1: the server starts from its ini on MariaDB and answers from the workflow database.
+        // The server starts from its ini on MariaDB and answers from the workflow database.
         [Fact]
         public void ServerStartsFromItsIniOnMariaDB()
         {
@@ -16,7 +16,7 @@ namespace WkfServerTests
             Assert.Contains("error no process 999999", oRun.Output);
         }
 
-        // Job 1: a dbtype that no data provider serves is reported and the server does not start.
+        // A dbtype that no data provider serves is reported and the server does not start.
         [Fact]
         public void WrongDbTypeIsReported()
         {
