@@ -63,7 +63,7 @@ namespace renvevex
                 // The builder starts as the incoming FROM clause, and each join replaces it with a
                 // new builder whose text wraps the previous clause in parentheses. This builds the
                 // left-nested shape Access needs when a query has more than one join.
-                StringBuilder _Objectsb = new StringBuilder(psFromClause);
+                StringBuilder loFromBuilder = new StringBuilder(psFromClause);
             
                 foreach (CJoinExpression loJoin in poJoins)
                 {
@@ -212,8 +212,8 @@ namespace renvevex
                                 // multi-table document group can stand as one join operand. The ON
                                 // clause compares the primary alias with the related counter
                                 // alias, which equals RelatedEntitySchemaName plus plCtr.
-                                _Objectsb = new StringBuilder("(" + _Objectsb.ToString() + " INNER JOIN (" + lsFrom + ")");
-                                _Objectsb.Append(" ON (" + lsPrimaryEntityAlias + "." + relationView.PrimaryAttributeSchemaName + " = " + relationView.RelatedEntitySchemaName + plCtr + "." + relationView.RelatedAttributeSchemaName);
+                                loFromBuilder = new StringBuilder("(" + loFromBuilder.ToString() + " INNER JOIN (" + lsFrom + ")");
+                                loFromBuilder.Append(" ON (" + lsPrimaryEntityAlias + "." + relationView.PrimaryAttributeSchemaName + " = " + relationView.RelatedEntitySchemaName + plCtr + "." + relationView.RelatedAttributeSchemaName);
                                 // An optional fixed condition from the relation is appended to the
                                 // ON clause. The column is qualified by whichever table the
                                 // relation names as its owner, and the operator and the raw value
@@ -222,14 +222,14 @@ namespace renvevex
                                 {
                                     if (relationView.PICEntitySchemaName.ToLower() == lsRelatedEntityName.ToLower())
                                     {
-                                        _Objectsb.Append(" AND " + relationView.RelatedEntitySchemaName + plCtr + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + relationView.RelatedEntitySchemaName + plCtr + "." + relationView.PICAttributeSchemaName);
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsPrimaryEntityAlias + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsPrimaryEntityAlias + "." + relationView.PICAttributeSchemaName);
                                     }
-                                    _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
-                                    _Objectsb.Append(relationView.PIConditionValue);
+                                    loFromBuilder.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
+                                    loFromBuilder.Append(relationView.PIConditionValue);
                                 }
             
                                 CMSAccessConditionBuilder loWhereClauseBuilder = new CMSAccessConditionBuilder();
@@ -243,18 +243,18 @@ namespace renvevex
                                 // or skipped when empty.
                                 if (isMD)
                                 {
-                                    _Objectsb.Append("))");
+                                    loFromBuilder.Append("))");
                                     lsJoinClause = lsCondition;
                                 }
                                 else
                                 {
                                     if (string.IsNullOrEmpty(lsCondition))
                                     {
-                                        _Objectsb.Append("))");
+                                        loFromBuilder.Append("))");
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsCondition + "))");
+                                        loFromBuilder.Append(" AND " + lsCondition + "))");
                                     }
                                 }
                             }
@@ -262,20 +262,20 @@ namespace renvevex
                             {
                                 // Plain direct join for non-document entities, for example "(A
                                 // INNER JOIN B AS B1 ON (A.x = B1.y))" with plCtr 1.
-                                _Objectsb = new StringBuilder("(" + _Objectsb.ToString() + " INNER JOIN " + lsFrom);
-                                _Objectsb.Append(" ON (" + lsPrimaryEntityAlias + "." + relationView.PrimaryAttributeSchemaName + " = " + lsRelatedEntityAlias + "." + relationView.RelatedAttributeSchemaName);
+                                loFromBuilder = new StringBuilder("(" + loFromBuilder.ToString() + " INNER JOIN " + lsFrom);
+                                loFromBuilder.Append(" ON (" + lsPrimaryEntityAlias + "." + relationView.PrimaryAttributeSchemaName + " = " + lsRelatedEntityAlias + "." + relationView.RelatedAttributeSchemaName);
                                 if (relationView.HasPrimaryToRelatedCondition)
                                 {
                                     if (relationView.PICEntitySchemaName.ToLower() == lsRelatedEntityName.ToLower())
                                     {
-                                        _Objectsb.Append(" AND " + lsRelatedEntityAlias + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsRelatedEntityAlias + "." + relationView.PICAttributeSchemaName);
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsPrimaryEntityAlias + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsPrimaryEntityAlias + "." + relationView.PICAttributeSchemaName);
                                     }
-                                    _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
-                                    _Objectsb.Append(relationView.PIConditionValue);
+                                    loFromBuilder.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
+                                    loFromBuilder.Append(relationView.PIConditionValue);
                                 }
                                 CMSAccessConditionBuilder loWhereClauseBuilder = new CMSAccessConditionBuilder();
                                 // Here the criteria builder gets the related alias, so the
@@ -283,11 +283,11 @@ namespace renvevex
                                 lsCondition = loWhereClauseBuilder.ToStringHashCode((IPersistContext)poDB, loJoin.Criteria, poParameters, entityObject, lsRelatedEntityAlias);
                                 if (string.IsNullOrEmpty(lsCondition))
                                 {
-                                    _Objectsb.Append("))");
+                                    loFromBuilder.Append("))");
                                 }
                                 else
                                 {
-                                    _Objectsb.Append(" AND " + lsCondition + "))");
+                                    loFromBuilder.Append(" AND " + lsCondition + "))");
                                 }
                             }
                         }
@@ -302,8 +302,8 @@ namespace renvevex
                             // First hop: the primary table joins the intersect table on the
                             // primary attribute and the intersect's primary-side attribute. This
                             // join is closed at once, before the related table is added.
-                            _Objectsb = new StringBuilder("(" + _Objectsb.ToString() + " INNER JOIN " + lsIntersectName + " AS " + lsIntersectAlias);
-                            _Objectsb.Append(" ON (" + lsPrimaryEntityAlias + "." + relationView.PrimaryAttributeSchemaName + " = " + lsIntersectAlias + "." + relationView.PIAttributeSchemaName);
+                            loFromBuilder = new StringBuilder("(" + loFromBuilder.ToString() + " INNER JOIN " + lsIntersectName + " AS " + lsIntersectAlias);
+                            loFromBuilder.Append(" ON (" + lsPrimaryEntityAlias + "." + relationView.PrimaryAttributeSchemaName + " = " + lsIntersectAlias + "." + relationView.PIAttributeSchemaName);
                             
                             // The primary-to-intersect condition goes on the intersect alias when
                             // the intersect table owns the column, and on the primary alias
@@ -312,16 +312,16 @@ namespace renvevex
                             {
                                 if (relationView.PICEntitySchemaName.ToLower() == lsIntersectName.ToLower())
                                 {
-                                    _Objectsb.Append(" AND " + lsIntersectAlias + "." + relationView.PICAttributeSchemaName);
+                                    loFromBuilder.Append(" AND " + lsIntersectAlias + "." + relationView.PICAttributeSchemaName);
                                 }
                                 else
                                 {
-                                    _Objectsb.Append(" AND " + lsPrimaryEntityAlias + "." + relationView.PICAttributeSchemaName);
+                                    loFromBuilder.Append(" AND " + lsPrimaryEntityAlias + "." + relationView.PICAttributeSchemaName);
                                 }
-                                _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
-                                _Objectsb.Append(relationView.PIConditionValue);
+                                loFromBuilder.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
+                                loFromBuilder.Append(relationView.PIConditionValue);
                             }
-                            _Objectsb.Append("))");
+                            loFromBuilder.Append("))");
 
                             // Second hop for document entities, with the same three tests used for
                             // direct relations to decide on isMD. Here the related-to-intersect
@@ -385,20 +385,20 @@ namespace renvevex
                                 // The related side joins the intersect alias on the intersect's
                                 // related-side attribute, with an optional related-to-intersect
                                 // condition.
-                                _Objectsb = new StringBuilder("(" + _Objectsb.ToString() + " INNER JOIN " + lsFrom);
-                                _Objectsb.Append(" ON (" + lsIntersectAlias + "." + relationView.RIAttributeSchemaName + " = " + relationView.RelatedEntitySchemaName + plCtr + "." + relationView.RelatedAttributeSchemaName);
+                                loFromBuilder = new StringBuilder("(" + loFromBuilder.ToString() + " INNER JOIN " + lsFrom);
+                                loFromBuilder.Append(" ON (" + lsIntersectAlias + "." + relationView.RIAttributeSchemaName + " = " + relationView.RelatedEntitySchemaName + plCtr + "." + relationView.RelatedAttributeSchemaName);
                                 if (relationView.HasRelatedToIntersectCondition)
                                 {
                                     if (relationView.RICEntitySchemaName.ToLower() == lsRelatedEntityName.ToLower())
                                     {
-                                        _Objectsb.Append(" AND " + lsRelatedEntityName + plCtr + "." + relationView.RICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsRelatedEntityName + plCtr + "." + relationView.RICAttributeSchemaName);
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsIntersectAlias + "." + relationView.RICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsIntersectAlias + "." + relationView.RICAttributeSchemaName);
                                     }
-                                    _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.RIConditionOp));
-                                    _Objectsb.Append(relationView.RIConditionValue);
+                                    loFromBuilder.Append(moddmsHelper.ConditionOperatorToString(relationView.RIConditionOp));
+                                    loFromBuilder.Append(relationView.RIConditionValue);
                                 }
                                 CMSAccessConditionBuilder loWhereClauseBuilder = new CMSAccessConditionBuilder();
                                 // As in the direct case, the counter string goes to the builder
@@ -408,18 +408,18 @@ namespace renvevex
                                 lsCondition = loWhereClauseBuilder.ToStringHashCode((IPersistContext)poDB, loJoin.Criteria, poParameters, entityObject, plCtr + "");
                                 if (isMD == true)
                                 {
-                                    _Objectsb.Append("))");
+                                    loFromBuilder.Append("))");
                                     lsJoinClause = lsCondition;
                                 }
                                 else
                                 {
                                     if (string.IsNullOrEmpty(lsCondition))
                                     {
-                                        _Objectsb.Append("))");
+                                        loFromBuilder.Append("))");
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsCondition + "))");
+                                        loFromBuilder.Append(" AND " + lsCondition + "))");
                                     }
                                 }
                             }
@@ -428,30 +428,30 @@ namespace renvevex
                                 // Non-document second hop: the related table joins under its
                                 // counter alias, and the criteria are qualified by that alias and
                                 // ANDed into the ON clause.
-                                _Objectsb = new StringBuilder("(" + _Objectsb.ToString() + " INNER JOIN " + lsRelatedEntityName + " AS " + lsRelatedEntityAlias);
-                                _Objectsb.Append(" ON (" + lsIntersectAlias + "." + relationView.RIAttributeSchemaName + " = " + lsRelatedEntityAlias + "." + relationView.RelatedAttributeSchemaName);
+                                loFromBuilder = new StringBuilder("(" + loFromBuilder.ToString() + " INNER JOIN " + lsRelatedEntityName + " AS " + lsRelatedEntityAlias);
+                                loFromBuilder.Append(" ON (" + lsIntersectAlias + "." + relationView.RIAttributeSchemaName + " = " + lsRelatedEntityAlias + "." + relationView.RelatedAttributeSchemaName);
                                 if (relationView.HasRelatedToIntersectCondition)
                                 {
                                     if (relationView.RICEntitySchemaName.ToLower() == lsIntersectName.ToLower())
                                     {
-                                        _Objectsb.Append(" AND " + lsIntersectAlias + "." + relationView.RICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsIntersectAlias + "." + relationView.RICAttributeSchemaName);
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsRelatedEntityAlias + "." + relationView.RICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsRelatedEntityAlias + "." + relationView.RICAttributeSchemaName);
                                     }
-                                    _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.RIConditionOp));
-                                    _Objectsb.Append(relationView.RIConditionValue);
+                                    loFromBuilder.Append(moddmsHelper.ConditionOperatorToString(relationView.RIConditionOp));
+                                    loFromBuilder.Append(relationView.RIConditionValue);
                                 }
                                 CMSAccessConditionBuilder loWhereClauseBuilder = new CMSAccessConditionBuilder();
                                 lsCondition = loWhereClauseBuilder.ToStringHashCode((IPersistContext)poDB, loJoin.Criteria, poParameters, entityObject, lsRelatedEntityAlias);
                                 if (string.IsNullOrEmpty(lsCondition))
                                 {
-                                    _Objectsb.Append("))");
+                                    loFromBuilder.Append("))");
                                 }
                                 else
                                 {
-                                    _Objectsb.Append(" AND " + lsCondition + "))");
+                                    loFromBuilder.Append(" AND " + lsCondition + "))");
                                 }
                             }
                         }
@@ -563,8 +563,8 @@ namespace renvevex
                                 // The joined group is parenthesised, and the ON clause compares
                                 // the current entity's attribute with the primary counter alias,
                                 // which equals PrimaryEntitySchemaName plus plCtr.
-                                _Objectsb = new StringBuilder("(" + _Objectsb.ToString() + " INNER JOIN (" + lsFrom + ")");
-                                _Objectsb.Append(" ON (" + lsRelatedEntityAlias + "." + relationView.RelatedAttributeSchemaName + " = " + relationView.PrimaryEntitySchemaName + plCtr + "." + relationView.PrimaryAttributeSchemaName);
+                                loFromBuilder = new StringBuilder("(" + loFromBuilder.ToString() + " INNER JOIN (" + lsFrom + ")");
+                                loFromBuilder.Append(" ON (" + lsRelatedEntityAlias + "." + relationView.RelatedAttributeSchemaName + " = " + relationView.PrimaryEntitySchemaName + plCtr + "." + relationView.PrimaryAttributeSchemaName);
                                 if (relationView.HasPrimaryToRelatedCondition)
                                 {
                                     // The fixed condition is qualified with the primary counter
@@ -572,14 +572,14 @@ namespace renvevex
                                     // current entity's alias otherwise.
                                     if (relationView.PICEntitySchemaName.ToLower() == lsPrimaryEntityName.ToLower())
                                     {
-                                        _Objectsb.Append(" AND " + relationView.PrimaryEntitySchemaName + plCtr + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + relationView.PrimaryEntitySchemaName + plCtr + "." + relationView.PICAttributeSchemaName);
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsRelatedEntityAlias + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsRelatedEntityAlias + "." + relationView.PICAttributeSchemaName);
                                     }
-                                    _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
-                                    _Objectsb.Append(relationView.PIConditionValue);
+                                    loFromBuilder.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
+                                    loFromBuilder.Append(relationView.PIConditionValue);
                                 }
             
                                 CMSAccessConditionBuilder loWhereClauseBuilder = new CMSAccessConditionBuilder();
@@ -589,18 +589,18 @@ namespace renvevex
                                 // empty.
                                 if (isMD)
                                 {
-                                    _Objectsb.Append("))");
+                                    loFromBuilder.Append("))");
                                     lsJoinClause = lsCondition;
                                 }
                                 else
                                 {
                                     if (string.IsNullOrEmpty(lsCondition))
                                     {
-                                        _Objectsb.Append("))");
+                                        loFromBuilder.Append("))");
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsCondition + "))");
+                                        loFromBuilder.Append(" AND " + lsCondition + "))");
                                     }
                                 }
                             }
@@ -609,30 +609,30 @@ namespace renvevex
                                 // Plain reverse join for non-document entities. The criteria
                                 // builder below gets the primary alias, so criteria columns refer
                                 // to the newly joined primary table.
-                                _Objectsb = new StringBuilder("(" + _Objectsb.ToString() + " INNER JOIN " + lsFrom);
-                                _Objectsb.Append(" ON (" + lsPrimaryEntityAlias + "." + relationView.PrimaryAttributeSchemaName + " = " + lsRelatedEntityAlias + "." + relationView.RelatedAttributeSchemaName);
+                                loFromBuilder = new StringBuilder("(" + loFromBuilder.ToString() + " INNER JOIN " + lsFrom);
+                                loFromBuilder.Append(" ON (" + lsPrimaryEntityAlias + "." + relationView.PrimaryAttributeSchemaName + " = " + lsRelatedEntityAlias + "." + relationView.RelatedAttributeSchemaName);
                                 if (relationView.HasPrimaryToRelatedCondition)
                                 {
                                     if (relationView.PICEntitySchemaName.ToLower() == lsRelatedEntityName.ToLower())
                                     {
-                                        _Objectsb.Append(" AND " + lsRelatedEntityAlias + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsRelatedEntityAlias + "." + relationView.PICAttributeSchemaName);
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsPrimaryEntityAlias + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsPrimaryEntityAlias + "." + relationView.PICAttributeSchemaName);
                                     }
-                                    _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
-                                    _Objectsb.Append(relationView.PIConditionValue);
+                                    loFromBuilder.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
+                                    loFromBuilder.Append(relationView.PIConditionValue);
                                 }
                                 CMSAccessConditionBuilder loWhereClauseBuilder = new CMSAccessConditionBuilder();
                                 lsCondition = loWhereClauseBuilder.ToStringHashCode((IPersistContext)poDB, loJoin.Criteria, poParameters, entityObject, lsPrimaryEntityAlias);
                                 if (string.IsNullOrEmpty(lsCondition))
                                 {
-                                    _Objectsb.Append("))");
+                                    loFromBuilder.Append("))");
                                 }
                                 else
                                 {
-                                    _Objectsb.Append(" AND " + lsCondition + "))");
+                                    loFromBuilder.Append(" AND " + lsCondition + "))");
                                 }
                             }
                         }
@@ -644,24 +644,24 @@ namespace renvevex
                             plCtr = plCtr + 1;
                             lsIntersectName = relationView.IntersectEntitySchemName;
                             lsIntersectAlias = relationView.IntersectEntitySchemName + plCtr;
-                            _Objectsb = new StringBuilder("(" + _Objectsb.ToString() + " INNER JOIN " + lsIntersectName + " AS " + lsIntersectAlias);
-                            _Objectsb.Append(" ON (" + lsRelatedEntityAlias + "." + relationView.RelatedAttributeSchemaName + " = " + lsIntersectAlias + "." + relationView.RIAttributeSchemaName);
+                            loFromBuilder = new StringBuilder("(" + loFromBuilder.ToString() + " INNER JOIN " + lsIntersectName + " AS " + lsIntersectAlias);
+                            loFromBuilder.Append(" ON (" + lsRelatedEntityAlias + "." + relationView.RelatedAttributeSchemaName + " = " + lsIntersectAlias + "." + relationView.RIAttributeSchemaName);
                             if (relationView.HasRelatedToIntersectCondition)
                             {
                                 if (relationView.RICEntitySchemaName.ToLower() == lsIntersectName.ToLower())
                                 {
-                                    _Objectsb.Append(" AND " + lsIntersectAlias + "." + relationView.RICAttributeSchemaName);
+                                    loFromBuilder.Append(" AND " + lsIntersectAlias + "." + relationView.RICAttributeSchemaName);
                                 }
                                 else
                                 {
-                                    _Objectsb.Append(" AND " + lsRelatedEntityAlias + "." + relationView.RICAttributeSchemaName);
+                                    loFromBuilder.Append(" AND " + lsRelatedEntityAlias + "." + relationView.RICAttributeSchemaName);
                                 }
-                                _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.RIConditionOp));
-                                _Objectsb.Append(relationView.RIConditionValue);
+                                loFromBuilder.Append(moddmsHelper.ConditionOperatorToString(relationView.RIConditionOp));
+                                loFromBuilder.Append(relationView.RIConditionValue);
                             }
                             // The intersect join is closed before the primary table is added, so
                             // the primary side can be a nested document group.
-                            _Objectsb.Append("))");
+                            loFromBuilder.Append("))");
 
                             if (entityCode == EntityTypeCodeEnum.etDocument || entityCode == EntityTypeCodeEnum.etInvalidDocument)
                             {
@@ -723,8 +723,8 @@ namespace renvevex
                                 }
                                 // Second hop: the primary table group joins the intersect alias on
                                 // the intersect's primary-side attribute.
-                                _Objectsb = new StringBuilder("(" + _Objectsb.ToString() + " INNER JOIN " + lsFrom);
-                                _Objectsb.Append(" ON (" + lsIntersectAlias + "." + relationView.PIAttributeSchemaName + " = " + relationView.PrimaryEntitySchemaName + plCtr + "." + relationView.PrimaryAttributeSchemaName);
+                                loFromBuilder = new StringBuilder("(" + loFromBuilder.ToString() + " INNER JOIN " + lsFrom);
+                                loFromBuilder.Append(" ON (" + lsIntersectAlias + "." + relationView.PIAttributeSchemaName + " = " + relationView.PrimaryEntitySchemaName + plCtr + "." + relationView.PrimaryAttributeSchemaName);
                                 // When the primary table owns the fixed condition column it is
                                 // qualified with the primary counter alias; otherwise the
                                 // intersect alias is used with the attribute name given in the
@@ -733,14 +733,14 @@ namespace renvevex
                                 {
                                     if (relationView.PICEntitySchemaName.ToLower() == lsPrimaryEntityName.ToLower())
                                     {
-                                        _Objectsb.Append(" AND " + lsPrimaryEntityName + plCtr + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsPrimaryEntityName + plCtr + "." + relationView.PICAttributeSchemaName);
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsIntersectAlias + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsIntersectAlias + "." + relationView.PICAttributeSchemaName);
                                     }
-                                    _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
-                                    _Objectsb.Append(relationView.PIConditionValue);
+                                    loFromBuilder.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
+                                    loFromBuilder.Append(relationView.PIConditionValue);
                                 }
                                 CMSAccessConditionBuilder loWhereClauseBuilder = new CMSAccessConditionBuilder();
                                 // The counter string goes to the criteria builder on this path as
@@ -748,18 +748,18 @@ namespace renvevex
                                 lsCondition = loWhereClauseBuilder.ToStringHashCode((IPersistContext)poDB, loJoin.Criteria, poParameters, entityObject, plCtr + "");
                                 if (isMD == true)
                                 {
-                                    _Objectsb.Append("))");
+                                    loFromBuilder.Append("))");
                                     lsJoinClause = lsCondition;
                                 }
                                 else
                                 {
                                     if (string.IsNullOrEmpty(lsCondition))
                                     {
-                                        _Objectsb.Append("))");
+                                        loFromBuilder.Append("))");
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsCondition + "))");
+                                        loFromBuilder.Append(" AND " + lsCondition + "))");
                                     }
                                 }
                             }
@@ -768,37 +768,37 @@ namespace renvevex
                                 // Non-document second hop: the primary table joins under its
                                 // counter alias on the intersect's primary-side attribute, with
                                 // criteria qualified by that alias.
-                                _Objectsb = new StringBuilder("(" + _Objectsb.ToString() + " INNER JOIN " + lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias);
-                                _Objectsb.Append(" ON (" + lsIntersectAlias + "." + relationView.PIAttributeSchemaName + " = " + lsPrimaryEntityAlias + "." + relationView.PrimaryAttributeSchemaName);
+                                loFromBuilder = new StringBuilder("(" + loFromBuilder.ToString() + " INNER JOIN " + lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias);
+                                loFromBuilder.Append(" ON (" + lsIntersectAlias + "." + relationView.PIAttributeSchemaName + " = " + lsPrimaryEntityAlias + "." + relationView.PrimaryAttributeSchemaName);
                                 if (relationView.HasPrimaryToIntersectCondition)
                                 {
                                     if (relationView.PICEntitySchemaName.ToLower() == lsIntersectName.ToLower())
                                     {
-                                        _Objectsb.Append(" AND " + lsIntersectAlias + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsIntersectAlias + "." + relationView.PICAttributeSchemaName);
                                     }
                                     else
                                     {
-                                        _Objectsb.Append(" AND " + lsPrimaryEntityAlias + "." + relationView.PICAttributeSchemaName);
+                                        loFromBuilder.Append(" AND " + lsPrimaryEntityAlias + "." + relationView.PICAttributeSchemaName);
                                     }
-                                    _Objectsb.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
-                                    _Objectsb.Append(relationView.PIConditionValue);
+                                    loFromBuilder.Append(moddmsHelper.ConditionOperatorToString(relationView.PIConditionOp));
+                                    loFromBuilder.Append(relationView.PIConditionValue);
                                 }
                                 CMSAccessConditionBuilder loWhereClauseBuilder = new CMSAccessConditionBuilder();
                                 lsCondition = loWhereClauseBuilder.ToStringHashCode((IPersistContext)poDB, loJoin.Criteria, poParameters, entityObject, lsPrimaryEntityAlias);
                                 if (string.IsNullOrEmpty(lsCondition))
                                 {
-                                    _Objectsb.Append("))");
+                                    loFromBuilder.Append("))");
                                 }
                                 else
                                 {
-                                    _Objectsb.Append(" AND " + lsCondition + "))");
+                                    loFromBuilder.Append(" AND " + lsCondition + "))");
                                 }
                             }
                         }
                     }
                     // Saves the grown clause so the recursive call below wraps this join rather
                     // than the clause this call started with.
-                    psFromClause = _Objectsb.ToString();
+                    psFromClause = loFromBuilder.ToString();
                     //Extended Criteria
                     if (string.IsNullOrEmpty(psExtendedCriteria))
                     {
@@ -830,7 +830,7 @@ namespace renvevex
                     // joined against that alias. The counter and the accumulators keep flowing
                     // through the ref parameters.
                     psFromClause = ProcessLinkedEntitiesEx(poDB, entityObject, psFromClause, poParameters, peColumnset, lsRelatedEntityAlias, loJoin.Joins, ref plCtr, ref psExtendedCriteria, ref psExtendedOIDs, ref pbDistinct);
-                    _Objectsb = new StringBuilder(psFromClause);
+                    loFromBuilder = new StringBuilder(psFromClause);
                     // Moving the counter forward after the recursion gives the next sibling join a
                     // suffix not used by this join or by any of its descendants.
                     plCtr = plCtr + 1;

@@ -41,10 +41,10 @@ namespace renvevex
             string lsOrderContribution = String.Empty;
             string lsTempOrderContribution = String.Empty;
             string lsDistinct = String.Empty;
-            string lsTemp = String.Empty;
-            string lsTemp2 = String.Empty;
-            string lsTemp3 = String.Empty;
-            string lsTemp4 = String.Empty;
+            string lsDerivedTableSelect = String.Empty;
+            string lsTopSQL = String.Empty;
+            string lsOrderByColumns = String.Empty;
+            string lsExtendedCriteria = String.Empty;
             string lsReturn = String.Empty;
             // The cast needs poDB to implement IDB; any other context throws InvalidCastException
             // here.
@@ -77,9 +77,9 @@ namespace renvevex
             {
                 viewCondition = "";
             }
-            // From here lsTemp holds the select column list and lsSQL the FROM text; join
-            // processing below may extend both.
-            lsTemp = loView.DERIVED_TABLE_SELECT;
+            // From here lsDerivedTableSelect holds the select column list and lsSQL the FROM text;
+            // join processing below may extend both.
+            lsDerivedTableSelect = loView.DERIVED_TABLE_SELECT;
             lsSQL = loView.DERIVED_TABLE_FROM;
             if (poQuery.Joins.Count != 0)
             {
@@ -111,9 +111,9 @@ namespace renvevex
                     }
                 }
 
-                // The counter i, the join condition lsTemp4, the select list lsTemp and the
-                // distinct flag are all passed by ref, so ProcessLinkedEntitiesEx can update each
-                // of them.
+                // The counter i, the join condition lsExtendedCriteria, the select list
+                // lsDerivedTableSelect and the distinct flag are all passed by ref, so
+                // ProcessLinkedEntitiesEx can update each of them.
                 int i = 0;
                 lsSQL = ProcessLinkedEntitiesEx(loDB,
                                                 loQueriedEntity,
@@ -123,8 +123,8 @@ namespace renvevex
                                                 "",
                                                 poQuery.Joins,
                                                 ref i,
-                                                ref lsTemp4,
-                                                ref lsTemp,
+                                                ref lsExtendedCriteria,
+                                                ref lsDerivedTableSelect,
                                                 ref lbDistinct);
 
                 // AllowDuplicate cancels any DISTINCT the joins asked for; because this check sits
@@ -203,16 +203,16 @@ namespace renvevex
             if (lsCondition.Length != 0)
             {
                 lsCondition = " WHERE " + lsCondition;
-                if (lsTemp4.Length > 0)
+                if (lsExtendedCriteria.Length > 0)
                 {
-                    lsCondition = lsCondition + " AND (" + lsTemp4 + ")";
+                    lsCondition = lsCondition + " AND (" + lsExtendedCriteria + ")";
                 }
             }
             else
             {
-                if (lsTemp4.Length > 0)
+                if (lsExtendedCriteria.Length > 0)
                 {
-                    lsCondition = " WHERE " + lsTemp4;
+                    lsCondition = " WHERE " + lsExtendedCriteria;
                 }
             }
             lsOrderContribution = String.Empty;
@@ -250,13 +250,13 @@ namespace renvevex
                     if (lbDistinct)
                     {
                         #region distinct support
-                        lsTemp3 = string.Empty;
+                        lsOrderByColumns = string.Empty;
                         // With two sort columns, "X.A ASC,X.B DESC" becomes ",X.A ,X.B ", which is
                         // appended to the select list.
-                        lsTemp3 = "," + lsOrderContribution;
-                        lsTemp3 = lsTemp3.Replace(" ASC", " ");
-                        lsTemp3 = lsTemp3.Replace(" DESC", " ");
-                        lsTemp = lsTemp + lsTemp3; //with DISTINCT, SQL Server requires the ORDER BY columns to be part of the select list
+                        lsOrderByColumns = "," + lsOrderContribution;
+                        lsOrderByColumns = lsOrderByColumns.Replace(" ASC", " ");
+                        lsOrderByColumns = lsOrderByColumns.Replace(" DESC", " ");
+                        lsDerivedTableSelect = lsDerivedTableSelect + lsOrderByColumns; //with DISTINCT, SQL Server requires the ORDER BY columns to be part of the select list
                         #endregion
                     }
                     lsOrderContribution = " ORDER BY " + lsOrderContribution;
@@ -273,16 +273,16 @@ namespace renvevex
             // example, MaxRows 50 gives " TOP 50 ".
             if (poQuery.MaxRows != -1)
             {
-                lsTemp2 = " TOP " + poQuery.MaxRows + " ";
+                lsTopSQL = " TOP " + poQuery.MaxRows + " ";
             }
             else
             {
-                lsTemp2 = " TOP 100 PERCENT ";
+                lsTopSQL = " TOP 100 PERCENT ";
             }
 
             // The parts are joined in fixed order: SELECT, DISTINCT, TOP, columns, FROM, WHERE,
             // ORDER BY. Each condition part supplies its own leading space.
-            lsReturn = "SELECT " + lsDistinct + lsTemp2 + lsTemp + " FROM " + lsSQL + lsCondition + lsOrderContribution;
+            lsReturn = "SELECT " + lsDistinct + lsTopSQL + lsDerivedTableSelect + " FROM " + lsSQL + lsCondition + lsOrderContribution;
             if (poQuery.ColumnSet == ColumnSetEnum.csAll || poQuery.ColumnSet == ColumnSetEnum.csCustom || poQuery.ColumnSet == ColumnSetEnum.csCompact)
             {
                 lsSQL = loView.ENTITY_VIEW_SQL;

@@ -83,9 +83,9 @@ namespace renvevex
 			{
 				loEntity = poDB.Schema.Entities.GetEntityByName(loJoin.PrimaryEntityName);
 			}
-			foreach (CJoinExpression joi in loJoin.Joins)
+			foreach (CJoinExpression loSubJoin in loJoin.Joins)
 			{
-				GetCustomViewByJoin(poDB, joi, loEntity, ls_DERIVED_VIEW_NAME, ref ls_VIEW_ENTITY_ATTRIBUTES, ref ls_DERIVED_TABLE_JOIN_OB, ref ls_DERIVED_TABLE_JOIN, ref ls_ENTITY_ATTRIBUTES, ref ls_SUPPLEMENTARY_JOIN_OB, ref ls_SUPPLEMENTARY_JOIN);
+				GetCustomViewByJoin(poDB, loSubJoin, loEntity, ls_DERIVED_VIEW_NAME, ref ls_VIEW_ENTITY_ATTRIBUTES, ref ls_DERIVED_TABLE_JOIN_OB, ref ls_DERIVED_TABLE_JOIN, ref ls_ENTITY_ATTRIBUTES, ref ls_SUPPLEMENTARY_JOIN_OB, ref ls_SUPPLEMENTARY_JOIN);
 			}
 			GetCustomViewByEntity(poDB, loJoin.Columns, loJoin.JoinID, loEntity, ls_DERIVED_VIEW_NAME, ref ls_VIEW_ENTITY_ATTRIBUTES, ref ls_DERIVED_TABLE_JOIN_OB, ref ls_DERIVED_TABLE_JOIN, ref ls_ENTITY_ATTRIBUTES, ref ls_SUPPLEMENTARY_JOIN_OB, ref ls_SUPPLEMENTARY_JOIN);
 		}

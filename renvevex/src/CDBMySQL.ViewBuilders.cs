@@ -149,7 +149,7 @@ namespace renvevex
             IRelationalView loRelation = null;
             CColumn loColumn = null;
             string ls_Tablename = string.Empty;
-            IField loField_1 = null;
+            IField loOriginalField = null;
             CFieldEnumerator loEnumField = null;
             CFieldLookup loLookupField = null;
             string ls_Fieldname = string.Empty;
@@ -186,36 +186,36 @@ namespace renvevex
                 if (loField.IsVirtual)
                 {
                     // AttributeOf holds the field ID of the real field this virtual field
-                    // describes. loField_1 is that underlying field, and its stored value drives
-                    // the join.
-                    loField_1 = loFieldList.Item(loField.AttributeOf.ToString());
+                    // describes. loOriginalField is that underlying field, and its stored value
+                    // drives the join.
+                    loOriginalField = loFieldList.Item(loField.AttributeOf.ToString());
                     // If the underlying field is also selected, the entity view already exposes it
                     // under its ColumnID, so the join reads that name. For example, a selected
                     // underlying field with ColumnID c2 makes the join compare against
                     // vtblInvoice.c2.
-                    if (loColums.Exist(loField_1.SchemaName))
+                    if (loColums.Exist(loOriginalField.SchemaName))
                     {
-                        ls_Fieldname = loColums.Item(loField_1.SchemaName).ColumnID;
+                        ls_Fieldname = loColums.Item(loOriginalField.SchemaName).ColumnID;
                     }
                     else
                     {
                         // The underlying field is not selected, so it is added to the derived
                         // select list under its own schema name; this gives the join a column to
                         // read.
-                        ls_ENTITY_ATTRIBUTES = ls_ENTITY_ATTRIBUTES + "," + loField_1.EntityName + lsJoinID + "." + Box(loField_1.SchemaName) + " AS " + Box(loField_1.SchemaName);
-                        ls_Fieldname = loField_1.SchemaName;
+                        ls_ENTITY_ATTRIBUTES = ls_ENTITY_ATTRIBUTES + "," + loOriginalField.EntityName + lsJoinID + "." + Box(loOriginalField.SchemaName) + " AS " + Box(loOriginalField.SchemaName);
+                        ls_Fieldname = loOriginalField.SchemaName;
                     }
 
                     // The underlying field's type picks the kind of join. Types other than lookup,
                     // enumerator, creator, editor and owner add no view column for this column.
-                    DBFieldTypeEnum eFieldType = loField_1.FieldType;
+                    DBFieldTypeEnum eFieldType = loOriginalField.FieldType;
                     if (eFieldType == DBFieldTypeEnum.ftLookup)
                     {
                         // Each column gets its own alias from its ColumnID (c3 becomes c3lkup).
                         // This lets one lookup table be joined once per virtual column without
                         // name clashes.
                         ls_Alias = loColumn.ColumnID + "lkup";
-                        loLookupField = (CFieldLookup)loField_1;
+                        loLookupField = (CFieldLookup)loOriginalField;
                         // A referenced type code of zero or less has no lookup entity to join. The
                         // column is then passed straight through.
                         if (loLookupField.ReferencedEntityTypeCode <= 0)
@@ -350,7 +350,7 @@ namespace renvevex
                             // the enum type name and the stored value. Datalabel replaces the raw
                             // value under the ColumnID; for example, column c4 gets alias c4enum.
                             ls_Alias = loColumn.ColumnID + "enum";
-                            loEnumField = (CFieldEnumerator)loField_1;
+                            loEnumField = (CFieldEnumerator)loOriginalField;
                             ls_SUPPLEMENTARY_JOIN = ls_SUPPLEMENTARY_JOIN + " LEFT JOIN tblStringData AS " + ls_Alias;
                             // The enum type name is embedded through DBStringW, not concatenated
                             // raw.
@@ -385,7 +385,7 @@ namespace renvevex
                                 // a user ID otherwise. The joined table and the name column follow
                                 // that mask.
                                 ls_Alias = loColumn.ColumnID + "lkup";
-                                if (((CFieldOwner)loField_1).OwnerTypeMask == OwnerTypeMaskEnum.lmOwningGroup)
+                                if (((CFieldOwner)loOriginalField).OwnerTypeMask == OwnerTypeMaskEnum.lmOwningGroup)
                                 {
                                     ls_SUPPLEMENTARY_JOIN = ls_SUPPLEMENTARY_JOIN + " LEFT JOIN tblGroups AS " + ls_Alias;
                                     ls_SUPPLEMENTARY_JOIN = ls_SUPPLEMENTARY_JOIN + " ON (" + ls_Alias + ".GroupID = " + ls_ENTITY_VIEW_NAME + "." + ls_Fieldname + "))";
