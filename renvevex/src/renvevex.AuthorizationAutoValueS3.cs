@@ -831,9 +831,9 @@ namespace renvevex
 
         int IFileStoreAdaptor.GetFile(string psFile, string psDestFile)
         {
-            S3FileInfo s3files3FileInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psFile);
+            S3FileInfo fileInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psFile);
             // Downloads the object under the prefixed key to the local destination path.
-            s3files3FileInfo.CopyToLocal(psDestFile);
+            fileInfo.CopyToLocal(psDestFile);
             return SUCCESSFUL;
         }
 
@@ -880,8 +880,8 @@ namespace renvevex
             // deleted.
             lsTempFile = (string)poUnmanagedFile.ToDisk(lsTempFile);
 
-            S3FileInfo s3filen3FileInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psDestFile);
-            s3filen3FileInfo.CopyFromLocal(lsTempFile);
+            S3FileInfo fileInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psDestFile);
+            fileInfo.CopyFromLocal(lsTempFile);
 
             // The local temporary copy is removed once the upload has returned.
             basFileManagement.DeleteFileW(lsTempFile, FileAttribute.Normal);
@@ -891,8 +891,8 @@ namespace renvevex
 
         int IFileStoreAdaptor.PutFile(string psUnmanagedFile, string psDestFile)
         {
-            S3FileInfo s3files3FileInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psDestFile);
-            s3files3FileInfo.CopyFromLocal(psUnmanagedFile);
+            S3FileInfo fileInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psDestFile);
+            fileInfo.CopyFromLocal(psUnmanagedFile);
             return SUCCESSFUL;
         }
 
@@ -900,9 +900,9 @@ namespace renvevex
         {
 
             // Both names are joined to the root directory, as in RenameFolder.
-            S3FileInfo s3files3FileInfoSource = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psOldName);
-            S3FileInfo s3files3FileInfoDest3 = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psNewName);
-            s3files3FileInfoSource.MoveTo(s3files3FileInfoDest3);
+            S3FileInfo sourceFileInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psOldName);
+            S3FileInfo destFileInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psNewName);
+            sourceFileInfo.MoveTo(destFileInfo);
 
             return SUCCESSFUL;
         }
@@ -910,9 +910,9 @@ namespace renvevex
         int IFileStoreAdaptor.RenameFolder(string psOldName, string psNewName)
         {
             // Both names are joined to the root directory before the move.
-            var aws3files3DirectoryInfoSource = new S3DirectoryInfo(_s3client, _s3BucketName, _rootDirectory + psOldName);
-            var aws3files3DirectoryInfoDest3 = new S3DirectoryInfo(_s3client, _s3BucketName, _rootDirectory + psNewName);
-            aws3files3DirectoryInfoSource.MoveTo(aws3files3DirectoryInfoDest3);
+            var sourceDirectoryInfo = new S3DirectoryInfo(_s3client, _s3BucketName, _rootDirectory + psOldName);
+            var destDirectoryInfo = new S3DirectoryInfo(_s3client, _s3BucketName, _rootDirectory + psNewName);
+            sourceDirectoryInfo.MoveTo(destDirectoryInfo);
             return SUCCESSFUL;
         }
     }
