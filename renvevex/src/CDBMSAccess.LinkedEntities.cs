@@ -110,7 +110,7 @@ namespace renvevex
                         // "J1OID".
                         if (peColumnset == ColumnSetEnum.csCustom && loJoin.Columns.Count > 0)
                         {
-                            lsJoinOIDs = lsRelatedEntityAlias + "." + System.Convert.ToString(entityObject.Attributes.PrimaryKey.SchemaName) + " AS " + loJoin.JoinID + "OID";
+                            lsJoinOIDs = lsRelatedEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " AS " + loJoin.JoinID + "OID";
                         }
                         
                         // Per the code, a negative entity ID means the primary side is virtual,
@@ -196,7 +196,7 @@ namespace renvevex
                                         }
                                         else
                                         {
-                                            lsFrom = "((" + lsRelatedEntityName + " AS " + lsRelatedEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + Convert.ToString(entityObject.Attributes.PrimaryKey.SchemaName) + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                            lsFrom = "((" + lsRelatedEntityName + " AS " + lsRelatedEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                         }
                                     }
                                     else if (entityObject.EntityTypeCode == (int)EntityTypeCodeEnum.etInvalidDocument)
@@ -205,7 +205,7 @@ namespace renvevex
                                     }
                                     else
                                     {
-                                        lsFrom = "((" + lsRelatedEntityName + " AS " + lsRelatedEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + Convert.ToString(entityObject.Attributes.PrimaryKey.SchemaName) + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                        lsFrom = "((" + lsRelatedEntityName + " AS " + lsRelatedEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                     }
                                 }
                                 // The target is wrapped in its own parentheses so that a
@@ -366,7 +366,7 @@ namespace renvevex
                                         }
                                         else
                                         {
-                                            lsFrom = "((" + lsRelatedEntityName + " AS " + lsRelatedEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityName + plCtr + "." + Convert.ToString(entityObject.Attributes.PrimaryKey.SchemaName) + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                            lsFrom = "((" + lsRelatedEntityName + " AS " + lsRelatedEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityName + plCtr + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                         }
                                     }
                                     else if (entityObject.EntityTypeCode == (int)EntityTypeCodeEnum.etInvalidDocument)
@@ -375,7 +375,7 @@ namespace renvevex
                                     }
                                     else
                                     {
-                                        lsFrom = "((" + lsRelatedEntityName + " AS " + lsRelatedEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityName + plCtr + "." + Convert.ToString(entityObject.Attributes.PrimaryKey.SchemaName) + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                        lsFrom = "((" + lsRelatedEntityName + " AS " + lsRelatedEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityName + plCtr + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                     }
                                 }
                                 else
@@ -481,7 +481,7 @@ namespace renvevex
                         {
                             // Same OID rule as the forward direction, but the key comes from the
                             // primary entity under its counter alias.
-                            lsJoinOIDs = lsPrimaryEntityAlias + "." + Convert.ToString(entityObject.Attributes.PrimaryKey.SchemaName) + " AS " + loJoin.JoinID + "OID";
+                            lsJoinOIDs = lsPrimaryEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " AS " + loJoin.JoinID + "OID";
                         }
                             
                         // A negative related ID maps the current entity's schema name to its
@@ -548,7 +548,7 @@ namespace renvevex
                                         }
                                         else
                                         {
-                                            lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + Convert.ToString(entityObject.Attributes.PrimaryKey.SchemaName) + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                            lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                         }
                                     }
                                     else if (entityObject.EntityTypeCode == (int)EntityTypeCodeEnum.etInvalidDocument)
@@ -557,7 +557,7 @@ namespace renvevex
                                     }
                                     else
                                     {
-                                        lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + Convert.ToString(entityObject.Attributes.PrimaryKey.SchemaName) + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                        lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                     }
                                 }
                                 // The joined group is parenthesised, and the ON clause compares
@@ -705,7 +705,7 @@ namespace renvevex
                                         }
                                         else
                                         {
-                                            lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + Convert.ToString(entityObject.Attributes.PrimaryKey.SchemaName) + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                            lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                         }
                                     }
                                     else if (entityObject.EntityTypeCode == (int)EntityTypeCodeEnum.etInvalidDocument)
@@ -714,7 +714,7 @@ namespace renvevex
                                     }
                                     else
                                     {
-                                        lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + Convert.ToString(entityObject.Attributes.PrimaryKey.SchemaName) + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                        lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                     }
                                 }
                                 else

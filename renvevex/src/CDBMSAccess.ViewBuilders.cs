@@ -428,7 +428,7 @@ namespace renvevex
                     // This branch always joins loEntity's own table on its primary key, whatever
                     // table the entry names.
                     ls_DERIVED_TABLE_JOIN = ls_DERIVED_TABLE_JOIN + " INNER JOIN " + Box(loEntity.SchemaName) + " AS " + Box(loEntity.SchemaName + lsJoinID) + " ON (" +
-                        Box(loEntity.SchemaName + lsJoinID) + "." + Box(Convert.ToString(loEntity.Attributes.PrimaryKey.SchemaName)) +
+                        Box(loEntity.SchemaName + lsJoinID) + "." + Box(loEntity.Attributes.PrimaryKey.SchemaName) +
                         "= " + ls_DERIVED_VIEW_NAME + "." + lsJoinID + "OID))";
                 }
                 ls_DERIVED_TABLE_JOIN_OB = ls_DERIVED_TABLE_JOIN_OB + "(";
@@ -480,7 +480,7 @@ namespace renvevex
                 // This single join has no matching "(" because the method never fills
                 // %DERIVED_TABLE_JOIN_OB.
                 sDERIVED_TABLE_JOIN = " INNER JOIN " + Box(sCHECK_SCHEMA) + " ON (" +
-                    Box(sCHECK_SCHEMA) + "." + Box(Convert.ToString(poEntity.Attributes.PrimaryKey.SchemaName)) +
+                    Box(sCHECK_SCHEMA) + "." + Box(poEntity.Attributes.PrimaryKey.SchemaName) +
                     "=" + sDERIVED_VIEW_NAME + ".OID)";
                 sVIEW_ENTITY_ATTRIBUTES = string.Empty;
                 sENTITY_ATTRIBUTES = string.Empty;
@@ -705,14 +705,14 @@ namespace renvevex
             {
                 lsTABLE_ALIAS = poEntity.SchemaName;
                 sDERIVED_TABLE_JOIN = " INNER JOIN " + Box(lsTABLE_ALIAS) + " ON (" +
-                    Box(lsTABLE_ALIAS) + "." + Box(Convert.ToString(poEntity.Attributes.PrimaryKey.SchemaName)) +
+                    Box(lsTABLE_ALIAS) + "." + Box(poEntity.Attributes.PrimaryKey.SchemaName) +
                     "= tblDocument.DocumentID AND tblDocument.DocumentID > 0)";
             }
             else
             {
                 lsTABLE_ALIAS = moddmsHelper.GetVirtualEntitySchemaName(poEntity.SchemaName);
                 sDERIVED_TABLE_JOIN = " INNER JOIN " + Box(lsTABLE_ALIAS) + " ON (" +
-                    Box(lsTABLE_ALIAS) + "." + Box(Convert.ToString(poEntity.Attributes.PrimaryKey.SchemaName)) +
+                    Box(lsTABLE_ALIAS) + "." + Box(poEntity.Attributes.PrimaryKey.SchemaName) +
                     "= tblDocument.DocumentID AND tblDocument.DocumentID < 0)";
             }
             string sVE_SELECT = string.Empty;

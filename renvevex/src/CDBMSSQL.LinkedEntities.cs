@@ -525,7 +525,7 @@ namespace renvevex
 					// the same "<JoinID>OID" name form.
 					if ((peColumnset == ColumnSetEnum.csCustom) && loJoin.Columns.Count > 0)
 					{
-						lsColumnsClause = lsPrimaryEntityCollectionName + "." + Convert.ToString(loRelatedEntity.Attributes.PrimaryKey.SchemaName) + " AS " + loJoin.JoinID + "OID";
+						lsColumnsClause = lsPrimaryEntityCollectionName + "." + loRelatedEntity.Attributes.PrimaryKey.SchemaName + " AS " + loJoin.JoinID + "OID";
 					}
 
 					// lsSchemName is poEntity's own schema name, mapped through

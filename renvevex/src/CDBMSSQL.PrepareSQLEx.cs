@@ -147,7 +147,7 @@ namespace renvevex
             {
                 CAuthorizationManager loAuthManager = new CAuthorizationManager();
                 CUserAccount loUserAccount = loDB.Session.WhoAmI;
-                lsSecurityContribution = AccessCheckCondition(loUserAccount.UserID, loUserAccount.PrimaryGroup.ID, loUserAccount.OUGroups.GetString(), loUserAccount.UserGroups.GetString(), (int)loAuthManager.AllowAccessEx(loDB.Session.WhoAmI, loQueriedEntity, PrivilegeGroupEnum.pView), 2, loQueriedEntity.SchemaName, Convert.ToString(loQueriedEntity.Attributes.PrimaryKey.SchemaName), loQueriedEntity.EntityTypeCode);
+                lsSecurityContribution = AccessCheckCondition(loUserAccount.UserID, loUserAccount.PrimaryGroup.ID, loUserAccount.OUGroups.GetString(), loUserAccount.UserGroups.GetString(), (int)loAuthManager.AllowAccessEx(loDB.Session.WhoAmI, loQueriedEntity, PrivilegeGroupEnum.pView), 2, loQueriedEntity.SchemaName, loQueriedEntity.Attributes.PrimaryKey.SchemaName, loQueriedEntity.EntityTypeCode);
             }
             // This block and the two below follow one pattern: a new part is wrapped in
             // parentheses and, if lsCondition already has text, appended with AND. For example,

@@ -56,7 +56,7 @@ namespace renvevex
             // The ext-label subqueries compare against BaseEntityTypeCode, so the given code is
             // replaced by the base code from GetBaseEntityTypeCode before it is written into both
             // tblExtLabelAce subqueries.
-            plEntityTypeCode = (int)moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
+            plEntityTypeCode = moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
             
             //R2me extlabel ACE check
             oBuilder = " NOT EXISTS (SELECT 1 "
@@ -152,7 +152,7 @@ namespace renvevex
 
             // Converted to the base type code because tblExtLabelAce rows are matched on
             // BaseEntityTypeCode.
-            plEntityTypeCode = (int)moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
+            plEntityTypeCode = moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
 
             //R2me extlabel ACE check
             oBuilder = psEntityName + ".OwningGroupID = " + plPrimaryGroupID;
@@ -239,7 +239,7 @@ namespace renvevex
 
 
             // Base code, matched against tblExtLabelAce.BaseEntityTypeCode in both ext subqueries.
-            plEntityTypeCode = (int)moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
+            plEntityTypeCode = moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
             
             //R2me extlabel ACE check
             oBuilder = " NOT EXISTS (SELECT 1 "
@@ -327,7 +327,7 @@ namespace renvevex
             string oBuilder = string.Empty;
 
             // Converted to the base code used by tblExtLabelAce rows.
-            plEntityTypeCode = (int)moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
+            plEntityTypeCode = moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
 
             //R2me extlabel ACE check
             oBuilder = psEntityName + ".OwnerID = " + plUserID;
@@ -413,7 +413,7 @@ namespace renvevex
 
 
             // Base code for the BaseEntityTypeCode comparisons in the ext subqueries.
-            plEntityTypeCode = (int)moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
+            plEntityTypeCode = moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
             //R2me extlabel ACE check
             oBuilder = " NOT EXISTS (SELECT 1 "
                           + " FROM  tblExtLabelAce AS R2Me "
@@ -515,7 +515,7 @@ namespace renvevex
             // through the share check.
             string oBuilder = string.Empty;
 
-            plEntityTypeCode = (int)moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
+            plEntityTypeCode = moddmsHelper.GetBaseEntityTypeCode(plEntityTypeCode);
             //R2me extlabel ACE check
             oBuilder = " NOT EXISTS (SELECT 1 "
                           + " FROM  tblExtLabelAce AS R2Me "

@@ -108,7 +108,7 @@ namespace renvevex
                 accessCondition = string.Empty;
                 authorizationManager = new CAuthorizationManager();
                 CUserAccount user = idb.Session.WhoAmI;
-                accessCondition = AccessCheckCondition(user.UserID, user.PrimaryGroup.ID, user.OUGroups.GetString(), user.UserGroups.GetString(), (int)authorizationManager.AllowAccessEx(idb.Session.WhoAmI, entity, PrivilegeGroupEnum.pView), 2, entity.SchemaName, Convert.ToString(entity.Attributes.PrimaryKey.SchemaName), entity.EntityTypeCode);
+                accessCondition = AccessCheckCondition(user.UserID, user.PrimaryGroup.ID, user.OUGroups.GetString(), user.UserGroups.GetString(), (int)authorizationManager.AllowAccessEx(idb.Session.WhoAmI, entity, PrivilegeGroupEnum.pView), 2, entity.SchemaName, entity.Attributes.PrimaryKey.SchemaName, entity.EntityTypeCode);
             }
 
             // Pieces are chained as criteria AND (access) AND (deletion). A piece that has nothing

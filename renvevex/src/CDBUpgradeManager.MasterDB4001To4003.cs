@@ -64,7 +64,7 @@ namespace renvevex
 
                 adoCon.BeginTrans();
                 // Every privilege created in the loop below belongs to the group id returned here.
-                sPrivilegeGroupID = renvevex.modUpgradeHelper.AppendPrivilegeGroup((dmsHelper.IPersistContext)adoCon, "Unlink", "Unlink", 127.ToString(), 32768.ToString(), modDateTime.UTCNow());
+                sPrivilegeGroupID = renvevex.modUpgradeHelper.AppendPrivilegeGroup(adoCon, "Unlink", "Unlink", 127.ToString(), 32768.ToString(), modDateTime.UTCNow());
 
                 var queryPassThrough = new CPassThroughQuery();
 
@@ -93,10 +93,10 @@ namespace renvevex
                             if (lSecureEntityID != Convert.ToDouble(oRowTemp["SecureEntityID"]))
                             {
                                 lSecureEntityID = Convert.ToInt32(oRowTemp["SecureEntityID"]);
-                                lPrivilegeID = renvevex.modUpgradeHelper.AppendPrivileges((dmsHelper.IPersistContext)adoCon, sPrivilegeGroupID, lSecureEntityID.ToString(), modDateTime.UTCNow());
+                                lPrivilegeID = renvevex.modUpgradeHelper.AppendPrivileges(adoCon, sPrivilegeGroupID, lSecureEntityID.ToString(), modDateTime.UTCNow());
                             }
 
-                            renvevex.modUpgradeHelper.AppendRolePrivileges((dmsHelper.IPersistContext)adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), Convert.ToString(oRowTemp["PrivilegeLevel"]), modDateTime.UTCNow());
+                            renvevex.modUpgradeHelper.AppendRolePrivileges(adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), Convert.ToString(oRowTemp["PrivilegeLevel"]), modDateTime.UTCNow());
                         }
 
                         // The replication log entry is written only when group 40 had at least one
@@ -114,7 +114,7 @@ namespace renvevex
                 {
                     // Adds one privilege in group 36 for that entity, then gives every role a
                     // level on it.
-                    lPrivilegeID = renvevex.modUpgradeHelper.AppendPrivileges((dmsHelper.IPersistContext)adoCon, 36.ToString(), lSecureEntityID2.ToString(), modDateTime.UTCNow());
+                    lPrivilegeID = renvevex.modUpgradeHelper.AppendPrivileges(adoCon, 36.ToString(), lSecureEntityID2.ToString(), modDateTime.UTCNow());
 
                     queryPassThrough.SQL = " SELECT tblRoles.RoleID,tblRoles.IsSystemDefined FROM tblRoles ";
                     adoRsTemp = adoCon.Execute(queryPassThrough);
@@ -147,7 +147,7 @@ namespace renvevex
                                 lRolePrivilegeLinkID = 70.ToString();
                             }
 
-                            renvevex.modUpgradeHelper.AppendRolePrivileges((dmsHelper.IPersistContext)adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), lRolePrivilegeLinkID, modDateTime.UTCNow());
+                            renvevex.modUpgradeHelper.AppendRolePrivileges(adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), lRolePrivilegeLinkID, modDateTime.UTCNow());
                         }
 
                         // Logged only when at least one role exists, after all role links for the
@@ -246,7 +246,7 @@ namespace renvevex
                 if (Convert.ToInt32(adoCon.ExecuteScalar(queryPassThrough, "0")) == 0)
                 {
                     lPrivilegeGroupID = 37.ToString();
-                    lPrivilegeID = renvevex.modUpgradeHelper.AppendPrivileges((dmsHelper.IPersistContext)adoCon, lPrivilegeGroupID.ToString(), sSecureEntityID, modDateTime.UTCNow());
+                    lPrivilegeID = renvevex.modUpgradeHelper.AppendPrivileges(adoCon, lPrivilegeGroupID.ToString(), sSecureEntityID, modDateTime.UTCNow());
 
                     // Collects all privileges of the entity, including the one just added, sorted
                     // by PrivilegeGroupID, into comma-separated id lists. For example, ids 101,
@@ -351,7 +351,7 @@ namespace renvevex
 
                             // For each role, the privilege id list and that role's level list are
                             // passed to AppendRolePrivileges together as comma-separated strings.
-                            renvevex.modUpgradeHelper.AppendRolePrivileges((dmsHelper.IPersistContext)adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), lRolePrivilegeLinkID, modDateTime.UTCNow());
+                            renvevex.modUpgradeHelper.AppendRolePrivileges(adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), lRolePrivilegeLinkID, modDateTime.UTCNow());
                         }
                     }
 
@@ -417,10 +417,10 @@ namespace renvevex
                 queryPassThrough.SQL = " UPDATE tblPrivilegeGroup SET Name = " + adoCon.Adaptor().DBStringW("ManageDB", false, 255) + ",Description = " + adoCon.Adaptor().DBStringW("Manage DB", false, 255) + ",ModifiedDate = " + adoCon.Adaptor().DBDateTime(modDateTime.UTCNow()) + " WHERE Name = " + adoCon.Adaptor().DBStringW("ManageDBRegistration", false, 255);
                 adoCon.ExecuteNonQuery(queryPassThrough);
 
-                lPrivilegeGroupID = renvevex.modUpgradeHelper.AppendPrivilegeGroup((dmsHelper.IPersistContext)adoCon, "ManageAuditEvents", "Manage Audit Events", 1.ToString(), 1.ToString(), modDateTime.UTCNow());
+                lPrivilegeGroupID = renvevex.modUpgradeHelper.AppendPrivilegeGroup(adoCon, "ManageAuditEvents", "Manage Audit Events", 1.ToString(), 1.ToString(), modDateTime.UTCNow());
                 // The Manage Audit Events privilege gets the literal text NULL where other calls
                 // pass a secure entity id.
-                lPrivilegeID = renvevex.modUpgradeHelper.AppendPrivileges((dmsHelper.IPersistContext)adoCon, lPrivilegeGroupID, "NULL", modDateTime.UTCNow());
+                lPrivilegeID = renvevex.modUpgradeHelper.AppendPrivileges(adoCon, lPrivilegeGroupID, "NULL", modDateTime.UTCNow());
 
                 queryPassThrough.SQL = " SELECT tblRoles.RoleID,tblRoles.RoleName,tblRoles.IsSystemDefined FROM tblRoles ";
                 adoRsTemp = adoCon.Execute(queryPassThrough);
@@ -433,18 +433,18 @@ namespace renvevex
                         // roles get 70.
                         if (Convert.ToInt32(oRowTemp["RoleID"]) == 3 || Convert.ToInt32(oRowTemp["RoleID"]) == 4 || Convert.ToInt32(oRowTemp["RoleID"]) == 5 || Convert.ToInt32(oRowTemp["RoleID"]) == 6)
                         {
-                            renvevex.modUpgradeHelper.AppendRolePrivileges((dmsHelper.IPersistContext)adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), 0.ToString(), modDateTime.UTCNow());
+                            renvevex.modUpgradeHelper.AppendRolePrivileges(adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), 0.ToString(), modDateTime.UTCNow());
                         }
                         else
                         {
-                            renvevex.modUpgradeHelper.AppendRolePrivileges((dmsHelper.IPersistContext)adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), 70.ToString(), modDateTime.UTCNow());
+                            renvevex.modUpgradeHelper.AppendRolePrivileges(adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), 70.ToString(), modDateTime.UTCNow());
                         }
                     }
                 }
 
                 // Creates a secure entity of type 55 named Saved Report; the 4002 step later looks
                 // up type 55 entities again.
-                sSecureEntityID = renvevex.modUpgradeHelper.AppendSecureEntity((dmsHelper.IPersistContext)adoCon, 55.ToString(), "Saved Report", "", true, modDateTime.UTCNow());
+                sSecureEntityID = renvevex.modUpgradeHelper.AppendSecureEntity(adoCon, 55.ToString(), "Saved Report", "", true, modDateTime.UTCNow());
 
                 // One call creates privileges for groups 36, 38, 39 and 40 to 45 on the new
                 // entity, passed as a single comma-separated list. The 4002 step adds group 37 for
@@ -452,7 +452,7 @@ namespace renvevex
                 lPrivilegeGroupID = 36.ToString() + "," + 38.ToString() + "," + 39.ToString();
                 lPrivilegeGroupID = lPrivilegeGroupID + "," + 40.ToString() + "," + 41.ToString() + "," + 42.ToString() + "," + 43.ToString() + "," + 44.ToString() + "," + 45.ToString();
 
-                lPrivilegeID = renvevex.modUpgradeHelper.AppendPrivileges((dmsHelper.IPersistContext)adoCon, lPrivilegeGroupID, sSecureEntityID, modDateTime.UTCNow());
+                lPrivilegeID = renvevex.modUpgradeHelper.AppendPrivileges(adoCon, lPrivilegeGroupID, sSecureEntityID, modDateTime.UTCNow());
 
                 queryPassThrough.SQL = " SELECT tblRoles.RoleID,tblRoles.RoleName,tblRoles.IsSystemDefined FROM tblRoles ";
                 adoRsTemp = adoCon.Execute(queryPassThrough);
@@ -487,7 +487,7 @@ namespace renvevex
                             lRolePrivilegeLinkID = 70.ToString() + "," + 70 + "," + 70 + "," + 70 + "," + 70 + "," + 70 + "," + 70 + "," + 70 + "," + 70 + "," + 70;
                         }
 
-                        renvevex.modUpgradeHelper.AppendRolePrivileges((dmsHelper.IPersistContext)adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), lRolePrivilegeLinkID, modDateTime.UTCNow());
+                        renvevex.modUpgradeHelper.AppendRolePrivileges(adoCon, lPrivilegeID, Convert.ToString(oRowTemp["RoleID"]), lRolePrivilegeLinkID, modDateTime.UTCNow());
                     }
                 }
 

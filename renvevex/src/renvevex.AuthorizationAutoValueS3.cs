@@ -37,7 +37,7 @@ namespace renvevex
         {
             int _functionReturnValue = 0;
 
-            CEntity loEntity = (CEntity)poDB.Schema.Entities.GetEntityByTypeCode(poObject.EntityTypeCode);
+            CEntity loEntity = poDB.Schema.Entities.GetEntityByTypeCode(poObject.EntityTypeCode);
             if (!loEntity.IsSecured)
             {
                 _functionReturnValue = 0;
@@ -106,7 +106,7 @@ namespace renvevex
                 lsSchemaName = loEntity.SchemaName;
                 // The key column name comes from the entity's primary key attribute, so the query
                 // works for any entity table.
-                lsPrimaryKeyFieldName = Convert.ToString(loEntity.Attributes.PrimaryKey.SchemaName);
+                lsPrimaryKeyFieldName = loEntity.Attributes.PrimaryKey.SchemaName;
                 // Custom data lists carry an OnHold column like documents, so their held rows are
                 // excluded, and other entity tables are matched by primary key only.
                 if (moddmsHelper.IsCustomDataList((int)leEntityTypeCode))
@@ -310,7 +310,7 @@ namespace renvevex
 
             _functionReturnValue = 0;
 
-            CEntity loEntityForSync = (CEntity)poIDB.Schema.Entities.GetEntityByTypeCode(plEntityTypeCode);
+            CEntity loEntityForSync = poIDB.Schema.Entities.GetEntityByTypeCode(plEntityTypeCode);
             string lsSchemaName = loEntityForSync.SchemaName;
             string lsPrimaryKeyFieldName = loEntityForSync.Attributes.PrimaryKey.SchemaName;
 
@@ -878,7 +878,7 @@ namespace renvevex
 
             // ToDisk writes the image, and the path it returns is the one uploaded and then
             // deleted.
-            lsTempFile = (string)poUnmanagedFile.ToDisk(lsTempFile);
+            lsTempFile = poUnmanagedFile.ToDisk(lsTempFile);
 
             S3FileInfo fileInfo = new S3FileInfo(_s3client, _s3BucketName, _rootDirectory + psDestFile);
             fileInfo.CopyFromLocal(lsTempFile);
