@@ -115,8 +115,7 @@ namespace ApiClientBase
             _request.Headers.Add("Consumer-Token", SessionToken);
             _request.Headers.Set("Pragma", "no-cache");
             _request.ContentType = "text/xml";
-			string requestXml = psXml;
-			byte[] _data = System.Text.Encoding.UTF8.GetBytes(requestXml);
+			byte[] _data = System.Text.Encoding.UTF8.GetBytes(psXml);
 			_request.ContentLength = _data.Length;
 			using (Stream _stream_reqStream = _request.GetRequestStream())
 			{
@@ -860,8 +859,7 @@ namespace ApiClientBase
             _request.Headers.Add("Consumer-Token", SessionToken);
             _request.Headers.Set("Pragma", "no-cache");
             _request.ContentType = "text/xml";
-			string requestXml = psUpdateXML;
-            byte[] _data = System.Text.Encoding.UTF8.GetBytes(requestXml);
+            byte[] _data = System.Text.Encoding.UTF8.GetBytes(psUpdateXML);
             _request.ContentLength = _data.Length;
 
             using(Stream _stream_reqStream = _request.GetRequestStream())

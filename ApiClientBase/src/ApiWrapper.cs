@@ -162,8 +162,7 @@ namespace ApiClientBase
         public string GetEntityFields(string psDBID, string psEntityOid)
         {
             string sUrl = string.Format(GET_ENTITY_FIELDS, psDBID, psEntityOid);
-            string lsRtString = this.moServerBase.ProcessGetRequest(sUrl);
-            return lsRtString;
+            return this.moServerBase.ProcessGetRequest(sUrl);
         }
         /// <summary>Deletes the stack item.</summary>
         /// <param name="psDBID">The database id.</param>
