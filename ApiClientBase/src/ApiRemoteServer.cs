@@ -533,7 +533,7 @@ namespace ApiClientBase
 
         private int CreateUploadSession(string psUploadUrl, string psToken, string psUploadFileName, string psContentLength, string psContentType, out string psUploadSessionId, out int plMaxChunkSize)
         {
-            int liStatusCode = 200;
+            int liStatusCode = (int)HttpStatusCode.OK;
             psUploadSessionId = string.Empty;
             plMaxChunkSize = 0;
 
