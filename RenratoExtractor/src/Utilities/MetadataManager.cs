@@ -482,8 +482,7 @@ namespace Renrato.Extractor.Utilities {
             if(moExtractors.ContainsKey(psExtractorId) == true) {
 
                 if(moExtractors[psExtractorId].IsInitialized == false) {
-                    IExtractor extractor = moExtractors[psExtractorId].Extractor;
-                    return InializeExtractor(psExtractorId, extractor);
+                    return InializeExtractor(psExtractorId, moExtractors[psExtractorId].Extractor);
                 }
             }
             return true;
