@@ -22,8 +22,7 @@ namespace SDKReport
         public static string EncodeTo64(string toEncode)
         {
             byte[] toEncodeAsBytes = System.Text.Encoding.Unicode.GetBytes(toEncode);
-            string returnValue = System.Convert.ToBase64String(toEncodeAsBytes);
-            return returnValue;
+            return System.Convert.ToBase64String(toEncodeAsBytes);
         }
 
         /// <summary>
@@ -34,8 +33,7 @@ namespace SDKReport
         public static string DecodeFrom64(string encodedData)
         {
             byte[] encodedDataAsBytes = System.Convert.FromBase64String(encodedData);
-            string returnValue = System.Text.Encoding.Unicode.GetString(encodedDataAsBytes);
-            return returnValue;
+            return System.Text.Encoding.Unicode.GetString(encodedDataAsBytes);
         }
         /// <summary>
         /// Returns a connection attribute value from a connection string.
