@@ -45,11 +45,11 @@ namespace SDKReport
         public static string ConnAttributeValue(string attributeName, string connStr, string defaultValue)
         {
             string value = defaultValue;
-            string[] attributes = connStr.Split(Convert.ToChar(";"));
+            string[] attributes = connStr.Split(';');
 
             foreach (string oStr in attributes)
             {
-                string[] atributStr = oStr.Split(new char[] { Convert.ToChar("=") }, 2);
+                string[] atributStr = oStr.Split(new char[] { '=' }, 2);
                 if (atributStr[0].Equals(attributeName))
                 {
                     value = atributStr[1];
@@ -66,7 +66,7 @@ namespace SDKReport
             renvevex.CQuery oXMLQuery = new renvevex.CQuery();
             ((renvevex.IXMLSerializer)oXMLQuery).Deserialize(psQueryXML);
 
-            return oXMLQuery as renvevex.CQuery;
+            return oXMLQuery;
         }
 
         /// <summary>
