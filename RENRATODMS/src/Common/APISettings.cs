@@ -71,24 +71,19 @@ namespace RENRATO.DMS.Common
         public string GetUserName() {
             // An empty subkey reads from the family key itself; the result is null when the key
             // exists without this value, and empty when the key is missing.
-            string loUserName = GetNodeValue(Registry.CurrentUser, string.Empty, api_USERNAME);
-            return loUserName;
+            return GetNodeValue(Registry.CurrentUser, string.Empty, api_USERNAME);
         }
         public string GetPassword() {
-            string loPassword = GetNodeValue(Registry.CurrentUser, string.Empty, api_PASSWORD);
-            return loPassword;
+            return GetNodeValue(Registry.CurrentUser, string.Empty, api_PASSWORD);
         }
         public string GetUserID() {
-            string loUserID = GetNodeValue(Registry.CurrentUser, string.Empty, api_USERID);
-            return loUserID;
+            return GetNodeValue(Registry.CurrentUser, string.Empty, api_USERID);
         }
         public string GetToken() {
-            string loToken = GetNodeValue(Registry.CurrentUser, string.Empty, api_TOKEN);
-            return loToken;
+            return GetNodeValue(Registry.CurrentUser, string.Empty, api_TOKEN);
         }
         public string GetLogoutMode() {
-            string loLogoutMode = GetNodeValue(Registry.CurrentUser, string.Empty, api_LOGOUTMODE);
-            return loLogoutMode;
+            return GetNodeValue(Registry.CurrentUser, string.Empty, api_LOGOUTMODE);
         }
         public bool IsSingleSignIn() {
             bool lbSignIn = false;
