@@ -316,8 +316,6 @@ namespace Renrato.Dms.DocumentRetrieval
 
         private bool ConvertPDFFileToImage(String pSourceFile, String pPassword, String pTargetImageFile, int pPageNumber)
         {
-            Boolean lbCancled = false;
-
             ProcessStartInfo loPdfToPNG = new ProcessStartInfo();
             
             loPdfToPNG.FileName = Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "pdf-to-png-converter.exe");
@@ -343,9 +341,7 @@ namespace Renrato.Dms.DocumentRetrieval
                 } while (iWaitCounter > 0 && !lbExited);
             }
 
-            lbCancled = lbExited;
-
-            return lbCancled;
+            return lbExited;
         }
 
         private Boolean ConvertOfficeFileToPDFUsingCommandlLine(String psSourceFile, String psDestFile, string psRenderer, int piConversionTimeout)
