@@ -346,7 +346,7 @@ namespace Renrato.Dms.DocumentRetrieval
 
         private Boolean ConvertOfficeFileToPDFUsingCommandlLine(String psSourceFile, String psDestFile, string psRenderer, int piConversionTimeout)
         {
-            Boolean lbCancled = false;
+            Boolean lbConversionSuccess = false;
 
             ProcessStartInfo loWord2PDF = new ProcessStartInfo();
             
@@ -385,11 +385,11 @@ namespace Renrato.Dms.DocumentRetrieval
                 }
                 if (loProcess.ExitCode == 0)
                 {
-                    lbCancled = true;
+                    lbConversionSuccess = true;
                 }
             }
             
-            return lbCancled;
+            return lbConversionSuccess;
         }
         private Boolean ConvertOfficeFileToPDFUsingVirtualPrinter(String psSourceFile, String psDestFile, int piConversionTimeout)
         {
