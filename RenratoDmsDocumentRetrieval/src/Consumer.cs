@@ -40,7 +40,7 @@ namespace Renrato.Dms.DocumentRetrieval
             
             FileCacheRequest loItem = new FileCacheRequest();
 
-            while (moSyncEvents != null && WaitHandle.WaitAny(moSyncEvents.ConsumerEventArray, Timeout.Infinite, false) != 1)
+            while (moSyncEvents != null && WaitHandle.WaitAny(moSyncEvents.ConsumerEventArray, Timeout.Infinite, false) != SyncEvents.EVENT_EXIT_THREAD)
             {
                 if (mProcessQueue.Count <= 0)
                 {

@@ -113,7 +113,7 @@ namespace Renrato.Dms.DocumentRetrieval
                 moSyncEvents.ManageThread(System.Threading.Thread.CurrentThread.ManagedThreadId.ToString());
             //loop until the moExitThreadEvent is signaled.
             while (null != moSyncEvents 
-                && ((System.Threading.WaitHandle.WaitAny(moSyncEvents.GuardEventArray, -1, false)) != SyncEvents.EVENT_EXIT_THREAD)
+                && ((System.Threading.WaitHandle.WaitAny(moSyncEvents.GuardEventArray, System.Threading.Timeout.Infinite, false)) != SyncEvents.EVENT_EXIT_THREAD)
                 )
             {
                 while (mRequestQueue.Count > 0)
