@@ -429,7 +429,7 @@ namespace mrg
 
                 this.CloseConnection();
 
-                throw new mrgException( unchecked((int)0x8004F001), lsErrDescription);
+                throw new mrgException((int)ErrorControlValues.CtlOBJDBFailed, lsErrDescription);
             }
 
             return;

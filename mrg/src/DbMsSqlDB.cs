@@ -634,7 +634,7 @@ namespace mrg
 
 			if (!mbIsConnected)
 			{
-				modErrorHandling.RaiseError(12288, "DbMsSqlDB:OpenConnection");
+				modErrorHandling.RaiseError(modErrorNumbers.SYS_ERR_DB_NOT_MOUNTED, "DbMsSqlDB:OpenConnection");
 			}
 			else
 			{
@@ -693,7 +693,7 @@ namespace mrg
 
 					CloseConnection();
 
-					throw new mrgException(unchecked((int)0x8004F001), sErrDesc);
+					throw new mrgException((int)ErrorControlValues.CtlOBJDBFailed, sErrDesc);
 				}
 			}
 		}

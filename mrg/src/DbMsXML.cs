@@ -54,7 +54,7 @@ namespace mrg
 
             if (System.IO.File.Exists(sFolderName + @"\" + sFileName))
             {
-                modErrorHandling.RaiseError(0xF000,
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_ERR_CREAT_DB_FAILED,
                                             "DbMsXML:CreateDB");
                 return CreateDBRet;
             }
@@ -392,7 +392,7 @@ namespace mrg
 
             if (mbIsConnected == false)
             {
-                modErrorHandling.RaiseError(0x3000,
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_ERR_DB_NOT_MOUNTED,
                                             "DbMsXML:OpenConnection");
                 return;
             }

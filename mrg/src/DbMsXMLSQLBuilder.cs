@@ -971,7 +971,7 @@ namespace mrg
 					lsCondition = psAlias + ".[" + psColumn + "] <> " + DBString(psValue);
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, "DbMsXMLSQLBuilder:GetStringCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "DbMsXMLSQLBuilder:GetStringCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 
@@ -1012,7 +1012,7 @@ namespace mrg
 						lsCondition = psAlias + ".[" + psColumn + "] >= " + psValue;
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMsXMLSQLBuilder:GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "DbMsXMLSQLBuilder:GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 
@@ -1034,7 +1034,7 @@ namespace mrg
 						lsCondition = psAlias + ".[" + psColumn + "] IS NOT NULL ";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMsXMLSQLBuilder:GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "DbMsXMLSQLBuilder:GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -1086,7 +1086,7 @@ namespace mrg
 						lsCondition = psAlias + ".[" + psColumn + "] NOT IN (" + psValue + ")";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMsXMLSQLBuilder:GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "DbMsXMLSQLBuilder:GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -1107,7 +1107,7 @@ namespace mrg
 						lsCondition = psAlias + ".[" + psColumn + "] IS NOT NULL ";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMsXMLSQLBuilder:GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "DbMsXMLSQLBuilder:GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -1414,7 +1414,7 @@ namespace mrg
 					lsCondition = psAlias + ".[" + psColumn + "] NOT BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, "DbMsAccessSQLBuilder:GetDateTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "DbMsAccessSQLBuilder:GetDateTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 			return lsCondition;
@@ -1691,7 +1691,7 @@ namespace mrg
 					lsCondition = psAlias + ".[" + psColumn + "] <> " + lsFilterStartDate;
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, "DbMsXMLSQLBuilder:GetDateCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "DbMsXMLSQLBuilder:GetDateCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 			return lsCondition;
@@ -1762,7 +1762,7 @@ namespace mrg
 						lsCondition = psAlias + ".[" + psColumn + "] BETWEEN " + lsStartTime + " AND " + lsEndTime;
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMsXMLSQLBuilder:GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "DbMsXMLSQLBuilder:GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -1783,7 +1783,7 @@ namespace mrg
 						lsCondition = psAlias + ".[" + psColumn + "] IS NOT NULL ";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, "DbMsXMLSQLBuilder:GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "DbMsXMLSQLBuilder:GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -1809,7 +1809,7 @@ namespace mrg
 					lsCondition = psAlias + ".[" + psColumn + "]<> " + psValue;
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, "DbMsXMLSQLBuilder:GetBooleanCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "DbMsXMLSQLBuilder:GetBooleanCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 			return lsCondition;

@@ -767,7 +767,7 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + " <> " + DBString(psValue);
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, GetType().Name + ":GetStringCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, GetType().Name + ":GetStringCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 
@@ -808,7 +808,7 @@ namespace mrg
 						lsCondition = psAlias + "." + DBName(psColumn) + " >= " + psValue;
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, GetType().Name + ":GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, GetType().Name + ":GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 
@@ -830,7 +830,7 @@ namespace mrg
 						lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, GetType().Name + ":GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, GetType().Name + ":GetDecimalCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -882,7 +882,7 @@ namespace mrg
 						lsCondition = psAlias + "." + DBName(psColumn) + " NOT IN (" + psValue + ")";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, GetType().Name + ":GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, GetType().Name + ":GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -903,7 +903,7 @@ namespace mrg
 						lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, GetType().Name + ":GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, GetType().Name + ":GetIntegerCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -1210,7 +1210,7 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + " NOT BETWEEN " + lsFilterStartDate + " AND " + lsFilterEndDate;
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, GetType().Name + ":GetDateTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, GetType().Name + ":GetDateTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 			return lsCondition;
@@ -1487,7 +1487,7 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + " <> " + lsFilterStartDate;
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, GetType().Name + ":GetDateCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, GetType().Name + ":GetDateCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 			return lsCondition;
@@ -1558,7 +1558,7 @@ namespace mrg
 						lsCondition = psAlias + "." + DBName(psColumn) + " BETWEEN " + lsStartTime + " AND " + lsEndTime;
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, GetType().Name + ":GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, GetType().Name + ":GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -1579,7 +1579,7 @@ namespace mrg
 						lsCondition = psAlias + "." + DBName(psColumn) + " IS NOT NULL ";
 						break;
 					default:
-						modErrorHandling.RaiseError(8192, GetType().Name + ":GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, GetType().Name + ":GetTimeCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 						break;
 				}
 			}
@@ -1605,7 +1605,7 @@ namespace mrg
 					lsCondition = psAlias + "." + DBName(psColumn) + "<> " + psValue;
 					break;
 				default:
-					modErrorHandling.RaiseError(8192, GetType().Name + ":GetBooleanCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, GetType().Name + ":GetBooleanCondition method", modGeneral.GetComparisonOperatorString((DbConditionOperatorEnum)plOperator), psColumn);
 					break;
 			}
 			return lsCondition;
