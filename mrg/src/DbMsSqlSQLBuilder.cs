@@ -17,7 +17,7 @@ namespace mrg
 
 		public override string DropIndexSql(string psIndexName, string psTableName, int plFlagBitMask)
 		{
-			if ((plFlagBitMask & 1).Equals(1))
+			if ((plFlagBitMask & modAppConstants.BM_ISPRIMARY).Equals(modAppConstants.BM_ISPRIMARY))
 			{
 				return "ALTER TABLE " + DBName(psTableName) + " DROP CONSTRAINT " + DBName(psIndexName);
 			}
@@ -90,7 +90,7 @@ namespace mrg
 			{
 				return "INDEX " + DBName(psIndexName);
 			}
-			return "CONSTRAINT " + DBName(psIndexName) + ((plFlagBitMask & 1).Equals(1) ? " PRIMARY KEY" : " UNIQUE");
+			return "CONSTRAINT " + DBName(psIndexName) + ((plFlagBitMask & modAppConstants.BM_ISPRIMARY).Equals(modAppConstants.BM_ISPRIMARY) ? " PRIMARY KEY" : " UNIQUE");
 		}
 
 		protected override string DBName(string psName)

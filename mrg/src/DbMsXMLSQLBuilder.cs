@@ -55,8 +55,8 @@ namespace mrg
 			if (!psIdxColumns.Length.Equals(0))
 			{
 				sbBuffer.Append("<index table_name=\"" + psTableName + "\" index_name=\"" + psIndexName + "\"");
-				sbBuffer.Append(" primary_key=\"" + ((plFlagBitMask & 1).Equals(1) ? "0" : "1") + "\"");
-				sbBuffer.Append(" unique=\"" + ((plFlagBitMask & 2).Equals(2) ? "0" : "1") + "\"");
+				sbBuffer.Append(" primary_key=\"" + ((plFlagBitMask & modAppConstants.BM_ISPRIMARY).Equals(modAppConstants.BM_ISPRIMARY) ? "0" : "1") + "\"");
+				sbBuffer.Append(" unique=\"" + ((plFlagBitMask & modAppConstants.BM_ISUNIQUE).Equals(modAppConstants.BM_ISUNIQUE) ? "0" : "1") + "\"");
 				sbBuffer.Append(" >");
 				lsIdxColumns = psIdxColumns.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 				for (int j = lsIdxColumns.GetLowerBound(0); j <= lsIdxColumns.GetUpperBound(0); j++)

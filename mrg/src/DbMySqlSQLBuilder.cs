@@ -51,11 +51,11 @@ namespace mrg
 
 		if (!psIdxColumns.Length.Equals(0))
 		{
-			if ((plFlagBitMask & 1).Equals(1))
+			if ((plFlagBitMask & modAppConstants.BM_ISPRIMARY).Equals(modAppConstants.BM_ISPRIMARY))
 			{
-				lsSql = "ALTER TABLE " + DBName(psTableName) + " ADD " + KeyClause(1, psIndexName) + " (" + IndexColumnList(psIdxColumns) + ")";
+				lsSql = "ALTER TABLE " + DBName(psTableName) + " ADD " + KeyClause(modAppConstants.BM_ISPRIMARY, psIndexName) + " (" + IndexColumnList(psIdxColumns) + ")";
 			}
-			else if ((plFlagBitMask & 2).Equals(2))
+			else if ((plFlagBitMask & modAppConstants.BM_ISUNIQUE).Equals(modAppConstants.BM_ISUNIQUE))
 			{
 				lsSql = "CREATE UNIQUE INDEX " + DBName(psIndexName) + " ON " + DBName(psTableName) + " (" + IndexColumnList(psIdxColumns) + ")";
 			}
@@ -68,7 +68,7 @@ namespace mrg
 	}
 	public virtual string DropIndexSql(string psIndexName, string psTableName, int plFlagBitMask)
 	{
-		if ((plFlagBitMask & 1).Equals(1))
+		if ((plFlagBitMask & modAppConstants.BM_ISPRIMARY).Equals(modAppConstants.BM_ISPRIMARY))
 		{
 			return "ALTER TABLE " + DBName(psTableName) + " DROP PRIMARY KEY";
 		}
@@ -120,11 +120,11 @@ namespace mrg
 				{
 					if (IsTrue(lsColumnDetailAttributes[2]))
 					{
-						sbBuffer.Append(", " + KeyClause(1, lsColumnDetailAttributes[1]) + " (" + IndexColumnList(lsIndicesDetail[1]) + ")");
+						sbBuffer.Append(", " + KeyClause(modAppConstants.BM_ISPRIMARY, lsColumnDetailAttributes[1]) + " (" + IndexColumnList(lsIndicesDetail[1]) + ")");
 					}
 					else if (IsTrue(lsColumnDetailAttributes[3]))
 					{
-						sbBuffer.Append(", " + KeyClause(2, lsColumnDetailAttributes[1]) + " (" + IndexColumnList(lsIndicesDetail[1]) + ")");
+						sbBuffer.Append(", " + KeyClause(modAppConstants.BM_ISUNIQUE, lsColumnDetailAttributes[1]) + " (" + IndexColumnList(lsIndicesDetail[1]) + ")");
 					}
 					else
 					{
@@ -465,11 +465,11 @@ namespace mrg
 	// A key of CREATE TABLE or ADD, by the flag mask of CreateIndexSql: 1 primary, 2 unique, 0 plain.
 	protected virtual string KeyClause(int plFlagBitMask, string psIndexName)
 	{
-		if ((plFlagBitMask & 1).Equals(1))
+		if ((plFlagBitMask & modAppConstants.BM_ISPRIMARY).Equals(modAppConstants.BM_ISPRIMARY))
 		{
 			return "PRIMARY KEY";
 		}
-		return ((plFlagBitMask & 2).Equals(2) ? "UNIQUE KEY " : "KEY ") + DBName(psIndexName);
+		return ((plFlagBitMask & modAppConstants.BM_ISUNIQUE).Equals(modAppConstants.BM_ISUNIQUE) ? "UNIQUE KEY " : "KEY ") + DBName(psIndexName);
 	}
 
 	protected virtual string DBName(string psName)
