@@ -369,7 +369,7 @@ namespace mrg
 
         DataRow[] loSchemaRows = loSchemaRS.Select("TABLE_NAME = '" + EscapeFilterValue(psTableName) + "'");
 
-        int ls = int.Parse((GetVersion().Split('.')[0]));
+        int liVersion = int.Parse((GetVersion().Split('.')[0]));
 
         loRS = modGeneral.ColumnRS();
 
@@ -389,7 +389,7 @@ namespace mrg
 
             if (loSchemaRow["column_size"] != DBNull.Value)
             {
-              if (ls < 5)
+              if (liVersion < 5)
               {
                 lsPrecision = Convert.ToInt32(loSchemaRow["column_size"]) / 3;
               }
