@@ -199,7 +199,7 @@ namespace mrg
                     {
                         if (oleDbError.NativeError != 0)
                         {
-                            if (innerErrMsg.ToString().Length > 0)
+                            if (innerErrMsg.Length > 0)
                             {
                                 innerErrMsg += Environment.NewLine + oleDbError.Message;
                             }
@@ -212,11 +212,11 @@ namespace mrg
                 }
                 if (!String.IsNullOrEmpty(innerErrMsg))
                 {
-                    errMsg = Strings.ResourceManager.GetString("str61441").Replace("%1", string.Format("ErrNo:{0}{1}Details:{2}", oleEx.ErrorCode.ToString(), Environment.NewLine.ToString(), innerErrMsg));
+                    errMsg = Strings.ResourceManager.GetString("str61441").Replace("%1", string.Format("ErrNo:{0}{1}Details:{2}", oleEx.ErrorCode.ToString(), Environment.NewLine, innerErrMsg));
                 }
                 else
                 {
-                    errMsg = Strings.ResourceManager.GetString("str61441").Replace("%1", string.Format("ErrNo:{0}{1}Details:{2}", oleEx.ErrorCode.ToString(), Environment.NewLine.ToString(), errMsg));
+                    errMsg = Strings.ResourceManager.GetString("str61441").Replace("%1", string.Format("ErrNo:{0}{1}Details:{2}", oleEx.ErrorCode.ToString(), Environment.NewLine, errMsg));
                 }
                 errMsg = (poDBSession != null) ? errMsg.Replace("%0", poDBSession.AttributeValue("dbname")) : errMsg.Replace("%0", "");
                 CloseConnection(poConn);
@@ -245,7 +245,7 @@ namespace mrg
                     {
                         if (oleDbError.NativeError != 0)
                         {
-                            if (innerErrMsg.ToString().Length > 0)
+                            if (innerErrMsg.Length > 0)
                             {
                                 innerErrMsg += Environment.NewLine + oleDbError.Message;
                             }
@@ -258,11 +258,11 @@ namespace mrg
                 }
                 if (!String.IsNullOrEmpty(innerErrMsg))
                 {
-                    errMsg = Strings.ResourceManager.GetString("str61441").Replace("%1", string.Format("ErrNo:{0}{1}Details:{2}", oleEx.ErrorCode.ToString(), Environment.NewLine.ToString(), innerErrMsg));
+                    errMsg = Strings.ResourceManager.GetString("str61441").Replace("%1", string.Format("ErrNo:{0}{1}Details:{2}", oleEx.ErrorCode.ToString(), Environment.NewLine, innerErrMsg));
                 }
                 else
                 {
-                    errMsg = Strings.ResourceManager.GetString("str61441").Replace("%1", string.Format("ErrNo:{0}{1}Details:{2}", oleEx.ErrorCode.ToString(), Environment.NewLine.ToString(), errMsg));
+                    errMsg = Strings.ResourceManager.GetString("str61441").Replace("%1", string.Format("ErrNo:{0}{1}Details:{2}", oleEx.ErrorCode.ToString(), Environment.NewLine, errMsg));
                 }
                 errMsg = (poDBSession != null) ? errMsg.Replace("%0", poDBSession.AttributeValue("dbname")) : errMsg.Replace("%0", "");
                 CloseConnection(poConn);
