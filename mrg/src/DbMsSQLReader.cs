@@ -217,7 +217,7 @@ namespace mrg
                     loNew["has_default"] = row["column_hasdefault"];
                     if ((row["column_default"] != System.DBNull.Value))
                     {
-                        if ((Convert.ToInt32(loNew["data_type_group"]) == 8))
+                        if ((Convert.ToInt32(loNew["data_type_group"]) == (int)DataTypeGroupEnum.dtBoolean))
                         {
                             string lsTemp = (Convert.ToString(row["column_default"]).Replace(")", ""));
                             lsTemp = lsTemp.Replace("(", "");
@@ -234,7 +234,7 @@ namespace mrg
                     }
                     loNew["numeric_precision"] = ((row["numeric_precision"] != System.DBNull.Value) ? row["numeric_precision"] : 0);
 
-                    if ((Convert.ToInt32(loNew["data_type_group"]) == 13))
+                    if ((Convert.ToInt32(loNew["data_type_group"]) == (int)DataTypeGroupEnum.dtCurrency))
                     {
                         loNew["numeric_scale"] = 4;
                     }
@@ -334,108 +334,108 @@ namespace mrg
             {
                 case (int)System.Data.OleDb.OleDbType.TinyInt:
                     {
-                        lnDataTypeGroup = 3;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.SmallInt:
                     {
-                        lnDataTypeGroup = 3;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.Integer:
                     {
-                        lnDataTypeGroup = 3;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.BigInt:
                     {
-                        lnDataTypeGroup = 3;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.UnsignedTinyInt:
                     {
-                        lnDataTypeGroup = 4;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtUnsignedInteger;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.UnsignedSmallInt:
                     {
-                        lnDataTypeGroup = 4;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtUnsignedInteger;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.UnsignedInt:
                     {
-                        lnDataTypeGroup = 4;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtUnsignedInteger;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.UnsignedBigInt:
                     {
-                        lnDataTypeGroup = 4;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtUnsignedInteger;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.Single:
                     {
-                        lnDataTypeGroup = 11;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtSingle;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.Double:
                     {
-                        lnDataTypeGroup = 9;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtDouble;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.Currency:
                     {
-                        lnDataTypeGroup = 13;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtCurrency;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.Decimal:
                     {
-                        lnDataTypeGroup = 12;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtDecimal;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.Numeric:
                     {
-                        lnDataTypeGroup = 12;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtDecimal;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.Boolean:
                     {
-                        lnDataTypeGroup = 8;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtBoolean;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.Date:
                     {
-                        lnDataTypeGroup = 7;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtDateTime;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.DBDate:
                     {
-                        lnDataTypeGroup = 5;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtDate;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.DBTime:
                     {
-                        lnDataTypeGroup = 6;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtTime;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.DBTimeStamp:
                     {
-                        lnDataTypeGroup = 7;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtDateTime;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.BSTR:
                     {
-                        lnDataTypeGroup = 1;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtVarChar;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.Char:
                     {
                         if ((plSize <= 255))
                         {
-                            lnDataTypeGroup = 1;
+                            lnDataTypeGroup = (int)DataTypeGroupEnum.dtVarChar;
                         }
                         else
                         {
-                            lnDataTypeGroup = 2;
+                            lnDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
                         }
                         break;
                     }
@@ -443,28 +443,28 @@ namespace mrg
                     {
                         if ((plSize <= 255))
                         {
-                            lnDataTypeGroup = 1;
+                            lnDataTypeGroup = (int)DataTypeGroupEnum.dtVarChar;
                         }
                         else
                         {
-                            lnDataTypeGroup = 2;
+                            lnDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
                         }
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.LongVarChar:
                     {
-                        lnDataTypeGroup = 2;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.WChar:
                     {
                         if ((plSize <= 255))
                         {
-                            lnDataTypeGroup = 1;
+                            lnDataTypeGroup = (int)DataTypeGroupEnum.dtVarChar;
                         }
                         else
                         {
-                            lnDataTypeGroup = 2;
+                            lnDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
                         }
                         break;
                     }
@@ -472,37 +472,37 @@ namespace mrg
                     {
                         if ((plSize <= 255))
                         {
-                            lnDataTypeGroup = 1;
+                            lnDataTypeGroup = (int)DataTypeGroupEnum.dtVarChar;
                         }
                         else
                         {
-                            lnDataTypeGroup = 2;
+                            lnDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
                         }
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.LongVarWChar:
                     {
-                        lnDataTypeGroup = 2;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.Binary:
                     {
-                        lnDataTypeGroup = 10;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtBinaryBLOB;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.VarBinary:
                     {
-                        lnDataTypeGroup = 10;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtBinaryBLOB;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.LongVarBinary:
                     {
-                        lnDataTypeGroup = 10;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtBinaryBLOB;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.VarNumeric:
                     {
-                        lnDataTypeGroup = 9;
+                        lnDataTypeGroup = (int)DataTypeGroupEnum.dtDouble;
                         break;
                     }
                 case (int)System.Data.OleDb.OleDbType.IDispatch:

@@ -130,7 +130,7 @@ namespace mrg
                         loRow["column_default"] = (oColNode.Attributes.GetNamedItem("column_default").InnerText.Length != 0 ? oColNode.Attributes.GetNamedItem("column_default").InnerText : string.Empty);
                         loRow["numeric_precision"] = (oColNode.Attributes.GetNamedItem("numeric_precision").InnerText.Length != 0 ? int.Parse(oColNode.Attributes.GetNamedItem("numeric_precision").InnerText) : 0);
 
-                        if (Convert.ToInt32(loRow["data_type_group"]) == 13)
+                        if (Convert.ToInt32(loRow["data_type_group"]) == (int)DataTypeGroupEnum.dtCurrency)
                         {
                             loRow["numeric_scale"] = 4;
                         }
@@ -337,123 +337,123 @@ namespace mrg
                 case System.Data.OleDb.OleDbType.Integer:
                 case System.Data.OleDb.OleDbType.BigInt:
                 case System.Data.OleDb.OleDbType.TinyInt:
-                    GetDataTypeGroupRet = 3;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtInteger;
                     break;
 
                 case System.Data.OleDb.OleDbType.UnsignedTinyInt:
                 case System.Data.OleDb.OleDbType.UnsignedSmallInt:
                 case System.Data.OleDb.OleDbType.UnsignedInt:
                 case System.Data.OleDb.OleDbType.UnsignedBigInt:
-                    GetDataTypeGroupRet = 4;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtUnsignedInteger;
                     break;
 
                 case System.Data.OleDb.OleDbType.Single:
-                    GetDataTypeGroupRet = 11;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtSingle;
                     break;
 
                 case System.Data.OleDb.OleDbType.Double:
-                    GetDataTypeGroupRet = 9;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtDouble;
                     break;
 
                 case System.Data.OleDb.OleDbType.Currency:
-                    GetDataTypeGroupRet = 13;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtCurrency;
                     break;
 
                 case System.Data.OleDb.OleDbType.Decimal:
                 case System.Data.OleDb.OleDbType.Numeric:
-                    GetDataTypeGroupRet = 12;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtDecimal;
                     break;
 
                 case System.Data.OleDb.OleDbType.Boolean:
-                    GetDataTypeGroupRet = 8;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtBoolean;
                     break;
 
                 case System.Data.OleDb.OleDbType.Date:
-                    GetDataTypeGroupRet = 7;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtDateTime;
                     break;
 
                 case System.Data.OleDb.OleDbType.DBDate:
-                    GetDataTypeGroupRet = 5;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtDate;
                     break;
 
                 case System.Data.OleDb.OleDbType.DBTime:
-                    GetDataTypeGroupRet = 6;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtTime;
                     break;
 
                 case System.Data.OleDb.OleDbType.DBTimeStamp:
-                    GetDataTypeGroupRet = 7;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtDateTime;
                     break;
 
                 case System.Data.OleDb.OleDbType.BSTR:
-                    GetDataTypeGroupRet = 1;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtVarChar;
                     break;
 
                 case System.Data.OleDb.OleDbType.Char:
                     if (plSize <= 255)
                     {
-                        GetDataTypeGroupRet = 1;
+                        GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtVarChar;
                     }
                     else
                     {
-                        GetDataTypeGroupRet = 2;
+                        GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtCharBLOB;
                     }
                     break;
 
                 case System.Data.OleDb.OleDbType.VarChar:
                     if (plSize == 0)
                     {
-                        GetDataTypeGroupRet = 2;
+                        GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtCharBLOB;
                     }
                     else
                     {
-                        GetDataTypeGroupRet = 1;
+                        GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtVarChar;
                     }
                     break;
 
                 case System.Data.OleDb.OleDbType.LongVarChar:
-                    GetDataTypeGroupRet = 2;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtCharBLOB;
                     break;
 
                 case System.Data.OleDb.OleDbType.WChar:
                     if (plSize == 0)
                     {
-                        GetDataTypeGroupRet = 2;
+                        GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtCharBLOB;
                     }
                     else
                     {
-                        GetDataTypeGroupRet = 1;
+                        GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtVarChar;
                     }
                     break;
 
                 case System.Data.OleDb.OleDbType.VarWChar:
                     if (plSize <= 255)
                     {
-                        GetDataTypeGroupRet = 1;
+                        GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtVarChar;
                     }
                     else
                     {
-                        GetDataTypeGroupRet = 2;
+                        GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtCharBLOB;
                     }
                     break;
 
                 case System.Data.OleDb.OleDbType.LongVarWChar:
-                    GetDataTypeGroupRet = 2;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtCharBLOB;
                     break;
 
                 case System.Data.OleDb.OleDbType.Binary:
-                    GetDataTypeGroupRet = 10;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtBinaryBLOB;
                     break;
 
                 case System.Data.OleDb.OleDbType.VarBinary:
-                    GetDataTypeGroupRet = 10;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtBinaryBLOB;
                     break;
 
                 case System.Data.OleDb.OleDbType.LongVarBinary:
-                    GetDataTypeGroupRet = 10;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtBinaryBLOB;
                     break;
 
                 case System.Data.OleDb.OleDbType.VarNumeric:
-                    GetDataTypeGroupRet = 9;
+                    GetDataTypeGroupRet = (int)DataTypeGroupEnum.dtDouble;
                     break;
 
                 case System.Data.OleDb.OleDbType.IDispatch:

@@ -521,131 +521,131 @@ namespace mrg
         case "bool":
           if (plSize >= 1 && plSize <= 3)
           {
-            lsDataTypeGroup = 8;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtBoolean;
           }
           else
           {
-            lsDataTypeGroup = 3;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
           }
           break;
         case "boolean":
           if (plSize >= 1 && plSize <= 3)
           {
-            lsDataTypeGroup = 8;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtBoolean;
           }
           else
           {
-            lsDataTypeGroup = 3;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
           }
           break;
         case "tinyint":
           if (plSize >= 1 && plSize <= 3)
           {
-            lsDataTypeGroup = 8;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtBoolean;
           }
           else
           {
-            lsDataTypeGroup = 3;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
           }
           break;
         case "int":
-          lsDataTypeGroup = 3;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
           break;
         case "integer":
-          lsDataTypeGroup = 3;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
           break;
         case "double":
-          lsDataTypeGroup = 9;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtDouble;
           break;
         case "currency":
-          lsDataTypeGroup = 13;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtCurrency;
           break;
         case "decimal":
           if ((plSize == 19) && (plScale == 4))
           {
-            lsDataTypeGroup = 13;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtCurrency;
           }
           else
           {
-            lsDataTypeGroup = 12;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtDecimal;
           }
           break;
         case "numeric":
           if ((plSize == 19) && (plScale == 4))
           {
-            lsDataTypeGroup = 13;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtCurrency;
           }
           else
           {
-            lsDataTypeGroup = 12;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtDecimal;
           }
           break;
         case "bit":
-          lsDataTypeGroup = 8;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtBoolean;
           break;
         case "datetime":
-          lsDataTypeGroup = 7;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtDateTime;
           break;
         case "date":
-          lsDataTypeGroup = 5;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtDate;
           break;
         case "time":
-          lsDataTypeGroup = 6;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtTime;
           break;
         case "char":
           if (plSize <= 255)
           {
-            lsDataTypeGroup = 1;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtVarChar;
           }
           else
           {
-            lsDataTypeGroup = 2;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
           }
           break;
         case "varchar":
           if (plSize <= 255)
           {
-            lsDataTypeGroup = 1;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtVarChar;
           }
           else
           {
-            lsDataTypeGroup = 2;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
           }
           break;
         case "text":
           if (plSize == -1)
           {
-            lsDataTypeGroup = 2;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
           }
           else if (plSize <= 255)
           {
-            lsDataTypeGroup = 1;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtVarChar;
           }
           else
           {
-            lsDataTypeGroup = 2;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
           }
           break;
         case "longtext":
-          lsDataTypeGroup = 2;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
           break;
         case "blob":
-          lsDataTypeGroup = 10;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtBinaryBLOB;
           break;
         case "mediumblob":
-          lsDataTypeGroup = 10;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtBinaryBLOB;
           break;
         case "longblob":
-          lsDataTypeGroup = 10;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtBinaryBLOB;
           break;
         case "binary":
-          lsDataTypeGroup = 10;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtBinaryBLOB;
           break;
         case "varbinary":
-          lsDataTypeGroup = 10;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtBinaryBLOB;
           break;
         default:
-          lsDataTypeGroup = 0;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtUnknown;
           break;
       }
       return lsDataTypeGroup;
@@ -661,95 +661,95 @@ namespace mrg
         case OdbcType.TinyInt:
           if (plSize >= 1 && plSize <= 3)
           {
-            lsDataTypeGroup = 8;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtBoolean;
           }
           else
           {
-            lsDataTypeGroup = 3;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
           }
           break;
         case OdbcType.SmallInt:
-          lsDataTypeGroup = 3;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
           break;
         case OdbcType.Int:
-          lsDataTypeGroup = 3;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
           break;
         case OdbcType.BigInt:
-          lsDataTypeGroup = 3;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtInteger;
           break;
         case OdbcType.Double:
-          lsDataTypeGroup = 9;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtDouble;
           break;
         case OdbcType.Decimal:
           if ((plSize == 19) && (plScale == 4))
           {
-            lsDataTypeGroup = 13;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtCurrency;
           }
           else
           {
-            lsDataTypeGroup = 12;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtDecimal;
           }
           break;
         case OdbcType.Numeric:
           if ((plSize == 19) && (plScale == 4))
           {
-            lsDataTypeGroup = 13;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtCurrency;
           }
           else
           {
-            lsDataTypeGroup = 12;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtDecimal;
           }
           break;
         case OdbcType.Bit:
-          lsDataTypeGroup = 8;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtBoolean;
           break;
         case OdbcType.Date:
-          lsDataTypeGroup = 7;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtDateTime;
           break;
 
         case OdbcType.Char:
           if (plSize <= 255)
           {
-            lsDataTypeGroup = 1;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtVarChar;
           }
           else
           {
-            lsDataTypeGroup = 2;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
           }
           break;
         case OdbcType.VarChar:
           if (plSize <= 255)
           {
-            lsDataTypeGroup = 1;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtVarChar;
           }
           else
           {
-            lsDataTypeGroup = 2;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
           }
           break;
         case OdbcType.Text:
           if (plSize <= 255)
           {
-            lsDataTypeGroup = 1;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtVarChar;
           }
           else
           {
-            lsDataTypeGroup = 2;
+            lsDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
           }
           break;
         case OdbcType.NText:
-          lsDataTypeGroup = 2;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
           break;
 
         case OdbcType.NVarChar:
-          lsDataTypeGroup = 2;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtCharBLOB;
           break;
 
         case OdbcType.Binary:
-          lsDataTypeGroup = 10;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtBinaryBLOB;
           break;
         case OdbcType.VarBinary:
-          lsDataTypeGroup = 10;
+          lsDataTypeGroup = (int)DataTypeGroupEnum.dtBinaryBLOB;
           break;
 
       }
