@@ -252,7 +252,7 @@ namespace mrg {
 			if (poDataSet.Rows.Mode == DbDataObject.DataOrganization.BY_TABLE ||
 				poDataSet.Rows.Mode == DbDataObject.DataOrganization.BY_SNAPSHOT) {
 				if (moDBSession.IsFeatureSupported("multi_row_insert")) {
-					lsCharToken = "%" + ((int)Convert.ToChar(';')).ToString("X");
+					lsCharToken = "%" + ((int)';').ToString("X");
 					lsValueLst = new StringBuilder();
 					liRowCount = 0;
 					liValueLen = 0;
@@ -441,7 +441,7 @@ namespace mrg {
 			if (poDataSet.Rows.Mode == DbDataObject.DataOrganization.BY_TABLE ||
 				poDataSet.Rows.Mode == DbDataObject.DataOrganization.BY_SNAPSHOT) {
 				if (moDBSession.IsFeatureSupported("multi_row_insert")) {
-					lsCharToken = "%" + ((int)Convert.ToChar(';')).ToString("X");
+					lsCharToken = "%" + ((int)';').ToString("X");
 					lsValueLst = new StringBuilder();
 					liRowCount = 0;
 					liValueLen = 0;

@@ -355,7 +355,7 @@ namespace mrg
 
       if ((moTableColumns != null) && (moTableColumns.ContainsKey(psTableName) == true))
       {
-        loRS = (DataTable)moTableColumns[psTableName];
+        loRS = moTableColumns[psTableName];
       }
       else
       {
