@@ -97,7 +97,7 @@ namespace mrg
 				{
 					lodbResult.text = GetStringValue(poDataRow);
 				}
-				loResult = (object) lodbResult;
+				loResult = lodbResult;
 				lodbResult = null;
 
 				return loResult;
@@ -110,32 +110,32 @@ namespace mrg
 			else if (peDataTypeGroup == DataTypeGroupEnum.dtDate)
 			{
 				ldtmDate = GetDateValue(poDataRow);
-				return (DateTime) ldtmDate.Date;
+				return ldtmDate.Date;
 			}
 			else if (peDataTypeGroup == DataTypeGroupEnum.dtDateTime)
 			{
 				ldtmDate = GetDateValue(poDataRow);
-				return (DateTime) ldtmDate;
+				return ldtmDate;
 			}
 			else if (peDataTypeGroup == DataTypeGroupEnum.dtTime)
 			{
 				ldtmDate = GetDateValue(poDataRow);
-				return (DateTime) DateTime.FromOADate(0).Date + ldtmDate.TimeOfDay;
+				return DateTime.FromOADate(0).Date + ldtmDate.TimeOfDay;
 			}
 			else if (peDataTypeGroup == DataTypeGroupEnum.dtDecimal)
 			{
 				ldecDecimal = (decimal) GetDecimalValue(poDataRow);
-				return (decimal) ldecDecimal;
+				return ldecDecimal;
 			}
 			else if (peDataTypeGroup == DataTypeGroupEnum.dtDouble)
 			{
 				ldblDouble = GetDoubleValue(poDataRow);
-				return (double) ldblDouble;
+				return ldblDouble;
 			}
 			else if (peDataTypeGroup == DataTypeGroupEnum.dtSingle)
 			{
 				lflSingle = GetSingleValue(poDataRow);
-				return (float) lflSingle;
+				return lflSingle;
 			}
 			else if (peDataTypeGroup == DataTypeGroupEnum.dtInteger ||
 					 peDataTypeGroup == DataTypeGroupEnum.dtUnsignedInteger)
@@ -482,7 +482,7 @@ namespace mrg
 				}
 			}
 
-			return (decimal) ldecResult;
+			return ldecResult;
 		}
 
 		private double GetDoubleValue(DbDataRow poDataRow)

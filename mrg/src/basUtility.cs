@@ -53,7 +53,7 @@ namespace mrg
                             loColumn = (DbColumn)loMap.MapTo;
                             liFromDataType = (int)loMap.DataTypeGroup;
 
-                            if (loColumn.DataTypeGroup == (int)liFromDataType)
+                            if (loColumn.DataTypeGroup == liFromDataType)
                             {
                                 if (loColumn.DataTypeGroup == (int)DataTypeGroupEnum.dtBinaryBLOB ||
                                     loColumn.DataTypeGroup == (int)DataTypeGroupEnum.dtCharBLOB)
