@@ -14,8 +14,8 @@ namespace wkfAccess {
         }
 
         private void GetAllProcInstanceSiblings(ref string vProcInstanceIDs, int vParentProcInstanceID) {
-            string str3 = " SELECT  tblProcessInstance.ProcInstanceID FROM tblProcessInstance " + " WHERE tblProcessInstance.TreeID IN ( " + "SELECT tblProcessInstance.TreeID FROM tblProcessInstance " + "WHERE tblProcessInstance.ProcInstanceID = " + vParentProcInstanceID.ToString() + ")";
-            IListIterator listIterator = moConn.Execute(str3);
+            string lsSql = " SELECT  tblProcessInstance.ProcInstanceID FROM tblProcessInstance " + " WHERE tblProcessInstance.TreeID IN ( " + "SELECT tblProcessInstance.TreeID FROM tblProcessInstance " + "WHERE tblProcessInstance.ProcInstanceID = " + vParentProcInstanceID.ToString() + ")";
+            IListIterator listIterator = moConn.Execute(lsSql);
             if (listIterator.Count() == 0) {
                 listIterator = null;
                 vProcInstanceIDs = vParentProcInstanceID.ToString();
@@ -30,11 +30,11 @@ namespace wkfAccess {
 
         public INode GetStartNodeID(int pivProcDefID) {
             INode result = null;
-            string str1 = " SELECT SwitchID FROM " + " tblSwitches " + " WHERE SwitchType = " + 2.ToString() + " AND FKProcDefinitionID = " + pivProcDefID.ToString();
-            int num = Convert.ToInt32(moConn.ExecuteScalar(str1, (-1).ToString()));
-            if (num != -1) {
+            string lsSQL = " SELECT SwitchID FROM " + " tblSwitches " + " WHERE SwitchType = " + 2.ToString() + " AND FKProcDefinitionID = " + pivProcDefID.ToString();
+            int liSwitchID = Convert.ToInt32(moConn.ExecuteScalar(lsSQL, (-1).ToString()));
+            if (liSwitchID != -1) {
                 CNode cNode = new CNode();
-                cNode.NodeID = num;
+                cNode.NodeID = liSwitchID;
                 cNode.NodeType = EnumNodeType.NODE_TYPE_ACTIVITY;
                 result = cNode;
             }
@@ -42,14 +42,14 @@ namespace wkfAccess {
         }
 
         public IListIterator GetTransitions(int pProcdefID, int pNodeType, int pNodeDefID) {
-            string str1 = " SELECT tblTransitions.* FROM tblTransitions " + " WHERE " + " FKFromNodeID = " + pNodeDefID.ToString() + " AND FromNodeType = " + pNodeType.ToString() + " AND " + " FKProcDefinitionID = " + pProcdefID.ToString();
-            return moConn.Execute(str1);
+            string sql = " SELECT tblTransitions.* FROM tblTransitions " + " WHERE " + " FKFromNodeID = " + pNodeDefID.ToString() + " AND FromNodeType = " + pNodeType.ToString() + " AND " + " FKProcDefinitionID = " + pProcdefID.ToString();
+            return moConn.Execute(sql);
         }
 
         public bool InsertCaseRelatedData(int piCaseID, int piObjectID, int piObjectTypeCode, int piIndex, string psResourceID, string psResourceType, string psResourceName) {
             string sql = string.Empty;
             IListItem resultListItemForData = null;
-            string str1 = string.Empty;
+            string nextID = string.Empty;
             bool findEntityTypeInNextLevel = false;
             if (piObjectTypeCode == 0) {
                 sql = " SELECT tblProcInstanceData.ParameterName,  tblProcInstanceData.TextValue, " + "tblProcInstanceData.DataType,  tblProcInstanceData.Attributes, " + "tblProcInstanceData.Min,  tblProcInstanceData.Max, " + "tblProcInstanceData.ParameterType,  " + "tblProcInstanceData.NumericValue, " + piObjectID.ToString() + " AS EID, " + piObjectTypeCode.ToString() + " AS EType, " + piIndex.ToString() + " AS IIndex," + piCaseID.ToString() + " AS CaseID,'" + modGeneral.GetQuotedString(psResourceID, true) + "' AS ResourceID,'" + modGeneral.GetQuotedString(psResourceType, true) + "' AS ResourceType,'" + modGeneral.GetQuotedString(psResourceName, true) + "' AS ResourceName,LookupTypeCode,ListAttribute,Relevance " + "FROM tblProcInstanceData " + " WHERE FKProcInstanceID = " + piObjectID.ToString();
@@ -65,9 +65,9 @@ namespace wkfAccess {
             listIterator.Reset();
             while (listIterator.GetNext()) {
                 resultListItemForData = listIterator.CurrentItem();
-                str1 = modGeneral.GetNextID(moConn, -21);
+                nextID = modGeneral.GetNextID(moConn, -21);
                 sql = " INSERT INTO tblPIReleventData (PIReleventDataID, ParameterName, " + " TextValue, DataType, Attributes, [Min], [Max], " + " ParameterType, NumericValue, EntityID, EntityType, " + " Taskindex,FKProcInstanceID,ResourceID,ResourceType,ResourceName,LookupTypeCode,ListAttribute,Relevance)" + " VALUES (";
-                string str2 = sql + str1 + ",";
+                string str2 = sql + nextID + ",";
                 sql = str2 + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("ParameterName"), true) + "',";
                 sql = sql + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("TextValue") ?? "", false) + "',";
                 sql = sql + resultListItemForData.GetValue("DataType").ToString() + ",";
@@ -137,84 +137,84 @@ namespace wkfAccess {
         }
 
         public bool PauseProcess(int pivProcInstanceID) {
-            bool flag;
+            bool functionReturnValue;
             moConn.StartSession();
             try {
             string vProcInstanceIDs = "";
             GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
-            string str2 = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State + " + 536870912.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 0";
-            moConn.ExecuteNonQuery(str2);
-            str2 = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State + " + 536870912.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 0";
-            moConn.ExecuteNonQuery(str2);
-            str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State + " + 536870912.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 0";
-            flag = moConn.ExecuteNonQuery(str2) > 0;
+            string lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State + " + 536870912.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 0";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State + " + 536870912.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 0";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State + " + 536870912.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 0";
+            functionReturnValue = moConn.ExecuteNonQuery(lsSql) > 0;
             } catch {
                 moConn.EndSession(false);
                 throw;
             }
             moConn.EndSession(true);
-            return flag;
+            return functionReturnValue;
         }
 
         public bool ResumeProcess(int pivProcInstanceID) {
-            bool flag;
+            bool functionReturnValue;
             moConn.StartSession();
             try {
             string vProcInstanceIDs = "";
             GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
-            string str2 = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + 536870912.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\1073741824) mod 2 = 0";
-            int vReturnValue = moConn.ExecuteNonQuery(str2);
+            string lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + 536870912.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\1073741824) mod 2 = 0";
+            int vReturnValue = moConn.ExecuteNonQuery(lsSql);
             if (vReturnValue == 0) {
-                str2 = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + 1610612736.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\1073741824) mod 2 = 1";
-                vReturnValue = moConn.ExecuteNonQuery(str2);
+                lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + 1610612736.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\1073741824) mod 2 = 1";
+                vReturnValue = moConn.ExecuteNonQuery(lsSql);
             }
-            str2 = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State - " + 536870912.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State\\1073741824) mod 2 = 0";
-            vReturnValue = moConn.ExecuteNonQuery(str2);
+            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State - " + 536870912.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State\\1073741824) mod 2 = 0";
+            vReturnValue = moConn.ExecuteNonQuery(lsSql);
             if (vReturnValue == 0) {
-                str2 = " UPDATE tblActivityInstance SET tblActivityInstance.ActivityNote = NULL,tblActivityInstance.State = tblActivityInstance.State - " + 1610612736.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State\\1073741824) mod 2 = 1";
-                vReturnValue = moConn.ExecuteNonQuery(str2);
+                lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.ActivityNote = NULL,tblActivityInstance.State = tblActivityInstance.State - " + 1610612736.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State\\1073741824) mod 2 = 1";
+                vReturnValue = moConn.ExecuteNonQuery(lsSql);
             }
-            str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + 536870912.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State\\1073741824) mod 2 = 0";
-            vReturnValue = moConn.ExecuteNonQuery(str2);
+            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + 536870912.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State\\1073741824) mod 2 = 0";
+            vReturnValue = moConn.ExecuteNonQuery(lsSql);
             if (vReturnValue == 0) {
-                str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + 1610612736.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State\\1073741824) mod 2 = 1";
-                vReturnValue = moConn.ExecuteNonQuery(str2);
+                lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + 1610612736.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State\\1073741824) mod 2 = 1";
+                vReturnValue = moConn.ExecuteNonQuery(lsSql);
             }
-            flag = vReturnValue > 0;
+            functionReturnValue = vReturnValue > 0;
             } catch {
                 moConn.EndSession(false);
                 throw;
             }
             moConn.EndSession(true);
-            return flag;
+            return functionReturnValue;
         }
 
         public bool SkipActivity(string psFilterStr) {
-            bool flag = false;
-            string str1 = string.Empty;
-            string str2 = string.Empty;
+            bool functionReturnValue = false;
+            string vCompletedOn = string.Empty;
+            string ActivityInstanceID = string.Empty;
             if (string.IsNullOrEmpty(psFilterStr) || psFilterStr.Trim().Length == 0) {
-                return flag;
+                return functionReturnValue;
             }
-            string str3 = " SELECT tblActivityInstance.ActivityInstanceID FROM tblActivityInstance WHERE " + psFilterStr;
+            string lsSql = " SELECT tblActivityInstance.ActivityInstanceID FROM tblActivityInstance WHERE " + psFilterStr;
             moConn.StartSession();
             try {
-            IListIterator listIterator = moConn.Execute(str3);
+            IListIterator listIterator = moConn.Execute(lsSql);
             if (listIterator.Count() == 0) {
                 listIterator = null;
                 moConn.EndSession(true);
-                flag = true;
-                return flag;
+                functionReturnValue = true;
+                return functionReturnValue;
             }
-            string str4 = modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Today);
+            string CurrDate = modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Today);
             listIterator.Reset();
             while (listIterator.GetNext()) {
-                str1 = " ,FinishedOn = " + str4;
-                str2 = (string)listIterator.CurrentItem().GetValue("ActivityInstanceID");
-                str3 = " UPDATE tblWorkitems SET " + " [State] = " + 134217732.ToString() + str1 + " WHERE FKActivityInstanceID = " + str2;
-                moConn.ExecuteNonQuery(str3);
-                str3 = " UPDATE tblActivityInstance SET " + " [State] = " + 134217732.ToString() + " WHERE ActivityInstanceID = " + str2;
-                moConn.ExecuteNonQuery(str3);
+                vCompletedOn = " ,FinishedOn = " + CurrDate;
+                ActivityInstanceID = (string)listIterator.CurrentItem().GetValue("ActivityInstanceID");
+                lsSql = " UPDATE tblWorkitems SET " + " [State] = " + 134217732.ToString() + vCompletedOn + " WHERE FKActivityInstanceID = " + ActivityInstanceID;
+                moConn.ExecuteNonQuery(lsSql);
+                lsSql = " UPDATE tblActivityInstance SET " + " [State] = " + 134217732.ToString() + " WHERE ActivityInstanceID = " + ActivityInstanceID;
+                moConn.ExecuteNonQuery(lsSql);
             }
             } catch {
                 moConn.EndSession(false);
@@ -226,10 +226,10 @@ namespace wkfAccess {
 
         public bool EndProcess(int pivProcInstanceID, bool pbvClearLog = true) {
             string vProcInstanceIDs = string.Empty;
-            string str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217729.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE tblProcessInstance.ProcInstanceID = " + pivProcInstanceID.ToString() + " AND NOT EXISTS ( SELECT 1 FROM tblActivityInstance " + " WHERE FKProcInstanceID = " + pivProcInstanceID.ToString() + " AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1)";
+            string lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217729.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE tblProcessInstance.ProcInstanceID = " + pivProcInstanceID.ToString() + " AND NOT EXISTS ( SELECT 1 FROM tblActivityInstance " + " WHERE FKProcInstanceID = " + pivProcInstanceID.ToString() + " AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1)";
             moConn.StartSession();
             try {
-            if (moConn.ExecuteNonQuery(str2) <= 0) {
+            if (moConn.ExecuteNonQuery(lsSql) <= 0) {
                 moConn.EndSession(true);
                 return false;
             }
@@ -242,32 +242,32 @@ namespace wkfAccess {
                 moConn.EndSession(false);
                 throw;
             }
-            bool flag = true;
+            bool functionReturnValue = true;
             moConn.EndSession(true);
-            return flag;
+            return functionReturnValue;
         }
 
         public bool SkipPendingTaskOnSplit(int plSplitPathID) {
-            string str1 = string.Empty;
-            string str2 = string.Empty;
-            string str3 = " SELECT tblActivityInstance.ActivityInstanceID FROM " + "tblActivityInstance WHERE " + " tblActivityInstance.FKsplitInstanceID IN " + " (  SELECT tblProcPathInstance.FKSplitInstanceID " + " FROM tblProcPathInstance WHERE " + "tblProcPathInstance.PathID = " + plSplitPathID.ToString() + ") AND (tblActivityInstance.State \\ 134217728) mod 2 = 0";
+            string vCompletedOn = string.Empty;
+            string ActivityInstanceID = string.Empty;
+            string lsSql = " SELECT tblActivityInstance.ActivityInstanceID FROM " + "tblActivityInstance WHERE " + " tblActivityInstance.FKsplitInstanceID IN " + " (  SELECT tblProcPathInstance.FKSplitInstanceID " + " FROM tblProcPathInstance WHERE " + "tblProcPathInstance.PathID = " + plSplitPathID.ToString() + ") AND (tblActivityInstance.State \\ 134217728) mod 2 = 0";
             moConn.StartSession();
             try {
-            IListIterator listIterator = moConn.Execute(str3);
+            IListIterator listIterator = moConn.Execute(lsSql);
             if (listIterator.Count() == 0) {
                 listIterator = null;
                 moConn.EndSession(true);
                 return true;
             }
-            string str4 = modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Today);
+            string CurrDate = modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Today);
             listIterator.Reset();
             while (listIterator.GetNext()) {
-                str1 = " ,FinishedOn = " + str4;
-                str2 = (string)listIterator.CurrentItem().GetValue("ActivityInstanceID");
-                str3 = " UPDATE tblWorkitems SET " + " [State] = " + 134217732.ToString() + str1 + " WHERE FKActivityInstanceID = " + str2;
-                moConn.ExecuteNonQuery(str3);
-                str3 = " UPDATE tblActivityInstance SET " + " [State] = " + 134217732.ToString() + " WHERE ActivityInstanceID = " + str2;
-                moConn.ExecuteNonQuery(str3);
+                vCompletedOn = " ,FinishedOn = " + CurrDate;
+                ActivityInstanceID = (string)listIterator.CurrentItem().GetValue("ActivityInstanceID");
+                lsSql = " UPDATE tblWorkitems SET " + " [State] = " + 134217732.ToString() + vCompletedOn + " WHERE FKActivityInstanceID = " + ActivityInstanceID;
+                moConn.ExecuteNonQuery(lsSql);
+                lsSql = " UPDATE tblActivityInstance SET " + " [State] = " + 134217732.ToString() + " WHERE ActivityInstanceID = " + ActivityInstanceID;
+                moConn.ExecuteNonQuery(lsSql);
             }
             } catch {
                 moConn.EndSession(false);
@@ -280,35 +280,35 @@ namespace wkfAccess {
         public bool TerminateProcess(int pivProcInstanceID, bool pbvClearLog = true) {
             string vProcInstanceIDs = "";
             GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
-            string str2 = " UPDATE tblWorkitems SET tblWorkitems.State = " + 134217730.ToString() + " ,tblWorkitems.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ")" + " AND ((tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
-            bool flag;
+            string lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = " + 134217730.ToString() + " ,tblWorkitems.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ")" + " AND ((tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
+            bool functionReturnValue;
             moConn.StartSession();
             try {
-            moConn.ExecuteNonQuery(str2);
-            str2 = " UPDATE tblActivityInstance SET tblActivityInstance.State = " + 134217730.ToString() + " ,tblActivityInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + "  WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND ((tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
-            moConn.ExecuteNonQuery(str2);
-            str2 = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217730.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND ((tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
-            int vReturnValue = moConn.ExecuteNonQuery(str2);
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = " + 134217730.ToString() + " ,tblActivityInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + "  WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND ((tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217730.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND ((tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
+            int vReturnValue = moConn.ExecuteNonQuery(lsSql);
             if (pbvClearLog) {
                 ClearLog(vProcInstanceIDs);
             }
-            flag = vReturnValue > 0;
+            functionReturnValue = vReturnValue > 0;
             } catch {
                 moConn.EndSession(false);
                 throw;
             }
             moConn.EndSession(true);
-            return flag;
+            return functionReturnValue;
         }
 
         public bool ClearLog(string psvProcInstanceID) {
-            string str1 = string.Empty;
+            string lsSql = string.Empty;
             IListIterator listIterator = null;
             moConn.StartSession();
             try {
             if (string.IsNullOrEmpty(psvProcInstanceID) || psvProcInstanceID.Trim().Length == 0) {
-                str1 = " SELECT ProcInstanceID FROM tblProcessInstance WHERE " + "(tblProcessInstance.State \\ " + 134217728.ToString() + ") mod 2 = 1";
-                listIterator = moConn.Execute(str1);
+                lsSql = " SELECT ProcInstanceID FROM tblProcessInstance WHERE " + "(tblProcessInstance.State \\ " + 134217728.ToString() + ") mod 2 = 1";
+                listIterator = moConn.Execute(lsSql);
                 if (listIterator.Count() > 0) {
                     psvProcInstanceID = "";
                     listIterator.Reset();
@@ -327,39 +327,39 @@ namespace wkfAccess {
                         return false;
                     }
                 }
-                str1 = " SELECT ProcInstanceID FROM tblProcessInstance WHERE "+ "ProcInstanceID IN (" + psvProcInstanceID + ") AND (tblProcessInstance.State \\ " + 134217728.ToString() + ") mod 2 = 0";
-                if (int.Parse(moConn.ExecuteScalar(str1, (-1).ToString())) != -1) {
+                lsSql = " SELECT ProcInstanceID FROM tblProcessInstance WHERE "+ "ProcInstanceID IN (" + psvProcInstanceID + ") AND (tblProcessInstance.State \\ " + 134217728.ToString() + ") mod 2 = 0";
+                if (int.Parse(moConn.ExecuteScalar(lsSql, (-1).ToString())) != -1) {
                     moConn.EndSession(true);
                     return false;
                 }
             }
-            str1 = " DELETE FROM tblWorkitems WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
-            moConn.ExecuteNonQuery(str1);
-            str1 = " DELETE FROM tblAIPropertyData WHERE FKActivityInstanceID IN " + "(SELECT tblActivityInstance.ActivityInstanceID FROM tblActivityInstance " + "WHERE FKProcInstanceID IN (" + psvProcInstanceID + "))";
-            moConn.ExecuteNonQuery(str1);
-            str1 = " DELETE FROM tblActivityInstanceData WHERE FKActivityInstanceID IN " + "(SELECT tblActivityInstance.ActivityInstanceID FROM tblActivityInstance " + "WHERE FKProcInstanceID IN (" + psvProcInstanceID + "))";
-            moConn.ExecuteNonQuery(str1);
-            str1 = " DELETE FROM tblActivityInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
-            moConn.ExecuteNonQuery(str1);
-            str1 = " DELETE FROM tblProcPathInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
-            moConn.ExecuteNonQuery(str1);
-            str1 = " DELETE FROM tblProcSplitInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
-            moConn.ExecuteNonQuery(str1);
-            str1 = " DELETE FROM tblPIReleventData WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
-            moConn.ExecuteNonQuery(str1);
-            str1 = " DELETE FROM tblProcInstanceData WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
-            moConn.ExecuteNonQuery(str1);
-            str1 = " DELETE FROM tblProcThreadInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
-            moConn.ExecuteNonQuery(str1);
-            str1 = " DELETE FROM tblProcessInstance WHERE ProcInstanceID IN (" + psvProcInstanceID + ")";
-            moConn.ExecuteNonQuery(str1);
+            lsSql = " DELETE FROM tblWorkitems WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " DELETE FROM tblAIPropertyData WHERE FKActivityInstanceID IN " + "(SELECT tblActivityInstance.ActivityInstanceID FROM tblActivityInstance " + "WHERE FKProcInstanceID IN (" + psvProcInstanceID + "))";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " DELETE FROM tblActivityInstanceData WHERE FKActivityInstanceID IN " + "(SELECT tblActivityInstance.ActivityInstanceID FROM tblActivityInstance " + "WHERE FKProcInstanceID IN (" + psvProcInstanceID + "))";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " DELETE FROM tblActivityInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " DELETE FROM tblProcPathInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " DELETE FROM tblProcSplitInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " DELETE FROM tblPIReleventData WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " DELETE FROM tblProcInstanceData WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " DELETE FROM tblProcThreadInstance WHERE FKProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(lsSql);
+            lsSql = " DELETE FROM tblProcessInstance WHERE ProcInstanceID IN (" + psvProcInstanceID + ")";
+            moConn.ExecuteNonQuery(lsSql);
             } catch {
                 moConn.EndSession(false);
                 throw;
             }
-            bool flag = true;
+            bool functionReturnValue = true;
             moConn.EndSession(true);
-            return flag;
+            return functionReturnValue;
         }
     }
 }
