@@ -12,8 +12,7 @@ namespace wkfAccess {
 		/// <param name="psQueryXML">The Query to filter the results for Loading</param>
 		/// <returns>The parsed filter</returns>
 		private string ParseFilter( string psQueryXML ) {
-			var sFilter = psQueryXML;
-			return sFilter;
+			return psQueryXML;
 		}
 
 		/// <summary>Insert a message attachment into the database</summary>

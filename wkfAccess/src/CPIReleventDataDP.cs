@@ -217,7 +217,6 @@ namespace wkfAccess
 			//!!!!!!!!! WARNING !!!!!!!! DO NOT BREAK THIS INTERFACE WITHOUT MODIFY REKASOURCE TO SUPPORT THE NEW STRUCTURE
 			
 			int PIReleventDataID = 0;
-			string v = string.Empty;
 			string numericValueInStringForQuery = string.Empty;
 
 			PIReleventDataID = -1;
@@ -238,8 +237,7 @@ namespace wkfAccess
 					sTextValue = "'" + modGeneral.GetQuotedString(sTextValue) + "'";
 					numericValueInStringForQuery = "NULL";
 				} else {
-					v = sTextValue;
-					numericValueInStringForQuery = double.Parse(v).ToString().Replace(",", ".");
+					numericValueInStringForQuery = double.Parse(sTextValue).ToString().Replace(",", ".");
 					sTextValue = "NULL";
 				}
 			}

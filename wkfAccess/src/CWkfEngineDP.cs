@@ -67,8 +67,8 @@ namespace wkfAccess {
                 resultListItemForData = listIterator.CurrentItem();
                 nextID = modGeneral.GetNextID(moConn, -21);
                 sql = " INSERT INTO tblPIReleventData (PIReleventDataID, ParameterName, " + " TextValue, DataType, Attributes, [Min], [Max], " + " ParameterType, NumericValue, EntityID, EntityType, " + " Taskindex,FKProcInstanceID,ResourceID,ResourceType,ResourceName,LookupTypeCode,ListAttribute,Relevance)" + " VALUES (";
-                string str2 = sql + nextID + ",";
-                sql = str2 + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("ParameterName"), true) + "',";
+                sql = sql + nextID + ",";
+                sql = sql + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("ParameterName"), true) + "',";
                 sql = sql + "'" + modGeneral.GetQuotedString((string)resultListItemForData.GetValue("TextValue") ?? "", false) + "',";
                 sql = sql + resultListItemForData.GetValue("DataType").ToString() + ",";
                 sql = sql + resultListItemForData.GetValue("Attributes").ToString() + ",";
