@@ -34,10 +34,7 @@ namespace wkfmssql
 
         private string Pop()
         {
-            string Pop = string.Empty;
-
-            Pop = this.maStack.Pop();
-            return Pop;
+            return this.maStack.Pop();
         }
 
         public string ToStringHashCode(ICompositeNode poCriteria, CAttributes poEntityAttributes)

@@ -520,10 +520,8 @@ namespace wkfmssql
 		
 		public bool ParameterExist(string psName, int ProcessID)
 		{
-			System.Boolean Function = false;
             string sName = modQueryHelper.EscapeLikeExpression(psName);
-			Function = modQueryHelper.Exists(moConn, "tblProcessParams", "FKProcDefID = " + ProcessID.ToString() + " AND ParameterName LIKE N'" + modGeneral.GetQuotedString(sName,true) + "'");
-			return Function;
+			return modQueryHelper.Exists(moConn, "tblProcessParams", "FKProcDefID = " + ProcessID.ToString() + " AND ParameterName LIKE N'" + modGeneral.GetQuotedString(sName,true) + "'");
 		}
 		
 		public bool Update(int vParameterID, params object[] Params)
@@ -767,10 +765,8 @@ namespace wkfmssql
 
         public bool ActivityExist(string psName, int piWkfDefID, int piActivityID)
         {
-            bool Function = false;
             string sName = modQueryHelper.EscapeLikeExpression(psName);
-            Function = modQueryHelper.Exists(this.moConn, "tblActivities", "FKProcDefinitionID = " + piWkfDefID.ToString() + " AND ActivityID <> " + piActivityID.ToString() + " AND ActivityName LIKE N'" + modGeneral.GetQuotedString(sName,true) + "'");
-            return Function;
+            return modQueryHelper.Exists(this.moConn, "tblActivities", "FKProcDefinitionID = " + piWkfDefID.ToString() + " AND ActivityID <> " + piActivityID.ToString() + " AND ActivityName LIKE N'" + modGeneral.GetQuotedString(sName,true) + "'");
         }
         public int Add(params object[] Params)
         {
