@@ -134,8 +134,7 @@ namespace wkfmysql
 
       private System.String ParseFilter(System.String psQueryXML)
       {
-         System.String sFilter = psQueryXML;
-         return sFilter;
+         return psQueryXML;
       }
    }
 }

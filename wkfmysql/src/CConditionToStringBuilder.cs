@@ -51,10 +51,7 @@ namespace wkfmysql
 
         private string Pop()
         {
-            string sRetVal = string.Empty;
-
-            sRetVal = maStack.Pop();
-            return sRetVal;
+            return maStack.Pop();
         }
 
         private static string GetNumericLiteral(string psValue, bool pbList)
