@@ -312,7 +312,7 @@ namespace wkfmssql
 				sSQL = "UPDATE tblActivityInstance SET " +
 					"[State] = " + "[State]" + " | " + pSubState;
 			}
-			if ((pState & 67108864) == 67108864 && (pSubState & 67108868) == 67108868)
+			if ((pState & (int)EnumCaseState.csRunning) == (int)EnumCaseState.csRunning && (pSubState & (int)EnumCaseState.csSubStateRunning) == (int)EnumCaseState.csSubStateRunning)
 			{
 				sSQL = sSQL + " ,StartedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now);
 			}

@@ -693,7 +693,7 @@ namespace wkfmssql
 
                 case ConditionOperatorEnum.dcoLastXWeeks:
                     oFromDate = DateTime.Today;
-                    oFromDate = oFromDate.AddDays(-7 * int.Parse(sCondVal));
+                    oFromDate = oFromDate.AddDays(-NUMBER_OF_DAYS_IN_WEEK * int.Parse(sCondVal));
                     oFromDate = oFromDate.AddDays(1 - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
 
                     oToDate = DateTime.Now;
@@ -708,7 +708,7 @@ namespace wkfmssql
 
 
                     oFromDate = DateTime.Today;
-                    oToDate = oFromDate.AddDays(7 * int.Parse(sCondVal));
+                    oToDate = oFromDate.AddDays(NUMBER_OF_DAYS_IN_WEEK * int.Parse(sCondVal));
                     oToDate = oToDate.AddDays(-1 * ((int)oToDate.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
                     oToDate = oToDate.AddDays(NUMBER_OF_DAYS_IN_WEEK);
                     oToDate = oToDate.AddSeconds(-1);
@@ -989,7 +989,7 @@ namespace wkfmssql
                 case ConditionOperatorEnum.dcoNextWeek:
 
                     oFromDate = DateTime.Today;
-                    oFromDate = oFromDate.AddDays(7 - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
+                    oFromDate = oFromDate.AddDays(NUMBER_OF_DAYS_IN_WEEK - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
                     oToDate = oFromDate.AddDays(NUMBER_OF_DAYS_IN_WEEK);
                     oToDate = oToDate.AddSeconds(-1);
 
@@ -1141,7 +1141,7 @@ namespace wkfmssql
 
                 case ConditionOperatorEnum.dcoLastXWeeks:
                     oFromDate = DateTime.Today;
-                    oFromDate = oFromDate.AddDays(-7 * int.Parse(sCondVal));
+                    oFromDate = oFromDate.AddDays(-NUMBER_OF_DAYS_IN_WEEK * int.Parse(sCondVal));
                     oFromDate = oFromDate.AddDays(1 - ((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
 
                     oToDate = DateTime.Now;
@@ -1156,7 +1156,7 @@ namespace wkfmssql
 
 
                     oFromDate = DateTime.Today;
-                    oToDate = oFromDate.AddDays(7 * int.Parse(sCondVal));
+                    oToDate = oFromDate.AddDays(NUMBER_OF_DAYS_IN_WEEK * int.Parse(sCondVal));
                     oToDate = oToDate.AddDays(-1 * ((int)oToDate.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek));
                     oToDate = oToDate.AddDays(NUMBER_OF_DAYS_IN_WEEK);
                     oToDate = oToDate.AddSeconds(-1);

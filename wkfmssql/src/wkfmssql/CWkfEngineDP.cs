@@ -30,7 +30,7 @@ namespace wkfmssql
             functionReturnValue = null;
 
 
-            lsSQL = " SELECT SwitchID FROM  tblSwitches  WHERE SwitchType = " + 2.ToString() + " AND FKProcDefinitionID = " + vProcDefID.ToString();
+            lsSQL = " SELECT SwitchID FROM  tblSwitches  WHERE SwitchType = " + ((int)EnumGatewayType.GTSTART).ToString() + " AND FKProcDefinitionID = " + vProcDefID.ToString();
             int result = Convert.ToInt32(this.moConn.ExecuteScalar(lsSQL, (-1).ToString()));
 
             if (result != -1)
@@ -57,7 +57,7 @@ namespace wkfmssql
             IListItem oItem = null;
             string nextID = string.Empty;
             bool bDeleteDuplicate = false;
-            if (ObjectTypeCode == 0)
+            if (ObjectTypeCode == ENTITYTYPE_PROCESS)
                 sql = " SELECT tblProcInstanceData.ParameterName,  tblProcInstanceData.TextValue, tblProcInstanceData.DataType,  tblProcInstanceData.Attributes, tblProcInstanceData.Min,  tblProcInstanceData.Max, tblProcInstanceData.ParameterType,  tblProcInstanceData.NumericValue, " + ObjectID.ToString() + " AS EID, " + ObjectTypeCode.ToString() + " AS EType, " + Index.ToString() + " AS IIndex," + CaseID.ToString() + " AS CaseID,'" + modGeneral.GetQuotedString(ResourceID, true) + "' AS ResourceID,'" + modGeneral.GetQuotedString(ResourceType, true) + "' AS ResourceType,'" + modGeneral.GetQuotedString(ResourceName, true) + "' AS ResourceName,LookupTypeCode,ListAttribute,Relevance FROM tblProcInstanceData  WHERE FKProcInstanceID = " + ObjectID.ToString();
             else if (Index >= 0)
             {
@@ -80,7 +80,7 @@ namespace wkfmssql
                 oItem = Items.CurrentItem();
 
 
-                nextID = modGeneral.GetNextID(moConn, -21);
+                nextID = modGeneral.GetNextID(moConn, OBJECT_TYPE_ENUM.otPIReleventData);
                 sql = " INSERT INTO tblPIReleventData (PIReleventDataID, ParameterName,  TextValue, DataType, Attributes, [Min], [Max],  ParameterType, NumericValue, EntityID, EntityType,  Taskindex,FKProcInstanceID,ResourceID,ResourceType,ResourceName,LookupTypeCode,ListAttribute,Relevance) VALUES (";
                 sql = sql + nextID + ",";
                 sql = sql + "'" + modGeneral.GetQuotedString((string)oItem.GetValue("ParameterName"), true) + "',";
@@ -149,13 +149,13 @@ namespace wkfmssql
             {
             string lsProcInstanceID = "";
             GetAllProcInstanceSiblings(ref lsProcInstanceID, vProcInstanceID);
-            lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State | " + 536870912.ToString() + " WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblWorkitems.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " AND (tblWorkitems.State & " + 536870912.ToString() + ") = 0";
+            lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State | " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblWorkitems.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " AND (tblWorkitems.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = 0";
             this.moConn.ExecuteNonQuery(lsSql);
 
-            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State | " + 536870912.ToString() + "  WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblActivityInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " AND (tblActivityInstance.State & " + 536870912.ToString() + ") = 0";
+            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State | " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + "  WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblActivityInstance.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " AND (tblActivityInstance.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = 0";
             this.moConn.ExecuteNonQuery(lsSql);
 
-            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State | " + 536870912.ToString() + " WHERE tblProcessInstance.ProcInstanceID IN (" + lsProcInstanceID + ") AND (tblProcessInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " AND (tblProcessInstance.State & " + 536870912.ToString() + ") = 0";
+            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State | " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " WHERE tblProcessInstance.ProcInstanceID IN (" + lsProcInstanceID + ") AND (tblProcessInstance.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " AND (tblProcessInstance.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = 0";
             functionReturnValue = this.moConn.ExecuteNonQuery(lsSql) > 0;
             }
             catch
@@ -182,30 +182,30 @@ namespace wkfmssql
             string lsProcInstanceID = "";
             GetAllProcInstanceSiblings(ref lsProcInstanceID, vProcInstanceID);
 
-            lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + 536870912.ToString() + " WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblWorkitems.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " AND (tblWorkitems.State & " + 536870912.ToString() + ") = " + 536870912.ToString() + " AND (tblWorkitems.State & 1073741824) = 0";
+            lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblWorkitems.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " AND (tblWorkitems.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " AND (tblWorkitems.State & 1073741824) = 0";
             int recordsAffected = this.moConn.ExecuteNonQuery(lsSql);
             if (recordsAffected == 0)
             {
-                lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + 1610612736.ToString() + " WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblWorkitems.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " AND (tblWorkitems.State & " + 536870912.ToString() + ") = " + 536870912.ToString() + " AND (tblWorkitems.State & 1073741824) = 1073741824";
+                lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + ((int)(EnumWorkItemState.WSSUSPEND | EnumWorkItemState.WSSEEKHELP)).ToString() + " WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblWorkitems.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " AND (tblWorkitems.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " AND (tblWorkitems.State & 1073741824) = 1073741824";
                 recordsAffected = this.moConn.ExecuteNonQuery(lsSql);
             }
 
 
-            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State - " + 536870912.ToString() + "  WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblActivityInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " AND (tblActivityInstance.State & " + 536870912.ToString() + ") = " + 536870912.ToString() + " AND (tblActivityInstance.State & 1073741824) = 0";
+            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State - " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + "  WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblActivityInstance.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " AND (tblActivityInstance.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " AND (tblActivityInstance.State & 1073741824) = 0";
             recordsAffected = this.moConn.ExecuteNonQuery(lsSql);
             if (recordsAffected == 0)
             {
-                lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.ActivityNote = NULL,tblActivityInstance.State = tblActivityInstance.State - " + 1610612736.ToString() + "  WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblActivityInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " AND (tblActivityInstance.State & " + 536870912.ToString() + ") = " + 536870912.ToString() + " AND (tblActivityInstance.State & 1073741824) = 1073741824";
+                lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.ActivityNote = NULL,tblActivityInstance.State = tblActivityInstance.State - " + ((int)(EnumWorkItemState.WSSUSPEND | EnumWorkItemState.WSSEEKHELP)).ToString() + "  WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND (tblActivityInstance.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " AND (tblActivityInstance.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " AND (tblActivityInstance.State & 1073741824) = 1073741824";
                 recordsAffected = this.moConn.ExecuteNonQuery(lsSql);
             }
 
 
 
-            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + 536870912.ToString() + " WHERE tblProcessInstance.ProcInstanceID IN (" + lsProcInstanceID + ") AND (tblProcessInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " AND (tblProcessInstance.State & " + 536870912.ToString() + ") = " + 536870912.ToString() + " AND (tblProcessInstance.State & 1073741824) = 0";
+            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " WHERE tblProcessInstance.ProcInstanceID IN (" + lsProcInstanceID + ") AND (tblProcessInstance.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " AND (tblProcessInstance.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " AND (tblProcessInstance.State & 1073741824) = 0";
             recordsAffected = this.moConn.ExecuteNonQuery(lsSql);
             if (recordsAffected == 0)
             {
-                lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + 1610612736.ToString() + " WHERE tblProcessInstance.ProcInstanceID IN (" + lsProcInstanceID + ") AND (tblProcessInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " AND (tblProcessInstance.State & " + 536870912.ToString() + ") = " + 536870912.ToString() + " AND (tblProcessInstance.State & 1073741824) = 1073741824";
+                lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + ((int)(EnumWorkItemState.WSSUSPEND | EnumWorkItemState.WSSEEKHELP)).ToString() + " WHERE tblProcessInstance.ProcInstanceID IN (" + lsProcInstanceID + ") AND (tblProcessInstance.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " AND (tblProcessInstance.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " AND (tblProcessInstance.State & 1073741824) = 1073741824";
                 recordsAffected = this.moConn.ExecuteNonQuery(lsSql);
             }
 
@@ -298,7 +298,7 @@ namespace wkfmssql
         {
             string lsSql = string.Empty;
             string lsProcInstanceID = string.Empty;
-            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217729.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now) + " WHERE tblProcessInstance.ProcInstanceID = " + vProcInstanceID.ToString() + " AND NOT EXISTS ( SELECT 1 FROM tblActivityInstance  WHERE FKProcInstanceID = " + vProcInstanceID.ToString() + " AND (tblActivityInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + ")";
+            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + ((int)EnumWorkItemState.WSCOMPLETED).ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now) + " WHERE tblProcessInstance.ProcInstanceID = " + vProcInstanceID.ToString() + " AND NOT EXISTS ( SELECT 1 FROM tblActivityInstance  WHERE FKProcInstanceID = " + vProcInstanceID.ToString() + " AND (tblActivityInstance.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ")";
             this.moConn.StartSession();
             try
             {
@@ -387,17 +387,17 @@ namespace wkfmssql
             string lsProcInstanceID = "";
             GetAllProcInstanceSiblings(ref lsProcInstanceID, vProcInstanceID);
 
-            lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = " + 134217730.ToString() + " ,tblWorkitems.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now) + " WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND ((tblWorkitems.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " OR (tblWorkitems.State & " + 536870912.ToString() + ") = " + 536870912.ToString() + ")";
+            lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = " + ((int)EnumWorkItemState.WSTERMINATED).ToString() + " ,tblWorkitems.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now) + " WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND ((tblWorkitems.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " OR (tblWorkitems.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ")";
             bool functionReturnValue;
             this.moConn.StartSession();
             try
             {
             this.moConn.ExecuteNonQuery(lsSql);
 
-            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = " + 134217730.ToString() + " ,tblActivityInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now) + "  WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND ((tblActivityInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " OR (tblActivityInstance.State & " + 536870912.ToString() + ") = " + 536870912.ToString() + ")";
+            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = " + ((int)EnumWorkItemState.WSTERMINATED).ToString() + " ,tblActivityInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now) + "  WHERE FKProcInstanceID IN (" + lsProcInstanceID + ") AND ((tblActivityInstance.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " OR (tblActivityInstance.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ")";
             this.moConn.ExecuteNonQuery(lsSql);
 
-            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217730.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now) + " WHERE tblProcessInstance.ProcInstanceID IN (" + lsProcInstanceID + ") AND ((tblProcessInstance.State & " + 67108864.ToString() + ") = " + 67108864.ToString() + " OR (tblProcessInstance.State & " + 536870912.ToString() + ") = " + 536870912.ToString() + ")";
+            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + ((int)EnumWorkItemState.WSTERMINATED).ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(System.DateTime.Now) + " WHERE tblProcessInstance.ProcInstanceID IN (" + lsProcInstanceID + ") AND ((tblProcessInstance.State & " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") = " + ((int)EnumWorkItemState.WSACTIVE).ToString() + " OR (tblProcessInstance.State & " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") = " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ")";
             int recordsAffected = this.moConn.ExecuteNonQuery(lsSql);
             if (vClearLog)
                 ClearLog(lsProcInstanceID);
@@ -430,7 +430,7 @@ namespace wkfmssql
 
             if (string.IsNullOrEmpty(vProcInstanceID) || vProcInstanceID.Trim().Length == 0)
             {
-                lsSql = " SELECT ProcInstanceID FROM tblProcessInstance WHERE (tblProcessInstance.State & " + 134217728.ToString() + ") = " + 134217728.ToString();
+                lsSql = " SELECT ProcInstanceID FROM tblProcessInstance WHERE (tblProcessInstance.State & " + ((int)EnumWorkItemState.WSREMOVEFROMPROCESSMONITORING).ToString() + ") = " + ((int)EnumWorkItemState.WSREMOVEFROMPROCESSMONITORING).ToString();
                 Procs = this.moConn.Execute(lsSql);
                 if (Procs.Count() > 0)
                 {
@@ -458,7 +458,7 @@ namespace wkfmssql
                 }
                 vProcInstanceID = lsIdList;
 
-                lsSql = " SELECT ProcInstanceID FROM tblProcessInstance WHERE ProcInstanceID IN (" + vProcInstanceID + ") AND (tblProcessInstance.State & " + 134217728.ToString() + ") = 0";
+                lsSql = " SELECT ProcInstanceID FROM tblProcessInstance WHERE ProcInstanceID IN (" + vProcInstanceID + ") AND (tblProcessInstance.State & " + ((int)EnumWorkItemState.WSREMOVEFROMPROCESSMONITORING).ToString() + ") = 0";
                 if (int.Parse(this.moConn.ExecuteScalar(lsSql, (-1).ToString())) != -1)
                 {
                     this.moConn.EndSession(true);

@@ -30,8 +30,8 @@ namespace wkfmssql
                 lsSQL = "UPDATE tblWorkitems SET [State] = [State] | " + pSubState;
             
 
-            if (((pState & 67108864) == 67108864) &&
-                ((pSubState & 67108868) == 67108868))
+            if (((pState & (int)EnumCaseState.csRunning) == (int)EnumCaseState.csRunning) &&
+                ((pSubState & (int)EnumCaseState.csSubStateRunning) == (int)EnumCaseState.csSubStateRunning))
             {
                 lsSQL = lsSQL + " ,StartedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " ,AcknowledgedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now);
 
