@@ -30,7 +30,7 @@ namespace wkfAccess {
 
         public INode GetStartNodeID(int pivProcDefID) {
             INode result = null;
-            string lsSQL = " SELECT SwitchID FROM " + " tblSwitches " + " WHERE SwitchType = " + 2.ToString() + " AND FKProcDefinitionID = " + pivProcDefID.ToString();
+            string lsSQL = " SELECT SwitchID FROM " + " tblSwitches " + " WHERE SwitchType = " + ((int)EnumGatewayType.GTSTART).ToString() + " AND FKProcDefinitionID = " + pivProcDefID.ToString();
             int liSwitchID = Convert.ToInt32(moConn.ExecuteScalar(lsSQL, (-1).ToString()));
             if (liSwitchID != -1) {
                 CNode cNode = new CNode();
@@ -51,7 +51,7 @@ namespace wkfAccess {
             IListItem resultListItemForData = null;
             string nextID = string.Empty;
             bool findEntityTypeInNextLevel = false;
-            if (piObjectTypeCode == 0) {
+            if (piObjectTypeCode == ENTITYTYPE_PROCESS) {
                 sql = " SELECT tblProcInstanceData.ParameterName,  tblProcInstanceData.TextValue, " + "tblProcInstanceData.DataType,  tblProcInstanceData.Attributes, " + "tblProcInstanceData.Min,  tblProcInstanceData.Max, " + "tblProcInstanceData.ParameterType,  " + "tblProcInstanceData.NumericValue, " + piObjectID.ToString() + " AS EID, " + piObjectTypeCode.ToString() + " AS EType, " + piIndex.ToString() + " AS IIndex," + piCaseID.ToString() + " AS CaseID,'" + modGeneral.GetQuotedString(psResourceID, true) + "' AS ResourceID,'" + modGeneral.GetQuotedString(psResourceType, true) + "' AS ResourceType,'" + modGeneral.GetQuotedString(psResourceName, true) + "' AS ResourceName,LookupTypeCode,ListAttribute,Relevance " + "FROM tblProcInstanceData " + " WHERE FKProcInstanceID = " + piObjectID.ToString();
             } else if (piIndex >= 0) {
                 sql = " SELECT tblActivityInstanceData.ParameterName,  tblActivityInstanceData.TextValue, " + "tblActivityInstanceData.DataType,  tblActivityInstanceData.Attributes, " + "tblActivityInstanceData.Min,  tblActivityInstanceData.Max, " + "tblActivityInstanceData.ParameterType,  " + "tblActivityInstanceData.NumericValue, " + piObjectID.ToString() + " AS EID, " + piObjectTypeCode.ToString() + " AS EType, " + piIndex.ToString() + " AS IIndex," + piCaseID.ToString() + " AS CaseID,'" + modGeneral.GetQuotedString(psResourceID, true) + "' AS ResourceID,'" + modGeneral.GetQuotedString(psResourceType, true) + "' AS ResourceType,'" + modGeneral.GetQuotedString(psResourceName, true) + "' AS ResourceName,LookupTypeCode,ListAttribute,Relevance " + " FROM tblActivityInstanceData " + "  WHERE FKActivityInstanceID = " + piObjectID.ToString() + " AND TasKIndex = " + piIndex.ToString();
@@ -142,11 +142,11 @@ namespace wkfAccess {
             try {
             string vProcInstanceIDs = "";
             GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
-            string lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State + " + 536870912.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 0";
+            string lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State + " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 0";
             moConn.ExecuteNonQuery(lsSql);
-            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State + " + 536870912.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 0";
+            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State + " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 0";
             moConn.ExecuteNonQuery(lsSql);
-            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State + " + 536870912.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 0";
+            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State + " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 0";
             functionReturnValue = moConn.ExecuteNonQuery(lsSql) > 0;
             } catch {
                 moConn.EndSession(false);
@@ -162,22 +162,22 @@ namespace wkfAccess {
             try {
             string vProcInstanceIDs = "";
             GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
-            string lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + 536870912.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\1073741824) mod 2 = 0";
+            string lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\1073741824) mod 2 = 0";
             int vReturnValue = moConn.ExecuteNonQuery(lsSql);
             if (vReturnValue == 0) {
-                lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + 1610612736.ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\1073741824) mod 2 = 1";
+                lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = tblWorkitems.State - " + ((int)(EnumWorkItemState.WSSUSPEND | EnumWorkItemState.WSSEEKHELP)).ToString() + " WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblWorkitems.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 1 AND (tblWorkitems.State \\1073741824) mod 2 = 1";
                 vReturnValue = moConn.ExecuteNonQuery(lsSql);
             }
-            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State - " + 536870912.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State\\1073741824) mod 2 = 0";
+            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = tblActivityInstance.State - " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 1 AND (tblActivityInstance.State\\1073741824) mod 2 = 0";
             vReturnValue = moConn.ExecuteNonQuery(lsSql);
             if (vReturnValue == 0) {
-                lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.ActivityNote = NULL,tblActivityInstance.State = tblActivityInstance.State - " + 1610612736.ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblActivityInstance.State\\1073741824) mod 2 = 1";
+                lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.ActivityNote = NULL,tblActivityInstance.State = tblActivityInstance.State - " + ((int)(EnumWorkItemState.WSSUSPEND | EnumWorkItemState.WSSEEKHELP)).ToString() + "  WHERE " + "FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblActivityInstance.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 AND (tblActivityInstance.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 1 AND (tblActivityInstance.State\\1073741824) mod 2 = 1";
                 vReturnValue = moConn.ExecuteNonQuery(lsSql);
             }
-            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + 536870912.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State\\1073741824) mod 2 = 0";
+            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 1 AND (tblProcessInstance.State\\1073741824) mod 2 = 0";
             vReturnValue = moConn.ExecuteNonQuery(lsSql);
             if (vReturnValue == 0) {
-                lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + 1610612736.ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1 AND (tblProcessInstance.State\\1073741824) mod 2 = 1";
+                lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = tblProcessInstance.State - " + ((int)(EnumWorkItemState.WSSUSPEND | EnumWorkItemState.WSSEEKHELP)).ToString() + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND (tblProcessInstance.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 AND (tblProcessInstance.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 1 AND (tblProcessInstance.State\\1073741824) mod 2 = 1";
                 vReturnValue = moConn.ExecuteNonQuery(lsSql);
             }
             functionReturnValue = vReturnValue > 0;
@@ -226,7 +226,7 @@ namespace wkfAccess {
 
         public bool EndProcess(int pivProcInstanceID, bool pbvClearLog = true) {
             string vProcInstanceIDs = string.Empty;
-            string lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217729.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE tblProcessInstance.ProcInstanceID = " + pivProcInstanceID.ToString() + " AND NOT EXISTS ( SELECT 1 FROM tblActivityInstance " + " WHERE FKProcInstanceID = " + pivProcInstanceID.ToString() + " AND (tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1)";
+            string lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + ((int)EnumWorkItemState.WSCOMPLETED).ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE tblProcessInstance.ProcInstanceID = " + pivProcInstanceID.ToString() + " AND NOT EXISTS ( SELECT 1 FROM tblActivityInstance " + " WHERE FKProcInstanceID = " + pivProcInstanceID.ToString() + " AND (tblActivityInstance.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1)";
             moConn.StartSession();
             try {
             if (moConn.ExecuteNonQuery(lsSql) <= 0) {
@@ -280,14 +280,14 @@ namespace wkfAccess {
         public bool TerminateProcess(int pivProcInstanceID, bool pbvClearLog = true) {
             string vProcInstanceIDs = "";
             GetAllProcInstanceSiblings(ref vProcInstanceIDs, pivProcInstanceID);
-            string lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = " + 134217730.ToString() + " ,tblWorkitems.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ")" + " AND ((tblWorkitems.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblWorkitems.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
+            string lsSql = " UPDATE tblWorkitems SET tblWorkitems.State = " + ((int)EnumWorkItemState.WSTERMINATED).ToString() + " ,tblWorkitems.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ")" + " AND ((tblWorkitems.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 OR (tblWorkitems.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 1)";
             bool functionReturnValue;
             moConn.StartSession();
             try {
             moConn.ExecuteNonQuery(lsSql);
-            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = " + 134217730.ToString() + " ,tblActivityInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + "  WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND ((tblActivityInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblActivityInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
+            lsSql = " UPDATE tblActivityInstance SET tblActivityInstance.State = " + ((int)EnumWorkItemState.WSTERMINATED).ToString() + " ,tblActivityInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + "  WHERE FKProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND ((tblActivityInstance.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 OR (tblActivityInstance.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 1)";
             moConn.ExecuteNonQuery(lsSql);
-            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + 134217730.ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND ((tblProcessInstance.State \\ " + 67108864.ToString() + ") mod 2 = 1 OR (tblProcessInstance.State \\ " + 536870912.ToString() + ") mod 2 = 1)";
+            lsSql = " UPDATE tblProcessInstance SET tblProcessInstance.State = " + ((int)EnumWorkItemState.WSTERMINATED).ToString() + " ,tblProcessInstance.FinishedOn = " + modGeneral.ConvertDateTimeIntoSQLFormat(DateTime.Now) + " WHERE "  + "tblProcessInstance.ProcInstanceID IN (" + vProcInstanceIDs + ") " + "AND ((tblProcessInstance.State \\ " + ((int)EnumWorkItemState.WSACTIVE).ToString() + ") mod 2 = 1 OR (tblProcessInstance.State \\ " + ((int)EnumWorkItemState.WSSUSPEND).ToString() + ") mod 2 = 1)";
             int vReturnValue = moConn.ExecuteNonQuery(lsSql);
             if (pbvClearLog) {
                 ClearLog(vProcInstanceIDs);
@@ -307,7 +307,7 @@ namespace wkfAccess {
             moConn.StartSession();
             try {
             if (string.IsNullOrEmpty(psvProcInstanceID) || psvProcInstanceID.Trim().Length == 0) {
-                lsSql = " SELECT ProcInstanceID FROM tblProcessInstance WHERE " + "(tblProcessInstance.State \\ " + 134217728.ToString() + ") mod 2 = 1";
+                lsSql = " SELECT ProcInstanceID FROM tblProcessInstance WHERE " + "(tblProcessInstance.State \\ " + ((int)EnumWorkItemState.WSREMOVEFROMPROCESSMONITORING).ToString() + ") mod 2 = 1";
                 listIterator = moConn.Execute(lsSql);
                 if (listIterator.Count() > 0) {
                     psvProcInstanceID = "";
@@ -327,7 +327,7 @@ namespace wkfAccess {
                         return false;
                     }
                 }
-                lsSql = " SELECT ProcInstanceID FROM tblProcessInstance WHERE "+ "ProcInstanceID IN (" + psvProcInstanceID + ") AND (tblProcessInstance.State \\ " + 134217728.ToString() + ") mod 2 = 0";
+                lsSql = " SELECT ProcInstanceID FROM tblProcessInstance WHERE "+ "ProcInstanceID IN (" + psvProcInstanceID + ") AND (tblProcessInstance.State \\ " + ((int)EnumWorkItemState.WSREMOVEFROMPROCESSMONITORING).ToString() + ") mod 2 = 0";
                 if (int.Parse(moConn.ExecuteScalar(lsSql, (-1).ToString())) != -1) {
                     moConn.EndSession(true);
                     return false;
