@@ -81,7 +81,7 @@ namespace wkfmysql
          this.moConn.StartSession();
          try
          {
-            iAttachmentID = Int32.Parse(modGeneral.GetNextID(this.moConn, -19));
+            iAttachmentID = Int32.Parse(modGeneral.GetNextID(this.moConn, EnumLongIDIndexes.lngAttachmentId));
             System.String sSQL = " INSERT INTO tblAttachments (AttachmentID,FKMessageID,AttachmentNumber,MimeType,FileName,Body) VALUES (" + iAttachmentID + "," + iMessageID + "," + iAttachmentNo + "," + sMimeType + "," + sFileName + "," + oBodyDataBlock + ")";
             if (this.moConn.ExecuteNonQuery(sSQL) == 0)
             {
