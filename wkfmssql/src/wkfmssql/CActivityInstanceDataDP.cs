@@ -126,18 +126,18 @@ namespace wkfmssql
 		
 		public bool Delete(int piParameterID, int piTaskID)
 		{
-			string sTable;
+			string sSQL;
 
 			if (piTaskID != -1)
 			{			
-				sTable = "DELETE FROM tblActivityInstanceData WHERE FKActivityInstanceID = " + piTaskID;
+				sSQL = "DELETE FROM tblActivityInstanceData WHERE FKActivityInstanceID = " + piTaskID;
 			}
 			else
 			{
-				sTable = "DELETE FROM tblActivityInstanceData WHERE AIParameterID = " + piParameterID;
+				sSQL = "DELETE FROM tblActivityInstanceData WHERE AIParameterID = " + piParameterID;
 			}
 
-			moConn.ExecuteNonQuery(sTable);
+			moConn.ExecuteNonQuery(sSQL);
 			return true;
 		}
 		
