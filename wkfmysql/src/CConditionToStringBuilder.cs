@@ -1263,36 +1263,36 @@ namespace wkfmysql
 
         public bool VisitLeave(ICompositeNode poComposite)
         {
-            string sResult0 = string.Empty;
-            string sArg0 = string.Empty;
+            string sResult = string.Empty;
+            string sLogicalOp = string.Empty;
 
             CConditionExpression oExpression = (CConditionExpression)poComposite;
 
             switch (oExpression.LogicalOperator)
             {
                 case LogicalOperatorEnum.dloAnd:
-                    sArg0 = " AND ";
+                    sLogicalOp = " AND ";
                     break;
                 case LogicalOperatorEnum.dloOr:
-                    sArg0 = " OR ";
+                    sLogicalOp = " OR ";
                     break;            
             }
 
             for (string result = Pop(); result != OPEN_EXPRESSION && result != START_TOKEN; result = Pop())
             {
-                if (String.IsNullOrEmpty(sResult0))
+                if (String.IsNullOrEmpty(sResult))
                 {
-                    sResult0 = result;
+                    sResult = result;
                 }
                 else
                 {
-                    sResult0 = result + sArg0 + sResult0;
+                    sResult = result + sLogicalOp + sResult;
                 }
             }
-            if (sResult0.Length != 0)
+            if (sResult.Length != 0)
             {
-                sResult0 = OPEN_EXPRESSION + sResult0 + CLOSE_EXPRESSION;
-                Push(sResult0);
+                sResult = OPEN_EXPRESSION + sResult + CLOSE_EXPRESSION;
+                Push(sResult);
             }
 
             return true;
