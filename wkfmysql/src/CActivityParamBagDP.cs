@@ -45,7 +45,7 @@ public class CActivityParamBagDP : IParameterValueDP, IDataSource
         sSQLString = sSQLString + " WHERE ActivityParameterID = " + piParameterID;
 
         // Carry out the Query and get the Results
-        return (IListIterator)moConn.Execute(sSQLString);
+        return moConn.Execute(sSQLString);
     }
 
     public IListIterator GetParameterForEntity(int piEntityID)
@@ -59,7 +59,7 @@ public class CActivityParamBagDP : IParameterValueDP, IDataSource
         sSQLString = sSQLString + " WHERE FKActivityID = " + piEntityID;
 
         // Carry out the Query and get the Results
-        return (IListIterator)moConn.Execute(sSQLString);
+        return moConn.Execute(sSQLString);
     }
 
     public IListIterator Load(string psQueryXML = "")
@@ -73,7 +73,7 @@ public class CActivityParamBagDP : IParameterValueDP, IDataSource
         sSQLString = sSQLString + " " + ParseFilter(psQueryXML);
 
         // Carry out the Query and get the Results
-        return (IListIterator)moConn.Execute(sSQLString);
+        return moConn.Execute(sSQLString);
     }
 
     public bool Update(int piParameterID, params object[] poParams)

@@ -46,7 +46,7 @@ public class CActivityPropertyBagDP : IPropertyValueDP, IDataSource
         sSQLString = sSQLString + " WHERE FKActivityID = " + piEntityID;
 
         // Carry out the Query and get the Results
-        return (IListIterator)moConn.Execute(sSQLString);
+        return moConn.Execute(sSQLString);
     }
 
     public IListIterator GetPropertyByID(int piPropertyID)
@@ -58,7 +58,7 @@ public class CActivityPropertyBagDP : IPropertyValueDP, IDataSource
         // Prepare Filter XML to be send to the Engine
         
         // Carry out the Query and get the Results
-        return (IListIterator)moConn.Execute(sSQLString + " WHERE ActivityPropertyID = " + piPropertyID);
+        return moConn.Execute(sSQLString + " WHERE ActivityPropertyID = " + piPropertyID);
     }
 
     public IListIterator Load(string psQueryXML = "")
@@ -72,7 +72,7 @@ public class CActivityPropertyBagDP : IPropertyValueDP, IDataSource
         sSQLString = sSQLString + " " + ParseFilter(psQueryXML);
 
         // Carry out the Query and get the Results
-        return (IListIterator)moConn.Execute(sSQLString);
+        return moConn.Execute(sSQLString);
     }
 
     public bool Update(int piPropertyID, params object[] poParams)

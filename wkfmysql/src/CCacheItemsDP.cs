@@ -78,7 +78,7 @@ namespace wkfmysql
 
 		public void Init(IConnection poConn)
 		{
-			moConn = (IConnection)poConn;
+			moConn = poConn;
 		}
 
 		public int Add(params object[] poParams)
