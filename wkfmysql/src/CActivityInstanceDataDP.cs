@@ -362,8 +362,8 @@ namespace wkfmysql
 
             if (query.Criteria != null)
             {
-                CConditionToStringBuilder constructor = new CConditionToStringBuilder();
-                sWhereClause = constructor.ToStringHashCode(query.Criteria, olocAttributes);
+                CConditionToStringBuilder loBuilder = new CConditionToStringBuilder();
+                sWhereClause = loBuilder.ToStringHashCode(query.Criteria, olocAttributes);
 
                 if (sWhereClause.Trim().Length != 0)
                 {
