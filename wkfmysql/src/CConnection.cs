@@ -24,12 +24,12 @@ namespace wkfmysql
 
       private System.String ConnectionString(wkflib.IDPConnector poDPConnector)
       {
-         System.String sRetVal = System.String.Empty;
-         System.String sDBPassword = System.String.Empty;
+         System.String sPassword = System.String.Empty;
+         System.String sUserName = System.String.Empty;
          System.String sPort = System.String.Empty;
          System.String sConnStr = System.String.Empty;
-         sDBPassword = poDPConnector.UserName;
-         sRetVal = poDPConnector.Password;
+         sUserName = poDPConnector.UserName;
+         sPassword = poDPConnector.Password;
          if (poDPConnector.Port.Length != 0)
          {
             sPort = poDPConnector.Port;
@@ -37,8 +37,8 @@ namespace wkfmysql
          {
             sPort = DEFAULT_MYSQL_PORT;
          }
-         sConnStr = "Driver=RENRATO-MySQL Unicode;DATABASE=" + poDPConnector.DBName + ";SERVER=" + poDPConnector.DBLocation + ";UID=" + sDBPassword.Trim('\0') + ";";
-         sConnStr = sConnStr + "PASSWORD=" + sRetVal.Trim('\0') + ";PORT=" + sPort + ";OPTION=18475;";
+         sConnStr = "Driver=RENRATO-MySQL Unicode;DATABASE=" + poDPConnector.DBName + ";SERVER=" + poDPConnector.DBLocation + ";UID=" + sUserName.Trim('\0') + ";";
+         sConnStr = sConnStr + "PASSWORD=" + sPassword.Trim('\0') + ";PORT=" + sPort + ";OPTION=18475;";
          return sConnStr;
       }
 
