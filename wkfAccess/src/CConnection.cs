@@ -36,7 +36,7 @@ namespace wkfAccess {
 				if (mlTransaction == 0) {
 					moConn.Close();
 					moConn.Dispose();
-					moConn = ( DbConnection )null;
+					moConn = null;
 				}
 			}
 		}
