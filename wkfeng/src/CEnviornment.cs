@@ -78,7 +78,7 @@ namespace wkfeng
             {
                   if (meEditMode == wkfEditModeEnum.emReadOnly)
                   {
-                        modErrorHandling.RaiseError(12288,
+                        modErrorHandling.RaiseError(modErrorNumbers.CANNOT_SET_ENVIORNMENT_VARIABLE_WHEN_WORKFLOW_SERVICE_ISRUNNING,
                               "Enviornment: SetEnviornmentVariable Function");
                         return false;
                   }

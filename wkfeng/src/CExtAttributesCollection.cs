@@ -18,7 +18,7 @@ namespace wkfeng
         {
             if (meEditMode == wkfEditModeEnum.emReadOnly)
             {
-                modErrorHandling.RaiseError(8192, "CExtAttributesCollection: Add Function");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CExtAttributesCollection: Add Function");
             }
 
             CExtendedAttribute oExtAttribute = new CExtendedAttribute();
@@ -106,7 +106,7 @@ namespace wkfeng
         {
             if (meEditMode == wkfEditModeEnum.emReadOnly)
             {
-                modErrorHandling.RaiseError(8192, "CExtAttributesCollection: Remove Sub");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CExtAttributesCollection: Remove Sub");
             }
 
             mCol.RemoveAt(piIndexKey);
@@ -117,7 +117,7 @@ namespace wkfeng
         {
             if (meEditMode == wkfEditModeEnum.emReadOnly)
             {
-                modErrorHandling.RaiseError(8192, "CExtAttributesCollection: Remove Sub");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CExtAttributesCollection: Remove Sub");
             }
 
             mCol.Remove(psIndexKey);

@@ -73,7 +73,7 @@ namespace wkfeng
             {
                 if (meEditMode == wkfEditModeEnum.emReadOnly)
                 {
-                    modErrorHandling.RaiseError(8192, "CExtendedAttribute: Value");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CExtendedAttribute: Value");
                 }
 
                 if (this.msValue == value)

@@ -97,7 +97,7 @@ namespace wkfeng
 
             if (liRetval == 0)
             {
-                modErrorHandling.RaiseError(8246, "CPathInstance:ChangeState");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_STATE_CHANGE, "CPathInstance:ChangeState");
                 return false;
             }
             else

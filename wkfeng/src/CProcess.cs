@@ -229,7 +229,7 @@ namespace wkfeng
 			}
 			else
 			{
-				modErrorHandling.RaiseError(8246, "CProcess:ChangeState");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_STATE_CHANGE, "CProcess:ChangeState");
 				return false;
 			}
 			return true;
@@ -245,7 +245,7 @@ namespace wkfeng
 		{
 			if (moProcessCtx == null)
 			{
-				modErrorHandling.RaiseError(8245, "CProcess:Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_PROCESS_CONTEXT_NOTSET, "CProcess:Validate");
 				return false;
 			}
 			
@@ -253,7 +253,7 @@ namespace wkfeng
 				String.IsNullOrEmpty(moProcessCtx.InitiatorName) || 
 				String.IsNullOrEmpty(moProcessCtx.InitiatorType))
 			{
-				modErrorHandling.RaiseError(8243, "CProcess:Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_INITIATOR_NOTSET, "CProcess:Validate");
 				return false;
 			}
 
@@ -261,7 +261,7 @@ namespace wkfeng
 			{
 				if (poParam.Required && poParam.IsNullValue)
 				{
-					modErrorHandling.RaiseError(8244, "CProcess:Validate", poParam.DisplayName);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_REQUIERD_PARAMETER_NOTSET, "CProcess:Validate", poParam.DisplayName);
 					return false;
 				}
 			}

@@ -102,7 +102,7 @@ namespace wkfeng
             {
                 if (meEditMode == wkfEditModeEnum.emReadOnly)
                 {
-                    modErrorHandling.RaiseError(8192, "CProcessParameter: Value");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CProcessParameter: Value");
                 }
                 bool lbThrow = true;
                 // we assume this is a variable reference - check if value is in form "[VARIABLENAME]"
@@ -194,7 +194,7 @@ namespace wkfeng
                             sDataType = "numeric";
                             break;
                     }
-                    modErrorHandling.RaiseError(8206, "CProcessParameter: Value", value.GetType().Name, sDataType);
+                    modErrorHandling.RaiseError(modErrorNumbers.CP_ERR_TYPE_MISSMATCH, "CProcessParameter: Value", value.GetType().Name, sDataType);
                 }
                 else
                 {

@@ -57,7 +57,7 @@ namespace wkfeng
 		{
 			if (!Exist(pServiceName))
 			{
-				modErrorHandling.RaiseError(8236,
+				modErrorHandling.RaiseError(modErrorNumbers.SERVICE_DOES_NOT_EXIST,
 					"CServiceManager: RemoveService", pServiceName);
 				return;
 			}

@@ -134,7 +134,7 @@ namespace wkfeng
 			}
 			else
 			{
-				modErrorHandling.RaiseError(8246, "CSplitInstance:ChangeState");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_STATE_CHANGE, "CSplitInstance:ChangeState");
 				return false;
 			}
 			return true;

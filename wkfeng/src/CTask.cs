@@ -134,14 +134,14 @@ namespace wkfeng
 		public int ActivityID
 		{
 			get { return (mlActivityID); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: ActivityID");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: ActivityID");
 				if (meEditMode == wkfEditModeEnum.emNew) { mlActivityID = value; mbIsDirty = true; } }
 		}
 
 		public string ActivityGUID
 		{
 			get { return (msActivityGUID); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask:ActivityGUID");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask:ActivityGUID");
 				if (meEditMode == wkfEditModeEnum.emNew) {
 					msActivityGUID = value;
 					mbIsDirty = true;
@@ -152,7 +152,7 @@ namespace wkfeng
 		public int ParentSplitID
 		{
 			get { return (mlParentSplitID); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: ParentSplitID");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: ParentSplitID");
 				mlParentSplitID = value; mbIsDirty = true; }
 		}
 
@@ -160,28 +160,28 @@ namespace wkfeng
 		public int PathID
 		{
 			get { return (mlPathID); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: PathID");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: PathID");
 				mlPathID = value; mbIsDirty = true; }
 		}
 
 		public string ThreadID
 		{
 			get { return (msThreadID); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: ThreadID");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: ThreadID");
 				msThreadID = value; mbIsDirty = true; }
 		}
 
 		public int ProcessID
 		{
 			get { return (mlProcessID); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: ProcessID");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: ProcessID");
 				if (meEditMode == wkfEditModeEnum.emNew) { mlProcessID = value; mbIsDirty = true;} }
 		}
 
 		public string DisplayName
 		{
 			get { return (msDisplayName); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: DisplayName");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: DisplayName");
 				msDisplayName = value; mbIsDirty = true;
 			}
 		}
@@ -201,21 +201,21 @@ namespace wkfeng
 		public System.DateTime ScheduledStartTime
 		{
 			get { return (mtScheduledStartTime); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask:ScheduledStartTime");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask:ScheduledStartTime");
 				mtScheduledStartTime = value; mbIsDirty = true; }
 		}
 
 		public System.DateTime ScheduledTimeout
 		{
 			get { return (mtScheduledTimeout); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask:ScheduledTimeOut");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask:ScheduledTimeOut");
 				mtScheduledTimeout = value; mbIsDirty = true; }
 		}
 
 		public System.DateTime ScheduledEndTime
 		{
 			get { return (mtScheduledEndTime); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask:ScheduledEndTime");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask:ScheduledEndTime");
 				mtScheduledEndTime = value; mbIsDirty = true; }
 		}
 
@@ -232,7 +232,7 @@ namespace wkfeng
 		public EnumActivityHandlerType ActivityHandler
 		{
 			get { return ( meActivityHandlerType); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: ActivityHandler");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: ActivityHandler");
 				meActivityHandlerType = value;
 			mbIsDirty = true;}
 		}
@@ -240,7 +240,7 @@ namespace wkfeng
 		public EnumActivityType ActivityType
 		{
 			get { return (  meActivityType); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: ActivityType");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: ActivityType");
 				meActivityType = value;
 				mbIsDirty = true; }
 		}
@@ -287,7 +287,7 @@ namespace wkfeng
 
 			set
 			{
-				if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: Threshold");
+				if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: Threshold");
 				msMaxWorkItems = value.ToString();
 				mbIsDirty = true;
 			}
@@ -334,7 +334,7 @@ namespace wkfeng
 			}
 			set
 			{
-				if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: Min");
+				if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: Min");
 				msMinTaskToBeCompleted = value.ToString();
 				mbIsDirty = true;
 			}
@@ -381,7 +381,7 @@ namespace wkfeng
 			}
 			set
 			{
-				if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: Threshold");
+				if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: Threshold");
 				msThreshold = value.ToString();
 				mbIsDirty = true;
 			}
@@ -406,7 +406,7 @@ namespace wkfeng
 				}
 				return meTrigger;
 			}
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: Trigger");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: Trigger");
 				meTrigger = value;
 				mbIsDirty = true;}
 		}
@@ -414,7 +414,7 @@ namespace wkfeng
 		public string ResourceSet
 		{
 			get { return (msResourceSet); }
-			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(8192, "CTask: ResourceSet");
+			set { if (meEditMode == wkfEditModeEnum.emReadOnly) Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTask: ResourceSet");
 				msResourceSet = value.Trim(); mbIsDirty = true; }
 		}
 
@@ -457,7 +457,7 @@ namespace wkfeng
 			}
 			else
 			{
-				Renrato.Common.modErrorHandling.RaiseError(8246, "CTask:ChangeState");
+				Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_INVALID_STATE_CHANGE, "CTask:ChangeState");
 				return false;
 			}
 			return true;

@@ -100,7 +100,7 @@ namespace wkfeng
                 meWorkitemState = (EnumWorkitemState)liToState;
             else
             {
-                modErrorHandling.RaiseError(8246, "CTaskContext:ChangeState");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_STATE_CHANGE, "CTaskContext:ChangeState");
                 return false;
             }
 

@@ -149,7 +149,7 @@ namespace wkfeng
                 // A read-only object raises error 8192 before any type check.
                 if (this.meEditMode == wkfEditModeEnum.emReadOnly)
                 {
-                    modErrorHandling.RaiseError(8192, "CTaskParameter: Value");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTaskParameter: Value");
                 }
                 bool isError = true;
                 // Null is accepted for every data type and clears the not-null bit.
@@ -247,7 +247,7 @@ namespace wkfeng
                             sActDataType = "numeric";
                             break;
                     }
-                    modErrorHandling.RaiseError(8206, "CTaskParameter: Value", value.GetType().Name, sActDataType);
+                    modErrorHandling.RaiseError(modErrorNumbers.CP_ERR_TYPE_MISSMATCH, "CTaskParameter: Value", value.GetType().Name, sActDataType);
                 }
                 else
                 {

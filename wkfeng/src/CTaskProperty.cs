@@ -116,7 +116,7 @@ namespace wkfeng
             set {
                 if(meEditMode == wkfEditModeEnum.emReadOnly)
                 {
-                    modErrorHandling.RaiseError(8192, "CTaskProperty: Value");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTaskProperty: Value");
                 }
                 bool lbflag = true;
                 if(value is string) {
@@ -236,7 +236,7 @@ namespace wkfeng
                             lsdatatype = "float";
                             break;
                     }
-                    modErrorHandling.RaiseError(8206, "CTaskProperty: Value", value.GetType().Name,lsdatatype);
+                    modErrorHandling.RaiseError(modErrorNumbers.CP_ERR_TYPE_MISSMATCH, "CTaskProperty: Value", value.GetType().Name,lsdatatype);
                 }
 
                 else
@@ -523,7 +523,7 @@ namespace wkfeng
             {
                 if (meEditMode == wkfEditModeEnum.emReadOnly)
                 {
-                    modErrorHandling.RaiseError(8192, "CTaskProperty: IPropertyValue_Value");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTaskProperty: IPropertyValue_Value");
                 }
                 this.Value = value;
                 mbIsDirty = true;

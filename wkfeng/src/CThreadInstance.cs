@@ -61,7 +61,7 @@ namespace wkfeng
             }
             else
             {
-                modErrorHandling.RaiseError(8246, "CThreadInstance:ChangeState");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_STATE_CHANGE, "CThreadInstance:ChangeState");
                 return false;
             }
             return true;

@@ -157,14 +157,14 @@ namespace wkfeng
             // Validate the int, string and required parameters.
             if (String.IsNullOrEmpty(this.msInitiatorID) || String.IsNullOrEmpty(this.msInitiatorName) || String.IsNullOrEmpty(this.msInitiatorType))
             {
-                modErrorHandling.RaiseError(8243, "CWkfContext:Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_INITIATOR_NOTSET, "CWkfContext:Validate");
                 return false;
             }
             foreach (CProcessParameter poItem in this.Parameters)
             {
                 if (poItem.Required && poItem.IsNullValue)
                 {
-                    modErrorHandling.RaiseError(8244, "CWkfContext:Validate", poItem.DisplayName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_REQUIERD_PARAMETER_NOTSET, "CWkfContext:Validate", poItem.DisplayName);
                     return false;
                 }
             }

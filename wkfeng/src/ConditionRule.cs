@@ -146,7 +146,7 @@ namespace wkfeng
 
                 if (lbResult)
                 {
-                    modErrorHandling.RaiseError(8230, "ConditionRule: Validate Function", lsExpectedValueDataType, poCondition.ConditionAttribute.ActivityName + "." + poCondition.ConditionAttribute.AttributeName, lsValueValueDataType.ToLower());
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_FIELD_TYPE_MISSMATCH, "ConditionRule: Validate Function", lsExpectedValueDataType, poCondition.ConditionAttribute.ActivityName + "." + poCondition.ConditionAttribute.AttributeName, lsValueValueDataType.ToLower());
                     return false;
                 }
             }

@@ -345,7 +345,7 @@ namespace wkfeng
 			}
 			else
 			{
-				Renrato.Common.modErrorHandling.RaiseError(8246, "Message:ChangeState");
+				Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.ERR_INVALID_STATE_CHANGE, "Message:ChangeState");
 				return false;
 			}
 			return true;
@@ -368,7 +368,7 @@ namespace wkfeng
 		{
 			if(msSenderId == "" || msSenderType == "" || msSenderName == "")
 			{
-				Renrato.Common.modErrorHandling.RaiseError(8250, "Message: Validate Function");
+				Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.SENDER_NOT_SPECIFIED, "Message: Validate Function");
 				return false;
 			}
 
@@ -379,7 +379,7 @@ namespace wkfeng
 
 				if(moRecipients.Count == 0)
 				{
-					Renrato.Common.modErrorHandling.RaiseError(8251, "Message: Validate Function");
+					Renrato.Common.modErrorHandling.RaiseError(Renrato.Common.modErrorNumbers.RECEPIENT_NOT_SPECIFIED, "Message: Validate Function");
 					return false;
 					
 				}

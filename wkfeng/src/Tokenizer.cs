@@ -115,7 +115,7 @@ namespace wkfeng
                     if (lsChar != "#")
                     {
                         // error
-                        modErrorHandling.RaiseError(8234, "Tokenizer: nextToken Function", lsStr);
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_SYNTAX_ERROR_1, "Tokenizer: nextToken Function", lsStr);
                         return null;
                     }
 
@@ -168,7 +168,7 @@ namespace wkfeng
                     if (lsChar != "'")
                     {
                         // error
-                        modErrorHandling.RaiseError(8234, "Tokenizer: nextToken Function", lsStr);
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_SYNTAX_ERROR_1, "Tokenizer: nextToken Function", lsStr);
                         return null;
                     }
 
@@ -218,7 +218,7 @@ namespace wkfeng
                     if (lsChar != "]")
                     {
                         // error
-                        modErrorHandling.RaiseError(8234, "Tokenizer: nextToken Function", lsStr);
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_SYNTAX_ERROR_1, "Tokenizer: nextToken Function", lsStr);
                         return null;
                     }
 
@@ -393,13 +393,13 @@ namespace wkfeng
             }
             if (llType == 5)
             {
-                if (lsStr.ToLower() == "false" || lsStr.ToLower() == "true" || lsStr.ToLower() == "no" || lsStr.ToLower() == "yes" || lsStr.ToLower() == modErrorHandling.GetString(40960).ToLower() || lsStr.ToLower() == modErrorHandling.GetString(40961).ToLower())
+                if (lsStr.ToLower() == "false" || lsStr.ToLower() == "true" || lsStr.ToLower() == "no" || lsStr.ToLower() == "yes" || lsStr.ToLower() == modErrorHandling.GetString(modErrorNumbers.STR_YES).ToLower() || lsStr.ToLower() == modErrorHandling.GetString(modErrorNumbers.STR_NO).ToLower())
                 {
-                    if (lsStr.ToLower() == "no" || lsStr.ToLower() == modErrorHandling.GetString(40961).ToLower())
+                    if (lsStr.ToLower() == "no" || lsStr.ToLower() == modErrorHandling.GetString(modErrorNumbers.STR_NO).ToLower())
                     {
                         lsStr = "false";
                     }
-                    if (lsStr.ToLower() == "yes" || lsStr.ToLower() == modErrorHandling.GetString(40960).ToLower())
+                    if (lsStr.ToLower() == "yes" || lsStr.ToLower() == modErrorHandling.GetString(modErrorNumbers.STR_YES).ToLower())
                     {
                         lsStr = "true";
                     }
@@ -410,7 +410,7 @@ namespace wkfeng
             if (llType == 15)
             {
                 // error
-                modErrorHandling.RaiseError(8234, "Tokenizer: nextToken Function", lsStr);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_SYNTAX_ERROR_1, "Tokenizer: nextToken Function", lsStr);
                 return null;
             }
             mbBof = false;
@@ -498,7 +498,7 @@ namespace wkfeng
             }
             else
             {
-                modErrorHandling.RaiseError(8235, "Tokenizer: ValidateDate Function", psDate);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_DATEFORMAT_1, "Tokenizer: ValidateDate Function", psDate);
                 return DateTime.FromOADate(0);
             }
             return returnValue;

@@ -274,11 +274,11 @@ namespace Renrato.Common
 			{
 				if (peFileAttrib == FileAttribute.Directory)
 				{
-					RaiseError(8193, "CheckIfFileExists", psFileName);
+					RaiseError(modErrorNumbers.ERR_SRC_FOLDER_DOES_NOT_EXIST, "CheckIfFileExists", psFileName);
 				}
 				else
 				{
-					RaiseError(8192, "CheckIfFileExists", psFileName);
+					RaiseError(modErrorNumbers.ERR_FILE_DOES_NOT_EXIST, "CheckIfFileExists", psFileName);
 				}
 			}
 			return returnVal;
