@@ -25,7 +25,7 @@ namespace wkfeng
             bool lbComplete;
             string lsStr = string.Empty;
             string lsChar = string.Empty;
-            int llType = 15;
+            int llType = (int)SymbolConstants.sbUnknown;
             string lsSubType = "UNKNOWN";
             DateTime ldDateTime = DateTime.FromOADate(0);
             bool lbCharString2;
@@ -36,13 +36,13 @@ namespace wkfeng
                 lsStr = lsStr + lsChar;
                 if (lsStr == "," && lsStr.Length == 1)
                 {
-                    llType = 11;
+                    llType = (int)SymbolConstants.sbComma;
                     msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
                     break;
                 }
                 if (lsStr == "." && lsStr.Length == 1)
                 {
-                    llType = 6;
+                    llType = (int)SymbolConstants.sbDot;
                     msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
                     break;
                 }
@@ -57,12 +57,12 @@ namespace wkfeng
                             lsStr = lsStr + lsChar;
                             msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
                         }
-                        llType = 3;
+                        llType = (int)SymbolConstants.sbOperator;
                         switch (lsStr)
                         {
                             case "=":
                                 {
-                                    llType = 12;
+                                    llType = (int)SymbolConstants.sbEquals;
                                     lsSubType = "EQUALS";
                                     break;
                                 }
@@ -132,7 +132,7 @@ namespace wkfeng
                     lsStr = lsStr.Trim();
                     ldDateTime = DateTime.FromOADate(0);
                     ldDateTime = ValidateDate(lsStr, ref lsSubType);
-                    llType = 4;
+                    llType = (int)SymbolConstants.sbValue;
                     lsStr = ldDateTime.ToOADate().ToString();
                     break;
                 }
@@ -185,7 +185,7 @@ namespace wkfeng
                     {
                         lsStr = "";
                     }
-                    llType = 4;
+                    llType = (int)SymbolConstants.sbValue;
                     lsSubType = "STRING";
                     break;
                 }
@@ -231,18 +231,18 @@ namespace wkfeng
                         lsStr = lsStr.Substring(0, lsStr.Length - 1);
                     }
                     lsStr = lsStr.Trim();
-                    llType = 5;
+                    llType = (int)SymbolConstants.sbIdentifier;
                     lsSubType = "";
                     break;
                 }
                 else if (IsNumericValue(lsStr, ".", ","))
                 {
-                    llType = 4;
+                    llType = (int)SymbolConstants.sbValue;
                     lsSubType = "NUMERIC";
                 }
                 else if (" !~@#$%^&*()_+=/`\"':;,.?<>][{}|\\".IndexOf(lsChar) == -1)
                 {
-                    llType = 5;
+                    llType = (int)SymbolConstants.sbIdentifier;
                     lsSubType = "";
                 }
                 else
@@ -254,12 +254,12 @@ namespace wkfeng
                 msStr = msStr.Length > 1 ? msStr.Substring(1) : "";
                 lsChar = msStr.Length > 0 ? msStr.Substring(0, 1) : "";
             }
-            if (llType == 5)
+            if (llType == (int)SymbolConstants.sbIdentifier)
             {
                 // operations logic
                 if (lsStr.ToLower() == "and" || lsStr.ToLower() == "or")
                 {
-                    llType = 2;
+                    llType = (int)SymbolConstants.sbLogicalOperator;
                     switch (lsStr.ToLower())
                     {
                         case "or":
@@ -276,16 +276,16 @@ namespace wkfeng
                     }
                 }
             }
-            if (llType == 5)
+            if (llType == (int)SymbolConstants.sbIdentifier)
             {
                 if (lsStr.ToLower() == "contains" || lsStr.ToLower() == "containssimilar" || lsStr.ToLower() == "beginswith" || lsStr.ToLower() == "endswith" || lsStr.ToLower() == "doesnotcontain" || lsStr.ToLower() == "doesnotbeginwith" || lsStr.ToLower() == "doesnotendwith" || lsStr.ToLower() == "equals" || lsStr.ToLower() == "doesnotequal" || lsStr.ToLower() == "greaterthan" || lsStr.ToLower() == "lessthan" || lsStr.ToLower() == "greaterthanequalto" || lsStr.ToLower() == "lessthanequalto" || lsStr.ToLower() == "like")
                 {
-                    llType = 3;
+                    llType = (int)SymbolConstants.sbOperator;
                     switch (lsStr.ToLower())
                     {
                         case "equals":
                             {
-                                llType = 12;
+                                llType = (int)SymbolConstants.sbEquals;
                                 lsSubType = "EQUALS";
                                 break;
                             }
@@ -328,70 +328,70 @@ namespace wkfeng
                     }
                 }
             }
-            if (llType == 5)
+            if (llType == (int)SymbolConstants.sbIdentifier)
             {
                 if (lsStr.ToLower() == "null")
                 {
-                    llType = 4;
+                    llType = (int)SymbolConstants.sbValue;
                     lsSubType = "NULL";
                 }
             }
-            if (llType == 5)
+            if (llType == (int)SymbolConstants.sbIdentifier)
             {
                 if (lsStr.ToLower() == "unspecified")
                 {
-                    llType = 4;
+                    llType = (int)SymbolConstants.sbValue;
                     lsSubType = "UNSPECIFIED";
                 }
             }
-            if (llType == 5)
+            if (llType == (int)SymbolConstants.sbIdentifier)
             {
                 switch (lsStr.ToLower())
                 {
                     case "deletedoc":
                         {
-                            llType = 0;
+                            llType = (int)SymbolConstants.sbDeleteDoc;
                             break;
                         }
 
                     case "delete":
                         {
-                            llType = 1;
+                            llType = (int)SymbolConstants.sbDelete;
                             break;
                         }
 
                     case "update":
                         {
-                            llType = 7;
+                            llType = (int)SymbolConstants.sbUpdate;
                             break;
                         }
 
                     case "set":
                         {
-                            llType = 8;
+                            llType = (int)SymbolConstants.sbset;
                             break;
                         }
 
                     case "where":
                         {
-                            llType = 9;
+                            llType = (int)SymbolConstants.sbWhere;
                             break;
                         }
 
                     case "updatedoc":
                         {
-                            llType = 10;
+                            llType = (int)SymbolConstants.sbUpdateDoc;
                             break;
                         }
 
                     case "from":
                         {
-                            llType = 13;
+                            llType = (int)SymbolConstants.sbFrom;
                             break;
                         }
                 }
             }
-            if (llType == 5)
+            if (llType == (int)SymbolConstants.sbIdentifier)
             {
                 if (lsStr.ToLower() == "false" || lsStr.ToLower() == "true" || lsStr.ToLower() == "no" || lsStr.ToLower() == "yes" || lsStr.ToLower() == modErrorHandling.GetString(modErrorNumbers.STR_YES).ToLower() || lsStr.ToLower() == modErrorHandling.GetString(modErrorNumbers.STR_NO).ToLower())
                 {
@@ -403,11 +403,11 @@ namespace wkfeng
                     {
                         lsStr = "true";
                     }
-                    llType = 4;
+                    llType = (int)SymbolConstants.sbValue;
                     lsSubType = "BOOLEAN";
                 }
             }
-            if (llType == 15)
+            if (llType == (int)SymbolConstants.sbUnknown)
             {
                 // error
                 modErrorHandling.RaiseError(modErrorNumbers.ERR_SYNTAX_ERROR_1, "Tokenizer: nextToken Function", lsStr);
@@ -463,7 +463,7 @@ namespace wkfeng
             }
             else
             {
-                this.moCurrentToken.TokenType = 14;
+                this.moCurrentToken.TokenType = (int)SymbolConstants.sbEOF;
                 this.moCurrentToken.TokenValue = "";
                 this.moCurrentToken.TokenSubType = "UNKNOWM";
                 this.mbEof = true;
