@@ -323,11 +323,11 @@ namespace wkfeng
             ConditionRule oConditionRule = new ConditionRule();
             ConditionAttributeRule oAttributeRule = new ConditionAttributeRule();
             oAttributeRule.init(poGlobals);
-            oParser.RegisterReductionRule(5, oExpressionRule);
-            oParser.RegisterReductionRule(6, oExpressionRule);
-            oParser.RegisterReductionRule(7, oConditionRule);
-            oParser.RegisterReductionRule(8, oConditionRule);
-            oParser.RegisterReductionRule(9, oAttributeRule);
+            oParser.RegisterReductionRule((int)ReductionEnum.reFilterExpression1, oExpressionRule);
+            oParser.RegisterReductionRule((int)ReductionEnum.reFilterExpression2, oExpressionRule);
+            oParser.RegisterReductionRule((int)ReductionEnum.reConditionExpression1, oConditionRule);
+            oParser.RegisterReductionRule((int)ReductionEnum.reConditionExpression2, oConditionRule);
+            oParser.RegisterReductionRule((int)ReductionEnum.reAttribute, oAttributeRule);
 
             if (oParser.Parse().ActionType != ActionTypeEnum.actionAccept)
             {

@@ -131,7 +131,7 @@ namespace wkfeng
                     loConRootExp.Conditions.Add(System.Guid.NewGuid().ToString(), loCond);
                     poParser.Data.Push(loConRootExp);
                     break;
-                case 5:
+                case (int)ReductionEnum.reFilterExpression1:
                     loCond = (Condition)poParser.Data.Pop();
                     
                     switch (((ParseObject)poParser.Data.Pop()).TokenSubType.ToUpper())

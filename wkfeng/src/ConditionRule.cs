@@ -53,7 +53,7 @@ namespace wkfeng
 
             //comparison operator
             loValueToken = (ParseObject)poParser.Data.Pop();
-            if (plReductionID == 7)
+            if (plReductionID == (int)ReductionEnum.reConditionExpression1)
             {
                 loCond.ComparisonOperator = loValueToken.TokenSubType;
             }
