@@ -116,9 +116,9 @@ namespace wkfeng
                     if (value == null)
                     {
                         // reset the attributes to not include null value
-                        if ((maAttributes & 2) == 2)
+                        if ((maAttributes & (int)modEnumerator.AttributesEnum.paValueSet) == (int)modEnumerator.AttributesEnum.paValueSet)
                         {
-                            maAttributes ^= 2;
+                            maAttributes ^= (int)modEnumerator.AttributesEnum.paValueSet;
                         }
                         mvValue = null;
                         lbThrow = false;
@@ -215,19 +215,19 @@ namespace wkfeng
             {
                 if (!value)
                 {
-                    maAttributes |= 2;
+                    maAttributes |= (int)modEnumerator.AttributesEnum.paValueSet;
                 }
                 else
                 {
-                    if ((maAttributes & 2) == 2)
+                    if ((maAttributes & (int)modEnumerator.AttributesEnum.paValueSet) == (int)modEnumerator.AttributesEnum.paValueSet)
                     {
-                        maAttributes ^= 2;
+                        maAttributes ^= (int)modEnumerator.AttributesEnum.paValueSet;
                     }
                 }
             }
             get
             {
-                return ((maAttributes & 2) == 0 ? true : false);
+                return ((maAttributes & (int)modEnumerator.AttributesEnum.paValueSet) == 0 ? true : false);
             }
         }
 
@@ -235,7 +235,7 @@ namespace wkfeng
         {
             get
             {
-                return (maAttributes & 1) == 0 ? false : true;
+                return (maAttributes & (int)modEnumerator.AttributesEnum.paRequired) == 0 ? false : true;
             }
         }
 
@@ -567,9 +567,9 @@ namespace wkfeng
                                 else
                                 {
                                     tmpValue = "";
-                                    if ((maAttributes & 2) == 2)
+                                    if ((maAttributes & (int)modEnumerator.AttributesEnum.paValueSet) == (int)modEnumerator.AttributesEnum.paValueSet)
                                     {
-                                        maAttributes ^= 2;
+                                        maAttributes ^= (int)modEnumerator.AttributesEnum.paValueSet;
                                     }
                                 }
                                 break;

@@ -264,19 +264,19 @@ namespace wkfeng
             get
             {
                 // True when bit 2 is clear, so a default attribute value of 0 reads as null.
-                return ((this.maAttributes & 2) == 0);
+                return ((this.maAttributes & (int)modEnumerator.AttributesEnum.paValueSet) == 0);
             }
             set
             {
                 if (value == false)
                 {
-                    this.maAttributes = this.maAttributes | 2;
+                    this.maAttributes = this.maAttributes | (int)modEnumerator.AttributesEnum.paValueSet;
                 }
-                else if ((this.maAttributes & 2) == 2)
+                else if ((this.maAttributes & (int)modEnumerator.AttributesEnum.paValueSet) == (int)modEnumerator.AttributesEnum.paValueSet)
                 {
                     // The XOR runs only when the bit is set, so it clears the bit and never sets
                     // it; for example, 3 becomes 1.
-                    this.maAttributes = this.maAttributes ^ 2;
+                    this.maAttributes = this.maAttributes ^ (int)modEnumerator.AttributesEnum.paValueSet;
                 }
             }
         }
@@ -285,7 +285,7 @@ namespace wkfeng
             get
             {
                 // Bit 1 of the attributes; the Value setter does not check it.
-                return ((this.maAttributes & 1) > 0);
+                return ((this.maAttributes & (int)modEnumerator.AttributesEnum.paRequired) > 0);
             }
         }
         public double Min
@@ -701,9 +701,9 @@ namespace wkfeng
                                     // A stored row with no numeric value is marked null by
                                     // clearing bit 2, even if the attributes said otherwise; 3
                                     // becomes 1.
-                                    if ((this.maAttributes & 2) == 2)
+                                    if ((this.maAttributes & (int)modEnumerator.AttributesEnum.paValueSet) == (int)modEnumerator.AttributesEnum.paValueSet)
                                     {
-                                        this.maAttributes = this.maAttributes ^ 2;
+                                        this.maAttributes = this.maAttributes ^ (int)modEnumerator.AttributesEnum.paValueSet;
                                     }
                                 }
                                 else

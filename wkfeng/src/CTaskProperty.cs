@@ -254,18 +254,18 @@ namespace wkfeng
         {
             get
             {
-                return (maAttributes & 2) == 0;
+                return (maAttributes & (int)modEnumerator.AttributesEnum.paValueSet) == 0;
             }
             set
             {
                 if (!value)
                 {
-                    maAttributes |= 2;
+                    maAttributes |= (int)modEnumerator.AttributesEnum.paValueSet;
                 }
                 else
                 {
-                    if ((maAttributes & 2) == 2)
-                        maAttributes ^= 2;
+                    if ((maAttributes & (int)modEnumerator.AttributesEnum.paValueSet) == (int)modEnumerator.AttributesEnum.paValueSet)
+                        maAttributes ^= (int)modEnumerator.AttributesEnum.paValueSet;
                 }
             }
         }
@@ -276,17 +276,17 @@ namespace wkfeng
         /// </summary>
         public bool IsMapped 
         {
-            get { return((maAttributes & 4) != 0); } 
+            get { return((maAttributes & (int)modEnumerator.AttributesEnum.paIsMapped) != 0); } 
             set
             {
                 if (!value)
                 {
-                    maAttributes |= 4;
+                    maAttributes |= (int)modEnumerator.AttributesEnum.paIsMapped;
                 }
                 else
                 {
-                    if ((maAttributes & 4) == 4)
-                    maAttributes ^= 4;
+                    if ((maAttributes & (int)modEnumerator.AttributesEnum.paIsMapped) == (int)modEnumerator.AttributesEnum.paIsMapped)
+                    maAttributes ^= (int)modEnumerator.AttributesEnum.paIsMapped;
                 }
             }
         }
@@ -296,7 +296,7 @@ namespace wkfeng
         /// Does this property value requires a value
         /// </summary>
         public bool Required
-            { get {return (maAttributes & 1) != 0; } }
+            { get {return (maAttributes & (int)modEnumerator.AttributesEnum.paRequired) != 0; } }
 
         /// <summary>
         /// GET/SET: Min Limit
@@ -600,8 +600,8 @@ namespace wkfeng
                         else 
                         {
                             s = "";
-                            if((maAttributes & 2) == 2)
-                                maAttributes ^= 2;
+                            if((maAttributes & (int)modEnumerator.AttributesEnum.paValueSet) == (int)modEnumerator.AttributesEnum.paValueSet)
+                                maAttributes ^= (int)modEnumerator.AttributesEnum.paValueSet;
                         }
                     }
                     if(s.Length > 0)

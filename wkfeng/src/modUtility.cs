@@ -215,7 +215,7 @@ namespace wkfeng
                     oWriter.WriteEndElement();
 
                     oWriter.WriteStartElement("value");
-                    if ((iCombinedAttribute & 2) != 0)
+                    if ((iCombinedAttribute & (int)modEnumerator.AttributesEnum.paValueSet) != 0)
                     {
                         DataTypeEnum eDataType = (DataTypeEnum)(int)oListItem.GetValue("DataType");
                         string sValue = string.Empty;
