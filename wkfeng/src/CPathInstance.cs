@@ -95,7 +95,7 @@ namespace wkfeng
         {
             int liRetval = modPolicy.EnforcePathStateChangePolicy((int)mePathState, (int)peState);
 
-            if (liRetval == 0)
+            if (liRetval == modPolicy.INVALID_STATE)
             {
                 modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_STATE_CHANGE, "CPathInstance:ChangeState");
                 return false;

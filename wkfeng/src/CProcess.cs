@@ -222,7 +222,7 @@ namespace wkfeng
 		public bool ChangeState(int peState, int peStatusReason)
 		{	
 			int eState = modPolicy.EnforceProcessStateChangePolicy(meProcessState, peState);
-			if (eState!=0)
+			if (eState!=modPolicy.INVALID_STATE)
 			{
 				meProcessState = eState;
 				mbStateChanged = true;

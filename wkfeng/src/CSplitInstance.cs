@@ -127,7 +127,7 @@ namespace wkfeng
 		public bool ChangeState(EnumSplitState peState)
 		{	
 			int eState = modPolicy.EnforceSplitStateChangePolicy((int)meSIState, (int)peState);
-			if (eState!=0)
+			if (eState!=modPolicy.INVALID_STATE)
 			{
 				meSIState = (EnumSplitState) eState;
 				mbStateChanged = true;

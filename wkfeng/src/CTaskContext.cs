@@ -96,7 +96,7 @@ namespace wkfeng
         public bool ChangeState(int peState, int peStatusReason)
         {
             int liToState = modPolicy.EnforceWorkitemStateChangePolicy((int)meWorkitemState, peState);
-            if (liToState != 0)
+            if (liToState != modPolicy.INVALID_STATE)
                 meWorkitemState = (EnumWorkitemState)liToState;
             else
             {

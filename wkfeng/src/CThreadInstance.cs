@@ -54,7 +54,7 @@ namespace wkfeng
         public bool ChangeState(EnumThreadState peState)
         {
             int liNewState = modPolicy.EnforceThreadStateChangePolicy((int)meThreadState, (int)peState);
-            if (liNewState != 0)
+            if (liNewState != modPolicy.INVALID_STATE)
             {
                 meThreadState = (EnumThreadState)liNewState;
                 mbStateChanged = true;

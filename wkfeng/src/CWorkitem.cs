@@ -468,7 +468,7 @@ namespace wkfeng
 		public bool ChangeState(int peState, int peStatusReason)
 		{
 			int iNewState = modPolicy.EnforceWorkitemStateChangePolicy((int)meWIState, peState);
-			if (iNewState != 0) 
+			if (iNewState != modPolicy.INVALID_STATE) 
 			{
 				meWIState = (EnumWorkitemState)iNewState;
 				mbStateChanged = true;

@@ -337,7 +337,7 @@ namespace wkfeng
 		{
 			int liStatus = modPolicy.EnforceMessageStateChangePolicy((int)meState, (int)peNewState);
             
-			if(liStatus != 0)
+			if(liStatus != modPolicy.INVALID_STATE)
 			{
 				meState = (EnumMessageState)liStatus;
 				mbStateChanged = true;

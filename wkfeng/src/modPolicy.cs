@@ -276,7 +276,7 @@ namespace wkfeng
 		}
 		internal static int EnforceProcessActionPolicy(int peCurrentState, int peAction)
 		{
-			int s = 0;
+			int s = INVALID_ACTION;
 			if ((peCurrentState & (int)EnumProcessState.wisError) != (int)EnumProcessState.wisError && (peCurrentState & (int)EnumProcessState.wisPause) != (int)EnumProcessState.wisPause)
 			{
 				if ((peCurrentState & (int)EnumProcessState.wisopen) == (int)EnumProcessState.wisopen)
@@ -301,7 +301,7 @@ namespace wkfeng
 		}
 		internal static int EnforceTaskActionPolicy(int peCurrentState, int peAction)
 		{
-			int s = 0;
+			int s = INVALID_ACTION;
 			if ((peCurrentState & (int)EnumTaskState.aisError) != (int)EnumTaskState.aisError && (peCurrentState & (int)EnumTaskState.aisPause) != (int)EnumTaskState.aisPause)
 			{
 				if ((peCurrentState & (int)EnumTaskState.aisOpen) == (int)EnumTaskState.aisOpen)
@@ -336,7 +336,7 @@ namespace wkfeng
 		}
 		internal static int EnforceWorkitemActionPolicy(int peCurrentState, int peAction)
 		{
-			int s = 0;
+			int s = INVALID_ACTION;
 			if ((peCurrentState & (int)EnumWorkitemState.wsError) != (int)EnumWorkitemState.wsError && (peCurrentState & (int)EnumWorkitemState.wsPause) != (int)EnumWorkitemState.wsPause)
 			{
 				if ((peCurrentState & (int)EnumWorkitemState.wsOpen) == (int)EnumWorkitemState.wsOpen)
