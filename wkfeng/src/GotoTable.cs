@@ -215,8 +215,8 @@ namespace wkfeng
 			rUpdateData				= 10
 		}
 
-		private ActionInfo[,] mGotoTable = new ActionInfo[43, 11];
-		private ReductionInfo[] mReduceTable = new ReductionInfo[21];
+		private ActionInfo[,] mGotoTable = new ActionInfo[n_states, n_nonterminals];
+		private ReductionInfo[] mReduceTable = new ReductionInfo[n_reductions];
 		private const int n_states = 43;
 		private const int n_nonterminals = 11;
 		private const int n_reductions = 21;
