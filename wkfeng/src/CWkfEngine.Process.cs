@@ -19,9 +19,6 @@ namespace wkfeng
 {
     public partial class CWkfEngine
     {
-        private const int ENTITYTYPE_PROCESS = 0;
-        private const int ENTITYTYPE_ACTIVITY = 1;
-
         private const int SWITCH_START = 2;
         private const int SWITCH_END = 3;
         private const int SWITCH_ANDSPLIT = 4;
@@ -97,7 +94,7 @@ namespace wkfeng
             oProcess.ChangeState((int)modPolicy.EnumProcessState.wisOpenRunning, 0);
             modPolicy.SaveProcessState(moDataHandler, oProcess.ID, oProcess.ProcessState);
 
-            EngineDP.InsertCaseRelatedData(oProcess.ID, oProcess.ID, ENTITYTYPE_PROCESS, 0,
+            EngineDP.InsertCaseRelatedData(oProcess.ID, oProcess.ID, modEngineConstants.ENTITYTYPE_PROCESS, 0,
                 psInitiatorID, psInitiatorType, psInitiatorName);
 
             Publish(basAppconstants.PROCESS_ONSTART, oProcess.ID);
@@ -541,7 +538,7 @@ namespace wkfeng
             ((ISerializable)oContext.Parameters).Deserialize(moDataHandler, oTaskInfo);
             ((ISerializable)oContext.Parameters).Serialize(moDataHandler, true);
             modPolicy.SaveWorkitemState(moDataHandler, plWorkitemID, (int)EnumWorkitemState.wsCloseCompleted);
-            EngineDP.InsertCaseRelatedData(poProcess.ID, poTask.ID, ENTITYTYPE_ACTIVITY, oContext.TaskIndex,
+            EngineDP.InsertCaseRelatedData(poProcess.ID, poTask.ID, modEngineConstants.ENTITYTYPE_ACTIVITY, oContext.TaskIndex,
                 oContext.ResourceID, oContext.ResourceType, oContext.ResourceName);
 
             if (poTask.ActivityType == EnumActivityType.atComposite)
@@ -551,7 +548,7 @@ namespace wkfeng
                     return true; // more responses are needed
                 // the composite's output, evaluated into the last workitem's context, is stored as that workitem's data
                 ((ISerializable)oContext.Parameters).Serialize(moDataHandler, true);
-                EngineDP.InsertCaseRelatedData(poProcess.ID, poTask.ID, ENTITYTYPE_ACTIVITY, oContext.TaskIndex,
+                EngineDP.InsertCaseRelatedData(poProcess.ID, poTask.ID, modEngineConstants.ENTITYTYPE_ACTIVITY, oContext.TaskIndex,
                     oContext.ResourceID, oContext.ResourceType, oContext.ResourceName);
             }
 
