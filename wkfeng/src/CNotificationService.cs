@@ -52,7 +52,7 @@ namespace wkfeng
 
             Messages oMessages = new Messages();
             ((ISerializable)oMessages).Deserialize(moDataHandler, oLoadArg);
-            return (IMessages)oMessages;
+            return oMessages;
         }
 
         public IMessage NewMessage()

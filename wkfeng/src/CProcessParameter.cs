@@ -255,10 +255,10 @@ namespace wkfeng
                         mdMin = DateTime.FromOADate(value).ToOADate();
                         break;
                     case EnumDataType.dtNumber:
-                        mdMin = (double)value;
+                        mdMin = value;
                         break;
                     case EnumDataType.dtText:
-                        mdMin = (Int32)Convert.ToInt32(value);
+                        mdMin = Convert.ToInt32(value);
                         break;
                     default:
                         mdMin = 0;
@@ -287,10 +287,10 @@ namespace wkfeng
                         mdMax = DateTime.FromOADate(value).ToOADate();
                         break;
                     case EnumDataType.dtNumber:
-                        mdMax = (double)value;
+                        mdMax = value;
                         break;
                     case EnumDataType.dtText:
-                        mdMax = (Int32)Convert.ToInt32(value);
+                        mdMax = Convert.ToInt32(value);
                         break;
                     default:
                         mdMax = 0;

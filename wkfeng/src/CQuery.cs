@@ -144,7 +144,7 @@ namespace wkfeng
 				sb.Append("<orderby>");
 				for (int i=0; i<mcolOrderBy.Count; i++)
 				{
-					COrderExpression orderByAtt = (COrderExpression)mcolOrderBy.Item(i);
+					COrderExpression orderByAtt = mcolOrderBy.Item(i);
 
 					sb.Append("<sort attributename=\"" + orderByAtt.AttributeName + "\" sortorder=\"" + ((int)orderByAtt.SortOrder).ToString() + "\"/>");
 				}

@@ -193,7 +193,7 @@ namespace wkfeng
                         mvValue = (string)value;
                     }
                 }
-                else if ((bool)(value is bool) && (meDatatype == DataTypeEnum.dtBoolean))
+                else if ((value is bool) && (meDatatype == DataTypeEnum.dtBoolean))
                 {
                     lbflag = false;
                     bool lbvalue = false;

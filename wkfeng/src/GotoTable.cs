@@ -191,8 +191,8 @@ namespace wkfeng
 		public ActionInfo GetValue(int plState, int plReductionID)
 		{
 			int c;
-			c = mReduceTable[(int)plReductionID - 1].RuleID;
-			return mGotoTable[(int)plState, c];
+			c = mReduceTable[plReductionID - 1].RuleID;
+			return mGotoTable[plState, c];
 		}
 
 		private struct ReductionInfo

@@ -49,7 +49,7 @@ namespace wkfeng
                 oArgument.ListItem = oIterator.CurrentItem();
                 CWorkitem poWorkitem = new CWorkitem();
                 ((ISerializable)poWorkitem).Deserialize(poDataHandler, oArgument);
-                oWorkitem = (CWorkitem)poWorkitem;
+                oWorkitem = poWorkitem;
                 oArgument = null;
             }
             return oWorkitem;
