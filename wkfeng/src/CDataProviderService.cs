@@ -30,10 +30,7 @@ namespace wkfeng
 
         public void Mount(IDPConnector poDPConnector)
         {
-            CDataProvideClassFactory dpFactory = null;
-            
-            dpFactory = new CDataProvideClassFactory();
-            moProvider = dpFactory.GetDataProvider(poDPConnector);
+            moProvider = new CDataProvideClassFactory().GetDataProvider(poDPConnector);
 
             mbDPMounted = true;
         }

@@ -13,7 +13,6 @@ namespace wkfeng
 
         void Renrato.Parser.Base.IRule.Reduce(Renrato.Parser.Base.IParser poParser, int plReductionID)
         {
-            string lsConditionAttributeID = string.Empty;
             ConditionAttribute loConditionAttribbute = new ConditionAttribute();
 
             loConditionAttribbute.AttributeName = ((ParseObject)poParser.Data.Pop()).TokenValue;
@@ -26,8 +25,6 @@ namespace wkfeng
 
         private bool Validate(ConditionAttribute poAttribute)
         {
-            _ = string.Empty;
-
             poAttribute.ActivityID = poAttribute.ActivityName + "." + poAttribute.AttributeName.Replace(" ", "");
 
             return true;

@@ -36,11 +36,7 @@ namespace wkfeng
 
 		public string GetParameterSchemaName(string psIndexKey)
 		{
-			string sParameterName;
-
-			sParameterName = Convert.ToString(mParameterNameMapping[psIndexKey.ToLower()]);
-
-			return sParameterName;
+			return Convert.ToString(mParameterNameMapping[psIndexKey.ToLower()]);
 		}
 
 		public int Count

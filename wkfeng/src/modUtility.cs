@@ -136,9 +136,7 @@ namespace wkfeng
         
         internal static IListIterator RetriveActivityInstanceDataForActivityInstances(IWkfDataHandler poDataHandler, Int32 piActivityInstanceID)
         {
-            IListIterator oIterator;
-            oIterator = ((ITaskParamsDP)poDataHandler.GetDataSource(DataSourceEnum.dsTaskParamsData)).GetActivityInstanceData(piActivityInstanceID, true);
-            return oIterator;
+            return ((ITaskParamsDP)poDataHandler.GetDataSource(DataSourceEnum.dsTaskParamsData)).GetActivityInstanceData(piActivityInstanceID, true);
         }
         
         // BPM10176 - For Flex soapcalls, we need get back xml or json payload for Activity Params
