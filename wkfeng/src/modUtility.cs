@@ -219,7 +219,7 @@ namespace wkfeng
                         string sValue = string.Empty;
                         if (eDataType == DataTypeEnum.dtText || eDataType == DataTypeEnum.dtLookup)
                         {
-                            sValue = System.Convert.ToString((oListItem.GetValue("TextValue")?.ToString()) ?? "");
+                            sValue = oListItem.GetValue("TextValue")?.ToString() ?? "";
                         }
                         else if (oListItem.GetValue("NumericValue") != null)
                         {
