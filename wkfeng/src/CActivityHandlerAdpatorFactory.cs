@@ -49,7 +49,7 @@ namespace wkfeng
                 Item.Deserialize(oDataHandler, oArg);
                 oTask = (CTask)Item;
 
-                string dllName = "wkfAHAdpators.WkfComActivityHandler";
+                string sClassId = "wkfAHAdpators.WkfComActivityHandler";
 
                 // The folder of this assembly, as a local path; if that path does not exist, the
                 // entry assembly's folder is searched instead.
@@ -64,7 +64,7 @@ namespace wkfeng
                 string[] sFiles = Directory.GetFiles(sPath, "wkfAHAdpators.dll");
                 foreach (string dll in sFiles)
                 {
-                    oHandler = this.GetInstance(dll, dllName);
+                    oHandler = this.GetInstance(dll, sClassId);
                 }
             }
 

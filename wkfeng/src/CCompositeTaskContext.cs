@@ -50,10 +50,10 @@ namespace wkfeng
                 if (mColTaskCtx == null)
                 {
                     ISerializable oTaskCtx = new CTaskContextCollection();
-                    IWorkitemsDP oProcDP = (IWorkitemsDP)moDataHandler.GetDataSource(DataSourceEnum.dsWorkitems);
+                    IWorkitemsDP oWorkitemsDP = (IWorkitemsDP)moDataHandler.GetDataSource(DataSourceEnum.dsWorkitems);
 
                     CLoadFromList oLoadArg = new CLoadFromList();
-                    oLoadArg.List = oProcDP.GetWorkItemsForATask(mlTaskID);
+                    oLoadArg.List = oWorkitemsDP.GetWorkItemsForATask(mlTaskID);
                     oTaskCtx.Deserialize(moDataHandler, oLoadArg);
                     this.mColTaskCtx = (CTaskContextCollection)oTaskCtx;
                 }

@@ -299,7 +299,7 @@ namespace wkfeng
 			{
 				int liMinResponseToReceive = 0;
 				CTaskProperty oTP = null;
-				string lsMaxWorkItems;
+				string lsMinResponse;
 
 				if(string.IsNullOrEmpty(msMinTaskToBeCompleted))
 				{
@@ -309,8 +309,8 @@ namespace wkfeng
 
 						if(oTP.Value is string)
 						{
-							lsMaxWorkItems = (string) oTP.Value;
-							if(string.IsNullOrEmpty(lsMaxWorkItems))
+							lsMinResponse = (string) oTP.Value;
+							if(string.IsNullOrEmpty(lsMinResponse))
 								liMinResponseToReceive = 1;
 							else
 								liMinResponseToReceive = Convert.ToInt32(oTP.Value);

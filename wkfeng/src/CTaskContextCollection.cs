@@ -39,8 +39,8 @@ namespace wkfeng
             {
                 mColTaskCtx.RemoveAt(0);
             }
-            IWorkitemsDP odpProcInst = (IWorkitemsDP)poDP.GetDataSource(DataSourceEnum.dpWorkitemInstance);
-            IListIterator oList = odpProcInst.Load(psFilterXML);
+            IWorkitemsDP odpWorkitems = (IWorkitemsDP)poDP.GetDataSource(DataSourceEnum.dpWorkitemInstance);
+            IListIterator oList = odpWorkitems.Load(psFilterXML);
             if (oList == null)
                 return true;
             LoadList(poDP, oList);

@@ -28,14 +28,14 @@ namespace wkfeng
             if(poList.Count() == 0)
                 return;
             poList.Reset();
-            CLoadFromDataset oParent = new CLoadFromDataset();
+            CLoadFromDataset oArg = new CLoadFromDataset();
             while(poList.GetNext()) 
                 {
-                oParent.ListItem = poList.CurrentItem();
-                oParent.EditMode = meEditMode;
-                ISerializable oProject = new CTaskProperty();
-                oProject.Deserialize(poDP, oParent);
-                mColPrpoperty.Add((String) poList.CurrentItem().GetValue("PropertyName"), oProject);
+                oArg.ListItem = poList.CurrentItem();
+                oArg.EditMode = meEditMode;
+                ISerializable oProperty = new CTaskProperty();
+                oProperty.Deserialize(poDP, oArg);
+                mColPrpoperty.Add((String) poList.CurrentItem().GetValue("PropertyName"), oProperty);
                 }
             return;
 

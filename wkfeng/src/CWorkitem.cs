@@ -592,12 +592,12 @@ namespace wkfeng
 		/// </summary>
 		void ISerializable.Serialize(IWkfDataHandler poProvider, bool pbResetDirtyFlag)
 		{
-			IWorkitemsDP		ParamDP = (IWorkitemsDP) poProvider.GetDataSource(DataSourceEnum.wkfDSE_Workitems);
+			IWorkitemsDP		oWorkitemsDP = (IWorkitemsDP) poProvider.GetDataSource(DataSourceEnum.wkfDSE_Workitems);
 			// adding a new object
 			if (meEditMode == wkfEditModeEnum.emNew)
 			{
 				mtCreatedOn = DateTime.Now;
-				mlWorkitemID = ParamDP.Add (meWIState, mtCreatedOn, mtFinishedOn, mtAcknowledgedOn, 
+				mlWorkitemID = oWorkitemsDP.Add (meWIState, mtCreatedOn, mtFinishedOn, mtAcknowledgedOn, 
 					msResourceID, msResourceType, msResourceName, 
 					msSubject, msNote, mlTaskID, 
 					mlProcessID, mlTaskIndex, mtStartedOn, 
@@ -611,7 +611,7 @@ namespace wkfeng
 				// saving the object
 			else
 			{
-				ParamDP.Update(mlWorkitemID, meWIState, mtCreatedOn, mtFinishedOn, mtAcknowledgedOn, 
+				oWorkitemsDP.Update(mlWorkitemID, meWIState, mtCreatedOn, mtFinishedOn, mtAcknowledgedOn, 
 					msResourceID, msResourceType, msResourceName, 
 					msSubject, msNote, mlTaskID, 
 					mlProcessID, mlTaskIndex, mtStartedOn, 

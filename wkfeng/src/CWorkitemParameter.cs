@@ -524,8 +524,8 @@ namespace wkfeng
 						{
 							case EnumDataType.dtBoolean:
 							{
-								bool dum;
-								mvValue = bool.TryParse(sVal, out dum) ? dum : Convert.ToBoolean(int.Parse(sVal));
+								bool bResult;
+								mvValue = bool.TryParse(sVal, out bResult) ? bResult : Convert.ToBoolean(int.Parse(sVal));
 								break;
 							}
 							case EnumDataType.dtTime:

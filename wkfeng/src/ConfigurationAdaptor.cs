@@ -72,29 +72,29 @@ namespace wkfeng
 
         string IConfigurationHandler.GetSettings(string psSection, string psKey, string psDefaultValue)
         {
-            string section = string.Empty;
+            string sValue = string.Empty;
 
             if (string.Compare(psSection, "ENVIORNMENT") == 0)
             {
                 if (moEnv == null)
                 {
-                    section = psDefaultValue;
+                    sValue = psDefaultValue;
                 }
                 else
                 {
-                    section = moEnv.GetEnviornmentVariable(psKey);
-                    if (string.IsNullOrEmpty(section))
+                    sValue = moEnv.GetEnviornmentVariable(psKey);
+                    if (string.IsNullOrEmpty(sValue))
                     {
-                        section = psDefaultValue;
+                        sValue = psDefaultValue;
                     }
                 }
             }
             else
             {
-                section = GetSettings(msConfigFilePath, psSection, psKey, psDefaultValue);
+                sValue = GetSettings(msConfigFilePath, psSection, psKey, psDefaultValue);
             }
 
-            return section;
+            return sValue;
         }
 
         bool IConfigurationHandler.SaveSettings(string psSection, string psKey, string psValue)

@@ -224,11 +224,11 @@ namespace wkfeng
 
 			for (int iIndex = 0 ; iIndex < fields.Length ; iIndex ++)
 			{
-				string [] psEvent =fields [iIndex].Split('=');
+				string [] asPair =fields [iIndex].Split('=');
 							
-				if (psEvent.Length > 1)
+				if (asPair.Length > 1)
 				{
-					list.Add(psEvent[1]);
+					list.Add(asPair[1]);
 				}
 			}
 			return list;

@@ -41,9 +41,9 @@ namespace wkfeng
 				loDatasetArg.ListItem		= poList.CurrentItem();
 				loDatasetArg.EditMode		= meEditMode;
 
-				WkfHelper.ISerializable loAccount = new Message();
-				loAccount.Deserialize(poDP, loDatasetArg);
-				mcolMessages.Add(poList.CurrentItem().GetValue("MessageId").ToString(), loAccount);
+				WkfHelper.ISerializable loMessage = new Message();
+				loMessage.Deserialize(poDP, loDatasetArg);
+				mcolMessages.Add(poList.CurrentItem().GetValue("MessageId").ToString(), loMessage);
 			}
 		}
 
