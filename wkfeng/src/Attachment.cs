@@ -189,7 +189,7 @@ namespace wkfeng
 			
 			CLoadFromDataset oArg = null;
 			CLoadParentInfo oParentArg = null;
-			IListItem moItem = null;
+			IListItem oItem = null;
 
 			if (poArgument is CLoadParentInfo)
 			{
@@ -202,13 +202,13 @@ namespace wkfeng
 			{
 
 				oArg = (CLoadFromDataset)poArgument;
-				moItem = oArg.ListItem;
-				mlAttachmentId = (int)moItem.GetValue("AttachmentID");
-				msBody = moItem.GetValue("Body") + string.Empty;
-				msFileName = moItem.GetValue("FileName") + string.Empty;
-				mlMessageId = (int)moItem.GetValue("FKMessageID");
-				msMimeType = moItem.GetValue("MimeType") + string.Empty;
-				mlAttachmentNumber = (int)moItem.GetValue("AttachmentNumber");
+				oItem = oArg.ListItem;
+				mlAttachmentId = (int)oItem.GetValue("AttachmentID");
+				msBody = oItem.GetValue("Body") + string.Empty;
+				msFileName = oItem.GetValue("FileName") + string.Empty;
+				mlMessageId = (int)oItem.GetValue("FKMessageID");
+				msMimeType = oItem.GetValue("MimeType") + string.Empty;
+				mlAttachmentNumber = (int)oItem.GetValue("AttachmentNumber");
 				meEditMode = oArg.EditMode;
 				oArg = null;
 				moDataHandler= poProvider;

@@ -621,36 +621,36 @@ namespace wkfeng
 
         void WkfHelper.ISerializable.Serialize(WkfHelper.IWkfDataHandler poProvider, bool pbResetDirtyFlag)
         {
-            String moString = String.Empty;
+            String lsValue = String.Empty;
             //Datetime and other non-string datatypes are converted to string
             if (mvValue == null)
             {
-                moString = String.Empty;
+                lsValue = String.Empty;
             }
             else if (mvValue is String)
             {
-                moString = (String)mvValue;
+                lsValue = (String)mvValue;
             }
             else if (mvValue is DateTime)
             {
-                moString = (Convert.ToDecimal(((DateTime)mvValue).ToOADate())).ToString();
+                lsValue = (Convert.ToDecimal(((DateTime)mvValue).ToOADate())).ToString();
             }
             else
             {
-                moString = (Convert.ToDecimal(mvValue)).ToString();
+                lsValue = (Convert.ToDecimal(mvValue)).ToString();
             }
 
             WkfHelper.IProcInstanceParamsDP oDP = (WkfHelper.IProcInstanceParamsDP)(moDataHandler ?? poProvider).GetDataSource(WkfHelper.DataSourceEnum.wkfProcInstParams);
 
             if (meEditMode == wkfEditModeEnum.emNew || mlProcDataID <= 0)
             {
-                mlProcDataID = oDP.Add(mlProcessID, msName, moString, meDatatype,
+                mlProcDataID = oDP.Add(mlProcessID, msName, lsValue, meDatatype,
                     maAttributes, mdMin, mdMax, meParameterType, msLookupTypeCode, msListAttribute, msRelevance);
                 meEditMode = wkfEditModeEnum.emReadOnly;
             }
             else
             {
-                oDP.Update(mlProcDataID, mlProcessID, msName, moString, meDatatype,
+                oDP.Update(mlProcDataID, mlProcessID, msName, lsValue, meDatatype,
                     maAttributes, mdMin, mdMax, meParameterType, msLookupTypeCode, msListAttribute, msRelevance);
             }
 

@@ -29,9 +29,9 @@ namespace wkfeng
 
 		public void StopAllService()
 		{
-			foreach(IService moService in moServices.Values)
+			foreach(IService oService in moServices.Values)
 			{
-				moService.Stop();
+				oService.Stop();
 			}
 		}
 

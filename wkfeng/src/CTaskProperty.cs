@@ -573,16 +573,16 @@ namespace wkfeng
                 else if (!IsNullValue)
                 {
                     string s = string.Empty;
-                    EnumDataType meDataType;
+                    EnumDataType leDataType;
                     if (mlAIPopertyID == -1)
                     {
                         s = oListItem.GetValue("TemplateValue")?.ToString() ?? "";
                     }
                     else
                     {
-                        meDataType =(EnumDataType)meDatatype;
-                        if((meDataType == EnumDataType.dtText)
-                            || (meDataType == EnumDataType.dtLookup)) 
+                        leDataType =(EnumDataType)meDatatype;
+                        if((leDataType == EnumDataType.dtText)
+                            || (leDataType == EnumDataType.dtLookup)) 
                         {
                             s = oListItem.GetValue("Value")?.ToString() ?? "";
                         }
@@ -606,8 +606,8 @@ namespace wkfeng
                     }
                     if(s.Length > 0)
                     {
-                        meDataType = (EnumDataType)meDatatype;
-                        switch(meDataType)
+                        leDataType = (EnumDataType)meDatatype;
+                        switch(leDataType)
                         {
                             case EnumDataType.dtBoolean:
                                 bool lbvalue = false; 
