@@ -36,10 +36,10 @@ namespace wkfeng
             WkfHelper.IActivityInstanceDP oTaskDP = (WkfHelper.IActivityInstanceDP)oDataHandler.GetDataSource(DataSourceEnum.edsAI);
             Log(LogHelper.LogType.Debug, null, null, "Fetching Task for ID: {0}", plTaskID);
             WkfHelper.IListIterator oList = oTaskDP.GetTaskByID(plTaskID);
-            int li = oList.Count();
-            if (li > 0)
+            int liCount = oList.Count();
+            if (liCount > 0)
             {
-                Log(LogHelper.LogType.Debug, null, null, "Tasks found: {0}", li);
+                Log(LogHelper.LogType.Debug, null, null, "Tasks found: {0}", liCount);
                 oList.Reset();
                 // Only the first row is used, even when the ID returns several.
                 oList.GetNext();

@@ -72,11 +72,11 @@ namespace wkfeng
 			msEntityName = poNode.Attributes.GetNamedItem("entity").InnerText;
 			mlMaxRows = Convert.ToInt32(poNode.Attributes.GetNamedItem("maxrows").InnerText);
 
-			string s_mbDistinct = poNode.Attributes.GetNamedItem("distinct").InnerText;
+			string sDistinct = poNode.Attributes.GetNamedItem("distinct").InnerText;
 
-			if (!(bool.TryParse(s_mbDistinct, out mbDistinct)))
+			if (!(bool.TryParse(sDistinct, out mbDistinct)))
 			{
-				mbDistinct = Convert.ToBoolean(int.Parse(s_mbDistinct));
+				mbDistinct = Convert.ToBoolean(int.Parse(sDistinct));
 			}
 
 			meColumnSet = Convert.ToInt32(poNode.Attributes.GetNamedItem("columnset").InnerText);

@@ -60,15 +60,15 @@ namespace wkfeng
 
                     ITaskParamsDP odpTaskParam = (ITaskParamsDP)moDataHandler.GetDataSource(DataSourceEnum.dpTaskParam);
 
-                    CLoadFromList oLoadAguMent = new CLoadFromList();
+                    CLoadFromList oLoadArg = new CLoadFromList();
 
                     if ((meWorkitemState & EnumWorkitemState.wsClose) != EnumWorkitemState.wsClose &&
                         (meWorkitemState & EnumWorkitemState.wsOpenSuspended) != EnumWorkitemState.wsOpenSuspended)
-                        oLoadAguMent.List = odpTaskParam.LoadTaskInstanceParameters(mlActivityID, -1, -1);
+                        oLoadArg.List = odpTaskParam.LoadTaskInstanceParameters(mlActivityID, -1, -1);
                     else
-                        oLoadAguMent.List = odpTaskParam.LoadTaskInstanceParameters(mlActivityID, mlTaskID, mlTaskIndex);
+                        oLoadArg.List = odpTaskParam.LoadTaskInstanceParameters(mlActivityID, mlTaskID, mlTaskIndex);
                     
-                    oTemp.Deserialize(moDataHandler, oLoadAguMent);
+                    oTemp.Deserialize(moDataHandler, oLoadArg);
 
                     mcolParameters = (CWorkitemParamaterCollection)oTemp;
                 }
@@ -245,10 +245,10 @@ namespace wkfeng
 
                     ITaskPropertyDP odpTaskProp = (ITaskPropertyDP)moDataHandler.GetDataSource(DataSourceEnum.dpTaskProp);
 
-                    CLoadFromList oLoadAguMent = new CLoadFromList();
+                    CLoadFromList oLoadArg = new CLoadFromList();
 
-                    oLoadAguMent.List = odpTaskProp.LoadTaskInstanceProperties(mlActivityID, mlTaskID);
-                    oTemp.Deserialize(moDataHandler, oLoadAguMent);
+                    oLoadArg.List = odpTaskProp.LoadTaskInstanceProperties(mlActivityID, mlTaskID);
+                    oTemp.Deserialize(moDataHandler, oLoadArg);
 
                     mcolProperties = (CTaskPropertyCollection)oTemp;
                 }

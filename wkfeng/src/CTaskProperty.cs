@@ -118,11 +118,11 @@ namespace wkfeng
                 {
                     modErrorHandling.RaiseError(modErrorNumbers.ERR_READONLY_OBJECT_CANNOT_BE_MODIFIED, "CTaskProperty: Value");
                 }
-                bool lbflag = true;
+                bool lbThrow = true;
                 if(value is string) {
                     if( ((string)value).IndexOf('%')>= 0)
                     {
-                        lbflag = false;
+                        lbThrow = false;
                         mvValue = value.ToString();
                         return;
                     }
@@ -137,18 +137,18 @@ namespace wkfeng
                 {
                     IsNullValue =true;
                     mvValue =null;
-                    lbflag =false;
+                    lbThrow =false;
                 }
                 else if((value is Int16) || (value is Int32))
                 {
                     if(meDatatype == DataTypeEnum.dtInteger)
                     {
-                        lbflag =false;
+                        lbThrow =false;
                         mvValue = Convert.ToInt32(value);
                     }
                     else if(meDatatype == DataTypeEnum.dtNumber)
                     {
-                        lbflag =false;
+                        lbThrow =false;
                         mvValue = Convert.ToDouble(value);
                     }
                 }
@@ -156,12 +156,12 @@ namespace wkfeng
                 {
                     if(meDatatype == DataTypeEnum.dtNumber)
                     {
-                        lbflag = false;
+                        lbThrow = false;
                         mvValue = (double)Convert.ToDecimal(value);
                     }
                     else if(meDatatype == DataTypeEnum.dtInteger)
                     { 
-                        lbflag = false;
+                        lbThrow = false;
                         mvValue = Convert.ToInt32(value);
                     }
                 }
@@ -171,7 +171,7 @@ namespace wkfeng
                        meDatatype == DataTypeEnum.dtTime ||
                        meDatatype == DataTypeEnum.dtDateTime)
                         {
-                        lbflag = false;
+                        lbThrow = false;
                         if(meDatatype == DataTypeEnum.dtDate)
                         {
                             mvValue = (DateTime)value;
@@ -189,18 +189,18 @@ namespace wkfeng
                 {
                     if((meDatatype == DataTypeEnum.dtText) || (meDatatype == DataTypeEnum.dtLookup))
                     {
-                        lbflag = false;
+                        lbThrow = false;
                         mvValue = (string)value;
                     }
                 }
                 else if ((value is bool) && (meDatatype == DataTypeEnum.dtBoolean))
                 {
-                    lbflag = false;
+                    lbThrow = false;
                     bool lbvalue = false;
                     mvValue = bool.TryParse(value.ToString(), out lbvalue) ? lbvalue : Convert.ToBoolean(int.Parse(value.ToString()));
                 }
                 lsdatatype = string.Empty;
-                if(lbflag)
+                if(lbThrow)
                 {
                     switch((wkfDataTypeEnum)meDatatype)
                     {

@@ -507,8 +507,8 @@ namespace wkfeng
 			if (poArgument is CLoadFromDataset)
 			{
 
-				CLoadFromDataset o = (CLoadFromDataset)poArgument;
-				IListItem loListItem = o.ListItem;
+				CLoadFromDataset oArg = (CLoadFromDataset)poArgument;
+				IListItem loListItem = oArg.ListItem;
 				// assigning ProcessDef Id
 				mlWorkflowDefinitionID = loListItem.GetValue("ProcessDefID") != null ? Convert.ToInt32(loListItem.GetValue("ProcessDefID")) : mlWorkflowDefinitionID;
 				// assigning ProcessDef Name
@@ -583,7 +583,7 @@ namespace wkfeng
 				// assigning finishedOn
 				mtFinishedOn = loListItem.GetValue("FinishedOn") != null ? Convert.ToDateTime(loListItem.GetValue("FinishedOn")) : mtFinishedOn;
 				// Assigning Edit mode
-				meEditMode = o.EditMode;
+				meEditMode = oArg.EditMode;
 			}
 			moDataHandler = poProvider;
 		}

@@ -453,17 +453,17 @@ namespace wkfeng
 		{
 			if (poArgument is CLoadTaskInfoArg)
 			{
-				CLoadTaskInfoArg o = (CLoadTaskInfoArg)poArgument;
+				CLoadTaskInfoArg oArg = (CLoadTaskInfoArg)poArgument;
 
-				mlTaskID    = o.TaskID;
-				mlTaskIndex = o.TaskIndex;
+				mlTaskID    = oArg.TaskID;
+				mlTaskIndex = oArg.TaskIndex;
 			}
 			else if (poArgument is CLoadFromDataset)
 			{
 				mlTaskParamID = -1;
 
-				CLoadFromDataset o = (CLoadFromDataset)poArgument;
-				IListItem loListItem = o.ListItem;
+				CLoadFromDataset oArg = (CLoadFromDataset)poArgument;
+				IListItem loListItem = oArg.ListItem;
 				if (loListItem.GetValue("AIParameterID") == null) 
 				{
 					mlTaskParamID = -1;
@@ -562,14 +562,14 @@ namespace wkfeng
 
 				if (mlTaskParamID != -1)
 				{
-					meEditMode = o.EditMode;
+					meEditMode = oArg.EditMode;
 				}
 				else
 				{
 					meEditMode = wkfEditModeEnum.emNew;
 				}
 
-				o = null;
+				oArg = null;
 				moDataHandler	= poProvider;
 
 				ResetDirty();

@@ -13,14 +13,14 @@ namespace wkfeng
 
         void Renrato.Parser.Base.IRule.Reduce(Renrato.Parser.Base.IParser poParser, int plReductionID)
         {
-            ConditionAttribute loConditionAttribbute = new ConditionAttribute();
+            ConditionAttribute loConditionAttribute = new ConditionAttribute();
 
-            loConditionAttribbute.AttributeName = ((ParseObject)poParser.Data.Pop()).TokenValue;
+            loConditionAttribute.AttributeName = ((ParseObject)poParser.Data.Pop()).TokenValue;
             poParser.Data.Pop();
-            loConditionAttribbute.ActivityName = ((ParseObject)poParser.Data.Pop()).TokenValue;
+            loConditionAttribute.ActivityName = ((ParseObject)poParser.Data.Pop()).TokenValue;
 
-            Validate(loConditionAttribbute);
-            poParser.Data.Push(loConditionAttribbute);
+            Validate(loConditionAttribute);
+            poParser.Data.Push(loConditionAttribute);
         }
 
         private bool Validate(ConditionAttribute poAttribute)

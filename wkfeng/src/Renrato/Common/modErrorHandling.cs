@@ -417,7 +417,7 @@ namespace Renrato.Common
 				Environment.NewLine + 
 				"<xsl:template name=\"substitute\" priority=\"3\">" + 
 				Environment.NewLine;
-			string temp3 = "<xsl:param name=\"id\" />" + 
+			string substituteTemplate = "<xsl:param name=\"id\" />" + 
 				Environment.NewLine + 
 				"<xsl:param name=\"attr\" />" + 
 				Environment.NewLine + 
@@ -473,7 +473,7 @@ namespace Renrato.Common
 				Environment.NewLine + 
 				"</xsl:stylesheet>" + 
 				Environment.NewLine;
-			return strXsl + middle + temp3 + end;
+			return strXsl + middle + substituteTemplate + end;
 		}
 	#endregion
 	} // End Module modErrorHandling
