@@ -318,15 +318,15 @@ namespace Wkfdesigner
 			CLoadParentInfo loapi = null;
 			IListItem loListItem = null;
 
-			if ((object)poArgument is CLoadParentInfo)
+			if (poArgument is CLoadParentInfo)
 			{
-				loapi = (CLoadParentInfo)(object)poArgument;
+				loapi = (CLoadParentInfo)poArgument;
 				msTemplateNameID = loapi.Parent;
 				loapi = null;
 			}
-			else if ((object)poArgument is CLoadFromDataset)
+			else if (poArgument is CLoadFromDataset)
 			{
-				loados = (CLoadFromDataset)(object)poArgument;
+				loados = (CLoadFromDataset)poArgument;
 				loListItem = loados.ListItem;
 				msName = (loListItem.GetValue("name") != null) ? loListItem.GetValue("name").ToString() : "";
 				msDisplayName = (loListItem.GetValue("displayname") != null) ? loListItem.GetValue("displayname").ToString() : "";

@@ -256,7 +256,7 @@ namespace Wkfdesigner
 						break;
 
 					case wkfDurationUnitsEnum.duDays:
-						liStartTime = (int)(this.mlStartTime / 1440);
+						liStartTime = this.mlStartTime / 1440;
 						break;
 
 					default:
@@ -286,7 +286,7 @@ namespace Wkfdesigner
 						break;
 
 					case wkfDurationUnitsEnum.duDays:
-						liDuration = (int)(this.mlDuration / 1440);
+						liDuration = this.mlDuration / 1440;
 						break;
 					
 					default:
@@ -316,7 +316,7 @@ namespace Wkfdesigner
 						break;
 
 					case wkfDurationUnitsEnum.duDays:
-						liTimeout = (int)(this.mlTimeout / 1440);
+						liTimeout = this.mlTimeout / 1440;
 						break;
 				
 					default:

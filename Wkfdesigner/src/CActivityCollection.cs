@@ -39,7 +39,7 @@ namespace Wkfdesigner
                 loLoadFromDataset.ListItem = poList.CurrentItem();
                 loActivity = new CActivity();
                 loActivity.Deserialize(poDP, loLoadFromDataset);
-                mcolActivities.Add((string)((IListItem)poList.CurrentItem()).GetValue("ActivityProcDefID"), loActivity); //Add to collection
+                mcolActivities.Add((string)poList.CurrentItem().GetValue("ActivityProcDefID"), loActivity); //Add to collection
                 loActivity = null;
             }
 

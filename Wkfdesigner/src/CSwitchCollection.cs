@@ -184,7 +184,7 @@ namespace Wkfdesigner
 				this.msDeleted = "";
 				loList = (CLoadFromList) poArgument;
 				this.meEditMode = loList.EditMode;
-				IListIterator list = (IListIterator) loList.List;
+				IListIterator list = loList.List;
 				LoadList(poProvider, ref list);
 				loList = null;
 			}

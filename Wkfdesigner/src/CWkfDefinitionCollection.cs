@@ -92,7 +92,7 @@ namespace Wkfdesigner
 				poItem = new CWkfDefinition();
 				poItem.Deserialize(poDP, poItemArg);
 
-				mcolWorkflowDef.Add(((object)poList.CurrentItem().GetValue("ProcessDefID")).ToString(), poItem);
+				mcolWorkflowDef.Add(poList.CurrentItem().GetValue("ProcessDefID").ToString(), poItem);
 
 				poItem = null;
 
@@ -110,7 +110,7 @@ namespace Wkfdesigner
 				mcolWorkflowDef.RemoveAt(0);
 			}
 
-			WkfHelper.IListIterator pList = (WkfHelper.IListIterator)((WkfHelper.IWkfDefinitionsDP)(poDP.GetDataSource(WkfHelper.DataSourceEnum.WkfDefinitions))).Load(psFilterXML);
+			WkfHelper.IListIterator pList = ((WkfHelper.IWkfDefinitionsDP)(poDP.GetDataSource(WkfHelper.DataSourceEnum.WkfDefinitions))).Load(psFilterXML);
 			if (pList == null) return true;
 
 			LoadList(poDP, ref pList);

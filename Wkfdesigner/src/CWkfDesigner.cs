@@ -714,7 +714,7 @@ namespace Wkfdesigner
                         return (b);
                     }
 
-					propValue = Convert.ToString(System.Convert.ToString(oProps.Item("THRESHOLD").Value)).Trim();
+					propValue = System.Convert.ToString(oProps.Item("THRESHOLD").Value).Trim();
 
 					if (Regex.IsMatch((string)propValue, @"^\d{1,3}%$"))
 					{
@@ -737,7 +737,7 @@ namespace Wkfdesigner
                         return (b);
                     }
 
-					propValue = Convert.ToString(System.Convert.ToString(oProps.Item("MAX_RESOURCE_TO_BE_ALLOCATED").Value)).Trim();
+					propValue = System.Convert.ToString(oProps.Item("MAX_RESOURCE_TO_BE_ALLOCATED").Value).Trim();
 
 					if (Regex.IsMatch((string)propValue, @"^\d{1,3}%$"))
 					{
@@ -760,7 +760,7 @@ namespace Wkfdesigner
                         return (b);
                     }
 
-					propValue = Convert.ToString(System.Convert.ToString(oProps.Item("MIN_RESPONSE_TO_RECEIVE").Value)).Trim();
+					propValue = System.Convert.ToString(oProps.Item("MIN_RESPONSE_TO_RECEIVE").Value).Trim();
 
 					if (Regex.IsMatch((string)propValue, @"^\d{1,3}%$"))
 					{

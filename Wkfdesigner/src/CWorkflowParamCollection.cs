@@ -49,7 +49,7 @@ namespace Wkfdesigner
 			{
 				this.mcolParameters.RemoveAt(0);
 			}
-			var loList = (IListIterator) ((IProcessParamsDP) poDP.GetDataSource(DataSourceEnum.edsWkfProcessParams)).Load(psFilterXML);
+			var loList = ((IProcessParamsDP) poDP.GetDataSource(DataSourceEnum.edsWkfProcessParams)).Load(psFilterXML);
 			if (loList == null)
 			{
 				return true;

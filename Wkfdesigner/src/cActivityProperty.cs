@@ -360,13 +360,13 @@ namespace Wkfdesigner
                 {
                 case wkfDataTypeEnum.dtDate:
                 case wkfDataTypeEnum.dtDateTime:
-                        mdMin = DateTime.FromOADate((double)value).ToOADate();
+                        mdMin = DateTime.FromOADate(value).ToOADate();
                         break;
                 case wkfDataTypeEnum.dtTime:
-                        mdMin = DateTime.FromOADate((double)value).ToOADate();
+                        mdMin = DateTime.FromOADate(value).ToOADate();
                         break;
                 case wkfDataTypeEnum.dtNumber:
-                        mdMin = (double)value;
+                        mdMin = value;
                         break;
                 case wkfDataTypeEnum.dtText:
                 case wkfDataTypeEnum.dtInteger:
@@ -399,13 +399,13 @@ namespace Wkfdesigner
                 {
                 case wkfDataTypeEnum.dtDate:
                 case wkfDataTypeEnum.dtDateTime:
-                        mdMax = DateTime.FromOADate((double)value).ToOADate();
+                        mdMax = DateTime.FromOADate(value).ToOADate();
                         break;
                 case wkfDataTypeEnum.dtTime:
-                        mdMax = DateTime.FromOADate((double)value).ToOADate();
+                        mdMax = DateTime.FromOADate(value).ToOADate();
                         break;
                 case wkfDataTypeEnum.dtNumber:
-                        mdMax = (double)value;
+                        mdMax = value;
                         break;
                 case wkfDataTypeEnum.dtText:
                 case wkfDataTypeEnum.dtInteger:
