@@ -30,8 +30,8 @@ namespace wkfxml
 			oNewElement.SetAttribute("name", sName);
 			oNewElement.SetAttribute("displayname", sDisplayName);
 			oNewElement.SetAttribute("description", sDescription);
-			oNewElement.SetAttribute("datatype", Convert.ToString(sDataType));
-			oNewElement.SetAttribute("parametertype", Convert.ToString(sParameterType));
+			oNewElement.SetAttribute("datatype", sDataType);
+			oNewElement.SetAttribute("parametertype", sParameterType);
 			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
 			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)
@@ -40,7 +40,7 @@ namespace wkfxml
 			}
 			else
 			{
-				oNewElement.SetAttribute("defaultvalue", Convert.ToString(sValue));
+				oNewElement.SetAttribute("defaultvalue", sValue);
 			}
 			oNewElement.SetAttribute("min", Convert.ToString(dbMin));
 			oNewElement.SetAttribute("max", Convert.ToString(dbMax));
@@ -142,8 +142,8 @@ namespace wkfxml
 			oNewElement.SetAttribute("name", sName);
 			oNewElement.SetAttribute("displayname", sDisplayName);
 			oNewElement.SetAttribute("description", sDescription);
-			oNewElement.SetAttribute("datatype", Convert.ToString(sDataType));
-			oNewElement.SetAttribute("parametertype", Convert.ToString(sParameterType));
+			oNewElement.SetAttribute("datatype", sDataType);
+			oNewElement.SetAttribute("parametertype", sParameterType);
 			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
 			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)
@@ -152,7 +152,7 @@ namespace wkfxml
 			}
 			else
 			{
-				oNewElement.SetAttribute("defaultvalue", Convert.ToString(sValue));
+				oNewElement.SetAttribute("defaultvalue", sValue);
 			}
 			oNewElement.SetAttribute("min", Convert.ToString(dbMin));
 			oNewElement.SetAttribute("max", Convert.ToString(dbMax));

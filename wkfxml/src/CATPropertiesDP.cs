@@ -33,7 +33,7 @@ namespace wkfxml
 			oNewElement.SetAttribute("name", sName);
 			oNewElement.SetAttribute("displayname", sDisplayName);
 			oNewElement.SetAttribute("description", sDescription);
-			oNewElement.SetAttribute("datatype", Convert.ToString(sDataType));
+			oNewElement.SetAttribute("datatype", sDataType);
 			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
 			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)
@@ -42,7 +42,7 @@ namespace wkfxml
 			}
 			else
 			{
-				oNewElement.SetAttribute("value", Convert.ToString(sValue));
+				oNewElement.SetAttribute("value", sValue);
 			}
 			oNewElement.SetAttribute("min", Convert.ToString(dbMin));
 			oNewElement.SetAttribute("max", Convert.ToString(dbMax));
@@ -144,7 +144,7 @@ namespace wkfxml
 			oNewElement.SetAttribute("name", sName);
 			oNewElement.SetAttribute("displayname", sDisplayName);
 			oNewElement.SetAttribute("description", sDescription);
-			oNewElement.SetAttribute("datatype", Convert.ToString(sDataType));
+			oNewElement.SetAttribute("datatype", sDataType);
 			oNewElement.SetAttribute("required", Convert.ToString(Convert.ToInt32(bRequired)));
 			oNewElement.SetAttribute("isnull", Convert.ToString(Convert.ToInt32(bIsNull)));
 			if(bIsNull== true)
@@ -153,7 +153,7 @@ namespace wkfxml
 			}
 			else
 			{
-				oNewElement.SetAttribute("value", Convert.ToString(sValue));
+				oNewElement.SetAttribute("value", sValue);
 			}
 			oNewElement.SetAttribute("min", Convert.ToString(dbMin));
 			oNewElement.SetAttribute("max", Convert.ToString(dbMax));
