@@ -204,35 +204,19 @@ namespace Wkfdesigner
             loConditionAttributeRule.init(moWkfDef, msTransitionWkfDefID, pbLocaleNeutralForm);
 
             // init
-            IActionTable loActionTableTemp = loActionTable;
-            IGotoTable loGoToTableTemp = loGoToTable;
-            Renrato.Parser.Base.ITokenizer loTokenizerTemp = loTokenizer;
-            loParser.Init(loActionTableTemp, loGoToTableTemp, loTokenizerTemp);
-            loTokenizer = (Tokenizer)loTokenizerTemp;
-            loGoToTable = (GoToTable)loGoToTableTemp;
-            loActionTable = (ActionTable)loActionTableTemp;
+            loParser.Init(loActionTable, loGoToTable, loTokenizer);
 
 
             // register
-            IRule loConditionRuleTemp = loConditionRule;
-            loParser.RegisterReductionRule(5, loConditionRuleTemp);
-            loConditionRule = (ConditionExpressionRule)loConditionRuleTemp;
+            loParser.RegisterReductionRule(5, loConditionRule);
 
-            IRule loConditionRuleTemp1 = loConditionRule;
-            loParser.RegisterReductionRule(6, loConditionRuleTemp1);
-            loConditionRule = (ConditionExpressionRule)loConditionRuleTemp1;
+            loParser.RegisterReductionRule(6, loConditionRule);
 
-            IRule loConditionFunctionTemp = loConditionFunction;
-            loParser.RegisterReductionRule(7, loConditionFunctionTemp);
-            loConditionFunction = (ConditionRule)loConditionFunctionTemp;
+            loParser.RegisterReductionRule(7, loConditionFunction);
 
-            IRule loConditionFunctionTemp1 = loConditionFunction;
-            loParser.RegisterReductionRule(8, loConditionFunctionTemp1);
-            loConditionFunction = (ConditionRule)loConditionFunctionTemp1;
+            loParser.RegisterReductionRule(8, loConditionFunction);
 
-            IRule loConditionAttributeRuleTemp = loConditionAttributeRule;
-            loParser.RegisterReductionRule(9, loConditionAttributeRuleTemp);
-            loConditionAttributeRule = (ConditionAttributeRule)loConditionAttributeRuleTemp;
+            loParser.RegisterReductionRule(9, loConditionAttributeRule);
 
             // parse
             switch (loParser.Parse().ActionType)
