@@ -169,8 +169,7 @@ namespace wkfxml
 		#region Private Members
 		private string ParseFilter(string psQueryXML)
 		{
-			string sXPath = "/parameters/*";
-			return sXPath;
+			return "/parameters/*";
 		}
 
 

@@ -171,8 +171,7 @@ namespace wkfxml
 		#region Private Members
 		private string ParseFilter(string psQueryXML)
 		{
-			string sXPath = "/properties/*";
-			return sXPath;
+			return "/properties/*";
 		}
 
 

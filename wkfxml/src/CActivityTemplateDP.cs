@@ -11,8 +11,7 @@ namespace wkfxml
 
 		string ParseFilter(string psQueryXML)
 		{
-			string sXPath = "*";
-			return sXPath;
+			return "*";
 		}
 
 		#endregion

@@ -131,8 +131,7 @@ namespace wkfxml
 		}
 		private string ParseFilter(string psQueryXML)
 		{
-			string sXPath = "*";
-			return sXPath;
+			return "*";
 		}
 	}
 }

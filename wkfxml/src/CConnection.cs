@@ -112,14 +112,12 @@ namespace wkfxml
 		public IListIterator  Execute(string psXPathQuery)
 		{
 			XmlNodeList oNode;
-			IListIterator oListIterator ;
 
 			oNode = moDOM.SelectNodes(psXPathQuery);
 			CXmlList oList = new CXmlList();
 			oList.Init(oNode);
-			oListIterator = oList;
 
-			return oListIterator;
+			return oList;
 		}
 		public int ExecuteNonQuery(string psXPathQuery)
 		{
