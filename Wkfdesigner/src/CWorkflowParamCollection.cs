@@ -150,21 +150,21 @@ namespace Wkfdesigner
 			get
 			{
 				WkfHelper.ISerializable loParameter = null;
-				bool bTempVar = false;
-				bTempVar = mbIsDirty;
-				if (!bTempVar)
+				bool bIsDirty = false;
+				bIsDirty = mbIsDirty;
+				if (!bIsDirty)
 				{
 					foreach (WkfHelper.ISerializable loParameter_loopVariable in mcolParameters.Values)
 					{
 						loParameter = loParameter_loopVariable;
-						bTempVar = loParameter.IsDirty;
-						if (bTempVar)
+						bIsDirty = loParameter.IsDirty;
+						if (bIsDirty)
 						{
 							break;
 						}
 					}
 				}
-				return bTempVar;
+				return bIsDirty;
 			}
 		}
 

@@ -14,34 +14,34 @@ namespace Wkfdesigner
 		{
 			// Get the literal value and type from the first token on the stack.
 			Condition coCondition = new Condition();
-			ParseObject TempParseObjVar = (ParseObject)(poParser.Data.Pop());
-			switch (TempParseObjVar.TokenSubType.ToUpper())
+			ParseObject loParseObject = (ParseObject)(poParser.Data.Pop());
+			switch (loParseObject.TokenSubType.ToUpper())
 			{
 				case "STRING" :
-					coCondition.Value = TempParseObjVar.TokenValue;
+					coCondition.Value = loParseObject.TokenValue;
 					coCondition.ValueDataType = wkfDataTypeEnum.dtText;
 					break;
 				case "DATE" :
-					coCondition.Value = DateTime.FromOADate(Double.Parse(TempParseObjVar.TokenValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture));
+					coCondition.Value = DateTime.FromOADate(Double.Parse(loParseObject.TokenValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture));
 					coCondition.ValueDataType = wkfDataTypeEnum.dtDate;
 					break;
 				case "TIME" :
-					coCondition.Value = DateTime.FromOADate(Double.Parse(TempParseObjVar.TokenValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture));
+					coCondition.Value = DateTime.FromOADate(Double.Parse(loParseObject.TokenValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture));
 					coCondition.ValueDataType = wkfDataTypeEnum.dtTime;
 					break;
 				case "DATETIME" :
-					coCondition.Value = DateTime.FromOADate(Double.Parse(TempParseObjVar.TokenValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture));
+					coCondition.Value = DateTime.FromOADate(Double.Parse(loParseObject.TokenValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.CurrentCulture));
 					coCondition.ValueDataType = wkfDataTypeEnum.dtDateTime;
 					break;
 				case "NUMERIC" :
-					coCondition.Value = Double.Parse(TempParseObjVar.TokenValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture);
+					coCondition.Value = Double.Parse(loParseObject.TokenValue, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture);
 					coCondition.ValueDataType = wkfDataTypeEnum.dtNumber;
 					break;
 				case "BOOLEAN" :
-					bool bTempVar = false;
-					string xTempVar = string.Empty;
-					xTempVar = TempParseObjVar.TokenValue;
-					coCondition.Value = (bool.TryParse(xTempVar, out bTempVar)) ? bTempVar : Convert.ToBoolean(xTempVar);
+					bool bValue = false;
+					string sTokenValue = string.Empty;
+					sTokenValue = loParseObject.TokenValue;
+					coCondition.Value = (bool.TryParse(sTokenValue, out bValue)) ? bValue : Convert.ToBoolean(sTokenValue);
 					coCondition.ValueDataType = wkfDataTypeEnum.dtBoolean;
 					break;
 				case "NULL" :
@@ -52,13 +52,13 @@ namespace Wkfdesigner
 					break;
 			}
 			// Get the conditon to be evaluated.
-			TempParseObjVar = (ParseObject)(poParser.Data.Pop());
+			loParseObject = (ParseObject)(poParser.Data.Pop());
 			// If the rule has more than one production id then 
 			// get the connector other get the default connector which is "EQUALS" for the
 			// condition.
 			if (plReductionID == 7)
 			{
-				coCondition.ComparisonOperator = TempParseObjVar.TokenSubType;
+				coCondition.ComparisonOperator = loParseObject.TokenSubType;
 			}
 			else
 			{
@@ -169,28 +169,28 @@ namespace Wkfdesigner
 		{
 			ConditionAttribute coAttribute = new ConditionAttribute();
 			coAttribute.init(moWkfDef, msID);
-			ParseObject TempParseObjVar = (ParseObject)(poParser.Data.Pop());
-			bool bTempVar = false;
-			bool xTempVar = false;
-			if (bool.TryParse(mbLocaleNeutralForm, out bTempVar) ? bTempVar : bool.TryParse(mbLocaleNeutralForm, out xTempVar))
+			ParseObject loParseObject = (ParseObject)(poParser.Data.Pop());
+			bool bValue = false;
+			bool bIgnored = false;
+			if (bool.TryParse(mbLocaleNeutralForm, out bValue) ? bValue : bool.TryParse(mbLocaleNeutralForm, out bIgnored))
 			{
-				coAttribute.AttributeSchemaName = TempParseObjVar.TokenValue;
+				coAttribute.AttributeSchemaName = loParseObject.TokenValue;
 			}
 			else
 			{
-				coAttribute.AttributeName = TempParseObjVar.TokenValue;
+				coAttribute.AttributeName = loParseObject.TokenValue;
 			}
 			// Pop the dot token.
 			poParser.Data.Pop();
-			TempParseObjVar = (ParseObject)(poParser.Data.Pop());
-			coAttribute.ActivityName = TempParseObjVar.TokenValue;
+			loParseObject = (ParseObject)(poParser.Data.Pop());
+			coAttribute.ActivityName = loParseObject.TokenValue;
 			Validate(coAttribute);
 			poParser.Data.Push(coAttribute);
 		}
 
 		private bool Validate(ConditionAttribute poAttribute)
 		{
-			CActivity mxTemploActivity = null;
+			CActivity oActivity = null;
 			//Find the Activity from the workflow Definition
 			poAttribute.ActivityID = "";
 			if ("document".ToLower() == poAttribute.ActivityName.ToLower())
@@ -201,21 +201,21 @@ namespace Wkfdesigner
 			{
 				foreach (var loActivity in moWkfDef.Activities)
 				{
-					mxTemploActivity = (CActivity) loActivity;
-					if (mxTemploActivity.DisplayName.ToLower() == poAttribute.ActivityName.ToLower())
+					oActivity = (CActivity) loActivity;
+					if (oActivity.DisplayName.ToLower() == poAttribute.ActivityName.ToLower())
 					{
-						poAttribute.ActivityID = mxTemploActivity.GUID;
+						poAttribute.ActivityID = oActivity.GUID;
 						break;
 					}
 				}
-				mxTemploActivity = null;
+				oActivity = null;
 			}
 			if (poAttribute.ActivityID.Length == 0)
 			{
 				Renrato.Common.modErrorHandling.RaiseError(8231, "ConditionAttributeRule: ValidateParameter Function", new string[]{poAttribute.ActivityName});
 				return false;
 			}
-			mxTemploActivity = moWkfDef.Activities.Item(poAttribute.ActivityID);
+			oActivity = moWkfDef.Activities.Item(poAttribute.ActivityID);
 			// If the activity name is document then check for different fields
 			// else just check for the parameters in the parameters collection
 
@@ -306,11 +306,11 @@ namespace Wkfdesigner
 			{
 				// Loop through all parameters untill the matching parameter is found
 				// if the parameter is found then set the bFoundFlag to true
-				bool bTempVar = false;
-				bool xTempVar = false;
-				if (bool.TryParse(mbLocaleNeutralForm, out bTempVar) ? bTempVar : bool.TryParse(mbLocaleNeutralForm, out xTempVar))
+				bool bValue = false;
+				bool bIgnored = false;
+				if (bool.TryParse(mbLocaleNeutralForm, out bValue) ? bValue : bool.TryParse(mbLocaleNeutralForm, out bIgnored))
 				{
-					foreach (CActivityParameter loParameter in mxTemploActivity.Parameters)
+					foreach (CActivityParameter loParameter in oActivity.Parameters)
 					{
 						if (loParameter.Name.ToLower() == poAttribute.AttributeSchemaName.Replace(" ", "").ToLower())
 						{
@@ -323,7 +323,7 @@ namespace Wkfdesigner
 				}
 				else
 				{
-					foreach (CActivityParameter loParameter in mxTemploActivity.Parameters)
+					foreach (CActivityParameter loParameter in oActivity.Parameters)
 					{
 						if (loParameter.DisplayName.ToLower() == poAttribute.AttributeName.ToLower())
 						{
