@@ -23,7 +23,7 @@ namespace Wkfdesigner
 
         private void LoadList(IWkfDataHandler poDP, ref IListIterator poList)
         {
-            ISerializable oTitle;
+            ISerializable oCategory;
             if (poList == null)
             {
                 return;
@@ -33,10 +33,10 @@ namespace Wkfdesigner
             while (poList.GetNext())
             {
                 loadFromDataSet.ListItem = poList.CurrentItem();
-                oTitle = new CActivityCategory();
-                oTitle.Deserialize(poDP, loadFromDataSet);
-                mcolActivityCatlog.Add((string)poList.CurrentItem().GetValue("name"), oTitle);
-                oTitle = null;
+                oCategory = new CActivityCategory();
+                oCategory.Deserialize(poDP, loadFromDataSet);
+                mcolActivityCatlog.Add((string)poList.CurrentItem().GetValue("name"), oCategory);
+                oCategory = null;
             }
             loadFromDataSet = null;
             poList = null;
@@ -48,8 +48,8 @@ namespace Wkfdesigner
             {
                 mcolActivityCatlog.RemoveAt(0);
             }
-            IActivityCategoryDP lodTitleDP = (IActivityCategoryDP) poDP.GetDataSource(DataSourceEnum.wchActCategories);
-            IListIterator loList = lodTitleDP.Load(psFilterXML);
+            IActivityCategoryDP lodCategoryDP = (IActivityCategoryDP) poDP.GetDataSource(DataSourceEnum.wchActCategories);
+            IListIterator loList = lodCategoryDP.Load(psFilterXML);
             if (loList == null)
             {
                 return true;

@@ -22,7 +22,7 @@ namespace Wkfdesigner
 
         private void LoadList(IWkfDataHandler poDP, ref IListIterator poList)
         {
-            ISerializable oTitle;
+            ISerializable oTemplate;
             if (poList == null)
             {
                 return;
@@ -32,10 +32,10 @@ namespace Wkfdesigner
             while (poList.GetNext())
             {
                 loadFromDataSet.ListItem = poList.CurrentItem();
-                oTitle = new CActivityTemplate();
-                oTitle.Deserialize(poDP, loadFromDataSet);
-                mcolActivityTemplate.Add((string)poList.CurrentItem().GetValue("name"), oTitle);
-                oTitle = null;
+                oTemplate = new CActivityTemplate();
+                oTemplate.Deserialize(poDP, loadFromDataSet);
+                mcolActivityTemplate.Add((string)poList.CurrentItem().GetValue("name"), oTemplate);
+                oTemplate = null;
             }
             loadFromDataSet = null;
             poList = null;
@@ -47,8 +47,8 @@ namespace Wkfdesigner
             {
                 mcolActivityTemplate.RemoveAt(0);
             }
-            IActivityTemplateDP lodTitleDP = (IActivityTemplateDP) poDP.GetDataSource(DataSourceEnum.wchActTemplates);
-            IListIterator loList = lodTitleDP.Load(psFilterXML);
+            IActivityTemplateDP lodTemplateDP = (IActivityTemplateDP) poDP.GetDataSource(DataSourceEnum.wchActTemplates);
+            IListIterator loList = lodTemplateDP.Load(psFilterXML);
             if (loList == null)
             {
                 return true;

@@ -307,9 +307,9 @@ namespace Wkfdesigner
                 //... Save all transitions
                 foreach (CTransition oTransition in mcolTransistions.Values)
                 {
-                    ISerializable codePart = (ISerializable)oTransition;
-                    codePart.Deserialize(poProvider, loWkfInfo);
-                    codePart.Serialize(poProvider, pbResetDirtyFlag);
+                    ISerializable oSerializable = (ISerializable)oTransition;
+                    oSerializable.Deserialize(poProvider, loWkfInfo);
+                    oSerializable.Serialize(poProvider, pbResetDirtyFlag);
                 }
                 loWkfInfo = null;
             }

@@ -26,9 +26,9 @@ namespace Wkfdesigner
             }
             wkfdp.CDataProvideClassFactory oFactory = new wkfdp.CDataProvideClassFactory();
             moProvider = oFactory.GetDataProvider(poDPConnector);
-            CATConnector p = new CATConnector();
-            moTemplateProvider = oFactory.GetDataProvider(p);
-            p = null;
+            CATConnector oConnector = new CATConnector();
+            moTemplateProvider = oFactory.GetDataProvider(oConnector);
+            oConnector = null;
             oFactory = null;
         }
         public void Mount(IDPConnector poDPConnector)

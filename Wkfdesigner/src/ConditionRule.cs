@@ -155,13 +155,13 @@ namespace Wkfdesigner
 		private const string DOCUMENT_NAME = "DocumentName";
 		private CWkfDefinition moWkfDef;
 
-		private string mbLocaleNeutralForm = String.Empty;
+		private string msLocaleNeutralForm = String.Empty;
 
 		public void init(CWkfDefinition poWkfDef, string psID, bool pbLocaleNeutralForm = false)
 		{
 			moWkfDef = null;
 			moWkfDef = poWkfDef;
-			this.mbLocaleNeutralForm = pbLocaleNeutralForm.ToString();
+			this.msLocaleNeutralForm = pbLocaleNeutralForm.ToString();
 			msID = psID;
 		}
 
@@ -172,7 +172,7 @@ namespace Wkfdesigner
 			ParseObject loParseObject = (ParseObject)(poParser.Data.Pop());
 			bool bValue = false;
 			bool bIgnored = false;
-			if (bool.TryParse(mbLocaleNeutralForm, out bValue) ? bValue : bool.TryParse(mbLocaleNeutralForm, out bIgnored))
+			if (bool.TryParse(msLocaleNeutralForm, out bValue) ? bValue : bool.TryParse(msLocaleNeutralForm, out bIgnored))
 			{
 				coAttribute.AttributeSchemaName = loParseObject.TokenValue;
 			}
@@ -308,7 +308,7 @@ namespace Wkfdesigner
 				// if the parameter is found then set the bFoundFlag to true
 				bool bValue = false;
 				bool bIgnored = false;
-				if (bool.TryParse(mbLocaleNeutralForm, out bValue) ? bValue : bool.TryParse(mbLocaleNeutralForm, out bIgnored))
+				if (bool.TryParse(msLocaleNeutralForm, out bValue) ? bValue : bool.TryParse(msLocaleNeutralForm, out bIgnored))
 				{
 					foreach (CActivityParameter loParameter in oActivity.Parameters)
 					{

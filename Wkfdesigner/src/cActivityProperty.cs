@@ -200,38 +200,38 @@ namespace Wkfdesigner
                     mvValue = (bool)value;
 
                 }
-                string boolString = string.Empty;
+                string sDataType = string.Empty;
                 if (boIsError)
                 {
                     switch (meDataType)
                     {
                         case wkfDataTypeEnum.dtBoolean:
-                            boolString = "boolean";
+                            sDataType = "boolean";
                             break;
                         case wkfDataTypeEnum.dtTime:
-                            boolString = "time";
+                            sDataType = "time";
                             break;
                         case wkfDataTypeEnum.dtDate:
-                            boolString = "date";
+                            sDataType = "date";
                             break;
                         case wkfDataTypeEnum.dtDateTime:
-                            boolString = "datetime";
+                            sDataType = "datetime";
                             break;
                         case wkfDataTypeEnum.dtLookup:
-                            boolString = "Lookup";
+                            sDataType = "Lookup";
                             break;
                         case wkfDataTypeEnum.dtText:
-                            boolString = "text";
+                            sDataType = "text";
                             break;
                         case wkfDataTypeEnum.dtNumber:
-                            boolString = "double";
+                            sDataType = "double";
                             break;
                         case wkfDataTypeEnum.dtInteger:
-                            boolString = "integer";
+                            sDataType = "integer";
                             break;
 
                     }
-                    modErrorHandling.RaiseError(8206, "CActivityProperty: Value Property", value.GetType().Name, boolString);
+                    modErrorHandling.RaiseError(8206, "CActivityProperty: Value Property", value.GetType().Name, sDataType);
 
                 }
                 else
