@@ -39,7 +39,7 @@ namespace Wkfdesigner
 		IWkfDataHandler moDataHandler = null;
 		internal CActivity()
 		{
-			mlActivityId = -1;
+			mlActivityId = modgeneral.NEW_OBJECT_ID;
 			meStartTimeUnit = WkfHelper.wkfDurationUnitsEnum.duNotSet;
 			meDurationUnit = WkfHelper.wkfDurationUnitsEnum.duNotSet;
 			meTimeoutUnit = WkfHelper.wkfDurationUnitsEnum.duNotSet;

@@ -379,7 +379,7 @@ namespace Wkfdesigner
 
 		public CActivityParameter()
 		{
-			mlID = -1;
+			mlID = modgeneral.NEW_OBJECT_ID;
 			meDataType = wkfDataTypeEnum.dtText;
 			mvValue = null;
 			mCreatorType = modEnumerator.CreatorTypeEnum.ptSystemDefined;
@@ -487,7 +487,7 @@ namespace Wkfdesigner
 				CLoadInitListItemArg loArgument;
 				loArgument = (CLoadInitListItemArg) poArgument ;
 				loItem1 = loArgument.ListItem ;
-				mlID = -1;
+				mlID = modgeneral.NEW_OBJECT_ID;
 				msName	= System.Convert.ToString(loItem1.GetValue("name"));
 				msDisplayName= System.Convert.ToString(loItem1.GetValue("displayname"));
 				switch (System.Convert.ToString(loItem1.GetValue("datatype")).ToLower())

@@ -16,7 +16,7 @@ namespace Wkfdesigner
 
         internal CExtendedAttribute()
         {
-            mlID = -1;
+            mlID = modgeneral.NEW_OBJECT_ID;
             msKey = "";
             msValue = "";
             meEditMode = wkfEditModeEnum.emNew;
@@ -104,7 +104,7 @@ namespace Wkfdesigner
 
             objExtAttr.Name = vName;
             objExtAttr.Value = vValue;
-            objExtAttr.ID = -1;
+            objExtAttr.ID = modgeneral.NEW_OBJECT_ID;
             objExtAttr.EditMode = wkfEditModeEnum.emNew;
 
             mCol.Add(vName, objExtAttr);

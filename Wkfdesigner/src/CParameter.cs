@@ -44,7 +44,7 @@ namespace Wkfdesigner
 
         public CParameter()
         {
-            mlID = -1;
+            mlID = modgeneral.NEW_OBJECT_ID;
             meDataType = wkfDataTypeEnum.dtText;
             mvValue = null;
             meCreatorType = modEnumerator.CreatorTypeEnum.ptSystemDefined;

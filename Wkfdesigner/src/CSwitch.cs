@@ -6,7 +6,7 @@ namespace Wkfdesigner {
     public class CSwitch : ISerializable {
         #region Constructor/Destructor
         public CSwitch() {
-            mlSwitchID = -1;
+            mlSwitchID = modgeneral.NEW_OBJECT_ID;
             meSwitchType = EnumSwitchType.stNotSet;
             mlWkfDefinitionID = -1;
             meEditMode = wkfEditModeEnum.emNew;

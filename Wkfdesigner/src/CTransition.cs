@@ -33,7 +33,7 @@ namespace Wkfdesigner
 
         public CTransition()
         {
-            mlTransitionID = -1;
+            mlTransitionID = modgeneral.NEW_OBJECT_ID;
             meFromNodeType = EnumNodeType.nodeUndefined;
             meToNodeType = EnumNodeType.nodeUndefined;
             mlWkfDefinitionID = -1;

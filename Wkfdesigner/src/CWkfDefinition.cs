@@ -43,7 +43,7 @@ namespace Wkfdesigner
 
         public CWkfDefinition()
         {
-            mlProcessDefID = -1;
+            mlProcessDefID = modgeneral.NEW_OBJECT_ID;
             meAccessLevel = wkfAccessLevelEnum.alPublic;
             mtCreatedDate = DateTime.Now;
             mtModifiedDate = DateTime.Now;

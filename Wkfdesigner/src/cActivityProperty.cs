@@ -483,7 +483,7 @@ namespace Wkfdesigner
 
         public CActivityProperty()
         {
-            this.mlID = -1;
+            this.mlID = modgeneral.NEW_OBJECT_ID;
             meDataType = wkfDataTypeEnum.dtText;
             mvValue = null;
             this.meCreatorType = modEnumerator.CreatorTypeEnum.ptSystemDefined;
@@ -586,7 +586,7 @@ namespace Wkfdesigner
             else if (poArgument is CLoadInitListItemArg)
             {
                 oListItmInitlist = ((CLoadInitListItemArg)poArgument).ListItem;
-                mlID = -1;
+                mlID = modgeneral.NEW_OBJECT_ID;
                 msName = oListItmInitlist.GetValue("name")?.ToString() ?? "";
                 msDisplayName = oListItmInitlist.GetValue("displayname")?.ToString() ?? "";
                 msDescription = oListItmInitlist.GetValue("description")?.ToString() ?? "";
