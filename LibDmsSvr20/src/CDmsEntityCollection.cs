@@ -58,21 +58,21 @@ namespace LibDmsSvr20
 		}
 		bool IEnumerator.MoveNext()
 		{
-            int piRriGo = -1;
+            int liResult = -1;
             
 			if ((!moIterator.IsDone()))
 			{
 				moFillStrategy.FillObject(moIterator.CurrentItem(), (CDmsEntity)moTemplate);
 				moIterator.MoveNext();
-				piRriGo = 1;
+				liResult = 1;
             }
 			else
 			{
 				moTemplate = null;
-				piRriGo = -1;
+				liResult = -1;
             }
 			
-			if (piRriGo != -1)
+			if (liResult != -1)
 			{
 				return true;
             }

@@ -2096,7 +2096,7 @@ namespace LibDmsSvr20
         public bool CopyDocument(CLookup poLookup, string psDestPath)
         {
             bool funcRetVal = false;
-            string sErr;
+            string sCopiedFilePath;
 
             if (poLookup.EntityType != "Document" &
                 poLookup.EntityType != "Draft")
@@ -2113,9 +2113,9 @@ namespace LibDmsSvr20
                 DB = moDB
             }.RetriveDocument(poLookup.EntityID);
             var copiedImage = oDoc.CurrentVersion.Copy(false, "", "");
-            sErr = copiedImage.ToDisk(psDestPath);
+            sCopiedFilePath = copiedImage.ToDisk(psDestPath);
             copiedImage.Dispose();
-            funcRetVal = sErr.Length != 0;
+            funcRetVal = sCopiedFilePath.Length != 0;
 
             return funcRetVal;
         }
