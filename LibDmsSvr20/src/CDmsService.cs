@@ -391,7 +391,7 @@ namespace LibDmsSvr20
             funcRetVal = new CKeyValueList();
             string sFolderPath = basFileManagement.StripPathSeperatorFromRight(psFolderPath, System.IO.Path.DirectorySeparatorChar.ToString()) + System.IO.Path.DirectorySeparatorChar;
             oQry = new CQuery();
-            oQry.ColumnSet = (ColumnSetEnum)ColumnSetEnum.csAllColumns;
+            oQry.ColumnSet = ColumnSetEnum.csAllColumns;
             oQry.EntityName = "tblDocument";
             oQry.Criteria = new ConditionExpression();
             oQry.Criteria.LogicalOperator = LogicalOperatorEnum.AndOperator;
@@ -401,7 +401,7 @@ namespace LibDmsSvr20
                 case "RecordSeries":
                     oCon = new Condition();
                     oCon.AttributeName = "RecordSeriesID";
-                    oCon.Operator = (ConditionOperatorEnum)ConditionOperatorEnum.EqualsTo;
+                    oCon.Operator = ConditionOperatorEnum.EqualsTo;
                     oCon.Value = poEntity.EntityID;
                     oQry.Criteria.Conditions.Add(oCon);
                     oCon = null;
@@ -409,13 +409,13 @@ namespace LibDmsSvr20
                 case "DataEntity":
                     oCon = new Condition();
                     oCon.AttributeName = "ParentDataEntityObjectID";
-                    oCon.Operator = (ConditionOperatorEnum)ConditionOperatorEnum.EqualsTo;
+                    oCon.Operator = ConditionOperatorEnum.EqualsTo;
                     oCon.Value = poEntity.EntityID;
                     oQry.Criteria.Conditions.Add(oCon);
                     oCon = null;
                     oCon = new Condition();
                     oCon.AttributeName = "ParentDataEntityTypeCode";
-                    oCon.Operator = (ConditionOperatorEnum)ConditionOperatorEnum.EqualsTo;
+                    oCon.Operator = ConditionOperatorEnum.EqualsTo;
                     oCon.Value = poEntity.EntityTypeCode;
                     oQry.Criteria.Conditions.Add(oCon);
                     oCon = null;
@@ -423,7 +423,7 @@ namespace LibDmsSvr20
                 case "Document":
                     oCon = new Condition();
                     oCon.AttributeName = "DocumentID";
-                    oCon.Operator = (ConditionOperatorEnum)ConditionOperatorEnum.EqualsTo;
+                    oCon.Operator = ConditionOperatorEnum.EqualsTo;
                     oCon.Value = poEntity.EntityID;
                     oQry.Criteria.Conditions.Add(oCon);
                     oCon = null;
@@ -504,7 +504,7 @@ namespace LibDmsSvr20
             oEntity = this.moDB.Schema.Entities.GetEntityByTypeCode(iBaseEntityTypeCode);
             oQry = new CQuery();
 
-            oQry.ColumnSet = (ColumnSetEnum)ColumnSetEnum.csAllColumns;
+            oQry.ColumnSet = ColumnSetEnum.csAllColumns;
             oQry.EntityName = (this.moDB.Schema.Entities.GetEntityByTypeCode(iBaseTypeCode)).SchemaName;
             oQry.Criteria = new ConditionExpression();
             oQry.Criteria.LogicalOperator = LogicalOperatorEnum.AndOperator;
@@ -514,7 +514,7 @@ namespace LibDmsSvr20
                 case "RecordSeries":
                     oCon = new Condition();
                     oCon.AttributeName = "RecordSeriesID";
-                    oCon.Operator = (ConditionOperatorEnum)ConditionOperatorEnum.EqualsTo;
+                    oCon.Operator = ConditionOperatorEnum.EqualsTo;
                     oCon.Value = poEntity.EntityID;
                     oQry.Criteria.Conditions.Add(oCon);
                     oCon = null;
@@ -522,7 +522,7 @@ namespace LibDmsSvr20
                 case "DataEntity":
                     oCon = new Condition();
                     oCon.AttributeName = (oEntity.Attributes.PrimaryKey.SchemaName);
-                    oCon.Operator = (ConditionOperatorEnum)ConditionOperatorEnum.EqualsTo;
+                    oCon.Operator = ConditionOperatorEnum.EqualsTo;
                     oCon.Value = poEntity.EntityID;
                     oQry.Criteria.Conditions.Add(oCon);
                     oCon = null;
@@ -530,7 +530,7 @@ namespace LibDmsSvr20
                 case "Document":
                     oCon = new Condition();
                     oCon.AttributeName = "DocumentID";
-                    oCon.Operator = (ConditionOperatorEnum)ConditionOperatorEnum.EqualsTo;
+                    oCon.Operator = ConditionOperatorEnum.EqualsTo;
                     oCon.Value = poEntity.EntityID;
                     oQry.Criteria.Conditions.Add(oCon);
                     oCon = null;
@@ -1263,13 +1263,13 @@ namespace LibDmsSvr20
                 oQry.Criteria = new ConditionExpression();
                 oCon = new Condition();
                 oCon.AttributeName = "ParentDataEntityObjectID";
-                oCon.Operator = (ConditionOperatorEnum)ConditionOperatorEnum.EqualsTo;
+                oCon.Operator = ConditionOperatorEnum.EqualsTo;
                 oCon.Value = oProxy.EntityID;
                 oQry.Criteria.Conditions.Add(oCon);
                 oCon = null;
                 oCon = new Condition();
                 oCon.AttributeName = "ParentDataEntityTypeCode";
-                oCon.Operator = (ConditionOperatorEnum)ConditionOperatorEnum.EqualsTo;
+                oCon.Operator = ConditionOperatorEnum.EqualsTo;
                 oCon.Value = oProxy.EntityTypeCode;
                 oQry.Criteria.Conditions.Add(oCon);
                 oCon = null;
@@ -3831,7 +3831,7 @@ namespace LibDmsSvr20
 
             CQuery filterExpression = new CQuery();
             ((IXMLSerializer)filterExpression).Deserialize(psQueryXML);
-            funcRetVal = (CQuery)(filterExpression);
+            funcRetVal = filterExpression;
 
             return funcRetVal;
         }
@@ -3914,12 +3914,11 @@ namespace LibDmsSvr20
 
         private CKeyValuePair AddKeyValue(string psKey, string psValue)
         {
-            var oKeyValuePair = new CKeyValuePair()
+            return new CKeyValuePair()
             {
                 Key = psKey,
                 Value = psValue
             };
-            return oKeyValuePair;
         }
 
         public int GetBaseEntityTypeCode(int plEntityTypeCode)

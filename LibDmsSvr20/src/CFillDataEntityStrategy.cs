@@ -30,7 +30,7 @@ namespace LibDmsSvr20
 					}
 					else if (oFieldValue.FieldType == renvevex.DBFieldTypeEnum.ftObjectLink)
 					{
-						oTmpLkupValue = (renvevex.CLookupValue) (object) poDataListItem.Columns[oAttribute.KeyName];
+						oTmpLkupValue = (renvevex.CLookupValue) poDataListItem.Columns[oAttribute.KeyName];
 						oAttribute.Value = oTmpLkupValue.Value.EntityID;
 						oTmpLkupValue = null;
 					}
