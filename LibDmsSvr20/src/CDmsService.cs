@@ -66,7 +66,7 @@ namespace LibDmsSvr20
                     String.Empty};
                 sError[0] = "WorkflowInstance";
                 sError[1] = poDocEntity.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: RegisterWorkflow Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: RegisterWorkflow Function", new string[] {
                     new object[] { sError }.ToString()});
                 return funcRetVal;
             }
@@ -135,7 +135,7 @@ namespace LibDmsSvr20
                     String.Empty};
                 sError[0] = "WorkflowInstance";
                 sError[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: UnregisterWorkflow Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: UnregisterWorkflow Function", new string[] {
                     new object[] { sError }.ToString()});
                 return funcRetVal;
             }
@@ -184,7 +184,7 @@ namespace LibDmsSvr20
                 case "RecordSeries":
                     var _rsManager = new CRecordSeriesManager();
                     _rsManager.DB = this.moDB;
-                    oDmsEntity.EntityTypeCode = 62;
+                    oDmsEntity.EntityTypeCode = (int)modAppConstants.EntityTypeCodeEnum.etRecordSeries;
                     funcRetVal = _rsManager.MarkAsArchive((IEntity)oDmsEntity);
                     break;
                 case "DataEntity":
@@ -216,7 +216,7 @@ namespace LibDmsSvr20
                 case "RecordSeries":
                     var _rsManager = new CRecordSeriesManager();
                     _rsManager.DB = this.moDB;
-                    oDmsEntity.EntityTypeCode = 62;
+                    oDmsEntity.EntityTypeCode = (int)modAppConstants.EntityTypeCodeEnum.etRecordSeries;
                     funcRetVal = _rsManager.MarkAsRecord((IEntity)oDmsEntity);
                     break;
                 case "DataEntity":
@@ -564,7 +564,7 @@ namespace LibDmsSvr20
                     String.Empty};
                 sError[0] = "Document";
                 sError[1] = poEntity.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: Publish Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: Publish Function", new string[] {
                     new object[] { sError }.ToString()});
                 return funcRetVal;
             }
@@ -599,7 +599,7 @@ namespace LibDmsSvr20
                     String.Empty};
                 sError[0] = "Document";
                 sError[1] = poEntity.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: Publish Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: Publish Function", new string[] {
                     new object[] { sError }.ToString()});
                 return funcRetVal;
             }
@@ -637,7 +637,7 @@ namespace LibDmsSvr20
                     String.Empty};
                 sError[0] = "Document";
                 sError[1] = poEntity.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: SignDocument Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: SignDocument Function", new string[] {
                     new object[] { sError }.ToString()});
                 return funcRetVal;
             }
@@ -649,7 +649,7 @@ namespace LibDmsSvr20
                     String.Empty};
                 sError[0] = "Annotation";
                 sError[1] = poAnnoEntity.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: SignDocument Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: SignDocument Function", new string[] {
                     new object[] { sError }.ToString()});
                 return funcRetVal;
             }
@@ -688,7 +688,7 @@ namespace LibDmsSvr20
                     String.Empty};
                 sError[0] = "Document";
                 sError[1] = poEntity.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: AnnotateDocument Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: AnnotateDocument Function", new string[] {
                     new object[] { sError }.ToString()});
                 return funcRetVal;
             }
@@ -700,7 +700,7 @@ namespace LibDmsSvr20
                     String.Empty};
                 sError[0] = "Annotation";
                 sError[1] = poAnnoEntity.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: AnnotateDocument Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: AnnotateDocument Function", new string[] {
                     new object[] { sError }.ToString()});
                 return funcRetVal;
             }
@@ -746,7 +746,7 @@ namespace LibDmsSvr20
                     String.Empty};
                 sError[0] = "WorkflowInstance";
                 sError[1] = poWorkflow.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: LinkEntityToWorkflow Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: LinkEntityToWorkflow Function", new string[] {
                     new object[] { sError }.ToString()});
                 return funcRetVal;
             }
@@ -758,7 +758,7 @@ namespace LibDmsSvr20
                     String.Empty};
                 sError[0] = "Document";
                 sError[1] = poEntity.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: LinkEntityToWorkflow Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: LinkEntityToWorkflow Function", new string[] {
                     new object[] { sError }.ToString()});
                 return funcRetVal;
             }
@@ -1152,7 +1152,7 @@ namespace LibDmsSvr20
                         String.Empty};
                         sError[0] = "DmsEntity";
                         sError[1] = poEntity.TypeName;
-                        modErrorHandling.RaiseError(8192, "CDmsService: AddDmsEntity Function", new string[] {
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: AddDmsEntity Function", new string[] {
                         new object[] { sError }.ToString()});
                         return funcRetVal;
                     }
@@ -1172,7 +1172,7 @@ namespace LibDmsSvr20
                 var sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "DataEntity";
                 sErr[1] = poEntity.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: AddDataEntity Function", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: AddDataEntity Function", new string[] { new object[] { sErr }.ToString() });
                 return funcRetVal;
             }
 
@@ -1193,7 +1193,7 @@ namespace LibDmsSvr20
                 string[] sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "RecordSeries";
                 sErr[1] = poEntity.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: UpdateRecordSeriesEntity Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: UpdateRecordSeriesEntity Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -1217,7 +1217,7 @@ namespace LibDmsSvr20
                 string[] sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "DataEntity";
                 sErr[1] = poEntity.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: UpdateDataEntity Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: UpdateDataEntity Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -1247,7 +1247,7 @@ namespace LibDmsSvr20
                 var sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "DataEntity";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: DeleteDataEntity Function", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: DeleteDataEntity Function", new string[] { new object[] { sErr }.ToString() });
                 return false;
             }
             oManager = new CDataManager();
@@ -1300,7 +1300,7 @@ namespace LibDmsSvr20
                     { "", "" };
                 sErr[0] = "User";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetUserByID Function", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetUserByID Function", new string[] { new object[] { sErr }.ToString() });
                 return funcRetVal;
             }
 
@@ -1329,7 +1329,7 @@ namespace LibDmsSvr20
                 string[] sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "DataEntity";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetDataEntityByID Function", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetDataEntityByID Function", new string[] { new object[] { sErr }.ToString() });
                 return funcRetVal;
             }
 
@@ -1423,7 +1423,7 @@ namespace LibDmsSvr20
                 };
                 sErr[0] = "Storage";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetDocStoreByID Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetDocStoreByID Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -1464,7 +1464,7 @@ namespace LibDmsSvr20
             {
                 funcRetVal = this.moDB.IsEventAudited("document_" + psEvent);
             }
-            else if ((plBaseEntityTypeCode == 62))
+            else if ((plBaseEntityTypeCode == (int)modAppConstants.EntityTypeCodeEnum.etRecordSeries))
             {
                 funcRetVal = this.moDB.IsEventAudited("recordseries_" + psEvent);
             }
@@ -1494,7 +1494,7 @@ namespace LibDmsSvr20
                 var sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "RecordSeries";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetRecordSeriesById Function", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetRecordSeriesById Function", new string[] { new object[] { sErr }.ToString() });
                 return funcRetVal;
             }
 
@@ -1529,7 +1529,7 @@ namespace LibDmsSvr20
                 };
                 sErr[0] = "RetentionLabel";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetRetentionLabelById Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetRetentionLabelById Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -1562,7 +1562,7 @@ namespace LibDmsSvr20
                 var sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "Job";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetJobById Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetJobById Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -1595,7 +1595,7 @@ namespace LibDmsSvr20
                 var sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "JobMetadata";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetJobMetadataById Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetJobMetadataById Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -1631,7 +1631,7 @@ namespace LibDmsSvr20
                 };
                 sErr[0] = "AttributeMetadata";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetAttributeById Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetAttributeById Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -1661,7 +1661,7 @@ namespace LibDmsSvr20
                 var sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "EntityMetadata";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetDBEntityById Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetDBEntityById Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -1717,7 +1717,7 @@ namespace LibDmsSvr20
                 var sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "Database";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetDmsDbByID Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetDmsDbByID Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -1795,7 +1795,7 @@ namespace LibDmsSvr20
 
             if ((oLabel is null))
             {
-                modErrorHandling.RaiseError(8194, "CDmsService: GetSecurityLabelByName Sub", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOSENOT_EXIST, "CDmsService: GetSecurityLabelByName Sub", new string[] { });
             }
 
             var dmsEntity = this.CreateSecurityLabelEntityTemplate();
@@ -1815,7 +1815,7 @@ namespace LibDmsSvr20
                 var sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "SecurityLabel";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetSecurityLabelByID Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetSecurityLabelByID Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -1842,7 +1842,7 @@ namespace LibDmsSvr20
                 string[] sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "Comment";
                 sErr[1] = poComment.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: AddComment Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: AddComment Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -1895,7 +1895,7 @@ namespace LibDmsSvr20
                 sErr = new string[] {String.Empty, String.Empty };
                 sErr[0] = "Ace";
                 sErr[1] = poACE.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: Share Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: Share Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -2003,7 +2003,7 @@ namespace LibDmsSvr20
                 string[] sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "SecurityLabel";
                 sErr[1] = poSecurityLabelEntity.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: ApplySecurityLabel Function", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: ApplySecurityLabel Function", new string[] {
                     new object[] { sErr }.ToString()});
                 return funcRetVal;
             }
@@ -2072,7 +2072,7 @@ namespace LibDmsSvr20
                 string[] sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "Stamp";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetStampByID Function", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetStampByID Function", new string[] { new object[] { sErr }.ToString() });
                 return funcRetVal;
             }
 
@@ -2104,7 +2104,7 @@ namespace LibDmsSvr20
                 string[] arrErr = new string[] { String.Empty, String.Empty };
                 arrErr[0] = "Document";
                 arrErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: CopyDocument Function", new string[] { new object[] { arrErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: CopyDocument Function", new string[] { new object[] { arrErr }.ToString() });
                 return funcRetVal;
             }
 
@@ -2245,7 +2245,7 @@ namespace LibDmsSvr20
                 string[] sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "Document";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: GetDocEntityByID Function", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: GetDocEntityByID Function", new string[] { new object[] { sErr }.ToString() });
                 return funcRetVal;
             }
 
@@ -2285,7 +2285,7 @@ namespace LibDmsSvr20
                 string[] sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "Document";
                 sErr[1] = poEntity.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: UpdateDocEntity Function", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: UpdateDocEntity Function", new string[] { new object[] { sErr }.ToString() });
                 return funcRetVal;
             }
 
@@ -2326,7 +2326,7 @@ namespace LibDmsSvr20
                 sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "Document";
                 sErr[1] = poDocEntity.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: AddDocEntity Function", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: AddDocEntity Function", new string[] { new object[] { sErr }.ToString() });
                 return funcRetVal;
             }
 
@@ -2478,7 +2478,7 @@ namespace LibDmsSvr20
                 string[] sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "Document";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: DeleteDocEntity Function", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: DeleteDocEntity Function", new string[] { new object[] { sErr }.ToString() });
                 return false;
             }
 
@@ -2539,7 +2539,7 @@ namespace LibDmsSvr20
                 sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "Document";
                 sErr[1] = poLookup.EntityType;
-                modErrorHandling.RaiseError(8192, "CDmsService: CheckInDocEntity Function", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: CheckInDocEntity Function", new string[] { new object[] { sErr }.ToString() });
                 return funcRetVal;
             }
 
@@ -2975,13 +2975,13 @@ namespace LibDmsSvr20
                 sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "Document";
                 sErr[1] = poDmsObj.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: FillObjToDocEntity Sub", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: FillObjToDocEntity Sub", new string[] { new object[] { sErr }.ToString() });
                 return;
             }
 
             if ((poDocEntity is null))
             {
-                modErrorHandling.RaiseError(8194, "CDmsService: FillObjToDocEntity Sub", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOSENOT_EXIST, "CDmsService: FillObjToDocEntity Sub", new string[] { });
                 return;
             }
             foreach (IAttribute attr in poDmsObj.Attributes)
@@ -3179,13 +3179,13 @@ namespace LibDmsSvr20
                 sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "AuditRecord";
                 sErr[1] = poDmsObj.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: FillObjToAuditRecordEntity Sub", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: FillObjToAuditRecordEntity Sub", new string[] {
                     new object[] { sErr }.ToString()});
                 return;
             }
             if ((poAuditRec is null))
             {
-                modErrorHandling.RaiseError(8194, "CDmsService: FillObjToAuditRecordEntity Sub", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOSENOT_EXIST, "CDmsService: FillObjToAuditRecordEntity Sub", new string[] { });
                 return;
             }
 
@@ -3232,13 +3232,13 @@ namespace LibDmsSvr20
                 sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "RecordSeries";
                 sErr[1] = poDmsObj.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: FillObjToRecordSeries Sub", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: FillObjToRecordSeries Sub", new string[] {
                     new object[] { sErr }.ToString()});
                 return;
             }
             if ((poRecordSeries is null))
             {
-                modErrorHandling.RaiseError(8194, "CDmsService: FillObjToRecordSeries Sub", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOSENOT_EXIST, "CDmsService: FillObjToRecordSeries Sub", new string[] { });
                 return;
             }
 
@@ -3289,13 +3289,13 @@ namespace LibDmsSvr20
                 sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "Job";
                 sErr[1] = poDmsObj.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: FillObjToJobEntity Sub", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: FillObjToJobEntity Sub", new string[] {
                     new object[] { sErr }.ToString()});
                 return;
             }
             if ((poJobEntity is null))
             {
-                modErrorHandling.RaiseError(8194, "CDmsService: FillObjToJobEntity Sub", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOSENOT_EXIST, "CDmsService: FillObjToJobEntity Sub", new string[] { });
                 return;
             }
 
@@ -3408,14 +3408,14 @@ namespace LibDmsSvr20
                 sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "JobMetadata";
                 sErr[1] = poDmsObj.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: FillObjToJobMetadataEntity Sub", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: FillObjToJobMetadataEntity Sub", new string[] {
                     new object[] { sErr }.ToString()});
                 return;
             }
 
             if ((poJobMetadataEntity is null))
             {
-                modErrorHandling.RaiseError(8194, "CDmsService: FillObjToJobMetadataEntity Sub", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOSENOT_EXIST, "CDmsService: FillObjToJobMetadataEntity Sub", new string[] { });
                 return;
             }
 
@@ -3481,14 +3481,14 @@ namespace LibDmsSvr20
                 sErr = new string[] { string.Empty, string.Empty };
                 sErr[0] = "Annotation";
                 sErr[1] = poDmsObj.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: FillObjToAnnotationEntity Sub", new string[] {
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: FillObjToAnnotationEntity Sub", new string[] {
                     new object[] { sErr }.ToString()});
                 return;
             }
 
             if ((poAnnoEntity is null))
             {
-                modErrorHandling.RaiseError(8194, "CDmsService: FillObjToAnnotationEntity Sub", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOSENOT_EXIST, "CDmsService: FillObjToAnnotationEntity Sub", new string[] { });
                 return;
             }
 
@@ -3580,7 +3580,7 @@ namespace LibDmsSvr20
                             oStamp = GetStampByNameEx(Convert.ToString(oAttrib.Value));
                             if ((oStamp is null))
                             {
-                                modErrorHandling.RaiseError(8194, "CDmsService: FillObjToAnnotationEntity Sub", new string[] { });
+                                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOSENOT_EXIST, "CDmsService: FillObjToAnnotationEntity Sub", new string[] { });
                             }
                             else if (oStamp.StampType != StampTypeEnum.stmSignature)
                             {
@@ -3638,12 +3638,12 @@ namespace LibDmsSvr20
                 sErr = new string[] { String.Empty, String.Empty };
                 sErr[0] = "DataEntity";
                 sErr[1] = poDmsObj.TypeName;
-                modErrorHandling.RaiseError(8192, "CDmsService: FillObjToDataEntity Sub", new string[] { new object[] { sErr }.ToString() });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CDmsService: FillObjToDataEntity Sub", new string[] { new object[] { sErr }.ToString() });
                 return;
             }
             if ((poDataEntity is null))
             {
-                modErrorHandling.RaiseError(8194, "CDmsService: FillObjToDataEntity Sub", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOSENOT_EXIST, "CDmsService: FillObjToDataEntity Sub", new string[] { });
                 return;
             }
             foreach (IAttribute olAttrib in poDmsObj.Attributes)

@@ -12,7 +12,7 @@ namespace LibDmsSvr20
 				tmpErrPars = new string[]{string.Empty, string.Empty};
 				tmpErrPars[0] = "CDataListItem";
 				tmpErrPars[1] = poMainObj.GetType().Name;
-				modErrorHandling.RaiseError(8192, "CFillDataEntityStrategy: IFillStrategy_FillObject Sub", tmpErrPars);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillDataEntityStrategy: IFillStrategy_FillObject Sub", tmpErrPars);
 				return;
             }
 			renvevex.CDataListItem poDataListItem = (renvevex.CDataListItem) poMainObj;

@@ -12,7 +12,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CJob";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillJobStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillJobStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
 
@@ -79,7 +79,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CJobMetadata";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillJobMetadataStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillJobMetadataStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
 

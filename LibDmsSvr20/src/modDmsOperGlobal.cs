@@ -17,7 +17,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CRetentionLabel";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillRetentionLabelStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillRetentionLabelStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
             renvevex.CRetentionLabel oRetention = (renvevex.CRetentionLabel)poMainObj;
@@ -79,7 +79,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CRecordSeries";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillRecordSeriesStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillRecordSeriesStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
             renvevex.CRecordSeries oObject = (renvevex.CRecordSeries)poMainObj;
@@ -114,7 +114,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CComment";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillCommentEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillCommentEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
 
@@ -152,7 +152,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CSecurityLabel";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillSLabelEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillSLabelEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
 
@@ -184,7 +184,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CStamp";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillStampEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillStampEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
 
@@ -216,7 +216,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CUser";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillUserAttributeStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillUserAttributeStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
 
@@ -257,7 +257,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CEntity";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillEntityMetadataStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillEntityMetadataStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
 
@@ -633,7 +633,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CQueryListItem";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillQueryEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillQueryEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
 
@@ -666,7 +666,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "IField";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillAttrEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillAttrEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
             renvevex.IField oField = (renvevex.IField)poMainObj;
@@ -703,7 +703,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CStorage";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillStoreEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillStoreEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
             renvevex.CFileStore oStorage = (renvevex.CFileStore)poMainObj;
@@ -812,7 +812,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CDBConnector";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillDBEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillDBEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
 
@@ -851,7 +851,7 @@ namespace LibDmsSvr20
                 loMethodParam = new string[2];
                 loMethodParam[0] = "CDocument";
                 loMethodParam[1] = poMainObj.GetType().Name;
-                modErrorHandling.RaiseError(8192, "CFillDocEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TYPE_MISSMATCH_2, "CFillDocEntityStrategy: IFillStrategy_FillObject Sub", loMethodParam);
                 return;
             }
 
