@@ -188,7 +188,7 @@ namespace idmswkfbrg {
 			CLookupAttribute	loLkupAttr = null;
 			CLookup loLkup = null;
 
-			int lnAuditEventID = Convert.ToInt32(poDmsService.GetAuditEventCode(DOC_ENTITYTYPECODE, psAuditEvent));
+			int lnAuditEventID = poDmsService.GetAuditEventCode(DOC_ENTITYTYPECODE, psAuditEvent);
 			if (lnAuditEventID == 0) 
 				return;	// event not available for this entity type
 
@@ -257,7 +257,7 @@ namespace idmswkfbrg {
 				loLkupAttr.EntityID = Convert.ToInt32(loDiscoveryNode.Attributes.GetNamedItem("id").InnerText);
 				loLkupAttr.EntityTypeCode = Convert.ToInt32(loDiscoveryNode.Attributes.GetNamedItem("typecode").InnerText);
 
-				lnAuditEventID = Convert.ToInt32(poDmsService.GetAuditEventCode(loLkupAttr.EntityTypeCode, psAuditEvent));
+				lnAuditEventID = poDmsService.GetAuditEventCode(loLkupAttr.EntityTypeCode, psAuditEvent);
 				if (lnAuditEventID != 0) {
 					loDmsEntity.Attributes["Event Code"].Value = lnAuditEventID;
 					loLkupAttr.EntityMajorVersion = 0;
@@ -296,7 +296,7 @@ namespace idmswkfbrg {
 				loLkupAttr.EntityID = Convert.ToInt32(loDiscoveryNode.Attributes.GetNamedItem("id").InnerText);
 				loLkupAttr.EntityTypeCode = Convert.ToInt32(loDiscoveryNode.Attributes.GetNamedItem("typecode").InnerText);
 
-				lnAuditEventID = Convert.ToInt32(poDmsService.GetAuditEventCode(loLkupAttr.EntityTypeCode, psAuditEvent));
+				lnAuditEventID = poDmsService.GetAuditEventCode(loLkupAttr.EntityTypeCode, psAuditEvent);
 				if (lnAuditEventID != 0) {
 
 					loDmsEntity.Attributes["Event Code"].Value = lnAuditEventID;
