@@ -221,7 +221,7 @@ namespace DmsUserMgr
             string lsResourceMailID = string.Empty;
             CResource poResource = null;
             CDmsService poDmsSDK = (CDmsService)this.moServiceMgr.GetService(RENRATO_DMS_SERVICE);
-            CResources poResources1 = new CResources();
+            CResources poUserResources = new CResources();
 
             //********** LOGIC TO FIND OUT RESOURCE MEMBERS***********//
             if (psResourceProfile.Length > 0)
@@ -232,12 +232,12 @@ namespace DmsUserMgr
 
                 #region Institial Logic - To Get the full list of Users
 
-                foreach (XmlNode _XmlNode in poResources)
+                foreach (XmlNode poResourceNode in poResources)
                 {
                     //get the resource details from the resources XML
-                    lsResourceID = _XmlNode.SelectSingleNode("./id").InnerText;
-                    lsResourceType = _XmlNode.SelectSingleNode("./type").InnerText.ToLower();
-                    lsResourceName = _XmlNode.SelectSingleNode("./name").InnerText;
+                    lsResourceID = poResourceNode.SelectSingleNode("./id").InnerText;
+                    lsResourceType = poResourceNode.SelectSingleNode("./type").InnerText.ToLower();
+                    lsResourceName = poResourceNode.SelectSingleNode("./name").InnerText;
 
                     #region Resource Type Specific Handling
 
@@ -251,7 +251,7 @@ namespace DmsUserMgr
 
                         if (poDmsSDK == null)
                         {
-                            poResource.ResourceEmailID = _XmlNode.SelectSingleNode("./email").InnerText;
+                            poResource.ResourceEmailID = poResourceNode.SelectSingleNode("./email").InnerText;
                         }
                         else
                         {
@@ -274,20 +274,20 @@ namespace DmsUserMgr
                             poResource.ResourceName = poPIContext.InitiatorName;
 
                         }
-                        poResources1.Add(poResource);
+                        poUserResources.Add(poResource);
 
                     }
                     //if the resource type is group then get the members of the group and call the
                     //      method for adding members of the group to the resource list
                     else if (lsResourceType == "dms.group")
                     {
-                        this.AddGroupMembers(poDmsSDK, poResources1, lsResourceID);
+                        this.AddGroupMembers(poDmsSDK, poUserResources, lsResourceID);
                     }
                     //if the resource type is role then get the members of the role and call hte method
                     //      for adding members of the role to the resource list
                     else if (lsResourceType == "dms.role")
                     {
-                        this.AddMemberInRole(poDmsSDK, poResources1, lsResourceID);
+                        this.AddMemberInRole(poDmsSDK, poUserResources, lsResourceID);
                     }
 
                     #endregion
@@ -306,7 +306,7 @@ namespace DmsUserMgr
             #region Calculate the total number of Required Users
             
             // Total number of resource AVAILABLE for work list is stored in liTotalCountAvail
-            int liTotalCountAvail = poResources1.Count;
+            int liTotalCountAvail = poUserResources.Count;
 
             // Total number of resources REQUIRED from the list AVAILABLE is stored in liTotalCountRequired
             string lsRequiredResourceCount = psRequiredResourceCount.Trim();
@@ -331,7 +331,7 @@ namespace DmsUserMgr
             StringBuilder poResourceSetBuilder = new StringBuilder();
             if (liTotalCountRequired > 0)
             {
-                foreach (CResource po_resource in poResources1)
+                foreach (CResource po_resource in poUserResources)
                 {
                     poResource = po_resource;
 
