@@ -257,11 +257,11 @@ namespace DmsUserMgr
                         {
                             if (poResource.ResourceID == DEFAULT_INITIATOR_ID)
                             { 
-                                poResource.ResourceEmailID = Convert.ToString(poDmsSDK.RetriveUserEmailID(Convert.ToInt32(poPIContext.InitiatorID)));
+                                poResource.ResourceEmailID = poDmsSDK.RetriveUserEmailID(Convert.ToInt32(poPIContext.InitiatorID));
                             }
                             else
                             {
-                                poResource.ResourceEmailID = Convert.ToString(poDmsSDK.RetriveUserEmailID(System.Convert.ToInt32(lsResourceID)));
+                                poResource.ResourceEmailID = poDmsSDK.RetriveUserEmailID(System.Convert.ToInt32(lsResourceID));
                             }
                         }
 

@@ -108,7 +108,7 @@ namespace DmsUserMgr
         /// <param name="psIndexKey">The key of the <see cref="CResource"/> object to be removed</param>
         public void Remove(string psIndexKey)
         {
-            moResources.Remove(psIndexKey.ToString().ToLower());
+            moResources.Remove(psIndexKey.ToLower());
         }
 
         #endregion
