@@ -44,7 +44,7 @@ namespace Activities
             int dmsDbid = 0;
             string dmsDbPath = string.Empty;
             int dmsDbType = 0;
-            CCredentials offCredentials = null;
+            CCredentials oCredentials = null;
 
             //if DmsService exists
             IService dmsService = vRuntime.GetService("DmsService");
@@ -75,9 +75,9 @@ namespace Activities
                         if (dmsDbid != -1)
                         {
                             //open dms service and read the object value from DMS
-                            offCredentials = new CCredentials();
-                            ldmsSvr.OpenDB(dmsDbid, offCredentials);
-                            offCredentials = null;
+                            oCredentials = new CCredentials();
+                            ldmsSvr.OpenDB(dmsDbid, oCredentials);
+                            oCredentials = null;
                             try
                             {
                             if (string.Compare(dmsEntityType, "document", true) == 0)

@@ -120,9 +120,9 @@ namespace Activities
             if (oNodeList == null)
                 return;
             oFileLookup = new CLookup();
-            foreach (System.Xml.XmlNode opoatt in oNodeList.ChildNodes)
+            foreach (System.Xml.XmlNode oDocNode in oNodeList.ChildNodes)
             {
-                nDocumentId = Convert.ToInt32(opoatt.Attributes.GetNamedItem("id").InnerText);
+                nDocumentId = Convert.ToInt32(oDocNode.Attributes.GetNamedItem("id").InnerText);
                 if (!(nDocumentId < 0))
                     continue;
 

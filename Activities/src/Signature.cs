@@ -216,9 +216,9 @@ namespace Activities
             if (oNodeList == null)
                 return;
             oFileLookup = new CLookup();
-            foreach (System.Xml.XmlNode opoatt in oNodeList.ChildNodes)
+            foreach (System.Xml.XmlNode oDocNode in oNodeList.ChildNodes)
             {
-                nDocumentId = Convert.ToInt32(opoatt.Attributes.GetNamedItem("id").InnerText);
+                nDocumentId = Convert.ToInt32(oDocNode.Attributes.GetNamedItem("id").InnerText);
                 oFileLookup.EntityID = nDocumentId;
                 oFileLookup.EntityType = DOC_ENTITY;
                 oFileLookup.EntityTypeCode = (nDocumentId < 0 ? -2 : 2);
@@ -326,10 +326,10 @@ namespace Activities
             oAuditEntity.Attributes["Comment"].Value = psComment;
 
             oLookupAttr = (CLookupAttribute)oAuditEntity.Attributes["Audit Entity"];
-            foreach (System.Xml.XmlNode opoatt in oNodeList.ChildNodes)
+            foreach (System.Xml.XmlNode oDocNode in oNodeList.ChildNodes)
             {
                 oFileLookup = new CLookup();
-                oFileLookup.EntityID = Convert.ToInt32(opoatt.Attributes.GetNamedItem("id").InnerText);
+                oFileLookup.EntityID = Convert.ToInt32(oDocNode.Attributes.GetNamedItem("id").InnerText);
                 oFileLookup.EntityType = DOC_ENTITY;
                 oFileLookup.EntityTypeCode = (Convert.ToDouble(oFileLookup.EntityID) < 0 ? -2 : 2);
                 oDocEntity = poDmsService.GetDocEntityByID(oFileLookup);
