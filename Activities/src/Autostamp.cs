@@ -165,9 +165,9 @@ namespace Activities
 
             foreach (IAttribute loAttrTemp in loAnnotation.Attributes)
             {
-                loAttr = (IAttribute)loAttrTemp;
+                loAttr = loAttrTemp;
 
-                switch (Convert.ToString(loAttr.KeyName))
+                switch (loAttr.KeyName)
                 {
                     case ATTR_ANNOTATIONTYPE:
                         loAttr.Value = Convert.ToDouble(ANNOTATION_TYPE_STAMP);

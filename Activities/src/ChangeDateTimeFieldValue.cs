@@ -181,7 +181,7 @@ namespace Activities
                     {
                         loAttr = loDocEntity.Attributes[ATTR_DATAENTITY_ID];
 
-                        if (!Convert.ToBoolean(loAttr.IsNullValue))
+                        if (!loAttr.IsNullValue)
                         {
                             lnParentId = Convert.ToInt32(loAttr.Value);
 
@@ -220,7 +220,7 @@ namespace Activities
                                 loAttr.Value = null;
                             }
 
-                            if (Convert.ToString(loDocEntity.TypeName) == DOC_ENTITY) 
+                            if (loDocEntity.TypeName == DOC_ENTITY) 
                             {
                                 poDmsService.UpdateDocEntity(loDocEntity);
                             }

@@ -178,7 +178,7 @@ namespace Activities
                     else
                     {
                         oAttribute = oDmsEntity.Attributes[ATTR_DATAENTITY_ID];
-                        if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (!oAttribute.IsNullValue)
                         {
                             oDataEntityId = Convert.ToInt32(oAttribute.Value);
 
@@ -240,7 +240,7 @@ namespace Activities
 
                             Log(LogType.INFO, null, null, $"Field value: null");
                         }
-                        if (Convert.ToString(oDmsEntity.TypeName) == DOC_ENTITY)
+                        if (oDmsEntity.TypeName == DOC_ENTITY)
                         {
                             poDmsService.UpdateDocEntity(oDmsEntity);
                         }

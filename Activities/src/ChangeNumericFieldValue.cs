@@ -76,7 +76,7 @@ namespace Activities
                         //use xml to set properties
                         XmlNode nodedmsobject = poxmldoc.SelectSingleNode("//dmsobject");
                         strEntityType = nodedmsobject.Attributes.GetNamedItem("entitytype").InnerText; // should match type set in the associated data model
-                        intEntityID = (int)Convert.ToInt32(nodedmsobject.Attributes.GetNamedItem("dbid").InnerText);
+                        intEntityID = Convert.ToInt32(nodedmsobject.Attributes.GetNamedItem("dbid").InnerText);
                         string strEntityDBPath = nodedmsobject.Attributes.GetNamedItem("dbpath").InnerText;
                         int intEntityDBType = Convert.ToInt32(nodedmsobject.Attributes.GetNamedItem("dbtype").InnerText);
 
@@ -192,7 +192,7 @@ namespace Activities
                         //Get the DataEntity object from the Document object.
                         //Check if attributes has an dataentityID which is not null then only dataentity exists for the document
                         objAttr = objEntity.Attributes[ATTR_DATAENTITY_ID];
-                        if (Convert.ToBoolean(objAttr.IsNullValue) != true)
+                        if (objAttr.IsNullValue != true)
                         {
                             intEntityID = Convert.ToInt32(objAttr.Value);
 
@@ -232,7 +232,7 @@ namespace Activities
                             }
 
                             // Save Document
-                            if (Convert.ToString(objEntity.TypeName) == DOC_ENTITY)
+                            if (objEntity.TypeName == DOC_ENTITY)
                             {
                                 poDmsService.UpdateDocEntity(objEntity);
                             }

@@ -71,7 +71,7 @@ namespace Activities
 
                 if (proccessInstanceContext.Parameters.Count > 0)
                 {
-                    proccessInstanceParam = (IParameterValue)proccessInstanceContext.Parameters.Item(0);
+                    proccessInstanceParam = proccessInstanceContext.Parameters.Item(0);
 
                     if (proccessInstanceParam.LookupType.ToLower() == "dms.object" && proccessInstanceParam.IsNull == false)
                     {
@@ -80,7 +80,7 @@ namespace Activities
                         _xmldoc = new XmlDocument();
                         _xmldoc.LoadXml(Convert.ToString(proccessInstanceParam.Value));
 
-                        XmlNode xmlNode = (XmlNode)_xmldoc.SelectSingleNode("//dmsobject");
+                        XmlNode xmlNode = _xmldoc.SelectSingleNode("//dmsobject");
 
                         entityType = xmlNode.Attributes.GetNamedItem("entitytype").InnerText;
                         entityId = Convert.ToInt32(xmlNode.Attributes.GetNamedItem("dbid").InnerText);
@@ -150,7 +150,7 @@ namespace Activities
             string fieldName = string.Empty;
 
             // Get All Documents
-            XmlNode documentsNodeList = (XmlNode)poxmldoc.SelectSingleNode("//documents");
+            XmlNode documentsNodeList = poxmldoc.SelectSingleNode("//documents");
 
             if (documentsNodeList == null)
             {
@@ -194,7 +194,7 @@ namespace Activities
                         // get data entity
                         docEntityAttribute = docEntity.Attributes[ATTR_DATAENTITY_ID];
 
-                        if (!Convert.ToBoolean(docEntityAttribute.IsNullValue))
+                        if (!docEntityAttribute.IsNullValue)
                         {
                             dataEntityId = Convert.ToInt32(docEntityAttribute.Value);
 
@@ -239,7 +239,7 @@ namespace Activities
 
                         // Update DB
                         // Data or Document Entity
-                        if (Convert.ToString(docEntity.TypeName) == DOC_ENTITY)
+                        if (docEntity.TypeName == DOC_ENTITY)
                         {
                             poDmsService.UpdateDocEntity(docEntity);
                         }
@@ -270,7 +270,7 @@ namespace Activities
             string fieldName = string.Empty;
 
             // Get All Record Series
-            XmlNode recordSeriesNodeList = (XmlNode)poxmldoc.SelectSingleNode("//recordserieslist");
+            XmlNode recordSeriesNodeList = poxmldoc.SelectSingleNode("//recordserieslist");
 
             if (recordSeriesNodeList == null)
             {
@@ -361,7 +361,7 @@ namespace Activities
             CDmsEntityCollection entityCollection = null;
 
             // Get All Stack Items
-            XmlNode stackNodeList = (XmlNode)poxmldoc.SelectSingleNode("//stack");
+            XmlNode stackNodeList = poxmldoc.SelectSingleNode("//stack");
 
             if (stackNodeList == null)
             {
@@ -445,7 +445,7 @@ namespace Activities
                             {
                                 dataEntityAttribute = entity.Attributes[ATTR_DOCTYPE];
 
-                                lookup.EntityID = (int)entity.Id;
+                                lookup.EntityID = entity.Id;
                                 lookup.EntityType = DOC_ENTITY;
                                 lookup.EntityTypeCode = Convert.ToDouble(lookup.EntityID) < 0 ? -1 * Convert.ToInt32(dataEntityAttribute.Value) : Convert.ToInt32(dataEntityAttribute.Value);
                                 dataEntity = poDmsService.GetDocEntityByID(lookup);

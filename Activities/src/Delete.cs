@@ -76,7 +76,7 @@ namespace Activities
                             {
                                 pbDeletChildItems = (bool)vTaskContext.Properties.Item("DELETE_CHILD_ITEMS").Value;
                             }
-                            psReason = Convert.ToString(((object)vTaskContext.Properties.Item("REASON").Value)?.ToString() ?? "");
+                            psReason = vTaskContext.Properties.Item("REASON").Value?.ToString() ?? "";
                             
                             pbResult = ProcessItems(objXMLDocument, pService, vTaskContext, sEntityType, pbDeletChildItems, psReason);
                             }
@@ -144,16 +144,16 @@ namespace Activities
             bool pbdeleted = false;
             if (string.Compare(psEntityType, "document", true) == 0)
             {
-                pbdeleted = Convert.ToBoolean(poDmsService.DeleteDocEntity(poLookup, psReason));
+                pbdeleted = poDmsService.DeleteDocEntity(poLookup, psReason);
             }
             else if (string.Compare(psEntityType, "stackitem", true) == 0)
             {
-                pbdeleted = Convert.ToBoolean(poDmsService.DeleteDataEntity(poLookup, pbDeletChildItems, psReason));
+                pbdeleted = poDmsService.DeleteDataEntity(poLookup, pbDeletChildItems, psReason);
             }
             else if (string.Compare(psEntityType, "recordseries", true) == 0)
             {
 
-                pbdeleted = Convert.ToBoolean(poDmsService.DeleteDmsEntity(poLookup, pbDeletChildItems, psReason));
+                pbdeleted = poDmsService.DeleteDmsEntity(poLookup, pbDeletChildItems, psReason);
             }
             return pbdeleted;
         }

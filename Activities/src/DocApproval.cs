@@ -518,7 +518,7 @@ namespace Activities
 			CLookupAttribute oLookupAttr = null;
 			CLookup oLookup = null;
 
-			int iAuditEventCode = Convert.ToInt32(poDmsService.GetAuditEventCode(2, psAuditEvent));
+			int iAuditEventCode = poDmsService.GetAuditEventCode(2, psAuditEvent);
 			if (iAuditEventCode == 0)
 			{
 				return;
@@ -612,7 +612,7 @@ namespace Activities
 				oLookupAttr.EntityID = Convert.ToInt32(oRecordSeriesNode.Attributes.GetNamedItem("id").InnerText);
 				oLookupAttr.EntityTypeCode = Convert.ToInt32(oRecordSeriesNode.Attributes.GetNamedItem("typecode").InnerText);
 
-				iAuditEventCode = Convert.ToInt32(poDmsService.GetAuditEventCode(oLookupAttr.EntityTypeCode, psAuditEvent));
+				iAuditEventCode = poDmsService.GetAuditEventCode(oLookupAttr.EntityTypeCode, psAuditEvent);
 
 				if (iAuditEventCode != 0)
 				{
@@ -663,7 +663,7 @@ namespace Activities
 				oLookupAttr.EntityID = Convert.ToInt32(oRecordSeriesNode.Attributes.GetNamedItem("id").InnerText);
 				oLookupAttr.EntityTypeCode = Convert.ToInt32(oRecordSeriesNode.Attributes.GetNamedItem("typecode").InnerText);
 
-				iAuditEventCode = Convert.ToInt32(poDmsService.GetAuditEventCode(oLookupAttr.EntityTypeCode, psAuditEvent));
+				iAuditEventCode = poDmsService.GetAuditEventCode(oLookupAttr.EntityTypeCode, psAuditEvent);
 
 				if (iAuditEventCode != 0)
 				{

@@ -87,7 +87,7 @@ namespace Activities
                     oDmsEntity.Attributes[ATTR_JOBMETADATA_JOBID].Value = "2";
                     oDmsEntity.Attributes[ATTR_JOBMETADATA_DISPATUREID].Value = "WORKFLOW_DISPATURE";
                     oDmsEntity.Attributes[ATTR_JOBMETADATA_DISPATUREXML].Value = "workflow.id=" + vTaskContext.ProcessID.ToString() + ";workflow.taskid=" + vTaskContext.TaskID.ToString();
-                    dmsObjectID = Convert.ToInt32(pService.AddDmsEntity(oDmsEntity));
+                    dmsObjectID = pService.AddDmsEntity(oDmsEntity);
 
                     oDmsEntity = pService.NewDmsEntity(JOB_ENTITY);
                     oDmsEntity = pService.NewDmsEntity(JOB_ENTITY);
@@ -106,11 +106,11 @@ namespace Activities
                     oMetadata.EntityID = dmsObjectID;
                     oMetadata.EntityTypeCode = 58; //dmCAJobMetadata
                     oDmsEntity.Attributes[ATTR_JOB_STARTDATE].Value = DateTime.Now;
-                    oDmsEntity.Attributes[ATTR_JOB_ENDDATE].Value = (DateTime)DateTime.Now.AddDays(10); //dmlCATableJobMaxDuration
+                    oDmsEntity.Attributes[ATTR_JOB_ENDDATE].Value = DateTime.Now.AddDays(10); //dmlCATableJobMaxDuration
                     oDmsEntity.Attributes[ATTR_JOB_PARAMETERXML].Value = "";
                     oDmsEntity.Attributes[ATTR_JOB_ERRORDETAILS].Value = "";
                     oDmsEntity.Attributes[ATTR_JOB_FAILURECOUNT].Value = 0;
-                    iNewJobID = Convert.ToInt32(pService.AddDmsEntity(oDmsEntity));
+                    iNewJobID = pService.AddDmsEntity(oDmsEntity);
                     vTaskContext.ParameterValues.Item("JOBID").Value = iNewJobID;
                 }
             }

@@ -81,7 +81,7 @@ namespace Activities
 
                             exportDocument = Convert.ToBoolean(vTaskContext.Properties.Item("EXPORT_DOCUMENT").Value);
                             exportData = Convert.ToBoolean(vTaskContext.Properties.Item("EXPORT_DATA").Value);
-                            strDestinationFolder = Convert.ToString(vTaskContext.Properties.Item("FOLDER").Value?.ToString() ?? "");
+                            strDestinationFolder = vTaskContext.Properties.Item("FOLDER").Value?.ToString() ?? "";
 
                             Log(LogHelper.LogType.Info, null, null, "Export Document: {0} | Export Data: {1} | Destination Folder {2}", exportDocument, exportData, strDestinationFolder);
                             MakeDirectory(strDestinationFolder);

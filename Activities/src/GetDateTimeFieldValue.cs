@@ -166,7 +166,7 @@ namespace Activities
                     {
                         oAttribute = oEntity.Attributes[ATTR_DATAENTITY_ID];
 
-                        if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (!oAttribute.IsNullValue)
                         {
 
                             iDataEntityID = Convert.ToInt32(oAttribute.Value);
@@ -187,7 +187,7 @@ namespace Activities
                             Log(LogType.Error, null, null, "Field with name {0} does not exist.", sFieldName);
                             throw new Exception($"Field with name {sFieldName} does not exist.");
                         }
-                        if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (!oAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToDateTime(oAttribute.Value);
                             Log(LogType.Info, null, null, "Field value: {0}", oAttribute.Value);
@@ -237,7 +237,7 @@ namespace Activities
                         {
                             throw new Exception($"Field with name {sFieldName} does not exist.");
                         }
-                        if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (!oAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToDateTime(oAttribute.Value);
                         }
@@ -252,7 +252,7 @@ namespace Activities
                     {
                         if (sFieldName.IndexOf('.') >= 0) { sFieldName = sFieldName.Substring(sFieldName.IndexOf('.') + 1); }
                         oAttribute = oEntity.Attributes[ATTR_RETENTIONLABEL];
-                        if (oAttribute == null || Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (oAttribute == null || oAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = null;
                             continue;
@@ -271,7 +271,7 @@ namespace Activities
                         {
                             throw new Exception($"Field with name {sFieldName} does not exist.");
                         }
-                        if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (!oAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToDateTime(oAttribute.Value);
                         }
@@ -324,7 +324,7 @@ namespace Activities
                             Log(LogType.Error, null, null, "Field with name {0} does not exist.", sFieldName);
                             throw new Exception($"Field with name {sFieldName} does not exist.");
                         }
-                        if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (!oAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToDateTime(oAttribute.Value);
                             Log(LogType.Info, null, null, "Field value: {0}", oAttribute.Value);
@@ -361,7 +361,7 @@ namespace Activities
                                     Log(LogType.Error, null, null, "Field with name {0} does not exist.", sFieldName);
                                     throw new Exception($"Field with name {sFieldName} does not exist.");
                                 }
-                                if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                                if (!oAttribute.IsNullValue)
                                 {
                                     poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToDateTime(oAttribute.Value);
                                     Log(LogType.Info, null, null, "Field value: {0}", oAttribute.Value);

@@ -221,7 +221,7 @@ namespace Activities
                     }
                     else
                     {
-                        if (Convert.ToBoolean(dmsent.Attributes[ATTR_DATAENTITY_ID].IsNullValue) == false)
+                        if (dmsent.Attributes[ATTR_DATAENTITY_ID].IsNullValue == false)
                         {
                             dataEntityId = Convert.ToInt32(dmsent.Attributes[ATTR_DATAENTITY_ID].Value);
                             lookup.EntityID = dataEntityId;
@@ -248,7 +248,7 @@ namespace Activities
                             throw new Exception(string.Format("Field with name {0} does not exist.", fieldname));
                         }
 
-                        if (Convert.ToBoolean(attr.IsNullValue) == false)
+                        if (attr.IsNullValue == false)
                         {
                             Log(LogHelper.LogType.Debug, null, null, "Field value: {0}", attr.Value);
 
@@ -331,7 +331,7 @@ namespace Activities
                             throw new Exception(string.Format("Field with name {0} does not exist.", fieldname));
                         }
 
-                        if (Convert.ToBoolean(attr.IsNullValue) == false)
+                        if (attr.IsNullValue == false)
                         {
                             // Handle boolean data
                             if (attr.DataType == AttributeDataTypeEnum.BooleanAttributeType)
@@ -351,7 +351,7 @@ namespace Activities
                             {
                                 enumAttr = (CEnumeratorAttribute)attr;
 
-                                poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(enumAttr.Label);
+                                poTaskContext.ParameterValues.Item("VALUE").Value = enumAttr.Label;
                             }
 
                             // Handle time
@@ -382,7 +382,7 @@ namespace Activities
 
                         // Get the Retention Label
                         attr = dmsent.Attributes[ATTR_RETENTIONLABEL];
-                        if (attr == null || Convert.ToBoolean(attr.IsNullValue))
+                        if (attr == null || attr.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = "";
                             continue;
@@ -401,7 +401,7 @@ namespace Activities
                         // Get the field
                         attr = dmsent.Attributes[fieldname];
 
-                        if (Convert.ToBoolean(attr.IsNullValue) == false)
+                        if (attr.IsNullValue == false)
                         {
                             // Handle boolean data
                             if (attr.DataType == AttributeDataTypeEnum.BooleanAttributeType)
@@ -421,7 +421,7 @@ namespace Activities
                             {
                                 enumAttr = (CEnumeratorAttribute)attr;
 
-                                poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToString(enumAttr.Label);
+                                poTaskContext.ParameterValues.Item("VALUE").Value = enumAttr.Label;
                             }
 
                             // Handle time
@@ -493,7 +493,7 @@ namespace Activities
                             throw new Exception(string.Format("Field with name {0} does not exist.", fieldname));
                         }
 
-                        if (Convert.ToBoolean(attr.IsNullValue) == false)
+                        if (attr.IsNullValue == false)
                         {
                             Log(LogHelper.LogType.Debug, null, null, "Field value: {0}", attr.Value);
 
@@ -562,7 +562,7 @@ namespace Activities
                                     throw new Exception(string.Format("Field with name {0} does not exist.", fieldname));
                                 }
 
-                                if (Convert.ToBoolean(attr.IsNullValue) == false)
+                                if (attr.IsNullValue == false)
                                 {
                                     Log(LogHelper.LogType.Debug, null, null, "Field value: {0}", attr.Value);
 

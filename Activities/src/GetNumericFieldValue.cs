@@ -51,7 +51,7 @@ namespace Activities
                 Log(LogHelper.LogType.Info, null, null, "Process Name {0} started on {1} by {2}", oProcessInstanceContext.ProcessName, oProcessInstanceContext.StartedOn, oProcessInstanceContext.InitiatorName);
                 if (oProcessInstanceContext.Parameters.Count > 0)
                 {
-                    oCurrentPV = (IParameterValue)oProcessInstanceContext.Parameters.Item(0);
+                    oCurrentPV = oProcessInstanceContext.Parameters.Item(0);
                     if (oCurrentPV.LookupType.ToLower() == "dms.object" && (!oCurrentPV.IsNull))
                     {
                         oDmsService = (CDmsService)vService;
@@ -59,9 +59,9 @@ namespace Activities
                         oXMLdoc = new XmlDocument();
                         oXMLdoc.LoadXml(Convert.ToString(oCurrentPV.Value));
                         XmlNode oEntityNode = oXMLdoc.SelectSingleNode("//dmsobject");
-                        lEntityType = (string)oEntityNode.Attributes.GetNamedItem("entitytype").InnerText;
-                        lEntityID = (int)Convert.ToInt32(oEntityNode.Attributes.GetNamedItem("dbid").InnerText);
-                        lEntityTypeCode = (string)oEntityNode.Attributes.GetNamedItem("dbpath").InnerText;
+                        lEntityType = oEntityNode.Attributes.GetNamedItem("entitytype").InnerText;
+                        lEntityID = Convert.ToInt32(oEntityNode.Attributes.GetNamedItem("dbid").InnerText);
+                        lEntityTypeCode = oEntityNode.Attributes.GetNamedItem("dbpath").InnerText;
                         Convert.ToInt32(oEntityNode.Attributes.GetNamedItem("dbtype").InnerText);
 
                         if (lEntityID != -1)
@@ -121,7 +121,7 @@ namespace Activities
                 oLookup.EntityID = lDocId;
                 oLookup.EntityType = DOC_ENTITY;
                 oLookup.EntityTypeCode = lDocId < 0 ? -2 : 2;
-                oDocumentEntity = (CDmsEntity)poDmsService.GetDocEntityByID(oLookup);
+                oDocumentEntity = poDmsService.GetDocEntityByID(oLookup);
 
                 if (oDocumentEntity != null)
                 {
@@ -143,7 +143,7 @@ namespace Activities
                     else
                     {
                         oAttribute = oDocumentEntity.Attributes[ATTR_DATAENTITY_ID];
-                        if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (!oAttribute.IsNullValue)
                         {
                             lDataEntityId = Convert.ToInt32(oAttribute.Value);
                             oLookup.EntityID = lDataEntityId;
@@ -168,7 +168,7 @@ namespace Activities
                             throw new Exception(string.Format("Field with name {0} does not exist.", lFieldName));
                         }
 
-                        if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (!oAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = (double)Convert.ToDouble(oAttribute.Value);
                             Log(LogHelper.LogType.Info, null, null, "Field value: {0}", oAttribute.Value);
@@ -209,7 +209,7 @@ namespace Activities
                 oLookup.EntityID = lRecordSeriesId;
                 oLookup.EntityType = RECORDSERIES_ENTITY;
                 oLookup.EntityTypeCode = lRecordSeriesTypeCode;
-                oRecordSeriesEntity = (CDmsEntity)poDmsService.GetRecordSeriesById(oLookup);
+                oRecordSeriesEntity = poDmsService.GetRecordSeriesById(oLookup);
 
                 if (oRecordSeriesEntity != null)
                 {
@@ -226,7 +226,7 @@ namespace Activities
                             throw new Exception(string.Format("Field with name {0} does not exist.", lFieldName));
                         }
 
-                        if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (!oAttribute.IsNullValue)
                         {
                             if (otype != null && oAttribute.DataType == (AttributeDataTypeEnum)otype)
                             {
@@ -253,7 +253,7 @@ namespace Activities
                             lFieldName = lFieldName.Substring(lFieldName.IndexOf('.') + 1);
                         }
                         oAttribute = oRecordSeriesEntity.Attributes[ATTR_RETENTIONLABEL];
-                        if (oAttribute == null || Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (oAttribute == null || oAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = null;
                             continue;
@@ -261,7 +261,7 @@ namespace Activities
                         oLookup.EntityID = Convert.ToInt32(oAttribute.Value);
                         oLookup.EntityType = RETENTIONLABEL_ENTITY;
                         oLookup.EntityTypeCode = 57;
-                        oRecordSeriesEntity = (CDmsEntity)poDmsService.GetRetentionLabelById(oLookup);
+                        oRecordSeriesEntity = poDmsService.GetRetentionLabelById(oLookup);
                         if (oRecordSeriesEntity == null)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = null;
@@ -274,7 +274,7 @@ namespace Activities
                         }
                         else
                         {
-                            if (Convert.ToBoolean(oAttribute.IsNullValue))
+                            if (oAttribute.IsNullValue)
                             {
                                 poTaskContext.ParameterValues.Item("VALUE").Value = null;
                             }
@@ -323,7 +323,7 @@ namespace Activities
                 oLookup.EntityID = lStackId;
                 oLookup.EntityType = DATA_ENTITY;
                 oLookup.EntityTypeCode = lStackTypeCode;
-                oStackEntity = (CDmsEntity)poDmsService.GetDataEntityByID(oLookup);
+                oStackEntity = poDmsService.GetDataEntityByID(oLookup);
 
                 if (oStackEntity != null)
                 {
@@ -344,7 +344,7 @@ namespace Activities
                             throw new Exception(string.Format("Field with name {0} does not exist.", lFieldName));
                         }
 
-                        if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                        if (!oAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = (double)Convert.ToDouble(oAttribute.Value);
                             Log(LogHelper.LogType.Info, null, null, "Field value: {0}", oAttribute.Value);
@@ -375,7 +375,7 @@ namespace Activities
                                 oLookup.EntityID = oDocument.Id;
                                 oLookup.EntityType = DOC_ENTITY;
                                 oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? -1 * Convert.ToInt32(oAttribute.Value) : Convert.ToInt32(oAttribute.Value);
-                                oDocumentEntity = (CDmsEntity)poDmsService.GetDocEntityByID(oLookup);
+                                oDocumentEntity = poDmsService.GetDocEntityByID(oLookup);
                                 Log(LogHelper.LogType.Info, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", oDocumentEntity.TypeName, oDocumentEntity.Id, oDocumentEntity.TypeCode);
                                 oAttribute = oDocumentEntity.Attributes[lFieldName];
                                 if (oAttribute == null)
@@ -384,7 +384,7 @@ namespace Activities
                                     throw new Exception(string.Format("Field with name {0} does not exist.", lFieldName));
                                 }
 
-                                if (!Convert.ToBoolean(oAttribute.IsNullValue))
+                                if (!oAttribute.IsNullValue)
                                 {
                                     poTaskContext.ParameterValues.Item("VALUE").Value = (double)Convert.ToDouble(oAttribute.Value);
                                     Log(LogHelper.LogType.Info, null, null, "Field value: {0}", oAttribute.Value);

@@ -156,7 +156,7 @@ namespace Activities
                     else
                     {
                         dmsAttribute = dmsDocEntity.Attributes[ATTR_DATAENTITY_ID];
-                        if (!Convert.ToBoolean(dmsAttribute.IsNullValue))
+                        if (!dmsAttribute.IsNullValue)
                         {
                             parentDataEntityId = Convert.ToInt32(dmsAttribute.Value);
                             //Retrieve data entity 
@@ -182,7 +182,7 @@ namespace Activities
                             Log(LogHelper.LogType.Error, null, null, "Field with name {0} does not exist.", fieldValue);
                             throw new Exception(String.Format("Field with name {0} does not exist.", fieldValue));
                         }
-                        if (!Convert.ToBoolean(dmsAttribute.IsNullValue))
+                        if (!dmsAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToBoolean(dmsAttribute.Value);
                             Log(LogHelper.LogType.Inform, null, null, "Field value: {0}", dmsAttribute.Value);
@@ -237,7 +237,7 @@ namespace Activities
                         {
                             throw new Exception(String.Format("Field with name {0} does not exist.", fieldValue));
                         }
-                        if (!Convert.ToBoolean(dmsAttribute.IsNullValue))
+                        if (!dmsAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToBoolean(dmsAttribute.Value);
                         }
@@ -256,7 +256,7 @@ namespace Activities
                         }
                         //Get recorsdserieslabel id
                         dmsAttribute = dmsDocEntity.Attributes[ATTR_RETENTIONLABEL];
-                        if (dmsAttribute == null || Convert.ToBoolean(dmsAttribute.IsNullValue))
+                        if (dmsAttribute == null || dmsAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = null;
                             continue;
@@ -278,7 +278,7 @@ namespace Activities
                         {
                             throw new Exception(String.Format("Field with name {0} does not exist.", fieldValue));
                         }
-                        if (!Convert.ToBoolean(dmsAttribute.IsNullValue))
+                        if (!dmsAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToBoolean(dmsAttribute.Value);
                         }
@@ -338,7 +338,7 @@ namespace Activities
                             Log(LogHelper.LogType.Error, null, null, "Field with name {0} does not exist.", fieldValue);
                             throw new Exception(String.Format("Field with name {0} does not exist.", fieldValue));
                         }
-                        if (!Convert.ToBoolean(dmsAttribute.IsNullValue))
+                        if (!dmsAttribute.IsNullValue)
                         {
                             poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToBoolean(dmsAttribute.Value);
                             Log(LogHelper.LogType.Inform, null, null, "Field value: {0}", dmsAttribute.Value);
@@ -384,7 +384,7 @@ namespace Activities
                                     Log(LogHelper.LogType.Error, null, null, "Field with name {0} does not exist.", fieldValue);
                                     throw new Exception(String.Format("Field with name {0} does not exist.", fieldValue));
                                 }
-                                if (!Convert.ToBoolean(dmsAttribute.IsNullValue))
+                                if (!dmsAttribute.IsNullValue)
                                 {
                                     poTaskContext.ParameterValues.Item("VALUE").Value = Convert.ToBoolean(dmsAttribute.Value);
                                     Log(LogHelper.LogType.Inform, null, null, "Field value: {0}", dmsAttribute.Value);

@@ -317,11 +317,11 @@ namespace Activities
                         // For InitiatorID, userID is not saved in EmailID - keeping it null
                         if (oSender.ResourceID == "-2")
                         {
-                            oSender.ResourceEmailID = Convert.ToString(poDMSService.RetriveUserEmailID(Convert.ToInt32(poPIContext.InitiatorID)));
+                            oSender.ResourceEmailID = poDMSService.RetriveUserEmailID(Convert.ToInt32(poPIContext.InitiatorID));
                         }
                         else
                         {
-                            oSender.ResourceEmailID = Convert.ToString(poDMSService.RetriveUserEmailID(Convert.ToInt32(psSenderID)));
+                            oSender.ResourceEmailID = poDMSService.RetriveUserEmailID(Convert.ToInt32(psSenderID));
                         }
                     }
 

@@ -875,7 +875,7 @@ namespace Activities
 
             CLookup loDocID = null;
 
-            int liAuditEvent = Convert.ToInt32(poDmsService.GetAuditEventCode(AUDIT_EVENT_FAILURE, psAuditEvent));
+            int liAuditEvent = poDmsService.GetAuditEventCode(AUDIT_EVENT_FAILURE, psAuditEvent);
 
             // DECLARATION SECTION - END
 
@@ -1031,7 +1031,7 @@ namespace Activities
 
                 loLookuptemp.EntityTypeCode = Convert.ToInt32(loUserNode.Attributes.GetNamedItem("typecode").InnerText);
 
-                liAuditEvent = Convert.ToInt32(poDmsService.GetAuditEventCode(loLookuptemp.EntityTypeCode, psAuditEvent));
+                liAuditEvent = poDmsService.GetAuditEventCode(loLookuptemp.EntityTypeCode, psAuditEvent);
 
                 if (liAuditEvent != 0)
 
@@ -1119,7 +1119,7 @@ namespace Activities
 
                 loLookuptemp.EntityTypeCode = Convert.ToInt32(loUserNode.Attributes.GetNamedItem("typecode").InnerText);
 
-                liAuditEvent = Convert.ToInt32(poDmsService.GetAuditEventCode(loLookuptemp.EntityTypeCode, psAuditEvent));
+                liAuditEvent = poDmsService.GetAuditEventCode(loLookuptemp.EntityTypeCode, psAuditEvent);
 
                 if (liAuditEvent != 0)
 

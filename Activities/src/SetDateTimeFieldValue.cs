@@ -199,7 +199,7 @@ namespace Activities
 						// will be parent data entity	
 						lDmsAttribute = lDmsEntity.Attributes[ATTR_DATAENTITY_ID];
 
-						if (!(Convert.ToBoolean(lDmsAttribute.IsNullValue)))
+						if (!(lDmsAttribute.IsNullValue))
 						{
 							lDocEntityID = Convert.ToInt32(lDmsAttribute.Value);
 
@@ -254,7 +254,7 @@ namespace Activities
 
 
 						// Now check which type of Entity and update into db
-						if (Convert.ToString(lDmsEntity.TypeName) == DOC_ENTITY)
+						if (lDmsEntity.TypeName == DOC_ENTITY)
 						{
 							poDmsService.UpdateDocEntity(lDmsEntity);
 						}

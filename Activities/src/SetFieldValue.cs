@@ -152,7 +152,7 @@ namespace Activities {
                     }
                     else {
                         oAttribute = oEntity.Attributes[ATTR_DATAENTITY_ID];
-                        if (!Convert.ToBoolean(oAttribute.IsNullValue)) {
+                        if (!oAttribute.IsNullValue) {
                             intDataEntID = Convert.ToInt32(oAttribute.Value);
 
                             oLookup.EntityID = intDataEntID;
@@ -207,7 +207,7 @@ namespace Activities {
                             Log(LogHelper.LogType.Info, null, null, "Field value: null");
                         }
 
-                        if (Convert.ToString(oEntity.TypeName) == DOC_ENTITY) {
+                        if (oEntity.TypeName == DOC_ENTITY) {
                             poDmsService.UpdateDocEntity(oEntity);
                         }
                         else {                       

@@ -185,7 +185,7 @@ namespace Activities
           {
             //get the entity of this document
             oAttr = oEntity.Attributes[ATTR_DATAENTITY_ID];
-            if (Convert.ToBoolean(oAttr.IsNullValue) == false)
+            if (oAttr.IsNullValue == false)
             {
               lParentID = Convert.ToInt32(oAttr.Value);
               oLookup.EntityID = lParentID;
@@ -228,7 +228,7 @@ namespace Activities
             }
             
             // update as document or as data entity
-            if (Convert.ToString(oEntity.TypeName) == DOC_ENTITY)
+            if (oEntity.TypeName == DOC_ENTITY)
               poDmsService.UpdateDocEntity(oEntity);
             else
               poDmsService.UpdateDataEntity(oEntity);

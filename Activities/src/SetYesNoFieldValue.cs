@@ -175,7 +175,7 @@ namespace Activities
                     {
                         // Use document to get data entity
                         _oAttribute = _document.Attributes[ATTR_DATAENTITY_ID];
-                        if (!Convert.ToBoolean(_oAttribute.IsNullValue))
+                        if (!_oAttribute.IsNullValue)
                         {
                             _dataEntityDefID = Convert.ToInt32(_oAttribute.Value);
                             _lookup.EntityID = _dataEntityDefID;
@@ -214,7 +214,7 @@ namespace Activities
                             _oAttribute.Value = null;
                             Log(LogType.DEBUG, null, null, "Field value: null");
                         }
-                        if (Convert.ToString(_document.TypeName) == DOC_ENTITY)
+                        if (_document.TypeName == DOC_ENTITY)
                         {
                             poDmsService.UpdateDocEntity(_document);
                         }

@@ -158,7 +158,7 @@ namespace Activities
             foreach (object poattribute in oDocEntity.Attributes)
             {
                 oAttr = (IAttribute)poattribute;
-                switch (Convert.ToString(oAttr.KeyName))
+                switch (oAttr.KeyName)
                 {
                     case ATTR_ANNOTATIONTYPE:
                         oAttr.Value = ANNOTATION_TYPE_STAMP;
@@ -296,7 +296,7 @@ namespace Activities
             System.Xml.XmlNode oNodeList;
 
             //Get Audit Event code from Key name. Esp: workflow_end
-            int lAuditEventCode = Convert.ToInt32(poDmsService.GetAuditEventCode(2, psAuditEvent));
+            int lAuditEventCode = poDmsService.GetAuditEventCode(2, psAuditEvent);
             if (lAuditEventCode == 0)
                 return;
 

@@ -232,7 +232,7 @@ namespace Activities
             CLookup loDocLookup = null;
 
             // retrieve the event code value
-            int liAuditCode = Convert.ToInt32(poDmsService.GetAuditEventCode(2, psAuditEvent));
+            int liAuditCode = poDmsService.GetAuditEventCode(2, psAuditEvent);
             if (liAuditCode == 0) return;
 
             XmlNode mxmlDocuments = poxmldoc.SelectSingleNode("//documents");
@@ -328,7 +328,7 @@ namespace Activities
             {
                 loMetaAttrAudit.EntityID = Convert.ToInt32(xmlCh.Attributes.GetNamedItem("id").InnerText);
                 loMetaAttrAudit.EntityTypeCode = Convert.ToInt32(xmlCh.Attributes.GetNamedItem("typecode").InnerText);
-                liAuditCode = Convert.ToInt32(poDmsService.GetAuditEventCode(loMetaAttrAudit.EntityTypeCode, psAuditEvent));
+                liAuditCode = poDmsService.GetAuditEventCode(loMetaAttrAudit.EntityTypeCode, psAuditEvent);
                 if (liAuditCode == 0) continue;
                 loAuditEntity.Attributes["Event Code"].Value = liAuditCode;
                 loMetaAttrAudit.EntityMajorVersion = 0;

@@ -118,7 +118,7 @@ namespace Activities
                 if (!double.TryParse(sIntervalType, parseStyle, nfi, out v))
                 {
                     pService = (CDmsService)vService;
-                    iParameterValue = (IntervalTypeEnum)Convert.ToInt32(pService.GetIntervalTypeID(sIntervalType));
+                    iParameterValue = (IntervalTypeEnum)pService.GetIntervalTypeID(sIntervalType);
                     pService = null;
                 }
                 else
@@ -199,7 +199,7 @@ namespace Activities
                         oDmsEntity.Attributes[ATTR_JOBMETADATA_JOBID].Value = "4";
                         oDmsEntity.Attributes[ATTR_JOBMETADATA_DISPATUREID].Value = "WORKFLOW_DISPATURE";
                         oDmsEntity.Attributes[ATTR_JOBMETADATA_DISPATUREXML].Value = "workflow.id=" + vTaskContext.ProcessID.ToString() + ";workflow.taskid=" + vTaskContext.TaskID.ToString();
-                        dmsObjectID = Convert.ToInt32(pService.AddDmsEntity(oDmsEntity));
+                        dmsObjectID = pService.AddDmsEntity(oDmsEntity);
                         Log(LogType.ltInfo, null, null, "Added job metadata: {0}", dmsObjectID);
 
                         oDmsEntity = pService.NewDmsEntity(JOB_ENTITY);
@@ -223,7 +223,7 @@ namespace Activities
                         oDmsEntity.Attributes[ATTR_JOB_PARAMETERXML].Value = "";
                         oDmsEntity.Attributes[ATTR_JOB_ERRORDETAILS].Value = "";
                         oDmsEntity.Attributes[ATTR_JOB_FAILURECOUNT].Value = 0;
-                        iNewJobID = Convert.ToInt32(pService.AddDmsEntity(oDmsEntity));
+                        iNewJobID = pService.AddDmsEntity(oDmsEntity);
                         vTaskContext.ParameterValues.Item("JOBID").Value = iNewJobID;
                         Log(LogType.ltInfo, null, null, "Added end workflow job to queue");
                         pService = null;
