@@ -48,7 +48,7 @@ namespace Activities
             IParameterValue loParamVal = null;
             XmlDocument loxmldoc = null;
             string lsEntityType = string.Empty;
-            int liEntityID = 0;
+            int liDatabaseId = 0;
             string lsEntityPath = string.Empty;
             CCredentials loCredentials = null;
 
@@ -70,16 +70,16 @@ namespace Activities
                         loxmldoc.LoadXml(Convert.ToString(loParamVal.Value));
                         XmlNode loDmsNode = loxmldoc.SelectSingleNode("//dmsobject");
                         lsEntityType = loDmsNode.Attributes.GetNamedItem("entitytype").InnerText;
-                        liEntityID = Convert.ToInt32(loDmsNode.Attributes.GetNamedItem("dbid").InnerText);
+                        liDatabaseId = Convert.ToInt32(loDmsNode.Attributes.GetNamedItem("dbid").InnerText);
                         lsEntityPath = loDmsNode.Attributes.GetNamedItem("dbpath").InnerText;
 
                         int iDBType = Convert.ToInt32(loDmsNode.Attributes.GetNamedItem("dbtype").InnerText);
                     
 
-                        if (liEntityID != -1 )
+                        if (liDatabaseId != -1 )
                         {
                             loCredentials = new CCredentials();
-                            loDmsService.OpenDB(liEntityID, loCredentials);
+                            loDmsService.OpenDB(liDatabaseId, loCredentials);
                             try
                             {
                             loCredentials = null;

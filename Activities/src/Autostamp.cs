@@ -67,8 +67,8 @@ namespace Activities
             XmlDocument loxmldoc = null;
             string lsEntityType = string.Empty;
 
-            Int32 lnEntityId = 0;
-            string lsEntityName = string.Empty;
+            Int32 lnDatabaseId = 0;
+            string lsDbPath = string.Empty;
 
             CCredentials loDSCreds = null;
 
@@ -94,14 +94,14 @@ namespace Activities
 
                         XmlNode vNode = loxmldoc.SelectSingleNode(@"//dmsobject");
                         lsEntityType = vNode.Attributes.GetNamedItem("entitytype").InnerText;
-                        lnEntityId = Convert.ToInt32(vNode.Attributes.GetNamedItem("dbid").InnerText);
-                        lsEntityName = vNode.Attributes.GetNamedItem("dbpath").InnerText;
+                        lnDatabaseId = Convert.ToInt32(vNode.Attributes.GetNamedItem("dbid").InnerText);
+                        lsDbPath = vNode.Attributes.GetNamedItem("dbpath").InnerText;
                         Int32.Parse(vNode.Attributes.GetNamedItem("dbtype").InnerText);
 
-                        if (lnEntityId != -1)
+                        if (lnDatabaseId != -1)
                         {
                             loDSCreds = new CCredentials();
-                            loDmsService.OpenDB(lnEntityId, loDSCreds);
+                            loDmsService.OpenDB(lnDatabaseId, loDSCreds);
                             loDSCreds = null;
                             try
                             {

@@ -45,7 +45,7 @@ namespace Activities
             IProcessInstanceContext poProcessInstanceContext = null;
             IParameterValue poParameterValue = null;
             XmlDocument poxmldoc = null;
-            int intEntityID = 0;
+            int intDBID = 0;
             string strEntityType = string.Empty;
             CCredentials poLoginObject = null;
 
@@ -76,17 +76,17 @@ namespace Activities
                         //use xml to set properties
                         XmlNode nodedmsobject = poxmldoc.SelectSingleNode("//dmsobject");
                         strEntityType = nodedmsobject.Attributes.GetNamedItem("entitytype").InnerText; // should match type set in the associated data model
-                        intEntityID = Convert.ToInt32(nodedmsobject.Attributes.GetNamedItem("dbid").InnerText);
+                        intDBID = Convert.ToInt32(nodedmsobject.Attributes.GetNamedItem("dbid").InnerText);
                         string strEntityDBPath = nodedmsobject.Attributes.GetNamedItem("dbpath").InnerText;
                         int intEntityDBType = Convert.ToInt32(nodedmsobject.Attributes.GetNamedItem("dbtype").InnerText);
 
                         //set dms db connection so we can query the set entity
-                        if (intEntityID != -1)
+                        if (intDBID != -1)
                         {
                             poLoginObject = new CCredentials();
 
                             // login to the database
-                            poDmsService.OpenDB(intEntityID, poLoginObject);
+                            poDmsService.OpenDB(intDBID, poLoginObject);
                             try
                             {
 

@@ -53,7 +53,7 @@ namespace Activities
             IProcessInstanceContext proccessInstanceContext = null;
             IParameterValue proccessInstanceParam = null;
             XmlDocument _xmldoc = null;
-            int entityId = 0;
+            int dbId = 0;
             string dbPath = string.Empty;
             string entityType = string.Empty;
             int dbType = 0;
@@ -83,15 +83,15 @@ namespace Activities
                         XmlNode xmlNode = _xmldoc.SelectSingleNode("//dmsobject");
 
                         entityType = xmlNode.Attributes.GetNamedItem("entitytype").InnerText;
-                        entityId = Convert.ToInt32(xmlNode.Attributes.GetNamedItem("dbid").InnerText);
+                        dbId = Convert.ToInt32(xmlNode.Attributes.GetNamedItem("dbid").InnerText);
                         dbPath = xmlNode.Attributes.GetNamedItem("dbpath").InnerText;
                         dbType = Convert.ToInt32(xmlNode.Attributes.GetNamedItem("dbtype").InnerText);
 
-                        if (entityId != -1)
+                        if (dbId != -1)
                         {
                             credentials = new CCredentials();
 
-                            dmsService.OpenDB(entityId, credentials);
+                            dmsService.OpenDB(dbId, credentials);
                             try
                             {
                             credentials = null;

@@ -34,7 +34,7 @@ namespace Activities
             IParameterValue poParameter = null;
             XmlDocument objXMLDocument = null;
             string sEntityType = string.Empty;
-            int iEntityID = 0;
+            int iDBID = 0;
             string sPath = string.Empty;
             int iDBType = 0;
             CCredentials pCredentials = null;
@@ -58,13 +58,13 @@ namespace Activities
                         objXMLDocument.LoadXml(Convert.ToString(poParameter.Value));
                         XmlNode objDMSObjectNode = objXMLDocument.SelectSingleNode("//dmsobject");
                         sEntityType = objDMSObjectNode.Attributes.GetNamedItem("entitytype").InnerText;
-                        iEntityID = Convert.ToInt32(objDMSObjectNode.Attributes.GetNamedItem("dbid").InnerText);
+                        iDBID = Convert.ToInt32(objDMSObjectNode.Attributes.GetNamedItem("dbid").InnerText);
                         sPath = objDMSObjectNode.Attributes.GetNamedItem("dbpath").InnerText;
                         iDBType = Convert.ToInt32(objDMSObjectNode.Attributes.GetNamedItem("dbtype").InnerText);
-                        if (iEntityID != -1)
+                        if (iDBID != -1)
                         {
                             pCredentials = new CCredentials();
-                            pService.OpenDB(iEntityID, pCredentials);
+                            pService.OpenDB(iDBID, pCredentials);
                             try
                             {
                             pCredentials = null;

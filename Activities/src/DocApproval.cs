@@ -374,7 +374,7 @@ namespace Activities
 
 			XmlDocument oOriginalXml = null;
 
-			int iEntityID = 0;
+			int iDBID = 0;
 			string sEntityType = string.Empty;
 
 			CCredentials oUserCredentials;
@@ -400,15 +400,15 @@ namespace Activities
 
 					XmlNode oResultNode = oOriginalXml.SelectSingleNode("//dmsobject");
 					sEntityType = oResultNode.Attributes.GetNamedItem("entitytype").InnerText;
-					iEntityID = Convert.ToInt32(oResultNode.Attributes.GetNamedItem("dbid").InnerText);
+					iDBID = Convert.ToInt32(oResultNode.Attributes.GetNamedItem("dbid").InnerText);
 					string sDBPath = oResultNode.Attributes.GetNamedItem("dbpath").InnerText;
 					int iDBType = Convert.ToInt32(oResultNode.Attributes.GetNamedItem("dbtype").InnerText);
 
-					if (iEntityID != -1)
+					if (iDBID != -1)
 					{
 						oUserCredentials = new CCredentials();
 
-						oDmsService.OpenDB(iEntityID, oUserCredentials);
+						oDmsService.OpenDB(iDBID, oUserCredentials);
 						oUserCredentials = null;
 						try
 						{
@@ -438,7 +438,7 @@ namespace Activities
 			Log(LogType.DEBUG, null, null, "BEGIN");
 			Log(LogType.INFO, null, null, "Audit Event: {0} | Result: {1} | Comment: {2}", psEvent, plEventResult, psComment);
 
-			string sDocInfo = string.Empty;
+			string sEntityType = string.Empty;
 			int iDBID = 0;
 			IService oService;
 
@@ -466,7 +466,7 @@ namespace Activities
 					oOriginalXml.LoadXml(Convert.ToString(oDmsObjectParameter.Value));
 
 					XmlNode oResultNode = oOriginalXml.SelectSingleNode("//dmsobject");
-					sDocInfo = oResultNode.Attributes.GetNamedItem("entitytype").InnerText;
+					sEntityType = oResultNode.Attributes.GetNamedItem("entitytype").InnerText;
 					iDBID = Convert.ToInt32(oResultNode.Attributes.GetNamedItem("dbid").InnerText);
 
 					if (iDBID != -1)
@@ -478,16 +478,16 @@ namespace Activities
 						try
 						{
 
-						Log(LogType.INFO, null, null, "Entity Type: {0}", sDocInfo);
-						if (string.Compare(sDocInfo, "document", true) == 0)
+						Log(LogType.INFO, null, null, "Entity Type: {0}", sEntityType);
+						if (string.Compare(sEntityType, "document", true) == 0)
 						{
 							AuditDocumentEvent(oOriginalXml, oDmsService, psEvent, psComment, plEventResult, psUserID);
 						}
-						else if (string.Compare(sDocInfo, "stackitem", true) == 0)
+						else if (string.Compare(sEntityType, "stackitem", true) == 0)
 						{
 							AuditStackEvent(oOriginalXml, oDmsService, psEvent, psComment, plEventResult, psUserID);
 						}
-						else if (string.Compare(sDocInfo, "recordseries", true) == 0)
+						else if (string.Compare(sEntityType, "recordseries", true) == 0)
 						{
 							AuditRecordSeriesEvent(oOriginalXml, oDmsService, psEvent, psComment, plEventResult, psUserID);
 						}

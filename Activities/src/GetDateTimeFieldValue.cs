@@ -57,7 +57,7 @@ namespace Activities
             IParameterValue paramValue = null;
             XmlDocument xmldoc = null;
             string sType = string.Empty;
-            int iID = 0;
+            int iDBID = 0;
             string sPath = string.Empty;
             int iDBtype = 0;
             CCredentials oCred = null;
@@ -78,13 +78,13 @@ namespace Activities
                         xmldoc.LoadXml(Convert.ToString(paramValue.Value));
                         XmlNode rootNode = xmldoc.SelectSingleNode("//dmsobject");
                         sType = rootNode.Attributes.GetNamedItem("entitytype").InnerText;
-                        iID = Convert.ToInt32(rootNode.Attributes.GetNamedItem("dbid").InnerText);
+                        iDBID = Convert.ToInt32(rootNode.Attributes.GetNamedItem("dbid").InnerText);
                         sPath = rootNode.Attributes.GetNamedItem("dbpath").InnerText;
                         iDBtype = Convert.ToInt32(rootNode.Attributes.GetNamedItem("dbtype").InnerText);
-                        if (iID != -1)
+                        if (iDBID != -1)
                         {
                             oCred = new CCredentials();
-                            oDmsService.OpenDB(iID, oCred);
+                            oDmsService.OpenDB(iDBID, oCred);
                             oCred = null;
                             try
                             {

@@ -55,7 +55,7 @@ namespace Activities
             IParameterValue param = null;
             System.Xml.XmlDocument xmldoc = null;
             var entityType = string.Empty;
-            int entityId;
+            int dbId;
             var entityPath = string.Empty;
             int entityDbType = 0;
             CCredentials credentials = null;
@@ -81,14 +81,14 @@ namespace Activities
 
                             System.Xml.XmlNode dmsObjectNode = xmldoc.SelectSingleNode("//dmsobject");
                             entityType = dmsObjectNode.Attributes.GetNamedItem("entitytype").InnerText;
-                            entityId = Convert.ToInt32(dmsObjectNode.Attributes.GetNamedItem("dbid").InnerText);
+                            dbId = Convert.ToInt32(dmsObjectNode.Attributes.GetNamedItem("dbid").InnerText);
                             entityPath = dmsObjectNode.Attributes.GetNamedItem("dbpath").InnerText;
                             entityDbType = Convert.ToInt32(dmsObjectNode.Attributes.GetNamedItem("dbtype").InnerText);
 
-                            if (entityId != -1)
+                            if (dbId != -1)
                             {
                                 credentials = new CCredentials();
-                                dmsService.OpenDB(entityId, credentials);
+                                dmsService.OpenDB(dbId, credentials);
                                 credentials = null;
                                 try
                                 {

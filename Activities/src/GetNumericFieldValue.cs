@@ -40,8 +40,8 @@ namespace Activities
             IParameterValue oCurrentPV = null;
             XmlDocument oXMLdoc = null;
             string lEntityType = string.Empty;
-            int lEntityID = 0;
-            string lEntityTypeCode = string.Empty;
+            int lDBID = 0;
+            string lDBPath = string.Empty;
             CCredentials oCredentials = null;
 
             var vService = vRuntime.GetService("DmsService");
@@ -60,14 +60,14 @@ namespace Activities
                         oXMLdoc.LoadXml(Convert.ToString(oCurrentPV.Value));
                         XmlNode oEntityNode = oXMLdoc.SelectSingleNode("//dmsobject");
                         lEntityType = oEntityNode.Attributes.GetNamedItem("entitytype").InnerText;
-                        lEntityID = Convert.ToInt32(oEntityNode.Attributes.GetNamedItem("dbid").InnerText);
-                        lEntityTypeCode = oEntityNode.Attributes.GetNamedItem("dbpath").InnerText;
+                        lDBID = Convert.ToInt32(oEntityNode.Attributes.GetNamedItem("dbid").InnerText);
+                        lDBPath = oEntityNode.Attributes.GetNamedItem("dbpath").InnerText;
                         Convert.ToInt32(oEntityNode.Attributes.GetNamedItem("dbtype").InnerText);
 
-                        if (lEntityID != -1)
+                        if (lDBID != -1)
                         {
                             oCredentials = new LibDmsSvr20.CCredentials();
-                            oDmsService.OpenDB(lEntityID, oCredentials);
+                            oDmsService.OpenDB(lDBID, oCredentials);
                             oCredentials = null;
                             try
                             {

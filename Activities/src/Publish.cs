@@ -44,8 +44,8 @@ namespace Activities
             IProcessInstanceContext oPIContext = null;
             IParameterValue oPIDocParam = null;
             System.Xml.XmlDocument oXmlDoc = null;
-            string sDocType = string.Empty;
-            int nDocId = 0;
+            string sEntityType = string.Empty;
+            int nDBID = 0;
             string sDatabasePath = string.Empty;
             int tempDbType = 0;
             CCredentials oCredentials = null;
@@ -65,18 +65,18 @@ namespace Activities
                         oXmlDoc = new System.Xml.XmlDocument();
                         oXmlDoc.LoadXml(Convert.ToString(oPIDocParam.Value));
                         System.Xml.XmlNode oListNode = oXmlDoc.SelectSingleNode("//dmsobject");
-                        sDocType = oListNode.Attributes.GetNamedItem("entitytype").InnerText;
-                        nDocId = Convert.ToInt32(oListNode.Attributes.GetNamedItem("dbid").InnerText);
+                        sEntityType = oListNode.Attributes.GetNamedItem("entitytype").InnerText;
+                        nDBID = Convert.ToInt32(oListNode.Attributes.GetNamedItem("dbid").InnerText);
                         sDatabasePath = oListNode.Attributes.GetNamedItem("dbpath").InnerText;
                         tempDbType = Convert.ToInt32(oListNode.Attributes.GetNamedItem("dbtype").InnerText);
-                        if (nDocId != -1)
+                        if (nDBID != -1)
                         {
                             oCredentials = new CCredentials();
-                            oDmsService.OpenDB(nDocId, oCredentials);
+                            oDmsService.OpenDB(nDBID, oCredentials);
                             oCredentials = null;
                             try
                             {
-                                if (string.Compare(sDocType, "document", true) == 0)
+                                if (string.Compare(sEntityType, "document", true) == 0)
                                 {
                                     ProcessDocument(oXmlDoc, oDmsService, vTaskContext);
                                 }

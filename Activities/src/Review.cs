@@ -601,7 +601,7 @@ namespace Activities
 
             string lsTypeName = string.Empty;
 
-            int liItemID = 0;
+            int liDatabaseId = 0;
 
             string lsDbPath = string.Empty;
 
@@ -643,7 +643,7 @@ namespace Activities
 
                         lsTypeName = loDMSObject.Attributes.GetNamedItem("entitytype").InnerText;
 
-                        liItemID = Convert.ToInt32(loDMSObject.Attributes.GetNamedItem("dbid").InnerText);
+                        liDatabaseId = Convert.ToInt32(loDMSObject.Attributes.GetNamedItem("dbid").InnerText);
 
                         lsDbPath = loDMSObject.Attributes.GetNamedItem("dbpath").InnerText;
 
@@ -651,13 +651,13 @@ namespace Activities
 
 
 
-                        if (liItemID != -1)
+                        if (liDatabaseId != -1)
 
                         {
 
                             loCredentials = new CCredentials();
 
-                            loDmsService.OpenDB(liItemID, loCredentials);
+                            loDmsService.OpenDB(liDatabaseId, loCredentials);
 
                             loCredentials = null;
 
@@ -743,7 +743,7 @@ namespace Activities
 
             string lsTypeName = string.Empty;
 
-            int liItemID = 0;
+            int liDatabaseId = 0;
 
             CCredentials loCredentials = null;
 
@@ -787,17 +787,17 @@ namespace Activities
 
                     lsTypeName = loDMSObject.Attributes.GetNamedItem("entitytype").InnerText;
 
-                    liItemID = Convert.ToInt32(loDMSObject.Attributes.GetNamedItem("dbid").InnerText);
+                    liDatabaseId = Convert.ToInt32(loDMSObject.Attributes.GetNamedItem("dbid").InnerText);
 
 
 
-                    if (liItemID != -1)
+                    if (liDatabaseId != -1)
 
                     {
 
                         loCredentials = new CCredentials();
 
-                        loDmsService.OpenDB(liItemID, loCredentials);
+                        loDmsService.OpenDB(liDatabaseId, loCredentials);
 
                         loCredentials = null;
 

@@ -51,8 +51,8 @@ namespace Activities
 
 			XmlDocument lXmlDoc = null;
 			string lEntityType = string.Empty;
-			int lEntityID = 0;
-			string lEntityTypeCode = string.Empty;
+			int lDBID = 0;
+			string lDBPath = string.Empty;
 
 			CCredentials lCredentials = null;
 			
@@ -77,16 +77,16 @@ namespace Activities
 						XmlNode lDoc = lXmlDoc.SelectSingleNode("//dmsobject");
 
 						lEntityType = lDoc.Attributes.GetNamedItem("entitytype").InnerText;
-						lEntityID = Convert.ToInt32(lDoc.Attributes.GetNamedItem("dbid").InnerText);
-						lEntityTypeCode = lDoc.Attributes.GetNamedItem("dbpath").InnerText;
+						lDBID = Convert.ToInt32(lDoc.Attributes.GetNamedItem("dbid").InnerText);
+						lDBPath = lDoc.Attributes.GetNamedItem("dbpath").InnerText;
 
 						int lDBType = Convert.ToInt32(lDoc.Attributes.GetNamedItem("dbtype").InnerText);
 
-						if (lEntityID != -1)
+						if (lDBID != -1)
 						{
 							lCredentials = new CCredentials();
 
-							lDmsService.OpenDB(lEntityID, lCredentials);
+							lDmsService.OpenDB(lDBID, lCredentials);
 
 							lCredentials = null;
 							try

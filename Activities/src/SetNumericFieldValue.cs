@@ -54,8 +54,8 @@ namespace Activities
       IParameterValue oParamValue = null;
       XmlDocument oxmldoc = null;
       string sEntityType = string.Empty;
-      int lEntityID = 0;
-      string sFileName = string.Empty;
+      int lDBID = 0;
+      string sDBPath = string.Empty;
       CCredentials oCredential = null;
 
       //Get DmsService from runtime	
@@ -78,15 +78,15 @@ namespace Activities
             oxmldoc.LoadXml(Convert.ToString(oParamValue.Value));
             XmlNode oxmlNode = oxmldoc.SelectSingleNode("//dmsobject");
             sEntityType = oxmlNode.Attributes.GetNamedItem("entitytype").InnerText;
-            lEntityID = Convert.ToInt32(oxmlNode.Attributes.GetNamedItem("dbid").InnerText);
-            sFileName = oxmlNode.Attributes.GetNamedItem("dbpath").InnerText;
+            lDBID = Convert.ToInt32(oxmlNode.Attributes.GetNamedItem("dbid").InnerText);
+            sDBPath = oxmlNode.Attributes.GetNamedItem("dbpath").InnerText;
             Convert.ToInt32(oxmlNode.Attributes.GetNamedItem("dbtype").InnerText);
 
             //Connect to DMS using default credentials
-            if (lEntityID != -1)
+            if (lDBID != -1)
             {
               oCredential = new CCredentials();
-              oService.OpenDB(lEntityID, oCredential);
+              oService.OpenDB(lDBID, oCredential);
               oCredential = null;
               try
               {

@@ -64,7 +64,7 @@ namespace Activities
             IParameterValue _oParameter = null;
             XmlDocument _pxmldoc = null;
             string _entitytype = string.Empty;
-            int _entityid = 0;
+            int _dbid = 0;
             string _dbpath = string.Empty;
             CCredentials _oCredentials = null;
             
@@ -83,13 +83,13 @@ namespace Activities
                         _pxmldoc.LoadXml(Convert.ToString(_oParameter.Value));
                         XmlNode _object = _pxmldoc.SelectSingleNode("//dmsobject");
                         _entitytype = _object.Attributes.GetNamedItem("entitytype").InnerText;
-                        _entityid = Convert.ToInt32(_object.Attributes.GetNamedItem("dbid").InnerText);
+                        _dbid = Convert.ToInt32(_object.Attributes.GetNamedItem("dbid").InnerText);
                         _dbpath = _object.Attributes.GetNamedItem("dbpath").InnerText;
                         int _dbtype = Convert.ToInt32(_object.Attributes.GetNamedItem("dbtype").InnerText);
-                        if (_entityid != -1)
+                        if (_dbid != -1)
                         {
                             _oCredentials = new CCredentials();
-                            _oDmsService.OpenDB(_entityid, _oCredentials);
+                            _oDmsService.OpenDB(_dbid, _oCredentials);
                             try
                             {
                             _oCredentials = null;

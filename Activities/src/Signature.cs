@@ -75,8 +75,8 @@ namespace Activities
             IProcessInstanceContext oPIContext = null;
             IParameterValue oPIDocParam = null;
             System.Xml.XmlDocument oXmlDoc = null;
-            string sDocType = string.Empty;
-            int nDocId = 0;
+            string sEntityType = string.Empty;
+            int nDBID = 0;
             string sDatabasePath = string.Empty;
             int tempDbType = 0;
             CCredentials oCredentials = null;
@@ -107,19 +107,19 @@ namespace Activities
                         oXmlDoc = new System.Xml.XmlDocument();
                         oXmlDoc.LoadXml(Convert.ToString(oPIDocParam.Value));
                         System.Xml.XmlNode oListNode = oXmlDoc.SelectSingleNode("//dmsobject");
-                        sDocType = oListNode.Attributes.GetNamedItem("entitytype").InnerText;
-                        nDocId = Convert.ToInt32(oListNode.Attributes.GetNamedItem("dbid").InnerText);
+                        sEntityType = oListNode.Attributes.GetNamedItem("entitytype").InnerText;
+                        nDBID = Convert.ToInt32(oListNode.Attributes.GetNamedItem("dbid").InnerText);
                         sDatabasePath = oListNode.Attributes.GetNamedItem("dbpath").InnerText;
                         tempDbType = Convert.ToInt32(oListNode.Attributes.GetNamedItem("dbtype").InnerText);
-                        if (nDocId != -1)
+                        if (nDBID != -1)
                         {
                             oCredentials = new CCredentials();
-                            oDmsService.OpenDB(nDocId, oCredentials);
+                            oDmsService.OpenDB(nDBID, oCredentials);
                             oCredentials = null;
 
                             try
                             {
-                            if (string.Compare(sDocType, "document", true) == 0)
+                            if (string.Compare(sEntityType, "document", true) == 0)
                             {
                                 ProcessDocument(oXmlDoc, oDmsService, vTaskContext);
                                 vTaskContext.ParameterValues.Item("SIGNEDBY").Value = vTaskContext.ResourceName;
@@ -236,8 +236,8 @@ namespace Activities
         #region Audit events
         private void AuditEvent(IRuntime poRuntime, IProcessInstanceContext poPIContext, string psComment, string psEvent, int plEventResult, string psUserID = "")
         {
-            string sDocType = string.Empty;
-            int nDocId = 0;
+            string sEntityType = string.Empty;
+            int nDBID = 0;
             CCredentials oCredentials = null;
             IParameterValue oPIDocParam = null;
             System.Xml.XmlDocument oXmlDoc = null;
@@ -259,16 +259,16 @@ namespace Activities
                     oXmlDoc = new System.Xml.XmlDocument();
                     oXmlDoc.LoadXml(Convert.ToString(oPIDocParam.Value));
                     System.Xml.XmlNode oListNode = oXmlDoc.SelectSingleNode("//dmsobject");
-                    sDocType = oListNode.Attributes.GetNamedItem("entitytype").InnerText;
-                    nDocId = Convert.ToInt32(oListNode.Attributes.GetNamedItem("dbid").InnerText);
-                    if (nDocId != -1)
+                    sEntityType = oListNode.Attributes.GetNamedItem("entitytype").InnerText;
+                    nDBID = Convert.ToInt32(oListNode.Attributes.GetNamedItem("dbid").InnerText);
+                    if (nDBID != -1)
                     {
                         oCredentials = new CCredentials();
-                        oDmsService.OpenDB(nDocId, oCredentials);
+                        oDmsService.OpenDB(nDBID, oCredentials);
                         oCredentials = null;
                         try
                         {
-                        if (string.Compare(sDocType, "document", true) == 0)
+                        if (string.Compare(sEntityType, "document", true) == 0)
                         {
                             AuditDocumentEvent(oXmlDoc, oDmsService, psEvent, psComment, plEventResult, psUserID);
                         }

@@ -178,7 +178,7 @@ namespace Activities
             const string STACK      = "stackitem";
 
             string lsEntityType = string.Empty;
-            int liEntityID = 0;
+            int liDatabaseId = 0;
 
             CCredentials loCred = null;
             IService moDMSService = poRuntime.GetService("DmsService");
@@ -199,11 +199,11 @@ namespace Activities
                     XmlNode mxmlDocuments = loxmldoc.SelectSingleNode("//dmsobject");
                     lsEntityType = mxmlDocuments.Attributes.GetNamedItem("entitytype").InnerText;
                     //Getting DB ID code
-                    liEntityID = Convert.ToInt32(mxmlDocuments.Attributes.GetNamedItem("dbid").InnerText);
-                    if (liEntityID != -1)
+                    liDatabaseId = Convert.ToInt32(mxmlDocuments.Attributes.GetNamedItem("dbid").InnerText);
+                    if (liDatabaseId != -1)
                     {
                         loCred = new CCredentials();
-                        loDMSService.OpenDB(liEntityID, loCred);
+                        loDMSService.OpenDB(liDatabaseId, loCred);
                         loCred = null;
                         if (String.Compare(lsEntityType, DOCUMENT, true) == 0)
                         {
