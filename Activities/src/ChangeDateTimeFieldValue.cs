@@ -150,7 +150,7 @@ namespace Activities
                  
                 loDocLookup.EntityID = lnDocId;
                 loDocLookup.EntityType = DOC_ENTITY;
-                loDocLookup.EntityTypeCode = (lnDocId < 0) ? -2 : 2;
+                loDocLookup.EntityTypeCode = (lnDocId < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
 
                 loDocEntity = poDmsService.GetDocEntityByID(loDocLookup);
 

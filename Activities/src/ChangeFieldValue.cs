@@ -152,7 +152,7 @@ namespace Activities
 
                 oLookup.EntityID = oDocumentId;
                 oLookup.EntityType = "Document";
-                oLookup.EntityTypeCode = oDocumentId < 0 ? -2 : 2;
+                oLookup.EntityTypeCode = oDocumentId < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
 
                 Log(LogType.INFO, null, null, $"Lookup EntityType: {oLookup.EntityType} | EntityID: {oLookup.EntityID} | EntityTypeCode: {oLookup.EntityTypeCode}");
 

@@ -163,7 +163,7 @@ namespace Activities
 
                 objLookup.EntityID = intDocID;
                 objLookup.EntityType = DOC_ENTITY;
-                objLookup.EntityTypeCode = (intDocID < 0) ? -2 : 2;
+                objLookup.EntityTypeCode = (intDocID < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
 
                 Log(LogHelper.LogType.lt_VERBOSE, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", objLookup.EntityType, objLookup.EntityID, objLookup.EntityTypeCode);
                 objEntity = poDmsService.GetDocEntityByID(objLookup);

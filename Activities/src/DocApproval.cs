@@ -518,7 +518,7 @@ namespace Activities
 			CLookupAttribute oLookupAttr = null;
 			CLookup oLookup = null;
 
-			int iAuditEventCode = poDmsService.GetAuditEventCode(2, psAuditEvent);
+			int iAuditEventCode = poDmsService.GetAuditEventCode(DBINDEX_DOCUMENT, psAuditEvent);
 			if (iAuditEventCode == 0)
 			{
 				return;

@@ -144,7 +144,7 @@ namespace Activities
 
                 oLkup.EntityID = iEntityID;
                 oLkup.EntityType = DOC_ENTITY;
-                oLkup.EntityTypeCode = (iEntityID < 0 ? -2 : 2);
+                oLkup.EntityTypeCode = (iEntityID < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
                 oEntity = poDmsService.GetDocEntityByID(oLkup);
                 if (oEntity != null)
                 {

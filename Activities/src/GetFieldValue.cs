@@ -196,7 +196,7 @@ namespace Activities
                 documentId = Convert.ToInt32(node.Attributes.GetNamedItem("id").InnerText);
                 lookup.EntityID = documentId;
                 lookup.EntityType = DOC_ENTITY;
-                lookup.EntityTypeCode = (documentId < 0) ? -2 : 2;
+                lookup.EntityTypeCode = (documentId < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
                 dmsent = poDmsService.GetDocEntityByID(lookup);
 
                 if (dmsent != null)

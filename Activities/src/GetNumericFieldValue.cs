@@ -120,7 +120,7 @@ namespace Activities
                 lDocId = Convert.ToInt32(oSelectedDocNode.Attributes.GetNamedItem("id").InnerText);
                 oLookup.EntityID = lDocId;
                 oLookup.EntityType = DOC_ENTITY;
-                oLookup.EntityTypeCode = lDocId < 0 ? -2 : 2;
+                oLookup.EntityTypeCode = lDocId < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
                 oDocumentEntity = poDmsService.GetDocEntityByID(oLookup);
 
                 if (oDocumentEntity != null)

@@ -134,7 +134,7 @@ namespace Activities
                 //Retrieve Document info
                 lookUp.EntityID = docId;
                 lookUp.EntityType = DOC_ENTITY;
-                lookUp.EntityTypeCode = (docId < 0) ? -2 : 2;
+                lookUp.EntityTypeCode = (docId < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
                 dmsDocEntity = poDmsService.GetDocEntityByID(lookUp);
                 if (dmsDocEntity != null)
                 {

@@ -128,7 +128,7 @@ namespace Activities
 
                 oFileLookup.EntityID = nDocumentId;
                 oFileLookup.EntityType = DOC_ENTITY;
-                oFileLookup.EntityTypeCode = (nDocumentId < 0 ? -2 : 2);
+                oFileLookup.EntityTypeCode = (nDocumentId < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
                 Log(LogType.Info, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", oFileLookup.EntityType, oFileLookup.EntityID, oFileLookup.EntityTypeCode);
                 if (!bPublishAsMajorVersion)
                     poDmsService.Publish(oFileLookup, !bPublishAsMajorVersion);

@@ -937,7 +937,7 @@ namespace Activities
 
                 loDocID.EntityType = DOC_ENTITY;
 
-                loDocID.EntityTypeCode = (Convert.ToDouble(loDocID.EntityID) < 0) ? (-2) : (2);
+                loDocID.EntityTypeCode = (Convert.ToDouble(loDocID.EntityID) < 0) ? (modAppConstatns.ETC_DRAFT) : (modAppConstatns.ETC_DOCUMENT);
 
                 loDmsEntity = poDmsService.GetDocEntityByID(loDocID);
 
@@ -947,7 +947,7 @@ namespace Activities
 
                     loLookuptemp.EntityID = loDmsEntity.Id;
 
-                    loLookuptemp.EntityTypeCode = (Convert.ToDouble(loLookuptemp.EntityID) < 0) ? (-2) : (2);
+                    loLookuptemp.EntityTypeCode = (Convert.ToDouble(loLookuptemp.EntityID) < 0) ? (modAppConstatns.ETC_DRAFT) : (modAppConstatns.ETC_DOCUMENT);
 
                     loLookuptemp.EntityMajorVersion = Convert.ToInt32(loDmsEntity.Attributes["Major Version"].Value);
 
@@ -1164,7 +1164,7 @@ namespace Activities
             {
                 loObjectID.EntityID = Convert.ToInt32(loDocumentNode.Attributes.GetNamedItem("id").InnerText);
                 loObjectID.EntityType = DOC_ENTITY;
-                loObjectID.EntityTypeCode = (Convert.ToDouble(loObjectID.EntityID) < 0) ? (-2) : (2);
+                loObjectID.EntityTypeCode = (Convert.ToDouble(loObjectID.EntityID) < 0) ? (modAppConstatns.ETC_DRAFT) : (modAppConstatns.ETC_DOCUMENT);
                 Log(LogHelper.LogType.Debug, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}",
                     loObjectID.EntityType, loObjectID.EntityID, loObjectID.EntityTypeCode);
                 poDmsService.AddComment(loObjectID, loCommentEntity);
@@ -1198,7 +1198,7 @@ namespace Activities
 
             CDmsEntity loCommentEntity = poDmsService.NewDmsEntity(COMMENT_ENTITY);
             loCommentEntity.TypeName = COMMENT_ENTITY;
-            loCommentEntity.TypeCode = 17;
+            loCommentEntity.TypeCode = modAppConstatns.ETC_COMMENT;
             loCommentEntity.Id = 0;
             loCommentEntity.Attributes[COMMENT_ENTITY].Value = psNote;
             ((CLookupAttribute)loCommentEntity.Attributes["CommentedBy"]).EntityID = Convert.ToInt32(poTaskContext.ResourceID);

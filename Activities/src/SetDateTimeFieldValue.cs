@@ -166,7 +166,7 @@ namespace Activities
 				lDocID = Convert.ToInt32(oItm.Attributes.GetNamedItem("id").InnerText);
 				lLookup.EntityID = lDocID;
 				lLookup.EntityType = DOC_ENTITY;
-				lLookup.EntityTypeCode = lDocID < 0 ? -2 : 2;
+				lLookup.EntityTypeCode = lDocID < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
 
 				Log(LogType.DeveloperAssertion, null, null, "Lookup EntityType: {0}", lLookup.EntityType);
 				Log(LogType.DeveloperAssertion, null, null, "Lookup EntityID: {0}", lLookup.EntityID);

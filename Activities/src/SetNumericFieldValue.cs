@@ -157,7 +157,7 @@ namespace Activities
         lCurrDocID = Convert.ToInt32(((XmlNode)currNode).Attributes.GetNamedItem("id").InnerText);
         oLookup.EntityID = lCurrDocID;
         oLookup.EntityType = DOC_ENTITY;
-        oLookup.EntityTypeCode = lCurrDocID < 0 ? -2 : 2;
+        oLookup.EntityTypeCode = lCurrDocID < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
         Log(LogType.LOG_INFO, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}",
           oLookup.EntityType, oLookup.EntityID, oLookup.EntityTypeCode);
         oEntity = poDmsService.GetDocEntityByID(oLookup);

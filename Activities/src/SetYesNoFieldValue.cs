@@ -151,7 +151,7 @@ namespace Activities
                 _docID = Convert.ToInt32(_pxdoc.Attributes.GetNamedItem("id").InnerText);
                 _lookup.EntityID = _docID;
                 _lookup.EntityType = DOC_ENTITY;
-                _lookup.EntityTypeCode = (_docID < 0) ? -2 : 2;
+                _lookup.EntityTypeCode = (_docID < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
                 Log(LogType.DEBUG, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", _lookup.EntityType, _lookup.EntityID, _lookup.EntityTypeCode);
                 _document = poDmsService.GetDocEntityByID(_lookup);
                 if (_document != null)

@@ -137,7 +137,7 @@ namespace Activities
             
             CDmsEntity aceEntity = poDmsService.NewDmsEntity(ACE_ENTITY);
             aceEntity.TypeName = ACE_ENTITY;
-            aceEntity.TypeCode = 45;
+            aceEntity.TypeCode = modAppConstatns.ETC_ACE;
             aceEntity.Id = 0;
             aceEntity.Attributes["Allow Modify"].Value = poTaskContext.Properties.Item("ALLOW_MODIFY").Value;
             aceEntity.Attributes["Allow Delete"].Value = poTaskContext.Properties.Item("ALLOW_DELETE").Value;
@@ -156,7 +156,7 @@ namespace Activities
                 lookupDoc = new CLookup();
                 lookupDoc.EntityID = Convert.ToInt32(loDocNode.Attributes.GetNamedItem("id").InnerText);
                 lookupDoc.EntityType = DOC_ENTITY;
-                lookupDoc.EntityTypeCode = (Convert.ToDouble(lookupDoc.EntityID) < 0) ? -2 : 2;
+                lookupDoc.EntityTypeCode = (Convert.ToDouble(lookupDoc.EntityID) < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
 
                 Log(LogType.Info, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", lookupDoc.EntityType, lookupDoc.EntityID, lookupDoc.EntityTypeCode);
 
@@ -209,7 +209,7 @@ namespace Activities
 
             CDmsEntity aceEntity = poDmsService.NewDmsEntity(ACE_ENTITY);
             aceEntity.TypeName = ACE_ENTITY;
-            aceEntity.TypeCode = 45;
+            aceEntity.TypeCode = modAppConstatns.ETC_ACE;
             aceEntity.Id = 0;
             aceEntity.Attributes["Allow Modify"].Value = poTaskContext.Properties.Item("ALLOW_MODIFY").Value;
             aceEntity.Attributes["Allow Delete"].Value = poTaskContext.Properties.Item("ALLOW_DELETE").Value;
@@ -281,7 +281,7 @@ namespace Activities
                                 lookupStackItem = new CLookup();
                                 lookupStackItem.EntityID = loEntity.Id;
                                 lookupStackItem.EntityType = DOC_ENTITY;
-                                lookupStackItem.EntityTypeCode = (Convert.ToDouble(lookupStackItem.EntityID) < 0) ? -2 : 2;
+                                lookupStackItem.EntityTypeCode = (Convert.ToDouble(lookupStackItem.EntityID) < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
 
                                 Log(LogType.Info, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", lookupStackItem.EntityType, lookupStackItem.EntityID, lookupStackItem.EntityTypeCode);
 
@@ -333,7 +333,7 @@ namespace Activities
 
             CDmsEntity aceEntity = poDmsService.NewDmsEntity(ACE_ENTITY);
             aceEntity.TypeName = ACE_ENTITY;
-            aceEntity.TypeCode = 45;
+            aceEntity.TypeCode = modAppConstatns.ETC_ACE;
             aceEntity.Id = 0;
             aceEntity.Attributes["Allow Modify"].Value = poTaskContext.Properties.Item("ALLOW_MODIFY").Value;
             aceEntity.Attributes["Allow Delete"].Value = poTaskContext.Properties.Item("ALLOW_DELETE").Value;

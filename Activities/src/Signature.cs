@@ -221,7 +221,7 @@ namespace Activities
                 nDocumentId = Convert.ToInt32(oDocNode.Attributes.GetNamedItem("id").InnerText);
                 oFileLookup.EntityID = nDocumentId;
                 oFileLookup.EntityType = DOC_ENTITY;
-                oFileLookup.EntityTypeCode = (nDocumentId < 0 ? -2 : 2);
+                oFileLookup.EntityTypeCode = (nDocumentId < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
                 Log(LogType.Info, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", oFileLookup.EntityType, oFileLookup.EntityID, oFileLookup.EntityTypeCode);
                 if (poDmsService.GetDocEntityByID(oFileLookup) == null)
                     continue;
@@ -296,7 +296,7 @@ namespace Activities
             System.Xml.XmlNode oNodeList;
 
             //Get Audit Event code from Key name. Esp: workflow_end
-            int lAuditEventCode = poDmsService.GetAuditEventCode(2, psAuditEvent);
+            int lAuditEventCode = poDmsService.GetAuditEventCode(modAppConstatns.ETC_DOCUMENT, psAuditEvent);
             if (lAuditEventCode == 0)
                 return;
 
@@ -331,12 +331,12 @@ namespace Activities
                 oFileLookup = new CLookup();
                 oFileLookup.EntityID = Convert.ToInt32(oDocNode.Attributes.GetNamedItem("id").InnerText);
                 oFileLookup.EntityType = DOC_ENTITY;
-                oFileLookup.EntityTypeCode = (Convert.ToDouble(oFileLookup.EntityID) < 0 ? -2 : 2);
+                oFileLookup.EntityTypeCode = (Convert.ToDouble(oFileLookup.EntityID) < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
                 oDocEntity = poDmsService.GetDocEntityByID(oFileLookup);
                 if (oDocEntity != null)
                 {
                     oLookupAttr.EntityID = oDocEntity.Id;
-                    oLookupAttr.EntityTypeCode = (Convert.ToDouble(oLookupAttr.EntityID) < 0 ? -2 : 2);
+                    oLookupAttr.EntityTypeCode = (Convert.ToDouble(oLookupAttr.EntityID) < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
                     oLookupAttr.EntityMajorVersion = Convert.ToInt32(oDocEntity.Attributes["Major Version"].Value);
                     oLookupAttr.EntityMinorVersion = Convert.ToInt32(oDocEntity.Attributes["Minor Version"].Value);
                     poDmsService.AddDmsEntity(oAuditEntity);
