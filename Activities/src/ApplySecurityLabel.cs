@@ -161,7 +161,7 @@ namespace Activities
             {
                 lookupDoc.EntityID = Convert.ToInt32(docNode.Attributes.GetNamedItem("id").InnerText);
                 lookupDoc.EntityType = DOC_ENTITY;
-                lookupDoc.EntityTypeCode = (Convert.ToDouble(lookupDoc.EntityID) < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
+                lookupDoc.EntityTypeCode = (lookupDoc.EntityID < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
 
                 poDmsService.ApplySecurityLabel(lookupDoc, lookupSecLabel);
                 Log(LogType.Info, null, null, "Applied Security Label {0} to Document {1}", ldmsSecLabel.Id, lookupDoc.EntityID);

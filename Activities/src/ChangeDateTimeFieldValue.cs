@@ -393,7 +393,7 @@ namespace Activities
                             loColl = poDmsService.GetMultipleDocEntities(loQuery);
                             loQuery = null;
 
-                            if (Convert.ToDouble(loColl.Count) > 0)
+                            if (loColl.Count > 0)
                             {
                                 foreach (CDmsEntity loHdEntity2 in loColl)
                                 {
@@ -401,7 +401,7 @@ namespace Activities
 
                                     loDsLookup.EntityID = loHdEntity2.Id;
                                     loDsLookup.EntityType = DOC_ENTITY;
-                                    loDsLookup.EntityTypeCode = (Convert.ToDouble(loDsLookup.EntityID) < 0) ? (-1) * Convert.ToInt32(loAttr.Value) : Convert.ToInt32(loAttr.Value);
+                                    loDsLookup.EntityTypeCode = (loDsLookup.EntityID < 0) ? (-1) * Convert.ToInt32(loAttr.Value) : Convert.ToInt32(loAttr.Value);
                                                                                 
                                     loHdEntity = poDmsService.GetDocEntityByID(loDsLookup);
 

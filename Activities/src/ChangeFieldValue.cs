@@ -476,7 +476,7 @@ namespace Activities
                         oDocs = poDmsService.GetMultipleDocEntities(oDmsQuery);
                         oDmsQuery = null;
 
-                        if (Convert.ToDouble(oDocs.Count) > 0)
+                        if (oDocs.Count > 0)
                         {
                             foreach (CDmsEntity oDoc in oDocs)
                             {
@@ -484,7 +484,7 @@ namespace Activities
 
                                 oLookup.EntityID = oDoc.Id;
                                 oLookup.EntityType = "Document";
-                                oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? -1 * Convert.ToInt32(oAttribute.Value) : Convert.ToInt32(oAttribute.Value);
+                                oLookup.EntityTypeCode = oLookup.EntityID < 0 ? -1 * Convert.ToInt32(oAttribute.Value) : Convert.ToInt32(oAttribute.Value);
 
                                 Log(LogType.INFO, null, null, $"Lookup EntityType: {oLookup.EntityType} | EntityID: {oLookup.EntityID} | EntityTypeCode: {oLookup.EntityTypeCode}");
 

@@ -416,14 +416,14 @@ namespace Activities
                         objEntityCollection = poDmsService.GetMultipleDocEntities(objDmsQuery);
                         objDmsQuery = null; // release the object
 
-                        if (Convert.ToDouble(objEntityCollection.Count) > 0)
+                        if (objEntityCollection.Count > 0)
                         {
                             foreach (CDmsEntity objdocEntity in objEntityCollection)
                             {
                                 objAttr = objdocEntity.Attributes[ATTR_DOCTYPE];
                                 objLookup.EntityID = objdocEntity.Id;
                                 objLookup.EntityType = DOC_ENTITY;
-                                objLookup.EntityTypeCode = Convert.ToDouble(objLookup.EntityID) < 0 ? -1 * Convert.ToInt32(objAttr.Value) : Convert.ToInt32(objAttr.Value);
+                                objLookup.EntityTypeCode = objLookup.EntityID < 0 ? -1 * Convert.ToInt32(objAttr.Value) : Convert.ToInt32(objAttr.Value);
                                 objEntity = poDmsService.GetDocEntityByID(objLookup);
 
                                 objAttr = objEntity.Attributes[strFieldName];

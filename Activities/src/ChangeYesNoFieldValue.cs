@@ -439,7 +439,7 @@ namespace Activities
                         entityCollection = poDmsService.GetMultipleDocEntities(query);
                         query = null;
 
-                        if (Convert.ToDouble(entityCollection.Count) > 0)
+                        if (entityCollection.Count > 0)
                         {
                             foreach (CDmsEntity entity in entityCollection)
                             {
@@ -447,7 +447,7 @@ namespace Activities
 
                                 lookup.EntityID = entity.Id;
                                 lookup.EntityType = DOC_ENTITY;
-                                lookup.EntityTypeCode = Convert.ToDouble(lookup.EntityID) < 0 ? -1 * Convert.ToInt32(dataEntityAttribute.Value) : Convert.ToInt32(dataEntityAttribute.Value);
+                                lookup.EntityTypeCode = lookup.EntityID < 0 ? -1 * Convert.ToInt32(dataEntityAttribute.Value) : Convert.ToInt32(dataEntityAttribute.Value);
                                 dataEntity = poDmsService.GetDocEntityByID(lookup);
 
                                 dataEntityAttribute = dataEntity.Attributes[fieldName];

@@ -179,7 +179,7 @@ namespace Activities
                 Log(LogType.ltInfo, null, null, "Delete: ID: {0} | Name: {1}", oEntityLookupForAdd.EntityID, sEntityName);
                 if (string.Compare(psEntityType, "document", true) == 0)
                 {
-                    dType = (Convert.ToDouble(oEntityLookupForAdd.EntityID) < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
+                    dType = (oEntityLookupForAdd.EntityID < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
                 }
                 else
                 {

@@ -554,7 +554,7 @@ namespace Activities
 				oLookup = new CLookup();
 				oLookup.EntityID = Convert.ToInt32(oDocNode.Attributes.GetNamedItem("id").InnerText);
 				oLookup.EntityType = DOC_ENTITY;
-				oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? DBINDEX_GENERIC : DBINDEX_DOCUMENT;
+				oLookup.EntityTypeCode = oLookup.EntityID < 0 ? DBINDEX_GENERIC : DBINDEX_DOCUMENT;
 
 				oDmsEntity = poDmsService.GetDocEntityByID(oLookup);
 
@@ -562,7 +562,7 @@ namespace Activities
 				{
 					oLookupAttr.EntityID = oDmsEntity.Id;
 					
-					oLookupAttr.EntityTypeCode = Convert.ToDouble(oLookupAttr.EntityID) < 0 ? DBINDEX_GENERIC : DBINDEX_DOCUMENT;
+					oLookupAttr.EntityTypeCode = oLookupAttr.EntityID < 0 ? DBINDEX_GENERIC : DBINDEX_DOCUMENT;
 					oLookupAttr.EntityMajorVersion = Convert.ToInt32(oDmsEntity.Attributes["Major Version"].Value);
 					oLookupAttr.EntityMinorVersion = Convert.ToInt32(oDmsEntity.Attributes["Minor Version"].Value);
 
@@ -700,7 +700,7 @@ namespace Activities
 			{
 				oLookup.EntityID = Convert.ToInt32(oDocNode.Attributes.GetNamedItem("id").InnerText);
 				oLookup.EntityType = DOC_ENTITY;
-				oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? DBINDEX_GENERIC : DBINDEX_DOCUMENT;
+				oLookup.EntityTypeCode = oLookup.EntityID < 0 ? DBINDEX_GENERIC : DBINDEX_DOCUMENT;
 
 				poDmsService.AddComment(oLookup, oComment);
 			}

@@ -345,14 +345,14 @@ namespace Activities
                         oQuery.QueryString = "<query entity=\"tblDocument\" maxrows=\"-1\" distinctmode=\"0\" columnset=\"0\"><columnset/><criteria><conditionexpression logicaloperator=\"1\"><conditionexpressions/><conditions><condition attributename=\"ParentDataEntityObjectID\" attributetype= \"0\" operator=\"1\" valuetype=\"0\" valuedatatype = \"2\" >" + iEntityID.ToString() + "</condition><condition attributename=\"ParentDataEntityTypeCode\" attributetype= \"0\" operator=\"1\" valuetype=\"0\" valuedatatype = \"2\" >" + iDataEntityTypeCode.ToString()  + "</condition></conditions></conditionexpression></criteria><joins/><orderby/><parameters/></query>";
                         loEntities = poDmsService.GetMultipleDocEntities(oQuery);
                         oQuery = null;
-                        if (Convert.ToDouble(loEntities.Count) > 0)
+                        if (loEntities.Count > 0)
                         {
                             foreach (CDmsEntity oDocEntity in loEntities)
                             {
                                 oAttribute = oDocEntity.Attributes[ATTR_DOCTYPE];
                                 oLkup.EntityID = oDocEntity.Id;
                                 oLkup.EntityType = DOC_ENTITY;
-                                oLkup.EntityTypeCode = Convert.ToDouble(oLkup.EntityID) < 0 ? -1 * Convert.ToInt32(oAttribute.Value) : Convert.ToInt32(oAttribute.Value);
+                                oLkup.EntityTypeCode = oLkup.EntityID < 0 ? -1 * Convert.ToInt32(oAttribute.Value) : Convert.ToInt32(oAttribute.Value);
                                 oEntity = poDmsService.GetDocEntityByID(oLkup);
                                 Log(LogType.Info, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", oEntity.TypeName, oEntity.Id, oEntity.TypeCode);
                                 oAttribute = oEntity.Attributes[sFieldName];

@@ -542,7 +542,7 @@ namespace Activities
                         collection = poDmsService.GetMultipleDocEntities(query);
                         query = null;
 
-                        if (Convert.ToDouble(collection.Count) > 0)
+                        if (collection.Count > 0)
                         {
                             foreach (CDmsEntity docEnt in collection)
                             {
@@ -550,7 +550,7 @@ namespace Activities
 
                                 lookup.EntityID = docEnt.Id;
                                 lookup.EntityType = DOC_ENTITY;
-                                lookup.EntityTypeCode = Convert.ToDouble(lookup.EntityID) < 0 ? -1 * Convert.ToInt32(attr.Value) : Convert.ToInt32(attr.Value);
+                                lookup.EntityTypeCode = lookup.EntityID < 0 ? -1 * Convert.ToInt32(attr.Value) : Convert.ToInt32(attr.Value);
                                 dmsent = poDmsService.GetDocEntityByID(lookup);
 
                                 Log(LogHelper.LogType.Debug, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", dmsent.TypeName, dmsent.Id, dmsent.TypeCode);

@@ -367,14 +367,14 @@ namespace Activities
                         oQuery.QueryString = "<query entity=\"tblDocument\" maxrows=\"-1\" distinctmode=\"0\" columnset=\"0\"><columnset/><criteria><conditionexpression logicaloperator=\"1\"><conditionexpressions/><conditions><condition attributename=\"ParentDataEntityObjectID\" attributetype= \"0\" operator=\"1\" valuetype=\"0\" valuedatatype = \"2\" >" + lStackId.ToString() + "</condition><condition attributename=\"ParentDataEntityTypeCode\" attributetype= \"0\" operator=\"1\" valuetype=\"0\" valuedatatype = \"2\" >" + lStackTypeCode.ToString() + "</condition></conditions></conditionexpression></criteria><joins/><orderby/><parameters/></query>";
                         oDocumentEntities = poDmsService.GetMultipleDocEntities(oQuery);
                         oQuery = null;
-                        if (Convert.ToDouble(oDocumentEntities.Count) > 0)
+                        if (oDocumentEntities.Count > 0)
                         {
                             foreach (CDmsEntity oDocument in oDocumentEntities)
                             {
                                 oAttribute = oDocument.Attributes[ATTR_DOCTYPE];
                                 oLookup.EntityID = oDocument.Id;
                                 oLookup.EntityType = DOC_ENTITY;
-                                oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? -1 * Convert.ToInt32(oAttribute.Value) : Convert.ToInt32(oAttribute.Value);
+                                oLookup.EntityTypeCode = oLookup.EntityID < 0 ? -1 * Convert.ToInt32(oAttribute.Value) : Convert.ToInt32(oAttribute.Value);
                                 oDocumentEntity = poDmsService.GetDocEntityByID(oLookup);
                                 Log(LogHelper.LogType.Info, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", oDocumentEntity.TypeName, oDocumentEntity.Id, oDocumentEntity.TypeCode);
                                 oAttribute = oDocumentEntity.Attributes[lFieldName];

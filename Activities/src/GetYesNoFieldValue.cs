@@ -361,7 +361,7 @@ namespace Activities
                         dmsQuery.QueryString = "<query entity=\"tblDocument\" maxrows=\"-1\" distinctmode=\"0\" columnset=\"0\"><columnset/><criteria><conditionexpression logicaloperator=\"1\"><conditionexpressions/><conditions><condition attributename=\"ParentDataEntityObjectID\" attributetype= \"0\" operator=\"1\" valuetype=\"0\" valuedatatype = \"2\" >" + stackId.ToString() + "</condition><condition attributename=\"ParentDataEntityTypeCode\" attributetype= \"0\" operator=\"1\" valuetype=\"0\" valuedatatype = \"2\" >" + stackTypeCode.ToString() + "</condition></conditions></conditionexpression></criteria><joins/><orderby/><parameters/></query>";
                         dmsDocEntityCollection = poDmsService.GetMultipleDocEntities(dmsQuery);
                         dmsQuery = null;
-                        if (Convert.ToDouble(dmsDocEntityCollection.Count) > 0)
+                        if (dmsDocEntityCollection.Count > 0)
                         {
                             foreach (CDmsEntity dmsEntity in dmsDocEntityCollection)
                             {
@@ -369,7 +369,7 @@ namespace Activities
                                 dmsAttribute = dmsEntity.Attributes[ATTR_DOCTYPE];
                                 lookUp.EntityID = dmsEntity.Id;
                                 lookUp.EntityType = DOC_ENTITY;
-                                lookUp.EntityTypeCode = (Convert.ToDouble(lookUp.EntityID) < 0) ? -1 * Convert.ToInt32(dmsAttribute.Value) : Convert.ToInt32(dmsAttribute.Value);
+                                lookUp.EntityTypeCode = (lookUp.EntityID < 0) ? -1 * Convert.ToInt32(dmsAttribute.Value) : Convert.ToInt32(dmsAttribute.Value);
                                 dmsDocEntity = poDmsService.GetDocEntityByID(lookUp);
                                 if (dmsDocEntity == null)
                                 {

@@ -156,7 +156,7 @@ namespace Activities
                     oLooktype.EntityType = entityName;
                     if (string.Compare(psEntityType, "document", true) == 0)
                     {
-                        typecode = ((Convert.ToDouble(oLooktype.EntityID) < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
+                        typecode = ((oLooktype.EntityID < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
                     }
                     else
                     {

@@ -160,7 +160,7 @@ namespace Activities
                     poLookup.EntityType = lsEntityType;
                     if (String.Compare(psEntityType, "document", true) == 0)
                     {
-                        if (Convert.ToDouble(poLookup.EntityID) < 0)
+                        if (poLookup.EntityID < 0)
                         {
                             IntTypeCode = (int)EntityObjectTypes.DocStackOnly;
                         }

@@ -937,7 +937,7 @@ namespace Activities
 
                 loDocID.EntityType = DOC_ENTITY;
 
-                loDocID.EntityTypeCode = (Convert.ToDouble(loDocID.EntityID) < 0) ? (modAppConstatns.ETC_DRAFT) : (modAppConstatns.ETC_DOCUMENT);
+                loDocID.EntityTypeCode = (loDocID.EntityID < 0) ? (modAppConstatns.ETC_DRAFT) : (modAppConstatns.ETC_DOCUMENT);
 
                 loDmsEntity = poDmsService.GetDocEntityByID(loDocID);
 
@@ -947,7 +947,7 @@ namespace Activities
 
                     loLookuptemp.EntityID = loDmsEntity.Id;
 
-                    loLookuptemp.EntityTypeCode = (Convert.ToDouble(loLookuptemp.EntityID) < 0) ? (modAppConstatns.ETC_DRAFT) : (modAppConstatns.ETC_DOCUMENT);
+                    loLookuptemp.EntityTypeCode = (loLookuptemp.EntityID < 0) ? (modAppConstatns.ETC_DRAFT) : (modAppConstatns.ETC_DOCUMENT);
 
                     loLookuptemp.EntityMajorVersion = Convert.ToInt32(loDmsEntity.Attributes["Major Version"].Value);
 
@@ -1164,7 +1164,7 @@ namespace Activities
             {
                 loObjectID.EntityID = Convert.ToInt32(loDocumentNode.Attributes.GetNamedItem("id").InnerText);
                 loObjectID.EntityType = DOC_ENTITY;
-                loObjectID.EntityTypeCode = (Convert.ToDouble(loObjectID.EntityID) < 0) ? (modAppConstatns.ETC_DRAFT) : (modAppConstatns.ETC_DOCUMENT);
+                loObjectID.EntityTypeCode = (loObjectID.EntityID < 0) ? (modAppConstatns.ETC_DRAFT) : (modAppConstatns.ETC_DOCUMENT);
                 Log(LogHelper.LogType.Debug, null, null, "EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}",
                     loObjectID.EntityType, loObjectID.EntityID, loObjectID.EntityTypeCode);
                 poDmsService.AddComment(loObjectID, loCommentEntity);

@@ -463,14 +463,14 @@ namespace Activities
 
 						lDmsQuery = null;
 
-						if (Convert.ToDouble(lDmsCollection.Count) > 0)
+						if (lDmsCollection.Count > 0)
 						{
 							foreach (CDmsEntity lDmsItem in lDmsCollection)
 							{
 								lDmsAttribute = lDmsItem.Attributes[ATTR_DOCTYPE];
 								lLookup.EntityID = lDmsItem.Id;
 								lLookup.EntityType = DOC_ENTITY;
-								lLookup.EntityTypeCode = Convert.ToDouble(lLookup.EntityID) < 0 ? -1 * Convert.ToInt32(lDmsAttribute.Value) : Convert.ToInt32(lDmsAttribute.Value);
+								lLookup.EntityTypeCode = lLookup.EntityID < 0 ? -1 * Convert.ToInt32(lDmsAttribute.Value) : Convert.ToInt32(lDmsAttribute.Value);
 								
 								lDmsEntity = poDmsService.GetDocEntityByID(lLookup);
 								if (lDmsEntity == null)

@@ -399,14 +399,14 @@ namespace Activities {
                         oEntCol=poDmsService.GetMultipleDocEntities(oQuery);
                         oQuery=null;
 
-                        if (Convert.ToDouble(oEntCol.Count) > 0) 
+                        if (oEntCol.Count > 0) 
                         {
                             foreach (LibDmsSvr20.CDmsEntity oDocEntity in oEntCol) 
                             {
                                 oAttribute = oDocEntity.Attributes[ATTR_DOCTYPE];
                                 oLookup.EntityID = oDocEntity.Id;
                                 oLookup.EntityType = DOC_ENTITY;
-                                oLookup.EntityTypeCode = (Convert.ToDouble(oAttribute.Value) != ((int)EntityTypeCodeEnum.Document)) ? ((Convert.ToDouble(oLookup.EntityID) < 0) ? ((-1) * Convert.ToInt32(oAttribute.Value)) : Convert.ToInt32(oAttribute.Value)) : ((Convert.ToDouble(oLookup.EntityID) < 0) ? ((int)EntityTypeCodeEnum.Version) : ((int)EntityTypeCodeEnum.Document));
+                                oLookup.EntityTypeCode = (Convert.ToDouble(oAttribute.Value) != ((int)EntityTypeCodeEnum.Document)) ? ((oLookup.EntityID < 0) ? ((-1) * Convert.ToInt32(oAttribute.Value)) : Convert.ToInt32(oAttribute.Value)) : ((oLookup.EntityID < 0) ? ((int)EntityTypeCodeEnum.Version) : ((int)EntityTypeCodeEnum.Document));
                                 oEntity = poDmsService.GetDocEntityByID(oLookup);
 
                                 if (oEntity == null) {

@@ -417,7 +417,7 @@ namespace Activities
             oCollection = poDmsService.GetMultipleDocEntities(oDmsQuery);
             oDmsQuery = null;
 
-            if (Convert.ToDouble(oCollection.Count) > 0)
+            if (oCollection.Count > 0)
             {
               foreach (CDmsEntity currObjects in oCollection)
               {
@@ -425,7 +425,7 @@ namespace Activities
                 oAttr = currObjects.Attributes[ATTR_DOCTYPE];
                 oLookup.EntityID = currObjects.Id;
                 oLookup.EntityType = DOC_ENTITY;
-                oLookup.EntityTypeCode = Convert.ToDouble(oLookup.EntityID) < 0 ? -1 * Convert.ToInt32(oAttr.Value) : Convert.ToInt32(oAttr.Value);
+                oLookup.EntityTypeCode = oLookup.EntityID < 0 ? -1 * Convert.ToInt32(oAttr.Value) : Convert.ToInt32(oAttr.Value);
                 Log(LogType.LOG_INFO, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}",
                   oLookup.EntityType, oLookup.EntityID, oLookup.EntityTypeCode);
                 oEntity = poDmsService.GetDocEntityByID(oLookup);

@@ -371,14 +371,14 @@ namespace Activities
                         _oQuery2.QueryString = "<query entity=\"tblDocument\" maxrows=\"-1\" distinctmode=\"0\" columnset=\"0\"><columnset/><criteria><conditionexpression logicaloperator=\"1\"><conditionexpressions/><conditions><condition attributename=\"ParentDataEntityObjectID\" attributetype= \"0\" operator=\"1\" valuetype=\"0\" valuedatatype = \"2\" >" + _dataEntityDefID.ToString() + "</condition><condition attributename=\"ParentDataEntityTypeCode\" attributetype= \"0\" operator=\"1\" valuetype=\"0\" valuedatatype = \"2\" >" + _typeCode.ToString() + "</condition></conditions></conditionexpression></criteria><joins/><orderby/><parameters/></query>";
                         _oDocColl2 = poDmsService.GetMultipleDocEntities(_oQuery2);
                         _oQuery2 = null;
-                        if (Convert.ToDouble(_oDocColl2.Count) > 0)
+                        if (_oDocColl2.Count > 0)
                         {
                             foreach (CDmsEntity _pxdoc2 in _oDocColl2)
                             {
                                 _oAttribute = _pxdoc2.Attributes[ATTR_DOCTYPE];
                                 _lookup.EntityID = _pxdoc2.Id;
                                 _lookup.EntityType = DOC_ENTITY;
-                                _lookup.EntityTypeCode = (Convert.ToDouble(_lookup.EntityID) < 0) ? -1 * Convert.ToInt32(_oAttribute.Value) : Convert.ToInt32(_oAttribute.Value);
+                                _lookup.EntityTypeCode = (_lookup.EntityID < 0) ? -1 * Convert.ToInt32(_oAttribute.Value) : Convert.ToInt32(_oAttribute.Value);
                                 Log(LogType.DEBUG, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", _lookup.EntityType, _lookup.EntityID, _lookup.EntityTypeCode);
                                 _document = poDmsService.GetDocEntityByID(_lookup);
                                 if (_document == null)

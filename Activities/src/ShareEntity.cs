@@ -156,7 +156,7 @@ namespace Activities
                 lookupDoc = new CLookup();
                 lookupDoc.EntityID = Convert.ToInt32(loDocNode.Attributes.GetNamedItem("id").InnerText);
                 lookupDoc.EntityType = DOC_ENTITY;
-                lookupDoc.EntityTypeCode = (Convert.ToDouble(lookupDoc.EntityID) < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
+                lookupDoc.EntityTypeCode = (lookupDoc.EntityID < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
 
                 Log(LogType.Info, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", lookupDoc.EntityType, lookupDoc.EntityID, lookupDoc.EntityTypeCode);
 
@@ -273,7 +273,7 @@ namespace Activities
                             + "</conditionexpression></criteria><joins/><orderby/><parameters/></query>";
                         loDmsEntitySet = poDmsService.GetMultipleDocEntities(loDmsQuery);
                         loDmsQuery = null;
-                        if (Convert.ToDouble(loDmsEntitySet.Count) > 0)
+                        if (loDmsEntitySet.Count > 0)
                         {
                             foreach (CDmsEntity loEntity in loDmsEntitySet)
                             {
@@ -281,7 +281,7 @@ namespace Activities
                                 lookupStackItem = new CLookup();
                                 lookupStackItem.EntityID = loEntity.Id;
                                 lookupStackItem.EntityType = DOC_ENTITY;
-                                lookupStackItem.EntityTypeCode = (Convert.ToDouble(lookupStackItem.EntityID) < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
+                                lookupStackItem.EntityTypeCode = (lookupStackItem.EntityID < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
 
                                 Log(LogType.Info, null, null, "Lookup EntityType: {0} | EntityID: {1} | EntityTypeCode: {2}", lookupStackItem.EntityType, lookupStackItem.EntityID, lookupStackItem.EntityTypeCode);
 

@@ -331,12 +331,12 @@ namespace Activities
                 oFileLookup = new CLookup();
                 oFileLookup.EntityID = Convert.ToInt32(oDocNode.Attributes.GetNamedItem("id").InnerText);
                 oFileLookup.EntityType = DOC_ENTITY;
-                oFileLookup.EntityTypeCode = (Convert.ToDouble(oFileLookup.EntityID) < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
+                oFileLookup.EntityTypeCode = (oFileLookup.EntityID < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
                 oDocEntity = poDmsService.GetDocEntityByID(oFileLookup);
                 if (oDocEntity != null)
                 {
                     oLookupAttr.EntityID = oDocEntity.Id;
-                    oLookupAttr.EntityTypeCode = (Convert.ToDouble(oLookupAttr.EntityID) < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
+                    oLookupAttr.EntityTypeCode = (oLookupAttr.EntityID < 0 ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT);
                     oLookupAttr.EntityMajorVersion = Convert.ToInt32(oDocEntity.Attributes["Major Version"].Value);
                     oLookupAttr.EntityMinorVersion = Convert.ToInt32(oDocEntity.Attributes["Minor Version"].Value);
                     poDmsService.AddDmsEntity(oAuditEntity);

@@ -263,14 +263,14 @@ namespace Activities
                 loDocLookup = new CLookup();
                 loDocLookup.EntityID = Convert.ToInt32(xmlDoc.Attributes.GetNamedItem("id").InnerText);
                 loDocLookup.EntityType = DOC_ENTITY;
-                loDocLookup.EntityTypeCode = (Convert.ToDouble(loDocLookup.EntityID) < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
+                loDocLookup.EntityTypeCode = (loDocLookup.EntityID < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
 
                 loDocEntity = poDmsService.GetDocEntityByID(loDocLookup);
                 if (loDocEntity != null)
                 {
                     // since it is retrieved by id, we know entity type code is the ID type
                     loMetaAttrAudit.EntityID = loDocEntity.Id;
-                    loMetaAttrAudit.EntityTypeCode = (Convert.ToDouble(loMetaAttrAudit.EntityID) < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
+                    loMetaAttrAudit.EntityTypeCode = (loMetaAttrAudit.EntityID < 0) ? modAppConstatns.ETC_DRAFT : modAppConstatns.ETC_DOCUMENT;
 
                     loMetaAttrAudit.EntityMajorVersion = Convert.ToInt32(loDocEntity.Attributes["Major Version"].Value);
                     loMetaAttrAudit.EntityMinorVersion = Convert.ToInt32(loDocEntity.Attributes["Minor Version"].Value);
