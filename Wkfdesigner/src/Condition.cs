@@ -6,7 +6,7 @@ namespace Wkfdesigner
 	internal class Condition
 	{
 		#region Member Variables
-		private string meComparisonOperator = string.Empty;
+		private string msComparisonOperator = string.Empty;
 		private ConditionAttribute moAttribute;
 		private object mvValue;
 		private wkfDataTypeEnum meValueType;
@@ -19,8 +19,8 @@ namespace Wkfdesigner
 		}
 		public string ComparisonOperator
 		{
-			get { return meComparisonOperator; }
-			set { meComparisonOperator = value; }
+			get { return msComparisonOperator; }
+			set { msComparisonOperator = value; }
 		}
 		public object Value
 		{
@@ -51,7 +51,7 @@ namespace Wkfdesigner
 				else
 					sRetVal = moAttribute.ActivityName + "." + sAttributeName;
 
-				switch (meComparisonOperator.ToLower())
+				switch (msComparisonOperator.ToLower())
 				{
 					case "equals":
 						sRetVal += " = ";

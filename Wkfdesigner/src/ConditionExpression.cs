@@ -11,7 +11,7 @@ namespace Wkfdesigner
 	internal class ConditionExpression
 	{
 		#region Member Variables
-		private string meLogicalOperator = string.Empty;
+		private string msLogicalOperator = string.Empty;
 		private OrderedDictionary mcolConditions;
 		private OrderedDictionary mcolConditionExps;
 		#endregion
@@ -22,8 +22,8 @@ namespace Wkfdesigner
 
 		public string LogicalOperator
 		{
-			get { return meLogicalOperator; }
-			set { meLogicalOperator = value; }
+			get { return msLogicalOperator; }
+			set { msLogicalOperator = value; }
 		}
 		#endregion
 		#region Constructor
@@ -31,7 +31,7 @@ namespace Wkfdesigner
 		{
 			mcolConditions = new OrderedDictionary();
 			mcolConditionExps = new OrderedDictionary();
-			meLogicalOperator = "";
+			msLogicalOperator = "";
 		}
 		#endregion
 		#region Public Methods
@@ -56,10 +56,10 @@ namespace Wkfdesigner
 			string sLogOp = string.Empty;
 
 			sRetVal = "";
-			if (meLogicalOperator == "NOT")
+			if (msLogicalOperator == "NOT")
 				sLogOp = "And";
 			else
-				sLogOp = meLogicalOperator;
+				sLogOp = msLogicalOperator;
 
 			StringBuilder loExpressionSB = new StringBuilder();
 			foreach (ConditionExpression loConditionExp in mcolConditionExps.Values)
@@ -84,7 +84,7 @@ namespace Wkfdesigner
 			else
 				sRetVal = loExpressionSB.ToString() + loConditionsSB.ToString();
 
-			if (meLogicalOperator == "NOT")
+			if (msLogicalOperator == "NOT")
 				sRetVal = "NOT (" + sRetVal.Trim() + ")";
 
 			return sRetVal;

@@ -15,11 +15,11 @@ namespace wkfeng
             set { moAttribute = value; }
         }
 
-        private string meComparisonOperator = string.Empty;
+        private string msComparisonOperator = string.Empty;
         public string ComparisonOperator
         {
-            get { return meComparisonOperator; }
-            set { meComparisonOperator = value; }
+            get { return msComparisonOperator; }
+            set { msComparisonOperator = value; }
         }
 
         public object Value
@@ -44,7 +44,7 @@ namespace wkfeng
                 loGlobalParameter = poGlobalParameters.Item(moAttribute.ActivityID);
                 if (mvValue != null && loGlobalParameter.Value != null)
                 {
-                    switch (meComparisonOperator.ToLower())
+                    switch (msComparisonOperator.ToLower())
                     {
                         case "equals":
                             lbReturnValue = loGlobalParameter.Value == mvValue;
@@ -76,7 +76,7 @@ namespace wkfeng
                 }
                 else if (mvValue == null)
                 {
-                    switch (meComparisonOperator.ToLower())
+                    switch (msComparisonOperator.ToLower())
                     {
                         case "equals":
                             lbReturnValue = loGlobalParameter.Value == mvValue;
@@ -91,7 +91,7 @@ namespace wkfeng
                 }
                 else
                 {
-                    switch (meComparisonOperator.ToLower())
+                    switch (msComparisonOperator.ToLower())
                     {
                         case "equals":
                             lbReturnValue = loGlobalParameter.Value == mvValue;

@@ -28,16 +28,16 @@ namespace wkfeng
             }
         }
 
-        private string meLogicalOperator = string.Empty; 
+        private string msLogicalOperator = string.Empty; 
         public string LogicalOperator
         {
             get
             {
-                return meLogicalOperator;
+                return msLogicalOperator;
             }
             set
             {
-                meLogicalOperator = value;
+                msLogicalOperator = value;
             }
         }
 
@@ -49,7 +49,7 @@ namespace wkfeng
             mcolConditions = new System.Collections.Specialized.OrderedDictionary();
             mcolConditionExps = new System.Collections.Specialized.OrderedDictionary();
 
-            meLogicalOperator = "";
+            msLogicalOperator = "";
         }
         #endregion
 
@@ -62,13 +62,13 @@ namespace wkfeng
             bool lbResult;
 
             lbCurrentResult = true;
-            if (meLogicalOperator == "NOT")
+            if (msLogicalOperator == "NOT")
             {
                 lsLogicalOperator = "And";
             }
             else
             {
-                lsLogicalOperator = meLogicalOperator;
+                lsLogicalOperator = msLogicalOperator;
             }
 
             lbResult = (lsLogicalOperator.ToUpper() != "OR");
@@ -100,7 +100,7 @@ namespace wkfeng
                 }
             }
 
-            if (meLogicalOperator == "NOT")
+            if (msLogicalOperator == "NOT")
             {
                 lbResult = !lbResult;
             }
