@@ -232,7 +232,7 @@ namespace Renrato.Workflow.Common
 
 		public bool Accept(IVisitor poVisitor)
 		{
-			bool DCGHAccept = false;
+			bool vAccept = false;
 			bool lbAccept = true;
 
 			if (poVisitor.VisitEnter((WkfHelper.ICompositeNode)this))
@@ -260,9 +260,9 @@ namespace Renrato.Workflow.Common
 
 			if (lbAccept)
 			{
-				DCGHAccept = poVisitor.VisitLeave((WkfHelper.ICompositeNode)this);
+				vAccept = poVisitor.VisitLeave((WkfHelper.ICompositeNode)this);
 			}
-			return DCGHAccept;
+			return vAccept;
 		}
 	}
 }
