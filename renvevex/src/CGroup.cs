@@ -232,8 +232,8 @@ namespace renvevex
                     usersQuery = new CQuery();
                     // Code 31 is the same code that IEntity.EntityTypeCode returns for this class,
                     // so oGroupsEntity is the group entity.
-                    oUsersEntity = (CEntity)lodb.Schema.Entities.GetEntityByTypeCode(18);
-                    oGroupsEntity = (CEntity)lodb.Schema.Entities.GetEntityByTypeCode(31);
+                    oUsersEntity = lodb.Schema.Entities.GetEntityByTypeCode(18);
+                    oGroupsEntity = lodb.Schema.Entities.GetEntityByTypeCode(31);
                     usersQuery.EntityName = oUsersEntity.SchemaName;
                     usersQuery.MaxRows = -1;
 
@@ -252,7 +252,7 @@ namespace renvevex
                     // Looks the relationship up again by its OID as a string. Only when it is
                     // found is the join added, filtered to the group's primary key being equal to
                     // mlOID.
-                    oRelationship = (CRelationship)oUsersEntity.Relationship.Item(lRelationshipID.ToString());
+                    oRelationship = oUsersEntity.Relationship.Item(lRelationshipID.ToString());
                     if (oRelationship != null)
                     {
                         joinExpression = moddmsHelper.CreateJoin(oRelationship.PrimaryEntityName,

@@ -97,7 +97,7 @@ namespace renvevex
 
 					((IPersistData) loGroup).Load(loArguments);
 					
-					return (CGroup) loGroup;
+					return loGroup;
 				}
 			}
 		}

@@ -322,7 +322,7 @@ namespace renvevex
 				loOption.BindToAttribute(loEntity);
 
 				loOption.ListLabel = psLabel;
-				loOption.ListValue = (int) plValue;
+				loOption.ListValue = plValue;
 			}
 			
 			// Cleared before saving so later lookups go back to matching ListDataID.

@@ -1836,7 +1836,7 @@ namespace renvevex
                     // Stepping back Day - 1 days from today reaches day 1 of the current month at
                     // midnight. The upper bound is one month later minus a
                     // second.
-                    dtDateTimeLower = dtDateTimeUpper.Date.AddDays(1 - (int)DateTime.Now.Day);
+                    dtDateTimeLower = dtDateTimeUpper.Date.AddDays(1 - DateTime.Now.Day);
                     dtDateTimeUpper = dtDateTimeLower.AddMonths(1);
                     dtDateTimeUpper = dtDateTimeUpper.AddSeconds(-1);
                     sLower = moPersistCtx.Adaptor().DBDate(dtDateTimeLower);

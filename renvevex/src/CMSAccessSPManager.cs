@@ -548,7 +548,7 @@ namespace renvevex
             bool lReturn = false;
             try {
                 var loSQLCommand = new CPassThroughQuery();
-                if (((int)poArguments.Attributes & (int)eFieldAttribute.dmsIndexed) == (int)eFieldAttribute.dmsIndexed) {
+                if ((poArguments.Attributes & (int)eFieldAttribute.dmsIndexed) == (int)eFieldAttribute.dmsIndexed) {
                     loSQLCommand.SQL = " DROP INDEX idx_" + poArguments.FieldName + " ON " + poArguments.TableName;
                     poPersistCtx.ExecuteNonQuery(loSQLCommand);
                 }
@@ -655,18 +655,18 @@ namespace renvevex
                     lsSQLAlter += " BIT ";
                 }
 
-                if (((int)poArguments.Attributes & (int)eFieldAttribute.dmsNOTNULL) == (int)eFieldAttribute.dmsNOTNULL) {
+                if ((poArguments.Attributes & (int)eFieldAttribute.dmsNOTNULL) == (int)eFieldAttribute.dmsNOTNULL) {
                     lsSQLAlter += " NOT NULL ";
                 }
 
-                if (((int)poArguments.Attributes & (int)eFieldAttribute.dmsPrimaryKey) == (int)eFieldAttribute.dmsPrimaryKey) {
+                if ((poArguments.Attributes & (int)eFieldAttribute.dmsPrimaryKey) == (int)eFieldAttribute.dmsPrimaryKey) {
                     lsSQLAlter = lsSQLAlter + " CONSTRAINT idx_" + poArguments.FieldName + " PRIMARY KEY ";
                 }
 
                 var loSQLCommand = new CPassThroughQuery();
                 loSQLCommand.SQL = lsSQLAlter;
                 poPersistCtx.ExecuteNonQuery(loSQLCommand);
-                if (((int)poArguments.Attributes & (int)eFieldAttribute.dmsIndexed) == (int)eFieldAttribute.dmsIndexed) {
+                if ((poArguments.Attributes & (int)eFieldAttribute.dmsIndexed) == (int)eFieldAttribute.dmsIndexed) {
                     lsSQLAlter = " CREATE INDEX idx_" + poArguments.FieldName + " ON " + poArguments.TableName + "(" + poArguments.FieldName + ")";
                     loSQLCommand.SQL = lsSQLAlter;
                     poPersistCtx.ExecuteNonQuery(loSQLCommand);
@@ -717,18 +717,18 @@ namespace renvevex
                     lsSQLAlter += " BIT ";
                 }
 
-                if (((int)poArguments.Attributes & (int)eFieldAttribute.dmsNOTNULL) == (int)eFieldAttribute.dmsNOTNULL) {
+                if ((poArguments.Attributes & (int)eFieldAttribute.dmsNOTNULL) == (int)eFieldAttribute.dmsNOTNULL) {
                     lsSQLAlter += " NOT NULL ";
                 }
 
-                if (((int)poArguments.Attributes & (int)eFieldAttribute.dmsPrimaryKey) == (int)eFieldAttribute.dmsPrimaryKey) {
+                if ((poArguments.Attributes & (int)eFieldAttribute.dmsPrimaryKey) == (int)eFieldAttribute.dmsPrimaryKey) {
                     lsSQLAlter = lsSQLAlter + " CONSTRAINT idx_" + poArguments.FieldName + " PRIMARY KEY ";
                 }
 
                 var loSQLCommand = new CPassThroughQuery();
                 loSQLCommand.SQL = lsSQLAlter;
                 poPersistCtx.ExecuteNonQuery(loSQLCommand);
-                if (((int)poArguments.Attributes & (int)eFieldAttribute.dmsIndexed) == (int)eFieldAttribute.dmsIndexed) {
+                if ((poArguments.Attributes & (int)eFieldAttribute.dmsIndexed) == (int)eFieldAttribute.dmsIndexed) {
                     lsSQLAlter = " CREATE INDEX idx_" + poArguments.FieldName + " ON " + poArguments.TableName + "(" + poArguments.FieldName + ")";
                     loSQLCommand.SQL = lsSQLAlter;
                     poPersistCtx.ExecuteNonQuery(loSQLCommand);
@@ -748,8 +748,8 @@ namespace renvevex
             var loSQLCommand = new CPassThroughQuery();
             string lsCurDateTime = poPersistCtx.Adaptor().DBDateTime(modDateTime.UTCNow());
             var loCAutoValueGenerator = new CAutoValueGenerator();
-            int lCopyFromETC = (int)moddmsHelper.GetBaseEntityTypeCode(poArguments.CopyFromEntityTypecode);
-            int lCopyToETC = (int)moddmsHelper.GetBaseEntityTypeCode(poArguments.CopyToEntityTypecode);
+            int lCopyFromETC = moddmsHelper.GetBaseEntityTypeCode(poArguments.CopyFromEntityTypecode);
+            int lCopyToETC = moddmsHelper.GetBaseEntityTypeCode(poArguments.CopyToEntityTypecode);
             poPersistCtx.BeginTrans();
             DataTable oTable;
             loSQLCommand.SQL = "SELECT EntityObjectIDName,TagID FROM tblEntityTagLink WHERE tblEntityTagLink.BaseEntityTypeCode = " + System.Convert.ToString(lCopyFromETC) + " AND tblEntityTagLink.EntityObjectID = " + System.Convert.ToString(poArguments.CopyFromEntityID);
@@ -853,7 +853,7 @@ namespace renvevex
             string lsPKAttrib = string.Empty;
             string lsDraftPKAttrib = string.Empty;
             string lsCurDateTime = poPersistCtx.Adaptor().DBDateTime(modDateTime.UTCNow());
-            if (((int)moddmsHelper.GetBaseEntityTypeCode(poArguments.EntityTypeCode) != (int)EntityTypeCodeEnum.etcDocumentDraft)) {
+            if ((moddmsHelper.GetBaseEntityTypeCode(poArguments.EntityTypeCode) != (int)EntityTypeCodeEnum.etcDocumentDraft)) {
                 return false;
             }
 
@@ -1007,7 +1007,7 @@ namespace renvevex
             string lsTable = string.Empty;
             string lsPKAttrib = string.Empty;
             DateTime lNow = modDateTime.UTCNow();
-            if (((int)moddmsHelper.GetBaseEntityTypeCode(poArguments.EntityTypeCode) != (int)EntityTypeCodeEnum.etcDocument)) {
+            if ((moddmsHelper.GetBaseEntityTypeCode(poArguments.EntityTypeCode) != (int)EntityTypeCodeEnum.etcDocument)) {
                 return false;
             }
 
@@ -1058,7 +1058,7 @@ namespace renvevex
             string lsCollName = poArguments.DraftEntityTypeCodeName;
             string lsSchemaName = lsCollName.Replace(" ", "").ToLower();
             lsSchemaName = lsSchemaName.Replace("-", "_").ToLower();
-            if (((int)moddmsHelper.GetBaseEntityTypeCode(poArguments.EntityTypeCode) == (int)EntityTypeCodeEnum.etcDocument)) {
+            if ((moddmsHelper.GetBaseEntityTypeCode(poArguments.EntityTypeCode) == (int)EntityTypeCodeEnum.etcDocument)) {
                 lEntityType = EntityTypeEnum.etDocTypeDraftEntity;
             }
             else {
@@ -1221,7 +1221,7 @@ namespace renvevex
 
         private bool PublishDocTypeSystemRelationship(IPersistContext poPersistCtx, CLoadEntityInfo poArguments) {
             string lsRelId = string.Empty;
-            int iChildCount = (int)0;
+            int iChildCount = 0;
             DataRow[] aRows;
             var loSQLCommand = new CPassThroughQuery();
             poPersistCtx.BeginTrans();
@@ -1871,11 +1871,11 @@ namespace renvevex
                         loSB.Append(" BIT ");
                     }
 
-                    if (((int)poArguments.FieldAttributes(I) & (int)eFieldAttribute.dmsNOTNULL) == (int)eFieldAttribute.dmsNOTNULL) {
+                    if ((poArguments.FieldAttributes(I) & (int)eFieldAttribute.dmsNOTNULL) == (int)eFieldAttribute.dmsNOTNULL) {
                         loSB.Append(" NOT NULL ");
                     }
 
-                    if (((int)poArguments.FieldAttributes(I) & (int)eFieldAttribute.dmsPrimaryKey) == (int)eFieldAttribute.dmsPrimaryKey) {
+                    if ((poArguments.FieldAttributes(I) & (int)eFieldAttribute.dmsPrimaryKey) == (int)eFieldAttribute.dmsPrimaryKey) {
                         loSB.Append(" CONSTRAINT idx_" + poArguments.FieldName(I) + " PRIMARY KEY ");
                     }
 
@@ -1890,7 +1890,7 @@ namespace renvevex
             loSQLCommand.SQL = loSB.ToString();
             poPersistCtx.ExecuteNonQuery(loSQLCommand);
             for (int I = 0, loopTo1 = poArguments.FieldCount - 1; I <= loopTo1; I++) {
-                if (((int)poArguments.FieldAttributes(I) & (int)eFieldAttribute.dmsIndexed) == (int)eFieldAttribute.dmsIndexed) {
+                if ((poArguments.FieldAttributes(I) & (int)eFieldAttribute.dmsIndexed) == (int)eFieldAttribute.dmsIndexed) {
                     loSB = new StringBuilder(" CREATE INDEX idx_" + poArguments.FieldName(I) + " ON " + poArguments.TableName + "(" + poArguments.FieldName(I) + ")");
                     loSQLCommand.SQL = loSB.ToString();
                     poPersistCtx.ExecuteNonQuery(loSQLCommand);
@@ -1943,8 +1943,8 @@ namespace renvevex
         }
 
         private bool CheckInDocument(IPersistContext poPersistCtx, CCheckinDocumentArgs poArguments) {
-            int iMajorVersion = (int)0;
-            int iMinorVersion = (int)0;
+            int iMajorVersion = 0;
+            int iMinorVersion = 0;
             poPersistCtx.BeginTrans();
             var loSQLCommand = new CPassThroughQuery();
             if (poArguments.CreateNewVersion) {

@@ -232,7 +232,7 @@ namespace renvevex {
 
                         string oValue = moPersistCtx.ExecuteScalar(poQuery, AttributeValue);
 
-                        object oOriginalValue = (oFullTextParameter != null) ? (object) oFullTextParameter.Value : (object) oCondition.Value;
+                        object oOriginalValue = (oFullTextParameter != null) ? oFullTextParameter.Value : oCondition.Value;
                         if (oFullTextParameter != null) {
                             oFullTextParameter.Value = oValue;
                         }

@@ -214,7 +214,7 @@ namespace renvevex
                     return 0;
             }
 
-            poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+            poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             return 1;
         }
 
@@ -236,7 +236,7 @@ namespace renvevex
                 ActivateDeactivateFTSCatalog(poPersistCtx, poArguments.TableName, false);
             }
 
-            poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+            poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             functionReturnValue = 1;
 
             return functionReturnValue;
@@ -318,7 +318,7 @@ namespace renvevex
 
             // Commit happens once, after all rows, so either every privilege of this call is
             // stored or, if an insert throws, none is committed here.
-            poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+            poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             return functionReturnValue;
         }
 
@@ -407,7 +407,7 @@ namespace renvevex
             // rows tagged with that very code.
             if (poArguments.EntityTypeCode >= (int) (EntityTypeCodeEnum.deArbitraryCode))
             {
-                lBaseEntityTypeCode = (EntityTypeCodeEnum) (EntityTypeCodeEnum.deDocumentBaseEntityTypeCode);
+                lBaseEntityTypeCode = EntityTypeCodeEnum.deDocumentBaseEntityTypeCode;
             }
             else
             {
@@ -1254,12 +1254,12 @@ namespace renvevex
 
                 // Both copies commit together, so the target gets either all copied links or, when
                 // a statement throws, none committed by this call.
-                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+                poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             }
 				
             catch
             {
-                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransRollback));
+                poPersistCtx.EndTrans(TransactionEnum.tcTransRollback);
                 return false;
             }
 
@@ -1382,12 +1382,12 @@ namespace renvevex
 
                 // Document row and type-table row commit together, so a draft never exists here
                 // with only one of them.
-                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+                poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             }
 
             catch
             {
-                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransRollback));
+                poPersistCtx.EndTrans(TransactionEnum.tcTransRollback);
                 return false;
             }
 
@@ -1682,12 +1682,12 @@ namespace renvevex
                 poPersistCtx.ExecuteNonQuery((IQuery) (lpoQuery));
 
                 // Everything from the document row to the audit trail commits together.
-                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+                poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             }
 
             catch
             {
-                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransRollback));
+                poPersistCtx.EndTrans(TransactionEnum.tcTransRollback);
                 return false;
             }
 
@@ -1777,12 +1777,12 @@ namespace renvevex
 
                 // One commit covers every table, so a document is never left half moved by a
                 // successful call.
-                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+                poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             }
 
             catch
             {
-                poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransRollback));
+                poPersistCtx.EndTrans(TransactionEnum.tcTransRollback);
                 return false;
             }
 
@@ -2577,7 +2577,7 @@ namespace renvevex
 
             // The commit is reached only after every relationship call returned; an exception
             // earlier leaves the method before this point.
-            poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+            poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             return true;
         }
 
@@ -2827,7 +2827,7 @@ namespace renvevex
 
             // As in the document-type version, the commit is reached only after every relationship
             // call returned.
-            poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+            poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             return true;
         }
 
@@ -2998,7 +2998,7 @@ namespace renvevex
             }
 
             // All inserted field rows commit together.
-            poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+            poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             return true;
         }
 
@@ -3105,7 +3105,7 @@ namespace renvevex
                 }
             }
 
-            poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+            poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             return true;
         }
 
@@ -3248,7 +3248,7 @@ namespace renvevex
             // commit and returned after it.
             bool lbReturn = poPersistCtx.ExecuteNonQuery((IQuery) (lpoQuery)) != 0;
 
-            poPersistCtx.EndTrans((TransactionEnum) (TransactionEnum.tcTransCommit));
+            poPersistCtx.EndTrans(TransactionEnum.tcTransCommit);
             return lbReturn;
         }
 

@@ -787,7 +787,7 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
 
             //tblEntityTagLink       
 
-            oQuery.SQL = "SELECT EntityObjectIDName,TagID FROM tblEntityTagLink WHERE tblEntityTagLink.BaseEntityTypeCode = " + ((int)(baseEntityTypeFrom)).ToString() + " AND tblEntityTagLink.EntityObjectID = " + poArguments.CopyFromEntityID.ToString();
+            oQuery.SQL = "SELECT EntityObjectIDName,TagID FROM tblEntityTagLink WHERE tblEntityTagLink.BaseEntityTypeCode = " + baseEntityTypeFrom.ToString() + " AND tblEntityTagLink.EntityObjectID = " + poArguments.CopyFromEntityID.ToString();
             DataTable odt = poPersistCtx.Execute(oQuery);
 
             if ((odt != null) && (odt.Rows.Count > 0))
@@ -796,7 +796,7 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
                 {
                     existingLinkID = oValueGen.GetNextID(poPersistCtx, 21);
                     oQuery.SQL = " INSERT INTO tblEntityTagLink (EntityTagLinkID,BaseEntityTypeCode,EntityTypeCode,EntityObjectID,EntityObjectIDName,TagID,CreatorID,CreatedDate,ModifiedDate) VALUES (";
-                    oQuery.SQL += existingLinkID + "," + ((int)(baseEntityTypeTo)).ToString() + "," + poArguments.CopyToEntityTypecode.ToString() + "," + poArguments.CopyToEntityID.ToString();
+                    oQuery.SQL += existingLinkID + "," + baseEntityTypeTo.ToString() + "," + poArguments.CopyToEntityTypecode.ToString() + "," + poArguments.CopyToEntityID.ToString();
                     oQuery.SQL += "," + poPersistCtx.Adaptor().DBStringW(Convert.ToString(dr["EntityObjectIDName"]), false, 255) + "," + Convert.ToString(dr["TagID"]) + "," + poPersistCtx.UserAuditID.ToString() + "," + currentDate + "," + currentDate + ")";
                     poPersistCtx.ExecuteNonQuery(oQuery);
                 }

@@ -98,7 +98,7 @@ namespace renvevex
             // are read; at 3 the test fails, the index becomes -1 and MoveNext returns false.
             if (mrsPrivilege != null && mrsPrivilege.Rows.Count >= miIndex + 1)
             {
-                CPrivilege loCurrent = (CPrivilege)moPrivilage;
+                CPrivilege loCurrent = moPrivilage;
                 moLoadArgument.Fields = mrsPrivilege.Rows[miIndex];
                 ((ISerializable)loCurrent).Deserialize(moLoadArgument);
                 miIndex++;
@@ -207,7 +207,7 @@ namespace renvevex
             loArgument.Fields = lrsFields;
             ((ISerializable)loCurrent).Deserialize(loArgument);
 
-            return (CPrivilege)loCurrent;
+            return loCurrent;
         }
 
         public CPrivilege Item(string psIndexKey)
@@ -234,7 +234,7 @@ namespace renvevex
                     loArgument.Cache = mbCacheObject;
                     loArgument.ObjectSpaceID = this.msObjectSpaceID;
 
-                    loArgument.Fields = (DataRow)lrsRow[0];
+                    loArgument.Fields = lrsRow[0];
                     loCurrent.Deserialize(loArgument);
                     //--------------------------------------//
                 }

@@ -692,7 +692,7 @@ namespace renvevex
 			loQuery = new CPassThroughQuery();
 			// One timestamp is used for both CreatedDate and ModifiedDate, so a newly inserted row
 			// holds equal values in the two columns.
-			ltCreatedDateOnSave = (DateTime)modDateTime.UTCNow();
+			ltCreatedDateOnSave = modDateTime.UTCNow();
 
 			CAutoValueGenerator loAutoValGen = new CAutoValueGenerator();
 			loNextID = loAutoValGen.GetNextID(moPersistCtx, 62);
@@ -734,8 +734,8 @@ namespace renvevex
 				// loNextID is the text returned by GetNextID. Parsing it gives the same number
 				// that went into the SQL.
 				mlOID = Convert.ToInt32(loNextID);
-				mtCreatedDate = (DateTime)ltCreatedDateOnSave;
-				mtModifiedDate = (DateTime)ltCreatedDateOnSave;
+				mtCreatedDate = ltCreatedDateOnSave;
+				mtModifiedDate = ltCreatedDateOnSave;
 				moCreator.ID = moPersistCtx.UserAuditID;
 				moCreator.Name = moPersistCtx.UserName;
 				moOwner.ID = moPersistCtx.UserID;
@@ -782,7 +782,7 @@ namespace renvevex
 
 			// The save time is captured before the SQL is built, so the same value goes into the
 			// row and, on success, into mtModifiedDate.
-			ltModifiedDateOnSave = (DateTime)modDateTime.UTCNow();
+			ltModifiedDateOnSave = modDateTime.UTCNow();
 			loQuery = new CPassThroughQuery();
             string lsSQL = " UPDATE tblRecordSeries SET ModifiedDate = " + (moPersistCtx.Adaptor().DBDateTime(ltModifiedDateOnSave)) + ",ModifiedByUserID = " + moPersistCtx.UserAuditID + ",Name = " + moPersistCtx.Adaptor().DBStringW(msName, false, 255) + ",Status = " + (Status.Value).ToString()
                 + ",ArchivedOn = " + moPersistCtx.Adaptor().DBDateTime(mtArchivedOn);
@@ -813,7 +813,7 @@ namespace renvevex
 
 			if (moPersistCtx.ExecuteNonQuery(loQuery) > 0)
 			{
-				mtModifiedDate = (DateTime)ltModifiedDateOnSave;
+				mtModifiedDate = ltModifiedDateOnSave;
 				moModifiedBy.ID = moPersistCtx.UserAuditID;
 				moModifiedBy.Name = moPersistCtx.UserName;
 			

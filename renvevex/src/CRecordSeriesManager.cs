@@ -57,7 +57,7 @@ namespace renvevex
       {
         modAuditTrail.AuditEvent(this.moDB, ((int)EventEnum.eRecordSeriesDeleted).ToString(), EventGroupEnum.egDelete, ((int)EntityTypeEnum.enRecordSeries), poRecordSeries.EntityID,
             EventResultEnum.erPermissionDenied, poRecordSeries.EntityIDName);
-        modErrorHandling.RaiseError(((int)ErrorCodes.cnPermissionDenied), "CRecordSeriesManager:DeleteRecordSeries");
+        modErrorHandling.RaiseError(ErrorCodes.cnPermissionDenied, "CRecordSeriesManager:DeleteRecordSeries");
         return lbRtn;
       }
       if (poRecordSeries.EntityTypeCode != (int)EntityTypeEnum.enRecordSeries)
@@ -95,7 +95,7 @@ namespace renvevex
       {
         if (lobjAuthorizationMgr.AllowAccessEx(this.moDB.Session.WhoAmI, lObjRSEntity, PrivilegeGroupEnum.pAdd) == PrivilegeValueEnum.pvDenied)
         {
-          modErrorHandling.RaiseError(((int)ErrorCodes.cnNoAccessAddDelta), "CRecordSeriesManager:SaveRecordSeries");
+          modErrorHandling.RaiseError(ErrorCodes.cnNoAccessAddDelta, "CRecordSeriesManager:SaveRecordSeries");
           return 0;
         }
         lObjPersistData.PersistContext = ((IPersistContext)this.moDB);
@@ -108,7 +108,7 @@ namespace renvevex
         if (lobjAuthorizationMgr.AllowAccessEx(this.moDB.Session.WhoAmI, lObjRSEntity, PrivilegeGroupEnum.pModify) == PrivilegeValueEnum.pvDenied)
         {
           modAuditTrail.AuditEvent(this.moDB, ((int)EventEnum.eRecordSeriesModified).ToString(), EventGroupEnum.egModify, ((int)EntityTypeEnum.enRecordSeries), Convert.ToInt32(lObjPersistData.ID), EventResultEnum.erPermissionDenied, poRecordSeries.Name);
-          modErrorHandling.RaiseError(((int)ErrorCodes.cnNoAccessModify), "CRecordSeriesManager:SaveRecordSeries");
+          modErrorHandling.RaiseError(ErrorCodes.cnNoAccessModify, "CRecordSeriesManager:SaveRecordSeries");
           return 0;
         }
         lObjPersistData.Update(true);

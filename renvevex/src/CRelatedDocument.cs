@@ -443,7 +443,7 @@ namespace renvevex
 
 				// The schema entity for the parent's type code must carry the lmAssociatedDocument
 				// link mask; otherwise error 8223 is raised, naming that entity.
-				oEntity = (CEntity)((IDB)moPersistCtx).Schema.Entities.GetEntityByTypeCode(moDataListItem.EntityTypeCode);
+				oEntity = ((IDB)moPersistCtx).Schema.Entities.GetEntityByTypeCode(moDataListItem.EntityTypeCode);
 				if (oEntity.IsLinked (AssociatedEntityLinkMaskEnum.lmAssociatedDocument) == false)
 				{
 					modErrorHandling.RaiseError(8223, "CRelatedDocument:IPersistData_Validate", oEntity.Name);

@@ -206,7 +206,7 @@ namespace renvevex
         /// </summary>
         void IObjectRepository.Init(IPersistContext poPersistContext, DependencyTypeEnum peDependencyType, int piReferenceID, bool pbCacheObject, string psObjectSpaceID)
         {
-            moPersistCtx = (IPersistContext)poPersistContext;
+            moPersistCtx = poPersistContext;
             moReportListItem.PersistContext = moPersistCtx;
             meDependencyType = peDependencyType;
             mlReferenceID = piReferenceID;
@@ -294,7 +294,7 @@ namespace renvevex
             if (mrsReportList != null && mrsReportList.Rows.Count >= miIndex + 1)
             {
                 IPersistData oPersistData = moReportListItem;
-                moLoadArgument.Fields = (DataRow)mrsReportList.Rows[miIndex];
+                moLoadArgument.Fields = mrsReportList.Rows[miIndex];
                 // The item is not recreated, so a caller still holding an earlier Current sees its
                 // fields replaced.
                 oPersistData.Load(moLoadArgument);
@@ -799,7 +799,7 @@ namespace renvevex
             }
             set
             {
-                moPersistCtx = (IPersistContext)value;
+                moPersistCtx = value;
             }
         }
 

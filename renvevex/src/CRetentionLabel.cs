@@ -450,9 +450,9 @@ namespace renvevex
         /// </summary>
         private void UpdateDisposalPolicyObject()
         {
-            CLoadUpdateDisposalPolicyObj loDisposalPolicyArgs = (CLoadUpdateDisposalPolicyObj)moCurrentDisposalPolicy;
+            CLoadUpdateDisposalPolicyObj loDisposalPolicyArgs = moCurrentDisposalPolicy;
             ((IPersistData) (this.moDisposalPolicy)).Load(loDisposalPolicyArgs);
-            moCurrentDisposalPolicy = (CLoadUpdateDisposalPolicyObj)loDisposalPolicyArgs;
+            moCurrentDisposalPolicy = loDisposalPolicyArgs;
         }
 
         private void TakeDisposalPolicySnapshot()
@@ -758,7 +758,7 @@ namespace renvevex
                     moDisposalPolicy = new CRLPerdefinedDisposal();
                 }
 
-                ((IPersistData)moDisposalPolicy).Load((dmsHelper.IArguments)(CLoadFromDataset)loDataSetArgs);
+                ((IPersistData)moDisposalPolicy).Load((dmsHelper.IArguments)loDataSetArgs);
                 // Records the freshly loaded trigger and job metadata IDs so Update can later tell
                 // whether the disposal type or trigger has changed.
                 TakeDisposalPolicySnapshot();
@@ -807,7 +807,7 @@ namespace renvevex
 
                 if (moDisposalPolicy != null)
                 {
-                    ((IPersistData)moDisposalPolicy).Load((dmsHelper.IArguments)(CLoadPublishArgs)loPublishArgs);
+                    ((IPersistData)moDisposalPolicy).Load((dmsHelper.IArguments)loPublishArgs);
                 }
             }
             else if (poArgument is CLoadReactivateArgs)

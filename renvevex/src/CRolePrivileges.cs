@@ -28,7 +28,7 @@ namespace renvevex
 			{
 				Load(); 
 			}
-			return moddmsHelper.CheckIfObjectExists((System.Int32) piIndexKey, mrsRolePrivilege, ErrorModeEnum.IgnoreAndContinue); 
+			return moddmsHelper.CheckIfObjectExists(piIndexKey, mrsRolePrivilege, ErrorModeEnum.IgnoreAndContinue); 
 		}
 		public bool Exist(string psIndexKey)
 		{
@@ -36,7 +36,7 @@ namespace renvevex
 			{
 				Load(); 
 			}
-			return moddmsHelper.CheckIfObjectExists((string) "RolePrivilegeLinkID = %0", psIndexKey, mrsRolePrivilege, ErrorModeEnum.IgnoreAndContinue); 
+			return moddmsHelper.CheckIfObjectExists("RolePrivilegeLinkID = %0", psIndexKey, mrsRolePrivilege, ErrorModeEnum.IgnoreAndContinue); 
 		}
 
 		public CRolePrivilege Item(int piIndexKey)
@@ -62,7 +62,7 @@ namespace renvevex
 				return null; 
 			}
 
-			drRow = (DataRow) mrsRolePrivilege.Rows[piIndexKey];
+			drRow = mrsRolePrivilege.Rows[piIndexKey];
 
 			oDatasetLoadArg = new CLoadFromDataset();
 			oRolePriv = new CRolePrivilege();
@@ -94,7 +94,7 @@ namespace renvevex
 			{
 				// The key is quoted into the DataTable filter expression and converted to the
 				// link ID's type; only the first matching row is used.
-				drRow = (DataRow[]) mrsRolePrivilege.Select("RolePrivilegeLinkID = '" + psIndexKey.Replace("'", "''") + "'"); 
+				drRow = mrsRolePrivilege.Select("RolePrivilegeLinkID = '" + psIndexKey.Replace("'", "''") + "'"); 
 				if (!(drRow == null) && drRow.Length > 0)
 				{
 					oDatasetLoadArg = new CLoadFromDataset();
@@ -230,7 +230,7 @@ namespace renvevex
 				// Loads row miIndex and then advances, so miIndex always names the next unread
 				// row. On a 2-row table the first two calls load rows 0 and 1, and the third
 				// returns false.
-				moLoadArgument.Fields = (DataRow) mrsRolePrivilege.Rows[miIndex];
+				moLoadArgument.Fields = mrsRolePrivilege.Rows[miIndex];
 				oRolePriv.Load(moLoadArgument);
 				miIndex++;
 			}

@@ -25,7 +25,7 @@ namespace renvevex
 			{
 				Load(); 
 			}
-			return moddmsHelper.CheckIfObjectExists((System.Int32) piIndexKey, mrsRoles, ErrorModeEnum.IgnoreAndContinue); 
+			return moddmsHelper.CheckIfObjectExists(piIndexKey, mrsRoles, ErrorModeEnum.IgnoreAndContinue); 
 		}
 		public bool Exist(string psIndexKey)
 		{
@@ -35,7 +35,7 @@ namespace renvevex
 			}
 			// The key is handed to the helper with a "%0" filter template rather than joined into
 			// the filter here.
-			return moddmsHelper.CheckIfObjectExists((string) "RoleID = %0", psIndexKey, mrsRoles, ErrorModeEnum.IgnoreAndContinue); 
+			return moddmsHelper.CheckIfObjectExists("RoleID = %0", psIndexKey, mrsRoles, ErrorModeEnum.IgnoreAndContinue); 
 		}
 
 		public CRole Item(int piIndexKey)
@@ -61,7 +61,7 @@ namespace renvevex
 				return null; 
 			}
 
-			drRow = (DataRow) mrsRoles.Rows[piIndexKey];
+			drRow = mrsRoles.Rows[piIndexKey];
 
 			oDatasetLoadArg = new CLoadFromDataset();
 			oRole = new CRole();
@@ -90,7 +90,7 @@ namespace renvevex
 			{
 				// The key is quoted into the DataTable filter expression and converted to the type
 				// of RoleID; only the first matching row is used.
-				drRow = (DataRow[]) mrsRoles.Select("RoleID = '" + psIndexKey.Replace("'", "''") + "'"); 
+				drRow = mrsRoles.Select("RoleID = '" + psIndexKey.Replace("'", "''") + "'"); 
 				if (!(drRow == null) && drRow.Length > 0)
 				{
 					oDatasetLoadArg = new CLoadFromDataset();
@@ -221,7 +221,7 @@ namespace renvevex
 				IPersistData oRole = moRole;
 				// Loads the row at miIndex into the shared object and then advances, so after a
 				// successful call miIndex names the next unread row.
-				moLoadArgument.Fields = (DataRow) mrsRoles.Rows[miIndex];
+				moLoadArgument.Fields = mrsRoles.Rows[miIndex];
 				oRole.Load(moLoadArgument);
 				miIndex++;
 			}

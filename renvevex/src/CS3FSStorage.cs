@@ -66,7 +66,7 @@ namespace renvevex
 				// "docs/" with root "a/b" becomes "docs/a/b", which is stored as bucket "docs" and
 				// root "a/b". A value holding a slash, such as "docs/x", puts "x" in front of the
 				// root.
-				SetPath(basFileManagement.StripPathSeperatorFromRight((string)value, (string)PATH_SEPERATOR)
+				SetPath(basFileManagement.StripPathSeperatorFromRight(value, PATH_SEPERATOR)
 					+ PATH_SEPERATOR + moProperties.GetValue("rootdirectory"));
 			}
 		}
@@ -79,8 +79,8 @@ namespace renvevex
 			get { return moProperties.GetValue("rootdirectory"); }
 			set
 			{
-				value = basFileManagement.StripPathSeperatorFromRight((string)value, (string)PATH_SEPERATOR);
-				if (System.Text.RegularExpressions.Regex.IsMatch((string)value, "^/+"))
+				value = basFileManagement.StripPathSeperatorFromRight(value, PATH_SEPERATOR);
+				if (System.Text.RegularExpressions.Regex.IsMatch(value, "^/+"))
 				{
 					value = value.TrimStart('/');
 				}
@@ -131,7 +131,7 @@ namespace renvevex
 		public string Path
 		{
 			get { return GetPath(); }
-			set { SetPath(basFileManagement.StripPathSeperatorFromRight((string)value, (string)PATH_SEPERATOR)); }
+			set { SetPath(basFileManagement.StripPathSeperatorFromRight(value, PATH_SEPERATOR)); }
 		}
 
 		/// <summary>
@@ -168,7 +168,7 @@ namespace renvevex
 		string IStorageLocation.Path
 		{
 			get { return GetPath(); }
-			set { SetPath(basFileManagement.StripPathSeperatorFromRight((string)value, (string)PATH_SEPERATOR)); }
+			set { SetPath(basFileManagement.StripPathSeperatorFromRight(value, PATH_SEPERATOR)); }
 		}
 		
 		/// <summary>
@@ -274,7 +274,7 @@ namespace renvevex
 				CLoadIDArg oLoadArg = (CLoadIDArg) poArgument;
 				// A CLoadIDArg carries a path, which goes through SetPath just as the Path setter
 				// does; other argument types are ignored.
-				string sID = basFileManagement.StripPathSeperatorFromRight((string)(oLoadArg.ID), (string)PATH_SEPERATOR);
+				string sID = basFileManagement.StripPathSeperatorFromRight(oLoadArg.ID, PATH_SEPERATOR);
 				
 				SetPath(sID);
 				return;
@@ -289,18 +289,18 @@ namespace renvevex
 			DbGenericEncoder oEncoder = new DbGenericEncoder();
 			string sXML = string.Empty;
 			sXML += "<storagelocation>";
-			sXML = sXML + "<devicetype>" + oEncoder.XmlEncodeString((string) msDeviceType) + "</devicetype>";
-			sXML = sXML + "<devicelabel>" + oEncoder.XmlEncodeString((string) msDeviceLabel) + "</devicelabel>";
+			sXML = sXML + "<devicetype>" + oEncoder.XmlEncodeString(msDeviceType) + "</devicetype>";
+			sXML = sXML + "<devicelabel>" + oEncoder.XmlEncodeString(msDeviceLabel) + "</devicelabel>";
 			// basedir is built from the bag's bucket and root, so it always agrees with the
 			// property bag that follows it.
-			sXML = sXML + "<basedir>" + oEncoder.XmlEncodeString((string) GetPath()) + "</basedir>";
+			sXML = sXML + "<basedir>" + oEncoder.XmlEncodeString(GetPath()) + "</basedir>";
 			string x = ((IXMLSerializer) moProperties).Serialize();
 			
 			// An empty bag serialization is replaced by an empty propertybag element, so the outer
 			// element keeps the same shape.
 			if (string.IsNullOrEmpty(x))
 			{
-				sXML += (string)("<propertybag />");
+				sXML += "<propertybag />";
 			}
 			else
 			{

@@ -99,7 +99,7 @@ namespace renvevex
 			}
 			if (poJob is CEntityProxy)
 			{
-				loPersist = (IPersistData) ((CEntityProxy) poJob).GetEntity((CMasterDB)moMasterDB);
+				loPersist = (IPersistData) ((CEntityProxy) poJob).GetEntity(moMasterDB);
 			}
 			else if( poJob is CJob )
 			{
@@ -194,7 +194,7 @@ namespace renvevex
             }
             if ( poJobMetadata is CEntityProxy)
 			{
-                loPersist = (IPersistData) ((CEntityProxy) poJobMetadata ).GetEntity((CMasterDB)moMasterDB);
+                loPersist = (IPersistData) ((CEntityProxy) poJobMetadata ).GetEntity(moMasterDB);
 			}
 			else if( poJobMetadata is CJobMetadata )
 			{
@@ -286,7 +286,7 @@ namespace renvevex
 			}
 			if (poSchedule is CEntityProxy)
 			{
-                loPersist = (IPersistData) ((CEntityProxy) poSchedule ).GetEntity((CMasterDB)moMasterDB);
+                loPersist = (IPersistData) ((CEntityProxy) poSchedule ).GetEntity(moMasterDB);
 			}
 			else if( poSchedule is CSchedule )
 			{
@@ -771,7 +771,7 @@ namespace renvevex
 						// the month's first day.
 						if((loSchedule.DaysOfOccurence & ((int)Math.Pow(2, ltAdjStartDate.Day) - 1 != 0 ? -1 : 0) & (ltAdjStartDate > loSchedule.ScheduleStartDate ? -1 : 0) & (ltAdjStartDate > ltAdjBeginDate ? -1 : 0)) != 0)
 						{
-							lnDay = (int)ltAdjStartDate.Day - 1;
+							lnDay = ltAdjStartDate.Day - 1;
 							lnWeekPowBackup = lnDay;
 							ltAdjBeginDate = ltAdjBeginDate.AddDays(lnWeekPowBackup);
 							lnWeekPowBackup = 0;
@@ -823,7 +823,7 @@ namespace renvevex
 						}
 						if((loSchedule.DaysOfOccurence & ((int)Math.Pow(2, ltAdjStartDate.Day) - 1 != 0 ? -1 : 0) & (ltAdjStartDate > loSchedule.ScheduleStartDate ? -1 : 0) & (ltAdjStartDate > ltAdjBeginDate ? -1 : 0)) != 0)
 						{
-							lnDay = (int)ltAdjStartDate.Day - 1;
+							lnDay = ltAdjStartDate.Day - 1;
 							lnWeekPowBackup = lnDay;
 							ltAdjBeginDate = ltAdjBeginDate.AddDays(lnWeekPowBackup);
 							lnWeekPowBackup = 0;

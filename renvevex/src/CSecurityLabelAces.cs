@@ -85,7 +85,7 @@ namespace renvevex
             ((IPersistData)loAce).Load(loArgument);
 
             // Exception. Cannot simply return IPersistData object due to CRosterVisitors property for Pub/DL needs it.
-            return (CSecurityLabelAce)loAce;
+            return loAce;
         }
         /// <summary>
         /// Matches rows with a DataTable filter expression built from the key, and returns null

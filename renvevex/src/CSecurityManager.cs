@@ -83,7 +83,7 @@ namespace renvevex
 
             ////bind it to the repository
             CPrivileges oPrivileges = new CPrivileges();
-            ((IObjectRepository)oPrivileges).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oPrivileges).Init(this.moPersistCtx);
             ((IObjectRepository)oPrivileges).Filter = oQuery;
             return oPrivileges;
         }//eo SystemPrivileges
@@ -110,7 +110,7 @@ namespace renvevex
 
             ////bind it to the repository
             CPrivileges oPrivileges = new CPrivileges();
-            ((IObjectRepository)oPrivileges).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oPrivileges).Init(this.moPersistCtx);
             ((IObjectRepository)oPrivileges).Filter = oQuery;
             return oPrivileges;
         }//eo CoreEntityPrivileges
@@ -136,7 +136,7 @@ namespace renvevex
 
             ////bind it to the repository
             CPrivileges oPrivileges = new CPrivileges();
-            ((IObjectRepository)oPrivileges).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oPrivileges).Init(this.moPersistCtx);
             ((IObjectRepository)oPrivileges).Filter = oQuery;
             return oPrivileges;
         }//eo SecureEntityPrivileges
@@ -166,7 +166,7 @@ namespace renvevex
             }
 
             CSecureEntities oSecureEntities = new CSecureEntities();
-            ((IObjectRepository)oSecureEntities).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oSecureEntities).Init(this.moPersistCtx);
             ((IObjectRepository)oSecureEntities).Filter = oQuery;
             return oSecureEntities;
         }//eo SecureCustomEntities
@@ -186,7 +186,7 @@ namespace renvevex
             
 
             CSecureEntities oSecureEntities = new CSecureEntities();
-            ((IObjectRepository)oSecureEntities).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oSecureEntities).Init(this.moPersistCtx);
             ((IObjectRepository)oSecureEntities).Filter = oQuery;
             return oSecureEntities;
         }//eo SecureCoreEntities
@@ -199,7 +199,7 @@ namespace renvevex
         {
             CSecureEntity rObject = null;
             CSecureEntities oObjects = new CSecureEntities();
-            ((IObjectRepository)oObjects).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oObjects).Init(this.moPersistCtx);
             // QueryByIDEx builds the key filter from the ID text, the table name and the key
             // column; the other single-row lookups by ID use the same helper.
             ((IObjectRepository)oObjects).Filter = moddmsHelper.QueryByIDEx((IDB)this.moPersistCtx, plSecureEntityID.ToString(), "tblSecureEntity", "SecureEntityID");
@@ -219,7 +219,7 @@ namespace renvevex
         {
             CSecureEntity rObject = null;
             CSecureEntities oObjects = new CSecureEntities();
-            ((IObjectRepository)oObjects).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oObjects).Init(this.moPersistCtx);
 
             CQuery myQuery = new CQuery();
             myQuery.EntityName = "tblSecureEntity";
@@ -423,7 +423,7 @@ namespace renvevex
         {
             CRolePrivilege rObject = null;
             CRolePrivileges oObjects = new CRolePrivileges();
-            ((IObjectRepository)oObjects).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oObjects).Init(this.moPersistCtx);
             ((IObjectRepository)oObjects).Filter = moddmsHelper.QueryByIDEx((IDB)this.moPersistCtx, plRolePrivilegeID.ToString(), "tblRolePrivilegeLink", "RolePrivilegeLinkID");
             if (oObjects.Count > 0)
             {
@@ -452,7 +452,7 @@ namespace renvevex
             oQuery.Criteria.Conditions.Add(moddmsHelper.AddCondition("RoleID", ConditionOperatorEnum.dcoEqualto, poRole.ID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftInteger));
 
             CRolePrivileges oRolePrivileges = new CRolePrivileges();
-            ((IObjectRepository)oRolePrivileges).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oRolePrivileges).Init(this.moPersistCtx);
             ((IObjectRepository)oRolePrivileges).Filter = oQuery;
             return oRolePrivileges;
 
@@ -465,7 +465,7 @@ namespace renvevex
         {
             //bind it to the repository
             CSecurityLabels oSecurityLabels = new CSecurityLabels();
-            ((IObjectRepository)oSecurityLabels).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oSecurityLabels).Init(this.moPersistCtx);
             ((IObjectRepository)oSecurityLabels).Filter = poQuery;
             return oSecurityLabels;
         }//eo BulkRetriveSecurityLabels
@@ -477,7 +477,7 @@ namespace renvevex
         {
             CSecurityLabel rObject = null;
             CSecurityLabels oObjects = new CSecurityLabels();
-            ((IObjectRepository)oObjects).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oObjects).Init(this.moPersistCtx);
             ((IObjectRepository)oObjects).Filter = moddmsHelper.QueryByIDEx((IDB)this.moPersistCtx, plSecurityLabelID.ToString(), "tblSecurityLabel", "SecurityLabelID");
             if (oObjects.Count > 0)
             {
@@ -1078,7 +1078,7 @@ namespace renvevex
             {
                 // Proxies load from poDB, the same database the ACE retrieval methods below bind
                 // to.
-                loData = (IPersistData)((CEntityProxy)poAce).GetEntity((IDB)poDB);
+                loData = (IPersistData)((CEntityProxy)poAce).GetEntity(poDB);
             }
             else if (poAce is CEntityAccessAce)
             {
@@ -1193,7 +1193,7 @@ namespace renvevex
             }
             else if (poAce is CEntityProxy)
             {
-                loData = (IPersistData)((CEntityProxy)poAce).GetEntity((IDB)poDB);
+                loData = (IPersistData)((CEntityProxy)poAce).GetEntity(poDB);
             }
             else if (poAce is CEntityAccessAce)
             {
@@ -1658,7 +1658,7 @@ namespace renvevex
         {
             CSecurityLabelAce rObject = null;
             CSecurityLabelAces oAces = new CSecurityLabelAces();
-            ((IObjectRepository)oAces).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oAces).Init(this.moPersistCtx);
 
             //build the query
             CPassThroughQuery oQuery = new CPassThroughQuery();
@@ -1686,7 +1686,7 @@ namespace renvevex
         {
             //bind it to the repository
             CSecurityLabelAces oAces = new CSecurityLabelAces();
-            ((IObjectRepository)oAces).Init((IPersistContext)this.moPersistCtx);
+            ((IObjectRepository)oAces).Init(this.moPersistCtx);
 
             //build the query
             CPassThroughQuery oQuery = new CPassThroughQuery();

@@ -334,7 +334,7 @@ namespace renvevex
 			lozLoadTicketArgs.TicketRenewedOn = lozLoginSession.RenewedOn;
 			lozLoadTicketArgs.AccessType = moddmsHelper.GetAllocatedAccessType(lozLoginSession.AllotedLicenseType);
 			lozLoadTicketArgs.ServiceTicket = lsServiceTicket;
-			((ISerializable) lozTicket).Deserialize(lozLoadTicketArgs);
+			lozTicket.Deserialize(lozLoadTicketArgs);
 			lozPolicyService.StopService();
 			//Load the session context object
 			lozLoadSessionArgs = new CLoadSessionArgs();

@@ -155,12 +155,12 @@ namespace renvevex
 
 		int IEntity.MajorVersion
 		{
-			get { return ((int)0); }
+			get { return 0; }
 		}
 
 		int IEntity.MinorVersion
 		{
-			get { return ((int)0); }
+			get { return 0; }
 		}
 		#endregion
 		#region IPersistData Members

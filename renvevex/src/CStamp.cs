@@ -234,49 +234,49 @@ namespace renvevex
 		{
 			get
 			{
-				return (int) (miOID);
+				return miOID;
 			}
 		}
 		string IEntity.EntityIDName
 		{
 			get
 			{
-				return (string) (msStampLabel);
+				return msStampLabel;
 			}
 		}
 		int IEntity.EntityTypeCode
 		{
 			get
 			{
-				return (int) (Convert.ToInt32(SchemaEntityTypeEnum.etStamp));
+				return Convert.ToInt32(SchemaEntityTypeEnum.etStamp);
 			}
 		}
 		string IEntity.EntityTypeName
 		{
 			get
 			{
-				return (string) (String.Empty);
+				return String.Empty;
 			}
 		}
 		int IEntity.MajorVersion
 		{
 			get
 			{
-				return (int) (0);
+				return 0;
 			}
 		}
 		int IEntity.MinorVersion
 		{
 			get
 			{
-				return (int) (0);
+				return 0;
 			}
 		}
 		string IPersistData.ID
 		{
 			get
 			{
-				return (string) (miOID.ToString());
+				return miOID.ToString();
 			}
 		}
 		int IPersistData.IsDirty
@@ -287,16 +287,16 @@ namespace renvevex
 				// compare the result with 0.
 				if ((meEditFlag & StampObjEditFlags.efIsDirty) != StampObjEditFlags.efIsDirty)
 				{
-					return (int) (0);
+					return 0;
 				}
-				return (int) (-1);
+				return -1;
 			}
 		}
 		IPersistContext IPersistData.PersistContext
 		{
 			get
 			{
-				return (IPersistContext) (moPersistCtx);
+				return moPersistCtx;
 			}
 			set
 			{
@@ -307,7 +307,7 @@ namespace renvevex
 		{
 			get
 			{
-				return (ObjectStatus) (meObjectStatus);
+				return meObjectStatus;
 			}
 		}
 		void IPersistData.ResetDirty()
@@ -442,26 +442,26 @@ namespace renvevex
 			{
 				CLoadFromDataset loLoadArgument = (CLoadFromDataset) poArgument;
 				DataRow lrsFields = loLoadArgument.Fields;
-				miOID = Convert.ToInt32(lrsFields[(string) "StampID"]);
-				msStampLabel = Convert.ToString( lrsFields[(string) "StampLabel"]);
-				mbIsSystemDefined = Convert.ToBoolean(lrsFields[(string) "IsSystemDefined"]);
-				mlEditMask = Convert.ToInt32(lrsFields[(string) "EditMask"]);
-				miSDID = Convert.ToInt32(Convert.ToString( lrsFields[(string) "SDID"]));
+				miOID = Convert.ToInt32(lrsFields["StampID"]);
+				msStampLabel = Convert.ToString( lrsFields["StampLabel"]);
+				mbIsSystemDefined = Convert.ToBoolean(lrsFields["IsSystemDefined"]);
+				mlEditMask = Convert.ToInt32(lrsFields["EditMask"]);
+				miSDID = Convert.ToInt32(Convert.ToString( lrsFields["SDID"]));
 				if (moOwner == null)
 				{
 					moOwner = new CSecurityObjectProxy();
 				}
-				moOwner.ID = Convert.ToInt32(lrsFields[(string) "OwnerID"]);
-				moCreator.ID = Convert.ToInt32(lrsFields[(string) "CreatorId"]);
-				moOwningGroup.ID = Convert.ToInt32(lrsFields[(string) "OwningGroupID"]);
-				moModifiedBy.ID = Convert.ToInt32(lrsFields[(string) "ModifiedByUserID"]);
-				moOwner.Name = Convert.ToString( lrsFields[(string) "OwnerIDName"]);
-				moCreator.Name = Convert.ToString( lrsFields[(string) "CreatorIDName"]);
-				moOwningGroup.Name = Convert.ToString( lrsFields[(string) "OwningGroupIDName"]);
-				moModifiedBy.Name = Convert.ToString( lrsFields[(string) "ModifiedByUserIDName"]);
+				moOwner.ID = Convert.ToInt32(lrsFields["OwnerID"]);
+				moCreator.ID = Convert.ToInt32(lrsFields["CreatorId"]);
+				moOwningGroup.ID = Convert.ToInt32(lrsFields["OwningGroupID"]);
+				moModifiedBy.ID = Convert.ToInt32(lrsFields["ModifiedByUserID"]);
+				moOwner.Name = Convert.ToString( lrsFields["OwnerIDName"]);
+				moCreator.Name = Convert.ToString( lrsFields["CreatorIDName"]);
+				moOwningGroup.Name = Convert.ToString( lrsFields["OwningGroupIDName"]);
+				moModifiedBy.Name = Convert.ToString( lrsFields["ModifiedByUserIDName"]);
 				// A DBNull label ID drops the proxy. Otherwise an existing proxy is reused and
 				// only its ID and name are replaced.
-				if (lrsFields[(string) "SecurityLabelID"] != DBNull.Value)
+				if (lrsFields["SecurityLabelID"] != DBNull.Value)
 				{
 					if (moSecurityLabel == null)
 					{
@@ -475,9 +475,9 @@ namespace renvevex
 				{
 					moSecurityLabel = null;
 				}
-				mdtCreatedDate = Convert.ToDateTime(lrsFields[(string) "CreatedDate"]);
-				mdtModifiedDate = Convert.ToDateTime(lrsFields[(string) "ModifiedDate"]);
-				meStampType = (StampTypeEnum) (Convert.ToInt32(lrsFields[(string) "StampTypeMask"]));
+				mdtCreatedDate = Convert.ToDateTime(lrsFields["CreatedDate"]);
+				mdtModifiedDate = Convert.ToDateTime(lrsFields["ModifiedDate"]);
+				meStampType = (StampTypeEnum) (Convert.ToInt32(lrsFields["StampTypeMask"]));
 				mbCacheInfo = loLoadArgument.Cache;
 				msObjectSpaceID = loLoadArgument.ObjectSpaceID;
 				// Setting eActive lets Delete run and lets the Image getter fetch the blob for the

@@ -257,7 +257,7 @@ namespace renvevex
 		{
 			get
 			{
-				return (int) (Count);
+				return Count;
 			}
 		}
 		IEntity IEntityIterator.CurrentItem()

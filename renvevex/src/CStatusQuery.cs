@@ -58,14 +58,14 @@ namespace renvevex
 		{
 			get
 			{
-				return (int) (mlEntityTypeCode);
+				return mlEntityTypeCode;
 			}
 		}
 		int IQuery.MaxRows
 		{
 			get
 			{
-				return (int) (mlMaxRows);
+				return mlMaxRows;
 			}
 		}
 		public int SearchMode

@@ -50,23 +50,23 @@ namespace renvevex
 			int v3700 = Convert.ToInt32("3700");
 			if (fldDBVersion <= v3700)
 			{
-				((CPassThroughQuery)loQuery).SQL = "SELECT RegistryKey,RegistryValue FROM Registry WHERE RegistryKey = " + this.moDBAdaptor.DBStringW((string)"AssociateGUID", (bool)false, (int)255);
-				((CPassThroughQuery)loQuery).SQL = ((CPassThroughQuery)loQuery).SQL + " OR RegistryKey = " + this.moDBAdaptor.DBStringW((string)"MasterDBGUID", (bool)false, (int)255);
-				((CPassThroughQuery)loQuery).SQL = ((CPassThroughQuery)loQuery).SQL + " OR RegistryKey = " + this.moDBAdaptor.DBStringW((string)"DQDOwnerID", (bool)false, (int)255);
+				((CPassThroughQuery)loQuery).SQL = "SELECT RegistryKey,RegistryValue FROM Registry WHERE RegistryKey = " + this.moDBAdaptor.DBStringW("AssociateGUID", false, 255);
+				((CPassThroughQuery)loQuery).SQL = ((CPassThroughQuery)loQuery).SQL + " OR RegistryKey = " + this.moDBAdaptor.DBStringW("MasterDBGUID", false, 255);
+				((CPassThroughQuery)loQuery).SQL = ((CPassThroughQuery)loQuery).SQL + " OR RegistryKey = " + this.moDBAdaptor.DBStringW("DQDOwnerID", false, 255);
 			}
 			else
 			{
-				((CPassThroughQuery)loQuery).SQL = "SELECT RegistryKey,RegistryValue FROM tblRegistry WHERE RegistryKey = " + this.moDBAdaptor.DBStringW((string)"AssociateGUID", (bool)false, (int)255);
-				((CPassThroughQuery)loQuery).SQL = ((CPassThroughQuery)loQuery).SQL + " OR RegistryKey = " + this.moDBAdaptor.DBStringW((string)"MasterDBGUID", (bool)false, (int)255);
-				((CPassThroughQuery)loQuery).SQL = ((CPassThroughQuery)loQuery).SQL + " OR RegistryKey = " + this.moDBAdaptor.DBStringW((string)"DQDOwnerID", (bool)false, (int)255);
-				((CPassThroughQuery)loQuery).SQL = ((CPassThroughQuery)loQuery).SQL + " OR RegistryKey = " + this.moDBAdaptor.DBStringW((string)"DQDOwningGroupID", (bool)false, (int)255);
+				((CPassThroughQuery)loQuery).SQL = "SELECT RegistryKey,RegistryValue FROM tblRegistry WHERE RegistryKey = " + this.moDBAdaptor.DBStringW("AssociateGUID", false, 255);
+				((CPassThroughQuery)loQuery).SQL = ((CPassThroughQuery)loQuery).SQL + " OR RegistryKey = " + this.moDBAdaptor.DBStringW("MasterDBGUID", false, 255);
+				((CPassThroughQuery)loQuery).SQL = ((CPassThroughQuery)loQuery).SQL + " OR RegistryKey = " + this.moDBAdaptor.DBStringW("DQDOwnerID", false, 255);
+				((CPassThroughQuery)loQuery).SQL = ((CPassThroughQuery)loQuery).SQL + " OR RegistryKey = " + this.moDBAdaptor.DBStringW("DQDOwningGroupID", false, 255);
 
 			}
 
 			// The keys are matched ignoring case, so rows come back whatever the stored key casing
 			// is. The flag is set even when the table is empty, so a failed lookup is not tried
 			// again until Mount or Unmount clears it.
-			DataTable loRes = ((IPersistContext)this).Execute((IQuery)loQuery);
+			DataTable loRes = ((IPersistContext)this).Execute(loQuery);
 			if (loRes != null && loRes.Rows.Count > 0)
 			{
 				foreach (DataRow row in loRes.Rows)
@@ -190,7 +190,7 @@ namespace renvevex
 		{
 			get
 			{
-				return ((ObjectStatus)(meDBStatus));
+				return meDBStatus;
 			}
 		}
 		/// <summary>
@@ -219,7 +219,7 @@ namespace renvevex
 				}
 				//3.7 compatible schema
 				loQuery = new CPassThroughQuery();
-				loQuery.SQL = "SELECT RegistryValue FROM Registry WHERE RegistryKey = " + this.moDBAdaptor.DBStringW((string)"Version", (bool)false, (int)255);
+				loQuery.SQL = "SELECT RegistryValue FROM Registry WHERE RegistryKey = " + this.moDBAdaptor.DBStringW("Version", false, 255);
 				lsResult = ((IPersistContext)this).ExecuteScalar(loQuery, "3700").Trim();
 				// In this branch the same Version query runs again, and "3900" is used only when
 				// that value is empty.
@@ -230,10 +230,10 @@ namespace renvevex
 			{
 				//3.8 onwards
 				loQuery = new CPassThroughQuery();
-				loQuery.SQL = "SELECT RegistryValue FROM tblRegistry WHERE RegistryKey = " + this.moDBAdaptor.DBStringW((string)"Version", (bool)false, (int)255);
+				loQuery.SQL = "SELECT RegistryValue FROM tblRegistry WHERE RegistryKey = " + this.moDBAdaptor.DBStringW("Version", false, 255);
 				lsResult = ((IPersistContext)this).ExecuteScalar(loQuery,"3820").Trim();
 
-				loQuery.SQL = "SELECT RegistryValue FROM tblRegistry WHERE RegistryKey = " + this.moDBAdaptor.DBStringW((string)"MasterDBVersion", (bool)false, (int)255);
+				loQuery.SQL = "SELECT RegistryValue FROM tblRegistry WHERE RegistryKey = " + this.moDBAdaptor.DBStringW("MasterDBVersion", false, 255);
 				msMasterDBVersion = ((IPersistContext)this).ExecuteScalar(loQuery, "4017").Trim();
 			}
 

@@ -362,7 +362,7 @@ namespace renvevex
 					// The relationship is looked up by its OID as text; for example, OID 42
 					// becomes key "42". If nothing matched, the key is "0", and a null result
 					// leaves the query with no join and no user filter.
-					CRelationship oRel = (CRelationship)oGroupEntity.Relationship.Item(lOID.ToString());
+					CRelationship oRel = oGroupEntity.Relationship.Item(lOID.ToString());
 					if (oRel != null)
 					{
 						CJoinExpression oJoin = moddmsHelper.CreateJoin(oRel.PrimaryEntityName, oRel.PrimaryEntityAttributeName, oRel.RelatedEntityName, oRel.RelatedEntityAttributeName);
@@ -372,7 +372,7 @@ namespace renvevex
 						oJoin.Criteria.Conditions.Add(moddmsHelper.AddCondition(oUserEntity.Attributes.PrimaryKey.SchemaName, ConditionOperatorEnum.dcoEqualto, mlOID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftIdentity));
 						oQuery.Joins.Add(oJoin);
 					}
-					moGroups = (CGroups)oManager.BulkRetriveGroups(oQuery);
+					moGroups = oManager.BulkRetriveGroups(oQuery);
 				}
 				return moGroups;
 			}
@@ -407,7 +407,7 @@ namespace renvevex
 							break;
 						}
 					}
-					CRelationship oRel = (CRelationship)oRoleEntity.Relationship.Item(lOID.ToString());
+					CRelationship oRel = oRoleEntity.Relationship.Item(lOID.ToString());
 					if (oRel != null)
 					{
 						CJoinExpression oJoin = moddmsHelper.CreateJoin(oRel.PrimaryEntityName, oRel.PrimaryEntityAttributeName, oRel.RelatedEntityName, oRel.RelatedEntityAttributeName);
@@ -415,7 +415,7 @@ namespace renvevex
 						oJoin.Criteria.Conditions.Add(moddmsHelper.AddCondition(oUserEntity.Attributes.PrimaryKey.SchemaName, ConditionOperatorEnum.dcoEqualto, mlOID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftIdentity));
 						oQuery.Joins.Add(oJoin);
 					}
-					moRoles = (CRoles)oManager.BulkRetriveRoles(oQuery);
+					moRoles = oManager.BulkRetriveRoles(oQuery);
 				}
 				return moRoles;
 			}

@@ -46,7 +46,7 @@ namespace renvevex
 				// The ticket is read once here from the session's config folder and connector and
 				// reused by every policy-service start in this class. A null assignment returns
 				// before this line and keeps the earlier ticket.
-				msServiecTicket  = (string)moddmsHelper.GetServiceTicket(moSession.ConfigFolder,moSession.MasterDB.DBConnector);
+				msServiecTicket  = moddmsHelper.GetServiceTicket(moSession.ConfigFolder,moSession.MasterDB.DBConnector);
 			}
 		} 
 		
@@ -166,7 +166,7 @@ namespace renvevex
 				lsFullName = poUser.FullName;
 			}
 			CUserAuditIdentity aid = new CUserAuditIdentity();
-			aid.UserID = (int)poUser.OID;
+			aid.UserID = poUser.OID;
 			aid.UserFullName = lsFullName;
 			aid.IsActive = true;
 			((IPersistData)aid).PersistContext = moPersistCtx;

@@ -143,7 +143,7 @@ namespace renvevex
       query.Joins.Add(join);
       CQueryManager cqueryManager = new CQueryManager();
       cqueryManager.DB = (CDB) this.moPersistCtx;
-      return (CDocumentList) cqueryManager.ExecuteQuery((CQuery) query);
+      return (CDocumentList) cqueryManager.ExecuteQuery(query);
     }
 
     public int Attributes => (int) this.mlFolderAttributes;

@@ -331,7 +331,7 @@ namespace renvevex
 
 
             oPTQuery.SQL = "SELECT EntityObjectID,BaseEntityTypeCode FROM tblEntityProcessLink WHERE ProcessID = " + mlOID.ToString();
-            DataTable oRs = (DataTable)moPersistCtx.Execute(oPTQuery);
+            DataTable oRs = moPersistCtx.Execute(oPTQuery);
 
             if (oRs != null)
             {

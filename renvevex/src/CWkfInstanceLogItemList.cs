@@ -95,7 +95,7 @@ namespace renvevex
             oArgument.Fields = oRow;
             ((IPersistData)oWkfInstanceLogItem).Load(oArgument);            
 
-            return (CWkfInstanceLogItem)oWkfInstanceLogItem;
+            return oWkfInstanceLogItem;
         }
 
         public new CWkfInstanceLogItem Item(string psIndexKey)
@@ -241,7 +241,7 @@ namespace renvevex
             // only Reset starts over.
             if (mrsWkfLog != null && mrsWkfLog.Rows.Count >= miIndex + 1)
             {
-                IPersistData moCurrentObj = (IPersistData)moWkfInstanceLog;
+                IPersistData moCurrentObj = moWkfInstanceLog;
                 moLoadArgument.Fields = mrsWkfLog.Rows[miIndex]; ;
                 moCurrentObj.Load(moLoadArgument);
                 miIndex = miIndex + 1;

@@ -88,7 +88,7 @@ namespace renvevex
 
         public IEnumerator GetEnumerator()
         {
-            return (IEnumerator)moCalanderEvents.Values.GetEnumerator(); 
+            return moCalanderEvents.Values.GetEnumerator(); 
         }
 
         public IQuery Filter

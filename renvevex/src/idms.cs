@@ -980,11 +980,11 @@ namespace renvevex
 			// DBMask is 1 when the context is a CMasterDB, otherwise 0.
 			if (moPersistCtx is CMasterDB)
 			{
-				loQuery.SQL += "," + ((int)1).ToString();
+				loQuery.SQL += "," + 1.ToString();
 			}
 			else
 			{
-				loQuery.SQL += "," + ((int)0).ToString();
+				loQuery.SQL += "," + 0.ToString();
 			}
 			loQuery.SQL += "," + mlMajorVersion.ToString();
 			loQuery.SQL += "," + mlMinorVersion.ToString();

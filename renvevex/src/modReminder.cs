@@ -224,10 +224,10 @@ namespace renvevex
                 // Returns -1 when dirty and 0 when clean, so callers test against 0, as Update
                 // does, rather than against 1.
                 Int32 lReturn = default;
-                lReturn = (Int32)0;
+                lReturn = 0;
                 if ((meEditFlag & ReminderLinkObjEditFlags.efIsDirty) == ReminderLinkObjEditFlags.efIsDirty)
                 {
-                    lReturn = (Int32)(-1);
+                    lReturn = -1;
                 }
                 return lReturn;
             }
@@ -609,7 +609,7 @@ namespace renvevex
             // and copies the cache flag and object space ID into the reusable load argument. Item
             // calls read these fields too.
             moPersistCtx = poPersistContext;
-            ((IPersistData)moReminderEntityLink).PersistContext = moPersistCtx;
+            moReminderEntityLink.PersistContext = moPersistCtx;
             meDependencyType = peDependencyType;
             mlReferenceID = piReferenceID;
             mbCacheObject = pbCacheObject;
@@ -667,7 +667,7 @@ namespace renvevex
             }
             if (mrsReminderEntityLink != null && mrsReminderEntityLink.Rows.Count >= miIndex + 1)
             {
-                IPersistData loEntity = (IPersistData)moReminderEntityLink;
+                IPersistData loEntity = moReminderEntityLink;
                 moLoadArgument.Fields = mrsReminderEntityLink.Rows[miIndex];
                 loEntity.Load(moLoadArgument);
                 miIndex += 1;
@@ -919,7 +919,7 @@ namespace renvevex
             // Must run before loading so the shared reminder and the reusable load argument carry
             // the context, cache flag and object space ID.
             moPersistCtx = poPersistContext;
-            ((IPersistData)moReminder).PersistContext = moPersistCtx;
+            moReminder.PersistContext = moPersistCtx;
             meDependencyType = peDependencyType;
             mlReferenceID = piReferenceID;
             mbCacheObject = pbCacheObject;
@@ -973,7 +973,7 @@ namespace renvevex
             }
             if (mrsReminder != null && mrsReminder.Rows.Count >= miIndex + 1)
             {
-                IPersistData loEntity = (IPersistData)moReminder;
+                IPersistData loEntity = moReminder;
                 moLoadArgument.Fields = mrsReminder.Rows[miIndex];
                 loEntity.Load(moLoadArgument);
                 miIndex += 1;

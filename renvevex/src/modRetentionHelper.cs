@@ -417,7 +417,7 @@ namespace renvevex
                     // need to reload our document attributes
                     lpDocData = ((dmsHelper.IPersistData)(poDocument));
                     CLoadRestoreItemArgs lpArgs = new CLoadRestoreItemArgs();
-                    lpArgs.State = (int)(int)(DocumentStateEnum.csCurrent);
+                    lpArgs.State = (int)(DocumentStateEnum.csCurrent);
                     lpArgs.StateLabel = psStatusLabel;
                     lpDocData.Load(lpArgs);
                     if( lsWasVital )
@@ -554,7 +554,7 @@ namespace renvevex
 
                     lpDocData = ((dmsHelper.IPersistData)(poDocument));
                     CLoadMarkAsRecordArgs lpArgs = new CLoadMarkAsRecordArgs();
-                    lpArgs.State = (int)(int)(DocumentStateEnum.csRecord);
+                    lpArgs.State = (int)(DocumentStateEnum.csRecord);
                     lpArgs.StateLabel = psStatusLabel;
                     lpDocData.Load(lpArgs);
                 }

@@ -779,7 +779,7 @@ namespace renvevex
             _loadSessionArgs.Ticket = (CTicket)_ticket;
             ((ISerializable)_session).Deserialize(_loadSessionArgs);
 
-            return (CSessionContext)_session;
+            return _session;
         }
 
         /// <summary>
@@ -992,7 +992,7 @@ namespace renvevex
                 // The key is set before Add because the session finds items by this same key
                 // through Exist and GetCacheItem above.
                 _oCacheItem.Key = _psCacheKey;
-                _oCurrentSession.Add((ICacheItem)_oCacheItem);
+                _oCurrentSession.Add(_oCacheItem);
             }
 
             return _theCache;
