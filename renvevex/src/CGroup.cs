@@ -261,7 +261,7 @@ namespace renvevex
                             oRelationship.RelatedEntityAttributeName);
 
                         joinExpression.Criteria = new ConditionExpression();
-                        joinExpression.Criteria.Conditions.Add(moddmsHelper.AddCondition(System.Convert.ToString(oGroupsEntity.Attributes.PrimaryKey.SchemaName), ConditionOperatorEnum.dcoEqualto, mlOID.ToString(),
+                        joinExpression.Criteria.Conditions.Add(moddmsHelper.AddCondition(oGroupsEntity.Attributes.PrimaryKey.SchemaName, ConditionOperatorEnum.dcoEqualto, mlOID.ToString(),
                             ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftIdentity));
                         usersQuery.Joins.Add(joinExpression);
                     }
@@ -413,8 +413,8 @@ namespace renvevex
                 dr = loParam.Fields;
                 this.mlOID = Convert.ToInt32(dr["GroupID"]);
                 // DBNull.ToString returns an empty string, so a NULL name column loads as empty.
-                this.msName = Convert.ToString(dr["GroupName"] == null ? string.Empty : dr["GroupName"].ToString());
-                this.msDescription = Convert.ToString(dr["GroupDescription"] == null ? string.Empty : dr["GroupDescription"].ToString());
+                this.msName = dr["GroupName"] == null ? string.Empty : dr["GroupName"].ToString();
+                this.msDescription = dr["GroupDescription"] == null ? string.Empty : dr["GroupDescription"].ToString();
                 this.mbDeactivated = Convert.ToBoolean(dr["Deactivated"]);
                 this.mbIsSystemDefined = Convert.ToBoolean(dr["IsSystemDefined"]);
                 this.mbIsHidden = Convert.ToBoolean(dr["IsHidden"]);
@@ -437,7 +437,7 @@ namespace renvevex
                     loGroup = (CSecurityObjectProxy)this.moParent;
                     loGroup.ID = Convert.ToInt32(dr["GroupParentID"]);
                     loGroup.PrincipalType = SecurityPrincipalTypeEnum.Group;
-                    loGroup.Name = Convert.ToString(dr["GroupParentIDName"] == null ? string.Empty : dr["GroupParentIDName"].ToString());
+                    loGroup.Name = dr["GroupParentIDName"] == null ? string.Empty : dr["GroupParentIDName"].ToString();
                     this.moParent = loGroup;
                 }
                 temp = loParam.Cache;
@@ -457,8 +457,8 @@ namespace renvevex
                 loParam1 = (CLoadFromReplica)poArgument;
                 dr = loParam1.Fields;
                 this.mlOID = Convert.ToInt32(dr["GroupID"]);
-                this.msName = Convert.ToString(dr["GroupName"] == null ? string.Empty : dr["GroupName"].ToString());
-                this.msDescription = Convert.ToString(dr["GroupDescription"] == null ? string.Empty : dr["GroupDescription"].ToString());
+                this.msName = dr["GroupName"] == null ? string.Empty : dr["GroupName"].ToString();
+                this.msDescription = dr["GroupDescription"] == null ? string.Empty : dr["GroupDescription"].ToString();
                 this.mbDeactivated = Convert.ToBoolean(dr["Deactivated"]);
                 this.mbIsSystemDefined = Convert.ToBoolean(dr["IsSystemDefined"]);
                 this.mbIsHidden = Convert.ToBoolean(dr["IsHidden"]);
@@ -493,7 +493,7 @@ namespace renvevex
         /// </summary>
         void IPersistData.Delete()
         {
-            DateTime ldModifiedDate = Convert.ToDateTime(DateTime.FromOADate(0));
+            DateTime ldModifiedDate = DateTime.FromOADate(0);
             CPassThroughQuery lpassThroughQuery;
             // System-defined groups are refused before any transaction is started.
             if (this.mbIsSystemDefined == true)
@@ -562,7 +562,7 @@ namespace renvevex
         {
             string lsNextID = string.Empty;
             CPassThroughQuery lpassThroughQuery;
-            DateTime ldModifiedDate = Convert.ToDateTime(DateTime.FromOADate(0));
+            DateTime ldModifiedDate = DateTime.FromOADate(0);
             string lsSQLString;
             moPersistCtx.BeginTrans();
 
@@ -648,7 +648,7 @@ namespace renvevex
 
         void IPersistData.Update(bool pbValidate)
         {
-            DateTime ldModifiedDate = Convert.ToDateTime(DateTime.FromOADate(0));
+            DateTime ldModifiedDate = DateTime.FromOADate(0);
             CPassThroughQuery lpassThroughQuery;
 
             // Returns without opening a transaction when IsDirty is 0.

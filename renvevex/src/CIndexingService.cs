@@ -324,7 +324,7 @@ namespace renvevex
                 meExtratctPartText = EnumExtractText.eptExtractFullText;
             }
 
-            String regValue = oRegistry.GetValueForKey(RegKeysEnum.drkAutoExtractTextOnMachine, Convert.ToString(moDB.Session.ConfigFolder));
+            String regValue = oRegistry.GetValueForKey(RegKeysEnum.drkAutoExtractTextOnMachine, moDB.Session.ConfigFolder);
             // On-machine extraction is on when the registry value is missing or empty. Otherwise
             // "true" or "false" are accepted in any letter case, and anything else is read as an
             // integer, so "0" means off and "1" means on. A value that is not a number throws.
@@ -340,7 +340,7 @@ namespace renvevex
                 }
             }
 
-            regValue = oRegistry.GetValueForKey(RegKeysEnum.drkExtractTextSizeLimitOnMachine, Convert.ToString(moDB.Session.ConfigFolder));
+            regValue = oRegistry.GetValueForKey(RegKeysEnum.drkExtractTextSizeLimitOnMachine, moDB.Session.ConfigFolder);
             // A missing size limit means no limit (-1). Any other value must be a whole number of
             // MB, or Convert.ToInt32 throws.
             if (string.IsNullOrEmpty(regValue))
@@ -356,7 +356,7 @@ namespace renvevex
             // The file-type mask is prepared for CanIndexFile: it is lower-cased, its spaces are
             // removed and it is wrapped in commas, so " PDF, Doc" becomes ",pdf,doc,". An empty
             // value, or "*", means every type.
-            msIndexFileTypeMask = oRegistry.GetValueForKey(RegKeysEnum.drkIndexFileType, Convert.ToString(moDB.Session.ConfigFolder)).Trim();
+            msIndexFileTypeMask = oRegistry.GetValueForKey(RegKeysEnum.drkIndexFileType, moDB.Session.ConfigFolder).Trim();
             if (msIndexFileTypeMask.Length > 0)
             {
                 if (msIndexFileTypeMask != "*")
@@ -368,7 +368,7 @@ namespace renvevex
             {
                 msIndexFileTypeMask = "*";  //Means we will index all files
             }
-            regValue = oRegistry.GetValueForKey(RegKeysEnum.drkIndexerErrorMode, Convert.ToString(moDB.Session.ConfigFolder));
+            regValue = oRegistry.GetValueForKey(RegKeysEnum.drkIndexerErrorMode, moDB.Session.ConfigFolder);
             // dAdmin only checks that the value is numeric. An empty or non-numeric error mode
             // falls back to ThrowException; otherwise the integer is cast to ErrorModeEnum, so "2"
             // gives (ErrorModeEnum)2.

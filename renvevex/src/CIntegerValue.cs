@@ -246,9 +246,9 @@ namespace renvevex
             {
                 CLoadAttributeInitArgs oArgument = (CLoadAttributeInitArgs)poArgument;
                 IField oField = oArgument.AttributeMetadata;
-                moFieldValueBase.FieldID = Convert.ToInt32(oField.FieldID);
-                moFieldValueBase.FieldName = Convert.ToString(oField.FieldName);
-                moFieldValueBase.SchemaName = Convert.ToString(oField.SchemaName);
+                moFieldValueBase.FieldID = oField.FieldID;
+                moFieldValueBase.FieldName = oField.FieldName;
+                moFieldValueBase.SchemaName = oField.SchemaName;
                 // The metadata must be a CFieldInteger, or this cast throws.
                 CFieldInteger oIntegerField = (CFieldInteger)oArgument.AttributeMetadata;
                 // The default is applied before monitoring is turned on and before the supplied
@@ -270,8 +270,8 @@ namespace renvevex
                 // For a view column the column position serves as the field ID and the column ID
                 // as the schema name.
                 moFieldValueBase.FieldID = oColumn.Position;
-                moFieldValueBase.FieldName = Convert.ToString(oColumn.Alias);
-                moFieldValueBase.SchemaName = Convert.ToString(oColumn.ColumnID);
+                moFieldValueBase.FieldName = oColumn.Alias;
+                moFieldValueBase.SchemaName = oColumn.ColumnID;
                 mbMonitorEdit = false;
                 moEditMonitor = new CEditMonitor();
             }

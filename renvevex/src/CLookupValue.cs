@@ -239,9 +239,9 @@ namespace renvevex
             {
                 loLoadInitAttArg = (CLoadAttributeInitArgs)po_argument;
                 loAttMetadata = loLoadInitAttArg.AttributeMetadata;
-                moFieldValueBase.FieldID = Convert.ToInt32(loAttMetadata.FieldID);
-                moFieldValueBase.FieldName = Convert.ToString(loAttMetadata.FieldName);
-                moFieldValueBase.SchemaName = Convert.ToString(loAttMetadata.SchemaName);
+                moFieldValueBase.FieldID = loAttMetadata.FieldID;
+                moFieldValueBase.FieldName = loAttMetadata.FieldName;
+                moFieldValueBase.SchemaName = loAttMetadata.SchemaName;
                 moFieldValueBase.FieldType = (DBFieldTypeEnum)Convert.ToInt32(loAttMetadata.FieldType);
                 // The metadata is cast to CFieldLookup, so initialization with metadata of any
                 // other type throws InvalidCastException. msEntityTypeCodeName receives the

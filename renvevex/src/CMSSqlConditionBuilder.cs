@@ -377,10 +377,10 @@ namespace renvevex {
                 oIDB = (IDB) moPersistCtx;
 
                 if (oIDB.Schema.Entities.Item(oField.EntityID.ToString()).EntityTypeCode < 0) {
-                    lsEntityName = moddmsHelper.GetVirtualEntitySchemaName(Convert.ToString(oIDB.Schema.Entities.Item(oField.EntityID.ToString()).SchemaName));
+                    lsEntityName = moddmsHelper.GetVirtualEntitySchemaName(oIDB.Schema.Entities.Item(oField.EntityID.ToString()).SchemaName);
                 }
                 else {
-                    lsEntityName = Convert.ToString(oIDB.Schema.Entities.Item(oField.EntityID.ToString()).SchemaName);
+                    lsEntityName = oIDB.Schema.Entities.Item(oField.EntityID.ToString()).SchemaName;
                 }
 
                 lsAttributeValue = lsEntityName + ".[" + Convert.ToString(poCondition.Value) + "] ";

@@ -44,7 +44,7 @@ namespace renvevex
                     // and false yields 0. FieldListView has no path that returns false, so this
                     // request always returns -1 and leaves the built SQL in the argument's SQL
                     // property.
-                    lReturn = Convert.ToInt32(FieldListView(poPersistCtx, (CFieldListViewArgs)(poArguments))?-1:0);
+                    lReturn = FieldListView(poPersistCtx, (CFieldListViewArgs)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spDeleteInactiveUsers):
                     // This handler's int is passed through unchanged: it is the number of session
@@ -53,74 +53,74 @@ namespace renvevex
                     lReturn = DeleteInactiveUsers(poPersistCtx, (CDeleteInactiveUserArg)(poArguments));
                     break;
                 case (StoredProceduresEnum.spCheckoutDocument):
-                    lReturn = Convert.ToInt32(CheckOutDocument(poPersistCtx, (CCheckoutDocumentArgs)(poArguments))?-1:0);
+                    lReturn = CheckOutDocument(poPersistCtx, (CCheckoutDocumentArgs)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spUpdateDocVersionInfo):
                     // The version-info update request maps to check-in; -1 means the tblDocument
                     // update touched at least one row, and 0 means no document had that ID.
-                    lReturn = Convert.ToInt32(CheckInDocument(poPersistCtx, (CCheckinDocumentArgs)(poArguments))?-1:0);
+                    lReturn = CheckInDocument(poPersistCtx, (CCheckinDocumentArgs)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spGetNewEntityTypeCode):
                     // GetNewEntityTypeCode and GetNewEntityID only compute the next value and
                     // write it into the argument object, and neither has a false path, so these
                     // two requests return -1 and the caller reads the value back from its own
                     // arguments.
-                    lReturn = Convert.ToInt32(GetNewEntityTypeCode(poPersistCtx, (CEntityTypeArgs)(poArguments))?-1:0);
+                    lReturn = GetNewEntityTypeCode(poPersistCtx, (CEntityTypeArgs)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spGetNewEntityID):
-                    lReturn = Convert.ToInt32(GetNewEntityID(poPersistCtx, (CGetEntityIDArgs)(poArguments))?-1:0);
+                    lReturn = GetNewEntityID(poPersistCtx, (CGetEntityIDArgs)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spCreateTable):
                     // CreateTable has no catch block, so a failing statement throws out of the
                     // dispatcher instead of being turned into 0.
-                    lReturn = Convert.ToInt32(CreateTable(poPersistCtx, (CCreateTableArgs)(poArguments))?-1:0);
+                    lReturn = CreateTable(poPersistCtx, (CCreateTableArgs)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spMapDocFields):
                     // MapDocumentFields, the two virtual-entity mappers and the two relationship
                     // publishers all take a CLoadEntityInfo, so one argument class carries entity
                     // ID, type code, names and masks for every one of them.
-                    lReturn = Convert.ToInt32(MapDocumentFields(poPersistCtx, (CLoadEntityInfo)(poArguments))?-1:0);
+                    lReturn = MapDocumentFields(poPersistCtx, (CLoadEntityInfo)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spMapVirtualDraftEntities):
-                    lReturn = Convert.ToInt32(MapVirtualDraftEntities(poPersistCtx, (CLoadEntityInfo)(poArguments))?-1:0);
+                    lReturn = MapVirtualDraftEntities(poPersistCtx, (CLoadEntityInfo)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spMapVirtualDocTypeEntities):
-                    lReturn = Convert.ToInt32(MapVirtualDocTypeEntities(poPersistCtx, (CLoadEntityInfo)(poArguments))?-1:0);
+                    lReturn = MapVirtualDocTypeEntities(poPersistCtx, (CLoadEntityInfo)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spPublishDocTypeSystemRelationship):
                     // Both relationship publishers have no catch block either; a missing row or a
                     // failing helper call propagates as an exception rather than 0.
-                    lReturn = Convert.ToInt32(PublishDocTypeSystemRelationship(poPersistCtx, (CLoadEntityInfo)(poArguments))?-1:0);
+                    lReturn = PublishDocTypeSystemRelationship(poPersistCtx, (CLoadEntityInfo)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spPublishDataEntitySystemRelationship):
-                    lReturn = Convert.ToInt32(PublishDataEntitySystemRelationship(poPersistCtx, (CLoadEntityInfo)(poArguments))?-1:0);
+                    lReturn = PublishDataEntitySystemRelationship(poPersistCtx, (CLoadEntityInfo)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spFindAndReplaceValue):
-                    lReturn = Convert.ToInt32(FindAndReplaceAttributeValue(poPersistCtx, (CUpdatePicklistArg)(poArguments))?-1:0);
+                    lReturn = FindAndReplaceAttributeValue(poPersistCtx, (CUpdatePicklistArg)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spDropTable):
                     // The drop, create-field, create-index and alter handlers catch every
                     // exception and return false, so a failed DDL statement reaches the caller as
                     // 0 and the exception itself is lost.
-                    lReturn = Convert.ToInt32(DropTable(poPersistCtx, (CTableInfoArg)(poArguments))?-1:0);
+                    lReturn = DropTable(poPersistCtx, (CTableInfoArg)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spDropField):
-                    lReturn = Convert.ToInt32(DropField(poPersistCtx, (CFieldInfoArg)(poArguments))?-1:0);
+                    lReturn = DropField(poPersistCtx, (CFieldInfoArg)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spDropIndex):
-                    lReturn = Convert.ToInt32(DropIndex(poPersistCtx, (CEntityIndexArg)(poArguments))?-1:0);
+                    lReturn = DropIndex(poPersistCtx, (CEntityIndexArg)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spCreateIndex):
-                    lReturn = Convert.ToInt32(CreateIndex(poPersistCtx, (CEntityIndexArg)(poArguments))?-1:0);
+                    lReturn = CreateIndex(poPersistCtx, (CEntityIndexArg)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spCreateField):
-                    lReturn = Convert.ToInt32(CreateField(poPersistCtx, (CFieldInfoArg)(poArguments))?-1:0);
+                    lReturn = CreateField(poPersistCtx, (CFieldInfoArg)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spTableExist):
                     // TableExist is the one boolean handler where false is an ordinary answer: -1
                     // means the probe query ran, and 0 means it failed, which covers a missing
                     // table as well as any other error.
-                    lReturn = Convert.ToInt32(TableExist(poPersistCtx, (CTableInfoArg)(poArguments))?-1:0);
+                    lReturn = TableExist(poPersistCtx, (CTableInfoArg)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spInsertEntityPrivileges):
                     // Returns the number of privilege rows inserted instead of -1: with every
@@ -144,29 +144,29 @@ namespace renvevex
                 case (StoredProceduresEnum.spFindAndReplacePathseperator):
                     // UpdatePathSeperator reports true whenever its single statement runs, so -1
                     // here says nothing about how many directory rows changed.
-                    lReturn = Convert.ToInt32(UpdatePathSeperator(poPersistCtx, (CUpdatePathSeperatorArg)(poArguments))?-1:0);
+                    lReturn = UpdatePathSeperator(poPersistCtx, (CUpdatePathSeperatorArg)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spAlterField):
-                    lReturn = Convert.ToInt32(AlterField(poPersistCtx, (CFieldInfoArg)(poArguments))?-1:0);
+                    lReturn = AlterField(poPersistCtx, (CFieldInfoArg)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spUnPublishDocument):
                     // Unpublish, publish-draft and create-draft share CLoadObjectInfo;
                     // CreateDraftOfDocument also writes the new draft's ID and type code back into
                     // that object, so the caller's instance describes the draft afterwards.
-                    lReturn = Convert.ToInt32(UnPublishDocument(poPersistCtx, (CLoadObjectInfo)(poArguments))?-1:0);
+                    lReturn = UnPublishDocument(poPersistCtx, (CLoadObjectInfo)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spPublishDraft):
                     // PublishDraft returns false, and so 0, without opening a transaction when the
                     // argument's type code does not reduce to the draft base code.
-                    lReturn = Convert.ToInt32(PublishDraft(poPersistCtx, (CLoadObjectInfo)(poArguments))?-1:0);
+                    lReturn = PublishDraft(poPersistCtx, (CLoadObjectInfo)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spCreateDraftOfDocument):
-                    lReturn = Convert.ToInt32(CreateDraftOfDocument(poPersistCtx, (CLoadObjectInfo)(poArguments))?-1:0);
+                    lReturn = CreateDraftOfDocument(poPersistCtx, (CLoadObjectInfo)(poArguments))?-1:0;
                     break;
                 case (StoredProceduresEnum.spInheritObjectLinks):
                     // InheritObjectLinks returns -1 only when both the tag link and folder link
                     // copies were committed, and 0 when any statement threw.
-                    lReturn = Convert.ToInt32(InheritObjectLinks(poPersistCtx, (CLoadInhertitObjectInfo)(poArguments))?-1:0);
+                    lReturn = InheritObjectLinks(poPersistCtx, (CLoadInhertitObjectInfo)(poArguments))?-1:0;
                     break;
                 default:
                     // A request number with no case is reported through modErrorHandling with

@@ -484,7 +484,7 @@ namespace renvevex
                 }
                 else if (loAuditEvents.Exist(psEventCode))
                 {
-                    liRetVal = Convert.ToInt32(loAuditEvents.Item(psEventCode).EventCode);
+                    liRetVal = loAuditEvents.Item(psEventCode).EventCode;
                 } else
                     liRetVal = 0;
             }

@@ -446,9 +446,9 @@ namespace renvevex
 				oField = moPrimaryEntity.Attributes.GetAttributeBySchemaName(Convert.ToString(poCondition.Value));
 				oDB = (IDB)moPersistCtx;
 				if (oDB.Schema.Entities.Item(oField.EntityID.ToString()).EntityTypeCode < 0)
-					sEntityAlias = moddmsHelper.GetVirtualEntitySchemaName(Convert.ToString(oDB.Schema.Entities.Item(oField.EntityID.ToString()).SchemaName));
+					sEntityAlias = moddmsHelper.GetVirtualEntitySchemaName(oDB.Schema.Entities.Item(oField.EntityID.ToString()).SchemaName);
 				else
-					sEntityAlias = Convert.ToString(oDB.Schema.Entities.Item(oField.EntityID.ToString()).SchemaName);
+					sEntityAlias = oDB.Schema.Entities.Item(oField.EntityID.ToString()).SchemaName;
 				sValue = sEntityAlias + ".`" + Convert.ToString(poCondition.Value) + "` ";
 			}
 

@@ -901,16 +901,16 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
 
             poPersistCtx.BeginTrans();
             oQuery.SQL = " SELECT DraftOf FROM tblDocument WHERE tblDocument.DocumentID = " + poArguments.EntityID.ToString();
-            draftID = Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, ""));
+            draftID = poPersistCtx.ExecuteScalar(oQuery, "");
 
             oQuery.SQL = " SELECT DocTypeCode FROM tblDocument WHERE tblDocument.DocumentID = " + poArguments.EntityID.ToString();
-            sDocTypeCode = Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, ""));
+            sDocTypeCode = poPersistCtx.ExecuteScalar(oQuery, "");
             if (sDocTypeCode.Length > 0)
             {
                 oQuery.SQL = " SELECT SchemaName FROM tblEntity WHERE tblEntity.EntityTypeCode = " + sDocTypeCode;
-                sDocTypeTableName = Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, ""));
+                sDocTypeTableName = poPersistCtx.ExecuteScalar(oQuery, "");
                 oQuery.SQL = " SELECT tblFieldList.SchemaName FROM tblEntity INNER JOIN tblFieldList ON (tblEntity.EntityID = tblFieldList.EntityID) WHERE tblEntity.EntityTypeCode = " + sDocTypeCode + " AND tblFieldList.IsPrimaryKey = " + poPersistCtx.Adaptor().DBBool(true);
-                sPrimaryKey = Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, ""));
+                sPrimaryKey = poPersistCtx.ExecuteScalar(oQuery, "");
             }
 
             if (String.IsNullOrEmpty(draftID))
@@ -940,13 +940,13 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
             {
                 // publishing an existing document entity
                 oQuery.SQL = " SELECT DocTypeCode FROM tblDocument WHERE tblDocument.DocumentID = " + draftID;
-                sDraftDocTypeCode = Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, ""));
+                sDraftDocTypeCode = poPersistCtx.ExecuteScalar(oQuery, "");
                 if (sDraftDocTypeCode.Length > 0)
                 {
                     oQuery.SQL = " SELECT SchemaName FROM tblEntity WHERE tblEntity.EntityTypeCode = " + sDraftDocTypeCode;
-                    sDraftDocTypeTableName = Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, ""));
+                    sDraftDocTypeTableName = poPersistCtx.ExecuteScalar(oQuery, "");
                     oQuery.SQL = " SELECT tblFieldList.SchemaName FROM tblEntity INNER JOIN tblFieldList ON (tblEntity.EntityID = tblFieldList.EntityID) WHERE tblEntity.EntityTypeCode = " + sDraftDocTypeCode + " AND tblFieldList.IsPrimaryKey = " + poPersistCtx.Adaptor().DBBool(true);
-                    sDraftPrimaryKey = Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, ""));
+                    sDraftPrimaryKey = poPersistCtx.ExecuteScalar(oQuery, "");
                 }
                 if (poArguments.RetailCurrentVersion)
                 {
@@ -1072,13 +1072,13 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
             poPersistCtx.BeginTrans();
 
             oQuery.SQL = " SELECT DocTypeCode FROM tblDocument WHERE tblDocument.DocumentID = " + poArguments.EntityID.ToString();
-            sDocTypeCode = Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, ""));
+            sDocTypeCode = poPersistCtx.ExecuteScalar(oQuery, "");
             if (sDocTypeCode.Length > 0)
             {
                 oQuery.SQL = " SELECT SchemaName FROM tblEntity WHERE tblEntity.EntityTypeCode = " + sDocTypeCode;
-                sTableName = Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, ""));
+                sTableName = poPersistCtx.ExecuteScalar(oQuery, "");
                 oQuery.SQL = " SELECT tblFieldList.SchemaName FROM tblEntity INNER JOIN tblFieldList ON (tblEntity.EntityID = tblFieldList.EntityID) WHERE tblEntity.EntityTypeCode = " + sDocTypeCode + " AND tblFieldList.IsPrimaryKey = " + poPersistCtx.Adaptor().DBBool(true);
-                sPrimaryKey = Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, ""));
+                sPrimaryKey = poPersistCtx.ExecuteScalar(oQuery, "");
             }
 
             oQuery.SQL = "UPDATE tblDocument SET DocumentID = " + ((-1) * (poArguments.EntityID)).ToString() + ",ModifiedDate = " + poPersistCtx.Adaptor().DBDateTime(myDate) + " WHERE DocumentID = " + poArguments.EntityID.ToString();
@@ -1897,7 +1897,7 @@ FROM (((tblFieldList INNER JOIN tblEntity ON tblEntity.EntityID = tblFieldList.E
                     else
                     {
                         oQuery.SQL = " SELECT FieldListID FROM tblFieldList WHERE SchemaName IN (SELECT tblFieldList.SchemaName FROM tblFieldList INNER JOIN tblFieldList AS AFL ON tblFieldList.FieldListID = AFL.AttributeOf WHERE  AFL.AttributeOf = " + Convert.ToString(dr["AttributeOf"]) + ") AND EntityID = " + poArguments.EntityID.ToString();
-                        sqlinsertFields.Append(Convert.ToString(poPersistCtx.ExecuteScalar(oQuery, "NULL")) + ",");
+                        sqlinsertFields.Append(poPersistCtx.ExecuteScalar(oQuery, "NULL") + ",");
                     }
                     sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsPrimaryNameField"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsPrimaryKey"])) + ",");
                     sqlinsertFields.Append(poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsReadonly"])) + "," + poPersistCtx.Adaptor().DBBool(Convert.ToBoolean(dr["IsCustomField"])) + ",");

@@ -432,10 +432,10 @@ namespace renvevex
                     moField = new CEntityProxy();
                 ((CEntityProxy)moField).EntityTypeCode = (int)CEntityTypes.etPickListField;
                 ((CEntityProxy)moField).EntityID = System.Convert.ToInt32(loFields["FieldListID"]);
-                ((CEntityProxy)moField).EntityIDName = Convert.ToString(loFields["FieldListIDName"]?.ToString() ?? "");
+                ((CEntityProxy)moField).EntityIDName = loFields["FieldListIDName"]?.ToString() ?? "";
                 // A null or DBNull label becomes an empty string, because DBNull.ToString returns
                 // empty and the null case falls back to "".
-                msListLabel = System.Convert.ToString(loFields["ListLabel"]?.ToString() ?? "");
+                msListLabel = loFields["ListLabel"]?.ToString() ?? "";
                 miListValue = System.Convert.ToInt32(loFields["ListValue"]);
                 mbCacheInfo = loArg.Cache;
                 msObjectSpaceID = loArg.ObjectSpaceID;
@@ -540,7 +540,7 @@ namespace renvevex
             var loArg = new CUpdatePicklistArg();
             var loField = (CFieldPicklist)ListOptionOf.GetEntity((IDB)moPersistCtx);
             loArg.AttributeName = loField.SchemaName;
-            loArg.TableName = System.Convert.ToString(loPersistence.Schema.Entities.Item(loField.EntityID.ToString()).SchemaName);
+            loArg.TableName = loPersistence.Schema.Entities.Item(loField.EntityID.ToString()).SchemaName;
             // For an empty label, "|old|" is replaced with nothing as a single-select value, and
             // for multi-select fields a second call also searches "|old". Validate rejects empty
             // labels, so this branch runs only when Update is called with pbValidate false.

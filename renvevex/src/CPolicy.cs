@@ -263,12 +263,12 @@ namespace renvevex
 			{
 				DataRow rsPolicy = ((CLoadFromDataset)poArgument).Fields;
 				mlOID = Convert.ToInt32(rsPolicy["PolicyID"]);
-				msLabel = Convert.ToString(rsPolicy["PolicyText"] == null ? "" : rsPolicy["PolicyText"].ToString());
-				msDescription = Convert.ToString(rsPolicy["PolicyDescription"] == null ? "" : rsPolicy["PolicyDescription"].ToString());
+				msLabel = rsPolicy["PolicyText"] == null ? "" : rsPolicy["PolicyText"].ToString();
+				msDescription = rsPolicy["PolicyDescription"] == null ? "" : rsPolicy["PolicyDescription"].ToString();
 				mePolicyCategory = (PolicyCategoryEnum)Convert.ToInt32(rsPolicy["PoliCatID"]);
 				mlValueDataType = (DBFieldTypeEnum)Convert.ToInt32(rsPolicy["PolicyType"]);
-				msDefaultValue = Convert.ToString(rsPolicy["PolicyDefaultValue"] == null ? "" : rsPolicy["PolicyDefaultValue"].ToString());
-				msPolicyValue = Convert.ToString(rsPolicy["PolicyValue"] == null ? "" : rsPolicy["PolicyValue"].ToString());
+				msDefaultValue = rsPolicy["PolicyDefaultValue"] == null ? "" : rsPolicy["PolicyDefaultValue"].ToString();
+				msPolicyValue = rsPolicy["PolicyValue"] == null ? "" : rsPolicy["PolicyValue"].ToString();
 				
 				if (rsPolicy["MinValue"] == DBNull.Value)
 				{
@@ -300,12 +300,12 @@ namespace renvevex
 				CLoadFromReplica loadRepObj = (CLoadFromReplica) poArgument;
 				DataRow rsPolicy = loadRepObj.Fields;
 				mlOID = Convert.ToInt32(rsPolicy["PolicyID"]);
-				msLabel = Convert.ToString(rsPolicy["PolicyText"] == null ? "" : rsPolicy["PolicyText"].ToString());
-				msDescription = Convert.ToString(rsPolicy["PolicyDescription"] == null ? "" : rsPolicy["PolicyDescription"].ToString());
+				msLabel = rsPolicy["PolicyText"] == null ? "" : rsPolicy["PolicyText"].ToString();
+				msDescription = rsPolicy["PolicyDescription"] == null ? "" : rsPolicy["PolicyDescription"].ToString();
 				mePolicyCategory = (PolicyCategoryEnum)Convert.ToInt32(rsPolicy["PoliCatID"]);
 				mlValueDataType = (DBFieldTypeEnum)Convert.ToInt32(rsPolicy["PolicyType"]);
-				msDefaultValue = Convert.ToString(rsPolicy["PolicyDefaultValue"] == null ? "" : rsPolicy["PolicyDefaultValue"].ToString());
-				msPolicyValue = Convert.ToString(rsPolicy["PolicyValue"] == null ? "" : rsPolicy["PolicyValue"].ToString());
+				msDefaultValue = rsPolicy["PolicyDefaultValue"] == null ? "" : rsPolicy["PolicyDefaultValue"].ToString();
+				msPolicyValue = rsPolicy["PolicyValue"] == null ? "" : rsPolicy["PolicyValue"].ToString();
 				
 				if (rsPolicy["MinValue"] == DBNull.Value)
 				{

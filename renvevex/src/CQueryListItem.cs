@@ -309,13 +309,13 @@ namespace renvevex
 				moCreator.ID = Convert.ToInt32(loFields["CreatorId"]);
 				// DBNull.Value.ToString() gives an empty string, so a null name column loads as
 				// "".
-				moCreator.Name = Convert.ToString(loFields["CreatorIDName"]?.ToString() ?? "");
+				moCreator.Name = loFields["CreatorIDName"]?.ToString() ?? "";
 				moOwner.ID = Convert.ToInt32(loFields["OwnerID"]);
-				moOwner.Name = Convert.ToString(loFields["OwnerIDName"]?.ToString() ?? "");
+				moOwner.Name = loFields["OwnerIDName"]?.ToString() ?? "";
 				moOwningGroup.ID = Convert.ToInt32(loFields["OwningGroupID"]);
-				moOwningGroup.Name = Convert.ToString(loFields["OwningGroupIDName"]?.ToString() ?? "");
+				moOwningGroup.Name = loFields["OwningGroupIDName"]?.ToString() ?? "";
 				moModifiedBy.ID = Convert.ToInt32(loFields["ModifiedByUserID"]);
-				moModifiedBy.Name = Convert.ToString(loFields["ModifiedByUserIDName"]?.ToString() ?? "");
+				moModifiedBy.Name = loFields["ModifiedByUserIDName"]?.ToString() ?? "";
 				// The label proxy is created once with type code 30 and then reused; a null label
 				// column drops it.
 				if (loFields["SecurityLabelID"] != DBNull.Value)
@@ -326,7 +326,7 @@ namespace renvevex
 						moSecurityLabel.EntityTypeCode = 30;
 					}
 					moSecurityLabel.EntityID = Convert.ToInt32(loFields["SecurityLabelID"]);
-					moSecurityLabel.EntityIDName = Convert.ToString(loFields["SecurityLabelIDName"]?.ToString() ?? "");
+					moSecurityLabel.EntityIDName = loFields["SecurityLabelIDName"]?.ToString() ?? "";
 				}
 				else
 				{
@@ -337,12 +337,12 @@ namespace renvevex
 				moModifiedBy.ID = Convert.ToInt32(loFields["ModifiedByUserID"]);
 				mbIsSystemDefined = Convert.ToBoolean(loFields["IsSystemDefined"]);
 				mlEntityTypeCode = Convert.ToInt32(loFields["EntityTypeCode"]);
-				msEntityTypeCodeName = Convert.ToString(loFields["EntityTypeCodeName"]?.ToString() ?? "");
+				msEntityTypeCodeName = loFields["EntityTypeCodeName"]?.ToString() ?? "";
 				mbIsDefault = Convert.ToBoolean(loFields["IsDefault"]);
 				// Clearing the cached query makes the next Query access deserialize the XML just
 				// loaded.
 				moQuery = null;
-				msQueryXML = Convert.ToString(loFields["QueryXML"]?.ToString() ?? "");
+				msQueryXML = loFields["QueryXML"]?.ToString() ?? "";
 				meObjectStatus = ObjectStatus.OS_Normal;
 				mbCacheInfo = loArgs.Cache;
 				msObjectSpaceID = loArgs.ObjectSpaceID;
@@ -408,7 +408,7 @@ namespace renvevex
 			SerializeQuery(moQuery);
 			// The stored entity type code comes from the schema entity named by the query's
 			// EntityName.
-			mlEntityTypeCode = Convert.ToInt32(loDB.Schema.Entities.GetEntityBySchemaName(moQuery.EntityName).EntityTypeCode);
+			mlEntityTypeCode = loDB.Schema.Entities.GetEntityBySchemaName(moQuery.EntityName).EntityTypeCode;
 			DateTime dateTime = modDateTime.UTCNow();
 			CAutoValueGenerator loGenerator = new CAutoValueGenerator();
 			// The new ID is used as a SQL literal and is copied to mlOID only after the INSERT
@@ -469,7 +469,7 @@ namespace renvevex
 			}
 			IDB iDB = (IDB)moPersistCtx;
 			SerializeQuery(moQuery);
-			mlEntityTypeCode = Convert.ToInt32(iDB.Schema.Entities.GetEntityBySchemaName(moQuery.EntityName).EntityTypeCode);
+			mlEntityTypeCode = iDB.Schema.Entities.GetEntityBySchemaName(moQuery.EntityName).EntityTypeCode;
 			DateTime dateTime = modDateTime.UTCNow();
 			CPassThroughQuery loQuery = new CPassThroughQuery();
 			// Creator, owner, owning group, created date and security label are not part of the

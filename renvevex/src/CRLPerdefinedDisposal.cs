@@ -725,8 +725,8 @@ namespace renvevex
 					{
 						DataRow poRow = poDataset.Fields;
 						mlOID = Convert.ToInt32(poRow["RoleID"]);
-						msName = Convert.ToString(poRow["RoleName"]?.ToString() ?? "");
-						msDescription = Convert.ToString(poRow["RoleDescription"]?.ToString() ?? "");
+						msName = poRow["RoleName"]?.ToString() ?? "";
+						msDescription = poRow["RoleDescription"]?.ToString() ?? "";
 						mbIsSystemDefined = Convert.ToBoolean(poRow["IsSystemDefined"]);
 						mtCreatedDate = Convert.ToDateTime(poRow["CreatedDate"]);
 						mtModifiedDate = Convert.ToDateTime(poRow["ModifiedDate"]);
@@ -743,8 +743,8 @@ namespace renvevex
 					{
 						DataRow poRow = poDataset.Fields;
 						mlOID = Convert.ToInt32(poRow["RoleID"]);
-						msName = Convert.ToString(poRow["RoleName"]?.ToString() ?? "");
-						msDescription = Convert.ToString(poRow["RoleDescription"]?.ToString() ?? "");
+						msName = poRow["RoleName"]?.ToString() ?? "";
+						msDescription = poRow["RoleDescription"]?.ToString() ?? "";
 						mbIsSystemDefined = Convert.ToBoolean(poRow["IsSystemDefined"]);
 						mtCreatedDate = Convert.ToDateTime(poRow["CreatedDate"]);
 						mtModifiedDate = Convert.ToDateTime(poRow["ModifiedDate"]);

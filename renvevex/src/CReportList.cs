@@ -678,8 +678,8 @@ namespace renvevex
 
                         if (mrsReport != null && mrsReport.Rows.Count > 0)
                         {
-                            msQueryXML = Convert.ToString(mrsReport.Rows[0]["QueryXML"]?.ToString() ?? "");
-                            msLayoutXML = Convert.ToString(mrsReport.Rows[0]["LayoutXML"]?.ToString() ?? "");
+                            msQueryXML = mrsReport.Rows[0]["QueryXML"]?.ToString() ?? "";
+                            msLayoutXML = mrsReport.Rows[0]["LayoutXML"]?.ToString() ?? "";
                         }
                     }
 
@@ -842,13 +842,13 @@ namespace renvevex
                 mbIsParameterized = Convert.ToBoolean(rsReport["IsParameterized"]);
                 miPosition = Convert.ToInt32(rsReport["DisplayPosition"]);
                 moCreator.ID = Convert.ToInt32(rsReport["CreatorId"]);
-                moCreator.Name = Convert.ToString(rsReport["CreatorIDName"]?.ToString() ?? "");
+                moCreator.Name = rsReport["CreatorIDName"]?.ToString() ?? "";
                 moOwner.ID = Convert.ToInt32(rsReport["OwnerID"]);
-                moOwner.Name = Convert.ToString(rsReport["OwnerIDName"]?.ToString() ?? "");
+                moOwner.Name = rsReport["OwnerIDName"]?.ToString() ?? "";
                 moOwningGroup.ID = Convert.ToInt32(rsReport["OwningGroupID"]);
-                moOwningGroup.Name = Convert.ToString(rsReport["OwningGroupIDName"]?.ToString() ?? "");
+                moOwningGroup.Name = rsReport["OwningGroupIDName"]?.ToString() ?? "";
                 moModifiedBy.ID = Convert.ToInt32(rsReport["ModifiedByUserID"]);
-                moModifiedBy.Name = Convert.ToString(rsReport["ModifiedByUserIDName"]?.ToString() ?? "");
+                moModifiedBy.Name = rsReport["ModifiedByUserIDName"]?.ToString() ?? "";
 
                 // SecurityLabelID is the only nullable column handled this way. The label proxy is
                 // created once and reused, and a null label clears it.
@@ -860,7 +860,7 @@ namespace renvevex
                         moSecurityLabel.EntityTypeCode = 30;
                     }
                     moSecurityLabel.EntityID = Convert.ToInt32(rsReport["SecurityLabelID"]);
-                    moSecurityLabel.EntityIDName = Convert.ToString(rsReport["SecurityLabelIDName"]?.ToString() ?? "");
+                    moSecurityLabel.EntityIDName = rsReport["SecurityLabelIDName"]?.ToString() ?? "";
                 }
                 else
                 {
@@ -871,14 +871,14 @@ namespace renvevex
                 moModifiedBy.ID = Convert.ToInt32(rsReport["ModifiedByUserID"]);
                 mbIsSystemDefined = Convert.ToBoolean(rsReport["IsSystemDefined"]);
                 miEntityTypeCode = Convert.ToInt32(rsReport["EntityTypeCode"]);
-                msEntityTypeCodeName = Convert.ToString(rsReport["EntityTypeCodeName"]?.ToString() ?? "");
+                msEntityTypeCodeName = rsReport["EntityTypeCodeName"]?.ToString() ?? "";
                 mbIsDefault = Convert.ToBoolean(rsReport["IsDefault"]);
 
                 // Drops any previously built report, so the next Report read rebuilds it from the
                 // freshly loaded XML.
                 moReport = null;
-                msQueryXML = Convert.ToString(rsReport["QueryXML"]?.ToString() ?? "");
-                msLayoutXML = Convert.ToString(rsReport["LayoutXML"]?.ToString() ?? "");
+                msQueryXML = rsReport["QueryXML"]?.ToString() ?? "";
+                msLayoutXML = rsReport["LayoutXML"]?.ToString() ?? "";
 
                 // Marks the item persistent and clean, since its fields now match the row.
                 meObjectStatus = ObjectStatus.Persistent;

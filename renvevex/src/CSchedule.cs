@@ -498,10 +498,10 @@ namespace renvevex
                 miOID = Convert.ToInt32(loRow["ScheduleID"]);
                 // Concatenating an empty string turns a DBNull value into an empty string before
                 // conversion, so null names and labels load as empty.
-                msName = Convert.ToString(loRow["ScheduleName"] + "");
+                msName = loRow["ScheduleName"] + "";
                 mbIsActive = Convert.ToBoolean(loRow["ScheduleIsActive"]);
                 moScheduleType.Value = Convert.ToInt32(loRow["ScheduleType"]);
-                moScheduleType.Label = Convert.ToString(loRow["ScheduleTypeName"] + "");
+                moScheduleType.Label = loRow["ScheduleTypeName"] + "";
                 miOccurenceInterval = Convert.ToInt32(loRow["OccurenceInterval"]);
                 miDaysOfOccurence = Convert.ToInt32(loRow["DaysOfOccurence"]);
                 mtScheduleStartDate = Convert.ToDateTime(loRow["ScheduleStartDate"]);
@@ -519,7 +519,7 @@ namespace renvevex
 
                 miRepetationInterval = Convert.ToInt32(loRow["RepetationInterval"]);
                 moRepetationIntervalType.Value = Convert.ToInt32(loRow["RepetationIntervalType"]);
-                moRepetationIntervalType.Label = Convert.ToString(loRow["RepetationIntervalTypeName"] + "");
+                moRepetationIntervalType.Label = loRow["RepetationIntervalTypeName"] + "";
                 mtCreatedDate = Convert.ToDateTime(loRow["ScheduleCreatedDate"]);
                 mtModifiedDate = Convert.ToDateTime(loRow["ScheduleModifiedDate"]);
                 miRepetationDuration = Convert.ToInt32(loRow["RepetationDuration"]);

@@ -52,7 +52,7 @@ namespace renvevex
             {
                 this.Load();
             }
-            return moddmsHelper.CheckIfObjectExists(Convert.ToInt32((piIndexKey)), mrsSchedule, ErrorModeEnum.IgnoreAndContinue);
+            return moddmsHelper.CheckIfObjectExists(piIndexKey, mrsSchedule, ErrorModeEnum.IgnoreAndContinue);
         }
 
         public bool Exist(string psIndexKey)

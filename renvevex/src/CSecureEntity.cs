@@ -278,9 +278,9 @@ public class CSecureEntity : IPersistData, IEntity
             mlEntityTypeCode = Convert.ToInt32(loDataRow["EntityTypeCode"]);
             // DBNull.ToString returns an empty string, so a null name is stored as empty. Validate
             // later rejects an empty name with 8403.
-            msEntityTypeCodeName = Convert.ToString(loDataRow["EntityTypeCodeName"]?.ToString() ?? "");
-            msDBGUID = Convert.ToString(loDataRow["DBGuid"]?.ToString() ?? "");
-            msDBName = Convert.ToString(loDataRow["DBName"]?.ToString() ?? "");
+            msEntityTypeCodeName = loDataRow["EntityTypeCodeName"]?.ToString() ?? "";
+            msDBGUID = loDataRow["DBGuid"]?.ToString() ?? "";
+            msDBName = loDataRow["DBName"]?.ToString() ?? "";
             mbIsSystemDefined = Convert.ToBoolean(loDataRow["IsSystemDefined"]);
             mtCreatedDate = Convert.ToDateTime(loDataRow["CreatedDate"]);
             mtModifiedDate = Convert.ToDateTime(loDataRow["ModifiedDate"]);
@@ -295,9 +295,9 @@ public class CSecureEntity : IPersistData, IEntity
 			System.Data.DataRow loDataRow = loLoadFromReplica.Fields;
 			mlOID = Convert.ToInt32(loDataRow["SecureEntityID"]);
 			mlEntityTypeCode = Convert.ToInt32(loDataRow["EntityTypeCode"]);
-            msEntityTypeCodeName = Convert.ToString(loDataRow["EntityTypeCodeName"]?.ToString() ?? "");
-            msDBGUID = Convert.ToString(loDataRow["DBGuid"]?.ToString() ?? "");
-            msDBName = Convert.ToString(loDataRow["DBName"]?.ToString() ?? "");
+            msEntityTypeCodeName = loDataRow["EntityTypeCodeName"]?.ToString() ?? "";
+            msDBGUID = loDataRow["DBGuid"]?.ToString() ?? "";
+            msDBName = loDataRow["DBName"]?.ToString() ?? "";
             mbIsSystemDefined = Convert.ToBoolean(loDataRow["IsSystemDefined"]);
 			mtCreatedDate = Convert.ToDateTime(loDataRow["CreatedDate"]);
 			mtModifiedDate = Convert.ToDateTime(loDataRow["ModifiedDate"]);

@@ -318,8 +318,8 @@ public class CSecurityLabel : IPersistData, IEntity
 		{
 			System.Data.DataRow loDataRow = ((CLoadFromDataset) argument).Fields;
             mlOID = Convert.ToInt32(loDataRow["SecurityLabelID"]);
-            msName = Convert.ToString(loDataRow["Name"]?.ToString() ?? "");
-            msDescription = Convert.ToString(loDataRow["Description"]?.ToString() ?? "");
+            msName = loDataRow["Name"]?.ToString() ?? "";
+            msDescription = loDataRow["Description"]?.ToString() ?? "";
             // The integer is cast straight to LabelTypeEnum, so a value with no named member still
             // loads.
             meLabelType = (LabelTypeEnum)Convert.ToInt32(loDataRow["LabelTypeMask"]);
@@ -339,8 +339,8 @@ public class CSecurityLabel : IPersistData, IEntity
 
 
 			mlOID = Convert.ToInt32(loDataRow["SecurityLabelID"]);
-            msName = Convert.ToString(loDataRow["Name"]?.ToString() ?? "");
-            msDescription = Convert.ToString(loDataRow["Description"]?.ToString() ?? "");
+            msName = loDataRow["Name"]?.ToString() ?? "";
+            msDescription = loDataRow["Description"]?.ToString() ?? "";
             meLabelType = (LabelTypeEnum)Convert.ToInt32(loDataRow["LabelTypeMask"]);
 			mtCreatedDate = Convert.ToDateTime(loDataRow["CreatedDate"]);
 			mtModifiedDate = Convert.ToDateTime(loDataRow["ModifiedDate"]);

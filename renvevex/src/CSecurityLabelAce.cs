@@ -230,7 +230,7 @@ namespace renvevex
 
                 this.moSecurityLabelProxy.EntityID = System.Convert.ToInt32(rs["SecurityLabelID"]);
                 // A DBNull name becomes an empty string through ToString.
-                this.moSecurityLabelProxy.EntityIDName = System.Convert.ToString(rs["SecurityLabelIDName"]==null?"":rs["SecurityLabelIDName"].ToString());
+                this.moSecurityLabelProxy.EntityIDName = rs["SecurityLabelIDName"]==null?"":rs["SecurityLabelIDName"].ToString();
                 this.moSecurityLabelProxy.EntityTypeCode = 30;
                 this.miPermissionBitMask = System.Convert.ToInt32(rs["PermissionBitMask"]);
                 this.mtCreatedDate = System.Convert.ToDateTime(rs["CreatedDate"]);

@@ -819,7 +819,7 @@ namespace renvevex
             CPassThroughQuery oQuery = new CPassThroughQuery();
             // The label ID comes from the argument's EntityID, not the resolved object; for record
             // 345 and label 12 the text is UPDATE name SET SecurityLabelID = 12 WHERE key = 345.
-            oQuery.SQL = " UPDATE " + moddmsHelper.GetVirtualEntitySchemaName(oTargetEntity.SchemaName) + " SET SecurityLabelID = " + poSecuritLabel.EntityID.ToString() + " WHERE " + Convert.ToString(oTargetEntity.Attributes.PrimaryKey.SchemaName) + " = " + poEntity.EntityID.ToString();
+            oQuery.SQL = " UPDATE " + moddmsHelper.GetVirtualEntitySchemaName(oTargetEntity.SchemaName) + " SET SecurityLabelID = " + poSecuritLabel.EntityID.ToString() + " WHERE " + oTargetEntity.Attributes.PrimaryKey.SchemaName + " = " + poEntity.EntityID.ToString();
             // The row-level condition is built for poDB's session user, while the privilege check
             // above used the master session.
             CUserAccount loUA = poDB.Session.WhoAmI;
@@ -908,7 +908,7 @@ namespace renvevex
             CPassThroughQuery oQuery = new CPassThroughQuery();
             // Setting SecurityLabelID to NULL is the whole removal; for record 345 the text is
             // UPDATE name SET SecurityLabelID = NULL WHERE key = 345, plus any access condition.
-            oQuery.SQL = " UPDATE " + moddmsHelper.GetVirtualEntitySchemaName(oTargetEntity.SchemaName) + " SET SecurityLabelID = NULL " + " WHERE " + Convert.ToString(oTargetEntity.Attributes.PrimaryKey.SchemaName) + " = " + poEntity.EntityID.ToString();
+            oQuery.SQL = " UPDATE " + moddmsHelper.GetVirtualEntitySchemaName(oTargetEntity.SchemaName) + " SET SecurityLabelID = NULL " + " WHERE " + oTargetEntity.Attributes.PrimaryKey.SchemaName + " = " + poEntity.EntityID.ToString();
             
             CUserAccount loUA = poDB.Session.WhoAmI;
             /* Check for EDIT access privilege */
@@ -1031,7 +1031,7 @@ namespace renvevex
             // The owning group is the new owner's primary group, so both columns change together;
             // for user OID 8 with primary group 2 on record 345 the text is SET OwnerID =
             // 8,OwningGroupID = 2 WHERE key = 345.
-            oQuery.SQL = " UPDATE " + moddmsHelper.GetVirtualEntitySchemaName(oTargetEntity.SchemaName) + " SET OwnerID = " + loUser.OID.ToString() + ",OwningGroupID = " + loUser.PrimaryGroup.ID.ToString() + " WHERE " + Convert.ToString(oTargetEntity.Attributes.PrimaryKey.SchemaName) + " = " + poEntity.EntityID.ToString();
+            oQuery.SQL = " UPDATE " + moddmsHelper.GetVirtualEntitySchemaName(oTargetEntity.SchemaName) + " SET OwnerID = " + loUser.OID.ToString() + ",OwningGroupID = " + loUser.PrimaryGroup.ID.ToString() + " WHERE " + oTargetEntity.Attributes.PrimaryKey.SchemaName + " = " + poEntity.EntityID.ToString();
             CUserAccount loUA = poDB.Session.WhoAmI;
             /* Check for EDIT access privilege */
             lsSQL = oPersistCtx.Adaptor().AccessCheckCondition(loUA.UserID, loUA.PrimaryGroup.ID, loUA.OUGroups.GetString(), loUA.UserGroups.GetString(), (int)oTargetEntity.UserPrivileges.GetPrivilegeByGroup(PrivilegeGroupEnum.pUpdateOwnerGroup).AccessLevel, (int)AceTypeEnum.atAssign, moddmsHelper.GetVirtualEntitySchemaName(oTargetEntity.SchemaName), oTargetEntity.Attributes.PrimaryKey.SchemaName, oTargetEntity.EntityTypeCode);
@@ -1141,9 +1141,9 @@ namespace renvevex
             CPassThroughQuery oQuery = new CPassThroughQuery();
             // Instead of an update, a SELECT of the key tests visibility: for target 345 it reads
             // SELECT key FROM name WHERE key = 345, followed by any access condition.
-            oQuery.SQL = " SELECT " + Convert.ToString(oTargetEntity.Attributes.PrimaryKey.SchemaName) + "";
+            oQuery.SQL = " SELECT " + oTargetEntity.Attributes.PrimaryKey.SchemaName + "";
             oQuery.SQL = oQuery.SQL + " FROM " + moddmsHelper.GetVirtualEntitySchemaName(oTargetEntity.SchemaName) + "";
-            oQuery.SQL = oQuery.SQL + " WHERE " + Convert.ToString(oTargetEntity.Attributes.PrimaryKey.SchemaName) + " = " + loAce.Target.EntityID.ToString();
+            oQuery.SQL = oQuery.SQL + " WHERE " + oTargetEntity.Attributes.PrimaryKey.SchemaName + " = " + loAce.Target.EntityID.ToString();
 
             CUserAccount loUA = poDB.Session.WhoAmI;
             /* Check for alter acl privilege */
@@ -1250,9 +1250,9 @@ namespace renvevex
             IPersistContext oPersistCtx = (IPersistContext)poDB;
             oPersistCtx.BeginTrans();
             CPassThroughQuery oQuery = new CPassThroughQuery();
-            oQuery.SQL = " SELECT " + Convert.ToString(oTargetEntity.Attributes.PrimaryKey.SchemaName) + "";
+            oQuery.SQL = " SELECT " + oTargetEntity.Attributes.PrimaryKey.SchemaName + "";
             oQuery.SQL = oQuery.SQL + " FROM " + moddmsHelper.GetVirtualEntitySchemaName(oTargetEntity.SchemaName) + "";
-            oQuery.SQL = oQuery.SQL + " WHERE " + Convert.ToString(oTargetEntity.Attributes.PrimaryKey.SchemaName) + " = " + loAce.Target.EntityID.ToString();
+            oQuery.SQL = oQuery.SQL + " WHERE " + oTargetEntity.Attributes.PrimaryKey.SchemaName + " = " + loAce.Target.EntityID.ToString();
 
             CUserAccount loUA = poDB.Session.WhoAmI;
             /* Check for alter acl privilege */
@@ -1355,9 +1355,9 @@ namespace renvevex
             CPassThroughQuery oQuery = new CPassThroughQuery();
             // The visibility probe is the same key SELECT as in RemoveShare, filtered by the
             // pAclAlter level and atShare.
-            oQuery.SQL = " SELECT " + Convert.ToString(oTargetEntity.Attributes.PrimaryKey.SchemaName);
+            oQuery.SQL = " SELECT " + oTargetEntity.Attributes.PrimaryKey.SchemaName;
             oQuery.SQL = oQuery.SQL + " FROM " + moddmsHelper.GetVirtualEntitySchemaName(oTargetEntity.SchemaName);
-            oQuery.SQL = oQuery.SQL + " WHERE " + Convert.ToString(oTargetEntity.Attributes.PrimaryKey.SchemaName) + " = " + poAce.Target.EntityID.ToString();
+            oQuery.SQL = oQuery.SQL + " WHERE " + oTargetEntity.Attributes.PrimaryKey.SchemaName + " = " + poAce.Target.EntityID.ToString();
 
             CUserAccount loUA = poDB.Session.WhoAmI;
             /* Check for alter acl privilege */
@@ -1468,9 +1468,9 @@ namespace renvevex
             IPersistContext oPersistCtx = (IPersistContext)poDB;
             oPersistCtx.BeginTrans();
             CPassThroughQuery oQuery = new CPassThroughQuery();
-            oQuery.SQL = " SELECT " + Convert.ToString(oTargetEntity.Attributes.PrimaryKey.SchemaName);
+            oQuery.SQL = " SELECT " + oTargetEntity.Attributes.PrimaryKey.SchemaName;
             oQuery.SQL = oQuery.SQL + " FROM " + moddmsHelper.GetVirtualEntitySchemaName(oTargetEntity.SchemaName);
-            oQuery.SQL = oQuery.SQL + " WHERE " + Convert.ToString(oTargetEntity.Attributes.PrimaryKey.SchemaName) + " = " + poAce.Target.EntityID.ToString();
+            oQuery.SQL = oQuery.SQL + " WHERE " + oTargetEntity.Attributes.PrimaryKey.SchemaName + " = " + poAce.Target.EntityID.ToString();
 
             CUserAccount loUA = poDB.Session.WhoAmI;
             /* Check for alter acl privilege */

@@ -490,7 +490,7 @@ namespace renvevex
 				CAppSettings lozAppSettings = lozArgs.AppSettings;
 				msConfigFolder = lozAppSettings.ConfigFolder;
 				moLogOptions = lozAppSettings.LogOptions;
-				msAppName = Convert.ToString(lozAppSettings.AppName);
+				msAppName = lozAppSettings.AppName;
 				meAppType = lozAppSettings.AppType;
 				msLocale = lozAppSettings.Locale;				
 				moMasterDBConnector = lozAppSettings.SecurityDBConnector;

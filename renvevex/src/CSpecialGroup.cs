@@ -199,8 +199,8 @@ namespace renvevex
 				miOID = Convert.ToInt32(loRow["SpecialGroupID"]);
 				// A NULL column arrives as DBNull, whose ToString gives an empty string, so name
 				// and description hold a string, never null, after a load.
-				msName = Convert.ToString(loRow["SpecialGroupName"] != null ? loRow["SpecialGroupName"].ToString() : "");
-				msDescription = Convert.ToString(loRow["Description"] != null ? loRow["Description"].ToString() : "");
+				msName = loRow["SpecialGroupName"] != null ? loRow["SpecialGroupName"].ToString() : "";
+				msDescription = loRow["Description"] != null ? loRow["Description"].ToString() : "";
 				mtCreatedDate = Convert.ToDateTime(loRow["CreatedDate"]);
 				mtModifiedDate = Convert.ToDateTime(loRow["ModifiedDate"]);
 				// A live-row load leaves the edit flags as they were, so changes set before a
@@ -217,8 +217,8 @@ namespace renvevex
 				System.Data.DataRow loRow = loLoadArgument.Fields;
 
 				miOID = Convert.ToInt32(loRow["SpecialGroupID"]);
-				msName = Convert.ToString(loRow["SpecialGroupName"] != null ? loRow["SpecialGroupName"].ToString() : "");
-				msDescription = Convert.ToString(loRow["Description"] != null ? loRow["Description"].ToString() : "");
+				msName = loRow["SpecialGroupName"] != null ? loRow["SpecialGroupName"].ToString() : "";
+				msDescription = loRow["Description"] != null ? loRow["Description"].ToString() : "";
 				mtCreatedDate = Convert.ToDateTime(loRow["CreatedDate"]);
 				mtModifiedDate = Convert.ToDateTime(loRow["ModifiedDate"]);
 				// A replica row brings its own edit mask, so the following Update writes the same

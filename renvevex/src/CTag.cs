@@ -153,7 +153,7 @@ namespace renvevex
             DataRow loRow = loArg.Fields;
 
             miTagID = Convert.ToInt32(loRow["TagID"]);
-            msTagName = Convert.ToString(loRow["TagName"]?.ToString() ?? "");
+            msTagName = loRow["TagName"]?.ToString() ?? "";
 
             mcolLinkedEntities = null;
             mbCacheInfo = loArg.Cache;
@@ -257,7 +257,7 @@ namespace renvevex
                 if ((meEditFlag & TagObjEditFlags.efTagNameChanged) == TagObjEditFlags.efTagNameChanged)
                 {
                     loCmd.SQL = lsSQL;
-                    string lsTagID = Convert.ToString(moPersistCtx.ExecuteScalar(loCmd, "0"));
+                    string lsTagID = moPersistCtx.ExecuteScalar(loCmd, "0");
 
                     if (Convert.ToInt32(lsTagID) != 0)
                     {

@@ -73,11 +73,11 @@ namespace renvevex
 				{
 					if (String.Compare(System.Convert.ToString(row["RegistryKey"]), "ASSOCIATEGUID", true) == 0)
 					{
-						msGUID = System.Convert.ToString(row["RegistryValue"]?.ToString() ?? "");
+						msGUID = row["RegistryValue"]?.ToString() ?? "";
 					}
 					else if (String.Compare(System.Convert.ToString(row["RegistryKey"]), "MasterDBGUID", true) == 0)
 					{
-						msMDbGUID = System.Convert.ToString(row["RegistryValue"]?.ToString() ?? "");
+						msMDbGUID = row["RegistryValue"]?.ToString() ?? "";
 					}
 					else if (String.Compare(System.Convert.ToString(row["RegistryKey"]), "DQDOwnerID", true) == 0)
 					{

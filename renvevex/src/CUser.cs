@@ -610,36 +610,36 @@ namespace renvevex
 				// conversion. The numeric, boolean and date columns read here and below have no
 				// such step, so the row must hold values in them.
 				mlOID = Convert.ToInt32(oRow["UserID"]);
-				msName = Convert.ToString(oRow["UserName"] + "");
-				msFullName = Convert.ToString(oRow["UserFullName"] + "");
-				msTitle = Convert.ToString(oRow["Title"] + "");
-				msFirstName = Convert.ToString(oRow["FirstName"] + "");
-				msLastName = Convert.ToString(oRow["LastName"] + "");
+				msName = oRow["UserName"] + "";
+				msFullName = oRow["UserFullName"] + "";
+				msTitle = oRow["Title"] + "";
+				msFirstName = oRow["FirstName"] + "";
+				msLastName = oRow["LastName"] + "";
 				meUserType = (UserTypeEnum)Convert.ToInt32(oRow["UserType"]);
 				meUserAuthenticationMode = (UserAuthenticationModeEnum)Convert.ToInt32(oRow["AuthenticationMode"]);
-				msEmailID = Convert.ToString(oRow["UserEmailID"] + "");
-				msExtendedData = Convert.ToString(oRow["ExtendedData"] + "");
-				msPassword = Convert.ToString(oRow["UserPassword"] + "");
+				msEmailID = oRow["UserEmailID"] + "";
+				msExtendedData = oRow["ExtendedData"] + "";
+				msPassword = oRow["UserPassword"] + "";
 				mbLocked = Convert.ToBoolean(oRow["IsLocked"]);
 				mbDeactivated = Convert.ToBoolean(oRow["Deactivated"]);
 				mbIsSystemDefined = Convert.ToBoolean(oRow["IsSystemDefined"]);
-				msPhoneNumber = Convert.ToString(oRow["PhoneNumber"] + "");
-				msFaxNumber = Convert.ToString(oRow["Fax"] + "");
-				msMobileNumber = Convert.ToString(oRow["MobileNumber"] + "");
-				msDomainUserSID = Convert.ToString(oRow["DomainUserSID"] + "");
+				msPhoneNumber = oRow["PhoneNumber"] + "";
+				msFaxNumber = oRow["Fax"] + "";
+				msMobileNumber = oRow["MobileNumber"] + "";
+				msDomainUserSID = oRow["DomainUserSID"] + "";
 
 				// Address columns come from the same row with Ads1_ and Ads2_ prefixes. A non-null
 				// ID copies the fields, then runs the address's own Load with that ID, and finally
 				// calls ResetDirty so the address reports no pending change to IsDirty.
 				if (oRow["Ads1_ID"] != DBNull.Value)
 				{
-					moMailingAddress.Street1 = Convert.ToString(oRow["Ads1_Street1"] + "");
-					moMailingAddress.Street2 = Convert.ToString(oRow["Ads1_Street2"] + "");
-					moMailingAddress.Street3 = Convert.ToString(oRow["Ads1_Street3"] + "");
-					moMailingAddress.City = Convert.ToString(oRow["Ads1_City"] + "");
-					moMailingAddress.State = Convert.ToString(oRow["Ads1_State"] + "");
-					moMailingAddress.ZipCode = Convert.ToString(oRow["Ads1_ZipCode"] + "");
-					moMailingAddress.Country = Convert.ToString(oRow["Ads1_Country"] + "");
+					moMailingAddress.Street1 = oRow["Ads1_Street1"] + "";
+					moMailingAddress.Street2 = oRow["Ads1_Street2"] + "";
+					moMailingAddress.Street3 = oRow["Ads1_Street3"] + "";
+					moMailingAddress.City = oRow["Ads1_City"] + "";
+					moMailingAddress.State = oRow["Ads1_State"] + "";
+					moMailingAddress.ZipCode = oRow["Ads1_ZipCode"] + "";
+					moMailingAddress.Country = oRow["Ads1_Country"] + "";
 					IPersistData oPerData = (IPersistData)moMailingAddress;
 					CLoadIDArg oLoadArg = new CLoadIDArg();
 					oLoadArg.ID = Convert.ToString(oRow["Ads1_ID"]);
@@ -658,13 +658,13 @@ namespace renvevex
 
 				if (oRow["Ads2_ID"] != DBNull.Value)
 				{
-					moOtherAddress.Street1 = Convert.ToString(oRow["Ads2_Street1"] + "");
-					moOtherAddress.Street2 = Convert.ToString(oRow["Ads2_Street2"] + "");
-					moOtherAddress.Street3 = Convert.ToString(oRow["Ads2_Street3"] + "");
-					moOtherAddress.City = Convert.ToString(oRow["Ads2_City"] + "");
-					moOtherAddress.State = Convert.ToString(oRow["Ads2_State"] + "");
-					moOtherAddress.ZipCode = Convert.ToString(oRow["Ads2_ZipCode"] + "");
-					moOtherAddress.Country = Convert.ToString(oRow["Ads2_Country"] + "");
+					moOtherAddress.Street1 = oRow["Ads2_Street1"] + "";
+					moOtherAddress.Street2 = oRow["Ads2_Street2"] + "";
+					moOtherAddress.Street3 = oRow["Ads2_Street3"] + "";
+					moOtherAddress.City = oRow["Ads2_City"] + "";
+					moOtherAddress.State = oRow["Ads2_State"] + "";
+					moOtherAddress.ZipCode = oRow["Ads2_ZipCode"] + "";
+					moOtherAddress.Country = oRow["Ads2_Country"] + "";
 					IPersistData oPerData = (IPersistData)moOtherAddress;
 					CLoadIDArg oLoadArg = new CLoadIDArg();
 					oLoadArg.ID = Convert.ToString(oRow["Ads2_ID"]);
@@ -695,7 +695,7 @@ namespace renvevex
 					CSecurityObjectProxy oSecObjProxy = (CSecurityObjectProxy)moPrimaryGroup;
 					oSecObjProxy.ID = Convert.ToInt32(oRow["PrimaryGroupID"]);
 					oSecObjProxy.PrincipalType = SecurityPrincipalTypeEnum.Group;
-					oSecObjProxy.Name = Convert.ToString(oRow["PrimaryGroupIDName"] + "");
+					oSecObjProxy.Name = oRow["PrimaryGroupIDName"] + "";
 				}
 				else
 				{
@@ -743,22 +743,22 @@ namespace renvevex
 				DataRow oRow = oArg.Fields;
 
 				mlOID = Convert.ToInt32(oRow["UserID"]);
-				msName = Convert.ToString(oRow["UserName"] + "");
-				msFullName = Convert.ToString(oRow["UserFullName"] + "");
-				msTitle = Convert.ToString(oRow["Title"] + "");
-				msFirstName = Convert.ToString(oRow["FirstName"] + "");
-				msLastName = Convert.ToString(oRow["LastName"] + "");
-				msEmailID = Convert.ToString(oRow["UserEmailID"] + "");
-				msExtendedData = Convert.ToString(oRow["ExtendedData"] + "");
-				msPassword = Convert.ToString(oRow["UserPassword"] + "");
+				msName = oRow["UserName"] + "";
+				msFullName = oRow["UserFullName"] + "";
+				msTitle = oRow["Title"] + "";
+				msFirstName = oRow["FirstName"] + "";
+				msLastName = oRow["LastName"] + "";
+				msEmailID = oRow["UserEmailID"] + "";
+				msExtendedData = oRow["ExtendedData"] + "";
+				msPassword = oRow["UserPassword"] + "";
 				mbLocked = Convert.ToBoolean(oRow["IsLocked"]);
 				mbDeactivated = Convert.ToBoolean(oRow["Deactivated"]);
 				mbIsSystemDefined = Convert.ToBoolean(oRow["IsSystemDefined"]);
 
-				msPhoneNumber = Convert.ToString(oRow["PhoneNumber"] + "");
-				msFaxNumber = Convert.ToString(oRow["Fax"] + "");
-				msMobileNumber = Convert.ToString(oRow["MobileNumber"] + "");
-				msDomainUserSID = Convert.ToString(oRow["DomainUserSID"] + "");
+				msPhoneNumber = oRow["PhoneNumber"] + "";
+				msFaxNumber = oRow["Fax"] + "";
+				msMobileNumber = oRow["MobileNumber"] + "";
+				msDomainUserSID = oRow["DomainUserSID"] + "";
 					((IPersistData)moMailingAddress).PersistContext = moPersistCtx;
 					((IPersistData)moOtherAddress).PersistContext = moPersistCtx;
 

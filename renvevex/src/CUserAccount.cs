@@ -499,9 +499,9 @@ namespace renvevex
 				CLoadImpersonateArgs loArgs = (CLoadImpersonateArgs)poArgument;
 				// Switches the identity used for roles, privileges and the super-admin flag, while
 				// UserID, UserName and AuditID keep the real user's values.
-				miImpersonateUserID = Convert.ToInt32(loArgs.ImpersonateUser.UserID);
-				miImpersonateAuditID = Convert.ToInt32(loArgs.ImpersonateUser.AuditID);
-				mbImpUserIsInSuperAdminRole = Convert.ToBoolean(loArgs.ImpersonateUser.IsInSuperAdminRole);
+				miImpersonateUserID = loArgs.ImpersonateUser.UserID;
+				miImpersonateAuditID = loArgs.ImpersonateUser.AuditID;
+				mbImpUserIsInSuperAdminRole = loArgs.ImpersonateUser.IsInSuperAdminRole;
 				// Drops all four caches so the next read rebuilds them with the impersonated
 				// user's ID.
 				mcolUserSysPrivileges = null;

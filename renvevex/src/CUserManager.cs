@@ -526,7 +526,7 @@ namespace renvevex
 			bool fSuccess = false;
 			// The flag is passed through Convert.ToBoolean, so a false value is audited against
 			// the context's user ID and refused.
-			if(System.Convert.ToBoolean(moSession.WhoAmI.CanChangePassword)==false)
+			if(moSession.WhoAmI.CanChangePassword==false)
 			{
 				modAuditTrail.AuditEvent((IDB)moPersistCtx,((int)(ErrorMsgs.Event2009)).ToString(), EventGroupEnum.egModify, (int)ObjectTypeEnum.otUser, moPersistCtx.UserID, EventResultEnum.erPermissionDenied,"");
 				modErrorHandling.RaiseError((int)ErrorMsgs.ErreChangePasswordPermissionDenied,"CUserManager:ChangePassword");

@@ -137,9 +137,9 @@ namespace renvevex
       query.MaxRows = -1;
       // The join is built from the two entities' primary-key field names as CreateJoin receives
       // them.
-      CJoinExpression join = moddmsHelper.CreateJoin(entityByTypeCode1.Name, Convert.ToString(entityByTypeCode1.Attributes.PrimaryKey.FieldName), entityByTypeCode2.Name, Convert.ToString(entityByTypeCode2.Attributes.PrimaryKey.FieldName));
+      CJoinExpression join = moddmsHelper.CreateJoin(entityByTypeCode1.Name, entityByTypeCode1.Attributes.PrimaryKey.FieldName, entityByTypeCode2.Name, entityByTypeCode2.Attributes.PrimaryKey.FieldName);
       join.Criteria = new ConditionExpression();
-      join.Criteria.Conditions.Add(moddmsHelper.AddCondition(Convert.ToString(entityByTypeCode2.Attributes.PrimaryKey.SchemaName), ConditionOperatorEnum.dcoEqualto, this.mlOID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftIdentity));
+      join.Criteria.Conditions.Add(moddmsHelper.AddCondition(entityByTypeCode2.Attributes.PrimaryKey.SchemaName, ConditionOperatorEnum.dcoEqualto, this.mlOID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftIdentity));
       query.Joins.Add(join);
       CQueryManager cqueryManager = new CQueryManager();
       cqueryManager.DB = (CDB) this.moPersistCtx;
@@ -332,16 +332,16 @@ namespace renvevex
       this.moOwner.ID = Convert.ToInt32(oDataRow["OwnerID"]);
       // A DBNull name column turns into an empty string through ToString, while the ID columns
       // must hold values for Convert.ToInt32.
-      this.moOwner.Name = Convert.ToString(oDataRow["OwnerIDName"]?.ToString() ?? "");
+      this.moOwner.Name = oDataRow["OwnerIDName"]?.ToString() ?? "";
       this.moOwner.PrincipalType = SecurityPrincipalTypeEnum.User;
       this.moOwningGroup.ID = Convert.ToInt32(oDataRow["OwningGroupID"]);
-      this.moOwningGroup.Name = Convert.ToString(oDataRow["OwningGroupIDName"]?.ToString() ?? "");
+      this.moOwningGroup.Name = oDataRow["OwningGroupIDName"]?.ToString() ?? "";
       this.moOwningGroup.PrincipalType = SecurityPrincipalTypeEnum.Group;
       this.moCreator.ID = Convert.ToInt32(oDataRow["CreatorId"]);
-      this.moCreator.Name = Convert.ToString(oDataRow["CreatorIDName"]?.ToString() ?? "");
+      this.moCreator.Name = oDataRow["CreatorIDName"]?.ToString() ?? "";
       this.moCreator.PrincipalType = SecurityPrincipalTypeEnum.AuditUser;
       this.moModifiedBy.ID = Convert.ToInt32(oDataRow["ModifiedByUserID"]);
-      this.moModifiedBy.Name = Convert.ToString(oDataRow["ModifiedByUserIDName"]?.ToString() ?? "");
+      this.moModifiedBy.Name = oDataRow["ModifiedByUserIDName"]?.ToString() ?? "";
       this.moModifiedBy.PrincipalType = SecurityPrincipalTypeEnum.AuditUser;
       if (oDataRow["ContentSecurityLabelID"] != DBNull.Value)
       {
@@ -350,7 +350,7 @@ namespace renvevex
         if (this.moContentSecurityLabel == null)
           this.moContentSecurityLabel = new CEntityProxy();
         this.moContentSecurityLabel.EntityID = Convert.ToInt32(oDataRow["ContentSecurityLabelID"]);
-        this.moContentSecurityLabel.EntityIDName = Convert.ToString(oDataRow["ContentSecurityLabelIDName"]?.ToString() ?? "");
+        this.moContentSecurityLabel.EntityIDName = oDataRow["ContentSecurityLabelIDName"]?.ToString() ?? "";
         this.moContentSecurityLabel.EntityTypeCode = 30;
       }
       else
@@ -360,7 +360,7 @@ namespace renvevex
         if (this.moSecurityLabel == null)
           this.moSecurityLabel = new CEntityProxy();
         this.moSecurityLabel.EntityID = Convert.ToInt32(oDataRow["SecurityLabelID"]);
-        this.moSecurityLabel.EntityIDName = Convert.ToString(oDataRow["SecurityLabelIDName"]?.ToString() ?? "");
+        this.moSecurityLabel.EntityIDName = oDataRow["SecurityLabelIDName"]?.ToString() ?? "";
         this.moSecurityLabel.EntityTypeCode = 30;
       }
       else

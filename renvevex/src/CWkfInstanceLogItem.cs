@@ -365,7 +365,7 @@ namespace renvevex
                                 // UPDATE touches only the linked object's row.
                                 oPTQuery.SQL = " UPDATE " + moddmsHelper.GetVirtualEntitySchemaName(oEntity.SchemaName) +
                                    " SET IsInWorkflow = " + moPersistCtx.Adaptor().DBBool(false) +
-                                   " WHERE " + Convert.ToString(oEntity.Attributes.PrimaryKey.SchemaName) + " =  " + Convert.ToString(loDataRow["EntityObjectID"]);
+                                   " WHERE " + oEntity.Attributes.PrimaryKey.SchemaName + " =  " + Convert.ToString(loDataRow["EntityObjectID"]);
 
                                 moPersistCtx.ExecuteNonQuery(oPTQuery);
                             }

@@ -182,8 +182,8 @@ namespace renvevex{
         sNewID = oCGenAuto.GetNextID(oPersistCtx, 24);
 
 
-        lProcessID = System.Convert.ToInt32(poWkfInstance.EntityID);
-        lEntityID = System.Convert.ToInt32(poEntity.EntityID);
+        lProcessID = poWkfInstance.EntityID;
+        lEntityID = poEntity.EntityID;
 
 
 
@@ -194,7 +194,7 @@ namespace renvevex{
 
         // The table name comes from GetVirtualEntitySchemaName applied to the base entity's schema
         // name, and the row is matched on that entity's primary key column using the entity's ID.
-        sSQL = " UPDATE " + moddmsHelper.GetVirtualEntitySchemaName(System.Convert.ToString(moDB.Schema.Entities.GetEntityByTypeCode(oBaseEntityTypeCode).SchemaName)) + " SET IsInWorkflow = " + oPersistCtx.Adaptor().DBBool(true) + " WHERE " + System.Convert.ToString(moDB.Schema.Entities.GetEntityByTypeCode(oBaseEntityTypeCode).Attributes.PrimaryKey.SchemaName) + " =  " + poEntity.EntityID.ToString();
+        sSQL = " UPDATE " + moddmsHelper.GetVirtualEntitySchemaName(moDB.Schema.Entities.GetEntityByTypeCode(oBaseEntityTypeCode).SchemaName) + " SET IsInWorkflow = " + oPersistCtx.Adaptor().DBBool(true) + " WHERE " + moDB.Schema.Entities.GetEntityByTypeCode(oBaseEntityTypeCode).Attributes.PrimaryKey.SchemaName + " =  " + poEntity.EntityID.ToString();
         strsql.SQL = sSQL;
         oPersistCtx.ExecuteNonQuery(strsql);
         oPersistCtx.EndTrans();

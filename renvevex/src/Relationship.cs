@@ -594,41 +594,41 @@ namespace renvevex
       mlPrimaryEntityID = Convert.ToInt32 (loFields["PrimaryEntityID"]);
       // A NULL column comes back as DBNull.Value, whose ToString is an empty string, so text
       // fields end up as "" rather than null.
-      msPrimaryEntityName = Convert.ToString(loFields["PrimaryEntityName"] ?.ToString () ?? "");
-      msPrimaryEntitySchemaName = Convert.ToString(loFields["PrimaryEntitySchemaName"] ?.ToString () ?? "");
+      msPrimaryEntityName = loFields["PrimaryEntityName"] ?.ToString () ?? "";
+      msPrimaryEntitySchemaName = loFields["PrimaryEntitySchemaName"] ?.ToString () ?? "";
       // A negative entity ID sends the schema name through GetVirtualEntitySchemaName; a zero or
       // positive ID keeps the name as read.
       if (mlPrimaryEntityID < 0)
         msPrimaryEntitySchemaName = moddmsHelper.GetVirtualEntitySchemaName (msPrimaryEntitySchemaName);
 
 
-      msPrimaryEntityCollectionName = Convert.ToString(loFields["PrimaryEntityCollectionName"] ?.ToString () ?? "");
+      msPrimaryEntityCollectionName = loFields["PrimaryEntityCollectionName"] ?.ToString () ?? "";
       mlPrimaryAttributeID = Convert.ToInt32 (loFields["PrimaryAttributeID"]);
-      msPrimaryAttributeName = Convert.ToString(loFields["PrimaryAttributeName"] ?.ToString () ?? "");
-      msPrimaryAttributeSchemaName = Convert.ToString(loFields["PrimaryAttributeSchemaName"] ?.ToString () ?? "");
-      msPIESchemaName = Convert.ToString(loFields["PIESchemaName"] ?.ToString () ?? "");
-      msILHSAttributeSchemaName = Convert.ToString(loFields["ILHSAttributeSchemaName"] ?.ToString () ?? "");
-      msRIESchemaName = Convert.ToString(loFields["RIESchemaName"] ?.ToString () ?? "");
-      msIRHSAttributeSchemaName = Convert.ToString(loFields["IRHSAttributeSchemaName"] ?.ToString () ?? "");
+      msPrimaryAttributeName = loFields["PrimaryAttributeName"] ?.ToString () ?? "";
+      msPrimaryAttributeSchemaName = loFields["PrimaryAttributeSchemaName"] ?.ToString () ?? "";
+      msPIESchemaName = loFields["PIESchemaName"] ?.ToString () ?? "";
+      msILHSAttributeSchemaName = loFields["ILHSAttributeSchemaName"] ?.ToString () ?? "";
+      msRIESchemaName = loFields["RIESchemaName"] ?.ToString () ?? "";
+      msIRHSAttributeSchemaName = loFields["IRHSAttributeSchemaName"] ?.ToString () ?? "";
       mlRelatedEntityID = Convert.ToInt32 (loFields["RelatedEntityID"]);
-      msRelatedEntityName = Convert.ToString(loFields["RelatedEntityName"] ?.ToString () ?? "");
-      msRelatedEntitySchemaName = Convert.ToString(loFields["RelatedEntitySchemaName"] ?.ToString () ?? "");
+      msRelatedEntityName = loFields["RelatedEntityName"] ?.ToString () ?? "";
+      msRelatedEntitySchemaName = loFields["RelatedEntitySchemaName"] ?.ToString () ?? "";
       if (mlRelatedEntityID < 0)
         msRelatedEntitySchemaName = moddmsHelper.GetVirtualEntitySchemaName (msRelatedEntitySchemaName);
 
-      msRelatedEntityCollectionName = Convert.ToString(loFields["RelatedEntityCollectionName"] ?.ToString () ?? "");
+      msRelatedEntityCollectionName = loFields["RelatedEntityCollectionName"] ?.ToString () ?? "";
       mlRelatedAttributeID = Convert.ToInt32 (loFields["RelatedAttributeID"]);
-      msRelatedAttributeName = Convert.ToString(loFields["RelatedAttributeName"] ?.ToString () ?? "");
-      msRelatedAttributeSchemaName = Convert.ToString(loFields["RelatedAttributeSchemaName"] ?.ToString () ?? "");
+      msRelatedAttributeName = loFields["RelatedAttributeName"] ?.ToString () ?? "";
+      msRelatedAttributeSchemaName = loFields["RelatedAttributeSchemaName"] ?.ToString () ?? "";
       mlRelationshipMask = Convert.ToInt32 (loFields["RelationshipMask"]);
       // The integer is cast to the enum with no range check, so an unknown stored value is kept as
       // is.
       meRelationshipType = (RelationshipTypeEnum)Convert.ToInt32 (loFields["RelationshipType"]);
-      msPIEEntitySchemaName = Convert.ToString(loFields["PIEEntitySchemaName"] ?.ToString () ?? "");
+      msPIEEntitySchemaName = loFields["PIEEntitySchemaName"] ?.ToString () ?? "";
       // This name is always passed through the helper, whatever the entity's ID and even when it
       // is empty.
       msPIEEntitySchemaName = moddmsHelper.GetVirtualEntitySchemaName (msPIEEntitySchemaName);
-      msPIEAttributeSchemaName = Convert.ToString(loFields["PIEAttributeSchemaName"] ?.ToString () ?? "");
+      msPIEAttributeSchemaName = loFields["PIEAttributeSchemaName"] ?.ToString () ?? "";
 
       // A NULL operator appears when no condition row was joined, and is stored as equal-to.
       if (loFields["PIEConditionOp"] == System.DBNull.Value)
@@ -637,12 +637,12 @@ namespace renvevex
         mePIEConditionOp = (ConditionOperatorEnum)Convert.ToInt32 (loFields["PIEConditionOp"]);
 
 
-      msPIEConditionValue = Convert.ToString(loFields["PIEConditionValue"] ?.ToString () ?? "");
-      msRIEEntitySchemaName = Convert.ToString(loFields["RIEEntitySchemaName"] ?.ToString () ?? "");
+      msPIEConditionValue = loFields["PIEConditionValue"] ?.ToString () ?? "";
+      msRIEEntitySchemaName = loFields["RIEEntitySchemaName"] ?.ToString () ?? "";
       // As on the primary side, this schema name always goes through GetVirtualEntitySchemaName.
       msRIEEntitySchemaName = moddmsHelper.GetVirtualEntitySchemaName (msRIEEntitySchemaName);
 
-      msRIEAttributeSchemaName = Convert.ToString(loFields["RIEAttributeSchemaName"] ?.ToString () ?? "");
+      msRIEAttributeSchemaName = loFields["RIEAttributeSchemaName"] ?.ToString () ?? "";
 
       if (loFields["RIEConditionOp"] == System.DBNull.Value)
         meRIEConditionOp = ConditionOperatorEnum.dcoEqualto;
@@ -650,7 +650,7 @@ namespace renvevex
         meRIEConditionOp = (ConditionOperatorEnum)Convert.ToInt32 (loFields["RIEConditionOp"]);
 
 
-      msRIEConditionValue = Convert.ToString(loFields["RIEConditionValue"] ?.ToString () ?? "");
+      msRIEConditionValue = loFields["RIEConditionValue"] ?.ToString () ?? "";
     }
     #endregion
   }
@@ -987,13 +987,13 @@ namespace renvevex
       // on DBNull, so these columns must hold values.
       mlOID = Convert.ToInt32 (loFields["ReminderID"]);
       mtReminderDate = Convert.ToDateTime (loFields["ReminderDate"]);
-      msNote = Convert.ToString (loFields["Note"] ?.ToString () ?? "");
+      msNote = loFields["Note"] ?.ToString () ?? "";
 
       // A new proxy is built from the row's UserID and UserIDName with its type fixed to User, and
       // no lookup of the principal takes place.
       oUser = new CSecurityObjectProxy () ;
       oUser.ID = Convert.ToInt32(loFields["UserID"]);
-      oUser.Name = Convert.ToString(loFields["UserIDName"]?.ToString() ?? "");
+      oUser.Name = loFields["UserIDName"]?.ToString() ?? "";
       oUser.PrincipalType = SecurityPrincipalTypeEnum.User;  
       moReminderFor = oUser ;
       

@@ -153,9 +153,9 @@ namespace renvevex
             {
                 CLoadAttributeInitArgs poInitArgument = (CLoadAttributeInitArgs)poArgument;
                 IField poField = poInitArgument.AttributeMetadata;
-                moFieldValueBase.FieldID = Convert.ToInt32(poField.FieldID);
-                moFieldValueBase.FieldName = Convert.ToString(poField.FieldName);
-                moFieldValueBase.SchemaName = Convert.ToString(poField.SchemaName);
+                moFieldValueBase.FieldID = poField.FieldID;
+                moFieldValueBase.FieldName = poField.FieldName;
+                moFieldValueBase.SchemaName = poField.SchemaName;
 
                 // The metadata must be a CFieldBitMask here; any other field type fails this cast.
                 CFieldBitMask poBitMaskField = (CFieldBitMask)poInitArgument.AttributeMetadata;

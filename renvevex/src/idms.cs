@@ -852,18 +852,18 @@ namespace renvevex
 				moAppType.Value = Convert.ToInt32(rsAuditTrail["AppType"]);
 				// DBNull.ToString() gives an empty string, so a null name column loads as ""
 				// rather than null.
-				moAppType.Label = Convert.ToString(rsAuditTrail["AppTypeName"]?.ToString() ?? "");
-				msAppName = Convert.ToString(rsAuditTrail["AppName"]?.ToString() ?? "");
+				moAppType.Label = rsAuditTrail["AppTypeName"]?.ToString() ?? "";
+				msAppName = rsAuditTrail["AppName"]?.ToString() ?? "";
 				moEventGroup.Value = Convert.ToInt32(rsAuditTrail["EventGroupType"]);
-				moEventGroup.Label = Convert.ToString(rsAuditTrail["EventGroupTypeName"]?.ToString() ?? "");
+				moEventGroup.Label = rsAuditTrail["EventGroupTypeName"]?.ToString() ?? "";
 				moEventCode.Value = Convert.ToInt32(rsAuditTrail["EventCodeMask"]);
-				moEventCode.Label = Convert.ToString(rsAuditTrail["EventCodeMaskName"]?.ToString() ?? "");
+				moEventCode.Label = rsAuditTrail["EventCodeMaskName"]?.ToString() ?? "";
 				// Entity type and entity object ID are the nullable columns; a null type gives
 				// value 0 and a null label, the same state Insert treats as no entity.
 				if (rsAuditTrail["EntityTypeCode"] != DBNull.Value)
 				{
 					moEntityTypeCode.Value = Convert.ToInt32(rsAuditTrail["EntityTypeCode"]);
-					moEntityTypeCode.Label = Convert.ToString(rsAuditTrail["EntityTypeCodeName"]?.ToString() ?? "");
+					moEntityTypeCode.Label = rsAuditTrail["EntityTypeCodeName"]?.ToString() ?? "";
 				}
 				else
 				{
@@ -880,11 +880,11 @@ namespace renvevex
 				}
 				mtEventDate = Convert.ToDateTime(rsAuditTrail["EventDate"]);
 				moEventResult.Value = Convert.ToInt32(rsAuditTrail["EventResult"]);
-				moEventResult.Label = Convert.ToString(rsAuditTrail["EventResultName"]?.ToString() ?? "");
+				moEventResult.Label = rsAuditTrail["EventResultName"]?.ToString() ?? "";
 				moAuditUser.ID = Convert.ToInt32(rsAuditTrail["UserAuditID"]);
-				moAuditUser.Name = Convert.ToString(rsAuditTrail["UserAuditIDName"]?.ToString() ?? "");
+				moAuditUser.Name = rsAuditTrail["UserAuditIDName"]?.ToString() ?? "";
 				moAuditUser.PrincipalType = SecurityPrincipalTypeEnum.AuditUser;
-				msComment = Convert.ToString(rsAuditTrail["Comment"]?.ToString() ?? "");
+				msComment = rsAuditTrail["Comment"]?.ToString() ?? "";
 				mlMajorVersion = Convert.ToInt32(rsAuditTrail["EntityObjectMajorVersion"]);
 				mlMinorVersion = Convert.ToInt32(rsAuditTrail["EntityObjectMinorVersion"]);
 				mbCacheInfo = loCriteria.Cache;

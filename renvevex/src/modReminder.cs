@@ -264,7 +264,7 @@ namespace renvevex
             mlOID = Convert.ToInt32(loFields["EntityReminderLinkID"]);
             // The null-conditional ToString turns DBNull into an empty string, so DBGUID and the
             // reminder name are never null after Load.
-            msDBGUID = Convert.ToString(loFields["DBGuid"]?.ToString() ?? "");
+            msDBGUID = loFields["DBGuid"]?.ToString() ?? "";
             mlBaseEntityTypeCode = Convert.ToInt32(loFields["BaseEntityTypeCode"]);
             mlListOrder = Convert.ToInt32(loFields["ListOrder"]);
 
@@ -272,7 +272,7 @@ namespace renvevex
             // type code 49, not a fully loaded reminder.
             CEntityProxy loEntity1 = new CEntityProxy();
             loEntity1.EntityID = Convert.ToInt32(loFields["ReminderID"]);
-            loEntity1.EntityIDName = Convert.ToString(loFields["ReminderIDName"]?.ToString() ?? "");
+            loEntity1.EntityIDName = loFields["ReminderIDName"]?.ToString() ?? "";
             loEntity1.EntityTypeCode = 49;
             moReminder = loEntity1;
 
