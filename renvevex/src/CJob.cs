@@ -877,31 +877,31 @@ namespace renvevex
 			functionReturnValue = false;
 			if ((moJobMetadata == null))
 			{
-				modErrorHandling.RaiseError(8518, "CJob:IPersistData_Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_JOBMETADATA_NOTSET, "CJob:IPersistData_Validate");
 				return functionReturnValue;
 			}
 			if ((!moddmsHelper.CheckIfEntityExists(((IDB)(moPersistCtx)), moJobMetadata.EntityID.ToString(), 58)))
 			{
-				modErrorHandling.RaiseError(8523, "CJob:IPersistData_Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_JOBMETADATA_DOES_NOT_EXIST, "CJob:IPersistData_Validate");
 				return functionReturnValue;
 			}
 			if ((moSchedule != null))
 			{
 				if ((!moddmsHelper.CheckIfEntityExists(((IDB)(moPersistCtx)), moSchedule.EntityID.ToString(), 60)))
 				{
-					modErrorHandling.RaiseError(8524, "CJob:IPersistData_Validate");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_SCHEDULE_DOES_NOT_EXIST, "CJob:IPersistData_Validate");
 					return functionReturnValue;
 				}
 			}
 			if ((mtStartDate > mtEndDate))
 			{
-				modErrorHandling.RaiseError(8525, "CJob:IPersistData_Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_STARTDATE_CANNOT_BE_GREATERTHAN_ENDDATE, "CJob:IPersistData_Validate");
 				return functionReturnValue;
 			}
 			// EndDate is compared directly with the UTC clock.
 			if ((modDateTime.UTCNow() >= mtEndDate))
 			{
-				modErrorHandling.RaiseError(8526, "CJob:IPersistData_Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ENDDATE_CANNOT_BE_LESSTHAN_TODAYS_DATE, "CJob:IPersistData_Validate");
 				return functionReturnValue;
 			}
 			return true;

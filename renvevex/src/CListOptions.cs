@@ -302,7 +302,7 @@ namespace renvevex
 
 			
 			if	(this.mlReferenceID == 0)
-				modErrorHandling.RaiseError(12298, "CListOptions:SetOption");
+				modErrorHandling.RaiseError(modErrorNumbers.PARENT_OBJECT_NOT_REGISTERED, "CListOptions:SetOption");
 
 			this.mlKey = LIST_VALUE;
 			

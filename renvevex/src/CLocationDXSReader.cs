@@ -53,7 +53,7 @@ namespace renvevex
                 lsConfigFile = basRegEncrypt.DecryptLocationDQS(msConfigFile).Trim();
             else
             {
-                modErrorHandling.RaiseError(61457, "CLocationDXSReader:Read");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_DMS_MULTIUSER_CONFIG_NOT_FOUND, "CLocationDXSReader:Read");
                 return;
             }
 
@@ -65,7 +65,7 @@ namespace renvevex
             // the fallbacks below for any key it lacks.
             if (loParameters.Count < 9)
             {
-                modErrorHandling.RaiseError(61446, "CLocationDXSReader:Read");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_DMS_INVALID_MULTIUSER_CONFIG_FILE, "CLocationDXSReader:Read");
                 return;
             }
 

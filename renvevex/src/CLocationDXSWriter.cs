@@ -56,7 +56,7 @@ namespace renvevex
                 // A missing directory clears the folder and leaves the state closed, so a later
                 // Save returns without writing.
                 msConfigFolder = string.Empty;
-                modErrorHandling.RaiseError(61448, "CLocationDXSWriter:Mount");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_SERVICE_TICKET, "CLocationDXSWriter:Mount");
                 return;
             }
 

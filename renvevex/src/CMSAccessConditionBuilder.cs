@@ -235,7 +235,7 @@ namespace renvevex
                 {
                     // An unknown schema name raises error 8302 with the name as detail, and no
                     // entry is pushed for this leaf.
-                    modErrorHandling.RaiseError(8302, "CMSAccessConditionBuilder:IVisitor_Visit", moCondition.AttributeName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_UNREGISTERED_ATTRIBUTE, "CMSAccessConditionBuilder:IVisitor_Visit", moCondition.AttributeName);
                     return false;
                 }
                 // The schema's field type decides which builder runs below, unless the value names
@@ -499,7 +499,7 @@ namespace renvevex
             {
                 // Any other operator raises error 8303 with its readable name and the column. An
                 // empty string is returned if the error call comes back.
-                modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetAttributeCondition method",
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetAttributeCondition method",
                     this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
             }
             return sReturnValue;
@@ -614,7 +614,7 @@ namespace renvevex
             }
             else
             {
-                modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetDecimalCondition method",
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetDecimalCondition method",
                     this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
             }
             return sReturnValue;
@@ -747,7 +747,7 @@ namespace renvevex
             }
             else
             {
-                modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetPickListCondition method",
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetPickListCondition method",
                     this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
             }
 
@@ -921,7 +921,7 @@ namespace renvevex
             else
             {
                 // Operators outside the text set, such as the date periods, raise error 8303.
-                modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetStringCondition method",
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetStringCondition method",
                     this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
             }
             return sReturnValue;
@@ -1028,7 +1028,7 @@ namespace renvevex
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetDecimalCondition method",
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetDecimalCondition method",
                         this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
                 }
             }
@@ -1048,7 +1048,7 @@ namespace renvevex
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetDecimalCondition method",
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetDecimalCondition method",
                         this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
                 }
             }
@@ -1163,7 +1163,7 @@ namespace renvevex
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetIntegerCondition method",
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetIntegerCondition method",
                         this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
                 }
             }
@@ -1182,7 +1182,7 @@ namespace renvevex
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetIntegerCondition method",
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetIntegerCondition method",
                         this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
                 }
             }
@@ -1676,7 +1676,7 @@ namespace renvevex
                 {
                     // Operators not handled here, such as begins-with, raise error 8303 and leave
                     // the clause empty.
-                    modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetDateTimeCondition method",
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetDateTimeCondition method",
                     this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
                 }
             }
@@ -2079,7 +2079,7 @@ namespace renvevex
                 {
                     // Operators not handled here raise error 8303, and the clause stays empty if
                     // the error call returns.
-                    modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetDateCondition method",
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetDateCondition method",
                     this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
                 }
             }
@@ -2199,7 +2199,7 @@ namespace renvevex
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetTimeCondition method",
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetTimeCondition method",
                         this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
                 }
             }
@@ -2218,7 +2218,7 @@ namespace renvevex
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetTimeCondition method",
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetTimeCondition method",
                         this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
                 }
             }
@@ -2332,7 +2332,7 @@ namespace renvevex
             }
             else
             {
-                modErrorHandling.RaiseError(8303, "CMSAccessConditionBuilder:GetBooleanCondition method",
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID, "CMSAccessConditionBuilder:GetBooleanCondition method",
                     this.GetComparisonOperatorString(poCondition.Operator), poCondition.AttributeName);
             }
             return sReturnValue;
@@ -2390,7 +2390,7 @@ namespace renvevex
             {
                 // The error names only this method; which condition failed is not part of the
                 // message.
-                modErrorHandling.RaiseError(8304, "CMSAccessConditionBuilder:ValidateFieldValue method");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_NO_VALUE_PROVIDED_FOR_PARAMETERIZED_FIELD, "CMSAccessConditionBuilder:ValidateFieldValue method");
             }
             return true;
         }

@@ -30,7 +30,7 @@ namespace renvevex
 			else
 			{
 				// Interactive logins with no password raise error 8297 and yield an empty string.
-				modErrorHandling.RaiseError(8297, "CMSAccessConnBuilder:GetConnectionString");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_SYS_PASSWORD_NOT_PROVIDED_ERR, "CMSAccessConnBuilder:GetConnectionString");
 				return string.Empty;
 			}
 			return "Provider=" + "Microsoft.Jet.OLEDB.4.0" + ";Data Source=" + (poConnector.DBLocation + "\\" + poConnector.DBName) + ";Persist Security Info=" + "False" + ";Jet OLEDB:Database Password=" + CMSSQLConnBuilder.QuoteValue(password) + ";Jet OLEDB:Database Locking Mode=" + "1" + ";OLE DB Services = -1";

@@ -159,7 +159,7 @@ namespace renvevex
                     }
 
                 default: {
-                        modErrorHandling.RaiseError(61442, "CMSAccessSPManager" + ":" + "ExecuteStoredProcedure Function", new string[] { plStoredProcedureID.ToString() });
+                        modErrorHandling.RaiseError(modErrorNumbers.SP_NOT_SUPPORTED, "CMSAccessSPManager" + ":" + "ExecuteStoredProcedure Function", new string[] { plStoredProcedureID.ToString() });
                         break;
                     }
             }

@@ -39,7 +39,7 @@ namespace renvevex
 			{
                 // Returning right after RaiseError gives callers an empty string, never a partial
                 // one.
-                modErrorHandling.RaiseError(8296, "CMSSQLConnBuilder:GetConnectionString", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_SYS_USERNAME_NOT_PROVIDED_ERR, "CMSSQLConnBuilder:GetConnectionString", new string[] { });
                 return string.Empty;
             }
 
@@ -60,7 +60,7 @@ namespace renvevex
 			}
 			else
 			{
-                modErrorHandling.RaiseError(8297, "CMSSQLConnBuilder:GetConnectionString", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_SYS_PASSWORD_NOT_PROVIDED_ERR, "CMSSQLConnBuilder:GetConnectionString", new string[] { });
                 return string.Empty;
             }
             switch (poConnector.NetworkProtocol)

@@ -171,7 +171,7 @@ namespace renvevex
                 default:
                     // A request number with no case is reported through modErrorHandling with
                     // error number 61442 and the number's text as the only message argument.
-                    modErrorHandling.RaiseError(61442, "CMSSqlSPManager:ExecuteStoredProcedure Function", new String[] {plStoredProcedureID.ToString()});
+                    modErrorHandling.RaiseError(modErrorNumbers.SP_NOT_SUPPORTED, "CMSSqlSPManager:ExecuteStoredProcedure Function", new String[] {plStoredProcedureID.ToString()});
                     break;
             }
             return lReturn;

@@ -270,17 +270,17 @@ namespace renvevex
             bool loRet = false;
             if(string.IsNullOrEmpty(msDBVersion))
             {
-                modErrorHandling.RaiseError(61451, "CAuthenticationManager:CheckDBVersion");
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_SECURITYDB_INVALID_VERSION, "CAuthenticationManager:CheckDBVersion");
                 return loRet;
             }
             if (Convert.ToInt32(msDBVersion) < Convert.ToInt32("4017"))
             {
-                modErrorHandling.RaiseError(61449, "CAuthenticationManager:CheckDBVersion");
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_SECURITYDB_IS_OF_OLDER_VERSION, "CAuthenticationManager:CheckDBVersion");
                 return loRet;
             }
             if (Convert.ToInt32(msDBVersion) > Convert.ToInt32("4017"))
             {
-                modErrorHandling.RaiseError(61450, "CAuthenticationManager:CheckDBVersion");
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_SECURITYDB_IS_OF_NEWER_VERSION, "CAuthenticationManager:CheckDBVersion");
                 return loRet;
             }
             return true;
@@ -592,7 +592,7 @@ namespace renvevex
             // before this error is raised. The method returns without a connection.
             if (meState == DBStateEnum.dbStateClosed)
             {
-                modErrorHandling.RaiseError(12290, "CMasterDB:Open");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_DB_NOT_MOUNTED, "CMasterDB:Open");
                 return;
             }
             // The connection is built from the provider factory for the connector's database type
@@ -790,7 +790,7 @@ namespace renvevex
                 {
                     lsReadOnlyReason = modErrorHandling.GetString(40971);
                 }
-                modErrorHandling.RaiseError(12321, "ExecuteNonQuery", lsReadOnlyReason);
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_READONLY, "ExecuteNonQuery", lsReadOnlyReason);
                 return 0;
             }
             String lsSQL = GetQueryString(poQuery);
@@ -1146,7 +1146,7 @@ namespace renvevex
                 {
                     lsReadOnlyReason = modErrorHandling.GetString(40971);
                 }
-                modErrorHandling.RaiseError(12321, "SaveBlob", lsReadOnlyReason);
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_READONLY, "SaveBlob", lsReadOnlyReason);
                 return;
             }
             CImage loImage = (CImage)poBlob;
@@ -1240,7 +1240,7 @@ namespace renvevex
 
                 if (!IsValidDBSchema(this, this, TableList, ErrorModeEnum.LogAndContinue))
                 {
-                    modErrorHandling.RaiseError(61447, "CMasterDB:GetDBVersion ", moDBConnector.DisplayName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_MASTER_DB, "CMasterDB:GetDBVersion ", moDBConnector.DisplayName);
                     return;
                 }
                 var aQuery = new CPassThroughQuery();

@@ -197,7 +197,7 @@ namespace renvevex
 				oField = moPrimaryEntity.Attributes.GetAttributeBySchemaName(oCondition.AttributeName);
 				if (oField == null)
 				{
-					modErrorHandling.RaiseError(8302, "CMySQLConditionBuilder:IVisitor_Visit", oCondition.AttributeName);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_UNREGISTERED_ATTRIBUTE, "CMySQLConditionBuilder:IVisitor_Visit", oCondition.AttributeName);
 					return false;
 				}
 				meDBFieldType = oField.FieldType;
@@ -477,7 +477,7 @@ namespace renvevex
 				default:
 					// Operator is not supported for an attribute comparison, which should never happen.
 					modErrorHandling.RaiseError(
-						8303,
+						modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 						"CMySQLConditionBuilder:GetAttributeCondition method",
 						GetComparisonOperatorString(poCondition.Operator),
 						poCondition.AttributeName
@@ -580,7 +580,7 @@ namespace renvevex
 				default:
 					// Operator is not supported for the bit mask condition, which should never happen.
 					modErrorHandling.RaiseError(
-						8303,
+						modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 						"CMySQLConditionBuilder:GetNumericCondition method",
 						GetComparisonOperatorString(poCondition.Operator),
 						poCondition.AttributeName
@@ -723,7 +723,7 @@ namespace renvevex
 				default:
 					// Operator is not supported for the pick list condition, which should never happen.
 					modErrorHandling.RaiseError(
-						8303,
+						modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 						"CMySQLConditionBuilder:GetStringCondition method",
 						GetComparisonOperatorString(poCondition.Operator),
 						poCondition.AttributeName
@@ -879,7 +879,7 @@ namespace renvevex
 				default:
 					// Operator is not supported for the string condition, which should never happen.
 					modErrorHandling.RaiseError(
-						8303,
+						modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 						"CMySQLConditionBuilder:GetStringCondition method",
 						GetComparisonOperatorString(poCondition.Operator),
 						poCondition.AttributeName
@@ -970,7 +970,7 @@ namespace renvevex
 				default:
 					// Operator is not supported for the full text condition, which should never happen.
 					modErrorHandling.RaiseError(
-						8303,
+						modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 						"CMySQLConditionBuilder:GetFullTextSearchCondition method",
 						GetComparisonOperatorString(poCondition.Operator),
 						poCondition.AttributeName
@@ -1079,7 +1079,7 @@ namespace renvevex
 					default:
 						// Operator is not supported for the decimal condition, which should never happen.
 						modErrorHandling.RaiseError(
-							8303,
+							modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 							"CMySQLConditionBuilder:GetDecimalCondition method",
 							GetComparisonOperatorString(poCondition.Operator),
 							poCondition.AttributeName
@@ -1106,7 +1106,7 @@ namespace renvevex
 					default:
 						// Operator is not supported for the decimal condition, which should never happen.
 						modErrorHandling.RaiseError(
-							8303,
+							modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 							"CMySQLConditionBuilder:GetDecimalCondition method",
 							GetComparisonOperatorString(poCondition.Operator),
 							poCondition.AttributeName
@@ -1229,7 +1229,7 @@ namespace renvevex
 					default:
 						// Operator is not supported for the integer condition, which should never happen.
 						modErrorHandling.RaiseError(
-							8303,
+							modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 							"CMySQLConditionBuilder:GetIntegerCondition method",
 							GetComparisonOperatorString(poCondition.Operator),
 							poCondition.AttributeName
@@ -1256,7 +1256,7 @@ namespace renvevex
 					default:
 						// Operator is not supported for the integer condition, which should never happen.
 						modErrorHandling.RaiseError(
-							8303,
+							modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 							"CMySQLConditionBuilder:GetIntegerCondition method",
 							GetComparisonOperatorString(poCondition.Operator),
 							poCondition.AttributeName
@@ -1771,7 +1771,7 @@ namespace renvevex
 				default:
 					// Operator is not supported for the Date condition, which should never happen.
 					modErrorHandling.RaiseError(
-						8303,
+						modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 						"CMySQLConditionBuilder:GetDateTimeCondition method",
 						GetComparisonOperatorString(poCondition.Operator),
 						poCondition.AttributeName
@@ -2193,7 +2193,7 @@ namespace renvevex
 				default:
 					// Operator is not supported for the Date condition, which should never happen.
 					modErrorHandling.RaiseError(
-						8303,
+						modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 						"CMySQLConditionBuilder:GetDateCondition method",
 						GetComparisonOperatorString(poCondition.Operator),
 						poCondition.AttributeName
@@ -2312,7 +2312,7 @@ namespace renvevex
 					default:
 						// Operator is not supported for the Time condition, which should never happen.
 						modErrorHandling.RaiseError(
-							8303,
+							modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 							"CMySQLConditionBuilder:GetTimeCondition method",
 							GetComparisonOperatorString(poCondition.Operator),
 							poCondition.AttributeName
@@ -2339,7 +2339,7 @@ namespace renvevex
 					default:
 						// Operator is not supported for the Time condition, which should never happen.
 						modErrorHandling.RaiseError(
-							8303,
+							modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 							"CMySQLConditionBuilder:GetTimeCondition method",
 							GetComparisonOperatorString(poCondition.Operator),
 							poCondition.AttributeName
@@ -2453,7 +2453,7 @@ namespace renvevex
 				default:
 					// Operator is not supported for the Boolean condition, which should never happen.
 					modErrorHandling.RaiseError(
-						8303,
+						modErrorNumbers.ERR_CONDITION_COMPARISON_OPERATOR_IS_NOT_VALID,
 						"CMySQLConditionBuilder:GetBooleanCondition method",
 						GetComparisonOperatorString(poCondition.Operator),
 						poCondition.AttributeName
@@ -2493,7 +2493,7 @@ namespace renvevex
 				!pbSkipEmptyValueCheck && !pbIsValueSet)
 			{
 				modErrorHandling.RaiseError(
-					8304,
+					modErrorNumbers.ERR_NO_VALUE_PROVIDED_FOR_PARAMETERIZED_FIELD,
 					"CMySQLConditionBuilder:ValidateFieldValue method"
 				);
 			}

@@ -122,7 +122,7 @@ namespace renvevex
                     execProcedure = InheritObjectLinks(poPersistCtx, (CLoadInhertitObjectInfo)poArguments) ? -1 : 0;
                     break;
                 default:
-                    modErrorHandling.RaiseError(61442, "CMySQLSPManager:ExecuteStoredProcedure Function", new String[]{plStoredProcedureID.ToString()});
+                    modErrorHandling.RaiseError(modErrorNumbers.SP_NOT_SUPPORTED, "CMySQLSPManager:ExecuteStoredProcedure Function", new String[]{plStoredProcedureID.ToString()});
                     break;
 
             }

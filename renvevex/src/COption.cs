@@ -480,12 +480,12 @@ namespace renvevex
             CFieldPicklist loField = null;
             if (moField.EntityID == 0)
             {
-                modErrorHandling.RaiseError(8389, "COption:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_OPTION_NOT_BOUND, "COption:IPersistData_Validate");
                 return false;
             }
             if (string.IsNullOrEmpty(msListLabel))
             {
-                modErrorHandling.RaiseError(8390, "COption:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_OPTION_LABEL_NOTSET, "COption:IPersistData_Validate");
                 return false;
             }
             var loSQL = new CPassThroughQuery();
@@ -500,7 +500,7 @@ namespace renvevex
                     // The field is loaded here only to put its FieldName in the error, next to the
                     // duplicate value.
                     loField = (CFieldPicklist)ListOptionOf.GetEntity((IDB)moPersistCtx);
-                    modErrorHandling.RaiseError(8391, "COption:IPersistData_Validate", miListValue.ToString(), loField.FieldName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_LIST_VALUE, "COption:IPersistData_Validate", miListValue.ToString(), loField.FieldName);
                     return false;
                 }
             }
@@ -513,7 +513,7 @@ namespace renvevex
                 if (System.Text.RegularExpressions.Regex.IsMatch(msListLabel, ".*[;|].*"))
                 {
                     // Invalid list label.
-                    modErrorHandling.RaiseError(8393, "COption:IPersistData_Validate", msListLabel);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_OPTION_LABEL_CONTAINS_INVALID_CHARACTERS, "COption:IPersistData_Validate", msListLabel);
                     return false;
                 }
 
@@ -523,7 +523,7 @@ namespace renvevex
                 if (System.Convert.ToInt32(moPersistCtx.ExecuteScalar(loSQL, "0")) > 0)
                 {
                     loField = (CFieldPicklist)ListOptionOf.GetEntity((IDB)moPersistCtx);
-                    modErrorHandling.RaiseError(8392, "COption:IPersistData_Validate", msListLabel, loField.FieldName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_LIST_LABEL, "COption:IPersistData_Validate", msListLabel, loField.FieldName);
                     return false;
                 }
             }

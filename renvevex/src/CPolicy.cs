@@ -532,7 +532,7 @@ namespace renvevex
 			{
 				if (string.IsNullOrEmpty(msLabel))
 				{
-					modErrorHandling.RaiseError(8394, "CPolicy:IPersistData_Validate");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_POLICY_LABEL_NOT_SET, "CPolicy:IPersistData_Validate");
 					return false;
 				}
 			}

@@ -48,7 +48,7 @@ namespace renvevex
             // flag still false.
             if (!basFileManagement.CheckIfFileExists(oTicket.GetValue("configfile", ""), FileAttribute.Normal, ErrorModeEnum.IgnoreAndContinue))
             {
-                modErrorHandling.RaiseError(61448, "CPolicyManagementService:StartService");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_SERVICE_TICKET, "CPolicyManagementService:StartService");
                 return false;
             }
             // The ticket must be stored before MountMasterDB, which passes msServiceTicket to

@@ -180,7 +180,7 @@ namespace renvevex
                     IField oField = oDR.GetAttributeBySchemaName(oExpr.AttributeName);
                     if (oField == null)
                     {
-                        modErrorHandling.RaiseError(8468, "CQuery:Validate ",
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_FIELD_DOES_NOT_EXIST, "CQuery:Validate ",
                             new [] { oExpr.AttributeName, msEntityName });
                         return false;
                     }
@@ -188,7 +188,7 @@ namespace renvevex
                     // Error! You cannot order by a Large Text!
                     if (oField.FieldType == DBFieldTypeEnum.ftLargeText)
                     {
-                        modErrorHandling.RaiseError(8459, "CQuery:Validate ",
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_SORT_ON_LARGETEXT_FIELD, "CQuery:Validate ",
                             Array.Empty<string>());
                         return false;
                     }
@@ -230,7 +230,7 @@ namespace renvevex
             {
                 // Error 8469 has no arguments. The flag stays false, so Prepare can be called
                 // again.
-                modErrorHandling.RaiseError(8469, "CQuery:Prepare",
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_GENERATE_DISTINCT_OID, "CQuery:Prepare",
                     Array.Empty<string>());
                 return false;
             }
@@ -296,7 +296,7 @@ namespace renvevex
             {
                 // The parser's message is passed as the error's only argument, and no state has
                 // been changed at this point.
-                modErrorHandling.RaiseError(8483,
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_QUERY_XML_PARSE,
                     "CQuery:IXMLSerializer_Deserialize",
                     new [] { sError });
                 return;

@@ -223,7 +223,7 @@ namespace renvevex
 					// At the first column with no matching attribute, error 8468 is raised with
 					// the column and entity names and validation stops; columns already processed
 					// keep their new entity name and data type.
-					modErrorHandling.RaiseError(8468,"CQueryAnalyser:ValidateColumns ",new string[]{loColumn.ColumnName,loEntity.SchemaName});
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_FIELD_DOES_NOT_EXIST,"CQueryAnalyser:ValidateColumns ",new string[]{loColumn.ColumnName,loEntity.SchemaName});
 					return false;
 				}
 
@@ -398,7 +398,7 @@ namespace renvevex
 			if (loField == null)
 			{
 				// An unknown attribute raises error 8302 and counts as a failure.
-				modErrorHandling.RaiseError(8302,"CQueryAnalyser:IVisitor_Visit",new string[]{poCondition.AttributeName});
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_UNREGISTERED_ATTRIBUTE,"CQueryAnalyser:IVisitor_Visit",new string[]{poCondition.AttributeName});
 				return false;
 			}
 

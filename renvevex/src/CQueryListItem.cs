@@ -356,7 +356,7 @@ namespace renvevex
 			// System-defined searches are refused with error 8305 before any transaction begins.
 			if (mbIsSystemDefined)
 			{
-				modErrorHandling.RaiseError(8305, "CQueryListItem:IPersistData_Delete", Array.Empty<string>());
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_SYSTEM_SAVED_QUERIES, "CQueryListItem:IPersistData_Delete", Array.Empty<string>());
 				return;
 			}
 			moPersistCtx.BeginTrans();
@@ -385,7 +385,7 @@ namespace renvevex
 				// Zero rows, whether the ID is missing or filtered out by the access condition,
 				// raises error 4175.
 				moPersistCtx.EndTrans(TransactionEnum.teTransAbort);
-				modErrorHandling.RaiseError(4175, "CQueryListItem:IPersistData_Delete", Array.Empty<string>());
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_QUERY, "CQueryListItem:IPersistData_Delete", Array.Empty<string>());
 				return;
 			}
 			meObjectStatus = ObjectStatus.OS_Deleted;
@@ -512,7 +512,7 @@ namespace renvevex
 			else
 			{
 				// Zero rows raises error 4176 and leaves the edit flags set.
-				modErrorHandling.RaiseError(4176, "CQueryListItem:IPersistData_Update", Array.Empty<string>());
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_MODIFY_QUERY, "CQueryListItem:IPersistData_Update", Array.Empty<string>());
 			}
 		}
 
@@ -524,12 +524,12 @@ namespace renvevex
 		{
 			if (moQuery == null)
 			{
-				modErrorHandling.RaiseError(8306, "CQueryListItem:Validate", Array.Empty<string>());
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_QUERY_NOTSET, "CQueryListItem:Validate", Array.Empty<string>());
 				return false;
 			}
 			if (string.IsNullOrEmpty(msQueryName))
 			{
-				modErrorHandling.RaiseError(8307, "CQueryListItem:Validate", Array.Empty<string>());
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_QUERYNAME_NOTSET, "CQueryListItem:Validate", Array.Empty<string>());
 				return false;
 			}
 			return moQuery.Prepare((IDB)moPersistCtx);

@@ -48,7 +48,7 @@ namespace renvevex
 			{
 				if (loAuthManager.AllowAccessEx(moDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pAdd) == AuthorizationResult.arFalse)
 				{
-					modErrorHandling.RaiseError(4152, "CQueryManager:SaveQuery", Array.Empty<string>());
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_QUERY, "CQueryManager:SaveQuery", Array.Empty<string>());
 					return 0;
 				}
 				// The context is assigned only on the insert path; an item to be updated must
@@ -66,7 +66,7 @@ namespace renvevex
 					// A denied modify is audited before the error is raised; a denied add only
 					// raises error 4152.
 					modAuditTrail.AuditEvent(moDB, 5033.ToString(), EventGroupEnum.egModify, 11, poQueryList.OID, EventResultEnum.erPermissionDenied, "", 0, 0);
-					modErrorHandling.RaiseError(4153, "CQueryManager:SaveQuery", Array.Empty<string>());
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_QUERY, "CQueryManager:SaveQuery", Array.Empty<string>());
 					return 0;
 				}
 				loPersist.Update(true);
@@ -87,7 +87,7 @@ namespace renvevex
 			if (loAuthManager.AllowAccessEx(moDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pDelete) == AuthorizationResult.arFalse)
 			{
 				modAuditTrail.AuditEvent(moDB, 5034.ToString(), EventGroupEnum.egDelete, 11, poQueryList.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
-				modErrorHandling.RaiseError(4151, "CQueryManager:DeleteQuery", Array.Empty<string>());
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_QUERY, "CQueryManager:DeleteQuery", Array.Empty<string>());
 				return result;
 			}
 			if (poQueryList.EntityTypeCode != 11)

@@ -251,7 +251,7 @@ public class CRLCalloutBasedDisposal : IDisposalPolicy, IPersistData
         if (moJobMetadata is null)
         {
             result = false;
-            modErrorHandling.RaiseError(8518, "CRLCalloutBasedDisposal:IPersistData_Validate");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_JOBMETADATA_NOTSET, "CRLCalloutBasedDisposal:IPersistData_Validate");
             return result;
         }
 

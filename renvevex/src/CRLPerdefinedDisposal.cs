@@ -257,7 +257,7 @@ namespace renvevex
 			if (moJobMetadata == null)
 			{
 				modErrorHandling.RaiseError(
-					8518,
+					modErrorNumbers.ERR_JOBMETADATA_NOTSET,
 					"CRLPerdefinedDisposal:IPersistData_Validate"
 					);
 				return pbValid;
@@ -518,7 +518,7 @@ namespace renvevex
 			if (moJobMetadata == null)
 			{
 				modErrorHandling.RaiseError(
-					8518,
+					modErrorNumbers.ERR_JOBMETADATA_NOTSET,
 					"CRLScheduleBasedDisposal:IPersistData_Validate");
 				return pbValid;
 			}
@@ -527,7 +527,7 @@ namespace renvevex
 			if (((CDispatureRecordSeries)moJobMetadata.Dispature).FilterExpression == null)
 			{
 				modErrorHandling.RaiseError(
-					8527,
+					modErrorNumbers.ERR_DISPATURE_FILTER_NOT_SET,
 					"CRLScheduleBasedDisposal:IPersistData_Validate");
 				return pbValid;
 			}

@@ -648,7 +648,7 @@ namespace renvevex
 			else
 			{
 				moPersistCtx.EndTrans(TransactionEnum.teRollback);
-				modErrorHandling.RaiseError(4232, "CRecordSeries:Delete");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_RECORDSERIES, "CRecordSeries:Delete");
 				return;
 			}
 			moPersistCtx.EndTrans(TransactionEnum.teCommit);
@@ -823,7 +823,7 @@ namespace renvevex
 			else
 			{
 				moPersistCtx.EndTrans(TransactionEnum.teRollback);
-				modErrorHandling.RaiseError(4231, "CRecordSeries:IPersistData_Update");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_MODIFY_RECORDSERIES, "CRecordSeries:IPersistData_Update");
 				return;
 			}
 
@@ -840,13 +840,13 @@ namespace renvevex
 			bool functionReturnValue = false;
 			if (string.IsNullOrEmpty(msName))
 			{
-				modErrorHandling.RaiseError(8586, "CRecordSeries:IPersistData_Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_RS_NAME_NOTSET, "CRecordSeries:IPersistData_Validate");
 				return functionReturnValue;
 			}
 			
 			if (((IDB)moPersistCtx).Schema.Entities.GetEntityByTypeCode(moEntityTypeCode.Value) == null)
 			{
-				modErrorHandling.RaiseError(8587, "CRecordSeries:IPersistData_Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_RS_BINDING_ENTITY_TYPE_NOTSET, "CRecordSeries:IPersistData_Validate");
 				return functionReturnValue;
 			}
 

@@ -99,7 +99,7 @@ namespace renvevex
 				{
 					// Unsaved or deleted entities are reported as error 12297, and no parent is
 					// stored.
-					modErrorHandling.RaiseError(12297, "CRelatedDocument:SetDataListItem");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CRelatedDocument:SetDataListItem");
 					return;
 				}
 
@@ -153,7 +153,7 @@ namespace renvevex
 				{
 					// As with the parent, an unsaved or deleted document gives error 12297 and
 					// nothing is stored.
-					modErrorHandling.RaiseError(12297, "CRelatedDocument:SetRelatedDocument");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CRelatedDocument:SetRelatedDocument");
 					return;
 				}
 
@@ -288,7 +288,7 @@ namespace renvevex
 			else
 			{
 				moPersistCtx.EndTrans(TransactionEnum.Rollback);
-				modErrorHandling.RaiseError(8458, "CRelatedDocument:IPersistData_Delete ");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_REMOVE_RELATE_DOCUMENT_LINK, "CRelatedDocument:IPersistData_Delete ");
 				return;
 			}
 			moPersistCtx.EndTrans();
@@ -362,13 +362,13 @@ namespace renvevex
 				if (oDocument.OnHold)
 				{
 					moPersistCtx.EndTrans(TransactionEnum.Rollback);
-					modErrorHandling.RaiseError(8457, "CRelatedDocument:IPersistData_Insert ");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_RELATE_TO_DOCUMENT_ONHOLD, "CRelatedDocument:IPersistData_Insert ");
 					return;
 				}
 				else if (oDocument.IsMarkedForDeletion)
 				{
 					moPersistCtx.EndTrans(TransactionEnum.Rollback);
-					modErrorHandling.RaiseError(8628, "CRelatedDocument:IPersistData_Insert ");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_RELATE_TO_DOCUMENT_MARKEDFORDELETION, "CRelatedDocument:IPersistData_Insert ");
 					return;
 				}
 			}
@@ -423,21 +423,21 @@ namespace renvevex
 				//Check if a document proxy exists.
 				if (moDocument == null)
 				{
-					modErrorHandling.RaiseError(8452, "CRelatedDocument:IPersistData_Validate");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_RELATED_DOCUMENT_NOTSET, "CRelatedDocument:IPersistData_Validate");
 					return false;
 				}
 
 				//Check if the entity object exists
 				if (moddmsHelper.CheckIfEntityExists((IDB)moPersistCtx, moDocument.EntityID.ToString(), moddmsHelper.GetBaseEntityTypeCode( moDocument.EntityTypeCode)) == false)
 				{
-					modErrorHandling.RaiseError(8453, "CRelatedDocument:IPersistData_Validate");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_REALTED_DOCUMENT_DOES_NOT_EXIST, "CRelatedDocument:IPersistData_Validate");
 					return false;
 				}
 
 				if (moDataListItem == null)
 				{
 					//Data list item proxy is null
-					modErrorHandling.RaiseError(8454, "CRelatedDocument:IPersistData_Validate");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_DATAENTITY_ENTITY_NOTSET, "CRelatedDocument:IPersistData_Validate");
 					return false;
 				}
 
@@ -446,14 +446,14 @@ namespace renvevex
 				oEntity = ((IDB)moPersistCtx).Schema.Entities.GetEntityByTypeCode(moDataListItem.EntityTypeCode);
 				if (oEntity.IsLinked (AssociatedEntityLinkMaskEnum.lmAssociatedDocument) == false)
 				{
-					modErrorHandling.RaiseError(8223, "CRelatedDocument:IPersistData_Validate", oEntity.Name);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_DOC_ENTITY_RELATION_NOT_DEFINED, "CRelatedDocument:IPersistData_Validate", oEntity.Name);
 					return false;
 				}
 			
 				if (moddmsHelper.CheckIfEntityExists((IDB)moPersistCtx, moDataListItem.EntityID.ToString(), moDataListItem.EntityTypeCode) == false)
 				{
 					//The referenced parent item does not exist.
-					modErrorHandling.RaiseError(8455, "CRelatedDocument:IPersistData_Validate");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_DATAENTITY_DOES_NOT_EXIST, "CRelatedDocument:IPersistData_Validate");
 					return false;
 				}
 
@@ -466,7 +466,7 @@ namespace renvevex
 		
 				if (Convert.ToInt32(moPersistCtx.ExecuteScalar(oQuery,"0")) == 0)
 				{
-					modErrorHandling.RaiseError(8456, "CRelatedDocument:IPersistData_Validate");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_DOCUMENT_ALREADY_RELATED_TO_ANOTHER_ENTITY, "CRelatedDocument:IPersistData_Validate");
 					return false;
 				}
 			}

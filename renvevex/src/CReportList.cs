@@ -901,7 +901,7 @@ namespace renvevex
 
             if (mbIsSystemDefined)
             {
-                modErrorHandling.RaiseError(8462, "CReportListItem:IPersistData_Delete");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_SYSTEM_DEFINED_REPORT, "CReportListItem:IPersistData_Delete");
                 return;
             }
 
@@ -938,7 +938,7 @@ namespace renvevex
             else
             {
                 moPersistCtx.EndTrans(TransactionEnum.RollbackTransaction);
-                modErrorHandling.RaiseError(4204, "CReportListItem:IPersistData_Delete");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_REPORT, "CReportListItem:IPersistData_Delete");
                 return;
             }
         
@@ -1106,7 +1106,7 @@ namespace renvevex
             }
             else
             {
-                modErrorHandling.RaiseError(4203, "CReportListItem:IPersistData_Update");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_MODIFY_REPORT, "CReportListItem:IPersistData_Update");
                 return;
             }
             
@@ -1122,12 +1122,12 @@ namespace renvevex
         {
             if (Report == null)
             {
-                modErrorHandling.RaiseError(8463, "CReportListItem:Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_REPORT_NOTSET, "CReportListItem:Validate");
                 return false;
             }
             if (string.IsNullOrEmpty(msReportName))
             {
-                modErrorHandling.RaiseError(8464, "CReportListItem:Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_REPORTNAME_NOTSET, "CReportListItem:Validate");
                 return false;
             }
 

@@ -831,7 +831,7 @@ namespace renvevex
             // System-defined labels are refused with error 8508 before any transaction starts.
             if (mbIsSystemDefined)
             {
-                modErrorHandling.RaiseError(8508, "CRetentionLabel:IPersistData_Delete");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_SYSTEM_DEFINED_RETENTION_LABEL, "CRetentionLabel:IPersistData_Delete");
                 return;
             }
 
@@ -1209,7 +1209,7 @@ namespace renvevex
         {
             if (msName == null || msName == "")
             {
-                modErrorHandling.RaiseError(8510, "CRetentionLabel:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_RL_NAME_NOTSET, "CRetentionLabel:IPersistData_Validate");
                 return false;
             }
 
@@ -1222,7 +1222,7 @@ namespace renvevex
             int liCount = Convert.ToInt32(moPersistCtx.ExecuteScalar(loQuery, "0"));
             if (liCount >0)
             {
-                modErrorHandling.RaiseError(8509, "CRetentionLabel:IPersistData_Validate", msName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_RL, "CRetentionLabel:IPersistData_Validate", msName);
                 return false;
             }
 
@@ -1230,7 +1230,7 @@ namespace renvevex
             // itself; if it fails, this returns false without raising an error here.
             if (moDisposalPolicy == null)
             {
-                modErrorHandling.RaiseError(8522, "CRetentionLabel:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_DISPOSALPOLICY_NOTSET, "CRetentionLabel:IPersistData_Validate");
                 return false;
             }
             IPersistData policy = (IPersistData)moDisposalPolicy;
@@ -1248,7 +1248,7 @@ namespace renvevex
             {                
                 if (moLabellValidity.ActivationDate >= moLabellValidity.ExpiryDate)
                 {
-                    modErrorHandling.RaiseError(8528, "CRetentionLabel:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACTIVATIONDATE_CANNOT_BE_LESSTHAN_EXPIRYDATE, "CRetentionLabel:IPersistData_Validate");
                     return false;
                 }
 
@@ -1263,7 +1263,7 @@ namespace renvevex
                     {
                         if (this.meObjectStatus == ObjectStatus.osEmpty || (this.meEditFlag & EditObjFlags.efLableValidityTypeChanged) == EditObjFlags.efLableValidityTypeChanged)
                         {
-                            modErrorHandling.RaiseError(8529, "CRetentionLabel:IPersistData_Validate");
+                            modErrorHandling.RaiseError(modErrorNumbers.ERR_EXPIRYDATE_NOTSET, "CRetentionLabel:IPersistData_Validate");
                             return false;
                         }
                     }
@@ -1272,7 +1272,7 @@ namespace renvevex
                     {
                         if (moLabellValidity.ExpiryDate < DateTime.Now)
                         {
-                            modErrorHandling.RaiseError(8514, "CRetentionLabel:IPersistData_Validate");
+                            modErrorHandling.RaiseError(modErrorNumbers.ERR_EXPIRYDATE_CANNOT_BE_LESSTHAN_TODAYS_DATE, "CRetentionLabel:IPersistData_Validate");
                             return false;
                         }
                     }
@@ -1284,7 +1284,7 @@ namespace renvevex
                 // raises 8515. Never-expiring validity has no extra checks.
                 if (moLabellValidity.ActivationLimit <= 0)
                 {
-                    modErrorHandling.RaiseError(8515, "CRetentionLabel:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_LABEL_ACTIVATION_LIMIT, "CRetentionLabel:IPersistData_Validate");
                     return false;
                 }
             }

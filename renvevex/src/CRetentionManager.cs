@@ -126,7 +126,7 @@ public class CRetentionManager
                                       (int)EntityTypeEnum.enRetentionLabel,
                                       poRetentionLabel.EntityID,
                                       EventResultEnum.erPermissionDenied);
-            modErrorHandling.RaiseError(4224, "CRetentionManager:DeleteRetentionLabel");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_RETENTIONLABEL, "CRetentionManager:DeleteRetentionLabel");
             return result;
         }
 
@@ -167,7 +167,7 @@ public class CRetentionManager
                                           (int)EntityTypeEnum.enRetentionLabel,
                                           poRetentionLabel.OID,
                                           EventResultEnum.erPermissionDenied);
-                modErrorHandling.RaiseError(4225, "CRetentionManager:SaveRetentionLabel");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_RETENTIONLABEL, "CRetentionManager:SaveRetentionLabel");
                 return 0;
             }
 
@@ -196,7 +196,7 @@ public class CRetentionManager
                                           poRetentionLabel.OID,
                                           EventResultEnum.erFailure,
                                           "cannot modify published retention label.");
-                modErrorHandling.RaiseError(8531, "CRetentionManager:SaveRetentionLabel");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFY_PUBLISHED_RETENTIONLABEL, "CRetentionManager:SaveRetentionLabel");
                 return 0;
             }
 
@@ -210,7 +210,7 @@ public class CRetentionManager
                                           (int)EntityTypeEnum.enRetentionLabel,
                                           poRetentionLabel.OID,
                                           EventResultEnum.erPermissionDenied);
-                modErrorHandling.RaiseError(4226, "CRetentionManager:SaveRetentionLabel");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_RETENTIONLABEL, "CRetentionManager:SaveRetentionLabel");
                 return 0;
             }
 
@@ -268,7 +268,7 @@ public class CRetentionManager
                                       (int)EntityTypeEnum.enRetentionLabel,
                                       poRetentionLabel.EntityID,
                                       EventResultEnum.erPermissionDenied);
-            modErrorHandling.RaiseError(4227, "CRetentionManager:PublishRetentionLabel");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_PUBLISH_RETENTIONLABEL, "CRetentionManager:PublishRetentionLabel");
             return result;
         }
 
@@ -408,7 +408,7 @@ public class CRetentionManager
                 (int)EntityTypeEnum.enRetentionLabel,
                 poRetentionLabel.EntityID,
                 EventResultEnum.erPermissionDenied);
-            modErrorHandling.RaiseError(4258, "CRetentionManager:UnPublishRetentionLabel");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_UNPUBLISH_RETENTIONLABEL, "CRetentionManager:UnPublishRetentionLabel");
             return result;
         }
 

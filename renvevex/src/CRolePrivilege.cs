@@ -331,12 +331,12 @@ namespace renvevex
 			{
 				if (mlPrivilegeID == 0)
 				{
-					modErrorHandling.RaiseError(8416, "CRolePrivilege:IPersistData_Validate"); 
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_PRIVILEGE_NOTSET, "CRolePrivilege:IPersistData_Validate"); 
 					return false;
 				}
 				if (mlRoleID == 0)
 				{
-					modErrorHandling.RaiseError(8417, "CRolePrivilege:IPersistData_Validate"); 
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ROLE_NOTSET, "CRolePrivilege:IPersistData_Validate"); 
 					return false;
 				}
 				oQuery.SQL = " SELECT RolePrivilegeLinkID FROM tblRolePrivilegeLink WHERE PrivilegeID =  " + 
@@ -345,7 +345,7 @@ namespace renvevex
 				iCount = Convert.ToInt32(moPersistCtx.ExecuteScalar(oQuery, 0.ToString()));
 				if (iCount != 0)
 				{
-					modErrorHandling.RaiseError(8418, "CRolePrivilege:IPersistData_Validate"); 
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_ROLEPRIVILEGE, "CRolePrivilege:IPersistData_Validate"); 
 					return false;
 				}
 			}
@@ -358,7 +358,7 @@ namespace renvevex
 			iCount = Convert.ToInt32(moPersistCtx.ExecuteScalar(oQuery, 0.ToString()));
 			if (iCount == 0)
 			{
-				modErrorHandling.RaiseError(8419, "CRolePrivilege:IPersistData_Validate"); 
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_PRIVILEGE_DOESNOT_EXIST, "CRolePrivilege:IPersistData_Validate"); 
 				return false;
 			}
 			
@@ -367,7 +367,7 @@ namespace renvevex
 			// one whose bit mask is 4 passes.
 			if ((iCount & modSecurity.GetPrivilegeLevelBitMask(mePrivilegeLevel)) ==0 && mePrivilegeLevel != PrivilegeLevelEnum.plNone)
 			{
-				modErrorHandling.RaiseError(8420, "CRolePrivilege:IPersistData_Validate"); 
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_PRIVILEGE_LEVEL, "CRolePrivilege:IPersistData_Validate"); 
 				return false;
 			}
 			

@@ -410,7 +410,7 @@ namespace renvevex
 		{
             if (mbIsSystemDefined == true)
 			{
-				modErrorHandling.RaiseError(8530, "CSchedule:Delete ");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_SYS_SCHEDULE, "CSchedule:Delete ");
 				return;
 			}
             CPassThroughQuery oQuery = new CPassThroughQuery();
@@ -646,7 +646,7 @@ namespace renvevex
 				}
 				if (liTotalIntervals > RepetationDuration)
 				{
-					modErrorHandling.RaiseError(8598, "CSchedule:IPersistData_Validate");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_DAILY_FREQUENCY_INTERVAL, "CSchedule:IPersistData_Validate");
 					return abValidate;
 				}
 			}

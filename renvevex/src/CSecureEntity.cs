@@ -329,7 +329,7 @@ public class CSecureEntity : IPersistData, IEntity
 		// nothing to roll back.
 		if (mbIsSystemDefined) 
 		{
-			modErrorHandling.RaiseError(8401, "CSecureEntity:IPersistData_Delete ");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_SYSTEMDEFINED_SECUREENTITY, "CSecureEntity:IPersistData_Delete ");
 			return;
 		}
 
@@ -472,7 +472,7 @@ public class CSecureEntity : IPersistData, IEntity
 
 		if (mbIsSystemDefined) 
 		{
-			modErrorHandling.RaiseError(8400, "CSecureEntity:IPersistData_Update ");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_UPDATE_SYSTEMDEFINED_SECUREENTITY, "CSecureEntity:IPersistData_Update ");
 			return;
 		}
 
@@ -525,13 +525,13 @@ public class CSecureEntity : IPersistData, IEntity
 		// an empty type name, and 8404 for a new entity whose type code was never set.
 		if (string.IsNullOrEmpty(msDBGUID)) 
 		{
-			modErrorHandling.RaiseError(8402, "CSecureEntity:IPersistData_Validate");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_DATABASE_GUID_NOTSET, "CSecureEntity:IPersistData_Validate");
 			return false;
 		}
 
 		if (string.IsNullOrEmpty(msEntityTypeCodeName)) 
 		{
-			modErrorHandling.RaiseError(8403, "CSecureEntity:IPersistData_Validate");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITYTYPECODENAME_NOTSET, "CSecureEntity:IPersistData_Validate");
 			return false;
 		}
 
@@ -539,7 +539,7 @@ public class CSecureEntity : IPersistData, IEntity
 		// osPersisted passes even though bit 2 is clear.
 		if (meObjectStatus == ObjectStatus.osCreated && (meEditFlag & EditObjFlags.efEntityTypeCodeSet)==0) 
 		{
-			modErrorHandling.RaiseError(8404, "CSecureEntity:IPersistData_Validate");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITYTYPECODE_NOTSET, "CSecureEntity:IPersistData_Validate");
 			return false;
 		}
 

@@ -369,7 +369,7 @@ public class CSecurityLabel : IPersistData, IEntity
 		// System-defined labels raise 8461 before any transaction starts.
 		if (mbIsSystemDefined) 
 		{
-			modErrorHandling.RaiseError(8461, "CSecurityLabel:IPersistData_Delete");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_SYSTEM_DEFINED_SECURITY_LABEL, "CSecurityLabel:IPersistData_Delete");
 			return;
 		}
 
@@ -547,7 +547,7 @@ public class CSecurityLabel : IPersistData, IEntity
 		// an empty name.
 		if (string.IsNullOrEmpty(msName)) 
 		{
-			modErrorHandling.RaiseError(8405, "CSecurityLabel:IPersistData_Validate");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_SL_NAME_NOTSET, "CSecurityLabel:IPersistData_Validate");
 			return false;
 		}
 		
@@ -564,7 +564,7 @@ public class CSecurityLabel : IPersistData, IEntity
 		// clashing name.
 		if (Convert.ToInt32(moPersistCtx.ExecuteScalar(loPTQ, "0")) > 0) 
 		{
-			modErrorHandling.RaiseError(8406, "CSecurityLabel:IPersistData_Validate", msName);
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_SL, "CSecurityLabel:IPersistData_Validate", msName);
 			return false;
 		}
 

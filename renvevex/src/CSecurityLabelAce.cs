@@ -179,7 +179,7 @@ namespace renvevex
 
                     if (oThisProject.Status == ObjectStatus.osNew || oThisProject.Status == ObjectStatus.osDeleted)
                     {
-                        modErrorHandling.RaiseError(12297, "CSecurityLabelAce:BindToSecurityLabel");
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CSecurityLabelAce:BindToSecurityLabel");
                         return;
                     }
 
@@ -503,7 +503,7 @@ namespace renvevex
             {
                 if (this.moSecurityLabelProxy == null)
                 {
-                    modErrorHandling.RaiseError(8414, "CSecurityLabelAce:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_SECURITYLABEL_NOTSET, "CSecurityLabelAce:IPersistData_Validate");
                     return false;
                 }
 
@@ -521,18 +521,18 @@ namespace renvevex
                 catch { }
                 if (loSecurityLabel == null)
                 {
-                    modErrorHandling.RaiseError(8408, "CSecurityLabelAce:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_SECURITYLABEL_DOES_NOT_EXIST, "CSecurityLabelAce:IPersistData_Validate");
                     return false;
                 }
                 if (loSecurityLabel.Deactivated)
                 {
-                    modErrorHandling.RaiseError(8444, "CSecurityLabelAce:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_SECURITYLABEL_DEACTIVATED, "CSecurityLabelAce:IPersistData_Validate");
                     return false;
                 }
 
                 if (this.moPrincipalAccess.SecurityPrincipal == null)
                 {
-                    modErrorHandling.RaiseError(8409, "CSecurityLabelAce:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PRINCIPAL_NOTSET, "CSecurityLabelAce:IPersistData_Validate");
                     return false;
                 }
                 // This cast is outside any try block, so a SecurityPrincipal that is not a
@@ -548,7 +548,7 @@ namespace renvevex
 
                 if (loUser == null)
                 {
-                    modErrorHandling.RaiseError(8410, "CSecurityLabelAce:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PRINCIPAL_DOESNOT_EXIST, "CSecurityLabelAce:IPersistData_Validate");
                     return false;
                 }
 
@@ -569,7 +569,7 @@ namespace renvevex
                 // name.
                 if (System.Convert.ToInt32(moPersistCtx.ExecuteScalar(loQry, "0")) != 0)
                 {
-                    modErrorHandling.RaiseError(8411, "CSecurityLabelAce:IPersistData_Validate", loUser.Name);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_ACE, "CSecurityLabelAce:IPersistData_Validate", loUser.Name);
                     return false;
                 }
             }

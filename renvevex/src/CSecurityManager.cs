@@ -328,14 +328,14 @@ namespace renvevex
                 if (loData.Status == ObjectStatus.osNew)
                 {
                     // Denial on a new link raises 4108 without writing an audit entry.
-                    modErrorHandling.RaiseError(4108, "CSecurityManager:SaveRolePrivilege");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_ROLE, "CSecurityManager:SaveRolePrivilege");
                 }
                 else
                 {
                     // Denial on an existing link is audited as a modify of the security role given
                     // by RoleID, and then raises 4109.
                     modAuditTrail.AuditEvent((IDB)this.moPersistCtx, "2015", EventGroupEnum.egModify, (int)EntityTypeCodeEnum.ettSecurityRole, poRolePrivilege.RoleID, EventResultEnum.erPermissionDenied, "");
-                    modErrorHandling.RaiseError(4109, "CSecurityManager:SaveRolePrivilege");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_ROLE, "CSecurityManager:SaveRolePrivilege");
                 }
                 // Reached only if RaiseError returns; the caller then gets 0 instead of an ID.
                 return 0;
@@ -397,14 +397,14 @@ namespace renvevex
                 //privilege denied
                 if (loData.Status == ObjectStatus.osNew)
                 {
-                    modErrorHandling.RaiseError(4108, "CSecurityManager:DeleteRolePrivilege");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_ROLE, "CSecurityManager:DeleteRolePrivilege");
                 }
                 else
                 {
                     // Denied deletion of a stored link is audited against the role ID captured
                     // before the check, with the same event that SaveRolePrivilege writes.
                     modAuditTrail.AuditEvent((IDB)this.moPersistCtx, "2015", EventGroupEnum.egModify, (int)EntityTypeCodeEnum.ettSecurityRole, lRoleID, EventResultEnum.erPermissionDenied, "");
-                    modErrorHandling.RaiseError(4109, "CSecurityManager:DeleteRolePrivilege");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_ROLE, "CSecurityManager:DeleteRolePrivilege");
                 }
                 return false;
             }//eo check perimissions
@@ -501,7 +501,7 @@ namespace renvevex
             // error 4121 even for a wrong entity type.
             if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pDeleteSecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
-                modErrorHandling.RaiseError(4121, "CSecurityManager:DeactivateSecurityLabel");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_SECURITYLABEL, "CSecurityManager:DeactivateSecurityLabel");
                 return false;
             }//eo permission check
 
@@ -543,7 +543,7 @@ namespace renvevex
             // DeactivateSecurityLabel checks.
             if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
-                modErrorHandling.RaiseError(4123, "CSecurityManager:ReactivateSecurityLabel");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_SECURITYLABEL, "CSecurityManager:ReactivateSecurityLabel");
                 return rResult;
             }//eo permission check
 
@@ -608,7 +608,7 @@ namespace renvevex
                 // attached, so nothing is inserted.
                 if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pAddSecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
                 {
-                    modErrorHandling.RaiseError(4122, "CSecurityManager:SaveSecurityLabel");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_SECURITYLABEL, "CSecurityManager:SaveSecurityLabel");
                     return 0;
                 }//eo permission check
                 
@@ -624,7 +624,7 @@ namespace renvevex
                 // code the label ACE methods use.
                 if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
                 {
-                    modErrorHandling.RaiseError(4123, "CSecurityManager:SaveSecurityLabel");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_SECURITYLABEL, "CSecurityManager:SaveSecurityLabel");
                     return 0;
                 }//eo permission check
                 
@@ -643,7 +643,7 @@ namespace renvevex
 
             if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
-                modErrorHandling.RaiseError(4123, "CSecurityManager:SaveSecurityLabelAce");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_SECURITYLABEL, "CSecurityManager:SaveSecurityLabelAce");
                 return 0;
             }//eo permission check
 
@@ -672,7 +672,7 @@ namespace renvevex
             CAuthorizationManager oAM = new CAuthorizationManager();
             if ((int)oAM.AllowAccess(this.moSession.WhoAmI, PrivilegeGroupEnum.pModifySecurityLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
-                modErrorHandling.RaiseError(4123, "CSecurityManager:DeleteSecurityLabelAce");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_SECURITYLABEL, "CSecurityManager:DeleteSecurityLabelAce");
                 return false;
             }//eo permission check
             
@@ -726,7 +726,7 @@ namespace renvevex
             // Unsecured entity types are refused with 8421 before any privilege work.
             if (!oTargetEntity.IsSecured)
             {
-                modErrorHandling.RaiseError(8421, "CSecurityManager:SetSecurityLabel", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_APPLY_SECURITYLABEL_ENTITY_UNSECURE, "CSecurityManager:SetSecurityLabel", lsEntityName);
                 return false;
                 
             }
@@ -750,7 +750,7 @@ namespace renvevex
                 // Denial is audited as LogicalName plus _setsecuritylabel through the master
                 // context before the error is raised.
                 modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_setsecuritylabel", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poEntity.EntityID, EventResultEnum.erPermissionDenied, "");
-                modErrorHandling.RaiseError(4141, "CSecurityManager:SetSecurityLabel", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_SET_LABEL, "CSecurityManager:SetSecurityLabel", lsEntityName);
                 return false;
             }
 
@@ -766,12 +766,12 @@ namespace renvevex
                 if (moddmsHelper.RestrictDocumentActionWhenInWorkflow((CDB)poDB, oDocument))
                 {
                     modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_setsecuritylabel", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poEntity.EntityID, EventResultEnum.erPermissionDenied, "");
-                    modErrorHandling.RaiseError(4269, "CSecurityManager:SetSecurityLabel", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_SET_SECURITY_LABEL_DOCUMENT_WHEN_IN_WORKFLOW, "CSecurityManager:SetSecurityLabel", lsEntityName);
                     return false;
                 }
                 if (oDocument.IsMarkedForDeletion)
                 {
-                    modErrorHandling.RaiseError(8660, "CSecurityManager:SetSecurityLabel", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_SETSECURITYLABEL_DOCUMENT_MARKEDFORDELETION, "CSecurityManager:SetSecurityLabel", lsEntityName);
                     return false;
                 }
             }//eo additional security checks
@@ -783,7 +783,7 @@ namespace renvevex
                 // switch happens for them, and refused with 8661 if marked for deletion.
                 if (new CDataManager() { DB = (CDB)poDB }.RetriveDataListItem(oTargetEntity.EntityTypeCode, poEntity.EntityID).IsMarkedForDeletion)
                 {
-                    modErrorHandling.RaiseError(8661, "CSecurityManager:SetSecurityLabel", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_SHARE_DATALISTITEM_MARKEDFORDELETION, "CSecurityManager:SetSecurityLabel", lsEntityName);
                     return false;
                 }
             }//eo check for custom and core data lists
@@ -808,7 +808,7 @@ namespace renvevex
             // the proxy yields nothing; both raise 8408.
             if (loData == null)
             {
-                modErrorHandling.RaiseError(8408, "CSecurityManager:SetSecurityLabel");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_SECURITYLABEL_DOES_NOT_EXIST, "CSecurityManager:SetSecurityLabel");
                 return false;
             }
             
@@ -839,7 +839,7 @@ namespace renvevex
             {
                 modAuditTrail.AuditEvent((IDB)oPersistCtx, oTargetEntity.LogicalName + "_setsecuritylabel", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poEntity.EntityID, EventResultEnum.erPermissionDenied, "");
                 oPersistCtx.EndTrans();
-                modErrorHandling.RaiseError(4184, "CSecurityManager:SetSecurityLabel", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST_OR_PERMISSION_DENIED_SETLABEL, "CSecurityManager:SetSecurityLabel", lsEntityName);
                 return false;
             }
 
@@ -871,7 +871,7 @@ namespace renvevex
             // Unsecured types raise 12296 here, not the 8421 that SetSecurityLabel uses.
             if (!oTargetEntity.IsSecured)
             {
-                modErrorHandling.RaiseError(12296, "CSecurityManager:RemoveSecurityLabel", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_OPERATION_NOT_ALLOWED_ON_AN_UNSECURE_ENTITY, "CSecurityManager:RemoveSecurityLabel", lsEntityName);
                 return false;
             }
             //get entity schema for the base types
@@ -887,7 +887,7 @@ namespace renvevex
             // without an audit entry.
             if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pSetLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
-                modErrorHandling.RaiseError(4141, "CSecurityManager:RemoveSecurityLabel", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_SET_LABEL, "CSecurityManager:RemoveSecurityLabel", lsEntityName);
                 return false;
             }
 
@@ -898,7 +898,7 @@ namespace renvevex
                 if (moddmsHelper.RestrictDocumentActionWhenInWorkflow((CDB)poDB, oDocument))
                 {
                     modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_removesecuritylabel", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poEntity.EntityID, EventResultEnum.erPermissionDenied, "");
-                    modErrorHandling.RaiseError(4270, "CSecurityManager:RemoveSecurityLabel", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_REMOVE_SECURITY_LABEL_DOCUMENT_WHEN_IN_WORKFLOW, "CSecurityManager:RemoveSecurityLabel", lsEntityName);
                     return false;
                 }
             }//eo additional security checks
@@ -924,7 +924,7 @@ namespace renvevex
             if (oPersistCtx.ExecuteNonQuery(oQuery) <= 0)
             {
                 oPersistCtx.EndTrans();
-                modErrorHandling.RaiseError(4184, "CSecurityManager:RemoveSecurityLabel", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST_OR_PERMISSION_DENIED_SETLABEL, "CSecurityManager:RemoveSecurityLabel", lsEntityName);
                 return false;
             }
 
@@ -954,7 +954,7 @@ namespace renvevex
             string lsEntityName = oTargetEntity.Name;
             if (!oTargetEntity.IsSecured)
             {
-                modErrorHandling.RaiseError(12296, "CSecurityManager:Assign", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_OPERATION_NOT_ALLOWED_ON_AN_UNSECURE_ENTITY, "CSecurityManager:Assign", lsEntityName);
                 return false;
             }
             //get entity schema for the base types
@@ -971,7 +971,7 @@ namespace renvevex
             if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pAssign) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_assign", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poEntity.EntityID, EventResultEnum.erPermissionDenied, "");
-                modErrorHandling.RaiseError(4142, "CSecurityManager:Assign", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ASSIGN, "CSecurityManager:Assign", lsEntityName);
                 return false;
             }
 
@@ -984,12 +984,12 @@ namespace renvevex
                 if (moddmsHelper.RestrictDocumentActionWhenInWorkflow((CDB)poDB, oDocument))
                 {
                     modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_assign", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poEntity.EntityID, EventResultEnum.erPermissionDenied, "");
-                    modErrorHandling.RaiseError(4275, "CSecurityManager:Assign", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ASSIGN_DOCUMENT_WHEN_IN_WORKFLOW, "CSecurityManager:Assign", lsEntityName);
                     return false;
                 }
                 if (oDocument.IsMarkedForDeletion)
                 {
-                    modErrorHandling.RaiseError(8659, "CSecurityManager:Assign", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ASSIGN_DOCUMENT_MARKEDFORDELETION, "CSecurityManager:Assign", lsEntityName);
                     return false;
                 }
             }//eo additional security checks
@@ -998,7 +998,7 @@ namespace renvevex
                 // Data list items marked for deletion raise 8663.
                 if (new CDataManager() { DB = (CDB)poDB }.RetriveDataListItem(oTargetEntity.EntityTypeCode, poEntity.EntityID).IsMarkedForDeletion)
                 {
-                    modErrorHandling.RaiseError(8663, "CSecurityManager:Assign", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ASSIGN_DATALISTITEM_MARKEDFORDELETION, "CSecurityManager:Assign", lsEntityName);
                     return false;
                 }
             }//eo check for custom and core data lists
@@ -1021,7 +1021,7 @@ namespace renvevex
             // proxy yields no user; raises 8410.
             if (loUser == null)
             {
-                modErrorHandling.RaiseError(8410, "CSecurityManager:Assign");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_PRINCIPAL_DOESNOT_EXIST, "CSecurityManager:Assign");
                 return false;
             }
 
@@ -1047,7 +1047,7 @@ namespace renvevex
             {
                 modAuditTrail.AuditEvent((IDB)oPersistCtx, oTargetEntity.LogicalName + "_assign", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poEntity.EntityID, EventResultEnum.erPermissionDenied, "");
                 oPersistCtx.EndTrans();
-                modErrorHandling.RaiseError(4185, "CSecurityManager:Assign", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST_OR_ACCESS_DENIED_ASSIGN, "CSecurityManager:Assign", lsEntityName);
                 return false;
             }
 
@@ -1102,7 +1102,7 @@ namespace renvevex
             string lsEntityName = oTargetEntity.Name;
             if (!oTargetEntity.IsSecured)
             {
-                modErrorHandling.RaiseError(12296, "CSecurityManager:RemoveShare", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_OPERATION_NOT_ALLOWED_ON_AN_UNSECURE_ENTITY, "CSecurityManager:RemoveShare", lsEntityName);
                 return rResult;
             }
             
@@ -1120,7 +1120,7 @@ namespace renvevex
             // 4143 without an audit entry.
             if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pShare) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
-                modErrorHandling.RaiseError(4143, "CSecurityManager:RemoveShare", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_SHARE, "CSecurityManager:RemoveShare", lsEntityName);
                 return rResult;
             }
 
@@ -1131,7 +1131,7 @@ namespace renvevex
                 if (moddmsHelper.RestrictDocumentActionWhenInWorkflow((CDB)poDB, oDocument))
                 {
                     modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_share", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, loAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
-                    modErrorHandling.RaiseError(4272, "CSecurityManager:RemoveShare", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_REMOVE_SHARE_DOCUMENT_WHEN_IN_WORKFLOW, "CSecurityManager:RemoveShare", lsEntityName);
                     return false;
                 }
             }//eo additional security checks
@@ -1160,7 +1160,7 @@ namespace renvevex
             if (Convert.ToInt32(oPersistCtx.ExecuteScalar(oQuery, Convert.ToString(0))) == 0)
             {
                 oPersistCtx.EndTrans();
-                modErrorHandling.RaiseError(4186, "CSecurityManager:RemoveShare");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACE_DOES_NOT_EXIST_OR_ACCESS_DENIED_DELETESHARE, "CSecurityManager:RemoveShare");
 
                 return rResult;
             }
@@ -1215,7 +1215,7 @@ namespace renvevex
             string lsEntityName = oTargetEntity.Name;
             if (!oTargetEntity.IsSecured)
             {
-                modErrorHandling.RaiseError(12296, "CSecurityManager:RemoveRestriction", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_OPERATION_NOT_ALLOWED_ON_AN_UNSECURE_ENTITY, "CSecurityManager:RemoveRestriction", lsEntityName);
                 return rResult;
             }
 
@@ -1232,7 +1232,7 @@ namespace renvevex
             // audited.
             if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pRestrict) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
-                modErrorHandling.RaiseError(4144, "CSecurityManager:RemoveRestriction", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_RESTRICT, "CSecurityManager:RemoveRestriction", lsEntityName);
                 return rResult;
             }
 
@@ -1243,7 +1243,7 @@ namespace renvevex
                 if (moddmsHelper.RestrictDocumentActionWhenInWorkflow((CDB)poDB, oDocument))
                 {
                     modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_restrict", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, loAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
-                    modErrorHandling.RaiseError(4274, "CSecurityManager:RemoveRestriction", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_REMOVE_RESTRICT_DOCUMENT_WHEN_IN_WORKFLOW, "CSecurityManager:RemoveRestriction", lsEntityName);
                     return rResult;
                 }
             }//eo additional security checks
@@ -1266,7 +1266,7 @@ namespace renvevex
             if (Convert.ToInt32(oPersistCtx.ExecuteScalar(oQuery, Convert.ToString(0))) == 0)
             {
                 oPersistCtx.EndTrans();
-                modErrorHandling.RaiseError(4187, "CSecurityManager:RemoveRestriction");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACE_DOES_NOT_EXIST_OR_ACCESS_DENIED_DELETERESTRICTACE, "CSecurityManager:RemoveRestriction");
 
                 return rResult;
             }
@@ -1301,7 +1301,7 @@ namespace renvevex
             string lsEntityName = oTargetEntity.Name;
             if (!oTargetEntity.IsSecured)
             {
-                modErrorHandling.RaiseError(12296, "CSecurityManager:Share", oTargetEntity.Name);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_OPERATION_NOT_ALLOWED_ON_AN_UNSECURE_ENTITY, "CSecurityManager:Share", oTargetEntity.Name);
                 return 0;
             }
             //get entity schema for the base types
@@ -1318,7 +1318,7 @@ namespace renvevex
             if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pShare) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_share", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
-                modErrorHandling.RaiseError(4143, "CSecurityManager:Share", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_SHARE, "CSecurityManager:Share", lsEntityName);
                 return 0;
             }
 
@@ -1332,12 +1332,12 @@ namespace renvevex
                 if (moddmsHelper.RestrictDocumentActionWhenInWorkflow((CDB)poDB, oDocument))
                 {
                     modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_share", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
-                    modErrorHandling.RaiseError(4271, "CSecurityManager:Share", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_SHARE_DOCUMENT_WHEN_IN_WORKFLOW, "CSecurityManager:Share", lsEntityName);
                     return 0;
                 }
                 if (oDocument.IsMarkedForDeletion)
                 {
-                    modErrorHandling.RaiseError(8657, "CSecurityManager:Share", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_SHARE_DOCUMENT_MARKEDFORDELETION, "CSecurityManager:Share", lsEntityName);
                     return 0;
                 }
             }//eo additional security checks
@@ -1345,7 +1345,7 @@ namespace renvevex
             {
                 if (new CDataManager() { DB = (CDB)poDB }.RetriveDataListItem(oTargetEntity.EntityTypeCode, poAce.Target.EntityID).IsMarkedForDeletion)
                 {
-                    modErrorHandling.RaiseError(8661, "CSecurityManager:Share", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_SHARE_DATALISTITEM_MARKEDFORDELETION, "CSecurityManager:Share", lsEntityName);
                     return 0;
                 }
             }//eo check for custom and core data lists
@@ -1373,7 +1373,7 @@ namespace renvevex
              {
                  modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_share", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
                  oPersistCtx.EndTrans();
-                 modErrorHandling.RaiseError(4188, "CSecurityManager:Share");
+                 modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_SHARE_RECORD, "CSecurityManager:Share");
 
                  return 0;
              }
@@ -1418,7 +1418,7 @@ namespace renvevex
             string lsEntityName = oTargetEntity.Name;
             if (!oTargetEntity.IsSecured)
             {
-                modErrorHandling.RaiseError(12296, "CSecurityManager:Restrict", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_OPERATION_NOT_ALLOWED_ON_AN_UNSECURE_ENTITY, "CSecurityManager:Restrict", lsEntityName);
                 return rResult;
             }
             //get entity schema for the base types
@@ -1434,7 +1434,7 @@ namespace renvevex
             if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pRestrict) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_restrict", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
-                modErrorHandling.RaiseError(4144, "CSecurityManager:Restrict", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_RESTRICT, "CSecurityManager:Restrict", lsEntityName);
                 return rResult;
             }
 
@@ -1447,12 +1447,12 @@ namespace renvevex
                 if (moddmsHelper.RestrictDocumentActionWhenInWorkflow((CDB)poDB, oDocument))
                 {
                     modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_restrict", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
-                    modErrorHandling.RaiseError(4273, "CSecurityManager:Restrict", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_RESTRICT_DOCUMENT_WHEN_IN_WORKFLOW, "CSecurityManager:Restrict", lsEntityName);
                     return rResult;
                 }
                 if (oDocument.IsMarkedForDeletion)
                 {
-                    modErrorHandling.RaiseError(8658, "CSecurityManager:Restrict", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_RESTRICT_DOCUMENT_MARKEDFORDELETION, "CSecurityManager:Restrict", lsEntityName);
                     return false;
                 }
             }//eo additional security checks
@@ -1460,7 +1460,7 @@ namespace renvevex
             {
                 if (new CDataManager() { DB = (CDB)poDB }.RetriveDataListItem(oTargetEntity.EntityTypeCode, poAce.Target.EntityID).IsMarkedForDeletion)
                 {
-                    modErrorHandling.RaiseError(8662, "CSecurityManager:Restrict", lsEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_RESTRICT_DATALISTITEM_MARKEDFORDELETION, "CSecurityManager:Restrict", lsEntityName);
                     return false;
                 }
             }//eo check for custom and core data lists
@@ -1485,7 +1485,7 @@ namespace renvevex
             {
                 modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_restrict", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poAce.Target.EntityID, EventResultEnum.erPermissionDenied, "");
                 oPersistCtx.EndTrans();
-                modErrorHandling.RaiseError(4189, "CSecurityManager:Restrict");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_RESTRICT_RECORD, "CSecurityManager:Restrict");
 
                 return rResult;
             }
@@ -1735,7 +1735,7 @@ namespace renvevex
             if ((int)oAM.AllowAccessEx(this.moSession.WhoAmI, oTargetEntity, PrivilegeGroupEnum.pSetLabel) == Convert.ToInt32(dmsFalseTrueEnum.dmsFalse))
             {
                 modAuditTrail.AuditEvent((IDB)this.moPersistCtx, oTargetEntity.LogicalName + "_SetContentSecurityLabel", EventGroupEnum.egOthers, (int)EntityTypeCodeEnum.ettFolder, poFolder.EntityID, EventResultEnum.erPermissionDenied, "");
-                modErrorHandling.RaiseError(4141, "CSecurityManager:SetContentSecurityLabel", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_SET_LABEL, "CSecurityManager:SetContentSecurityLabel", lsEntityName);
                 return false;
             }
 
@@ -1760,7 +1760,7 @@ namespace renvevex
                 }//eo proxy check
                 if (loData == null)
                 {
-                    modErrorHandling.RaiseError(8408, "CSecurityManager:SetContentSecurityLabel");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_SECURITYLABEL_DOES_NOT_EXIST, "CSecurityManager:SetContentSecurityLabel");
                     return false;
                 }
             }
@@ -1798,7 +1798,7 @@ namespace renvevex
             {
                 modAuditTrail.AuditEvent((IDB)oPersistCtx, oTargetEntity.LogicalName + "_SetContentSecurityLabel", EventGroupEnum.egOthers, oTargetEntity.EntityTypeCode, poFolder.EntityID, EventResultEnum.erPermissionDenied, "");
                 oPersistCtx.EndTrans();
-                modErrorHandling.RaiseError(4184, "CSecurityManager:SetContentSecurityLabel", lsEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST_OR_PERMISSION_DENIED_SETLABEL, "CSecurityManager:SetContentSecurityLabel", lsEntityName);
                 return false;
             }
 

@@ -268,7 +268,7 @@ namespace renvevex
 				// An empty or null ticket ID reports error 8484 and returns false before any
 				// database work; lbRetVal stays false on every failure path.
 				lbRetVal = false;
-				modErrorHandling.RaiseError(8484, "CSessionContext:Activate ");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_SESSION_TOKEN, "CSessionContext:Activate ");
 				return lbRetVal;
 			}
 			// The service ticket opens a session-less master DB context, used here only for the
@@ -288,7 +288,7 @@ namespace renvevex
 				
 			if(lozLoginSession == null)
 			{
-				modErrorHandling.RaiseError(8484, "CSessionContext:Activate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_SESSION_TOKEN, "CSessionContext:Activate");
 				return lbRetVal;
 			}
 

@@ -241,7 +241,7 @@ namespace renvevex
 		void IPersistData.Delete()
 		{
 			//This is not yet supported
-			modErrorHandling.RaiseError(8337, "CSpecialGroup:Delete ");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_DELETE_SPECIALGROUP, "CSpecialGroup:Delete ");
 		}
 
 		/// <summary>Inserts the information of the object in the database. This functionality is not available. Returns an error.</summary>
@@ -249,7 +249,7 @@ namespace renvevex
 		void IPersistData.Insert(bool pbValidate)
 		{
 			//This function is no longer available
-			modErrorHandling.RaiseError(8338, "CSpecialGroup:Insert ");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_INSERT_SPECIALGROUP, "CSpecialGroup:Insert ");
 		}
 
 		/// <summary>Saves the object with its new changes by updating them in the database.</summary>
@@ -321,7 +321,7 @@ namespace renvevex
 			// An empty or null name reports error 8339 and fails.
 			if (string.IsNullOrEmpty(msName))
 			{
-				modErrorHandling.RaiseError(8339, "CSpecialGroup:Validate ");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_SPECIALGROUP_NAME_NOT_PROVIDED, "CSpecialGroup:Validate ");
 				return(false);
 			}
 			else
@@ -336,7 +336,7 @@ namespace renvevex
 						moPersistCtx.Adaptor().DBStringW(msName, false, 255) + " AND SpecialGroupID <> " + miOID;
                     if (Convert.ToInt32(moPersistCtx.ExecuteScalar(lozQuery, "0")) > 0)
                     {
-                        modErrorHandling.RaiseError(8340, "CSpecialGroup:Validate ", msName);
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_SPECIALGROUP, "CSpecialGroup:Validate ", msName);
                         return(false);
                     }
 				}

@@ -425,7 +425,7 @@ namespace renvevex
 			else
 			{
 				moPersistCtx.EndTrans(TransactionEnum.eRollback);
-				modErrorHandling.RaiseError(4177, "CStamp:IPersistData_Delete", Array.Empty<string>());
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_STAMP, "CStamp:IPersistData_Delete", Array.Empty<string>());
 				return ;
 			}
 			moPersistCtx.EndTrans(TransactionEnum.eCommit);
@@ -562,7 +562,7 @@ namespace renvevex
 			else
 			{
 				moPersistCtx.EndTrans(TransactionEnum.eRollback);
-				modErrorHandling.RaiseError(4178, "CStamp:IPersistData_Update", Array.Empty<string>());
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_MODIFY_STAMP, "CStamp:IPersistData_Update", Array.Empty<string>());
 				return ;
 			}
 			moPersistCtx.EndTrans(TransactionEnum.eCommit);
@@ -579,14 +579,14 @@ namespace renvevex
 			
 			if (String.IsNullOrEmpty(msStampLabel))
 			{
-				modErrorHandling.RaiseError(8382, "CStamp:IPersistData_Validate", Array.Empty<string>());
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_LABEL_NOTSET, "CStamp:IPersistData_Validate", Array.Empty<string>());
 				return false;
 			}
 			if ((meValidateFlag & StampObjValidateFlags.vfValidateImage) == StampObjValidateFlags.vfValidateImage || meObjectStatus == ObjectStatus.eUnknown)
 			{
 				if (moImage == null)
 				{
-					modErrorHandling.RaiseError(8383, "CStamp:IPersistData_Validate", Array.Empty<string>());
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_IMAGE_NOTSET, "CStamp:IPersistData_Validate", Array.Empty<string>());
 					return false;
 				}
 			}
@@ -596,7 +596,7 @@ namespace renvevex
 				loQuery.SQL = " SELECT 1 FROM tblStamp WHERE StampLabel = " + moPersistCtx.Adaptor().DBStringW(msStampLabel, false, 255) + " AND StampID <> " + miOID.ToString();
 				if (Convert.ToInt32(moPersistCtx.ExecuteScalar(loQuery, "0")) > 0)
 				{
-					modErrorHandling.RaiseError(8388, "CStamp:IPersistData_Validate", new string[]{msStampLabel});
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_STAMP_LABEL, "CStamp:IPersistData_Validate", new string[]{msStampLabel});
 					return false;
 				}
 			}

@@ -169,7 +169,7 @@ public class CTicket : dmsHelper.ISerializable {
       flag1 = true;
     } else {
       modGeneral.LogTimeout(LogType.ltInformation, null, null, string.Format("User={0}|Ticket={1}|ERROR={2}-DOQ_ERR_USER_SESSION_EXPIRED", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) 12291));
-      modErrorHandling.RaiseError(12291, "CTicket:RenewTicket");
+      modErrorHandling.RaiseError(modErrorNumbers.DOQ_ERR_USER_SESSION_EXPIRED, "CTicket:RenewTicket");
       return flag1;
     }
     return flag1;

@@ -214,7 +214,7 @@ namespace renvevex
 				string[] TableList35 = new string[] { "Registry", "FieldList" };
 				if (!IsValidDBSchema(this, (IPersistContext)this, TableList35, ErrorModeEnum.LogAndContinue))
 				{
-					modErrorHandling.RaiseError(12315, "CUnregisteredDB:GetDBVersion ", moConnector.DisplayName);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_DB, "CUnregisteredDB:GetDBVersion ", moConnector.DisplayName);
 					return lsResult;
 				}
 				//3.7 compatible schema
@@ -252,7 +252,7 @@ namespace renvevex
 
 			if (string.IsNullOrEmpty(msDBVersion))
 			{
-				modErrorHandling.RaiseError(61454, "CUnregisteredDB:CheckDBVersion", moConnector.DisplayName);
+				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_INVALID_VERSION, "CUnregisteredDB:CheckDBVersion", moConnector.DisplayName);
 				return lbResult;
 			}
 
@@ -260,13 +260,13 @@ namespace renvevex
 			//Cannot work with this version of database	
 			if (System.Convert.ToInt32(msDBVersion) < System.Convert.ToInt32("3820"))
 			{
-				modErrorHandling.RaiseError(61452, "CUnregisteredDB:CheckDBVersion", moConnector.DisplayName);
+				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_OF_OLDER_VERSION, "CUnregisteredDB:CheckDBVersion", moConnector.DisplayName);
 				return lbResult;
 			}
 
 			if (System.Convert.ToInt32(msDBVersion) > System.Convert.ToInt32("3820"))
 			{
-				modErrorHandling.RaiseError(61453, "CUnregisteredDB:CheckDBVersion", moConnector.DisplayName);
+				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_OF_NEWER_VERSION, "CUnregisteredDB:CheckDBVersion", moConnector.DisplayName);
 				return lbResult;
 			}
 			return true;
@@ -439,7 +439,7 @@ namespace renvevex
 
 			if (meState == DBStateEnum.dbStateClosed)
 			{
-				modErrorHandling.RaiseError(12290, "CUnregisteredDB:Open");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_DB_NOT_MOUNTED, "CUnregisteredDB:Open");
 				return;
 			}
 

@@ -212,7 +212,7 @@ namespace renvevex
 			if (mbPrimaryGroupLink && !mbIsReplica)
 			{
 				moPersistCtx.EndTrans(TransactionEnum.RollBack);
-				modErrorHandling.RaiseError(8335, "CUserGroupLink:IPersistData_Delete");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_REMOVE_A_PRIMARY_GROUP_LINK, "CUserGroupLink:IPersistData_Delete");
 				return;
 			}
 			CPassThroughQuery ptSQLQuery = new CPassThroughQuery();
@@ -323,7 +323,7 @@ namespace renvevex
 			string sUserName = moPersistCtx.ExecuteScalar(ptSQLQuery, "");
 			if (string.IsNullOrEmpty(sUserName))
 			{
-				modErrorHandling.RaiseError(8330, "CUserGroupLink:IPersistData_Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_USER_DOES_NOT_EXIST, "CUserGroupLink:IPersistData_Validate");
 				return false;
 			}
 			// Check if the group is valid.
@@ -331,7 +331,7 @@ namespace renvevex
 			string sGroupName = moPersistCtx.ExecuteScalar(ptSQLQuery, "");
 			if (string.IsNullOrEmpty(sGroupName))
 			{
-				modErrorHandling.RaiseError(8331, "CUserGroupLink:IPersistData_Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_GROUP_DOES_NOT_EXIST, "CUserGroupLink:IPersistData_Validate");
 				return false;
 			}
 			// Check that the link does not already exist.
@@ -340,7 +340,7 @@ namespace renvevex
 			// counts as a duplicate.
 			if (Convert.ToInt32(moPersistCtx.ExecuteScalar(ptSQLQuery, Convert.ToString(0))) != 0)
 			{
-				modErrorHandling.RaiseError(8332, "CUserGroupLink:IPersistData_Validate", new string[] { sUserName, sGroupName });
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_USER_ALREADY_MEMBER_OF_THE_GROUP, "CUserGroupLink:IPersistData_Validate", new string[] { sUserName, sGroupName });
 				return false;
 			}
 			return true;

@@ -437,7 +437,7 @@ namespace renvevex
       else
       {
         this.moPersistCtx.EndTrans(TransactionEnum.dteRollback);
-        modErrorHandling.RaiseError(4170, "CVirtualFolder:Delete");
+        modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_FOLDER, "CVirtualFolder:Delete");
         return;
       }
       this.moPersistCtx.EndTrans(TransactionEnum.dteDBOnly);
@@ -542,7 +542,7 @@ namespace renvevex
         else
         {
           this.moPersistCtx.EndTrans(TransactionEnum.dteRollback);
-          modErrorHandling.RaiseError(4169, "CVirtualFolder:Update");
+          modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_MODIFY_FOLDER, "CVirtualFolder:Update");
           return;
         }
         this.moPersistCtx.EndTrans(TransactionEnum.dteDBOnly);
@@ -561,13 +561,13 @@ namespace renvevex
       CPassThroughQuery passThroughQuery = new CPassThroughQuery();
       if (string.IsNullOrEmpty(this.msName))
       {
-        modErrorHandling.RaiseError(8360, "CVirtualFolder:IPersistData_Validate Function");
+        modErrorHandling.RaiseError(modErrorNumbers.ERR_FOLDERNAME_NOTSET, "CVirtualFolder:IPersistData_Validate Function");
         return flag;
       }
       // Rejects names containing any of / " * : ? < > |.
       if (Regex.IsMatch(this.msName, ".*[\\/\"*:?<>|].*"))
       {
-        modErrorHandling.RaiseError(8361, "CVirtualFolder:IPersistData_Validate Function");
+        modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_CHAR_IN_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function");
         return flag;
       }
       if (this.mbNameChanged)
@@ -587,10 +587,10 @@ namespace renvevex
             // error.
             passThroughQuery.SQL = "SELECT FolderName FROM tblFolder WHERE FolderID = " + this.moParent.EntityID.ToString();
             str = this.moPersistCtx.ExecuteScalar((IQuery) passThroughQuery, "");
-            modErrorHandling.RaiseError(8362, "CVirtualFolder:IPersistData_Validate Function", str, this.msName);
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_CHILD_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function", str, this.msName);
             return flag;
           }
-          modErrorHandling.RaiseError(8363, "CVirtualFolder:IPersistData_Validate Function", this.msName);
+          modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_ROOT_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function", this.msName);
           return flag;
         }
       }
@@ -605,7 +605,7 @@ namespace renvevex
           passThroughQuery.SQL = "SELECT COUNT(*) FROM tblFolderMap WHERE AncestorFolderID = " + this.mlOID.ToString() + " AND FolderID = " + this.moParent.EntityID.ToString();
           if (Convert.ToInt32(this.moPersistCtx.ExecuteScalar((IQuery) passThroughQuery, "0")) > 0)
           {
-            modErrorHandling.RaiseError(8364, "CVirtualFolder:IPersistData_Validate Function", this.msName);
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_FOLDER_REPARINTING, "CVirtualFolder:IPersistData_Validate Function", this.msName);
             return flag;
           }
           // Checks names again because moving can put this folder next to a sibling that already
@@ -621,10 +621,10 @@ namespace renvevex
           {
             passThroughQuery.SQL = "SELECT FolderName FROM tblFolder WHERE FolderID = " + this.moParent.EntityID.ToString();
             str = this.moPersistCtx.ExecuteScalar((IQuery) passThroughQuery, "");
-            modErrorHandling.RaiseError(8362, "CVirtualFolder:IPersistData_Validate Function", str, this.msName);
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_CHILD_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function", str, this.msName);
             return flag;
           }
-          modErrorHandling.RaiseError(8363, "CVirtualFolder:IPersistData_Validate Function", this.msName);
+          modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_ROOT_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function", this.msName);
           return flag;
         }
       }

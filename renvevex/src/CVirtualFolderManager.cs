@@ -48,18 +48,18 @@ namespace renvevex
             {
                 if (accessResult == 1)
                 {
-                    modErrorHandling.RaiseError(0x1044, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[0]);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_SETFOLDER_DOCUMENT, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[0]);
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(0x1073, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
                 }
                 return flag;
             }
             IDocument document = (IDocument) ((poDocument is CEntityProxy) ? ((CEntityProxy) poDocument).GetEntity(this.moDB) : poDocument);
             if (moddmsHelper.RestrictDocumentActionWhenInWorkflow(this.moDB, document))
             {
-                modErrorHandling.RaiseError(0x10BA, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_REMOVE_DOCUMENT_FROM_FOLDER_WHEN_IN_WORKFLOW, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
                 return flag;
             }
             accessResult = manager.EnforceObjectLevelAccess(this.moDB, poVirtualFolder, PrivilegeGroupEnum.pUnlink, PermissionEnum.pUnlink);
@@ -67,11 +67,11 @@ namespace renvevex
             {
                 if (accessResult == 1)
                 {
-                    modErrorHandling.RaiseError(0x106D, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[0]);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_UNLINK_FOLDER, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[0]);
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(0x106D, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[0]);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_UNLINK_FOLDER, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[0]);
                 }
                 return flag;
             }
@@ -135,7 +135,7 @@ namespace renvevex
             IEntity entity = (poVirtualFolder is CEntityProxy) ? ((CEntityProxy) poVirtualFolder).GetEntity(this.moDB) : poVirtualFolder;
             if (entity == null)
             {
-                modErrorHandling.RaiseError(0x20AD, "CVirtualFolderManager:AddFolderDocumentLink Function", new string[0]);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_FOLDER_DOES_NOT_EXIST, "CVirtualFolderManager:AddFolderDocumentLink Function", new string[0]);
                 return num;
             }
             CVirtualFolder folder = (CVirtualFolder) entity;
@@ -152,7 +152,7 @@ namespace renvevex
             }
             if (entity == null)
             {
-                modErrorHandling.RaiseError(0x20AE, "CVirtualFolderManager:AddFolderDocumentLink Function", new string[0]);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_DOCUMENT_DOES_NOT_EXIST, "CVirtualFolderManager:AddFolderDocumentLink Function", new string[0]);
                 return num;
             }
             CAuthorizationManager manager = new CAuthorizationManager();
@@ -161,11 +161,11 @@ namespace renvevex
             {
                 if (accessResult == 1)
                 {
-                    modErrorHandling.RaiseError(0x1044, "CVirtualFolderManager:AddFolderDocumentLink ", new string[0]);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_SETFOLDER_DOCUMENT, "CVirtualFolderManager:AddFolderDocumentLink ", new string[0]);
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(0x1073, "CVirtualFolderManager:AddFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED, "CVirtualFolderManager:AddFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
                 }
                 return num;
             }
@@ -174,12 +174,12 @@ namespace renvevex
             // blocked by workflow.
             if (document.IsMarkedForDeletion)
             {
-                modErrorHandling.RaiseError(0x10BB, "CVirtualFolderManager:AddFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_DOCUMENT_TO_FOLDER_WHEN_IN_WORKFLOW, "CVirtualFolderManager:AddFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
                 return num;
             }
             if (moddmsHelper.RestrictDocumentActionWhenInWorkflow(this.moDB, document))
             {
-                modErrorHandling.RaiseError(0x10BB, "CVirtualFolderManager:AddFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_DOCUMENT_TO_FOLDER_WHEN_IN_WORKFLOW, "CVirtualFolderManager:AddFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
                 return num;
             }
             accessResult = manager.EnforceObjectLevelAccess(this.moDB, poVirtualFolder, PrivilegeGroupEnum.pLink, PermissionEnum.pLink);
@@ -187,11 +187,11 @@ namespace renvevex
             {
                 if (accessResult == 1)
                 {
-                    modErrorHandling.RaiseError(0x1045, "CVirtualFolderManager:RemoveFolderEntityLink ", new string[0]);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_LINK_FOLDER, "CVirtualFolderManager:RemoveFolderEntityLink ", new string[0]);
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(0x1045, "CVirtualFolderManager:RemoveFolderEntityLink ", new string[0]);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_LINK_FOLDER, "CVirtualFolderManager:RemoveFolderEntityLink ", new string[0]);
                 }
                 return num;
             }
@@ -271,17 +271,17 @@ namespace renvevex
                 if (data.Status == ObjectStatus.dcObjectModified)
                 {
                     modAuditTrail.AuditEvent(this.moDB, ((ushort) 0x13CF).ToString(), EventGroupEnum.egAdd, 3, poVirtualFolder.OID, EventResultEnum.erPermissionDenied, "", 0, 0);
-                    modErrorHandling.RaiseError(0x10A3, "CVirtualFolderManager:Save", new string[0]);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_SUB_FOLDER, "CVirtualFolderManager:Save", new string[0]);
                     return 0;
                 }
-                modErrorHandling.RaiseError(0x10A3, "CVirtualFolderManager:Save", new string[0]);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_SUB_FOLDER, "CVirtualFolderManager:Save", new string[0]);
                 return 0;
             }
             if (data.Status == ObjectStatus.dcObjectNew)
             {
                 if ((int) manager.AllowAccessEx(this.moDB.Session.WhoAmI, this.moEntityMetadata, PrivilegeGroupEnum.pAdd) == 0)
                 {
-                    modErrorHandling.RaiseError(0x102A, "CVirtualFolderManager:Save", new string[0]);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_FOLDER, "CVirtualFolderManager:Save", new string[0]);
                     return 0;
                 }
                 // The context is set only for an insert; the update path relies on the context the
@@ -295,7 +295,7 @@ namespace renvevex
                 if ((int) manager.AllowAccessEx(this.moDB.Session.WhoAmI, this.moEntityMetadata, PrivilegeGroupEnum.pModify) == 0)
                 {
                     modAuditTrail.AuditEvent(this.moDB, ((ushort) 0x13D0).ToString(), EventGroupEnum.egModify, 3, poVirtualFolder.OID, EventResultEnum.erPermissionDenied, "", 0, 0);
-                    modErrorHandling.RaiseError(0x102B, "CVirtualFolderManager:Save", new string[0]);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_FOLDER, "CVirtualFolderManager:Save", new string[0]);
                     return 0;
                 }
                 data.Update(true);
@@ -316,7 +316,7 @@ namespace renvevex
             if ((int) manager.AllowAccessEx(this.moDB.Session.WhoAmI, this.moEntityMetadata, PrivilegeGroupEnum.pDelete) == 0)
             {
                 modAuditTrail.AuditEvent(this.moDB, ((ushort) 0x13D1).ToString(), EventGroupEnum.egDelete, 3, poVirtualFolder.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
-                modErrorHandling.RaiseError(0x102C, "CVirtualFolderManager:Delete", new string[0]);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_FOLDER, "CVirtualFolderManager:Delete", new string[0]);
                 return flag;
             }
             if (poVirtualFolder.EntityTypeCode != 3)

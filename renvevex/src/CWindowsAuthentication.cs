@@ -82,7 +82,7 @@ namespace renvevex
             {
                 if (account2.Locked)
                 {
-                    modErrorHandling.RaiseError(0x3000, "CDmsEnterpriseAuthentication:AuthenticateUser ", new string[0]);
+                    modErrorHandling.RaiseError(modErrorNumbers.SYS_ERR_ACCOUNT_LOCKED, "CDmsEnterpriseAuthentication:AuthenticateUser ", new string[0]);
                     return account;
                 }
                 return account2;
@@ -96,14 +96,14 @@ namespace renvevex
             }
             if (!account2.Locked)
             {
-                modErrorHandling.RaiseError(0x301d, "CWindowsAuthentication:AuthenticateUser ", new string[0]);
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_ERR_SERVICE_ACCOUNT_NOT_LOCKED, "CWindowsAuthentication:AuthenticateUser ", new string[0]);
                 return account;
             }
             if (account2.UserName == basRegEncrypt.DecryptRSAEx(impersonate.Password, "<RSAKeyValue><Modulus>rxeZE2ieJYN/OtauR7u2D1xmSwcwt/AC7tQwHt4QXErk2g464DpEfpxVnqHeJRhyO/LtSAeyL4Iua5QVwWOVKrueHCWcrrB+lEsUISERItXygLRm4pdTsgezHX/qK/0GpyQeeqee/5HZc4Vb9y1aubZRqCiqTT0j9iMeDYShL6U=</Modulus><Exponent>Iw==</Exponent></RSAKeyValue>"))
             {
                 return account2;
             }
-            modErrorHandling.RaiseError(0x2003, "CWindowsAuthentication:AuthenticateUser ", new string[0]);
+            modErrorHandling.RaiseError(modErrorNumbers.SYS_ERR_INVALID_USERNAME_OR_PASSWORD, "CWindowsAuthentication:AuthenticateUser ", new string[0]);
             return account;
         }
 

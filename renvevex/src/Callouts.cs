@@ -1515,7 +1515,7 @@ namespace renvevex
             // no delete runs if RaiseError comes back without throwing.
             if (mbIsSystemDefined == true)
             {
-                modErrorHandling.RaiseError(8521, "CCalloutSubscription:Delete ");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_SYS_CALLOUT_SUBSCRIPTION, "CCalloutSubscription:Delete ");
                 return;
             }
             lPTQuery = new CPassThroughQuery();

@@ -437,7 +437,7 @@ namespace renvevex
       // Input that is blank or made only of separators is rejected here, before the loop.
       if (string.IsNullOrEmpty(str3))
       {
-        modErrorHandling.RaiseError(8193, "DBNumber");
+        modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber");
         return string.Empty;
       }
       // num1 records that a decimal separator has been seen and num2 that a sign has been seen.
@@ -451,7 +451,7 @@ namespace renvevex
         {
           if (num1 != 0)
           {
-            modErrorHandling.RaiseError(8193, "DBNumber");
+            modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber");
             return string.Empty;
           }
           stringBuilder.Append(".");
@@ -466,7 +466,7 @@ namespace renvevex
           {
             if ((0 != index || num2 != 0) && str3.Substring(index - 1, 1) != "E")
             {
-              modErrorHandling.RaiseError(8193, "DBNumber");
+              modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber");
               return string.Empty;
             }
             num2 = 1;
@@ -477,7 +477,7 @@ namespace renvevex
         {
           // Any other character fails the whole number, including a lower-case "e", a space inside
           // the number and a currency symbol.
-          modErrorHandling.RaiseError(8193, "DBNumber");
+          modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber");
           return string.Empty;
         }
       }

@@ -1160,7 +1160,7 @@ namespace renvevex
 
       if (moReminderFor == null)
       {
-        modErrorHandling.RaiseError(8437,"CReminder:IPersistData_Validate");
+        modErrorHandling.RaiseError(modErrorNumbers.ERR_USER_NOTSET,"CReminder:IPersistData_Validate");
         return false ;
       }
       return true;

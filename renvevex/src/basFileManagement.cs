@@ -210,7 +210,7 @@ namespace renvevex
 						throw new Exception(64.ToString());
 					default:
 						// The message and text here are built from the caught exception's HRESULT.
-						modErrorHandling.RaiseError(8480, "MoveFileW (" + Marshal.GetHRForException(ex).ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForException(ex)));
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_MOVE_FILE, "MoveFileW (" + Marshal.GetHRForException(ex).ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForException(ex)));
 						break;
 				}
 			}
@@ -254,7 +254,7 @@ namespace renvevex
 					case 123:
 						throw new Exception(64.ToString());
 					default:
-						modErrorHandling.RaiseError(8479, "DeleteFileW (" + Marshal.GetHRForException(ex).ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForException(ex)));
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_DELETE_FILE, "DeleteFileW (" + Marshal.GetHRForException(ex).ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForException(ex)));
 						break;
 				}
 			}
@@ -289,7 +289,7 @@ namespace renvevex
 					default:
 						// Like the move, delete and length helpers, this passes the caught
 						// exception's HRESULT to RaiseError.
-						modErrorHandling.RaiseError(8476, "FileCopyW (" + lngError.ToString() + ")", modErrorHandling.GetSystemErrorText(lngError));
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_COPY_FILE, "FileCopyW (" + lngError.ToString() + ")", modErrorHandling.GetSystemErrorText(lngError));
 						break;
 				}
 
@@ -325,7 +325,7 @@ namespace renvevex
 					case 123:
 						throw new Exception(64.ToString());
 					default:
-						modErrorHandling.RaiseError(8477, "FileLenW (" + Marshal.GetHRForException(ex).ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForException(ex)));
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_LEN_FILE, "FileLenW (" + Marshal.GetHRForException(ex).ToString() + ")", modErrorHandling.GetSystemErrorText(Marshal.GetHRForException(ex)));
 						break;
 				}
 
@@ -405,18 +405,18 @@ namespace renvevex
 					string spms = DirectoryVisible(psFileName);
 					if (!string.IsNullOrEmpty(spms))
 					{
-						modErrorHandling.RaiseError(8201, "CheckIfFileExists", psFileName + " Error: " + spms);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_SRC_FOLDER_DOES_NOT_EXIST, "CheckIfFileExists", psFileName + " Error: " + spms);
 					}
 					else
 					{
-						modErrorHandling.RaiseError(8201, "CheckIfFileExists", psFileName);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_SRC_FOLDER_DOES_NOT_EXIST, "CheckIfFileExists", psFileName);
 					}
 
 				}
 				else
 				{
 
-					modErrorHandling.RaiseError(8200, "CheckIfFileExists", psFileName);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_FILE_DOES_NOT_EXIST, "CheckIfFileExists", psFileName);
 				}
 			}
 

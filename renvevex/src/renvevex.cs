@@ -960,7 +960,7 @@ public class CAuditManager
             }
 
             //We do not have permission to delete AuditTrail records
-            modErrorHandling.RaiseError(4162, "CAuditManager:DeleteAuditRecord");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_AUDIT_TRAIL, "CAuditManager:DeleteAuditRecord");
             return DeleteAuditRecord;
 
         }
@@ -1011,7 +1011,7 @@ public class CAuditManager
         if (oAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pViewAuditTrail) == 0)
         {
             //'We do not have permission to bulk view AuditTrail records
-            modErrorHandling.RaiseError(4137, "CAuditManager:BulkRetriveAuditRecords");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_VIEW_AUDIT_TRAIL, "CAuditManager:BulkRetriveAuditRecords");
             return oRecords;
         }
 
@@ -1103,7 +1103,7 @@ public class CAuditManager
                 // user does not have permissions to alter audit events, report previously recorded event code.
 
                 modAuditTrail.AuditEvent(moDB, 5040.ToString(), EventGroupEnum.egOthers, Convert.ToInt32(oPersist.ID), 47, EventResultEnum.erPermissionDenied);
-                modErrorHandling.RaiseError(4202, "CAuditManager:SaveAuditEvent");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_AUDITEVENT, "CAuditManager:SaveAuditEvent");
                 return SaveAuditEvent;
             }
 
@@ -1137,7 +1137,7 @@ public class CAuditManager
         {
             // user does not have permissions to alter audit events, report previously recorded event code.
             modAuditTrail.AuditEvent(moDB, 5040.ToString(), EventGroupEnum.egOthers, 47, poAuditEvent.EntityID, EventResultEnum.erPermissionDenied);
-            modErrorHandling.RaiseError(4202, "CAuditManager:DeleteAuditEvent");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_AUDITEVENT, "CAuditManager:DeleteAuditEvent");
             return false;
         }
 
