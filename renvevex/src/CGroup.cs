@@ -195,7 +195,7 @@ namespace renvevex
                 {
                     // Make sure PrincipalType is of type group and that it has a valid ID
                     if (value.PrincipalType != SecurityPrincipalTypeEnum.Group)
-                        throw new Exception(modErrorHandling.GetString(13));//Parent group's object type is of type Group.Object is of type user
+                        throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));//Parent group's object type is of type Group.Object is of type user
                     if (mlOID == value.ID && meObjectStatus != ObjectStatus.dmlosNew)
                     {
                         return;

@@ -224,7 +224,7 @@ namespace renvevex
 
 			if (poEncryptionCertificate.EntityTypeCode != 5)
 			{
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if ((poEncryptionCertificate as CEntityProxy) != null)
 			{
@@ -238,7 +238,7 @@ namespace renvevex
 				}
 				else
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 			}
 			this.moEncryptionCertificate = (CEncryption)oPersistData;
@@ -255,7 +255,7 @@ namespace renvevex
 
 			if (poDecryptionCertificate.EntityTypeCode != 5)
 			{
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if ((poDecryptionCertificate as CEntityProxy) != null)
 			{
@@ -269,7 +269,7 @@ namespace renvevex
 				}
 				else
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 			}
 			this.moDecryptionCertificate = (CEncryption)oPersistData;

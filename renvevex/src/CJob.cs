@@ -349,7 +349,7 @@ namespace renvevex
 			}
 			else
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			meEditFlag = (meEditFlag | EditObjFlags.efIsDirty);
 		}
@@ -383,12 +383,12 @@ namespace renvevex
 				}
 				else
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 			}
 			else
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			meEditFlag = (meEditFlag | EditObjFlags.efIsDirty);
 		}
@@ -421,12 +421,12 @@ namespace renvevex
 					}
 					else
 					{
-						throw new Exception(modErrorHandling.GetString(13));
+						throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 					}
 				}
 				else
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 				meEditFlag = (meEditFlag | EditObjFlags.efIsDirty);
 			}

@@ -70,28 +70,28 @@ namespace renvevex
                     { 
                         if(moddmsHelper.GetBaseEntityTypeCode(value.EntityTypeCode) != 2) 
                         { 
-                            throw new Exception(modErrorHandling.GetString(13));
+                            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                         } 
                     } 
                     if(meLookupTypeMask == LookupTypeMaskEnum.lmSystemEntity) 
                     { 
                         if(value.EntityTypeCode < 2 || value.EntityTypeCode >= 1000) 
                         { 
-                            throw new Exception(modErrorHandling.GetString(13));
+                            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                         } 
                     } 
                     if(meLookupTypeMask == LookupTypeMaskEnum.lmDataListEntity) 
                     { 
                         if(value.EntityTypeCode < 1000 || value.EntityTypeCode >= 2000) 
                         { 
-                            throw new Exception(modErrorHandling.GetString(13));
+                            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                         } 
                     } 
                     if(meLookupTypeMask == LookupTypeMaskEnum.lmCustomEntity) 
                     { 
                         if(value.EntityTypeCode < 2000 || value.EntityTypeCode < 2) 
                         { 
-                            throw new Exception(modErrorHandling.GetString(13));
+                            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                         } 
                     } 
                 } 
@@ -103,7 +103,7 @@ namespace renvevex
                         value.EntityTypeCode = mlEntityTypeCode; 
                     } 
                     else if(value.EntityTypeCode != mlEntityTypeCode) {
-                        throw new Exception(modErrorHandling.GetString(13));
+                        throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                     }
                 } 
 

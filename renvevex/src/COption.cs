@@ -138,7 +138,7 @@ namespace renvevex
             }
             else
             {
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
 
             // Both bits are needed: efIsDirty lets Insert or Update proceed, and efFieldChanged

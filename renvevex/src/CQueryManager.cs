@@ -92,7 +92,7 @@ namespace renvevex
 			}
 			if (poQueryList.EntityTypeCode != 11)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			// A proxy is resolved to the stored entity through GetEntity; any other IEntity must
 			// itself be a CQueryListItem.
@@ -104,7 +104,7 @@ namespace renvevex
 			{
 				if (!(poQueryList is CQueryListItem))
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 				loPersist = (IPersistData)poQueryList;
 			}

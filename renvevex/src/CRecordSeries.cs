@@ -347,12 +347,12 @@ namespace renvevex
 				}
 				else
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 			}
 			else
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 
 			this.meEditFlag |= RecordSeriesObjEditFlags.efIsDirty;

@@ -82,7 +82,7 @@ namespace renvevex
 			}
 			else
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 
 			// A proxy is kept by reference. Any other entity must already be persisted, and it is
@@ -116,7 +116,7 @@ namespace renvevex
 			}
 			else
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 
 			meEditFlag |= EditObjFlags.efIsDirty;
@@ -140,7 +140,7 @@ namespace renvevex
 				eEntityTypeCode = (EntityTypeCodeEnum)moddmsHelper.GetBaseEntityTypeCode(poDocument.EntityTypeCode);
 				if (eEntityTypeCode != EntityTypeCodeEnum.Document && eEntityTypeCode != EntityTypeCodeEnum.Attachment)
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 
 				moDocument = (CEntityProxy)poDocument;
@@ -168,7 +168,7 @@ namespace renvevex
 			}
 			else
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 
 			meEditFlag |= EditObjFlags.efIsDirty;

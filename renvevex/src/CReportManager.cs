@@ -87,7 +87,7 @@ namespace renvevex
 
 			// Items of any other type are rejected before anything is deleted.
 			if (poReportList.EntityTypeCode != 55) {
-				throw new System.Exception(modErrorHandling.GetString(13));
+				throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			else if (poReportList is CEntityProxy) {
 				// A proxy is resolved into its full entity so that Delete runs on the real
@@ -98,7 +98,7 @@ namespace renvevex
 				oPersist = (dmsHelper.IPersistData)poReportList;
 			}
 			else {
-				throw new System.Exception(modErrorHandling.GetString(13));
+				throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 
 			// The ID is read before Delete so the audit entry names the deleted record.

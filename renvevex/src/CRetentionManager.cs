@@ -97,7 +97,7 @@ public class CRetentionManager
         // Only retention label entities are accepted; any other type code throws with message 13.
         if (poRetentionLabel.EntityTypeCode != (int)EntityTypeEnum.enRetentionLabel)
         {
-            throw new Exception(modErrorHandling.GetString(13));
+            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
         }
 
         // A proxy is resolved to the real label through this manager's database, and a label
@@ -112,7 +112,7 @@ public class CRetentionManager
         }
         else
         {
-            throw new Exception(modErrorHandling.GetString(13));
+            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
         }
 
         var loAuthorMan = new CAuthorizationManager();
@@ -241,7 +241,7 @@ public class CRetentionManager
         CLoadPublishArgs loArg;
         if (poRetentionLabel.EntityTypeCode != (int)EntityTypeEnum.enRetentionLabel)
         {
-            throw new Exception(modErrorHandling.GetString(13));
+            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
         }
 
         if (poRetentionLabel is CEntityProxy)
@@ -254,7 +254,7 @@ public class CRetentionManager
         }
         else
         {
-            throw new Exception(modErrorHandling.GetString(13));
+            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
         }
 
         var loAuthorMan = new CAuthorizationManager();
@@ -382,7 +382,7 @@ public class CRetentionManager
         CLoadPublishArgs loArg;
         if (poRetentionLabel.EntityTypeCode != (int)EntityTypeEnum.enRetentionLabel)
         {
-            throw new Exception(modErrorHandling.GetString(13));
+            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
         }
 
         if (poRetentionLabel is CEntityProxy)
@@ -395,7 +395,7 @@ public class CRetentionManager
         }
         else
         {
-            throw new Exception(modErrorHandling.GetString(13));
+            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
         }
 
         var loAuthorMan = new CAuthorizationManager();

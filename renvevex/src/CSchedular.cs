@@ -84,7 +84,7 @@ namespace renvevex
 		/// <summary>
 		/// Accepts either a proxy, which is loaded from the database first, or a CJob. Any other
 		/// entity, or one whose type code is not the job queue, throws the exception built from
-		/// modErrorHandling.GetString(13). Returns true only when Delete left the object in the
+		/// modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH). Returns true only when Delete left the object in the
 		/// deleted status.
 		/// </summary>
 		public bool DeleteJob(IEntity poJob, string psReason)
@@ -95,7 +95,7 @@ namespace renvevex
 
 			if (poJob.EntityTypeCode != (long) DMSEntityType.etJobQueue)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if (poJob is CEntityProxy)
 			{
@@ -107,7 +107,7 @@ namespace renvevex
 			}
 			else 
 			{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
             int llEntityID = Convert.ToInt32(loPersist.ID);
 			loPersist.PersistContext = (IPersistContext)moMasterDB;
@@ -190,7 +190,7 @@ namespace renvevex
 			IPersistData loPersist = null;
             if (poJobMetadata.EntityTypeCode != (long)DMSEntityType.etJobQueueMetadata )
 			{
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
             if ( poJobMetadata is CEntityProxy)
 			{
@@ -202,7 +202,7 @@ namespace renvevex
 			}
 			else 
 			{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
             int llEntityID = Convert.ToInt32(loPersist.ID);
 			loPersist.PersistContext = (IPersistContext)moMasterDB;
@@ -282,7 +282,7 @@ namespace renvevex
 			IPersistData loPersist = null;
 			if (poSchedule.EntityTypeCode != (long) DMSEntityType.etJobSchedule)
 			{
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if (poSchedule is CEntityProxy)
 			{
@@ -294,7 +294,7 @@ namespace renvevex
 			}
 			else 
 			{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
             int llEntityID = Convert.ToInt32(loPersist.ID);
 			loPersist.PersistContext = (IPersistContext)moMasterDB;
@@ -356,7 +356,7 @@ namespace renvevex
 
 			if (poJob.EntityTypeCode != (long) DMSEntityType.etJobQueue)
 			{
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if (poJob is CEntityProxy)
 			{
@@ -368,7 +368,7 @@ namespace renvevex
 			}
 			else 
 			{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
             CPassThroughQuery loQuery = new CPassThroughQuery();
 			// An error status also adds one to FailureCount and clears LastErrorDetails;
@@ -398,7 +398,7 @@ namespace renvevex
 
 			if (poJob.EntityTypeCode != (long) DMSEntityType.etJobQueue)
 			{
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if (poJob is CEntityProxy)
 			{
@@ -410,7 +410,7 @@ namespace renvevex
 			}
 			else 
 			{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
             CPassThroughQuery loQuery = new CPassThroughQuery();
 			loQuery.SQL = "UPDATE tblJobQueue SET JobState = " + plJobStateValue + ",JobStateName = " + loConnection.Adaptor().DBStringW(psJobStateLabel, false, 255) + ", ModifiedDate = " + loConnection.Adaptor().DBDateTime(modDateTime.UTCNow()) + " WHERE JobQueueID = " + loTmpJob.OID;
@@ -429,7 +429,7 @@ namespace renvevex
 
 			if (poJob.EntityTypeCode != (long) DMSEntityType.etJobQueue)
 			{
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if (poJob is CEntityProxy)
 			{
@@ -441,7 +441,7 @@ namespace renvevex
 			}
 			else 
 			{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
             CPassThroughQuery loQuery = new CPassThroughQuery();
 			loQuery.SQL = "UPDATE tblJobQueue SET Priority = " + (int)peJobPriority + ", ModifiedDate = " + loConnection.Adaptor().DBDateTime(modDateTime.UTCNow()) + " WHERE JobQueueID = " + loTmpJob.OID;
@@ -460,7 +460,7 @@ namespace renvevex
 
 			if (poJob.EntityTypeCode != (long) DMSEntityType.etJobQueue)
 			{
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if (poJob is CEntityProxy)
 			{
@@ -472,7 +472,7 @@ namespace renvevex
 			}
 			else 
 			{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
             CPassThroughQuery loQuery = new CPassThroughQuery();
 			loQuery.SQL = "UPDATE tblJobQueue SET JobStatus = " + (int)JobStatusEnum.jsError + ", FailureCount = FailureCount + 1, LastErrorDetails = " + loConnection.Adaptor().DBStringW(psErrorDetails, true, 255) + ", ModifiedDate = " + loConnection.Adaptor().DBDateTime(modDateTime.UTCNow()) + " WHERE JobQueueID = " + loTmpJob.OID;
@@ -488,7 +488,7 @@ namespace renvevex
 		{
             if (poSchedule.EntityTypeCode != (long) DMSEntityType.etJobSchedule)
 			{
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
             CPassThroughQuery loQuery = new CPassThroughQuery();
 			IPersistContext loConnection = moMasterDB;
@@ -529,7 +529,7 @@ namespace renvevex
 
             if (poSchedule.EntityTypeCode != (long) DMSEntityType.etJobSchedule)
 			{
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
             if ( poSchedule is CEntityProxy)
 			{
@@ -541,7 +541,7 @@ namespace renvevex
 			}
 			else 
 			{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
             // An inactive schedule gives an empty list rather than an exception.
             loReturn = new CCalanderEvents();
@@ -1181,7 +1181,7 @@ namespace renvevex
 
             if (poSchedule.EntityTypeCode != (long) DMSEntityType.etJobSchedule)
 			{
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if (poSchedule is CEntityProxy)
 			{
@@ -1193,7 +1193,7 @@ namespace renvevex
 			}
 			else 
 			{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
             // A proxy was loaded above, so the loop passes the loaded schedule to NextOccurence
             // and avoids a reload on every call.

@@ -193,7 +193,7 @@ namespace renvevex
                     ((ISerializable)this.moSecurityLabelProxy).Deserialize(loArgs);
                 }
                 else
-                    throw new System.Exception(modErrorHandling.GetString(13));
+                    throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
         }
 

@@ -262,7 +262,7 @@ namespace renvevex
             {
                 // Any other IEntity implementation is refused with the message for error 13
                 // instead of being deleted.
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }//eo proxy check
             
             //delete
@@ -369,7 +369,7 @@ namespace renvevex
             {
                 // The type code is tested before the runtime type, so a proxy for some other
                 // entity type is refused without being loaded.
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }
             else if (poRolePrivilege is CEntityProxy)
             {
@@ -383,7 +383,7 @@ namespace renvevex
             }
             else
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }//eo proxy check
             //we need the id later for audit
             int lRoleID = ((CRolePrivilege)loData).RoleID;
@@ -440,7 +440,7 @@ namespace renvevex
         {
             if (poRole.PrincipalType != SecurityPrincipalTypeEnum.Role )
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }
             //get the repositiry
             CQuery oQuery = new CQuery();
@@ -509,7 +509,7 @@ namespace renvevex
             //check origin
             if (poSecurityLabel.EntityTypeCode != (int)EntityTypeCodeEnum.ettSecurityLabel)
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }
             else if (poSecurityLabel is CEntityProxy)
             {
@@ -521,7 +521,7 @@ namespace renvevex
             }
             else
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }//eo proxy check
             //delete
             loData.Delete();
@@ -550,7 +550,7 @@ namespace renvevex
             //check origin
             if (poSecurityLabel.EntityTypeCode != (int)EntityTypeCodeEnum.ettSecurityLabel)
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }
             else if (poSecurityLabel is CEntityProxy)
             {
@@ -562,7 +562,7 @@ namespace renvevex
             }
             else
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }//eo proxy check
 
 
@@ -680,7 +680,7 @@ namespace renvevex
             //check origin
             if (poSecurityLabelAce.EntityTypeCode != (int)EntityTypeCodeEnum.ettSecurityLabelAce)
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }
             else if (poSecurityLabelAce is CEntityProxy)
             {
@@ -692,7 +692,7 @@ namespace renvevex
             }
             else
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }//eo proxy check
 
             //delete
@@ -794,7 +794,7 @@ namespace renvevex
             // throws.
             if (poSecuritLabel.EntityTypeCode != (int)EntityTypeCodeEnum.ettSecurityLabel)
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }
             else if (poSecuritLabel is CEntityProxy)
             {
@@ -1006,7 +1006,7 @@ namespace renvevex
             // Only user principals can own a record; groups and roles throw before any update.
             if (poPrincipal.PrincipalType != SecurityPrincipalTypeEnum.User)
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }
             else if (poPrincipal is CSecurityObjectProxy)
             {
@@ -1072,7 +1072,7 @@ namespace renvevex
             {
                 // Only entity ACL entries are accepted; the type code is tested before any proxy
                 // is loaded.
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }
             else if (poAce is CEntityProxy)
             {
@@ -1086,7 +1086,7 @@ namespace renvevex
             }
             else
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }//eo proxy check
             CEntityAccessAce loAce = (CEntityAccessAce)loData;
             // The protected record is named by the entry's Target, so every schema and document
@@ -1189,7 +1189,7 @@ namespace renvevex
             //check origin
             if (poAce.EntityTypeCode != (int)EntityTypeCodeEnum.ettEntityAcl)
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }
             else if (poAce is CEntityProxy)
             {
@@ -1201,7 +1201,7 @@ namespace renvevex
             }
             else
             {
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }//eo proxy check
             CEntityAccessAce loAce = (CEntityAccessAce)loData;
             CEntity oTargetEntity = poDB.Schema.Entities.GetEntityByTypeCode(loAce.Target.EntityTypeCode);
@@ -1714,7 +1714,7 @@ namespace renvevex
             if (poFolder.EntityTypeCode  != (int)EntityTypeCodeEnum.ettFolder)
             {
                 // Only folders are accepted; any other type code throws before the schema is read.
-                throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
             }
 
             // The folder's schema entity is taken directly by the folder type code, with no
@@ -1748,7 +1748,7 @@ namespace renvevex
             {
                 if (poContentSecuritLabel.EntityTypeCode != (int)EntityTypeCodeEnum.ettSecurityLabel)
                 {
-                    throw new System.Exception(modErrorHandling.GetString(13/* Invalid cast*/, new string[] { }));
+                    throw new System.Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH/* Invalid cast*/, new string[] { }));
                 }
                 else if (poContentSecuritLabel is CEntityProxy)
                 {

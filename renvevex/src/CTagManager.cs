@@ -254,7 +254,7 @@ namespace renvevex
 
             if (poTag.EntityTypeCode != (int)EntityTypeCodeEnum.tTag)
             {
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
 
             if (poTag is CEntityProxy)
@@ -267,7 +267,7 @@ namespace renvevex
             }
             else
             {
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
 
             string lsTagID = loTagObject.ID;

@@ -47,7 +47,7 @@ namespace renvevex
 
             if (poFileTemplate.EntityTypeCode != (int)EntityTypeCodeEnum.tFileTemplate)
             {
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
 
             if (poFileTemplate is CEntityProxy)
@@ -60,7 +60,7 @@ namespace renvevex
             }
             else
             {
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
 
             loFileTemplateObject.Delete();

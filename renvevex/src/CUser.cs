@@ -319,7 +319,7 @@ namespace renvevex
 			{
 				if (value.PrincipalType != SecurityPrincipalTypeEnum.Group)
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 				moPrimaryGroup = value;
 				meEditFlag = meEditFlag | UserObjEditFlags.efIsDirty | UserObjEditFlags.efPrimaryGroupChanged;

@@ -76,7 +76,7 @@ namespace renvevex
 			// non-user gets the permission error rather than this exception.
 			if(poUser.PrincipalType != SecurityPrincipalTypeEnum.User)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			// A proxy carries only identity; GetPrincipal fetches the persisted user from the
 			// master database, so Load and Update act on that object.
@@ -130,7 +130,7 @@ namespace renvevex
 			
 			if(poUser.PrincipalType != SecurityPrincipalTypeEnum.User)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if(poUser is CSecurityObjectProxy)
 			{
@@ -241,7 +241,7 @@ namespace renvevex
 			
 			if(poGroup.PrincipalType != SecurityPrincipalTypeEnum.Group)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if(poGroup is CSecurityObjectProxy)
 			{
@@ -292,7 +292,7 @@ namespace renvevex
 			
 			if(poGroup.PrincipalType != SecurityPrincipalTypeEnum.Group)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if(poGroup is CSecurityObjectProxy)
 			{
@@ -372,7 +372,7 @@ namespace renvevex
 			
 			if(poRole.PrincipalType != SecurityPrincipalTypeEnum.Role)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if(poRole is CSecurityObjectProxy)
 			{
@@ -454,7 +454,7 @@ namespace renvevex
 			}
 			if(poUser.PrincipalType != SecurityPrincipalTypeEnum.User)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			
 			if(poUser is CSecurityObjectProxy)
@@ -618,7 +618,7 @@ namespace renvevex
 			}
 			if(poUser.PrincipalType != SecurityPrincipalTypeEnum.User)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			
 			if(poUser is CSecurityObjectProxy)
@@ -667,7 +667,7 @@ namespace renvevex
 			}
 			if(poUser.PrincipalType != SecurityPrincipalTypeEnum.User)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			
 			if(poUser is CSecurityObjectProxy)
@@ -713,7 +713,7 @@ namespace renvevex
 			}
 			if(poGroup.PrincipalType != SecurityPrincipalTypeEnum.Group || poUser.PrincipalType != SecurityPrincipalTypeEnum.User)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CUserGroupLink loUserGrpLink = new CUserGroupLink();
 			loUserGrpLink.UserID = poUser.ID;
@@ -740,7 +740,7 @@ namespace renvevex
 			}
 			if(poGroup.PrincipalType != SecurityPrincipalTypeEnum.Group || poUser.PrincipalType != SecurityPrincipalTypeEnum.User)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CPassThroughQuery loQuery = new CPassThroughQuery();
 			loQuery.SQL = " SELECT tblGroupUserLink.* FROM tblGroupUserLink WHERE UserID = " + poUser.ID.ToString() +" AND GroupID = " + poGroup.ID.ToString() ;
@@ -778,7 +778,7 @@ namespace renvevex
 			}
 			if(poRole.PrincipalType != SecurityPrincipalTypeEnum.Role || poUser.PrincipalType != SecurityPrincipalTypeEnum.User)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CUserRoleLink loUserRoleLink = new CUserRoleLink();
 			loUserRoleLink.UserID = poUser.ID;
@@ -805,7 +805,7 @@ namespace renvevex
 			
 			if(poRole.PrincipalType != SecurityPrincipalTypeEnum.Role || poUser.PrincipalType != SecurityPrincipalTypeEnum.User)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CPassThroughQuery loQuery = new CPassThroughQuery();
 			loQuery.SQL = " SELECT tblUserRoleLink.* FROM tblUserRoleLink WHERE UserID = " + poUser.ID.ToString() + " AND RoleID = " + poRole.ID.ToString() ;

@@ -128,7 +128,7 @@ namespace renvevex
             EntityTypeCodeEnum eEntTypeCode = (EntityTypeCodeEnum) moddmsHelper.GetBaseEntityTypeCode(poDocument.EntityTypeCode);
             if ((poVirtualFolder.EntityTypeCode != 3) || ((eEntTypeCode != EntityTypeCodeEnum.dcEntTypeDocument) && (eEntTypeCode != EntityTypeCodeEnum.dcEntTypeWorkspace)))
             {
-                throw new Exception(modErrorHandling.GetString(13, new string[0]));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH, new string[0]));
             }
             // Resolves a proxy to the full folder, which is needed for its attributes, security
             // label and name.
@@ -321,7 +321,7 @@ namespace renvevex
             }
             if (poVirtualFolder.EntityTypeCode != 3)
             {
-                throw new Exception(modErrorHandling.GetString(13, new string[0]));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH, new string[0]));
             }
             // Accepts either a proxy, which is resolved to the full folder, or a CVirtualFolder;
             // anything else throws.
@@ -333,7 +333,7 @@ namespace renvevex
             {
                 if (!(poVirtualFolder is CVirtualFolder))
                 {
-                    throw new Exception(modErrorHandling.GetString(13, new string[0]));
+                    throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH, new string[0]));
                 }
                 data = (IPersistData) poVirtualFolder;
             }

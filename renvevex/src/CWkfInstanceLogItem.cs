@@ -206,7 +206,7 @@ namespace renvevex
                 // PrincipalType read.
                 if (value.PrincipalType != SecurityPrincipalTypeEnum.AuditUser)
                 {
-                    throw new Exception(modErrorHandling.GetString(13));
+                    throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
 
                 moStartedByUser = (CSecurityObjectProxy)value;

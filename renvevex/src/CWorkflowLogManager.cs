@@ -126,7 +126,7 @@ namespace renvevex{
         else
         {
 
-            throw new Exception(modErrorHandling.GetString(13));
+            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
         }
 
             // The ID is read before Delete so the audit entry can still name the removed record.

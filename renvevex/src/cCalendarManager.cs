@@ -39,7 +39,7 @@ namespace renvevex
         {
             if (poReminder.EntityTypeCode != (int)DMSEntityTypeCodes.enReminder)
             {
-                throw (new Exception(modErrorHandling.GetString(13)));
+                throw (new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH)));
             }
             CPassThroughQuery poPassThrough = new CPassThroughQuery();
 
@@ -82,7 +82,7 @@ namespace renvevex
 
             if (poReminder.EntityTypeCode != (int)DMSEntityTypeCodes.enReminder)
             {
-                throw (new Exception(modErrorHandling.GetString(13)));
+                throw (new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH)));
             }
 
             if (poReminder is CEntityProxy)
@@ -91,7 +91,7 @@ namespace renvevex
             else if (poReminder is CReminder)
                 pData = (IPersistData)poReminder;
             else
-                throw (new Exception(modErrorHandling.GetString(13)));
+                throw (new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH)));
 
             pData.Delete();
             return pData.Status == ObjectStatus.osToBeDeleted;
@@ -168,7 +168,7 @@ namespace renvevex
 
             if (poReminderEntity.EntityTypeCode != (int)DMSEntityTypeCodes.enReminderLink)
             {
-                throw (new Exception(modErrorHandling.GetString(13)));
+                throw (new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH)));
             }
 
             if (poReminderEntity is CEntityProxy)
@@ -177,7 +177,7 @@ namespace renvevex
             else if (poReminderEntity is CReminderEntityLink)
                 pData = (IPersistData)poReminderEntity;
             else
-                throw (new Exception(modErrorHandling.GetString(13)));
+                throw (new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH)));
 
             pData.Delete();
             return pData.Status == ObjectStatus.osToBeDeleted;

@@ -967,12 +967,12 @@ public class CAuditManager
 
         if (poAuditRecord.EntityTypeCode != 12)
         {   //invalid param
-            throw new Exception(modErrorHandling.GetString(13));
+            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
         }
 
         if (poAuditRecord is CEntityProxy) oPersist = (IPersistData)((CEntityProxy)poAuditRecord).GetEntity(moDB);
         else if (poAuditRecord is CAuditRecord) oPersist = (IPersistData)poAuditRecord;
-        else throw new Exception(modErrorHandling.GetString(13));
+        else throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 
         oPersist.PersistContext = (IPersistContext)moDB;
         oPersist.Delete();
@@ -1143,12 +1143,12 @@ public class CAuditManager
 
         if (poAuditEvent.EntityTypeCode != 47)
         {   //invalid param
-            throw new Exception(modErrorHandling.GetString(13));
+            throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
         }
 
         if (poAuditEvent is CEntityProxy) oPersist = (IPersistData)((CEntityProxy)poAuditEvent).GetEntity(moDB);
         else if (poAuditEvent is CAuditEvent) oPersist = (IPersistData)poAuditEvent;
-        else throw new Exception(modErrorHandling.GetString(13));
+        else throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 
         oPersist.PersistContext = (IPersistContext)moDB;
         oPersist.Delete();
