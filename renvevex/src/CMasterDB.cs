@@ -784,11 +784,11 @@ namespace renvevex
             {
                 if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsFileMarkedAsReadonly)
                 {
-                    lsReadOnlyReason = modErrorHandling.GetString(40972);
+                    lsReadOnlyReason = modErrorHandling.GetString(modErrorNumbers.STR_FILE_MARKED_AS_READONLY);
                 }
                 else if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsIncompatableMasterDB)
                 {
-                    lsReadOnlyReason = modErrorHandling.GetString(40971);
+                    lsReadOnlyReason = modErrorHandling.GetString(modErrorNumbers.STR_INCOMPATABLE_MASTERDB);
                 }
                 modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_READONLY, "ExecuteNonQuery", lsReadOnlyReason);
                 return 0;
@@ -1140,11 +1140,11 @@ namespace renvevex
             {
                 if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsFileMarkedAsReadonly)
                 {
-                    lsReadOnlyReason = modErrorHandling.GetString(40972);
+                    lsReadOnlyReason = modErrorHandling.GetString(modErrorNumbers.STR_FILE_MARKED_AS_READONLY);
                 }
                 else if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsIncompatableMasterDB)
                 {
-                    lsReadOnlyReason = modErrorHandling.GetString(40971);
+                    lsReadOnlyReason = modErrorHandling.GetString(modErrorNumbers.STR_INCOMPATABLE_MASTERDB);
                 }
                 modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_READONLY, "SaveBlob", lsReadOnlyReason);
                 return;

@@ -168,7 +168,7 @@ public class CTicket : dmsHelper.ISerializable {
       this.mtValidatedOn = dateTime1;
       flag1 = true;
     } else {
-      modGeneral.LogTimeout(LogType.ltInformation, null, null, string.Format("User={0}|Ticket={1}|ERROR={2}-DOQ_ERR_USER_SESSION_EXPIRED", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) 12291));
+      modGeneral.LogTimeout(LogType.ltInformation, null, null, string.Format("User={0}|Ticket={1}|ERROR={2}-DOQ_ERR_USER_SESSION_EXPIRED", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) modErrorNumbers.DOQ_ERR_USER_SESSION_EXPIRED));
       modErrorHandling.RaiseError(modErrorNumbers.DOQ_ERR_USER_SESSION_EXPIRED, "CTicket:RenewTicket");
       return flag1;
     }

@@ -272,7 +272,7 @@ namespace renvevex
             if (psValue.Length != psTemplate.Length)
 	        {
 
-                psErrorMessage = modErrorHandling.GetTextFromResource(8210);
+                psErrorMessage = modErrorHandling.GetTextFromResource(modErrorNumbers.CVALUEGEN_FORMATSTR_VALUESTR_LENGTH_MISMATCH_ERR);
 		        return retValue;
 	        }
             for (int Z = 0; Z < psTemplate.Length; Z++)
@@ -285,7 +285,7 @@ namespace renvevex
 				        {
 					        if ("ABCDEFGHIJKLMNOPQRSTUVWXYZ".IndexOf(sValueChar) + 1 == 0)
 					        {
-						        psErrorMessage = modErrorHandling.GetTextFromResource(8210);
+						        psErrorMessage = modErrorHandling.GetTextFromResource(modErrorNumbers.CVALUEGEN_FORMATSTR_VALUESTR_LENGTH_MISMATCH_ERR);
 						        return retValue;
 					        }
 					        break;
@@ -295,7 +295,7 @@ namespace renvevex
                             if ("1234567890".IndexOf(sValueChar) + 1 == 0)
                             {
                                 iErrorIndex = Z;
-                                psErrorMessage = modErrorHandling.Sprintf(modErrorHandling.GetTextFromResource(8211), sValueChar, iErrorIndex.ToString());
+                                psErrorMessage = modErrorHandling.Sprintf(modErrorHandling.GetTextFromResource(modErrorNumbers.CVALUEGEN_VALUESTR_INVALID_NUMERIC_CHAR_ERR), sValueChar, iErrorIndex.ToString());
                                 return retValue;
                             }
                             break;
@@ -304,7 +304,7 @@ namespace renvevex
 				        if (sTemplateChar != sValueChar)
 				        {
 					        iErrorIndex = Z;
-					        psErrorMessage = modErrorHandling.Sprintf(modErrorHandling.GetTextFromResource(8212), sValueChar, iErrorIndex.ToString(), sTemplateChar);
+					        psErrorMessage = modErrorHandling.Sprintf(modErrorHandling.GetTextFromResource(modErrorNumbers.CVALUEGEN_VALUESTR_INVALID_CHAR_ERR), sValueChar, iErrorIndex.ToString(), sTemplateChar);
 					        return retValue;
 				        }
 				        break;
