@@ -103,14 +103,14 @@ public class CTicket : dmsHelper.ISerializable {
   void dmsHelper.ISerializable.Deserialize(dmsHelper.IArguments poArgument) {
     if (!(poArgument is CLoadTicketArgs))
       return;
-    CLoadTicketArgs clickTicketArgs = (CLoadTicketArgs) poArgument;
-    this.msTicketID = clickTicketArgs.TicketID;
-    this.mlValidity = clickTicketArgs.TicketValidity;
-    this.mlPoolingInterval = clickTicketArgs.PollingInterval;
-    this.mtTicketIssuedOn = clickTicketArgs.TicketIssuedOn;
-    this.mtValidatedOn = clickTicketArgs.TicketRenewedOn;
-    this.meAccessType = clickTicketArgs.AccessType;
-    this.msServiceTicket = clickTicketArgs.ServiceTicket;
+    CLoadTicketArgs loTicketArgs = (CLoadTicketArgs) poArgument;
+    this.msTicketID = loTicketArgs.TicketID;
+    this.mlValidity = loTicketArgs.TicketValidity;
+    this.mlPoolingInterval = loTicketArgs.PollingInterval;
+    this.mtTicketIssuedOn = loTicketArgs.TicketIssuedOn;
+    this.mtValidatedOn = loTicketArgs.TicketRenewedOn;
+    this.meAccessType = loTicketArgs.AccessType;
+    this.msServiceTicket = loTicketArgs.ServiceTicket;
     this.mbNullTicket = string.IsNullOrEmpty(this.msTicketID);
   }
 
@@ -126,7 +126,7 @@ public class CTicket : dmsHelper.ISerializable {
   public bool RenewTicket() {
     modGeneral.LogTimeout(LogType.ltDebug, null, null, "BEGIN");
     ++CTicket.miIterationCount;
-    bool flag1 = false;
+    bool lbRenewed = false;
     if (this.mbNullTicket) {
       modGeneral.LogTimeout(LogType.ltDebug, null, null, "mbNullTicket = true");
       return true;
@@ -134,44 +134,44 @@ public class CTicket : dmsHelper.ISerializable {
     IPersistContext masterDb = (IPersistContext) this.MasterDB;
     CPassThroughQuery passThroughQuery = new CPassThroughQuery();
     // This UTC time is written to the row and, on success, kept as mtValidatedOn.
-    DateTime dateTime1 = modDateTime.UTCNow();
+    DateTime ltValidatedOn = modDateTime.UTCNow();
     modGeneral.LogTimeout(LogType.ltInformation, null, null, string.Format("User={0}|Ticket={1}|mlValidity={2}", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) this.mlValidity));
-    string str1 = masterDb.Adaptor().DBDateTime(dateTime1);
-    modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|LastValidatedOn=" + str1);
-    passThroughQuery.SQL = "UPDATE tblLogonSession SET LastAccessedDateTime = " + str1 + " WHERE TicketID = " + masterDb.Adaptor().DBStringW(this.msTicketID, false, 255 /*0xFF*/);
+    string lsValidatedOn = masterDb.Adaptor().DBDateTime(ltValidatedOn);
+    modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|LastValidatedOn=" + lsValidatedOn);
+    passThroughQuery.SQL = "UPDATE tblLogonSession SET LastAccessedDateTime = " + lsValidatedOn + " WHERE TicketID = " + masterDb.Adaptor().DBStringW(this.msTicketID, false, 255 /*0xFF*/);
     // With a positive validity, only a row last accessed within the past mlValidity minutes is
     // updated. For example, validity 5 at 10:07 requires a last access at or after 10:02. Zero or
     // negative validity renews regardless of age.
     if (this.mlValidity > 0) {
-      string str2 = masterDb.Adaptor().DBDateTime(dateTime1.AddMinutes((double) (-1 * this.mlValidity)));
-      modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|ThresholdTime=" + str2);
-      passThroughQuery.SQL = passThroughQuery.SQL + " AND LastAccessedDateTime >= " + str2;
+      string lsThresholdTime = masterDb.Adaptor().DBDateTime(ltValidatedOn.AddMinutes((double) (-1 * this.mlValidity)));
+      modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|ThresholdTime=" + lsThresholdTime);
+      passThroughQuery.SQL = passThroughQuery.SQL + " AND LastAccessedDateTime >= " + lsThresholdTime;
     }
     modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|UPDATE-SQL=" + this.HideTicket(passThroughQuery.SQL));
-    int num1 = masterDb.ExecuteNonQuery((IQuery) passThroughQuery);
-    modGeneral.LogTimeout(LogType.ltInformation, null, null, string.Format("User={0}|Ticket={1}|RecordsAffected={2}", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) num1));
+    int liRecordsAffected = masterDb.ExecuteNonQuery((IQuery) passThroughQuery);
+    modGeneral.LogTimeout(LogType.ltInformation, null, null, string.Format("User={0}|Ticket={1}|RecordsAffected={2}", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) liRecordsAffected));
     // When nothing was updated, a SELECT with the same filters runs only to log whether the ticket
     // row exists. Its result does not change the outcome.
-    if (num1 <= 0) {
+    if (liRecordsAffected <= 0) {
       passThroughQuery.SQL = "SELECT TicketID FROM tblLogonSession WHERE TicketID = " + masterDb.Adaptor().DBStringW(this.msTicketID, false, 255 /*0xFF*/);
       if (this.mlValidity > 0) {
-        string str3 = masterDb.Adaptor().DBDateTime(dateTime1.AddMinutes((double) (-1 * this.mlValidity)));
-        modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-ThresholdTime=" + str3);
-        passThroughQuery.SQL = passThroughQuery.SQL + " AND LastAccessedDateTime >= " + str3;
+        string lsSelectThresholdTime = masterDb.Adaptor().DBDateTime(ltValidatedOn.AddMinutes((double) (-1 * this.mlValidity)));
+        modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-ThresholdTime=" + lsSelectThresholdTime);
+        passThroughQuery.SQL = passThroughQuery.SQL + " AND LastAccessedDateTime >= " + lsSelectThresholdTime;
         modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-SQL=" + this.HideTicket(passThroughQuery.SQL));
       }
-      string str4 = masterDb.ExecuteScalar((IQuery) passThroughQuery, "");
-      modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-RESULT=" + this.HideTicket(str4));
+      string lsSelectResult = masterDb.ExecuteScalar((IQuery) passThroughQuery, "");
+      modGeneral.LogTimeout(LogType.ltInformation, null, null, "User=" + this.moMasterDB.Session.WhoAmI.UserName + "|Ticket=" + this.LoggedTicketID + "|SELECT-RESULT=" + this.HideTicket(lsSelectResult));
     }
     // The affected-row count alone decides the outcome: any updated row counts as a renewal.
-    if (num1 > 0) {
-      this.mtValidatedOn = dateTime1;
-      flag1 = true;
+    if (liRecordsAffected > 0) {
+      this.mtValidatedOn = ltValidatedOn;
+      lbRenewed = true;
     } else {
       modGeneral.LogTimeout(LogType.ltInformation, null, null, string.Format("User={0}|Ticket={1}|ERROR={2}-DOQ_ERR_USER_SESSION_EXPIRED", (object) this.moMasterDB.Session.WhoAmI.UserName, (object) this.LoggedTicketID, (object) modErrorNumbers.DOQ_ERR_USER_SESSION_EXPIRED));
       modErrorHandling.RaiseError(modErrorNumbers.DOQ_ERR_USER_SESSION_EXPIRED, "CTicket:RenewTicket");
-      return flag1;
+      return lbRenewed;
     }
-    return flag1;
+    return lbRenewed;
   }
 }

@@ -130,16 +130,16 @@ namespace renvevex
       // The persist context must be a CDB here, since the schema lookup and the query manager both
       // need it.
       CDB persistCtx = (CDB) this.moPersistCtx;
-      CEntity entityByTypeCode1 = persistCtx.Schema.Entities.GetEntityByTypeCode(plEntityTypeCode);
-      CEntity entityByTypeCode2 = persistCtx.Schema.Entities.GetEntityByTypeCode(3);
+      CEntity loLinkedEntity = persistCtx.Schema.Entities.GetEntityByTypeCode(plEntityTypeCode);
+      CEntity loFolderEntity = persistCtx.Schema.Entities.GetEntityByTypeCode(3);
       CQuery query = new CQuery();
-      query.EntityName = entityByTypeCode1.SchemaName;
+      query.EntityName = loLinkedEntity.SchemaName;
       query.MaxRows = -1;
       // The join is built from the two entities' primary-key field names as CreateJoin receives
       // them.
-      CJoinExpression join = moddmsHelper.CreateJoin(entityByTypeCode1.Name, entityByTypeCode1.Attributes.PrimaryKey.FieldName, entityByTypeCode2.Name, entityByTypeCode2.Attributes.PrimaryKey.FieldName);
+      CJoinExpression join = moddmsHelper.CreateJoin(loLinkedEntity.Name, loLinkedEntity.Attributes.PrimaryKey.FieldName, loFolderEntity.Name, loFolderEntity.Attributes.PrimaryKey.FieldName);
       join.Criteria = new ConditionExpression();
-      join.Criteria.Conditions.Add(moddmsHelper.AddCondition(entityByTypeCode2.Attributes.PrimaryKey.SchemaName, ConditionOperatorEnum.dcoEqualto, this.mlOID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftIdentity));
+      join.Criteria.Conditions.Add(moddmsHelper.AddCondition(loFolderEntity.Attributes.PrimaryKey.SchemaName, ConditionOperatorEnum.dcoEqualto, this.mlOID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftIdentity));
       query.Joins.Add(join);
       CQueryManager cqueryManager = new CQueryManager();
       cqueryManager.DB = (CDB) this.moPersistCtx;
@@ -391,7 +391,7 @@ namespace renvevex
     /// </summary>
     void IPersistData.Delete()
     {
-      string str = string.Empty;
+      string lsAccessCondition = string.Empty;
       CPassThroughQuery query = new CPassThroughQuery();
       this.moPersistCtx.BeginTrans();
       query.SQL = "DELETE FROM tblFolder WHERE FolderID = " + this.mlOID.ToString();
@@ -399,9 +399,9 @@ namespace renvevex
       CUserAccount whoAmI = moPersistCtx.Session.WhoAmI;
       // Builds an extra WHERE condition from the user, groups and folder privilege; an empty
       // result means no filtering is applied.
-      str = this.moPersistCtx.Adaptor().AccessCheckCondition(whoAmI.UserID, whoAmI.PrimaryGroup.ID, whoAmI.OUGroups.GetString(), whoAmI.UserGroups.GetString(), (int) moPersistCtx.Schema.Entities.GetEntityByTypeCode(3).UserPrivileges.GetPrivilegeByGroup(39).AccessLevel, 8, "tblFolder", "FolderID", 3);
-      if (str.Length > 0)
-        query.SQL = query.SQL + " AND (" + str + ")";
+      lsAccessCondition = this.moPersistCtx.Adaptor().AccessCheckCondition(whoAmI.UserID, whoAmI.PrimaryGroup.ID, whoAmI.OUGroups.GetString(), whoAmI.UserGroups.GetString(), (int) moPersistCtx.Schema.Entities.GetEntityByTypeCode(3).UserPrivileges.GetPrivilegeByGroup(39).AccessLevel, 8, "tblFolder", "FolderID", 3);
+      if (lsAccessCondition.Length > 0)
+        query.SQL = query.SQL + " AND (" + lsAccessCondition + ")";
       // Zero rows means the folder is missing or the access condition excludes it, and the error
       // branch below runs instead of the cascade.
       if (this.moPersistCtx.ExecuteNonQuery((IQuery) query) > 0)
@@ -463,12 +463,12 @@ namespace renvevex
         // a row.
         string nextId = valueGenerator.GetNextID(this.moPersistCtx, 3);
         DateTime now = DateTime.Now;
-        string str1 = "INSERT INTO tblFolder (FolderID,FolderName,FolderParentID,CreatorID,OwnerID,OwningGroupID,ModifiedByUserID,ModifiedDate,CreatedDate,FolderAttributes,FolderDisplayMask,SecurityLabelID,ContentSecurityLabelID) VALUES (";
+        string lsInsertInto = "INSERT INTO tblFolder (FolderID,FolderName,FolderParentID,CreatorID,OwnerID,OwningGroupID,ModifiedByUserID,ModifiedDate,CreatedDate,FolderAttributes,FolderDisplayMask,SecurityLabelID,ContentSecurityLabelID) VALUES (";
         // Both label columns are written as NULL; InheritSecurity may fill them from the parent
         // right after.
-        string str2 = str1 + nextId + "," + this.moPersistCtx.Adaptor().DBStringW(this.msName) + (this.IsRootFolder ? ",NULL" : "," + this.moParent.EntityID.ToString()) + "," + this.moPersistCtx.UserAuditID.ToString() + "," + this.moPersistCtx.UserID.ToString() + "," + this.moPersistCtx.PrimaryGroupID.ToString() + "," + this.moPersistCtx.UserAuditID.ToString() + "," + this.moPersistCtx.Adaptor().DBDateTime(now) + "," + this.moPersistCtx.Adaptor().DBDateTime(now) + "," + ((int) this.mlFolderAttributes).ToString() + "," + this.mlDisplayMask.ToString() + ",NULL" + ",NULL" + ")";
+        string lsSQL = lsInsertInto + nextId + "," + this.moPersistCtx.Adaptor().DBStringW(this.msName) + (this.IsRootFolder ? ",NULL" : "," + this.moParent.EntityID.ToString()) + "," + this.moPersistCtx.UserAuditID.ToString() + "," + this.moPersistCtx.UserID.ToString() + "," + this.moPersistCtx.PrimaryGroupID.ToString() + "," + this.moPersistCtx.UserAuditID.ToString() + "," + this.moPersistCtx.Adaptor().DBDateTime(now) + "," + this.moPersistCtx.Adaptor().DBDateTime(now) + "," + ((int) this.mlFolderAttributes).ToString() + "," + this.mlDisplayMask.ToString() + ",NULL" + ",NULL" + ")";
         CPassThroughQuery passThroughQuery = new CPassThroughQuery();
-        passThroughQuery.SQL = str2;
+        passThroughQuery.SQL = lsSQL;
         if (this.moPersistCtx.ExecuteNonQuery((IQuery) passThroughQuery) > 0)
         {
           this.mlOID = Convert.ToInt32(nextId);
@@ -512,7 +512,7 @@ namespace renvevex
     /// </summary>
     void IPersistData.Update(bool pbValidate)
     {
-      string str1 = string.Empty;
+      string lsAccessCondition = string.Empty;
       this.moPersistCtx.BeginTrans();
       if (pbValidate && !((IPersistData) this).Validate())
       {
@@ -523,15 +523,15 @@ namespace renvevex
         if (this.mbParentChanged)
           this.Reparent();
         DateTime now = DateTime.Now;
-        string str2 = "UPDATE tblFolder SET " + "FolderName = " + this.moPersistCtx.Adaptor().DBStringW(this.msName) + ",ModifiedDate = " + this.moPersistCtx.Adaptor().DBDateTime(now) + ",ModifiedByUserID = " + this.moPersistCtx.UserAuditID.ToString() + ",FolderAttributes = " + ((int) this.mlFolderAttributes).ToString() + ",FolderDisplayMask = " + this.mlDisplayMask.ToString();
-        string str3 = str2 + " WHERE FolderID = " + this.mlOID.ToString();
+        string lsUpdateSet = "UPDATE tblFolder SET " + "FolderName = " + this.moPersistCtx.Adaptor().DBStringW(this.msName) + ",ModifiedDate = " + this.moPersistCtx.Adaptor().DBDateTime(now) + ",ModifiedByUserID = " + this.moPersistCtx.UserAuditID.ToString() + ",FolderAttributes = " + ((int) this.mlFolderAttributes).ToString() + ",FolderDisplayMask = " + this.mlDisplayMask.ToString();
+        string lsSQL = lsUpdateSet + " WHERE FolderID = " + this.mlOID.ToString();
         IDB moPersistCtx = (IDB) this.moPersistCtx;
         CUserAccount whoAmI = moPersistCtx.Session.WhoAmI;
-        str1 = this.moPersistCtx.Adaptor().AccessCheckCondition(whoAmI.UserID, whoAmI.PrimaryGroup.ID, whoAmI.OUGroups.GetString(), whoAmI.UserGroups.GetString(), (int) moPersistCtx.Schema.Entities.GetEntityByTypeCode(3).UserPrivileges.GetPrivilegeByGroup(38).AccessLevel, 4, "tblFolder", "FolderID", 3);
-        if (str1.Length > 0)
-          str3 = str3 + " AND (" + str1 + ")";
+        lsAccessCondition = this.moPersistCtx.Adaptor().AccessCheckCondition(whoAmI.UserID, whoAmI.PrimaryGroup.ID, whoAmI.OUGroups.GetString(), whoAmI.UserGroups.GetString(), (int) moPersistCtx.Schema.Entities.GetEntityByTypeCode(3).UserPrivileges.GetPrivilegeByGroup(38).AccessLevel, 4, "tblFolder", "FolderID", 3);
+        if (lsAccessCondition.Length > 0)
+          lsSQL = lsSQL + " AND (" + lsAccessCondition + ")";
         CPassThroughQuery passThroughQuery = new CPassThroughQuery();
-        passThroughQuery.SQL = str3;
+        passThroughQuery.SQL = lsSQL;
         if (this.moPersistCtx.ExecuteNonQuery((IQuery) passThroughQuery) > 0)
         {
           this.moModifiedBy.ID = this.moPersistCtx.UserAuditID;
@@ -555,30 +555,30 @@ namespace renvevex
     /// </summary>
     bool IPersistData.Validate()
     {
-      bool flag = false;
-      string query1 = string.Empty;
-      string str = string.Empty;
+      bool lbValid = false;
+      string lsSQL = string.Empty;
+      string lsParentFolderName = string.Empty;
       CPassThroughQuery passThroughQuery = new CPassThroughQuery();
       if (string.IsNullOrEmpty(this.msName))
       {
         modErrorHandling.RaiseError(modErrorNumbers.ERR_FOLDERNAME_NOTSET, "CVirtualFolder:IPersistData_Validate Function");
-        return flag;
+        return lbValid;
       }
       // Rejects names containing any of / " * : ? < > |.
       if (Regex.IsMatch(this.msName, ".*[\\/\"*:?<>|].*"))
       {
         modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_CHAR_IN_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function");
-        return flag;
+        return lbValid;
       }
       if (this.mbNameChanged)
       {
         // A sibling is a row with the same parent (or a null parent for roots) and the same name
         // but another ID, so the folder's own row never counts against itself.
         if (!this.IsRootFolder)
-          query1 = "SELECT COUNT(*) FROM tblFolder WHERE FolderParentID = " + this.moParent.EntityID.ToString() + " AND FolderName = " + this.moPersistCtx.Adaptor().DBStringW(this.msName) + " AND FolderID <> " + this.mlOID.ToString();
+          lsSQL = "SELECT COUNT(*) FROM tblFolder WHERE FolderParentID = " + this.moParent.EntityID.ToString() + " AND FolderName = " + this.moPersistCtx.Adaptor().DBStringW(this.msName) + " AND FolderID <> " + this.mlOID.ToString();
         else
-          query1 = "SELECT COUNT(*) FROM tblFolder WHERE FolderParentID IS NULL AND FolderName = " + this.moPersistCtx.Adaptor().DBStringW(this.msName) + " AND FolderID <> " + this.mlOID.ToString();
-        passThroughQuery.SQL = query1;
+          lsSQL = "SELECT COUNT(*) FROM tblFolder WHERE FolderParentID IS NULL AND FolderName = " + this.moPersistCtx.Adaptor().DBStringW(this.msName) + " AND FolderID <> " + this.mlOID.ToString();
+        passThroughQuery.SQL = lsSQL;
         if (Convert.ToInt32(this.moPersistCtx.ExecuteScalar((IQuery) passThroughQuery, "0")) > 0)
         {
           if (!this.IsRootFolder)
@@ -586,12 +586,12 @@ namespace renvevex
             // The parent's name is looked up only so that it can be passed into the duplicate-name
             // error.
             passThroughQuery.SQL = "SELECT FolderName FROM tblFolder WHERE FolderID = " + this.moParent.EntityID.ToString();
-            str = this.moPersistCtx.ExecuteScalar((IQuery) passThroughQuery, "");
-            modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_CHILD_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function", str, this.msName);
-            return flag;
+            lsParentFolderName = this.moPersistCtx.ExecuteScalar((IQuery) passThroughQuery, "");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_CHILD_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function", lsParentFolderName, this.msName);
+            return lbValid;
           }
           modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_ROOT_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function", this.msName);
-          return flag;
+          return lbValid;
         }
       }
       // Skipped for folders never loaded or inserted, since a new folder cannot have descendants
@@ -606,26 +606,26 @@ namespace renvevex
           if (Convert.ToInt32(this.moPersistCtx.ExecuteScalar((IQuery) passThroughQuery, "0")) > 0)
           {
             modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_FOLDER_REPARINTING, "CVirtualFolder:IPersistData_Validate Function", this.msName);
-            return flag;
+            return lbValid;
           }
           // Checks names again because moving can put this folder next to a sibling that already
           // has its name even when the name itself did not change.
-          query1 = "SELECT COUNT(*) FROM tblFolder WHERE FolderParentID = " + this.moParent.EntityID.ToString() + " AND FolderName = " + this.moPersistCtx.Adaptor().DBStringW(this.msName) + " AND FolderID <> " + this.mlOID.ToString();
+          lsSQL = "SELECT COUNT(*) FROM tblFolder WHERE FolderParentID = " + this.moParent.EntityID.ToString() + " AND FolderName = " + this.moPersistCtx.Adaptor().DBStringW(this.msName) + " AND FolderID <> " + this.mlOID.ToString();
         }
         else
-          query1 = "SELECT COUNT(*) FROM tblFolder WHERE FolderParentID IS NULL AND FolderName = " + this.moPersistCtx.Adaptor().DBStringW(this.msName) + " AND FolderID <> " + this.mlOID.ToString();
-        passThroughQuery.SQL = query1;
+          lsSQL = "SELECT COUNT(*) FROM tblFolder WHERE FolderParentID IS NULL AND FolderName = " + this.moPersistCtx.Adaptor().DBStringW(this.msName) + " AND FolderID <> " + this.mlOID.ToString();
+        passThroughQuery.SQL = lsSQL;
         if (Convert.ToInt32(this.moPersistCtx.ExecuteScalar((IQuery) passThroughQuery, "0")) > 0)
         {
           if (!this.IsRootFolder)
           {
             passThroughQuery.SQL = "SELECT FolderName FROM tblFolder WHERE FolderID = " + this.moParent.EntityID.ToString();
-            str = this.moPersistCtx.ExecuteScalar((IQuery) passThroughQuery, "");
-            modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_CHILD_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function", str, this.msName);
-            return flag;
+            lsParentFolderName = this.moPersistCtx.ExecuteScalar((IQuery) passThroughQuery, "");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_CHILD_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function", lsParentFolderName, this.msName);
+            return lbValid;
           }
           modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_ROOT_FOLDERNAME, "CVirtualFolder:IPersistData_Validate Function", this.msName);
-          return flag;
+          return lbValid;
         }
       }
       return true;
@@ -688,10 +688,10 @@ namespace renvevex
     /// </summary>
     private bool InheritSecurity(int plFolderID, string psFolderName, int plParentFolderID)
     {
-      int num1 = 0;
-      int num2 = 0;
-      int num3 = 0;
-      string str1 = string.Empty;
+      int liContentSecurityLabelID = 0;
+      int liSecurityLabelID = 0;
+      int liFolderAttributes = 0;
+      string lsExtLabelAceID = string.Empty;
       DateTime dateTime = modDateTime.UTCNow();
       CPassThroughQuery passThroughQuery = new CPassThroughQuery();
       passThroughQuery.SQL = "SELECT FolderAttributes,ContentSecurityLabelID,SecurityLabelID  FROM tblFolder WHERE FolderID = " + plParentFolderID.ToString();
@@ -699,26 +699,26 @@ namespace renvevex
       // A missing parent row leaves all three values at zero, so nothing is copied.
       if (dataTable != null && dataTable.Rows.Count > 0)
       {
-        num3 = Convert.ToInt32(dataTable.Rows[0]["FolderAttributes"]);
+        liFolderAttributes = Convert.ToInt32(dataTable.Rows[0]["FolderAttributes"]);
         if (dataTable.Rows[0]["ContentSecurityLabelID"] != DBNull.Value)
-          num1 = Convert.ToInt32(dataTable.Rows[0]["ContentSecurityLabelID"]);
+          liContentSecurityLabelID = Convert.ToInt32(dataTable.Rows[0]["ContentSecurityLabelID"]);
         else
-          num1 = 0;
+          liContentSecurityLabelID = 0;
         if (dataTable.Rows[0]["SecurityLabelID"] != DBNull.Value)
-          num2 = Convert.ToInt32(dataTable.Rows[0]["SecurityLabelID"]);
+          liSecurityLabelID = Convert.ToInt32(dataTable.Rows[0]["SecurityLabelID"]);
         else
-          num2 = 0;
+          liSecurityLabelID = 0;
       }
-      if ((num3 & 2) == 2)
+      if ((liFolderAttributes & 2) == 2)
       {
         // ModifiedDate is always updated here, and each label column is added only when the
         // parent's value is not zero; with a null content label and a security label of 7 only
         // SecurityLabelID = 7 is written.
         passThroughQuery.SQL = " UPDATE tblFolder SET ModifiedDate = " + this.moPersistCtx.Adaptor().DBDateTime(DateTime.Now);
-        if (num1 != 0)
-          passThroughQuery.SQL = passThroughQuery.SQL + ",ContentSecurityLabelID =" + num1.ToString();
-        if (num2 != 0)
-          passThroughQuery.SQL = passThroughQuery.SQL + ",SecurityLabelID =" + num2.ToString();
+        if (liContentSecurityLabelID != 0)
+          passThroughQuery.SQL = passThroughQuery.SQL + ",ContentSecurityLabelID =" + liContentSecurityLabelID.ToString();
+        if (liSecurityLabelID != 0)
+          passThroughQuery.SQL = passThroughQuery.SQL + ",SecurityLabelID =" + liSecurityLabelID.ToString();
         passThroughQuery.SQL = passThroughQuery.SQL + " WHERE FolderID = " + plFolderID.ToString();
         this.moPersistCtx.ExecuteNonQuery((IQuery) passThroughQuery);
         // Reads the parent's label entries by its ID and the type code 3.
@@ -730,17 +730,17 @@ namespace renvevex
           foreach (DataRow row1 in pDataTable.Rows)
           {
             passThroughQuery.SQL = "INSERT INTO tblExtLabelAce (ExtLabelAceID,AceAccessTypeMask,PrincipalID,PrincipalIDName,PrincipalType,EntityObjectID,EntityObjectIDName,EntityTypeCode,BaseEntityTypeCode,PermissionBitMask,CreatedDate,ModifiedDate) VALUES (";
-            str1 = valueGenerator.GetNextID(this.moPersistCtx, 45);
+            lsExtLabelAceID = valueGenerator.GetNextID(this.moPersistCtx, 45);
             DataRow row2 = row1;
             // Each copy gets a fresh ID and points at the new folder and its name, keeping the
             // parent's principal, access type and permission mask.
-            passThroughQuery.SQL = passThroughQuery.SQL + str1 + "," + Convert.ToString(row2["AceAccessTypeMask"]) + "," + Convert.ToString(row2["PrincipalID"]) + "," + this.moPersistCtx.Adaptor().DBStringW(Convert.ToString(row2["PrincipalIDName"]) ?? "") + "," + Convert.ToString(row2["PrincipalType"]) + "," + plFolderID.ToString() + "," + this.moPersistCtx.Adaptor().DBStringW(psFolderName) + "," + 3.ToString() + "," + 3.ToString() + "," + Convert.ToString(row2["PermissionBitMask"]) + "," + this.moPersistCtx.Adaptor().DBDateTime(dateTime) + "," + this.moPersistCtx.Adaptor().DBDateTime(dateTime);
+            passThroughQuery.SQL = passThroughQuery.SQL + lsExtLabelAceID + "," + Convert.ToString(row2["AceAccessTypeMask"]) + "," + Convert.ToString(row2["PrincipalID"]) + "," + this.moPersistCtx.Adaptor().DBStringW(Convert.ToString(row2["PrincipalIDName"]) ?? "") + "," + Convert.ToString(row2["PrincipalType"]) + "," + plFolderID.ToString() + "," + this.moPersistCtx.Adaptor().DBStringW(psFolderName) + "," + 3.ToString() + "," + 3.ToString() + "," + Convert.ToString(row2["PermissionBitMask"]) + "," + this.moPersistCtx.Adaptor().DBDateTime(dateTime) + "," + this.moPersistCtx.Adaptor().DBDateTime(dateTime);
             passThroughQuery.SQL += ")";
             this.moPersistCtx.ExecuteNonQuery((IQuery) passThroughQuery);
           }
         }
       }
-      return str1.Length != 0;
+      return lsExtLabelAceID.Length != 0;
     }
 
     /// <summary>

@@ -31,7 +31,7 @@ namespace renvevex
         /// </summary>
         public bool RemoveFolderDocumentLink(IEntity poDocument, IEntity poVirtualFolder)
         {
-            bool flag = false;
+            bool lbRemoved = false;
             // Maps a derived entity type to its base type, so any subtype of document or workspace
             // passes this check.
             EntityTypeCodeEnum baseEntityTypeCode = (EntityTypeCodeEnum) moddmsHelper.GetBaseEntityTypeCode(poDocument.EntityTypeCode);
@@ -54,13 +54,13 @@ namespace renvevex
                 {
                     modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
                 }
-                return flag;
+                return lbRemoved;
             }
             IDocument document = (IDocument) ((poDocument is CEntityProxy) ? ((CEntityProxy) poDocument).GetEntity(this.moDB) : poDocument);
             if (moddmsHelper.RestrictDocumentActionWhenInWorkflow(this.moDB, document))
             {
                 modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_REMOVE_DOCUMENT_FROM_FOLDER_WHEN_IN_WORKFLOW, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
-                return flag;
+                return lbRemoved;
             }
             accessResult = manager.EnforceObjectLevelAccess(this.moDB, poVirtualFolder, PrivilegeGroupEnum.pUnlink, PermissionEnum.pUnlink);
             if (accessResult != 0)
@@ -73,7 +73,7 @@ namespace renvevex
                 {
                     modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_UNLINK_FOLDER, "CVirtualFolderManager:RemoveFolderDocumentLink ", new string[0]);
                 }
-                return flag;
+                return lbRemoved;
             }
             CPassThroughQuery query = new CPassThroughQuery();
             IPersistContext moDB = this.moDB;
@@ -120,9 +120,9 @@ namespace renvevex
         /// </summary>
         public int AddFolderDocumentLink(IEntity poDocument, IEntity poVirtualFolder)
         {
-            int num = 0;
+            int liFolderDocLinkID = 0;
             string bstrValue = string.Empty;
-            num = 0;
+            liFolderDocLinkID = 0;
             CPassThroughQuery query = new CPassThroughQuery();
             IPersistContext moDB = this.moDB;
             EntityTypeCodeEnum eEntTypeCode = (EntityTypeCodeEnum) moddmsHelper.GetBaseEntityTypeCode(poDocument.EntityTypeCode);
@@ -136,7 +136,7 @@ namespace renvevex
             if (entity == null)
             {
                 modErrorHandling.RaiseError(modErrorNumbers.ERR_FOLDER_DOES_NOT_EXIST, "CVirtualFolderManager:AddFolderDocumentLink Function", new string[0]);
-                return num;
+                return liFolderDocLinkID;
             }
             CVirtualFolder folder = (CVirtualFolder) entity;
             string entityIDName = entity.EntityIDName;
@@ -153,7 +153,7 @@ namespace renvevex
             if (entity == null)
             {
                 modErrorHandling.RaiseError(modErrorNumbers.ERR_DOCUMENT_DOES_NOT_EXIST, "CVirtualFolderManager:AddFolderDocumentLink Function", new string[0]);
-                return num;
+                return liFolderDocLinkID;
             }
             CAuthorizationManager manager = new CAuthorizationManager();
             int accessResult = manager.EnforceObjectLevelAccess(this.moDB, poDocument, PrivilegeGroupEnum.pSetfolder, PermissionEnum.pSetfolder);
@@ -167,7 +167,7 @@ namespace renvevex
                 {
                     modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED, "CVirtualFolderManager:AddFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
                 }
-                return num;
+                return liFolderDocLinkID;
             }
             IDocument document = (IDocument) ((poDocument is CEntityProxy) ? ((CEntityProxy) poDocument).GetEntity(this.moDB) : poDocument);
             // A document marked for deletion is refused with the same error code as a document
@@ -175,12 +175,12 @@ namespace renvevex
             if (document.IsMarkedForDeletion)
             {
                 modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_DOCUMENT_TO_FOLDER_WHEN_IN_WORKFLOW, "CVirtualFolderManager:AddFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
-                return num;
+                return liFolderDocLinkID;
             }
             if (moddmsHelper.RestrictDocumentActionWhenInWorkflow(this.moDB, document))
             {
                 modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_DOCUMENT_TO_FOLDER_WHEN_IN_WORKFLOW, "CVirtualFolderManager:AddFolderDocumentLink ", new string[] { "Set Folder", this.moDB.Schema.Entities.GetEntityByTypeCode(poDocument.EntityTypeCode).Name });
-                return num;
+                return liFolderDocLinkID;
             }
             accessResult = manager.EnforceObjectLevelAccess(this.moDB, poVirtualFolder, PrivilegeGroupEnum.pLink, PermissionEnum.pLink);
             if (accessResult != 0)
@@ -193,34 +193,34 @@ namespace renvevex
                 {
                     modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_LINK_FOLDER, "CVirtualFolderManager:RemoveFolderEntityLink ", new string[0]);
                 }
-                return num;
+                return liFolderDocLinkID;
             }
-            bool flag = false;
+            bool lbOverrideSecurity = false;
             // When the folder overrides the security of newly linked items, the document takes the
             // folder's content security label ID, or SQL NULL if the folder has none.
             if (folder.IsAttributeSet(VirtualFolderAttributeEnum.vaOverrideSecurityOfNewLinkedEntity))
             {
-                flag = true;
+                lbOverrideSecurity = true;
                 bstrValue = (folder.ContentSecurityLabel == null) ? "NULL" : folder.ContentSecurityLabel.EntityID.ToString();
             }
             CAutoValueGenerator generator = new CAutoValueGenerator();
             // The generated key becomes both FolderDocLinkID and the method's return value.
-            string field = generator.GetNextID(moDB, 14);
+            string lsFolderDocLinkID = generator.GetNextID(moDB, 14);
             // Created and modified dates get the same UTC instant, formatted by the database
             // adaptor.
             DateTime now = modDateTime.UTCNow();
-            query.SQL = "INSERT INTO tblFolderDocLink (FolderDocLinkID,DocumentID,FolderID,CreatedDate,ModifiedDate) VALUES (" + field + "," + poDocument.EntityID.ToString() + "," + poVirtualFolder.EntityID.ToString() + "," + moDB.Adaptor().DBDateTime(now) + "," + moDB.Adaptor().DBDateTime(now) + ")";
+            query.SQL = "INSERT INTO tblFolderDocLink (FolderDocLinkID,DocumentID,FolderID,CreatedDate,ModifiedDate) VALUES (" + lsFolderDocLinkID + "," + poDocument.EntityID.ToString() + "," + poVirtualFolder.EntityID.ToString() + "," + moDB.Adaptor().DBDateTime(now) + "," + moDB.Adaptor().DBDateTime(now) + ")";
             // The label update, the audit and the event happen only when the insert affected at
             // least one row.
             if (moDB.ExecuteNonQuery(query) > 0)
             {
-                if (flag)
+                if (lbOverrideSecurity)
                 {
                     query.SQL = "UPDATE tblDocument SET SecurityLabelID = " + bstrValue + " WHERE DocumentID = " + poDocument.EntityID.ToString();
                     moDB.ExecuteNonQuery(query);
                 }
                 modAuditTrail.AuditEvent(this.moDB, ((ushort) 0x13C9).ToString(), EventGroupEnum.egModify, (int) eEntTypeCode, poDocument.EntityID, EventResultEnum.erSuccess, entityIDName, poDocument.MajorVersion, poDocument.MinorVersion);
-                num = Convert.ToInt32(field);
+                liFolderDocLinkID = Convert.ToInt32(lsFolderDocLinkID);
                 Dictionary<string, string> details = new Dictionary<string, string>
                 {
                     { 
@@ -250,7 +250,7 @@ namespace renvevex
                 };
                 modEventSink.RegisterEvent(this.moDB.Session, "documentfolderadd", details);
             }
-            return num;
+            return liFolderDocLinkID;
         }
 
         /// <summary>
@@ -311,13 +311,13 @@ namespace renvevex
         public bool Delete(IEntity poVirtualFolder, string psReason)
         {
             IPersistData data;
-            bool flag = false;
+            bool lbDeleted = false;
             CAuthorizationManager manager = new CAuthorizationManager();
             if ((int) manager.AllowAccessEx(this.moDB.Session.WhoAmI, this.moEntityMetadata, PrivilegeGroupEnum.pDelete) == 0)
             {
                 modAuditTrail.AuditEvent(this.moDB, ((ushort) 0x13D1).ToString(), EventGroupEnum.egDelete, 3, poVirtualFolder.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
                 modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_FOLDER, "CVirtualFolderManager:Delete", new string[0]);
-                return flag;
+                return lbDeleted;
             }
             if (poVirtualFolder.EntityTypeCode != 3)
             {
@@ -346,9 +346,9 @@ namespace renvevex
             if (data.Status == ObjectStatus.dcObjectDeleted)
             {
                 modAuditTrail.AuditEvent(this.moDB, ((ushort) 0x13D1).ToString(), EventGroupEnum.egDelete, 3, Convert.ToInt32(id), EventResultEnum.erSuccess, psReason, 0, 0);
-                flag = true;
+                lbDeleted = true;
             }
-            return flag;
+            return lbDeleted;
         }
 
         public CDB DB

@@ -20,7 +20,7 @@ namespace renvevex
         private const string SAMUSERNAME_SEPERATOR = @"\";
         private const int NO_ERROR = 0;
         /// <summary>
-        /// Win32 error codes; GetDomainName compares against the same values written as literals.
+        /// Win32 error codes; GetAccountSid compares against the same values written as literals.
         /// </summary>
         private const int ERROR_INSUFFICIENT_BUFFER = 0x7a;
         private const int ERROR_INVALID_FLAGS = 0x3ec;
@@ -34,31 +34,31 @@ namespace renvevex
         {
             CUserAccount account = null;
             string userName = string.Empty;
-            CCredentials impersonate = null;
-            CImpersonateUser user2 = null;
+            CCredentials credentials = null;
+            CImpersonateUser impersonateUser = null;
             // For an impersonation, the wrapped credentials supply the name, password and service
             // flag.
             if (poCredentials is CImpersonateUser)
             {
-                user2 = (CImpersonateUser) poCredentials;
-                impersonate = (CCredentials) user2.Impersonate;
+                impersonateUser = (CImpersonateUser) poCredentials;
+                credentials = (CCredentials) impersonateUser.Impersonate;
             }
             else
             {
-                impersonate = (CCredentials) poCredentials;
+                credentials = (CCredentials) poCredentials;
             }
-            if (string.IsNullOrEmpty(impersonate.UserName))
+            if (string.IsNullOrEmpty(credentials.UserName))
             {
                 string[] textArray1 = new string[] { System.Environment.UserDomainName, @"\", System.Environment.UserName };
                 userName = string.Concat(textArray1);
-                if ((string.Compare(userName, impersonate.UserName, true) != 0) && ((user2 != null) && (user2.ImpersonatedBy == basRegEncrypt.DecryptRSAEx(impersonate.Password, "<RSAKeyValue><Modulus>rxeZE2ieJYN/OtauR7u2D1xmSwcwt/AC7tQwHt4QXErk2g464DpEfpxVnqHeJRhyO/LtSAeyL4Iua5QVwWOVKrueHCWcrrB+lEsUISERItXygLRm4pdTsgezHX/qK/0GpyQeeqee/5HZc4Vb9y1aubZRqCiqTT0j9iMeDYShL6U=</Modulus><Exponent>Iw==</Exponent></RSAKeyValue>"))))
+                if ((string.Compare(userName, credentials.UserName, true) != 0) && ((impersonateUser != null) && (impersonateUser.ImpersonatedBy == basRegEncrypt.DecryptRSAEx(credentials.Password, "<RSAKeyValue><Modulus>rxeZE2ieJYN/OtauR7u2D1xmSwcwt/AC7tQwHt4QXErk2g464DpEfpxVnqHeJRhyO/LtSAeyL4Iua5QVwWOVKrueHCWcrrB+lEsUISERItXygLRm4pdTsgezHX/qK/0GpyQeeqee/5HZc4Vb9y1aubZRqCiqTT0j9iMeDYShL6U=</Modulus><Exponent>Iw==</Exponent></RSAKeyValue>"))))
                 {
-                    userName = impersonate.UserName;
+                    userName = credentials.UserName;
                 }
                 // The process identity is looked up by its bare name when Windows resolves the
                 // account (LookupAccountName gives its SID); an account it cannot map is looked
                 // up as null.
-                userName = (this.GetDomainName(userName).Length == 0) ? null : this.ExtractUserName(userName);
+                userName = (this.GetAccountSid(userName).Length == 0) ? null : this.ExtractUserName(userName);
             }
             else
             {
@@ -66,42 +66,42 @@ namespace renvevex
                 // lowercased ImpersonatedBy equals the decrypted password. Otherwise the lookup is
                 // given null.
                 userName = null;
-                if ((user2 == null) || (user2.ImpersonatedBy.ToLower() == basRegEncrypt.DecryptRSAEx(impersonate.Password, "<RSAKeyValue><Modulus>rxeZE2ieJYN/OtauR7u2D1xmSwcwt/AC7tQwHt4QXErk2g464DpEfpxVnqHeJRhyO/LtSAeyL4Iua5QVwWOVKrueHCWcrrB+lEsUISERItXygLRm4pdTsgezHX/qK/0GpyQeeqee/5HZc4Vb9y1aubZRqCiqTT0j9iMeDYShL6U=</Modulus><Exponent>Iw==</Exponent></RSAKeyValue>")))
+                if ((impersonateUser == null) || (impersonateUser.ImpersonatedBy.ToLower() == basRegEncrypt.DecryptRSAEx(credentials.Password, "<RSAKeyValue><Modulus>rxeZE2ieJYN/OtauR7u2D1xmSwcwt/AC7tQwHt4QXErk2g464DpEfpxVnqHeJRhyO/LtSAeyL4Iua5QVwWOVKrueHCWcrrB+lEsUISERItXygLRm4pdTsgezHX/qK/0GpyQeeqee/5HZc4Vb9y1aubZRqCiqTT0j9iMeDYShL6U=</Modulus><Exponent>Iw==</Exponent></RSAKeyValue>")))
                 {
-                    userName = impersonate.UserName;
+                    userName = credentials.UserName;
                 }
             }
-            CUserAccount account2 = this.moAccountMgrSrv.GetUserAccount(userName, UserAuthenticationModeEnum.uaActiveDirectory);
-            if (account2 == null)
+            CUserAccount userAccount = this.moAccountMgrSrv.GetUserAccount(userName, UserAuthenticationModeEnum.uaActiveDirectory);
+            if (userAccount == null)
             {
                 return account;
             }
             // Ordinary logins succeed unless the account is locked, in which case an error is
             // raised.
-            if (!impersonate.ServiceLogin)
+            if (!credentials.ServiceLogin)
             {
-                if (account2.Locked)
+                if (userAccount.Locked)
                 {
                     modErrorHandling.RaiseError(modErrorNumbers.SYS_ERR_ACCOUNT_LOCKED, "CDmsEnterpriseAuthentication:AuthenticateUser ", new string[0]);
                     return account;
                 }
-                return account2;
+                return userAccount;
             }
             // Service logins require UserType 1, require the account to be flagged Locked, and
             // require the decrypted password to equal the account's user name. Each failing rule
             // ends the method with null.
-            if (account2.UserType != 1)
+            if (userAccount.UserType != 1)
             {
                 return null;
             }
-            if (!account2.Locked)
+            if (!userAccount.Locked)
             {
                 modErrorHandling.RaiseError(modErrorNumbers.SYS_ERR_SERVICE_ACCOUNT_NOT_LOCKED, "CWindowsAuthentication:AuthenticateUser ", new string[0]);
                 return account;
             }
-            if (account2.UserName == basRegEncrypt.DecryptRSAEx(impersonate.Password, "<RSAKeyValue><Modulus>rxeZE2ieJYN/OtauR7u2D1xmSwcwt/AC7tQwHt4QXErk2g464DpEfpxVnqHeJRhyO/LtSAeyL4Iua5QVwWOVKrueHCWcrrB+lEsUISERItXygLRm4pdTsgezHX/qK/0GpyQeeqee/5HZc4Vb9y1aubZRqCiqTT0j9iMeDYShL6U=</Modulus><Exponent>Iw==</Exponent></RSAKeyValue>"))
+            if (userAccount.UserName == basRegEncrypt.DecryptRSAEx(credentials.Password, "<RSAKeyValue><Modulus>rxeZE2ieJYN/OtauR7u2D1xmSwcwt/AC7tQwHt4QXErk2g464DpEfpxVnqHeJRhyO/LtSAeyL4Iua5QVwWOVKrueHCWcrrB+lEsUISERItXygLRm4pdTsgezHX/qK/0GpyQeeqee/5HZc4Vb9y1aubZRqCiqTT0j9iMeDYShL6U=</Modulus><Exponent>Iw==</Exponent></RSAKeyValue>"))
             {
-                return account2;
+                return userAccount;
             }
             modErrorHandling.RaiseError(modErrorNumbers.SYS_ERR_INVALID_USERNAME_OR_PASSWORD, "CWindowsAuthentication:AuthenticateUser ", new string[0]);
             return account;
@@ -135,9 +135,9 @@ namespace renvevex
         /// invalid flags and reports the sizes it needs. The second call then fills buffers of
         /// those sizes.
         /// </summary>
-        private string GetDomainName(string psUserName)
+        private string GetAccountSid(string psUserName)
         {
-            string str = string.Empty;
+            string sidString = string.Empty;
             byte[] sid = null;
             uint cbSid = 0;
             StringBuilder stringBuilder = new StringBuilder();
@@ -169,11 +169,11 @@ namespace renvevex
                 }
                 else
                 {
-                    str = Marshal.PtrToStringAuto(ptr);
+                    sidString = Marshal.PtrToStringAuto(ptr);
                     LocalFree(ptr);
                 }
             }
-            return str.Trim();
+            return sidString.Trim();
         }
 
         [DllImport("secur32.dll", CharSet=CharSet.Auto, SetLastError=true, ExactSpelling=false)]
@@ -229,7 +229,7 @@ namespace renvevex
         }
 
         /// <summary>
-        /// Receives the account kind from LookupAccountName; GetDomainName does not inspect it.
+        /// Receives the account kind from LookupAccountName; GetAccountSid does not inspect it.
         /// </summary>
         private enum SID_NAME_USE
         {

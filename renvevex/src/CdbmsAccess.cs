@@ -316,30 +316,30 @@ namespace renvevex
     {
       // A level outside the listed values (for example 45) matches no branch and returns this
       // empty string, not a condition.
-      string str = string.Empty;
+      string lsCondition = string.Empty;
       // 70 yields a condition that is always true and 0 one that is always false. Every level in
       // between delegates to a builder, and only 55 and 54 receive psOUGroups.
       if (plAccessLevel == 70)
-        str = "1=1";
+        lsCondition = "1=1";
       else if (plAccessLevel == 60)
-        str = this.GetACRestrictedOrg(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
+        lsCondition = this.GetACRestrictedOrg(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
       else if (plAccessLevel == 55)
-        str = this.GetACOrganizationUnit(plUserID, plPrimaryGroupID, psOUGroups, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
+        lsCondition = this.GetACOrganizationUnit(plUserID, plPrimaryGroupID, psOUGroups, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
       else if (plAccessLevel == 54)
-        str = this.GetACRestrictedOrganizationUnit(plUserID, plPrimaryGroupID, psOUGroups, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
+        lsCondition = this.GetACRestrictedOrganizationUnit(plUserID, plPrimaryGroupID, psOUGroups, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
       else if (plAccessLevel == 50)
-        str = this.GetACOwningGroup(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
+        lsCondition = this.GetACOwningGroup(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
       else if (plAccessLevel == 40)
-        str = this.GetACRestrictedOG(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
+        lsCondition = this.GetACRestrictedOG(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
       else if (plAccessLevel == 30)
-        str = this.GetACOwner(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
+        lsCondition = this.GetACOwner(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
       else if (plAccessLevel == 20)
-        str = this.GetACRestrictedOwner(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
+        lsCondition = this.GetACRestrictedOwner(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
       else if (plAccessLevel == 10)
-        str = this.GetACShare(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
+        lsCondition = this.GetACShare(plUserID, plPrimaryGroupID, psUserGroups, plPermissionBitValue, psEntityName, psPrimaryKey, plEntityTypeCode);
       else if (plAccessLevel == 0)
-        str = "1=2";
-      return str;
+        lsCondition = "1=2";
+      return lsCondition;
     }
 
     /// <summary>
@@ -347,12 +347,12 @@ namespace renvevex
     /// </summary>
     public bool DBAttributes(DBAttributeEnum peAttribute)
     {
-      bool flag = false;
+      bool lbAttribute = false;
       if (peAttribute == DBAttributeEnum.dbUpdatable)
-        flag = true;
+        lbAttribute = true;
       else if (peAttribute == DBAttributeEnum.dbAddable)
-        flag = false;
-      return flag;
+        lbAttribute = false;
+      return lbAttribute;
     }
 
     /// <summary>
@@ -421,57 +421,58 @@ namespace renvevex
     public string DBNumber(string psNumberstr)
     {
       StringBuilder stringBuilder = new StringBuilder();
-      string str1 = string.Empty;
-      int num1 = 0;
-      int num2 = 0;
+      string lsChar = string.Empty;
+      int liHasDecimalSeparator = 0;
+      int liHasSign = 0;
       // Both separators come from modGeneral. Each character below is compared to the decimal
       // separator one at a time, so only its first character can match.
       string decimalSeparator = modGeneral.GetDecimalSeparator();
       string thousandSeparator = modGeneral.GetThousandSeparator();
       // Trims spaces, then strips every thousand separator before validating, so "1,234" and
       // "1234" give the same result.
-      string str2 = psNumberstr.Trim();
+      string lsTrimmed = psNumberstr.Trim();
       string oldValue = thousandSeparator;
       string newValue = "";
-      string str3 = str2.Replace(oldValue, newValue);
+      string lsNumber = lsTrimmed.Replace(oldValue, newValue);
       // Input that is blank or made only of separators is rejected here, before the loop.
-      if (string.IsNullOrEmpty(str3))
+      if (string.IsNullOrEmpty(lsNumber))
       {
         modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber");
         return string.Empty;
       }
-      // num1 records that a decimal separator has been seen and num2 that a sign has been seen.
-      int length = str3.Length;
+      // liHasDecimalSeparator records that a decimal separator has been seen and liHasSign that a
+      // sign has been seen.
+      int length = lsNumber.Length;
       for (int index = 0; index < length; ++index)
       {
-        str1 = str3.Substring(index, 1);
+        lsChar = lsNumber.Substring(index, 1);
         // A decimal separator in any locale is written out as "." and is allowed only once.
         // "1.2.3" fails at the second one.
-        if (str1 == decimalSeparator)
+        if (lsChar == decimalSeparator)
         {
-          if (num1 != 0)
+          if (liHasDecimalSeparator != 0)
           {
             modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber");
             return string.Empty;
           }
           stringBuilder.Append(".");
-          num1 = 1;
+          liHasDecimalSeparator = 1;
         }
-        else if ("+-0123456789E".IndexOf(str1) >= 0)
+        else if ("+-0123456789E".IndexOf(lsChar) >= 0)
         {
           // A sign is allowed only as the first character or right after E. "5-3" fails, while
           // "-5E+3" passes because the + follows E. At index 0 the short-circuit skips the lookup
           // of the previous character, which would otherwise be out of range.
-          if (str1 == "+" || str1 == "-")
+          if (lsChar == "+" || lsChar == "-")
           {
-            if ((0 != index || num2 != 0) && str3.Substring(index - 1, 1) != "E")
+            if ((0 != index || liHasSign != 0) && lsNumber.Substring(index - 1, 1) != "E")
             {
               modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber");
               return string.Empty;
             }
-            num2 = 1;
+            liHasSign = 1;
           }
-          stringBuilder.Append(str1);
+          stringBuilder.Append(lsChar);
         }
         else
         {
@@ -546,7 +547,7 @@ namespace renvevex
     /// </summary>
     public string PrepareSQL(IPersistContext poDB, IQuery poQuery)
     {
-      string s = string.Empty;
+      string lsSQL = string.Empty;
       CQuery poQuery1 = (CQuery) poQuery;
       IDB idb = (IDB) poDB;
       CEntity entityBySchemaName = idb.Schema.Entities.GetEntityBySchemaName(poQuery1.EntityName);
@@ -554,7 +555,7 @@ namespace renvevex
       // Entity type code 28 always uses the attribute builder, whatever its EntityType.
       if (entityBySchemaName.EntityTypeCode == 28)
       {
-        s = this.PrepareAttributeSQL(poDB, (CQuery) poQuery);
+        lsSQL = this.PrepareAttributeSQL(poDB, (CQuery) poQuery);
       }
       else
       {
@@ -562,11 +563,11 @@ namespace renvevex
         // All four document and doc-type kinds, drafts included, share PrepareDocTypeSQL. Every
         // other entity uses the generic PrepareSQLEx.
         if (entityType == EntityTypeEnum.etDocTypeEntity || entityType == EntityTypeEnum.etDocumentEntity || entityType == EntityTypeEnum.etDocumentDraftEntity || entityType == EntityTypeEnum.etDocTypeDraftEntity)
-          s = this.PrepareDocTypeSQL(poDB, (CQuery) poQuery);
+          lsSQL = this.PrepareDocTypeSQL(poDB, (CQuery) poQuery);
         else
-          s = this.PrepareSQLEx(poDB, (CQuery) poQuery);
+          lsSQL = this.PrepareSQLEx(poDB, (CQuery) poQuery);
       }
-      return s;
+      return lsSQL;
     }
 
     /// <summary>
