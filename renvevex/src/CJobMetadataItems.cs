@@ -236,12 +236,9 @@ namespace renvevex
 
         public IEnumerator GetEnumerator()
         {
-            IEnumerator loEnumerator = null;
-
             if (!mbDatasetLoaded) { Load(); }
             ((IEnumerator)this).Reset();
-            loEnumerator = this;
-            return loEnumerator;
+            return this;
         }
 
         // IEntityIterator interface

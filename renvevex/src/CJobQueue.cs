@@ -131,11 +131,9 @@ namespace renvevex
         }
         public IEnumerator GetEnumerator()
         {
-            IEnumerator loEnumerator = null;
             if (!mbDatasetLoaded) { Load(); }
             ((IEnumerator)this).Reset();
-            loEnumerator = this;
-            return loEnumerator;
+            return this;
         }
         private bool Load()
         {

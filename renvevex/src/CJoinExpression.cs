@@ -336,19 +336,13 @@ namespace renvevex
         }
         public bool Exist(int piIndexKey)
         {
-            bool result = false;
-
-            result = piIndexKey < mcolJoinExpression.Count;
-            return result;
+            return piIndexKey < mcolJoinExpression.Count;
         }
         public bool Exist(string psIndexKey)
         {
-            bool result = false;
-
             // Keys are stored lower-case, so this lookup lowers its argument; Item(string) does
             // not, so it finds an entry only when given the key in lower case.
-            result = mcolJoinExpression.Contains(psIndexKey.ToLower()) == true;
-            return result;
+            return mcolJoinExpression.Contains(psIndexKey.ToLower()) == true;
         }
 
 

@@ -217,9 +217,7 @@ namespace renvevex
 		{
 			get
 			{
-				IQuery Filter = null;
-				Filter = moQuery;
-				return Filter;
+				return moQuery;
 			}
 			set
 			{

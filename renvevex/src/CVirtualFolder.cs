@@ -727,14 +727,13 @@ namespace renvevex
         if (pDataTable != null && pDataTable.Rows.Count > 0)
         {
           CAutoValueGenerator valueGenerator = new CAutoValueGenerator();
-          foreach (DataRow row1 in pDataTable.Rows)
+          foreach (DataRow row in pDataTable.Rows)
           {
             passThroughQuery.SQL = "INSERT INTO tblExtLabelAce (ExtLabelAceID,AceAccessTypeMask,PrincipalID,PrincipalIDName,PrincipalType,EntityObjectID,EntityObjectIDName,EntityTypeCode,BaseEntityTypeCode,PermissionBitMask,CreatedDate,ModifiedDate) VALUES (";
             lsExtLabelAceID = valueGenerator.GetNextID(this.moPersistCtx, 45);
-            DataRow row2 = row1;
             // Each copy gets a fresh ID and points at the new folder and its name, keeping the
             // parent's principal, access type and permission mask.
-            passThroughQuery.SQL = passThroughQuery.SQL + lsExtLabelAceID + "," + Convert.ToString(row2["AceAccessTypeMask"]) + "," + Convert.ToString(row2["PrincipalID"]) + "," + this.moPersistCtx.Adaptor().DBStringW(Convert.ToString(row2["PrincipalIDName"]) ?? "") + "," + Convert.ToString(row2["PrincipalType"]) + "," + plFolderID.ToString() + "," + this.moPersistCtx.Adaptor().DBStringW(psFolderName) + "," + 3.ToString() + "," + 3.ToString() + "," + Convert.ToString(row2["PermissionBitMask"]) + "," + this.moPersistCtx.Adaptor().DBDateTime(dateTime) + "," + this.moPersistCtx.Adaptor().DBDateTime(dateTime);
+            passThroughQuery.SQL = passThroughQuery.SQL + lsExtLabelAceID + "," + Convert.ToString(row["AceAccessTypeMask"]) + "," + Convert.ToString(row["PrincipalID"]) + "," + this.moPersistCtx.Adaptor().DBStringW(Convert.ToString(row["PrincipalIDName"]) ?? "") + "," + Convert.ToString(row["PrincipalType"]) + "," + plFolderID.ToString() + "," + this.moPersistCtx.Adaptor().DBStringW(psFolderName) + "," + 3.ToString() + "," + 3.ToString() + "," + Convert.ToString(row["PermissionBitMask"]) + "," + this.moPersistCtx.Adaptor().DBDateTime(dateTime) + "," + this.moPersistCtx.Adaptor().DBDateTime(dateTime);
             passThroughQuery.SQL += ")";
             this.moPersistCtx.ExecuteNonQuery((IQuery) passThroughQuery);
           }

@@ -398,10 +398,9 @@ namespace renvevex
             CVirtualFolder folder = null;
             CVirtualFolders folders = new CVirtualFolders();
             ((IObjectRepository) folders).Init(this.moDB, DependencyTypeEnum.dcDependencyTypeNone, 0, true, "");
-            CVirtualFolders folders2 = folders;
             CQuery query = moddmsHelper.QueryByIDEx(this.moDB, plFolderID.ToString(), "tblFolder", "FolderID");
             query.MaxRows = -1;
-            ((IObjectRepository) folders2).Filter = query;
+            ((IObjectRepository) folders).Filter = query;
             if (folders.Count > 0)
             {
                 folder = folders.Item(0);

@@ -49,8 +49,7 @@ namespace renvevex
             }
             if (string.IsNullOrEmpty(credentials.UserName))
             {
-                string[] textArray1 = new string[] { System.Environment.UserDomainName, @"\", System.Environment.UserName };
-                userName = string.Concat(textArray1);
+                userName = string.Concat(new string[] { System.Environment.UserDomainName, @"\", System.Environment.UserName });
                 if ((string.Compare(userName, credentials.UserName, true) != 0) && ((impersonateUser != null) && (impersonateUser.ImpersonatedBy == basRegEncrypt.DecryptRSAEx(credentials.Password, "<RSAKeyValue><Modulus>rxeZE2ieJYN/OtauR7u2D1xmSwcwt/AC7tQwHt4QXErk2g464DpEfpxVnqHeJRhyO/LtSAeyL4Iua5QVwWOVKrueHCWcrrB+lEsUISERItXygLRm4pdTsgezHX/qK/0GpyQeeqee/5HZc4Vb9y1aubZRqCiqTT0j9iMeDYShL6U=</Modulus><Exponent>Iw==</Exponent></RSAKeyValue>"))))
                 {
                     userName = credentials.UserName;

@@ -430,10 +430,7 @@ namespace renvevex
       string thousandSeparator = modGeneral.GetThousandSeparator();
       // Trims spaces, then strips every thousand separator before validating, so "1,234" and
       // "1234" give the same result.
-      string lsTrimmed = psNumberstr.Trim();
-      string oldValue = thousandSeparator;
-      string newValue = "";
-      string lsNumber = lsTrimmed.Replace(oldValue, newValue);
+      string lsNumber = psNumberstr.Trim().Replace(thousandSeparator, "");
       // Input that is blank or made only of separators is rejected here, before the loop.
       if (string.IsNullOrEmpty(lsNumber))
       {
@@ -492,25 +489,18 @@ namespace renvevex
     /// </summary>
     public string DBString(string psParameterValue, bool pbIsLargeText = false, int plLength = 255)
     {
-      string str = string.Empty;
       if (string.IsNullOrEmpty(psParameterValue))
         return "''";
-      string s = psParameterValue;
       // char.MinValue is the NUL character. Every occurrence is removed from the text.
-      string oldValue1 = char.MinValue.ToString();
-      string newValue1 = "";
-      string str1 = s.Replace(oldValue1, newValue1);
-      string oldValue2 = "'";
-      string newValue2 = "''";
-      string s1 = str1.Replace(oldValue2, newValue2);
+      string lsValue = psParameterValue.Replace(char.MinValue.ToString(), "").Replace("'", "''");
       // Truncation can split a doubled quote. With plLength 3, "ab'" becomes ab'' and then ab'.
-      if (!pbIsLargeText && s1.Length > plLength)
-        s1 = s1.Substring(0, plLength);
+      if (!pbIsLargeText && lsValue.Length > plLength)
+        lsValue = lsValue.Substring(0, plLength);
       // A trailing odd run of quotes left by that cut loses its last quote, so ab' becomes ab and
       // the returned literal 'ab' is still well formed. A trailing '' is kept.
-      if (CDBMSSQL.EndsWithOddQuoteRun(s1))
-        s1 = s1.Substring(0, s1.Length - 1);
-      return "'" + s1 + "'";
+      if (CDBMSSQL.EndsWithOddQuoteRun(lsValue))
+        lsValue = lsValue.Substring(0, lsValue.Length - 1);
+      return "'" + lsValue + "'";
     }
 
     /// <summary>
@@ -518,21 +508,14 @@ namespace renvevex
     /// </summary>
     public string DBStringW(string psParameterValue, bool pbIsLargeText = false, int plLength = 255)
     {
-      string str = string.Empty;
       if (string.IsNullOrEmpty(psParameterValue))
         return "''";
-      string s = psParameterValue;
-      string oldValue1 = char.MinValue.ToString();
-      string newValue1 = "";
-      string str1 = s.Replace(oldValue1, newValue1);
-      string oldValue2 = "'";
-      string newValue2 = "''";
-      string s1 = str1.Replace(oldValue2, newValue2);
-      if (!pbIsLargeText && s1.Length > plLength)
-        s1 = s1.Substring(0, plLength);
-      if (CDBMSSQL.EndsWithOddQuoteRun(s1))
-        s1 = s1.Substring(0, s1.Length - 1);
-      return "'" + s1 + "'";
+      string lsValue = psParameterValue.Replace(char.MinValue.ToString(), "").Replace("'", "''");
+      if (!pbIsLargeText && lsValue.Length > plLength)
+        lsValue = lsValue.Substring(0, plLength);
+      if (CDBMSSQL.EndsWithOddQuoteRun(lsValue))
+        lsValue = lsValue.Substring(0, lsValue.Length - 1);
+      return "'" + lsValue + "'";
     }
 
     /// <summary>
