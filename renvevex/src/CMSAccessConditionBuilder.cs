@@ -1302,7 +1302,7 @@ namespace renvevex
                     // a second. On day D the range is D+1 00:00:00 to D+7 23:59:59.
                     dtDateTimeLower = DateTime.Today;
                     dtDateTimeLower = dtDateTimeLower.AddDays(1);
-                    dtDateTimeUpper = dtDateTimeLower.AddDays(7);
+                    dtDateTimeUpper = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK);
                     dtDateTimeUpper = dtDateTimeUpper.AddSeconds(-1);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sUpper = moPersistCtx.Adaptor().DBDateTime(dtDateTimeUpper);
@@ -1313,7 +1313,7 @@ namespace renvevex
                     // Last seven days runs from midnight seven days back to the current moment, so
                     // it covers seven whole days plus today so far.
                     dtDateTimeUpper = DateTime.Now;
-                    dtDateTimeLower = dtDateTimeUpper.Date.AddDays(-7);
+                    dtDateTimeLower = dtDateTimeUpper.Date.AddDays(-NUMBER_OF_DAYS_IN_WEEK);
                     sLower = moPersistCtx.Adaptor().DBDateTime(dtDateTimeLower);
                     sUpper = moPersistCtx.Adaptor().DBDateTime(dtDateTimeUpper);
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] BETWEEN " + sLower + " AND " + sUpper;
@@ -1780,7 +1780,7 @@ namespace renvevex
                 {
                     dtDateTimeLower = DateTime.Today;
                     dtDateTimeLower = dtDateTimeLower.AddDays(1);
-                    dtDateTimeUpper = dtDateTimeLower.AddDays(7);
+                    dtDateTimeUpper = dtDateTimeLower.AddDays(NUMBER_OF_DAYS_IN_WEEK);
                     dtDateTimeUpper = dtDateTimeUpper.AddSeconds(-1);
                     // From next seven days on, bounds go through DBDate, so the adaptor decides
                     // how their time parts are written.
@@ -1791,7 +1791,7 @@ namespace renvevex
                 else if (lcOperator == ConditionOperatorEnum.dcoLastSevenDays)
                 {
                     dtDateTimeUpper = DateTime.Now;
-                    dtDateTimeLower = dtDateTimeUpper.Date.AddDays(-7);
+                    dtDateTimeLower = dtDateTimeUpper.Date.AddDays(-NUMBER_OF_DAYS_IN_WEEK);
                     sLower = moPersistCtx.Adaptor().DBDate(dtDateTimeLower);
                     sUpper = moPersistCtx.Adaptor().DBDate(dtDateTimeUpper);                    
                     sReturnValue = this.msAlias + ".[" + poCondition.AttributeName + "] BETWEEN " + sLower + " AND " + sUpper;

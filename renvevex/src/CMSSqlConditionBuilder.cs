@@ -1724,7 +1724,7 @@ namespace renvevex {
                 StartRange = DateTime.Now;
                 StartRange = StartRange.AddDays(-1 * (((int) DateTime.Now.DayOfWeek + NUMBER_OF_DAYS_IN_WEEK - 1) % NUMBER_OF_DAYS_IN_WEEK));
 
-                EndRange = StartRange.AddDays(7);
+                EndRange = StartRange.AddDays(NUMBER_OF_DAYS_IN_WEEK);
                 EndRange = EndRange.AddSeconds(-1);
 
                 lsDateTime1 = moPersistCtx.Adaptor().DBDate(StartRange);

@@ -1397,7 +1397,7 @@ namespace renvevex
 					// With Sunday first and today a Wednesday, 7 - (3 - 0) = 4 lands on the coming
 					// Sunday; with Monday first, 7 - (3 - 1) = 5 lands on the coming Monday. The
 					// range then extends six days plus 86399 seconds.
-					dtFrom = dtFrom.AddDays(7 - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
+					dtFrom = dtFrom.AddDays(NUMBER_OF_DAYS_IN_WEEK - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
 					dtTo = dtFrom.AddDays(6);
 					dtTo = dtTo.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
@@ -1427,7 +1427,7 @@ namespace renvevex
 					// This week starts on the culture's first day on or before today. With Sunday
 					// first and today a Wednesday it steps back 3 days, then runs six days plus
 					// 86399 seconds to Saturday 23:59:59.
-					dtFrom = dtFrom.AddDays(-1 * (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
+					dtFrom = dtFrom.AddDays(-1 * (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
 					dtTo = dtFrom.AddDays(6);
 					dtTo = dtTo.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
@@ -1561,7 +1561,7 @@ namespace renvevex
 					dtTo = dtFrom.AddDays(-1 * (int)DateTime.Today.DayOfWeek);
 					dtTo = dtTo.AddSeconds(86399);
 					dtFrom = dtTo.Date;
-					dtFrom = dtFrom.AddDays(-7 * int.Parse(sValue) + 1);
+					dtFrom = dtFrom.AddDays(-NUMBER_OF_DAYS_IN_WEEK * int.Parse(sValue) + 1);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sTo = moPersistCtx.Adaptor().DBDateTime(dtTo);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` BETWEEN " + sFrom + " AND " + sTo;
@@ -1571,8 +1571,8 @@ namespace renvevex
 					dtFrom = DateTime.Today;
 					// Begins at the same culture-based week start as NextWeek and runs 7X days
 					// less one second, so X = 2 covers the two full weeks after the current one.
-					dtFrom = dtFrom.AddDays(7 - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
-					dtTo = dtFrom.AddDays(7 * int.Parse(sValue));
+					dtFrom = dtFrom.AddDays(NUMBER_OF_DAYS_IN_WEEK - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
+					dtTo = dtFrom.AddDays(NUMBER_OF_DAYS_IN_WEEK * int.Parse(sValue));
 					dtTo = dtTo.AddSeconds(-1);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sTo = moPersistCtx.Adaptor().DBDateTime(dtTo);
@@ -1685,7 +1685,7 @@ namespace renvevex
 				case ConditionOperatorEnum.dcoOnOrBeforeXWeeks:
 					dtFrom = DateTime.Now;
 					dtFrom = DateTime.Today;
-					dtFrom = dtFrom.AddDays(-7 * int.Parse(sValue));
+					dtFrom = dtFrom.AddDays(-NUMBER_OF_DAYS_IN_WEEK * int.Parse(sValue));
 					dtFrom = dtFrom.Date;
 					dtFrom = dtFrom.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
@@ -1722,7 +1722,7 @@ namespace renvevex
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXWeeks:
 					dtFrom = DateTime.Now;
-					dtFrom = dtFrom.AddDays(7 * int.Parse(sValue));
+					dtFrom = dtFrom.AddDays(NUMBER_OF_DAYS_IN_WEEK * int.Parse(sValue));
 					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` >= " + sFrom;
@@ -1895,7 +1895,7 @@ namespace renvevex
 				/* Next week */
 				case ConditionOperatorEnum.dcoNextWeek:
 					dtFrom = DateTime.Today;
-					dtFrom = dtFrom.AddDays(7 - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
+					dtFrom = dtFrom.AddDays(NUMBER_OF_DAYS_IN_WEEK - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
 					dtTo = dtFrom.AddDays(6);
 					dtTo = dtTo.AddSeconds(86399);
 					sFrom = moPersistCtx.Adaptor().DBDate(dtFrom);
@@ -1922,8 +1922,8 @@ namespace renvevex
 					// back 2 days to Monday, on a Sunday back 6 days, and the end is seven days
 					// later less one second. The start keeps the current time of day because it is built from
 					// DateTime.Now.
-					dtFrom = dtFrom.AddDays(-1 * (((int)DateTime.Now.DayOfWeek + 7 - 1) % 7));
-					dtTo = dtFrom.AddDays(7);
+					dtFrom = dtFrom.AddDays(-1 * (((int)DateTime.Now.DayOfWeek + NUMBER_OF_DAYS_IN_WEEK - 1) % NUMBER_OF_DAYS_IN_WEEK));
+					dtTo = dtFrom.AddDays(NUMBER_OF_DAYS_IN_WEEK);
 					dtTo = dtTo.AddSeconds(-1);
 					sFrom = moPersistCtx.Adaptor().DBDate(dtFrom);
 					sTo = moPersistCtx.Adaptor().DBDate(dtTo);
@@ -2022,7 +2022,7 @@ namespace renvevex
 					dtTo = dtFrom.AddDays(-1 * (int)DateTime.Today.DayOfWeek);
 					dtTo = dtTo.AddSeconds(86399);
 					dtFrom = dtTo.Date;
-					dtFrom = dtFrom.AddDays(-7 * int.Parse(sValue) + 1);
+					dtFrom = dtFrom.AddDays(-NUMBER_OF_DAYS_IN_WEEK * int.Parse(sValue) + 1);
 					sFrom = moPersistCtx.Adaptor().DBDate(dtFrom);
 					sTo = moPersistCtx.Adaptor().DBDate(dtTo);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` BETWEEN " + sFrom + " AND " + sTo;
@@ -2030,8 +2030,8 @@ namespace renvevex
 
 				case ConditionOperatorEnum.dcoNextXWeeks:
 					dtFrom = DateTime.Today;
-					dtFrom = dtFrom.AddDays(7 - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + 7) % 7));
-					dtTo = dtFrom.AddDays(7 * int.Parse(sValue));
+					dtFrom = dtFrom.AddDays(NUMBER_OF_DAYS_IN_WEEK - (((int)DateTime.Today.DayOfWeek - (int)CultureInfo.CurrentCulture.DateTimeFormat.FirstDayOfWeek + NUMBER_OF_DAYS_IN_WEEK) % NUMBER_OF_DAYS_IN_WEEK));
+					dtTo = dtFrom.AddDays(NUMBER_OF_DAYS_IN_WEEK * int.Parse(sValue));
 					dtTo = dtTo.AddSeconds(-1);
 					sFrom = moPersistCtx.Adaptor().DBDate(dtFrom);
 					sTo = moPersistCtx.Adaptor().DBDate(dtTo);
@@ -2098,7 +2098,7 @@ namespace renvevex
 				case ConditionOperatorEnum.dcoOnOrBeforeXWeeks:
 					dtFrom = DateTime.Now;
 					dtFrom = DateTime.Today;
-					dtFrom = dtFrom.AddDays(-7 * int.Parse(sValue));
+					dtFrom = dtFrom.AddDays(-NUMBER_OF_DAYS_IN_WEEK * int.Parse(sValue));
 					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` <= " + sFrom;
@@ -2127,7 +2127,7 @@ namespace renvevex
 					break;
 				case ConditionOperatorEnum.dcoOnOrAfterXWeeks:
 					dtFrom = DateTime.Now;
-					dtFrom = dtFrom.AddDays(7 * int.Parse(sValue));
+					dtFrom = dtFrom.AddDays(NUMBER_OF_DAYS_IN_WEEK * int.Parse(sValue));
 					dtFrom = dtFrom.Date;
 					sFrom = moPersistCtx.Adaptor().DBDateTime(dtFrom);
 					sCondition = msAlias + ".`" + poCondition.AttributeName + "` >= " + sFrom;

@@ -684,7 +684,8 @@ namespace renvevex
 
     /// <summary>
     /// Copies the parent's label IDs and access entries to the new folder only when the parent's
-    /// attribute value has bit 2 set; it returns true only if at least one entry was copied.
+    /// attributes have vaNewChildFoldersInheritSecurity (2) set; it returns true only if at least
+    /// one entry was copied.
     /// </summary>
     private bool InheritSecurity(int plFolderID, string psFolderName, int plParentFolderID)
     {
@@ -709,7 +710,7 @@ namespace renvevex
         else
           liSecurityLabelID = 0;
       }
-      if ((liFolderAttributes & 2) == 2)
+      if ((liFolderAttributes & (int) VirtualFolderAttributeEnum.vaNewChildFoldersInheritSecurity) == (int) VirtualFolderAttributeEnum.vaNewChildFoldersInheritSecurity)
       {
         // ModifiedDate is always updated here, and each label column is added only when the
         // parent's value is not zero; with a null content label and a security label of 7 only

@@ -20,7 +20,7 @@ namespace renvevex
         private const string SAMUSERNAME_SEPERATOR = @"\";
         private const int NO_ERROR = 0;
         /// <summary>
-        /// Win32 error codes; GetAccountSid compares against the same values written as literals.
+        /// Win32 error codes that GetAccountSid compares against.
         /// </summary>
         private const int ERROR_INSUFFICIENT_BUFFER = 0x7a;
         private const int ERROR_INVALID_FLAGS = 0x3ec;
@@ -142,15 +142,15 @@ namespace renvevex
             StringBuilder stringBuilder = new StringBuilder();
             uint capacity = (uint) stringBuilder.Capacity;
             SID_NAME_USE peUse;
-            int lastWin32Error = 0;
+            int lastWin32Error = NO_ERROR;
             if (!LookupAccountName(null, psUserName, sid, ref cbSid, stringBuilder, ref capacity, out peUse))
             {
                 lastWin32Error = Marshal.GetLastWin32Error();
-                if ((lastWin32Error == 0x7a) || (lastWin32Error == 0x3ec))
+                if ((lastWin32Error == ERROR_INSUFFICIENT_BUFFER) || (lastWin32Error == ERROR_INVALID_FLAGS))
                 {
                     sid = new byte[cbSid];
                     stringBuilder.EnsureCapacity((int) capacity);
-                    lastWin32Error = 0;
+                    lastWin32Error = NO_ERROR;
                     if (!LookupAccountName(null, psUserName, sid, ref cbSid, stringBuilder, ref capacity, out peUse))
                     {
                         lastWin32Error = Marshal.GetLastWin32Error();
@@ -159,7 +159,7 @@ namespace renvevex
             }
             // A SID exists only if the lookup succeeded; the string that ConvertSidToStringSid
             // allocates is copied and then released with LocalFree.
-            if (lastWin32Error == 0)
+            if (lastWin32Error == NO_ERROR)
             {
                 IntPtr ptr;
                 if (!ConvertSidToStringSid(sid, out ptr))
@@ -186,7 +186,7 @@ namespace renvevex
             }
             StringBuilder userName = new StringBuilder(0x400);
             uint userNameSize = (uint) userName.Capacity;
-            if (GetUserNameEx(2, userName, ref userNameSize) != 0)
+            if (GetUserNameEx((int) EXTENDED_NAME_FORMAT.NameSamCompatible, userName, ref userNameSize) != 0)
             {
                 return userName.ToString().Split(@"\".ToCharArray())[0];
             }
@@ -211,8 +211,7 @@ namespace renvevex
         }
 
         /// <summary>
-        /// Name formats for GetUserNameEx; GetUserDomain passes the literal 2, which matches
-        /// NameSamCompatible.
+        /// Name formats for GetUserNameEx; GetUserDomain passes NameSamCompatible.
         /// </summary>
         private enum EXTENDED_NAME_FORMAT
         {
