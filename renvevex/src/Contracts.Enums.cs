@@ -1,5 +1,5 @@
 /*
- * The enumerations of the contracts that sort before FileStoreTypeEnum (source.cs holds the rest).
+ * The enumerations of the contracts that sort before FileStoreTypeEnum (Contracts.cs holds the rest).
  * The code spells several members more than one way; the spellings of one meaning share one value.
  */
 namespace renvevex
