@@ -411,7 +411,7 @@ namespace renvevex
             }
             else
             {
-               throw new Exception(modErrorHandling.GetString(13));
+               throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
 
             this.meEditFlag = this.meEditFlag | AnnoObjEditFlags.efIsDirty;
@@ -737,7 +737,7 @@ namespace renvevex
          else
          {
             this.moPersistCtx.EndTrans(dmsHelper.TransactionEnum.etRollback);
-            modErrorHandling.RaiseError(4173, "CAnnotation:IPersistData_Delete");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_ANNOTATION, "CAnnotation:IPersistData_Delete");
             return;
          }
 
@@ -961,7 +961,7 @@ namespace renvevex
          else
          {
             this.moPersistCtx.EndTrans(dmsHelper.TransactionEnum.etRollback);
-            modErrorHandling.RaiseError(4174, "CAnnotation:IPersistData_Update");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_MODIFY_ANNOTATION, "CAnnotation:IPersistData_Update");
             return;
          }
 
@@ -979,7 +979,7 @@ namespace renvevex
          {
             if (this.meAnnotationType == AnnotationTypeEnum.atUndefined)
             {
-               modErrorHandling.RaiseError(8381, "CAnnotation:IPersistData_Validate");
+               modErrorHandling.RaiseError(modErrorNumbers.ERR_ANNOTATION_TYPE_NOTSET, "CAnnotation:IPersistData_Validate");
                return false;
             }
          }
@@ -989,7 +989,7 @@ namespace renvevex
             // validate entity to make sure it exists
             if (!moddmsHelper.CheckIfEntityExists((IDB)this.moPersistCtx, this.moDocImage.EntityID.ToString(), (int)MosesEntityCodeEnum.ec06_DocumentImage))
             {
-               modErrorHandling.RaiseError(8366, "CAnnotation:IPersistData_Validate");
+               modErrorHandling.RaiseError(modErrorNumbers.ERR_DOCUMENT_DOES_NOT_EXIST, "CAnnotation:IPersistData_Validate");
                return false;
             }
          }
@@ -997,7 +997,7 @@ namespace renvevex
          // precondition: should always be stamp if annotation type is stamp
          if (this.meAnnotationType == AnnotationTypeEnum.atStamp && this.miStampIDMask == 0)
          {
-            modErrorHandling.RaiseError(8384, "CAnnotation:IPersistData_Validate");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_STAMP_NOTSET, "CAnnotation:IPersistData_Validate");
             return false;
          }
          return true;

@@ -43,7 +43,7 @@ namespace renvevex
 			psKVPair = cKeyValueList.GetValue("configfile", "");
 			if (!basFileManagement.CheckIfFileExists(psKVPair, FileAttribute.Normal, ErrorModeEnum.IgnoreAndContinue))
 			{
-				modErrorHandling.RaiseError(61448, "CAccountManagementService:StartService");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_SERVICE_TICKET, "CAccountManagementService:StartService");
 				return false;
 			}
 			msServiceTicket = psServiceTicket;
@@ -115,7 +115,7 @@ namespace renvevex
 			else
 			{
 				// With no rows, error 8336 is raised; if that call returns, the result is null.
-				modErrorHandling.RaiseError(8336, "CAccountManagementService:GetUserAccount Ln ", new string[] { "" });
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_USER_ACCOUNT_DOES_NOT_EXIST, "CAccountManagementService:GetUserAccount Ln ", new string[] { "" });
 				return cUserAccount;
 			}
 			return cUserAccount;
@@ -154,7 +154,7 @@ namespace renvevex
 			}
 			else
 			{
-				modErrorHandling.RaiseError(8336, "CAccountManagementService:GetUserAccount Ln ", new string[] { psUserName });
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_USER_ACCOUNT_DOES_NOT_EXIST, "CAccountManagementService:GetUserAccount Ln ", new string[] { psUserName });
 				return cUserAccount;
 			}
 			return cUserAccount;

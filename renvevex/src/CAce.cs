@@ -44,7 +44,7 @@ namespace renvevex
 						// through CLoadFromSecurityPrincipalObj.
 						if (((IPersistData)serializable).Status == ObjectStatus.osNew || ((IPersistData)serializable).Status == ObjectStatus.osDeleted)
 						{
-							modErrorHandling.RaiseError(8407, "CAce:SecurityPrincipal", new string[] { value.Name });
+							modErrorHandling.RaiseError(modErrorNumbers.ERR_PRINCIPAL_NOT_REGISTERED, "CAce:SecurityPrincipal", new string[] { value.Name });
 						}
 						else
 						{
@@ -62,7 +62,7 @@ namespace renvevex
 					}
 					else
 					{
-						throw new Exception(modErrorHandling.GetString(13));
+						throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 					}
 				}
 			}

@@ -65,7 +65,7 @@ namespace renvevex
                 // below is audited as permission denied before raising 4156.
                 if ((oAuthMan.AllowAccessEx(moDB.Session.WhoAmI, moStampMetadata, PrivilegeGroupEnum.pAdd) == modCommonAuthorization.ActionResult.arFailed))
                 {
-                    modErrorHandling.RaiseError(4155, "CAnnotationManager:SaveStamp");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_STAMP, "CAnnotationManager:SaveStamp");
 
                     return 0;
                 }
@@ -80,7 +80,7 @@ namespace renvevex
                 if ((oAuthMan.AllowAccessEx(moDB.Session.WhoAmI, moStampMetadata, PrivilegeGroupEnum.pModify) == modCommonAuthorization.ActionResult.arFailed))
                 {
                     modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampModified).ToString(), EventGroupEnum.egModify, (int)EntityTypeEnum.etStamp, poStamp.OID, EventResultEnum.erPermissionDenied, "");
-                    modErrorHandling.RaiseError(4156, "CAnnotationManager:SaveStamp");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_STAMP, "CAnnotationManager:SaveStamp");
 
                     return 0;
                 }
@@ -138,9 +138,9 @@ namespace renvevex
             if (lDocumentID == 0)
             {
                 if (oPersist.Status == ObjectStatus.osNone)
-                    modErrorHandling.RaiseError(4192, "CAnnotationManager:SaveAnnotation ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADDANNOTATION_TO_A_DOCUMENT, "CAnnotationManager:SaveAnnotation ");
                 else
-                    modErrorHandling.RaiseError(4193, "CAnnotationManager:SaveAnnotation ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFYANNOTATION_TO_A_DOCUMENT, "CAnnotationManager:SaveAnnotation ");
                 return 0;
             }
             //Check the state of the document before the annotation is saved
@@ -153,9 +153,9 @@ namespace renvevex
             if (DocState == DocumentStateEnum.csNone)
             {
                 if (oPersist.Status == ObjectStatus.osNone)
-                    modErrorHandling.RaiseError(8553, "CAnnotationManager:SaveAnnotation ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADDANNOTATION_DOCUMENT_ONHOLD, "CAnnotationManager:SaveAnnotation ");
                 else
-                    modErrorHandling.RaiseError(8554, "CAnnotationManager:SaveAnnotation ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFYANNOTATION_DOCUMENT_ONHOLD, "CAnnotationManager:SaveAnnotation ");
                 return 0;
             }
             // Documents in record state refuse annotation changes (8557 for new, 8558 for
@@ -163,9 +163,9 @@ namespace renvevex
             if (DocState != DocumentStateEnum.csArchived && DocState == DocumentStateEnum.csRecord)
             {
                 if (oPersist.Status == ObjectStatus.osNone)
-                    modErrorHandling.RaiseError(8557, "CAnnotationManager:SaveAnnotation ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADDANNOTATION_DOCUMENT_RECORD, "CAnnotationManager:SaveAnnotation ");
                 else
-                    modErrorHandling.RaiseError(8558, "CAnnotationManager:SaveAnnotation ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFYANNOTATION_DOCUMENT_RECORD, "CAnnotationManager:SaveAnnotation ");
                 return 0;
             }
 
@@ -180,11 +180,11 @@ namespace renvevex
             {
                 if (oPersist.Status == ObjectStatus.osNone)
                 {
-                    modErrorHandling.RaiseError(8635, "CAnnotationManager:SaveAnnotation ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADDANNOTATION_DOCUMENT_MARKEDFORDELETION, "CAnnotationManager:SaveAnnotation ");
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(8636, "CAnnotationManager:SaveAnnotation ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFYANNOTATION_DOCUMENT_MARKEDFORDELETION, "CAnnotationManager:SaveAnnotation ");
                 }
                 return 0;
             }
@@ -194,13 +194,13 @@ namespace renvevex
                 // setter, even when the annotation is a stamp.
                 if ((oAuthMan.AllowAccessEx(moDB.Session.WhoAmI, moAnnotationMetadata, PrivilegeGroupEnum.pAdd) == modCommonAuthorization.ActionResult.arFailed))
                 {
-                    modErrorHandling.RaiseError(4148, "CAnnotationManager:SaveAnnotation");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_ANNOTATION, "CAnnotationManager:SaveAnnotation");
                     return 0;
                 }
                 //We are adding new annotation and stamp so check if document is in the workflow
                 if (moddmsHelper.RestrictDocumentActionWhenInWorkflow(moDB, moDocument))
                 {
-                    modErrorHandling.RaiseError(4278, "CAnnotationManager:SaveAnnotation");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_ANNOTATION_DOCUMENT_WHEN_IN_WORKFLOW, "CAnnotationManager:SaveAnnotation");
                     return 0;
                 }
 
@@ -240,13 +240,13 @@ namespace renvevex
                 if ((oAuthMan.AllowAccessEx(moDB.Session.WhoAmI, moAnnotationMetadata, PrivilegeGroupEnum.pModify) == modCommonAuthorization.ActionResult.arFailed))
                 {
                     modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaModifyAnnotation).ToString(), EventGroupEnum.egModify, oProxy.EntityTypeCode, lDocumentID, EventResultEnum.erPermissionDenied, "", oProxy.MajorVersion, oProxy.MinorVersion);
-                    modErrorHandling.RaiseError(4149, "CAnnotationManager:SaveAnnotation");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_ANNOTATION, "CAnnotationManager:SaveAnnotation");
                     return 0;
                 }
                 //We are modifying annotation and stamp so check if document is in the workflow
                 if (moddmsHelper.RestrictDocumentActionWhenInWorkflow(moDB, moDocument))
                 {
-                    modErrorHandling.RaiseError(4279, "CAnnotationManager:SaveAnnotation");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_ANNOTATION_DOCUMENT_WHEN_IN_WORKFLOW, "CAnnotationManager:SaveAnnotation");
                     return 0;
                 }
 
@@ -289,7 +289,7 @@ namespace renvevex
             {
                 // Raise an AuditEvent
                 modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaStampDelete).ToString(), EventGroupEnum.egDelete, (int)EntityTypeEnum.etStamp, poStamp.EntityID, EventResultEnum.erPermissionDenied, "");
-                modErrorHandling.RaiseError(4154, "CAnnotationManager:DeleteStamp");    // Permission denied. Raise an error.
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_STAMP, "CAnnotationManager:DeleteStamp");    // Permission denied. Raise an error.
 
                 return bRetVal;
             }
@@ -368,7 +368,7 @@ namespace renvevex
             //No Access as this Document has been put on hold              
             if (lDocumentID == 0)
             {
-                modErrorHandling.RaiseError(8559, "CAnnotationManager:DeleteAnnotation ");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETEANNOTATION_DOCUMENT_ONHOLD, "CAnnotationManager:DeleteAnnotation ");
                 return bRetVal;
             }
 
@@ -384,7 +384,7 @@ namespace renvevex
                 oProxy.GetEntity(moDB);
                 sAuditNotes = "Annotation Type: " + moddmsHelper.GetAnnotationTypeString(oAnnotation.AnnotationType, oAnnotation.Properties) + "; Position: (" + oAnnotation.Left.ToString() + "," + oAnnotation.Top.ToString() + "); Page: " + oAnnotation.PageNumber.ToString();
                 modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaDeleteAnnotation).ToString(), EventGroupEnum.egDelete, oProxy.EntityTypeCode, lDocumentID, EventResultEnum.erPermissionDenied, sAuditNotes, oProxy.MajorVersion, oProxy.MinorVersion);
-                modErrorHandling.RaiseError(4150, "CAnnotationManager:DeleteAnnotation");    // Permission denied. Raise an error.
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_ANNOTATION, "CAnnotationManager:DeleteAnnotation");    // Permission denied. Raise an error.
                 return bRetVal;
             }
             CDocumentManager oDocumentManager = new CDocumentManager();
@@ -396,7 +396,7 @@ namespace renvevex
 
             if (moDocument.IsMarkedForDeletion)
             {
-                modErrorHandling.RaiseError(8637, "CAnnotationManager:DeleteAnnotation ");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETEANNOTATION_DOCUMENT_MARKEDFORDELETION, "CAnnotationManager:DeleteAnnotation ");
                 return bRetVal;
             }
             if (moddmsHelper.RestrictDocumentActionWhenInWorkflow(moDB, moDocument))
@@ -407,7 +407,7 @@ namespace renvevex
                 oProxy.GetEntity(moDB);
                 sAuditNotes = "Annotation Type: " + moddmsHelper.GetAnnotationTypeString(oAnnotation.AnnotationType, oAnnotation.Properties) + "; Position: (" + oAnnotation.Left.ToString() + "," + oAnnotation.Top.ToString() + "); Page: " + oAnnotation.PageNumber.ToString();
                 modAuditTrail.AuditEvent(moDB, ((int)AuditActionsEnum.aaDeleteAnnotation).ToString(), EventGroupEnum.egDelete, oProxy.EntityTypeCode, lDocumentID, EventResultEnum.erPermissionDenied, sAuditNotes, oProxy.MajorVersion, oProxy.MinorVersion);
-                modErrorHandling.RaiseError(4280 /*erRestrictDocumentAction*/, "CAnnotationManager:DeleteAnnotation");    // Workflow is doing some action. Raise an error.
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_ANNOTATION_DOCUMENT_WHEN_IN_WORKFLOW /*erRestrictDocumentAction*/, "CAnnotationManager:DeleteAnnotation");    // Workflow is doing some action. Raise an error.
                 return bRetVal;
             }
 

@@ -169,7 +169,7 @@ namespace renvevex
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(8201, "CAppSettings:ConfigFolder Property", new string[] { value });
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_SRC_FOLDER_DOES_NOT_EXIST, "CAppSettings:ConfigFolder Property", new string[] { value });
                 }
             }
         }
@@ -261,7 +261,7 @@ namespace renvevex
 
             if (String.IsNullOrEmpty(dbVersion))
             {
-                modErrorHandling.RaiseError(61451, "CAppSettings:CheckSecurityDBVersion");
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_SECURITYDB_INVALID_VERSION, "CAppSettings:CheckSecurityDBVersion");
 
                 return sSecurityDBVersion;
             }
@@ -270,14 +270,14 @@ namespace renvevex
             // final return. A non-numeric version makes Convert.ToInt32 throw a FormatException.
             if (Convert.ToInt32(dbVersion) < Convert.ToInt32("4017"))
             {
-                modErrorHandling.RaiseError(61449, "CAppSettings:CheckSecurityDBVersion");
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_SECURITYDB_IS_OF_OLDER_VERSION, "CAppSettings:CheckSecurityDBVersion");
 
                 return sSecurityDBVersion;
             }
 
             if (Convert.ToInt32(dbVersion) > Convert.ToInt32("4017"))
             {
-                modErrorHandling.RaiseError(61450, "CAppSettings:CheckSecurityDBVersion");
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_SECURITYDB_IS_OF_NEWER_VERSION, "CAppSettings:CheckSecurityDBVersion");
 
                 return sSecurityDBVersion;
             }

@@ -345,7 +345,7 @@ namespace renvevex
         {
             if (!mbCustomEvent)
             {
-                modErrorHandling.RaiseError(8434, "CAuditEvent:IPersistData_Delete");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_SYSTEM_DEFINED_EVENTS_CANNOT_BE_DELETE, "CAuditEvent:IPersistData_Delete");
                 return;
             }
 
@@ -512,13 +512,13 @@ namespace renvevex
         {
             if (string.IsNullOrEmpty(msName))
             {
-                modErrorHandling.RaiseError(8435, "CAuditEvent:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_SCHEMA_NAME_NOTSET, "CAuditEvent:IPersistData_Validate");
                 return false;
             }
 
             if (Regex.IsMatch(msName, ".*[ \\/\".*:.<>|].*"))
             {
-                modErrorHandling.RaiseError(8436, "CAuditEvent:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_SCHEMA_NAME_CONTAINS_INVALID_CHARACTERS, "CAuditEvent:IPersistData_Validate");
                 return false;
             }
             return true;

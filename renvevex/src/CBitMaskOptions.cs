@@ -317,7 +317,7 @@ namespace renvevex
             COption poOptionTemp = null;
             if (mlReferenceID == 0)
             {
-                modErrorHandling.RaiseError(12298, "CBitMaskOptions:SetOption");
+                modErrorHandling.RaiseError(modErrorNumbers.PARENT_OBJECT_NOT_REGISTERED, "CBitMaskOptions:SetOption");
                 return poOption;
             }
 
@@ -526,7 +526,7 @@ namespace renvevex
         private bool Validate(COption poOption)
         {
             if (poOption.ListValue != 1 && poOption.ListValue % 2 != 0)
-                modErrorHandling.RaiseError(8220, "CBitMaskOptions:Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_BITMASK_OPTION_VALUE, "CBitMaskOptions:Validate");
             return true;
         }
     }

@@ -203,7 +203,7 @@ public class CCallout: IXMLSerializer
 			// entity is assigned, so if RaiseError returns, null is returned; on any other answer
 			// the context's entity is returned.
 			if (le == CalloutReturnValue.Abort) {
-				modErrorHandling.RaiseError(8471, "CCallout:BeforeDelete", new string[] {loSubscriber.Assembly, lsErrMessages});
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_CALLOUT_INVOKE, "CCallout:BeforeDelete", new string[] {loSubscriber.Assembly, lsErrMessages});
 			} else {
 				loRetEntity = loObjectCallout.Entity;
 			}
@@ -268,7 +268,7 @@ public class CCallout: IXMLSerializer
 				}
 			}
 			if (le == CalloutReturnValue.Abort) {
-				modErrorHandling.RaiseError(8471, "CCallout:BeforeUpdate", new string[] {loSubscriber.Assembly, lsErrMessages});
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_CALLOUT_INVOKE, "CCallout:BeforeUpdate", new string[] {loSubscriber.Assembly, lsErrMessages});
 			} else {
 				loRetEntity = loObjectCallout.Entity;
 			}
@@ -342,7 +342,7 @@ public class CCallout: IXMLSerializer
 				}
 			}
 			if (le == CalloutReturnValue.Abort) {
-				modErrorHandling.RaiseError(8471, "CCallout:BeforeCreate", new string[] {loSubscriber.Assembly, lsErrMessages});
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_CALLOUT_INVOKE, "CCallout:BeforeCreate", new string[] {loSubscriber.Assembly, lsErrMessages});
 			} else {
 				loRetEntity = loObjectCallout.Entity;
 			}
@@ -401,7 +401,7 @@ public class CCallout: IXMLSerializer
 				}
 			}
 			if (le == CalloutReturnValue.Abort) {
-				modErrorHandling.RaiseError(8471, "CCallout:BeforeSettype", new string[] {loSubscriber.Assembly, lsErrMessages});
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_CALLOUT_INVOKE, "CCallout:BeforeSettype", new string[] {loSubscriber.Assembly, lsErrMessages});
 			} else {
 				loRetEntity = loObjectCallout.Entity;
 			}
@@ -440,7 +440,7 @@ public class CCallout: IXMLSerializer
 				}
 			}
 			if (le == CalloutReturnValue.Abort) {
-				modErrorHandling.RaiseError(8471, "CCallout:AfterSettype", new string[] {loSubscriber.Assembly, lsErrMessages});
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_CALLOUT_INVOKE, "CCallout:AfterSettype", new string[] {loSubscriber.Assembly, lsErrMessages});
 			} else {
 				loRetEntity = loObjectCallout.Entity;
 			}

@@ -51,7 +51,7 @@ namespace renvevex
             if (poCacheItem.EntityTypeCode != 48)
             {
                 //Item is not valid interface cache item
-                throw (new Exception(modErrorHandling.GetString(13)));
+                throw (new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH)));
             }
             if (poCacheItem is CEntityProxy)
             {
@@ -65,7 +65,7 @@ namespace renvevex
             }
             else
             {
-                throw (new Exception(modErrorHandling.GetString(13)));//Item is not valid interface cache item
+                throw (new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH)));//Item is not valid interface cache item
             }
             obCCacheItem.Delete();
             // True only when Delete has moved the item to the deleted status.

@@ -42,7 +42,7 @@ namespace renvevex
             // on an optional field skips every range check and returns true.
             if ((poField.IsRequired == true) && (poFieldValue.IsNullValue == true))
             {
-                modErrorHandling.RaiseError(8199, "CColumnValueValidator:Validate method", new string[] { poField.FieldName });
+                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_CANNOT_BE_NULL, "CColumnValueValidator:Validate method", new string[] { poField.FieldName });
                 return false;
             }
 
@@ -66,14 +66,14 @@ namespace renvevex
                             // name.
                             if ((oSmallTextField.MaxLengthSet == true) && (oStringValue.Value.Length > oSmallTextField.MaxLength))
                             {
-                                modErrorHandling.RaiseError(8197, "CColumnValueValidator:Validate method", new string[] { "MaxLength", oSmallTextField.MaxLength.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_ABOVE_MAX_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "MaxLength", oSmallTextField.MaxLength.ToString(), poField.FieldName });
                                 return false;
                             }
                             // MinLength is consulted only once the maximum has passed; a
                             // 2-character value against MinLength 3 raises 8198.
                             if ((oSmallTextField.MinLengthSet == true) && (oStringValue.Value.Length < oSmallTextField.MinLength))
                             {
-                                modErrorHandling.RaiseError(8198, "CColumnValueValidator:Validate method", new string[] { "MinLength", oSmallTextField.MinLength.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_BELOW_MIN_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "MinLength", oSmallTextField.MinLength.ToString(), poField.FieldName });
                                 return false;
                             }
                         }
@@ -86,12 +86,12 @@ namespace renvevex
 
                             if ((oLargeTextField.MaxLengthSet == true) && (oStringValue.Value.Length > oLargeTextField.MaxLength))
                             {
-                                modErrorHandling.RaiseError(8197, "CColumnValueValidator:Validate method", new string[] { "MaxLength", oLargeTextField.MaxLength.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_ABOVE_MAX_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "MaxLength", oLargeTextField.MaxLength.ToString(), poField.FieldName });
                                 return false;
                             }
                             if ((oLargeTextField.MinLengthSet == true) && (oStringValue.Value.Length < oLargeTextField.MinLength))
                             {
-                                modErrorHandling.RaiseError(8198, "CColumnValueValidator:Validate method", new string[] { "MinLength", oLargeTextField.MinLength.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_BELOW_MIN_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "MinLength", oLargeTextField.MinLength.ToString(), poField.FieldName });
                                 return false;
                             }
                         }
@@ -106,12 +106,12 @@ namespace renvevex
                                 // 100 passes.
                                 if ((oIntField.MaxValueSet == true) && (oIntValue.Value > oIntField.MaxValue))
                                 {
-                                    modErrorHandling.RaiseError(8197, "CColumnValueValidator:Validate method", new string[] { "Max value", oIntField.MaxValue.ToString(), poField.FieldName });
+                                    modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_ABOVE_MAX_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Max value", oIntField.MaxValue.ToString(), poField.FieldName });
                                     return false;
                                 }
                                 if ((oIntField.MinValueSet == true) && (oIntValue.Value < oIntField.MinValue))
                                 {
-                                    modErrorHandling.RaiseError(8198, "CColumnValueValidator:Validate method", new string[] { "Min value", oIntField.MinValue.ToString(), poField.FieldName });
+                                    modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_BELOW_MIN_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Min value", oIntField.MinValue.ToString(), poField.FieldName });
                                     return false;
                                 }
                             }
@@ -123,12 +123,12 @@ namespace renvevex
                             oCurValue = (CCurrencyValue)poFieldValue;
                             if ((oCurField.MaxValueSet == true) && (Convert.ToDouble(oCurValue.Value) > oCurField.MaxValue))
                             {
-                                modErrorHandling.RaiseError(8197, "CColumnValueValidator:Validate method", new string[] { "Max value", oCurField.MaxValue.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_ABOVE_MAX_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Max value", oCurField.MaxValue.ToString(), poField.FieldName });
                                 return false;
                             }
                             if ((oCurField.MinValueSet == true) && (Convert.ToDouble(oCurValue.Value) < oCurField.MinValue))
                             {
-                                modErrorHandling.RaiseError(8198, "CColumnValueValidator:Validate method", new string[] { "Min value", oCurField.MinValue.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_BELOW_MIN_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Min value", oCurField.MinValue.ToString(), poField.FieldName });
                                 return false;
                             }
                             break;
@@ -141,12 +141,12 @@ namespace renvevex
                             // because every comparison with NaN is false.
                             if ((oDoubleField.MaxValueSet == true) && (oDoubleValue.Value > oDoubleField.MaxValue))
                             {
-                                modErrorHandling.RaiseError(8197, "CColumnValueValidator:Validate method", new string[] { "Max value", oDoubleField.MaxValue.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_ABOVE_MAX_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Max value", oDoubleField.MaxValue.ToString(), poField.FieldName });
                                 return false;
                             }
                             if ((oDoubleField.MinValueSet == true) && (oDoubleValue.Value < oDoubleField.MinValue))
                             {
-                                modErrorHandling.RaiseError(8198, "CColumnValueValidator:Validate method", new string[] { "Min value", oDoubleField.MinValue.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_BELOW_MIN_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Min value", oDoubleField.MinValue.ToString(), poField.FieldName });
                                 return false;
                             }
                             break;
@@ -159,12 +159,12 @@ namespace renvevex
                             oDateValue = (CDateValue)poFieldValue;
                             if ((oDateField.MaxDateSet == true) && (oDateValue.Value > oDateField.MaxDate))
                             {
-                                modErrorHandling.RaiseError(8197, "CColumnValueValidator:Validate method", new string[] { "Max date", oDateField.MaxDate.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_ABOVE_MAX_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Max date", oDateField.MaxDate.ToString(), poField.FieldName });
                                 return false;
                             }
                             if ((oDateField.MinDateSet == true) && (oDateValue.Value < oDateField.MinDate))
                             {
-                                modErrorHandling.RaiseError(8198, "CColumnValueValidator:Validate method", new string[] { "Min date", oDateField.MinDate.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_BELOW_MIN_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Min date", oDateField.MinDate.ToString(), poField.FieldName });
                                 return false;
                             }
                             break;
@@ -178,12 +178,12 @@ namespace renvevex
                             // Max date and Min date labels as date fields.
                             if ((oTimeField.MaxDateSet == true) && (oTimeValue.Value > oTimeField.MaxDate))
                             {
-                                modErrorHandling.RaiseError(8197, "CColumnValueValidator:Validate method", new string[] { "Max date", oTimeField.MaxDate.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_ABOVE_MAX_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Max date", oTimeField.MaxDate.ToString(), poField.FieldName });
                                 return false;
                             }
                             if ((oTimeField.MinDateSet == true) && (oTimeValue.Value < oTimeField.MinDate))
                             {
-                                modErrorHandling.RaiseError(8198, "CColumnValueValidator:Validate method", new string[] { "Min date", oTimeField.MinDate.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_BELOW_MIN_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Min date", oTimeField.MinDate.ToString(), poField.FieldName });
                                 return false;
                             }
                             break;
@@ -195,12 +195,12 @@ namespace renvevex
                             oDateTimeValue = (CDateTimeValue)poFieldValue;
                             if ((oDateTimeField.MaxDateSet == true) && (oDateTimeValue.Value > oDateTimeField.MaxDate))
                             {
-                                modErrorHandling.RaiseError(8197, "CColumnValueValidator:Validate method", new string[] { "Max date", oDateTimeField.MaxDate.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_ABOVE_MAX_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Max date", oDateTimeField.MaxDate.ToString(), poField.FieldName });
                                 return false;
                             }
                             if ((oDateTimeField.MinDateSet == true) && (oDateTimeValue.Value < oDateTimeField.MinDate))
                             {
-                                modErrorHandling.RaiseError(8198, "CColumnValueValidator:Validate method", new string[] { "Min date", oDateTimeField.MinDate.ToString(), poField.FieldName });
+                                modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_BELOW_MIN_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Min date", oDateTimeField.MinDate.ToString(), poField.FieldName });
                                 return false;
                             }
                             break;

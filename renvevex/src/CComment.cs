@@ -109,7 +109,7 @@ namespace renvevex
 					if (oEntity.Status == ObjectStatus.NotCreated || oEntity.Status == ObjectStatus.Deleted)
 					{
 						// object is not in persistability state
-						modErrorHandling.RaiseError(12297,"CComment:BindToEntity");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED,"CComment:BindToEntity");
 						return;
 					}
 					if (moEntity == null)
@@ -383,7 +383,7 @@ namespace renvevex
 		{
 		if (moEntity == null)
 		{
-			modErrorHandling.RaiseError(8368,"CComment:Validate ");
+			modErrorHandling.RaiseError(modErrorNumbers.COMMENT_NOT_BOUND_TO_ANY_ENTITY,"CComment:Validate ");
 			return false;
 		}
 
@@ -394,7 +394,7 @@ namespace renvevex
 			// entity fails with 8202; the comment text itself is not checked.
 			if (! moddmsHelper.CheckIfEntityExists((IDB)moPersistCtx,moEntity.EntityID.ToString(),moEntity.EntityTypeCode))
 			{
-				modErrorHandling.RaiseError(8202,"CComment:Validate ");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST,"CComment:Validate ");
 				return false;
 			}
 		}

@@ -51,7 +51,7 @@ namespace renvevex
 			// neither a proxy nor a CComment, throws with message 13.
 			if (poComment.EntityTypeCode != (int)EntityTypeCodeEnum.etComment)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			
 			// A proxy is turned into the full comment through moDB, so its author and parent
@@ -66,7 +66,7 @@ namespace renvevex
 			}
 			else
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 
 			CComment loCommentObject = (CComment)loComment;
@@ -99,7 +99,7 @@ namespace renvevex
 					}
 				}
 
-				modErrorHandling.RaiseError(4124, "CCommentManager:Delete");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_COMMENT, "CCommentManager:Delete");
 				return lbDeleted;
 			}
 
@@ -117,17 +117,17 @@ namespace renvevex
 				// is deleted.
 				if (meStatus == DocumentStateEnum.csUnknown)
 				{
-					modErrorHandling.RaiseError(8562, "CCommentManager:Delete ");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_COMMENT_DOC_ONHOLD, "CCommentManager:Delete ");
 					return lbDeleted;
 				}
 				else if (meStatus == DocumentStateEnum.csArchived)
 				{
-					modErrorHandling.RaiseError(8563, "CCommentManager:Delete ");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_COMMENT_DOC_ARCHIVED, "CCommentManager:Delete ");
 					return lbDeleted;
 				}
 				else if (meStatus == DocumentStateEnum.csRecord)
 				{
-					modErrorHandling.RaiseError(8564, "CCommentManager:Delete ");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_COMMENT_DOC_RECORD, "CCommentManager:Delete ");
 					return lbDeleted;
 				}
 
@@ -136,7 +136,7 @@ namespace renvevex
 				loPassThruQuery.SQL = " SELECT DocumentID FROM tblDocument WHERE DocumentID = " + Convert.ToString(loCommentObject.Entity.EntityID) +" AND MarkForDeletion = " + loCtx.Adaptor().DBBool(false);
 				if (Convert.ToInt32(loCtx.ExecuteScalar(loPassThruQuery, "0")) == 0)
 				{
-					modErrorHandling.RaiseError(8640, "CCommentManager:Delete ");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_COMMENT_DOC_MARKEDFORDELETION, "CCommentManager:Delete ");
 					return lbDeleted;
 				}
 			}
@@ -154,17 +154,17 @@ namespace renvevex
 				{
 					// The entity's display name is passed as the message argument so the error
 					// names the kind of item refused.
-					modErrorHandling.RaiseError(8565, "CCommentManager:Delete ", new String[] { loEntity.Name});
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_COMMENT_DATALISTITEM_ONHOLD, "CCommentManager:Delete ", new String[] { loEntity.Name});
 					return lbDeleted;
 				}
 				else if (meStatus == DocumentStateEnum.csArchived)
 				{
-					modErrorHandling.RaiseError(8566, "CCommentManager:Delete ", new String[] { loEntity.Name});
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_COMMENT_DATALISTITEM_ARCHIVED, "CCommentManager:Delete ", new String[] { loEntity.Name});
 					return lbDeleted;
 				}
 				else if (meStatus == DocumentStateEnum.csRecord)
 				{
-					modErrorHandling.RaiseError(8567, "CCommentManager:Delete ", new String[] { loEntity.Name});
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_COMMENT_DATALISTITEM_RECORD, "CCommentManager:Delete ", new String[] { loEntity.Name});
 					return lbDeleted;
 				}
 
@@ -172,7 +172,7 @@ namespace renvevex
 									  " AND MarkForDeletion = " + loCtx.Adaptor().DBBool(false);
 				if (Convert.ToInt32(loCtx.ExecuteScalar(loPassThruQuery, "0")) == 0)
 				{
-					modErrorHandling.RaiseError(8652, "CCommentManager:Delete ", new String[] { loEntity.Name});
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_COMMENT_DATALISTITEM_MARKEDFORDELETION, "CCommentManager:Delete ", new String[] { loEntity.Name});
 					return lbDeleted;
 				}
 			}
@@ -228,11 +228,11 @@ namespace renvevex
 					// add-comment error. Any other status selects the edit-comment error.
 					if (loComment.Status == ObjectStatus.sNoModifications)
 					{
-						modErrorHandling.RaiseError(8568, "CCommentManager:Save ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADDCOMMENT_DOCUMENT_ONHOLD, "CCommentManager:Save ");
 					}
 					else
 					{
-						modErrorHandling.RaiseError(8569, "CCommentManager:Save ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFYCOMMENT_DOCUMENT_ONHOLD, "CCommentManager:Save ");
 					}
 					return 0;
 				}
@@ -240,11 +240,11 @@ namespace renvevex
 				{
 					if (loComment.Status == ObjectStatus.sNoModifications)
 					{
-						modErrorHandling.RaiseError(8570, "CCommentManager:Save ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADDCOMMENT_DOCUMENT_ARCHIVED, "CCommentManager:Save ");
 					}
 					else
 					{
-						modErrorHandling.RaiseError(8571, "CCommentManager:Save ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFYCOMMENT_DOCUMENT_ARCHIVED, "CCommentManager:Save ");
 					}
 					return 0;
 				}
@@ -252,11 +252,11 @@ namespace renvevex
 				{
 					if (loComment.Status == ObjectStatus.sNoModifications)
 					{
-						modErrorHandling.RaiseError(8572, "CCommentManager:Save ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADDCOMMENT_DOCUMENT_RECORD, "CCommentManager:Save ");
 					}
 					else
 					{
-						modErrorHandling.RaiseError(8573, "CCommentManager:Save ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFYCOMMENT_DOCUMENT_RECORD, "CCommentManager:Save ");
 					}
 					return 0;
 				}
@@ -266,11 +266,11 @@ namespace renvevex
 				{
 					if (loComment.Status == ObjectStatus.sNoModifications)
 					{
-						modErrorHandling.RaiseError(8638, "CCommentManager:Save ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADDCOMMENT_DOCUMENT_MARKEDFORDELETION, "CCommentManager:Save ");
 					}
 					else
 					{
-						modErrorHandling.RaiseError(8639, "CCommentManager:Save ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFYCOMMENT_DOCUMENT_MARKEDFORDELETION, "CCommentManager:Save ");
 					}
 					return 0;
 				}
@@ -289,11 +289,11 @@ namespace renvevex
 				{
 					if (loComment.Status == ObjectStatus.sNoModifications)
 					{
-						modErrorHandling.RaiseError(8574, "CCommentManager:Save ", new String[] {loEntity.Name});
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADDCOMMENT_DATALISTITEM_ONHOLD, "CCommentManager:Save ", new String[] {loEntity.Name});
 					}
 					else
 					{
-						modErrorHandling.RaiseError(8575, "CCommentManager:Save ", new String[] {loEntity.Name});
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFYCOMMENT_DATALISTITEM_ONHOLD, "CCommentManager:Save ", new String[] {loEntity.Name});
 					}
 					return 0;
 				}
@@ -301,11 +301,11 @@ namespace renvevex
 				{
 					if (loComment.Status == ObjectStatus.sNoModifications)
 					{
-						modErrorHandling.RaiseError(8576, "CCommentManager:Save ", new String[] {loEntity.Name});
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADDCOMMENT_DATALISTITEM_ARCHIVED, "CCommentManager:Save ", new String[] {loEntity.Name});
 					}
 					else
 					{
-						modErrorHandling.RaiseError(8577, "CCommentManager:Save ", new String[] {loEntity.Name});
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFYCOMMENT_DATALISTITEM_ARCHIVED, "CCommentManager:Save ", new String[] {loEntity.Name});
 					}
 					return 0;
 				}
@@ -313,11 +313,11 @@ namespace renvevex
 				{
 					if (loComment.Status == ObjectStatus.sNoModifications)
 					{
-						modErrorHandling.RaiseError(8578, "CCommentManager:Save ", new String[] {loEntity.Name});
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADDCOMMENT_DATALISTITEM_RECORD, "CCommentManager:Save ", new String[] {loEntity.Name});
 					}
 					else
 					{
-						modErrorHandling.RaiseError(8579, "CCommentManager:Save ", new String[] {loEntity.Name});
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFYCOMMENT_DATALISTITEM_RECORD, "CCommentManager:Save ", new String[] {loEntity.Name});
 					}
 					return 0;
 				}
@@ -328,11 +328,11 @@ namespace renvevex
 				{
 					if (loComment.Status == ObjectStatus.sNoModifications)
 					{
-						modErrorHandling.RaiseError(8650, "CCommentManager:Save ", new String[] {loEntity.Name});
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADDCOMMENT_DATALISTITEM_MARKEDFORDELETION, "CCommentManager:Save ", new String[] {loEntity.Name});
 					}
 					else
 					{
-						modErrorHandling.RaiseError(8651, "CCommentManager:Save ", new String[] {loEntity.Name});
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFYCOMMENT_DATALISTITEM_MARKEDFORDELETION, "CCommentManager:Save ", new String[] {loEntity.Name});
 					}
 					return 0;
 				}
@@ -404,7 +404,7 @@ namespace renvevex
 								modAuditTrail.AuditEvent(moDB,loEntity.LogicalName + "_modifycomment", EventGroupEnum.egModify, loEntity.EntityTypeCode, Convert.ToInt32(poComment.Entity.EntityID),EventResultEnum.erPermissionDenied,"",Convert.ToInt32(poComment.Entity.MajorVersion),Convert.ToInt32(poComment.Entity.MinorVersion));
 							}
 						}
-						modErrorHandling.RaiseError(4125, "CCommentManager:Save");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_COMMENT, "CCommentManager:Save");
 						return 0;
 					}
 					

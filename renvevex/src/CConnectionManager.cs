@@ -84,7 +84,7 @@ namespace renvevex
                 modAuditTrail.AuditEvent(moMasterDB, 3002.ToString(), EventGroupEnum.egOthers
                 , 0, 0, EventResultEnum.erPermissionDenied);
                 // If RaiseError returns instead of throwing, the caller gets false.
-                modErrorHandling.RaiseError(4097, "CConnectionManager:DisconnectUser");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DISCONNECT_USER, "CConnectionManager:DisconnectUser");
                 return pbSuccess;
             }
 

@@ -324,17 +324,17 @@ namespace renvevex
 			// the caller gets an empty string instead of a version.
 			if (string.IsNullOrEmpty(mDBVersion))
 			{
-				modErrorHandling.RaiseError(61454, "CDB:CheckDBVersion", new string[1] { moConnector.DisplayName });
+				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_INVALID_VERSION, "CDB:CheckDBVersion", new string[1] { moConnector.DisplayName });
 				return string.Empty;
 			}
 			if (Convert.ToInt32(mDBVersion) < Convert.ToInt32("3820"))
 			{
-				modErrorHandling.RaiseError(61452, "CDB:CheckDBVersion", new string[1] { moConnector.DisplayName });
+				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_OF_OLDER_VERSION, "CDB:CheckDBVersion", new string[1] { moConnector.DisplayName });
 				return string.Empty;
 			}
 			if (Convert.ToInt32(mDBVersion) > Convert.ToInt32("3820"))
 			{
-				modErrorHandling.RaiseError(61453, "CDB:CheckDBVersion", new string[1] { moConnector.DisplayName });
+				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_OF_NEWER_VERSION, "CDB:CheckDBVersion", new string[1] { moConnector.DisplayName });
 				return string.Empty;
 			}
 			return mDBVersion;
@@ -382,7 +382,7 @@ namespace renvevex
 			if (cAuthorizationManager.AllowAccess(poSessionCtx.WhoAmI, PrivilegeGroupEnum.pOpenDB) == ObjectOperationAccessEnum.refused)
 			{
 				modAuditTrail.AuditEvent(poSessionCtx.MasterDB, 1004.ToString(), EventGroupEnum.egOthers, 0, 0, EventResultEnum.erPermissionDenied, poConnector.DisplayName);
-				modErrorHandling.RaiseError(4096, "CDB:Mount");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_OPENDB, "CDB:Mount");
 				return;
 			}
 			moSessionCtx = poSessionCtx;
@@ -676,7 +676,7 @@ namespace renvevex
 			}
 			if (meState == DBStateEnum.dbStateClosed)
 			{
-				modErrorHandling.RaiseError(12290, "CDB:Open");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_DB_NOT_MOUNTED, "CDB:Open");
 				return;
 			}
 			if (moDBConn == null)
@@ -839,17 +839,17 @@ namespace renvevex
 			{
 				if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsFileMarkedAsReadonly)
 				{
-					text = modErrorHandling.GetString(40972);
+					text = modErrorHandling.GetString(modErrorNumbers.STR_FILE_MARKED_AS_READONLY);
 				}
 				else if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsIncompatableMasterDB)
 				{
-					text = modErrorHandling.GetString(40971);
+					text = modErrorHandling.GetString(modErrorNumbers.STR_INCOMPATABLE_MASTERDB);
 				}
 				else if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsDBPutOnHold)
 				{
-					text = modErrorHandling.GetString(8547);
+					text = modErrorHandling.GetString(modErrorNumbers.ERR_CANNOT_MODIFY_DB_ONHOLD);
 				}
-				modErrorHandling.RaiseError(12321, "ExecuteNonQuery", text);
+				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_READONLY, "ExecuteNonQuery", text);
 				return 0;
 			}
 			string queryString = GetQueryString(poQuery);
@@ -1142,13 +1142,13 @@ namespace renvevex
 			{
 				if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsFileMarkedAsReadonly)
 				{
-					empty = modErrorHandling.GetString(40972);
+					empty = modErrorHandling.GetString(modErrorNumbers.STR_FILE_MARKED_AS_READONLY);
 				}
 				else if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsIncompatableMasterDB)
 				{
-					empty = modErrorHandling.GetString(40971);
+					empty = modErrorHandling.GetString(modErrorNumbers.STR_INCOMPATABLE_MASTERDB);
 				}
-				modErrorHandling.RaiseError(12321, "SaveBlob", empty);
+				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_READONLY, "SaveBlob", empty);
 				return;
 			}
 			CImage cImage = (CImage)poBlob;

@@ -1194,7 +1194,7 @@ namespace renvevex
             }
             catch (Exception loErr)
             {
-                modErrorHandling.RaiseError(61443, "CDBConnector:TestConnection", loDbConnection == null ? string.Empty : loDbConnection.Database, loErr.Message);
+                modErrorHandling.RaiseError(modErrorNumbers.SYS_ERR_FAILED_TO_CONNECT_TO_DATASOURCE, "CDBConnector:TestConnection", loDbConnection == null ? string.Empty : loDbConnection.Database, loErr.Message);
                 return false;
             }
         }
@@ -1264,19 +1264,19 @@ namespace renvevex
                 // (8300). A connection test follows.
                 if (string.IsNullOrEmpty(DBName))
                 {
-                    modErrorHandling.RaiseError(8298, "CDBConnector:Validate ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_DBNAME_NOT_SET, "CDBConnector:Validate ");
                     return false;
                 }
 
                 if (string.IsNullOrEmpty(DBLocation))
                 {
-                    modErrorHandling.RaiseError(8299, "CDBConnector:Validate ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_DBLOCATION_NOT_SET, "CDBConnector:Validate ");
                     return false;
                 }
 
                 if (DBType == DBTypeEnum.dbUnknown)
                 {
-                    modErrorHandling.RaiseError(8300, "CDBConnector:Validate ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_DBTYPE_NOT_SET, "CDBConnector:Validate ");
                     return false;
                 }
 
@@ -1292,7 +1292,7 @@ namespace renvevex
                         // the check passes.
                         if ((IsAssociated == true) && ((RelativeDBLocation.IndexOf(".\\") + 1) == 0))
                         {
-                            modErrorHandling.RaiseError(8449, "CDBConnector:Validate ");
+                            modErrorHandling.RaiseError(modErrorNumbers.ERR_DATADB_CONNECTOR_ASSOCIATION_ERROR, "CDBConnector:Validate ");
                             return false;
                         }
 
@@ -1312,7 +1312,7 @@ namespace renvevex
                             // database's GUID, and error 8441 is raised.
                             if (Convert.ToInt32(moPersistCtx.ExecuteScalar(moPTQuery, (0).ToString())) != 0)
                             {
-                                modErrorHandling.RaiseError(8441, "CDBConnector:Validate ", DBName);
+                                modErrorHandling.RaiseError(modErrorNumbers.ERR_DBALREADY_REGISTERED, "CDBConnector:Validate ", DBName);
                                 moUnregDB.Unmount();
                                 return false;
                             }
@@ -1325,7 +1325,7 @@ namespace renvevex
                         {
                             if (moUnregDB.MasterDBGuid != moMasterDB.DBGUID)
                             {
-                                modErrorHandling.RaiseError(8301, "CDBConnector:Validate ", DBName);
+                                modErrorHandling.RaiseError(modErrorNumbers.ERR_DBREGISTERED_WITH_ANOTHER_MASTERDB, "CDBConnector:Validate ", DBName);
                                 moUnregDB.Unmount();
                                 return false;
                             }
@@ -1338,7 +1338,7 @@ namespace renvevex
                     {
                         if ((IsAssociated == true) && ((RelativeDBLocation.IndexOf(".\\") + 1) == 0))
                         {
-                            modErrorHandling.RaiseError(8450, "CDBConnector:Validate ");
+                            modErrorHandling.RaiseError(modErrorNumbers.ERR_MAINDB_CONNECTOR_ASSOCIATION_ERROR, "CDBConnector:Validate ");
                             return false;
                         }
 

@@ -463,7 +463,7 @@ namespace renvevex
 			sTempvalue = sTempvalue.Replace(sThousandSep, "");
 			if (String.IsNullOrEmpty(sTempvalue))
 			{
-				modErrorHandling.RaiseError(8193, "DBNumber");
+				modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber");
 				return string.Empty;
 			}
 
@@ -478,7 +478,7 @@ namespace renvevex
 				{
 					if (bPoint)
 					{
-						modErrorHandling.RaiseError(8193, "DBNumber");
+						modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber");
 						return string.Empty;
 					}
 					else
@@ -497,7 +497,7 @@ namespace renvevex
 						// follows E and passes; for 5-3 it follows '5' and is rejected.
 						if (((i != 0) | bSymbol) && sTempvalue.Substring(i - 1, 1) != "E")
 						{
-							modErrorHandling.RaiseError(8193, "DBNumber");
+							modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber");
 							return string.Empty;
 						}
 						else
@@ -512,7 +512,7 @@ namespace renvevex
 				else // Invalide character was passed!
 				{
 					// A lowercase e, an inner space or any other symbol ends here.
-					modErrorHandling.RaiseError(8193, "DBNumber");
+					modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber");
 					return string.Empty;
 				}
 				i++;

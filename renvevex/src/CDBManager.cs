@@ -78,7 +78,7 @@ namespace renvevex
 		// erPermissionDenied before RaiseError 4126, and false is returned if execution continues.
 		if (loAuthMgr.AllowAccessEx(moMasterDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pDelete) == 0) {
 			modAuditTrail.AuditEvent(moMasterDB, 1008.ToString(), EventGroupEnum.egDelete, 35, poConnector.EntityID, EventResultEnum.erPermissionDenied);
-            modErrorHandling.RaiseError(4126, "CDBManager:DeleteConnector");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_CONNECTOR, "CDBManager:DeleteConnector");
 			return functionReturnValue;
 		}
 
@@ -89,13 +89,13 @@ namespace renvevex
 		} else if (poConnector is CDBConnector) {
 			loPersistData = (IPersistData)poConnector;
 		} else {
-			throw new Exception(modErrorHandling.GetString(13));
+			throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 		}
 
 		// Held connectors are refused, and the failure is audited with the fixed text "DB put
 		// onhold" instead of the caller's reason.
 		if (((CDBConnector)loPersistData).OnHold) {
-			modErrorHandling.RaiseError(8546, "CDBManager:DeleteConnector");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_UNREGISTER_DB_ONHOLD, "CDBManager:DeleteConnector");
 			modAuditTrail.AuditEvent(moMasterDB, 1008.ToString(), EventGroupEnum.egDelete, 35, poConnector.EntityID, EventResultEnum.erFailure, "DB put onhold");
 			return functionReturnValue;
 		}
@@ -156,7 +156,7 @@ namespace renvevex
             // audited.
             if (loAuthMgr.AllowAccessEx(moMasterDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pAdd) == 0)
             {
-                modErrorHandling.RaiseError(4127, "CDBManager:SaveConnector");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_CONNECTOR, "CDBManager:SaveConnector");
                 return 0;
             }
             // The context is set only for inserts; updates use whatever context the connector
@@ -171,14 +171,14 @@ namespace renvevex
             if (loAuthMgr.AllowAccessEx(moMasterDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pModify) == 0)
             {
                 modAuditTrail.AuditEvent(moMasterDB, 1007.ToString(), EventGroupEnum.egModify, 35, Convert.ToInt32(loPersistData.ID), EventResultEnum.erPermissionDenied, poConnector.DisplayName);
-                modErrorHandling.RaiseError(4128, "CDBManager:SaveConnector");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_CONNECTOR, "CDBManager:SaveConnector");
                 return 0;
             }
             // The hold check runs after the permission check, so a held connector saved without
             // the Modify privilege is reported as denied rather than held.
             if (poConnector.OnHold)
             {
-                modErrorHandling.RaiseError(8547, "CDBManager:SaveConnector");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFY_DB_ONHOLD, "CDBManager:SaveConnector");
                 modAuditTrail.AuditEvent(moMasterDB, 1007.ToString(), EventGroupEnum.egModify, 35, Convert.ToInt32(loPersistData.ID), EventResultEnum.erFailure, "DB put onhold");
                 return 0;
             }
@@ -219,7 +219,7 @@ namespace renvevex
 
 		if (loAuthMgr.AllowAccessEx(moMasterDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pPutOnHold) == 0) {
 			modAuditTrail.AuditEvent(moMasterDB, 5137.ToString(), EventGroupEnum.egModify, 35, poDBConnector.EntityID, EventResultEnum.erPermissionDenied, "", poDBConnector.MajorVersion, poDBConnector.MinorVersion);
-			modErrorHandling.RaiseError(4239, "CDBManager:DBPutOnHold");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ONHOLD_DB, "CDBManager:DBPutOnHold");
 			return false;
 		}
 
@@ -255,7 +255,7 @@ namespace renvevex
 			// by the access clause, and all of these are audited as erPermissionDenied with error
 			// 4239.
 			modAuditTrail.AuditEvent(moMasterDB, 5137.ToString(), EventGroupEnum.egModify, 35, poDBConnector.EntityID, EventResultEnum.erPermissionDenied, psReason, poDBConnector.MajorVersion, poDBConnector.MinorVersion);
-			modErrorHandling.RaiseError(4239, "CDBManager:DBPutOnHold");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ONHOLD_DB, "CDBManager:DBPutOnHold");
 		}
 
 		// Reached after both the success and the zero-row branches; false comes only from the
@@ -275,7 +275,7 @@ namespace renvevex
 
 		if (loAuthMgr.AllowAccessEx(moMasterDB.Session.WhoAmI, moEntityMetadata, PrivilegeGroupEnum.pResetOnHold) == 0) {
 			modAuditTrail.AuditEvent(moMasterDB, 5138.ToString(), EventGroupEnum.egModify, 35, poDBConnector.EntityID, EventResultEnum.erPermissionDenied, "", poDBConnector.MajorVersion, poDBConnector.MinorVersion);
-            modErrorHandling.RaiseError(4240, "CDocumentManager:ReleaseDBOnHold");
+            modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_RELEASEONHOLD_DB, "CDocumentManager:ReleaseDBOnHold");
 			return false;
 		}
 
@@ -303,7 +303,7 @@ namespace renvevex
 			}
 		} else {
 			modAuditTrail.AuditEvent(moMasterDB, 5138.ToString(), EventGroupEnum.egModify, 35, poDBConnector.EntityID, EventResultEnum.erPermissionDenied, psReason, poDBConnector.MajorVersion, poDBConnector.MinorVersion);
-			modErrorHandling.RaiseError(4240, "CDocumentManager:ReleaseDBOnHold");
+			modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_RELEASEONHOLD_DB, "CDocumentManager:ReleaseDBOnHold");
 		}
 		return true;
 	}

@@ -398,7 +398,7 @@ namespace renvevex
             {
                 // Input that is blank, or that consisted only of thousand separators, is rejected
                 // here before the character scan.
-                modErrorHandling.RaiseError(8193, "DBNumber", Array.Empty<string>());
+                modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber", Array.Empty<string>());
                 return string.Empty;
             }
             // En la cadena de entrada puede aparecer: ',' ( signo decimal) seguido o no de parte decimal. Hay que cambiarlo por '.'
@@ -415,7 +415,7 @@ namespace renvevex
                     // input.
                     if (hasDecimalSeparator)
                     {
-                        modErrorHandling.RaiseError(8193, "DBNumber", Array.Empty<string>());
+                        modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber", Array.Empty<string>());
                         return string.Empty;
                     }
                     else
@@ -434,7 +434,7 @@ namespace renvevex
                         // only the preceding 'E' decides, so -1E-5 passes while 1-5 fails.
                         if ((!(i == 0) | hasSignal) && formattedNumber.Substring(i - 1, 1) != "E")
                         {
-                            modErrorHandling.RaiseError(8193, "DBNumber", Array.Empty<string>());
+                            modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber", Array.Empty<string>());
                             return string.Empty;
                         }
                         hasSignal = true;
@@ -445,7 +445,7 @@ namespace renvevex
                 {
                     // Any other character rejects the whole input, including lowercase 'e', a
                     // space inside the number or a currency symbol.
-                    modErrorHandling.RaiseError(8193, "DBNumber", Array.Empty<string>());
+                    modErrorHandling.RaiseError(modErrorNumbers.PARSE_NUMBER_ERROR, "DBNumber", Array.Empty<string>());
                     return string.Empty;
                 }
             }

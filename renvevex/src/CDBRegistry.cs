@@ -62,7 +62,7 @@ namespace renvevex
             if (oAuthMgr.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pChangeDBSettings) == PrivilegeEnum.NoPermission)
             {
                 modAuditTrail.AuditEvent(moDB, AuditEventEnum.db_changesettings.ToString(), EventGroupEnum.egOthers, 0, 0, EventResultEnum.erPermissionDenied, "");
-                modErrorHandling.RaiseError(4136, "CDBRegistry:SetDBRegistryKey");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_CHANGE_DBSETTINGS, "CDBRegistry:SetDBRegistryKey");
                 return false;
             }
 
@@ -75,7 +75,7 @@ namespace renvevex
                 string sResolvedRootFileStoreFolder = psKeyValue.Replace(".\\", sRootDataFolder);
                 if (basFileManagement.CheckIfFileExists(sResolvedRootFileStoreFolder, FileAttribute.Directory, ErrorModeEnum.IgnoreAndContinue) == false)
                 {
-                    modErrorHandling.RaiseError(8201, "CDBRegistry:SetDBRegistryKey", sResolvedRootFileStoreFolder);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_SRC_FOLDER_DOES_NOT_EXIST, "CDBRegistry:SetDBRegistryKey", sResolvedRootFileStoreFolder);
                     return false;
                 }
             }

@@ -67,9 +67,9 @@ namespace renvevex
             {
                 modAuditTrail.AuditEvent(moDB, 5051.ToString(), EventGroupEnum.egDelete, 27, poEntity.OID, EventResultEnum.erPermissionDenied, "");
                 if (poEntity.EntityType == EntityTypeEnum.etDocTypeEntity)
-                    modErrorHandling.RaiseError(4132, "CDBSchemaManager:DeleteEntity");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_DOCTYPE_ENTITY, "CDBSchemaManager:DeleteEntity");
                 else
-                    modErrorHandling.RaiseError(4217, "CDBSchemaManager:DeleteEntity");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_STACKTYPE_ENTITY, "CDBSchemaManager:DeleteEntity");
 
                 return bReturn;
             }
@@ -131,17 +131,17 @@ namespace renvevex
                 if (oPersistData.Status == ObjectStatus.statusNew)
                 {
                     if (poEntity.EntityType == EntityTypeEnum.etDocTypeEntity)
-                        modErrorHandling.RaiseError(4133, "CDBSchemaManager:SaveEntity");
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_DOCTYPE_ENTITY, "CDBSchemaManager:SaveEntity");
                     else
-                        modErrorHandling.RaiseError(4218, "CDBSchemaManager:SaveEntity");
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_STACKTYPE_ENTITY, "CDBSchemaManager:SaveEntity");
                 }
                 else
                 {
                     modAuditTrail.AuditEvent(moDB, 5050.ToString(), EventGroupEnum.egModify, 27, poEntity.OID, EventResultEnum.erPermissionDenied, "");
                     if (poEntity.EntityType == EntityTypeEnum.etDocTypeEntity)
-                        modErrorHandling.RaiseError(4134, "CDBSchemaManager:SaveEntity");
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_DOCTYPE_ENTITY, "CDBSchemaManager:SaveEntity");
                     else
-                        modErrorHandling.RaiseError(4219, "CDBSchemaManager:SaveEntity");
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_STACKTYPE_ENTITY, "CDBSchemaManager:SaveEntity");
                 }
 
                 return 0;
@@ -153,17 +153,17 @@ namespace renvevex
                 if (oPersistData.Status == ObjectStatus.statusNew)
                 {
                     if (poEntity.EntityType == EntityTypeEnum.etDocTypeEntity)
-                        modErrorHandling.RaiseError(8611, "CDBSchemaManager:SaveEntity");
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADD_DOCTYPE_ARCHIVE_DB, "CDBSchemaManager:SaveEntity");
                     else
-                        modErrorHandling.RaiseError(8612, "CDBSchemaManager:SaveEntity");
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ADD_STACKTYPE_ARCHIVE_DB, "CDBSchemaManager:SaveEntity");
                 }
                 else
                 {
                     modAuditTrail.AuditEvent(moDB, 5050.ToString(), EventGroupEnum.egModify, 27, poEntity.OID, EventResultEnum.erPermissionDenied, "");
                     if (poEntity.EntityType == EntityTypeEnum.etDocTypeEntity)
-                        modErrorHandling.RaiseError(8613, "CDBSchemaManager:SaveEntity");
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFY_DOCTYPE_ARCHIVE_DB, "CDBSchemaManager:SaveEntity");
                     else
-                        modErrorHandling.RaiseError(8614, "CDBSchemaManager:SaveEntity");
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFY_STACKTYPE_ARCHIVE_DB, "CDBSchemaManager:SaveEntity");
                 }
 
                 return 0;

@@ -1072,8 +1072,8 @@ namespace renvevex
          bool bForceDelete = false;
 
          if (meObjectStatus == (dmsHelper.ObjectStatus)2 || meObjectStatus == (dmsHelper.ObjectStatus)0) { return; }
-         if (mbOnHold) { modErrorHandling.RaiseError(8534, "CDocObject:IPersistData_Delete ", new string[] { msEntityTypeCodeName }); return; }
-         if (mbIsVital) { modErrorHandling.RaiseError(8535, "CDocObject:IPersistData_Delete ", new string[] { msEntityTypeCodeName }); return; }
+         if (mbOnHold) { modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_DATALISTITEM_ONHOLD, "CDocObject:IPersistData_Delete ", new string[] { msEntityTypeCodeName }); return; }
+         if (mbIsVital) { modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_DATALISTITEM_ISVITAL, "CDocObject:IPersistData_Delete ", new string[] { msEntityTypeCodeName }); return; }
          // This one query object is reused for every SQL statement below, with only its SQL text
          // replaced.
          CPassThroughQuery oQuery = new CPassThroughQuery();
@@ -1101,7 +1101,7 @@ namespace renvevex
                IRelationalView oRelView = (IRelationalView)oRel;
                oJoin.Criteria.Conditions.Add(moddmsHelper.AddCondition(oRelView.RelatedAttributeSchemaName, ConditionOperatorEnum.dcoEqualto, mlOID.ToString()));
                oQueryLinked.Joins.Add(oJoin);
-               if (Convert.ToInt32(oQM.ExecuteScalarQuery(oQueryLinked)) > 0) { modErrorHandling.RaiseError(8222, "CDataListItem:Delete", new string[] { oRel.RelatedEntityName }); return; }
+               if (Convert.ToInt32(oQM.ExecuteScalarQuery(oQueryLinked)) > 0) { modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_REFERENCED_IN_A_CHILD_ENTITY, "CDataListItem:Delete", new string[] { oRel.RelatedEntityName }); return; }
             }
          }
 
@@ -1652,7 +1652,7 @@ namespace renvevex
          }
          if (moPersistCtx.ExecuteNonQuery((dmsHelper.IQuery)oQuery) <= 0)
          {
-            if (oEntity.IsSecured) { modErrorHandling.RaiseError(4180, "CDataListItem:IPersistData_Update", new string[] { oEntity.Name }); return; }
+            if (oEntity.IsSecured) { modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_MODIFY_DATALIST, "CDataListItem:IPersistData_Update", new string[] { oEntity.Name }); return; }
          }
          else
          {
@@ -1717,10 +1717,10 @@ namespace renvevex
          #region Object State Check
          if (this.meObjectStatus != (dmsHelper.ObjectStatus)0)
          {
-            if (Convert.ToDouble(moStatus.Value) == 4.0) { modErrorHandling.RaiseError(8536, "CDocObject:IPersistData_Validate ", new string[] { msEntityTypeCodeName }); return false; }
-            if (Convert.ToDouble(moStatus.Value) == 6.0) { modErrorHandling.RaiseError(8537, "CDocObject:IPersistData_Validate ", new string[] { msEntityTypeCodeName }); return false; }
-            if (mbOnHold) { modErrorHandling.RaiseError(8538, "CDocObject:IPersistData_Validate ", new string[] { msEntityTypeCodeName }); return false; }
-            if (mbIsMarkedForDeletion) { modErrorHandling.RaiseError(8647, "CDocObject:IPersistData_Validate ", new string[] { msEntityTypeCodeName }); return false; }
+            if (Convert.ToDouble(moStatus.Value) == 4.0) { modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFY_RECORD_DATALISTITEM, "CDocObject:IPersistData_Validate ", new string[] { msEntityTypeCodeName }); return false; }
+            if (Convert.ToDouble(moStatus.Value) == 6.0) { modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFY_ARCHIVED_DATALISTITEM, "CDocObject:IPersistData_Validate ", new string[] { msEntityTypeCodeName }); return false; }
+            if (mbOnHold) { modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFY_DATALISTITEM_ONHOLD, "CDocObject:IPersistData_Validate ", new string[] { msEntityTypeCodeName }); return false; }
+            if (mbIsMarkedForDeletion) { modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFY_DATALISTITEM_MARKEDFORDELETION, "CDocObject:IPersistData_Validate ", new string[] { msEntityTypeCodeName }); return false; }
          }
          #endregion
 
@@ -1820,10 +1820,10 @@ namespace renvevex
             {
                // A comma in msbField means several unique fields were checked, which raises 8252
                // with the list. A single field raises 8470.
-               if (msbField.ToString().IndexOf(',') >= 0) { modErrorHandling.RaiseError(8252, "CDataListItem:Validate ", new string[] { msbField.ToString() }); }
+               if (msbField.ToString().IndexOf(',') >= 0) { modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_FIELD_VALUE_PROVIDED, "CDataListItem:Validate ", new string[] { msbField.ToString() }); }
                else
                {
-                  modErrorHandling.RaiseError(8470, "CDataListItem:Validate ", new string[] { msbField.ToString() });
+                  modErrorHandling.RaiseError(modErrorNumbers.ERR_FIELD_CONTAINS_DUPLICATE_VALUE, "CDataListItem:Validate ", new string[] { msbField.ToString() });
                }
                return false;
             }

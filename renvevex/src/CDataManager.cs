@@ -121,7 +121,7 @@ namespace renvevex
 			}
 			else
 			{
-				modErrorHandling.RaiseError(8458, "CDataManager:RemoveRelatedDocumentLink ");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_REMOVE_RELATE_DOCUMENT_LINK, "CDataManager:RemoveRelatedDocumentLink ");
 			}
 			return result;
 		}
@@ -155,7 +155,7 @@ namespace renvevex
 			}
 			if ((int)new CAuthorizationManager().AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageArchived) == 0)
 			{
-				modErrorHandling.RaiseError(4244, "CDataManager:RetriveArchiveDataListItemMetadata", moDB.Schema.Entities.GetEntityByTypeCode(plEntityTypeCode).Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MANAGE_ARCHIVED_DATALISTITEM, "CDataManager:RetriveArchiveDataListItemMetadata", moDB.Schema.Entities.GetEntityByTypeCode(plEntityTypeCode).Name);
 				return null;
 			}
 			iObjectRepository.Filter = moddmsHelper.QueryByID(moDB, plDoataListItemID.ToString(), plEntityTypeCode, SearchModeEnum.sArchive);
@@ -189,7 +189,7 @@ namespace renvevex
 				int num = (int)new CAuthorizationManager().AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageArchived);
 				if (num == 0)
 				{
-					modErrorHandling.RaiseError(4244, "CDataManager:RetriveDataListItem", moDB.Schema.Entities.GetEntityByTypeCode(plEntityTypeCode).Name);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MANAGE_ARCHIVED_DATALISTITEM, "CDataManager:RetriveDataListItem", moDB.Schema.Entities.GetEntityByTypeCode(plEntityTypeCode).Name);
 					return result;
 				}
 				iObjectRepository.Filter = moddmsHelper.QueryByID(moDB, plDataListItemID.ToString(), plEntityTypeCode, SearchModeEnum.sArchive);
@@ -220,7 +220,7 @@ namespace renvevex
 		{
 			if (plDataTypeCode < 1000 || plDataTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CDB cDB = moDB;
 			CDataListItem cDataListItem = new CDataListItem();
@@ -255,7 +255,7 @@ namespace renvevex
 					int num = (int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pAdd);
 					if (num == 0)
 					{
-						modErrorHandling.RaiseError(4159, "CDataManager:SaveDataListItem", entityByTypeCode.Name);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_DATALIST, "CDataManager:SaveDataListItem", entityByTypeCode.Name);
 						return 0;
 					}
 				}
@@ -301,7 +301,7 @@ namespace renvevex
 						{
 							modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_modify", EventGroupEnum.egModify, entityByTypeCode.EntityTypeCode, poDataListItem.OID, EventResultEnum.erPermissionDenied, "", 0, 0);
 						}
-						modErrorHandling.RaiseError(4157, "CDataManager:SaveDataListItem", entityByTypeCode.Name);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_DATALIST, "CDataManager:SaveDataListItem", entityByTypeCode.Name);
 						return 0;
 					}
 				}
@@ -341,7 +341,7 @@ namespace renvevex
 			dmsHelper.IPersistData iPersistData = null;
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			// A proxy is resolved to its full entity through moDB. Any other IEntity that is not a
 			// CDataListItem throws, so only these two input kinds get past this point.
@@ -353,7 +353,7 @@ namespace renvevex
 			{
 				if (!(poDataListItem is CDataListItem))
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 				iPersistData = (dmsHelper.IPersistData)poDataListItem;
 			}
@@ -369,7 +369,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_delete_record", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4257, "CDataManager:DeleteDocument", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_RECORD_DATALISTITEM, "CDataManager:DeleteDocument", entityByTypeCode.Name);
 				return result;
 			}
 			// EnforceObjectLevelAccess returns 0 when access is allowed, and non-zero values
@@ -387,20 +387,20 @@ namespace renvevex
 				{
 					if (num == 1)
 					{
-						modErrorHandling.RaiseError(4158, "CDataManager:DeleteDataListItem", entityByTypeCode.Name);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_DATALIST, "CDataManager:DeleteDataListItem", entityByTypeCode.Name);
 					}
 					else
 					{
-						modErrorHandling.RaiseError(4179, "CDataManager:DeleteDataListItem", entityByTypeCode.Name);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_DATALIST, "CDataManager:DeleteDataListItem", entityByTypeCode.Name);
 					}
 				}
 				else if (num == 1)
 				{
-					modErrorHandling.RaiseError(4241, "CDataManager:DeleteDataListItem", entityByTypeCode.Name);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_ARCHIVED_DATALIST, "CDataManager:DeleteDataListItem", entityByTypeCode.Name);
 				}
 				else
 				{
-					modErrorHandling.RaiseError(4242, "CDataManager:DeleteDataListItem", entityByTypeCode.Name);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_ARCHIVED_DATALIST, "CDataManager:DeleteDataListItem", entityByTypeCode.Name);
 				}
 				return result;
 			}
@@ -464,7 +464,7 @@ namespace renvevex
 			CEntity cEntity = null;
 			if (poEntityLink.EntityTypeCode != 16)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if (poEntityLink is CEntityProxy)
 			{
@@ -478,7 +478,7 @@ namespace renvevex
 			if (cAuthorizationManager.EnforceObjectLevelAccess(moDB, cEntityLink.LinkFrom, PrivilegeGroupEnum.pUnlink, PermissionEnum.pUnlink) != 0)
 			{
 				cEntity = moDB.Schema.Entities.GetEntityByTypeCode(cEntityLink.LinkFrom.EntityTypeCode);
-				modErrorHandling.RaiseError(4207, "CDataManager:RemoveDataListItemLink ", cEntity.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_UNLINK_DATAITEM, "CDataManager:RemoveDataListItemLink ", cEntity.Name);
 				return false;
 			}
 			CEntityLinkManager cEntityLinkManager = new CEntityLinkManager();
@@ -497,7 +497,7 @@ namespace renvevex
 			if (cAuthorizationManager.EnforceObjectLevelAccess(moDB, poEntityLink.LinkFrom, PrivilegeGroupEnum.pLink, PermissionEnum.pLink) != 0)
 			{
 				cEntity = moDB.Schema.Entities.GetEntityByTypeCode(poEntityLink.LinkFrom.EntityTypeCode);
-				modErrorHandling.RaiseError(4167, "CDataManager:SaveDataListItemLink ", cEntity.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_LINK_DATAITEM, "CDataManager:SaveDataListItemLink ", cEntity.Name);
 				return 0;
 			}
 			CEntityLinkManager cEntityLinkManager = new CEntityLinkManager();
@@ -536,7 +536,7 @@ namespace renvevex
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
@@ -549,7 +549,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_markasvital", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4249, "CDataManager:MarkDataListItemAsVital", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MARKASVITAL_DATAITEM, "CDataManager:MarkDataListItemAsVital", entityByTypeCode.Name);
 				return false;
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
@@ -572,7 +572,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_markasvital", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4249, "CDataManager:MarkDataListItemAsVital", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MARKASVITAL_DATAITEM, "CDataManager:MarkDataListItemAsVital", entityByTypeCode.Name);
 				return false;
 			}
 			// The guards OnHold = false and IsVital = false mean a held or already vital row is
@@ -604,12 +604,12 @@ namespace renvevex
 				cDataListItem = ((!(poDataListItem is CEntityProxy)) ? ((CDataListItem)poDataListItem) : ((CDataListItem)((CEntityProxy)poDataListItem).GetEntity(moDB)));
 				if (cDataListItem == null)
 				{
-					modErrorHandling.RaiseError(8202, "CDataManager:MarkDataListItemAsVital ");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST, "CDataManager:MarkDataListItemAsVital ");
 					return false;
 				}
 				if (!cDataListItem.IsVital && cDataListItem.OnHold)
 				{
-					modErrorHandling.RaiseError(8580, "CDataManager:MarkDataListItemAsVital ", entityByTypeCode.Name);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MARKASVITAL_DATAITEM_ONHOLD, "CDataManager:MarkDataListItemAsVital ", entityByTypeCode.Name);
 					return false;
 				}
 			}
@@ -628,7 +628,7 @@ namespace renvevex
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
@@ -639,7 +639,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_unmarkasvital", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4250, "CDataManager:UnmarkDataListItemAsVital", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_UNMARKASVITAL_DATAITEM, "CDataManager:UnmarkDataListItemAsVital", entityByTypeCode.Name);
 				return false;
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
@@ -658,7 +658,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_unmarkasvital", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4250, "CDataManager:UnmarkDataListItemAsVital", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_UNMARKASVITAL_DATAITEM, "CDataManager:UnmarkDataListItemAsVital", entityByTypeCode.Name);
 				return false;
 			}
 			// Guarded by IsVital = true and OnHold = false, so an item that is not vital, or is
@@ -689,12 +689,12 @@ namespace renvevex
 				cDataListItem = ((!(poDataListItem is CEntityProxy)) ? ((CDataListItem)poDataListItem) : ((CDataListItem)((CEntityProxy)poDataListItem).GetEntity(moDB)));
 				if (cDataListItem == null)
 				{
-					modErrorHandling.RaiseError(8202, "CDataManager:UnmarkDataListItemAsVital ");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST, "CDataManager:UnmarkDataListItemAsVital ");
 					return false;
 				}
 				if (cDataListItem.IsVital && cDataListItem.OnHold)
 				{
-					modErrorHandling.RaiseError(8581, "CDataManager:UnmarkDataListItemAsVital ", entityByTypeCode.Name);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_UNMARKASVITAL_DATAITEM_ONHOLD, "CDataManager:UnmarkDataListItemAsVital ", entityByTypeCode.Name);
 					return false;
 				}
 			}
@@ -713,7 +713,7 @@ namespace renvevex
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
@@ -724,7 +724,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_markasrecord", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4251, "CDataManager:MarkDataListItemAsRecord", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MARKASRECORD_DATAITEM, "CDataManager:MarkDataListItemAsRecord", entityByTypeCode.Name);
 				return false;
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
@@ -741,7 +741,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_markasrecord", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4251, "CDataManager:MarkDataListItemAsRecord", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MARKASRECORD_DATAITEM, "CDataManager:MarkDataListItemAsRecord", entityByTypeCode.Name);
 				return false;
 			}
 			// Only rows at StackStatus 1 and not on hold are updated. An item already at 4 matches
@@ -772,12 +772,12 @@ namespace renvevex
 				cDataListItem = ((!(poDataListItem is CEntityProxy)) ? ((CDataListItem)poDataListItem) : ((CDataListItem)((CEntityProxy)poDataListItem).GetEntity(moDB)));
 				if (cDataListItem == null)
 				{
-					modErrorHandling.RaiseError(8202, "CDataManager:MarkDataListItemAsRecord ");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST, "CDataManager:MarkDataListItemAsRecord ");
 					return false;
 				}
 				if (!cDataListItem.IsVital && cDataListItem.OnHold)
 				{
-					modErrorHandling.RaiseError(8582, "CDataManager:MarkDataListItemAsRecord ", entityByTypeCode.Name);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MARKASRECORD_DATAITEM_ONHOLD, "CDataManager:MarkDataListItemAsRecord ", entityByTypeCode.Name);
 					return false;
 				}
 			}
@@ -797,7 +797,7 @@ namespace renvevex
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
@@ -808,7 +808,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_archive", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4253, "CDataManager:MarkDataListItemAsRecord", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ARCHIVE_DATAITEM, "CDataManager:MarkDataListItemAsRecord", entityByTypeCode.Name);
 				return false;
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
@@ -825,7 +825,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_archive", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4253, "CDataManager:MarkDataListItemAsRecord", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ARCHIVE_DATAITEM, "CDataManager:MarkDataListItemAsRecord", entityByTypeCode.Name);
 				return false;
 			}
 			// Any one of OnHold, IsVital or MarkForDeletion being true blocks the update. Unlike
@@ -856,24 +856,24 @@ namespace renvevex
 				cDataListItem = ((!(poDataListItem is CEntityProxy)) ? ((CDataListItem)poDataListItem) : ((CDataListItem)((CEntityProxy)poDataListItem).GetEntity(moDB)));
 				if (cDataListItem == null)
 				{
-					modErrorHandling.RaiseError(8202, "CDataManagerManager:ArchiveDataListItem ");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST, "CDataManagerManager:ArchiveDataListItem ");
 					return false;
 				}
 				if (cDataListItem.Status.Value != 6)
 				{
 					if (cDataListItem.IsVital)
 					{
-						modErrorHandling.RaiseError(8584, "CDataManagerManager:ArchiveDataListItem ", entityByTypeCode.Name);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ARCHIVE_ISVITAL_DATAITEM, "CDataManagerManager:ArchiveDataListItem ", entityByTypeCode.Name);
 						return false;
 					}
 					if (cDataListItem.OnHold)
 					{
-						modErrorHandling.RaiseError(8585, "CDataManagerManager:ArchiveDataListItem ", entityByTypeCode.Name);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ARCHIVE_DATAITEM_ONHOLD, "CDataManagerManager:ArchiveDataListItem ", entityByTypeCode.Name);
 						return false;
 					}
 					if (cDataListItem.IsMarkedForDeletion)
 					{
-						modErrorHandling.RaiseError(8648, "CDataManagerManager:ArchiveDataListItem ", entityByTypeCode.Name);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_ARCHIVE_DATAITEM_MARKEDFORDELETION, "CDataManagerManager:ArchiveDataListItem ", entityByTypeCode.Name);
 						return false;
 					}
 				}
@@ -895,7 +895,7 @@ namespace renvevex
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
@@ -906,7 +906,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_unmarkasrecord", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4252, "CDataManager:UnmarkDataListItemAsRecord", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_UNMARKASRECORD_DATAITEM, "CDataManager:UnmarkDataListItemAsRecord", entityByTypeCode.Name);
 				return false;
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
@@ -923,7 +923,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_unmarkasrecord", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4252, "CDataManager:UnmarkDataListItemAsRecord", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_UNMARKASRECORD_DATAITEM, "CDataManager:UnmarkDataListItemAsRecord", entityByTypeCode.Name);
 				return false;
 			}
 			// Second probe: a result of "1" means the row has a RecordSeriesID. The flag records
@@ -981,12 +981,12 @@ namespace renvevex
 				cDataListItem = ((!(poDataListItem is CEntityProxy)) ? ((CDataListItem)poDataListItem) : ((CDataListItem)((CEntityProxy)poDataListItem).GetEntity(moDB)));
 				if (cDataListItem == null)
 				{
-					modErrorHandling.RaiseError(8202, "CDataManager:UnMarkDataListItemAsRecord ");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST, "CDataManager:UnMarkDataListItemAsRecord ");
 					return false;
 				}
 				if (cDataListItem.Status.Value == 1 && cDataListItem.OnHold)
 				{
-					modErrorHandling.RaiseError(8583, "CDataManager:UnMarkDataListItemAsRecord ", entityByTypeCode.Name);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_UNMARKASRECORD_DATAITEM_ONHOLD, "CDataManager:UnMarkDataListItemAsRecord ", entityByTypeCode.Name);
 					return false;
 				}
 			}
@@ -1005,7 +1005,7 @@ namespace renvevex
 			int baseEntityTypeCode = moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(baseEntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
@@ -1016,7 +1016,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_putonhold", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4247, "CDataManager:DataListItemPutOnHold", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_HOLDON_DATAITEM, "CDataManager:DataListItemPutOnHold", entityByTypeCode.Name);
 				return false;
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
@@ -1035,7 +1035,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_putonhold", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4247, "CDataManager:DataListItemPutOnHold", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_HOLDON_DATAITEM, "CDataManager:DataListItemPutOnHold", entityByTypeCode.Name);
 				return false;
 			}
 			// Guarded by OnHold = false, so a repeated call changes no rows. The method still
@@ -1072,7 +1072,7 @@ namespace renvevex
 			int baseEntityTypeCode = moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(baseEntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
@@ -1083,7 +1083,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_resetonhold", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4248, "CDataManager:ReleaseDataListItemOnHold", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_RELEASE_HOLDON_DATAITEM, "CDataManager:ReleaseDataListItemOnHold", entityByTypeCode.Name);
 				return false;
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
@@ -1100,7 +1100,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_resetonhold", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4248, "CDataManager:ReleaseDataListItemOnHold", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_RELEASE_HOLDON_DATAITEM, "CDataManager:ReleaseDataListItemOnHold", entityByTypeCode.Name);
 				return false;
 			}
 			// Guarded by OnHold = true, so releasing an item that is not held is a no-op that
@@ -1141,7 +1141,7 @@ namespace renvevex
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
@@ -1152,7 +1152,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_setexpirydate", EventGroupEnum.egModify, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4292, "CDataManager:SetExpiryDate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MANAGE_EXPIRY_DATE, "CDataManager:SetExpiryDate");
 				return false;
 			}
 			// Accepts a CEntityProxy, resolved through moDB, or a CDataListItem; any other IEntity
@@ -1165,7 +1165,7 @@ namespace renvevex
 			{
 				if (!(poDataListItem is CDataListItem))
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 				iPersistData = (dmsHelper.IPersistData)poDataListItem;
 			}
@@ -1174,7 +1174,7 @@ namespace renvevex
 			// clause; the UPDATE below is keyed by primary key only.
 			if (cDataListItem.OnHold)
 			{
-				modErrorHandling.RaiseError(8619, "CDataManager:SetExpiryDate ", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_SETEXPIRYDATE_DATALISTITEM_ONHOLD, "CDataManager:SetExpiryDate ", entityByTypeCode.Name);
 				return false;
 			}
 			DateTime dateTime = modDateTime.UTCNow();
@@ -1249,7 +1249,7 @@ namespace renvevex
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
@@ -1260,7 +1260,7 @@ namespace renvevex
 				{
 					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_undelete", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 				}
-				modErrorHandling.RaiseError(4257, "CDataManager:UndeleteDataListItem");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_RECORD_DATALISTITEM, "CDataManager:UndeleteDataListItem");
 				return false;
 			}
 			if (poDataListItem is CEntityProxy)
@@ -1271,7 +1271,7 @@ namespace renvevex
 			{
 				if (!(poDataListItem is CDataListItem))
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 				iPersistData = (dmsHelper.IPersistData)poDataListItem;
 			}
@@ -1289,20 +1289,20 @@ namespace renvevex
 				{
 					if (num2 == 1)
 					{
-						modErrorHandling.RaiseError(4158, "CDataManager:UndeleteDataListItem", entityByTypeCode.Name);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_DATALIST, "CDataManager:UndeleteDataListItem", entityByTypeCode.Name);
 					}
 					else
 					{
-						modErrorHandling.RaiseError(4179, "CDataManager:UndeleteDataListItem", entityByTypeCode.Name);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_DATALIST, "CDataManager:UndeleteDataListItem", entityByTypeCode.Name);
 					}
 				}
 				else if (num2 == 1)
 				{
-					modErrorHandling.RaiseError(4241, "CDataManager:UndeleteDataListItem", entityByTypeCode.Name);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_ARCHIVED_DATALIST, "CDataManager:UndeleteDataListItem", entityByTypeCode.Name);
 				}
 				else
 				{
-					modErrorHandling.RaiseError(4242, "CDataManager:UndeleteDataListItem", entityByTypeCode.Name);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_ARCHIVED_DATALIST, "CDataManager:UndeleteDataListItem", entityByTypeCode.Name);
 				}
 				return false;
 			}
@@ -1376,7 +1376,7 @@ namespace renvevex
 			int num = (int)cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageExpiryDate);
 			if (num == 0)
 			{
-				modErrorHandling.RaiseError(4292, "CDataManager:BulkSetExpiryDate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MANAGE_EXPIRY_DATE, "CDataManager:BulkSetExpiryDate");
 				return false;
 			}
 			// An AND group of OnHold = false and IsVital = false is appended to the caller's
@@ -1526,14 +1526,14 @@ namespace renvevex
 			dmsHelper.IPersistData iPersistData = null;
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			// The field is found by its display name "Archive Date", and its SchemaName is the
 			// column that the UPDATE sets.
 			IField field = modDBSchemaHelper.GetField(poDataListItem.EntityTypeCode, "Archive Date", moDB);
 			if (field == null)
 			{
-				modErrorHandling.RaiseError(8468, "CDataManager:SetArchiveDate", "Archive Date", moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode).Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_FIELD_DOES_NOT_EXIST, "CDataManager:SetArchiveDate", "Archive Date", moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode).Name);
 				return false;
 			}
 			if (poDataListItem is CEntityProxy)
@@ -1544,7 +1544,7 @@ namespace renvevex
 			{
 				if (!(poDataListItem is CDataListItem))
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 				iPersistData = (dmsHelper.IPersistData)poDataListItem;
 			}
@@ -1554,7 +1554,7 @@ namespace renvevex
 			int num = (int)cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageArchived);
 			if (num == 0)
 			{
-				modErrorHandling.RaiseError(4244, "CDataManager:BulkSetArchiveDate", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MANAGE_ARCHIVED_DATALISTITEM, "CDataManager:BulkSetArchiveDate", entityByTypeCode.Name);
 				return false;
 			}
 			if (entityByTypeCode.IsSecured)
@@ -1566,7 +1566,7 @@ namespace renvevex
 					{
 						modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_modify", EventGroupEnum.egModify, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erPermissionDenied, "", 0, 0);
 					}
-					modErrorHandling.RaiseError(4157, "CDataManager:SaveDataListItem", entityByTypeCode.Name);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_DATALIST, "CDataManager:SaveDataListItem", entityByTypeCode.Name);
 					return false;
 				}
 			}
@@ -1597,7 +1597,7 @@ namespace renvevex
 			int num2 = iPersistContext.ExecuteNonQuery(cPassThroughQuery);
 			if (num2 <= 0 && entityByTypeCode.IsSecured)
 			{
-				modErrorHandling.RaiseError(4180, "CDataListItem:SetArchiveDate", entityByTypeCode.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_MODIFY_DATALIST, "CDataListItem:SetArchiveDate", entityByTypeCode.Name);
 				return false;
 			}
 			// Both setting and removing the date are audited under the _modify event, with the
@@ -1640,19 +1640,19 @@ namespace renvevex
 			int entityTypeCode = entityBySchemaName.EntityTypeCode;
 			if (entityTypeCode < 1000 || entityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
 			int num = (int)cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageArchived);
 			if (num == 0)
 			{
-				modErrorHandling.RaiseError(4244, "CDataManager:BulkSetArchiveDate", entityBySchemaName.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MANAGE_ARCHIVED_DATALISTITEM, "CDataManager:BulkSetArchiveDate", entityBySchemaName.Name);
 				return false;
 			}
 			IField field = modDBSchemaHelper.GetField(entityTypeCode, "Archive Date", moDB);
 			if (field == null)
 			{
-				modErrorHandling.RaiseError(8468, "CDataManager:SetArchiveDate", "Archive Date", entityBySchemaName.Name);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_FIELD_DOES_NOT_EXIST, "CDataManager:SetArchiveDate", "Archive Date", entityBySchemaName.Name);
 				return false;
 			}
 			// The same OnHold and IsVital AND group as in BulkSetExpiryDate is appended, so the
@@ -1792,7 +1792,7 @@ namespace renvevex
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			// Accepts a CEntityProxy, resolved through moDB, or a CDataListItem; any other IEntity
@@ -1805,7 +1805,7 @@ namespace renvevex
 			{
 				if (!(poDataListItem is CDataListItem))
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 				iPersistData = (dmsHelper.IPersistData)poDataListItem;
 			}

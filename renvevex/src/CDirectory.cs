@@ -98,7 +98,7 @@ namespace renvevex
 					flag = false;
 				if (flag)
 				{
-					modErrorHandling.RaiseError(8231, "CDirectory:DirectoryName ");
+					modErrorHandling.RaiseError(modErrorNumbers.DIRECTORY_ERR_INVALID_CHARACTER_IN_NAME, "CDirectory:DirectoryName ");
 					return;
 				}
 				// Stored trimmed. Marks the folder dirty and renamed, and sets the storage-exists
@@ -443,7 +443,7 @@ namespace renvevex
 			if (Convert.ToInt32(moPersistCtx.ExecuteScalar(passThroughQuery, "0")) > 0)
 			{
 				moPersistCtx.EndTrans(TransactionEnum.stCommit);
-				modErrorHandling.RaiseError(8226, "CDirectory:IPersistData_Delete ");
+				modErrorHandling.RaiseError(modErrorNumbers.DIRECTORY_ERR_DELETING_DIRECTORY_CONTAINING_DOCUMENTS, "CDirectory:IPersistData_Delete ");
 				return;
 			};
 
@@ -452,7 +452,7 @@ namespace renvevex
 			if (SubDirectories.Count > 0)
 			{
 				moPersistCtx.EndTrans(TransactionEnum.stCommit);
-				modErrorHandling.RaiseError(8228, "CDirectory:IPersistData_Delete ");
+				modErrorHandling.RaiseError(modErrorNumbers.STORAGE_DELETE_ERR_CONTAINS_SUBFOLDERS, "CDirectory:IPersistData_Delete ");
 				return;
 			};
 
@@ -633,7 +633,7 @@ namespace renvevex
 			// The only rule checked is that the name is not empty.
 			if (string.IsNullOrEmpty(msDirectoryName))
 			{
-				modErrorHandling.RaiseError(8224, "CDirectory:IPersistData_Validate ");
+				modErrorHandling.RaiseError(modErrorNumbers.DIRECTORY_NAME_NOTSET, "CDirectory:IPersistData_Validate ");
 				return false;
 			}
 			return true;

@@ -58,7 +58,7 @@ namespace renvevex
 				}
 				if (!loAccount.Locked)
 				{
-					modErrorHandling.RaiseError(0x301d, "CDmsEnterpriseAuthentication:AuthenticateUser ");
+					modErrorHandling.RaiseError(modErrorNumbers.SYS_ERR_SERVICE_ACCOUNT_NOT_LOCKED, "CDmsEnterpriseAuthentication:AuthenticateUser ");
 					return null;
 				}
 				if (loAccount.VerifyPassword(loCredentials.Password))

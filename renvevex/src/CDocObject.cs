@@ -275,7 +275,7 @@ namespace renvevex
 
                 if (moddmsHelper.GetBaseEntityTypeCode(value.EntityTypeCode) != (int)EntityTypeCodeEnum.etcDocument)
                 {
-                    throw new Exception(modErrorHandling.GetString(13));
+                    throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
 
                 this.moDraftOf = value;
@@ -354,7 +354,7 @@ namespace renvevex
                 // throw error string 13.
                 if (value.EntityTypeCode < 1000 || value.EntityTypeCode >= 2000)
                 {
-                    throw new Exception(modErrorHandling.GetString(13));
+                    throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
 
                 // The caller's proxy is stored as is, not copied, so later changes to that proxy
@@ -381,7 +381,7 @@ namespace renvevex
                 }
                 else
                 {
-                    throw new Exception(modErrorHandling.GetString(13));
+                    throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                 }
 
                 this.meEditFlag = this.meEditFlag | DocObjEditFlags.efIsDirty | DocObjEditFlags.efDataEntityChanged;
@@ -833,19 +833,19 @@ namespace renvevex
             {
                 if (this.mbOnHold)
                 {
-                    modErrorHandling.RaiseError(8609, "CDocObject:IPersistData_Update");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_EDITMETADATA_DOCUMENT_ONHOLD, "CDocObject:IPersistData_Update");
                 }
                 else if (this.mbIsMarkedForDeletion)
                 {
-                    modErrorHandling.RaiseError(8623, "CDocObject:IPersistData_Update");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_EDITMETADATA_DOCUMENT_MARKEDFORDELETION, "CDocObject:IPersistData_Update");
                 }
                 else if (this.moDocState.Value == (int)DocumentStateEnum.csArchived)
                 {
-                    modErrorHandling.RaiseError(8610, "CDocObject:IPersistData_Update");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_EDITMETADATA_ARCHIVE_DOCUMENT, "CDocObject:IPersistData_Update");
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(4181, "CDocObject:IPersistData_Update");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_EDITMETADATA_DOCUMENT, "CDocObject:IPersistData_Update");
                 }
 
                 return;
@@ -907,13 +907,13 @@ namespace renvevex
             string lsAuditKey = string.Empty;
             if (this.mbOnHold)
             {
-                modErrorHandling.RaiseError(8265, "CDocObject:IPersistData_Delete ");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_DOCUMENT_ONHOLD, "CDocObject:IPersistData_Delete ");
                 return;
             }
 
             if (this.mbIsVital)
             {
-                modErrorHandling.RaiseError(8532, "CDocObject:IPersistData_Delete ");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_DELETE_VITAL_DOCUMENT, "CDocObject:IPersistData_Delete ");
                 return;
             }
 
@@ -1031,7 +1031,7 @@ namespace renvevex
                 else
                 {
                     modAuditTrail.AuditEvent((CDB)this.moPersistCtx, 5152.ToString(), EventGroupEnum.egDelete, (int)EntityTypeCodeEnum.etcDocument, this.mlOID, EventResultEnum.erPermissionDenied, string.Empty, this.mlMajorVersion, this.mlMinorVersion);
-                    modErrorHandling.RaiseError(4171, "CDocObject:IPersistData_Delete");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_DOCUMENT, "CDocObject:IPersistData_Delete");
                 }
             }
             else
@@ -1141,7 +1141,7 @@ namespace renvevex
                 else
                 {
                     // Nothing deleted: the error is raised and status stays unchanged.
-                    modErrorHandling.RaiseError(4171, "CDocObject:IPersistData_Delete");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_DOCUMENT, "CDocObject:IPersistData_Delete");
                     return;
                 }
 
@@ -1281,7 +1281,7 @@ namespace renvevex
             {
                 if (this.moDocImage == null)
                 {
-                    modErrorHandling.RaiseError(8280, "CDocObject:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_DOCUMENT_NOT_ATTACTED_TO_A_DOCIAMGE, "CDocObject:IPersistData_Validate");
                     return flValidate;
                 }
             }
@@ -1289,19 +1289,19 @@ namespace renvevex
             {
                 if (this.moDocState.Value == (int)DocumentStateEnum.csLocked)
                 {
-                    modErrorHandling.RaiseError(8267, "CDocObject:IPersistData_Validate ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFY_LOCKED_DOCUMENT, "CDocObject:IPersistData_Validate ");
                     return flValidate;
                 }
 
                 if (this.mbOnHold)
                 {
-                    modErrorHandling.RaiseError(8268, "CDocObject:IPersistData_Validate ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFY_DOCUMENT_ONHOLD, "CDocObject:IPersistData_Validate ");
                     return flValidate;
                 }
 
                 if (this.mbIsMarkedForDeletion)
                 {
-                    modErrorHandling.RaiseError(8624, "CDocObject:IPersistData_Validate ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_MODIFY_DOCUMENT_MARKEDFORDELETION, "CDocObject:IPersistData_Validate ");
                     return flValidate;
                 }
             }
@@ -1310,7 +1310,7 @@ namespace renvevex
             {
                 if (this.msDocumentTitle.Trim().Length == 0)
                 {
-                    modErrorHandling.RaiseError(8242, "CDocObject:IPersistData_Validate ");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_DOCUMENT_NAME_NOTSET, "CDocObject:IPersistData_Validate ");
                     return flValidate;
                 }
             }

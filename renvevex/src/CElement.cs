@@ -347,7 +347,7 @@ namespace renvevex
 			// A missing type name fails before any query runs.
 			if (string.IsNullOrEmpty(this.msEnumTypeName))
 			{
-				modErrorHandling.RaiseError(8431,"CElement:Valiadate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ENUMTYPENAME_NOT_SET,"CElement:Valiadate");
 				return false;;
 			}
 				
@@ -362,7 +362,7 @@ namespace renvevex
 			lsResult = this.moPersistCtx.ExecuteScalar(loQuery ,"0");
 			if (lsResult != "0")
 			{
-				modErrorHandling.RaiseError(8432,"CElement:Valiadate" , this.mlValue.ToString(), this.msEnumTypeName);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_DATAVALUE_ALREADY_EXIST,"CElement:Valiadate" , this.mlValue.ToString(), this.msEnumTypeName);
 				return false;		
 			}
 			loQuery.SQL = "SELECT 1 FROM tblStringData WHERE StringDataID <> " + this.mlOID.ToString()
@@ -374,7 +374,7 @@ namespace renvevex
 			// any letter case, where they are allowed.
 			if (lsResult != "0" && this.msEnumTypeName.ToLower() != "entitytypecodeenum" )
 			{
-				modErrorHandling.RaiseError(8433,"CElement:Valiadate" , this.msLabel , this.msEnumTypeName);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_DATALABEL_ALREADY_EXIST,"CElement:Valiadate" , this.msLabel , this.msEnumTypeName);
 				return false;		
 			}
 			return true;

@@ -553,7 +553,7 @@ namespace renvevex
                         value == EntityTypeEnum.etDocumentEntity ||
                         value == EntityTypeEnum.etDocumentDraftEntity)
                     {
-                        throw new Exception(modErrorHandling.GetString(13));
+                        throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                     }
                     meEntityType = value;
                     meEditFlag |= EntityObjEditFlags.efIsDirty;
@@ -1038,7 +1038,7 @@ namespace renvevex
             }
             else
             {
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
             meEditFlag |= CEntity.EntityObjEditFlags.efIsDirty;
         }       
@@ -1079,7 +1079,7 @@ namespace renvevex
             // raised and, if RaiseError returns, false is returned.
             if (meObjectStatus == ObjectStatus.osNew)
             {
-                modErrorHandling.RaiseError(12298, "CEntity:DeleteAttribute");
+                modErrorHandling.RaiseError(modErrorNumbers.PARENT_OBJECT_NOT_REGISTERED, "CEntity:DeleteAttribute");
                 return lbRetVal;
             }
 
@@ -1134,7 +1134,7 @@ namespace renvevex
             // and, if RaiseError returns, 0 is returned.
             if (meObjectStatus == ObjectStatus.osNew)
             {
-                modErrorHandling.RaiseError(12298, "CEntity:SaveAttribute");
+                modErrorHandling.RaiseError(modErrorNumbers.PARENT_OBJECT_NOT_REGISTERED, "CEntity:SaveAttribute");
                 return lbRetVal;
             }
 
@@ -1980,7 +1980,7 @@ namespace renvevex
             // name and nothing is removed.
             if (!mbIsCustomEntity)
             {
-                modErrorHandling.RaiseError(8374, "CEntity:IPersistData_Delete ", msEntityName);
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_SYSTEM_DEFINED_ENTITIES_CANNOT_BE_DELETED, "CEntity:IPersistData_Delete ", msEntityName);
                 return;
             }
             CPassThroughQuery loQuery = new CPassThroughQuery();
@@ -2416,12 +2416,12 @@ namespace renvevex
                 // tblEntity row with the same name (8373).
                 if (string.IsNullOrEmpty(this.msEntityName))
                 {
-                    modErrorHandling.RaiseError(8372, "CEntity:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITYNAME_NOT_SET, "CEntity:IPersistData_Validate");
                     return false;
                 }
                 if (msEntityName.Length > ENTITY_NAME_LIMIT)
                 {
-                    modErrorHandling.RaiseError(8379, "CEntity:IPersistData_Validate", ENTITY_NAME_LIMIT.ToString());
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITYNAME_MAX_CHAR_LIMIT, "CEntity:IPersistData_Validate", ENTITY_NAME_LIMIT.ToString());
                     return false;
                 }
                 else
@@ -2434,7 +2434,7 @@ namespace renvevex
                         char c = msEntityName[llCounter];
                         if (Array.IndexOf(loCharArray, c) >= 0)
                         {
-                            modErrorHandling.RaiseError(8380, "CEntity:IPersistData_Validate");
+                            modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NAME_INVALID_CHARACTERS, "CEntity:IPersistData_Validate");
                             return false;
                         }
                     }
@@ -2446,7 +2446,7 @@ namespace renvevex
                            " AND EntityName = " + moPersistCtx.Adaptor().DBStringW(msEntityName, false, 255);
                 if (Convert.ToInt32(moPersistCtx.ExecuteScalar(loQuery, "0")) > 0)
                 {
-                    modErrorHandling.RaiseError(8373, "CEntity:IPersistData_Validate", msEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITYNAME_ALREADY_EXIST, "CEntity:IPersistData_Validate", msEntityName);
                     return false;
                 }
             }
@@ -2457,7 +2457,7 @@ namespace renvevex
             {
                 if (string.IsNullOrEmpty(this.msAlias))
                 {
-                    modErrorHandling.RaiseError(8442, "CEntity:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_ALIAS_NOT_SET, "CEntity:IPersistData_Validate");
                     return false;
                 }
                 else
@@ -2468,7 +2468,7 @@ namespace renvevex
                         char c = msAlias[llCounter];
                         if (Array.IndexOf(loCharArray, c) >= 0)
                         {
-                            modErrorHandling.RaiseError(8443, "CEntity:IPersistData_Validate");
+                            modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_ALIAS_INVALID_CHARACTERS_OR_SPACE, "CEntity:IPersistData_Validate");
                             return false;
                         }
                     }
@@ -2478,7 +2478,7 @@ namespace renvevex
                            " AND Alias = " + moPersistCtx.Adaptor().DBStringW(msAlias, false, 255);
                 if (Convert.ToInt32(moPersistCtx.ExecuteScalar(loQuery, "0")) > 0)
                 {
-                    modErrorHandling.RaiseError(8373, "CEntity:IPersistData_Validate", msEntityName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITYNAME_ALREADY_EXIST, "CEntity:IPersistData_Validate", msEntityName);
                     return false;
                 }
             }

@@ -219,7 +219,7 @@ namespace renvevex
                         // the bind is refused and the proxy is left unchanged.
                         if (loPersistData.Status == ObjectStatus.osCreated || loPersistData.Status == ObjectStatus.osDeleted)
                         {
-                            modErrorHandling.RaiseError(12297, "CEntityAccessAce:BindToTarget");
+                            modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CEntityAccessAce:BindToTarget");
                             return;
                         }
                         else
@@ -234,7 +234,7 @@ namespace renvevex
                     else
                     {
                         // Reached when the target is null.
-                        throw new Exception(modErrorHandling.GetString(13));
+                        throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
                     }
                 }
             }
@@ -629,14 +629,14 @@ namespace renvevex
             else if (meAceTypeMask == AceTypeEnum.atNotset)
             {
                 //error - trying to persist empty state
-                modErrorHandling.RaiseError(8424, "CEntityAccessAce:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ACETYPE_NOTSET, "CEntityAccessAce:IPersistData_Validate");
                 return false;
             }
 
             else if (moPrincipalAccess.SecurityPrincipal == null)
             {
                 //error - principal object not set
-                modErrorHandling.RaiseError(8409, "CEntityAccessAce:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_PRINCIPAL_NOTSET, "CEntityAccessAce:IPersistData_Validate");
                 return false;
             }
             else if (meAceTypeMask == AceTypeEnum.atACL)
@@ -646,7 +646,7 @@ namespace renvevex
                 if (moPrincipalAccess.SecurityPrincipal.PrincipalType != SecurityPrincipalTypeEnum.User && moPrincipalAccess.SecurityPrincipal.PrincipalType != SecurityPrincipalTypeEnum.Group)
                 {
                     //error - principals for items are either users or user groups
-                    modErrorHandling.RaiseError(8422, "CEntityAccessAce:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PRINCIPAL_SHARE_ENTITY, "CEntityAccessAce:IPersistData_Validate");
                     return false;
                 }
 
@@ -656,7 +656,7 @@ namespace renvevex
                 if (moPrincipalAccess.SecurityPrincipal.PrincipalType != SecurityPrincipalTypeEnum.User)
                 {
                     //error - principal for personal entities - document/folder/subscription are users only
-                    modErrorHandling.RaiseError(8423, "CEntityAccessAce:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PRINCIPAL_RESTRICT_ENTITY, "CEntityAccessAce:IPersistData_Validate");
                     return false;
                 }
 
@@ -665,7 +665,7 @@ namespace renvevex
             // The target must be bound before its existence can be checked.
             if (moEntityProxy == null)
             {
-                modErrorHandling.RaiseError(8425, "CEntityAccessAce:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TARGET_ENTITY_NOTSET, "CEntityAccessAce:IPersistData_Validate");
                 return false;
             }
             // The persist context is cast to IDB, so it must implement IDB or this throws
@@ -673,7 +673,7 @@ namespace renvevex
             if (moddmsHelper.CheckIfEntityExists((IDB)moPersistCtx, moEntityProxy.EntityID.ToString(), moEntityProxy.EntityTypeCode) == false)
             {
                 //error - the entity does not exist
-                modErrorHandling.RaiseError(8202, "CEntityAccessAce:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST, "CEntityAccessAce:IPersistData_Validate");
                 return false;
             }
 
@@ -684,7 +684,7 @@ namespace renvevex
             if (loPrincipal == null)
             {
                 //error - could not find principal with this id
-                modErrorHandling.RaiseError(8410, "CEntityAccessAce:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_PRINCIPAL_DOESNOT_EXIST, "CEntityAccessAce:IPersistData_Validate");
                 return false;
             }
             CPassThroughQuery loQry = new CPassThroughQuery();
@@ -707,11 +707,11 @@ namespace renvevex
                 {
                     // The error code depends on whether the entry is atACL, and the principal's
                     // name is passed on with the error.
-                    modErrorHandling.RaiseError(8412, "CEntityAccessAce:IPersistData_Validate", loPrincipal.Name);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_SHARE_ACE, "CEntityAccessAce:IPersistData_Validate", loPrincipal.Name);
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(8413, "CEntityAccessAce:IPersistData_Validate", loPrincipal.Name); //Subscription cannot have duplicate access list for user
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_RESTRICT_ACE, "CEntityAccessAce:IPersistData_Validate", loPrincipal.Name); //Subscription cannot have duplicate access list for user
                 }
                 return false;
             }

@@ -147,7 +147,7 @@ namespace renvevex
                 {
                     int argnum2 = 0;
                     string[] argString2 = new string[argnum2];
-                    modErrorHandling.RaiseError(12297, "CEntityLink:SetLinkFromEntity", argString2);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CEntityLink:SetLinkFromEntity", argString2);
                     return;
                 }
 
@@ -164,7 +164,7 @@ namespace renvevex
             else
             {
                 // A null end is an error, not a way to clear the link.
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
             this.meEditFlag |= EditObjFlags.efIsDirty;
             return;
@@ -192,7 +192,7 @@ namespace renvevex
                 {
                     int argnum1 = 0;
                     string[] argString1 = new string[argnum1];
-                    modErrorHandling.RaiseError(12297, "CEntityLink:SetLinkToEntity", argString1);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CEntityLink:SetLinkToEntity", argString1);
                     return;
                 }
 
@@ -206,7 +206,7 @@ namespace renvevex
             }
             else
             {
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
 
             this.meEditFlag |= EditObjFlags.efIsDirty;
@@ -531,24 +531,24 @@ namespace renvevex
             // Link To Entity is valid ?
             if (this.moLinkTo == null)
             {
-                modErrorHandling.RaiseError(8426, "CEntityLink:IPersistData_Validate", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_LINKTO_ENTITY_NOTSET, "CEntityLink:IPersistData_Validate", new string[] { });
                 return (false);
             }
             if (!moddmsHelper.CheckIfEntityExists((IDB)moPersistCtx, this.moLinkTo.EntityID.ToString(), this.moLinkTo.EntityTypeCode))
             {
-                modErrorHandling.RaiseError(8427, "CEntityLink:IPersistData_Validate", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_LINKTO_ENTITY_DOES_NOT_EXIST, "CEntityLink:IPersistData_Validate", new string[] { });
                 return (false);
             }
 
             // Link From Entity is valid ?
             if (this.moLinkFrom == null)
             {
-                modErrorHandling.RaiseError(8428, "CEntityLink:IPersistData_Validate", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_LINKFROM_ENTITY_NOTSET, "CEntityLink:IPersistData_Validate", new string[] { });
                 return false;
             }
             if (!moddmsHelper.CheckIfEntityExists((IDB)moPersistCtx, this.moLinkFrom.EntityID.ToString(), this.moLinkFrom.EntityTypeCode))
             {
-                modErrorHandling.RaiseError(8429, "CEntityLink:IPersistData_Validate", new string[] { });
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_LINKFROM_ENTITY_DOES_NOT_EXIST, "CEntityLink:IPersistData_Validate", new string[] { });
                 return false;
             }
 

@@ -37,7 +37,7 @@ namespace renvevex
             IPersistData loEntityLink = null;
 
             if (poEntityLink.EntityTypeCode != 16)
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 
             if (poEntityLink is CEntityProxy)
             {
@@ -49,7 +49,7 @@ namespace renvevex
             }
             else
             {
-                throw new Exception(modErrorHandling.GetString(13));
+                throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
             }
 
             loEntityLink.Delete();

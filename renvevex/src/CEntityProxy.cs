@@ -53,7 +53,7 @@ namespace renvevex
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(4191, "GetEntity", new string[] { ((IDB)poDB).Schema.Entities.GetEntityByTypeCode(mlEntityTypeCode).Name });
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_VIEW_RESOURCE, "GetEntity", new string[] { ((IDB)poDB).Schema.Entities.GetEntityByTypeCode(mlEntityTypeCode).Name });
                     return oEntity;
                 }
             }

@@ -103,7 +103,7 @@ namespace renvevex
 			// the adaptor stays not ready.
 			if(moFtpClient.Connect() != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:Mount", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:Mount", moFtpClient.GetErrorText());
 				return;
 			}
 
@@ -127,7 +127,7 @@ namespace renvevex
 				// a zero mode is left untouched.
 				if(moFtpClient.SetTransferMode(FTPClient.FtpTransferMode.tmStream) != SUCCESSFUL)
 				{
-					modErrorHandling.RaiseError(12320, "CFTPAdaptor:Mount", moFtpClient.GetErrorText());
+					modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:Mount", moFtpClient.GetErrorText());
 					return;
 				}
 			}
@@ -139,7 +139,7 @@ namespace renvevex
 				// structure.
 				if (moFtpClient.SetTransferStructure(FTPClient.FtpTransferStructure.tsFile) != SUCCESSFUL)
 				{
-					modErrorHandling.RaiseError(12320, "CFTPAdaptor:Mount", moFtpClient.GetErrorText());
+					modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:Mount", moFtpClient.GetErrorText());
 					return;
 				}
 			}
@@ -170,7 +170,7 @@ namespace renvevex
 			//Close the server connection
 			if(moFtpClient.Close() != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:Unmount", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:Unmount", moFtpClient.GetErrorText());
 				return;
 			}
 		}
@@ -185,7 +185,7 @@ namespace renvevex
 		{
 			if(moFtpClient.MkDir(msRootDirectory + "/" + "ID") != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:CreateManagedFolder", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:CreateManagedFolder", moFtpClient.GetErrorText());
 			}
 
 			string strFilename = FileStoreGUID + ".assoc";
@@ -254,7 +254,7 @@ namespace renvevex
 		{
 			if(moFtpClient.MkDir(msRootDirectory + psFolderPath) != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:CreateFolder", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:CreateFolder", moFtpClient.GetErrorText());
 			}
 			
 			// SUCCESSFUL is returned whether or not MkDir worked; a failure shows only through
@@ -265,7 +265,7 @@ namespace renvevex
 		{
 			if(moFtpClient.DeleteFile(msRootDirectory + psFile) != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:DeleteFile", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:DeleteFile", moFtpClient.GetErrorText());
 			}
 
 			return SUCCESSFUL;
@@ -274,7 +274,7 @@ namespace renvevex
 		{
 			if(moFtpClient.RemoveDir(msRootDirectory + psFolderPath) != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:DeleteFolder", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:DeleteFolder", moFtpClient.GetErrorText());
 			}
 
 			return SUCCESSFUL;
@@ -303,7 +303,7 @@ namespace renvevex
 			// The move is carried out with the client's rename command.
 			if(moFtpClient.RenameFile(msRootDirectory + poSrcFile, msRootDirectory + psDestFile) != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:MoveFile", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:MoveFile", moFtpClient.GetErrorText());
 			}
 
 			return SUCCESSFUL;
@@ -312,7 +312,7 @@ namespace renvevex
 		{
 			if(moFtpClient.RenameFile(msRootDirectory + psSrcFolder, msRootDirectory + psDestFolder) != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:MoveFolder", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:MoveFolder", moFtpClient.GetErrorText());
 			}
 
 			return SUCCESSFUL;
@@ -385,7 +385,7 @@ namespace renvevex
 		{
 			if(moFtpClient.RenameFile(msRootDirectory + psOldName, msRootDirectory + psNewName) != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:RenameFile", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:RenameFile", moFtpClient.GetErrorText());
 			}
 
 			return SUCCESSFUL;
@@ -394,7 +394,7 @@ namespace renvevex
 		{
 			if(moFtpClient.RenameFile(msRootDirectory + psOldName, msRootDirectory + psNewName) != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:RenameFolder", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:RenameFolder", moFtpClient.GetErrorText());
 			}
 
 			return SUCCESSFUL;
@@ -416,7 +416,7 @@ namespace renvevex
 			FTPfileInfo oFileInfo = moFtpClient.GetFileInfo(psRemoteFilePath);
 			if(oFileInfo == null)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:FileToStream", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:FileToStream", moFtpClient.GetErrorText());
 			}
 
 			lFileSize = oFileInfo.Size;
@@ -522,7 +522,7 @@ namespace renvevex
 			if(moFtpClient.ChDir(psDirectoryPath) != SUCCESSFUL)
 			{
 				bSuccess = false;
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:ChDir", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:ChDir", moFtpClient.GetErrorText());
 			}
 			return bSuccess;
 		}
@@ -553,11 +553,11 @@ namespace renvevex
 				{
 					if(peFileAttrib == FileAttribute.Directory)
 					{
-						modErrorHandling.RaiseError(8201, "CheckIfFTPFileExists", psPath);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_SRC_FOLDER_DOES_NOT_EXIST, "CheckIfFTPFileExists", psPath);
 					}
 					else
 					{
-						modErrorHandling.RaiseError(8200, "CheckIfFTPFileExists", psPath);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_FILE_DOES_NOT_EXIST, "CheckIfFTPFileExists", psPath);
 					}
 				}
 			}
@@ -585,7 +585,7 @@ namespace renvevex
 			{
 				if(peErrorMode == ErrorModeEnum.Raise)
 				{
-					modErrorHandling.RaiseError(8201, "CheckIfFTPFileExists", psPath);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_SRC_FOLDER_DOES_NOT_EXIST, "CheckIfFTPFileExists", psPath);
 				}
 			}
 
@@ -619,7 +619,7 @@ namespace renvevex
 
 			if (lResult != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:ReceiveFile", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:ReceiveFile", moFtpClient.GetErrorText());
 			}
 
 			return true;
@@ -643,7 +643,7 @@ namespace renvevex
 
 			if (lResult != SUCCESSFUL)
 			{
-				modErrorHandling.RaiseError(12320, "CFTPAdaptor:SendFile", moFtpClient.GetErrorText());
+				modErrorHandling.RaiseError(modErrorNumbers.FTP_ERROR, "CFTPAdaptor:SendFile", moFtpClient.GetErrorText());
 			}
 
 			return true;

@@ -316,7 +316,7 @@ namespace renvevex
 
             if (oFtpClient.Connect() != SUCCESSFUL)
             {
-                modErrorHandling.RaiseError(8482, "CFTPStorage:StorageLocationExists", oFtpClient.GetErrorText());
+                modErrorHandling.RaiseError(modErrorNumbers.FTP_VALIDATION_ERROR, "CFTPStorage:StorageLocationExists", oFtpClient.GetErrorText());
                 return false;
             }
 
@@ -326,7 +326,7 @@ namespace renvevex
                 // A leading slash is added so the root is tested from the server's top level.
                 if (oFtpClient.DirectoryExists(PATH_SEPERATOR + RootDirectory) != SUCCESSFUL)
                 {
-                    modErrorHandling.RaiseError(8482, "CFTPStorage:StorageLocationExists", oFtpClient.GetErrorText());
+                    modErrorHandling.RaiseError(modErrorNumbers.FTP_VALIDATION_ERROR, "CFTPStorage:StorageLocationExists", oFtpClient.GetErrorText());
                     oFtpClient.Close();
                     return false;
                 }

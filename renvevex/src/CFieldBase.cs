@@ -525,7 +525,7 @@ namespace renvevex
 		{
 			if (meObjectStatus == dmsHelper.ObjectStatus.dmsNotActive || meObjectStatus == dmsHelper.ObjectStatus.dmsDeleted)
 			{
-				modErrorHandling.RaiseError(12297, "CFieldBase:RemoveFromGroup");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CFieldBase:RemoveFromGroup");
 				return false;
 			}
 
@@ -542,7 +542,7 @@ namespace renvevex
 		{
             if (meObjectStatus == dmsHelper.ObjectStatus.dmsNotActive || meObjectStatus == dmsHelper.ObjectStatus.dmsDeleted)
             {
-                modErrorHandling.RaiseError(12297, "CFieldBase:AddToFieldGroup");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CFieldBase:AddToFieldGroup");
             }
 
             CFieldGroupManager oManager = new CFieldGroupManager();
@@ -1107,7 +1107,7 @@ namespace renvevex
 
 				if (bHasError)
 				{
-					modErrorHandling.RaiseError(8206, "CFieldBase:FieldName ");
+					modErrorHandling.RaiseError(modErrorNumbers.FIELD_NAME_INVALID_CHARACTERS_ERR, "CFieldBase:FieldName ");
 					return;
 				}
 
@@ -1473,7 +1473,7 @@ namespace renvevex
 
 			if (string.IsNullOrEmpty(msFieldName))
 			{
-				modErrorHandling.RaiseError(8205, "CFieldBase:IPersistData_Validate ");
+				modErrorHandling.RaiseError(modErrorNumbers.FIELD_NAME_NOT_SET_ERR, "CFieldBase:IPersistData_Validate ");
 				// bHasError is still false at every early return, so each failing check raises its
 				// error and then returns false.
 				return bHasError;
@@ -1481,7 +1481,7 @@ namespace renvevex
 
 			if (msFieldName.Length > FIELD_NAME_LIMIT)
 			{
-				modErrorHandling.RaiseError(8204, "CEntity:IPersistData_Validate", FIELD_NAME_LIMIT.ToString());
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_FIELDNAME_MAX_CHAR_LIMIT, "CEntity:IPersistData_Validate", FIELD_NAME_LIMIT.ToString());
 				return bHasError;
 			}
 
@@ -1494,7 +1494,7 @@ namespace renvevex
                 char ch = msFieldName[i];
                 if (System.Array.IndexOf(invalidFileNameChars, ch) >= 0)
                 {
-                    modErrorHandling.RaiseError(8206, "CFieldBase:IPersistData_Validate ");
+                    modErrorHandling.RaiseError(modErrorNumbers.FIELD_NAME_INVALID_CHARACTERS_ERR, "CFieldBase:IPersistData_Validate ");
                     return bHasError;
                 }
             }
@@ -1516,7 +1516,7 @@ namespace renvevex
 			}
 			if (System.Convert.ToInt32(moPersistCtx.ExecuteScalar(oQry, "0")) > 0)
 			{
-				modErrorHandling.RaiseError(8207, "CFieldBase:IPersistData_Validate ", msFieldName);
+				modErrorHandling.RaiseError(modErrorNumbers.FIELD_NAME_DUPLICATE_ERR, "CFieldBase:IPersistData_Validate ", msFieldName);
 				return bHasError;
 			}
 			return true;
@@ -1532,18 +1532,18 @@ namespace renvevex
 			// deleted. Each refusal raises its own error (8376, 8375, 8460) and changes nothing.
 			if (!mbIsCustomField)
 			{
-				modErrorHandling.RaiseError(8376, "CFieldBase:Delete ", msFieldName);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_SYSTEM_ATTRIBUTE_CANNOT_BE_DELETED, "CFieldBase:Delete ", msFieldName);
 				return;
 			}
 			if (mbIsInherited)
 			{
-				modErrorHandling.RaiseError(8375, "CFieldBase:Delete ", msFieldName);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_INHERITED_ATTRIBUTE_CANNOT_BE_DELETED, "CFieldBase:Delete ", msFieldName);
 				return;
 			}
 
 			if (mbIsPrimaryNameField)
 			{
-				modErrorHandling.RaiseError(8460, "CFieldBase:Delete ", msFieldName);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_PRIMARY_NAME_CANNOT_BE_DELETED, "CFieldBase:Delete ", msFieldName);
 				return;
 			}
 
@@ -1553,7 +1553,7 @@ namespace renvevex
 			{
 				if (!DropField(moPersistCtx))
 				{
-					modErrorHandling.RaiseError(8203, "CFieldBase:Delete ", msFieldName);
+					modErrorHandling.RaiseError(modErrorNumbers.CFIELD_FIELD_COULD_NOT_BE_DELETE, "CFieldBase:Delete ", msFieldName);
 					return;
 				}
 			}
@@ -1636,7 +1636,7 @@ namespace renvevex
 					// stops with 8209, but only when the adaptor is CDBMSAccess.
 					if ((System.Convert.ToInt32(moPersistCtx.ExecuteScalar(oQry, "0")) > 200) && (moPersistCtx.Adaptor().GetType() == typeof(CDBMSAccess)))
 					{
-						modErrorHandling.RaiseError(8209, "CFieldBase:IPersistData_Insert ", System.Convert.ToString(200));
+						modErrorHandling.RaiseError(modErrorNumbers.FIELD_MAX_COUNT_EXCEEDED_ERR, "CFieldBase:IPersistData_Insert ", System.Convert.ToString(200));
 						return;
 					}
 
@@ -1881,12 +1881,12 @@ namespace renvevex
 			// written.
 			if (mbIsInherited)
 			{
-				modErrorHandling.RaiseError(8377, "CFieldBase:Update", msFieldName);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_INHERITED_ATTRIBUTE_CANNOT_BE_MODIFIED, "CFieldBase:Update", msFieldName);
 				return;
 			}
 			if (!mbIsCustomField)
 			{
-				modErrorHandling.RaiseError(8378, "CFieldBase:Update", msFieldName);
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_SYSTEM_ATTRIBUTE_CANNOT_BE_MODIFIED, "CFieldBase:Update", msFieldName);
 				return;
 			}
 			CPassThroughQuery oQry = new CPassThroughQuery();

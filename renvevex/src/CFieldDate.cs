@@ -890,7 +890,7 @@ namespace renvevex
 
 					if (moFieldBase.MaxValueSet && (dDefaultValue > moFieldBase.MaxValue))
 					{
-						modErrorHandling.RaiseError(8218, "CFieldDate:Validate ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_DEFAULTVALUE_EXCEED_MAX_VALUE, "CFieldDate:Validate ");
 						return IPersistData_Validate;
 					}
 
@@ -898,7 +898,7 @@ namespace renvevex
 					// before the lower limit.
 					if (moFieldBase.MinValueSet && (dDefaultValue < moFieldBase.MinValue))
 					{
-						modErrorHandling.RaiseError(8219, "CFieldDate:Validate ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_DEFAULTVALUE_EXCEED_MIN_VALUE, "CFieldDate:Validate ");
 						return IPersistData_Validate;
 					}
 				}

@@ -600,13 +600,13 @@ namespace renvevex
 					dblDefaultDate = double.Parse(moFieldBase.DefaultValue);
 					if ((moFieldBase.MaxValueSet && dblDefaultDate > moFieldBase.MaxValue))
 					{
-						modErrorHandling.RaiseError(8218,"CFieldDateTime:Validate ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_DEFAULTVALUE_EXCEED_MAX_VALUE,"CFieldDateTime:Validate ");
 						return bValidate;
 					}
 
 					if ((moFieldBase.MinValueSet && dblDefaultDate < moFieldBase.MinValue))
 					{
-						modErrorHandling.RaiseError(8219,"CFieldDateTime:Validate ");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_DEFAULTVALUE_EXCEED_MIN_VALUE,"CFieldDateTime:Validate ");
 						return bValidate;
 					}
 				}

@@ -233,7 +233,7 @@ namespace renvevex
 					IPersistData oEnt = (IPersistData) poEntity;
 					if (oEnt.Status == ObjectStatus.OSTAT_NOT_EXIST || oEnt.Status == ObjectStatus.OSTAT_NEW)
 					{
-						modErrorHandling.RaiseError(12297, "CFieldGroup:BindToEntity");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CFieldGroup:BindToEntity");
 						return ;
 					}
 					moBindEntity = poEntity;
@@ -257,12 +257,12 @@ namespace renvevex
 					}
 					else
 					{
-						throw new Exception(modErrorHandling.GetString(13));
+						throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 					}
 				}
 				else
 				{
-					throw new Exception(modErrorHandling.GetString(13));
+					throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 				}
 				
 				// efEntityChanged switches Entity over to the bound object, and efIsDirty lets a
@@ -283,12 +283,12 @@ namespace renvevex
 			int retVal = 0;
 			if (meObjectStatus == ObjectStatus.OSTAT_NEW)
 			{
-				modErrorHandling.RaiseError(12298, "CFieldGroup:LinkField");
+				modErrorHandling.RaiseError(modErrorNumbers.PARENT_OBJECT_NOT_REGISTERED, "CFieldGroup:LinkField");
 				return 0;	
 			}
 			if (poEntity.EntityTypeCode != (int) DMSEntityTypeCodes.ENTITYTYPE_FIELDLIST)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CPassThroughQuery oPTQ = new CPassThroughQuery();
 			oPTQ.SQL = "SELECT FieldGroupLinkID FROM tblFieldGroupLink WHERE FieldListID = " + poEntity.EntityID.ToString() + " AND FieldGroupID = " + miOID.ToString();
@@ -306,18 +306,18 @@ namespace renvevex
 					retVal = Convert.ToInt32(moPersistCtx.ExecuteScalar(oPTQ, 0.ToString()));
 					if (retVal == 0)
 					{
-						modErrorHandling.RaiseError(8202, "CFieldGroup:LinkField");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_DOES_NOT_EXIST, "CFieldGroup:LinkField");
 						return 0;
 					}
 					if (retVal != this.Entity.EntityID)
 					{
-						modErrorHandling.RaiseError(8317, "CFieldGroup:LinkField", this.Entity.EntityIDName);
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_CANNOT_GROUP_FIELD_FROM_ANOTHER_ENTITY, "CFieldGroup:LinkField", this.Entity.EntityIDName);
 						return 0;
 					}
 				}
 				else if (((IPersistData) poEntity).Status == ObjectStatus.OSTAT_NEW)
 				{
-					modErrorHandling.RaiseError(12299, "CFieldGroup:LinkField");
+					modErrorHandling.RaiseError(modErrorNumbers.CHILD_OBJECT_NOT_REGISTERED, "CFieldGroup:LinkField");
 					return 0;
 				}
 
@@ -554,13 +554,13 @@ namespace renvevex
 		{
 			if (string.IsNullOrEmpty(msFieldGroupName))
 			{
-				modErrorHandling.RaiseError(8316, "CFieldGroup:IPersistData_Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_GROUPNAME_NOT_SET, "CFieldGroup:IPersistData_Validate");
 				return false;
 			}
 			// Entity is the bound entity after BindToEntity, otherwise the loaded or set proxy.
 			if (this.Entity == null)
 			{
-				modErrorHandling.RaiseError(8318, "CFieldGroup:IPersistData_Validate");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_FIELDGROUP_NOT_BOUND_TO_ENTITY, "CFieldGroup:IPersistData_Validate");
 				return false;
 			}
 			// The name check runs only after a name change. For a new group miOID is 0, so
@@ -573,7 +573,7 @@ namespace renvevex
 				oPTQ.SQL = " SELECT 1 FROM tblFieldGroup WHERE FieldGroupID <> " + miOID.ToString() + " AND GroupName = " + moPersistCtx.Adaptor().DBStringW(msFieldGroupName,false,255) + " AND EntityID = " + Entity.EntityID.ToString();
 				if (Convert.ToInt32(moPersistCtx.ExecuteScalar(oPTQ, "0")) > 0)
 				{
-					modErrorHandling.RaiseError(8315, "CFieldGroup:IPersistData_Validate", msFieldGroupName);
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_GROUPNAME, "CFieldGroup:IPersistData_Validate", msFieldGroupName);
 					return false;
 				}
 			}

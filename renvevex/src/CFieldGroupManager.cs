@@ -41,7 +41,7 @@ namespace renvevex
 			
 			if (poFieldGroup.EntityTypeCode != (int) DMSEntityTypeCodes.ENTITYTYPE_FIELDGROUP)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			//- if EntityProxy, get the CEntity from the database first
 			if (poFieldGroup is CEntityProxy)
@@ -54,7 +54,7 @@ namespace renvevex
 			}
 			else
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			
 			//- get the ID

@@ -1121,7 +1121,7 @@ namespace renvevex
 				if( miStepValue <= 0)
 				{
 					// A step of 0 or below raises error 8446 with the step value as detail.
-					modErrorHandling.RaiseError(8446, "CFieldInteger:IPersistData_Validate ", miStepValue.ToString());
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_AUTOGENERATE_INCREMENT_VALUE, "CFieldInteger:IPersistData_Validate ", miStepValue.ToString());
 					return validateRet;
 				}
 			}

@@ -982,12 +982,12 @@ public class CFieldSmallText : IField, dmsHelper.IPersistData, IEntity
 
 				if (string.IsNullOrEmpty(szAutoGenMask))
 				{
-					modErrorHandling.RaiseError(8208, "CFieldSmallText:Validate ", moFieldBase.FieldName);
+					modErrorHandling.RaiseError(modErrorNumbers.FIELD_AUTOGENERATE_EDIT_MASK_NOT_SET_ERR, "CFieldSmallText:Validate ", moFieldBase.FieldName);
 					return vSelected;
 				}
 				if (mlStepValue <= 0)
 				{
-					modErrorHandling.RaiseError(8446, "CFieldSmallText:IPersistData_Validate ", mlStepValue.ToString());
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_INVALID_AUTOGENERATE_INCREMENT_VALUE, "CFieldSmallText:IPersistData_Validate ", mlStepValue.ToString());
 					return vSelected;
 				}
 				CValueGenerator poValueGenerator = new CValueGenerator();
@@ -997,7 +997,7 @@ public class CFieldSmallText : IField, dmsHelper.IPersistData, IEntity
 				{
 					if (!poValueGenerator.ValidateValue(szAutoGenMask, msStartValue, ref szMessageValues, false))
 					{
-						modErrorHandling.RaiseError(8213, "CFieldSmallText:IPersistData_Validate");
+						modErrorHandling.RaiseError(modErrorNumbers.FIELD_AUTOGEN_STARTVALUE_MISMATCH_ERR, "CFieldSmallText:IPersistData_Validate");
 						return vSelected;
 					}
 				}
@@ -1007,7 +1007,7 @@ public class CFieldSmallText : IField, dmsHelper.IPersistData, IEntity
 					// than the mask text itself.
 					if (poValueGenerator.GenerateValue(szAutoGenMask, mlStepValue) == szAutoGenMask)
 					{
-						modErrorHandling.RaiseError(8507, "CFieldSmallText:IPersistData_Validate", szAutoGenMask);
+						modErrorHandling.RaiseError(modErrorNumbers.FIELD_AUTOGEN_CONST_STRING_MASK_MARKED_AS_UNIQUE_ERR, "CFieldSmallText:IPersistData_Validate", szAutoGenMask);
 						return vSelected;
 					}
 				}
@@ -1021,7 +1021,7 @@ public class CFieldSmallText : IField, dmsHelper.IPersistData, IEntity
 				{
 					if (moFieldBase.MaxValue > 255d)
 					{
-						modErrorHandling.RaiseError(8445, "CFieldSmallText:IPersistData_Validate ", moFieldBase.FieldName);
+						modErrorHandling.RaiseError(modErrorNumbers.FIELD_SMALLTEXT_MAXVALUE_LIMIT_ERR, "CFieldSmallText:IPersistData_Validate ", moFieldBase.FieldName);
 						return vSelected;
 					}
 				}
@@ -1030,7 +1030,7 @@ public class CFieldSmallText : IField, dmsHelper.IPersistData, IEntity
 				{
 					if ((moFieldBase.MaxValue < moFieldBase.MinValue))
 					{
-						modErrorHandling.RaiseError(8214, "CFieldSmallText:IPersistData_Validate ", moFieldBase.FieldName);
+						modErrorHandling.RaiseError(modErrorNumbers.FIELD_SMALLTEXT_MINMAXVALUE_ERR, "CFieldSmallText:IPersistData_Validate ", moFieldBase.FieldName);
 						return vSelected;
 					}
 				}
@@ -1044,7 +1044,7 @@ public class CFieldSmallText : IField, dmsHelper.IPersistData, IEntity
 					{
 						if ((System.Convert.ToDouble(lStartValLen) > moFieldBase.MaxValue))
 						{
-							modErrorHandling.RaiseError(8215, "CFieldSmallText:IPersistData_Validate ", moFieldBase.FieldName);
+							modErrorHandling.RaiseError(modErrorNumbers.FIELDSMALLTEXT_DEFAULTVALUE_MAXLENGTH_ERR, "CFieldSmallText:IPersistData_Validate ", moFieldBase.FieldName);
 							return vSelected;
 						}
 					}
@@ -1052,7 +1052,7 @@ public class CFieldSmallText : IField, dmsHelper.IPersistData, IEntity
 					{
 						if (lStartValLen < moFieldBase.MinValue)
 						{
-							modErrorHandling.RaiseError(8216, "CFieldSmallText:IPersistData_Validate ", moFieldBase.FieldName);
+							modErrorHandling.RaiseError(modErrorNumbers.FIELDSMALLTEXT_DEFAULTVALUE_MINLENGTH_ERR, "CFieldSmallText:IPersistData_Validate ", moFieldBase.FieldName);
 							return vSelected;
 						}
 					}

@@ -668,7 +668,7 @@ namespace renvevex
         public bool Mount()
         {
             if (meObjectStatus == ObjectStatus.stNone)
-                modErrorHandling.RaiseError(12297, "CFileStore:Mount");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CFileStore:Mount");
 
             if (moFSAdaptor == null)
                 moFSAdaptor = GetFSAdaptor(moStorageLocation);
@@ -707,7 +707,7 @@ namespace renvevex
             CDirectory NewDir = null;
             if (this.IsReadonly)
             {
-                modErrorHandling.RaiseError(8230, "CFileStore:CreateDirectory");
+                modErrorHandling.RaiseError(modErrorNumbers.STORAGE_FOLDER_READONLY_ERR, "CFileStore:CreateDirectory");
                 return NewDir;
             }
 
@@ -748,7 +748,7 @@ namespace renvevex
         {
             if (this.IsReadonly)
             {
-                modErrorHandling.RaiseError(8230, "CFileStore:RenameDirectory");
+                modErrorHandling.RaiseError(modErrorNumbers.STORAGE_FOLDER_READONLY_ERR, "CFileStore:RenameDirectory");
                 return false;
             }
 
@@ -763,7 +763,7 @@ namespace renvevex
         {
             if (this.IsReadonly)
             {
-                modErrorHandling.RaiseError(8230, "CFileStore:RenameFile");
+                modErrorHandling.RaiseError(modErrorNumbers.STORAGE_FOLDER_READONLY_ERR, "CFileStore:RenameFile");
                 return false;
             }
 
@@ -780,7 +780,7 @@ namespace renvevex
 
             if (this.IsReadonly)
             {
-                modErrorHandling.RaiseError(8230, "CFileStore:DeleteFile");
+                modErrorHandling.RaiseError(modErrorNumbers.STORAGE_FOLDER_READONLY_ERR, "CFileStore:DeleteFile");
                 return false;
             }
             moFSAdaptor.DeleteFile(poFile.RelativeFilePath + moStorageLocation.PathSeperator + poFile.FileName);
@@ -791,7 +791,7 @@ namespace renvevex
         {
             if (this.IsReadonly)
             {
-                modErrorHandling.RaiseError(8230, "CFileStore:DeleteDirectory");
+                modErrorHandling.RaiseError(modErrorNumbers.STORAGE_FOLDER_READONLY_ERR, "CFileStore:DeleteDirectory");
                 return false;
             }
 
@@ -828,7 +828,7 @@ namespace renvevex
             // bail if fstore readonly
             if (this.IsReadonly)
             {
-                modErrorHandling.RaiseError(8230, "CFileStore:PutFile");
+                modErrorHandling.RaiseError(modErrorNumbers.STORAGE_FOLDER_READONLY_ERR, "CFileStore:PutFile");
                 return file;
             }
 
@@ -1068,7 +1068,7 @@ namespace renvevex
             if (Convert.ToInt32(moPersistCtx.ExecuteScalar(PTQ, "0")) == 1)
             {
                 moPersistCtx.EndTrans(TransactionEnum.teRollbackTrans);
-                modErrorHandling.RaiseError(8241, "CFileStore:Delete");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_FILESTORE_LINKED_TO_A_FILE, "CFileStore:Delete");
                 return;
             }
 
@@ -1401,13 +1401,13 @@ namespace renvevex
 
             if (moNewStorageLocation == null)
             {
-                modErrorHandling.RaiseError(8236, "CFileStore:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.FILESTORE_STORAGELOCATION_NOTSET, "CFileStore:IPersistData_Validate");
                 return false;
             }
             if ((((meEditFlag & FileStoreObjEditFlags.efNameChanged) == FileStoreObjEditFlags.efNameChanged)) && 
                 String.IsNullOrEmpty(msFileStoreName))
             {
-                modErrorHandling.RaiseError(8237, "CFileStore:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.FILESTORE_NAME_NOT_SET, "CFileStore:IPersistData_Validate");
                 return false;
             }
             // For a saved store whose location changed, an error is raised when the old and new
@@ -1416,14 +1416,14 @@ namespace renvevex
                 //moNewStorageLocation is now the storagelocation obtained from the file store, so check file store for the old one
                 if ((moStorageLocation.IsFeatureSupported(FileStoreFeatureEnum.sfCreateDirectories) != moNewStorageLocation.IsFeatureSupported(FileStoreFeatureEnum.sfCreateDirectories)) ||
                     (moStorageLocation.IsFeatureSupported(FileStoreFeatureEnum.stCreateSubDirectories) != moNewStorageLocation.IsFeatureSupported(FileStoreFeatureEnum.stCreateSubDirectories)))
-                    modErrorHandling.RaiseError(8481, "CFileStore:IPersistData_Validate", moStorageLocation.Path, moNewStorageLocation.Path);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_INCOMPATIBLE_STORAELOCATION, "CFileStore:IPersistData_Validate", moStorageLocation.Path, moNewStorageLocation.Path);
             // A changed root is checked on the device through a temporary adaptor that is
             // unmounted again.
             if ((((meEditFlag & FileStoreObjEditFlags.efRootDirChanged) == FileStoreObjEditFlags.efRootDirChanged)))
             {
                 if (String.IsNullOrEmpty(moNewStorageLocation.Path))
                 {
-                    modErrorHandling.RaiseError(8238, "CFileStore:IPersistData_Validate");
+                    modErrorHandling.RaiseError(modErrorNumbers.FILESTORE_PATH_NOT_SET, "CFileStore:IPersistData_Validate");
                     return false;
                 }
                 //try to mount based on the new location
@@ -1443,7 +1443,7 @@ namespace renvevex
                         if (hdl.IsFolderEmpty("") == 0)
                         {
                             hdl.Unmount();
-                            modErrorHandling.RaiseError(8239, "CFileStore:IPersistData_Validate", moNewStorageLocation.Path);
+                            modErrorHandling.RaiseError(modErrorNumbers.FILESTORE_NOT_EMPTY, "CFileStore:IPersistData_Validate", moNewStorageLocation.Path);
                             return false;
                         }
                     }
@@ -1453,7 +1453,7 @@ namespace renvevex
                         if (hdl.FolderExists(moNewStorageLocation.PathSeperator + "ID") == 0)
                         {
                             hdl.Unmount();
-                            modErrorHandling.RaiseError(8240, "CFileStore:IPersistData_Validate", moNewStorageLocation.Path + moNewStorageLocation.PathSeperator + "ID");
+                            modErrorHandling.RaiseError(modErrorNumbers.ERR_FILESTORE_ID_FOLDER_DOES_NOT_EXIST, "CFileStore:IPersistData_Validate", moNewStorageLocation.Path + moNewStorageLocation.PathSeperator + "ID");
                             return false;
                         }
                         else
@@ -1461,7 +1461,7 @@ namespace renvevex
                             if (hdl.FileExists(moNewStorageLocation.PathSeperator + "ID" + moNewStorageLocation.PathSeperator + this.msFileStoreGUID + ".assoc") == 0)
                             {
                                 hdl.Unmount();
-                                modErrorHandling.RaiseError(8200, "CFileStore:IPersistData_Validate", msFileStoreGUID + ".assoc");
+                                modErrorHandling.RaiseError(modErrorNumbers.ERR_FILE_DOES_NOT_EXIST, "CFileStore:IPersistData_Validate", msFileStoreGUID + ".assoc");
                                 return false;
                             }
                             else
@@ -1469,7 +1469,7 @@ namespace renvevex
                                 if (hdl.FileExists(moNewStorageLocation.PathSeperator + "ID" + moNewStorageLocation.PathSeperator + Convert.ToString(((CDB)moPersistCtx).DBConnector.DBGUID) + ".gxdblink") == 0)
                                 {
                                     hdl.Unmount();
-                                    modErrorHandling.RaiseError(8200, "CFileStore:IPersistData_Validate method", Convert.ToString(((CDB)moPersistCtx).DBConnector.DBGUID) + ".gxdblink");
+                                    modErrorHandling.RaiseError(modErrorNumbers.ERR_FILE_DOES_NOT_EXIST, "CFileStore:IPersistData_Validate method", Convert.ToString(((CDB)moPersistCtx).DBConnector.DBGUID) + ".gxdblink");
                                     return false;
                                 }
                     }
@@ -1478,7 +1478,7 @@ namespace renvevex
                 {
                     //Directory path does not exist
                     hdl.Unmount();
-                    modErrorHandling.RaiseError(8201, "CFileStore:IPersistData_Validate", moNewStorageLocation.Path);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_SRC_FOLDER_DOES_NOT_EXIST, "CFileStore:IPersistData_Validate", moNewStorageLocation.Path);
                     return false;
                 }
                 hdl.Unmount();
@@ -1492,7 +1492,7 @@ namespace renvevex
                 if (mbIsAssociated)
                     if (this.moNewStorageLocation.RelativePath.IndexOf(@".\") + 1 == 0)
                     {
-                        modErrorHandling.RaiseError(8451, "CFileStore:IPersistData_Validate");
+                        modErrorHandling.RaiseError(modErrorNumbers.ERR_ASSOCIATED_FILESTORE_ERROR, "CFileStore:IPersistData_Validate");
                         return false;
                     }
             }

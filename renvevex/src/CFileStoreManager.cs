@@ -78,7 +78,7 @@ namespace renvevex
 					{
 						// Nothing is cached on this path, so each later read runs the query again;
 						// the return that follows yields null.
-						modErrorHandling.RaiseError(8234, "CFileStoreManager:DefaultFileStore");
+						modErrorHandling.RaiseError(modErrorNumbers.ERR_DEFAULT_FILESTORE_NOTSET, "CFileStoreManager:DefaultFileStore");
 						return result;
 					}
 					moCache.Add(cFileStore, "FSMGR_DEFAULT_FS");
@@ -165,7 +165,7 @@ namespace renvevex
 			CFileStore cFileStore2 = (CFileStore)poFile.FileStore.GetEntity(moDB);
 			if (poFilestore.EntityTypeCode != 22)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if (poFilestore is CEntityProxy)
 			{
@@ -216,12 +216,12 @@ namespace renvevex
 			if (cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageFileStore) == BooleanEnum.dbFalse)
 			{
 				modAuditTrail.AuditEvent(moDB, 5028.ToString(), EventGroupEnum.egDelete, 22, poFilestore.EntityID, EventResultEnum.erPermissionDenied);
-				modErrorHandling.RaiseError(4106, "CFileStoreManager:DeleteFileStore");
+				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_FILESTORE, "CFileStoreManager:DeleteFileStore");
 				return result;
 			}
 			if (poFilestore.EntityTypeCode != 22)
 			{
-				throw new Exception(modErrorHandling.GetString(13));
+				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			if (poFilestore is CEntityProxy)
 			{
@@ -252,12 +252,12 @@ namespace renvevex
 			{
 				if (persistData.Status == ObjectStatus.osCreated)
 				{
-					modErrorHandling.RaiseError(4104, "CFileStoreManager:SaveFileStore");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_FILESTORE, "CFileStoreManager:SaveFileStore");
 				}
 				else
 				{
 					modAuditTrail.AuditEvent(moDB, 5027.ToString(), EventGroupEnum.egModify, 22, poFilestore.OID, EventResultEnum.erPermissionDenied);
-					modErrorHandling.RaiseError(4105, "CFileStoreManager:SaveFileStore");
+					modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_FILESTORE, "CFileStoreManager:SaveFileStore");
 				}
 				return result;
 			}

@@ -464,17 +464,17 @@ namespace renvevex
         {
             if (string.IsNullOrEmpty(msTemplateName))
             {
-                modErrorHandling.RaiseError(8349, "CFileTemplate:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TEMPLATE_NAME_NOTSET, "CFileTemplate:IPersistData_Validate");
                 return false;
             }
             if (string.IsNullOrEmpty(msFileType))
             {
-                modErrorHandling.RaiseError(8448, "CFileTemplate:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_TEMPLATE_FILETYPE_NOTSET, "CFileTemplate:IPersistData_Validate");
                 return false;
             }
             if (((meValidateFlag & FTObjValidateFlags.vfValidateImage) == FTObjValidateFlags.vfValidateImage) && (moImage == null))
             {
-                modErrorHandling.RaiseError(8383, "CFileTemplate:IPersistData_Validate");
+                modErrorHandling.RaiseError(modErrorNumbers.ERR_IMAGE_NOTSET, "CFileTemplate:IPersistData_Validate");
                 return false;
             }
             if ((meValidateFlag & FTObjValidateFlags.vfValidateName) == FTObjValidateFlags.vfValidateName)
@@ -487,7 +487,7 @@ namespace renvevex
                     moPersistCtx.Adaptor().DBStringW(msTemplateName,false,255) + " AND FileTemplateID <> " +  mlOID;
                 if (Convert.ToInt32(moPersistCtx.ExecuteScalar(loQuery, "0")) > 0)
                 {
-                    modErrorHandling.RaiseError(8350, "CFileTemplate:IPersistData_Validate", msTemplateName);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_DUPLICATE_TEMPLATE_NAME, "CFileTemplate:IPersistData_Validate", msTemplateName);
                     return false;
                 }
             }
