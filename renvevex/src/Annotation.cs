@@ -1137,7 +1137,7 @@ namespace renvevex
 
          ((dmsHelper.IPersistData)oReturn).Load(oLoadArgument);
 
-         return (CAnnotation)oReturn;
+         return oReturn;
       }
 
       /// <summary>

@@ -195,7 +195,7 @@ namespace renvevex
 				// Matches on the CacheItemID column and returns the first match, or null when
 				// nothing matches or the table is empty.
 				DataRow[] dataRowArray = this.mrsCache.Select(string.Concat("CacheItemID = ", psIndexKey));
-				if (dataRowArray != null && (int)dataRowArray.Length != 0)
+				if (dataRowArray != null && dataRowArray.Length != 0)
 				{
 					CLoadFromDataset cLoadFromDataset = new CLoadFromDataset()
 					{

@@ -117,7 +117,7 @@ namespace renvevex
 
 					//Load using the function
 					oLoadFromArgument = new CLoadFromIEntity();
-					oLoadFromArgument.Entity = (IEntity)poEntity;
+					oLoadFromArgument.Entity = poEntity;
 
 					((ISerializable)moEntity).Deserialize(oLoadFromArgument);
 

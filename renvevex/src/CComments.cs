@@ -80,7 +80,7 @@ namespace renvevex
 				return null;
 			}
 
-			loRow = (DataRow)mrsComments.Rows[piIndexKey];
+			loRow = mrsComments.Rows[piIndexKey];
 			loLoadArgument.Cache = mbCacheObject;
 			CComment commentObject = new CComment();
 			loComment = commentObject; 

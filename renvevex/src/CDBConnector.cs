@@ -484,9 +484,9 @@ namespace renvevex
             }
 
             moPassThroughQuery.SQL = moPassThroughQuery.SQL
-            + "," + ((int)moPersistCtx.UserAuditID).ToString()
-            + "," + ((int)moPersistCtx.UserID).ToString()
-            + "," + ((int)moPersistCtx.PrimaryGroupID).ToString()
+            + "," + moPersistCtx.UserAuditID.ToString()
+            + "," + moPersistCtx.UserID.ToString()
+            + "," + moPersistCtx.PrimaryGroupID.ToString()
             + "," + moPersistCtx.Adaptor().DBBool(InteractiveLogin)
             + "," + moPersistCtx.Adaptor().DBStringW(msDBGUID, false, 255)
             + "," + ((int)AuthenticationMode).ToString();
@@ -600,7 +600,7 @@ namespace renvevex
             var mtModified = modDateTime.UTCNow();
 
             moPassThroughQuery.SQL = " UPDATE tblDBList SET " +
-                                         " ModifiedByUserID = " + ((int)moPersistCtx.UserAuditID).ToString() +
+                                         " ModifiedByUserID = " + moPersistCtx.UserAuditID.ToString() +
                                         " ,ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(mtModified) +
                                         " ,DisplayName = " + moPersistCtx.Adaptor().DBStringW(msDisplayName, false, 255) +
                                         " ,Description = " + moPersistCtx.Adaptor().DBStringW(msDescription, false, 255) +
@@ -1186,7 +1186,7 @@ namespace renvevex
             System.Data.Common.DbConnection loDbConnection = null;
             try
             {
-                loDbConnection = Renrato.Common.AdoFactoryManager.GetFactory(modGeneral.GetFactoryName((DBTypeEnum)DBType)).CreateConnection();
+                loDbConnection = Renrato.Common.AdoFactoryManager.GetFactory(modGeneral.GetFactoryName(DBType)).CreateConnection();
                 loDbConnection.ConnectionString = ((IDBConnector)this).ConnectionString;
                 loDbConnection.Open();
                 loDbConnection.Close();
@@ -1305,7 +1305,7 @@ namespace renvevex
                         if (meObjectStatus == ObjectStatus.NotCreated)
                         {
                             moPTQuery = new CPassThroughQuery();
-                            moPTQuery.SQL = " SELECT DBListID FROM tblDBList WHERE DBGuid = " + (string)(moPersistCtx.Adaptor().DBStringW(moUnregDB.DBGUID, false, 255));
+                            moPTQuery.SQL = " SELECT DBListID FROM tblDBList WHERE DBGuid = " + moPersistCtx.Adaptor().DBStringW(moUnregDB.DBGUID, false, 255);
 
                             // ExecuteScalar is given the default "0", so "no row" converts to 0.
                             // Any non-zero DBListID means another entry already uses this

@@ -50,7 +50,7 @@ namespace renvevex
             if (poArgument is CLoadFromDataset)
             {
                 CLoadFromDataset oArgument = (CLoadFromDataset)poArgument;
-                DataRow dr = ((CLoadFromDataset)oArgument).Fields;
+                DataRow dr = oArgument.Fields;
 
                 this.msDeviceType = Convert.ToString(dr["DeviceType"]);
                 this.msDeviceLabel = Convert.ToString(dr["DeviceLabel"]);

@@ -308,7 +308,7 @@ namespace renvevex
 
             if (mrsDataList != null && mrsDataList.Rows.Count >= miIndex + 1)
             {
-                IPersistData loRow = (IPersistData)moDataItem;
+                IPersistData loRow = moDataItem;
                 moLoadArgument.Fields = mrsDataList.Rows[miIndex];
                 loRow.Load(moLoadArgument);
                 miIndex = miIndex + 1;

@@ -776,7 +776,7 @@ namespace renvevex
          CLoadAttributeInitArgs oInitArg = new CLoadAttributeInitArgs();
          oInitArg.EditMonitor = this.moEditMonitor;
 
-         foreach (IField oAttr in (CFieldList)poArgument.Entity.Attributes)
+         foreach (IField oAttr in poArgument.Entity.Attributes)
          {
             if (!oAttr.IsCustomField)
             {
@@ -871,7 +871,7 @@ namespace renvevex
                   {
                      case DBFieldTypeEnum.ftInteger:
                         dmsHelper.ISerializable intVal = (dmsHelper.ISerializable)new CIntegerValue();
-                        intVal.Deserialize((dmsHelper.IArguments)(dmsHelper.IArguments)oInitArg);
+                        intVal.Deserialize((dmsHelper.IArguments)oInitArg);
                         this.moColumns.AddColumn((IFieldValue)intVal, oAttr.SchemaName);
                         // Integer and text custom fields can also set the primary name key. When
                         // several fields qualify, including the identity field, the one that comes
@@ -895,7 +895,7 @@ namespace renvevex
                         break;
                      case DBFieldTypeEnum.ftTime:
                         dmsHelper.ISerializable tmVal = (dmsHelper.ISerializable)new CTimeValue();
-                        tmVal.Deserialize((dmsHelper.IArguments)(dmsHelper.IArguments)oInitArg);
+                        tmVal.Deserialize((dmsHelper.IArguments)oInitArg);
                         this.moColumns.AddColumn((IFieldValue)tmVal, oAttr.SchemaName);
                         break;
                      case DBFieldTypeEnum.ftDateTime:

@@ -78,7 +78,7 @@ namespace renvevex {
 
 		private void LoadFromDataset(CLoadFromDataset poArgument) {
 			// Fields must hold a System.Data.DataRow, or this cast throws.
-			System.Data.DataRow dr = (System.Data.DataRow) poArgument.Fields;
+			System.Data.DataRow dr = poArgument.Fields;
 			ISerializable oValueEntity = null;
 			CLoadAttributeArgs oLoadArgument = new CLoadAttributeArgs();
 			// LoadColumns must have run first, because mcolCells is only created there. Each
@@ -104,7 +104,7 @@ namespace renvevex {
 			foreach(CColumn oDABColumn in poArgument.ViewColumns) {
 				// DataType is read as a FieldValueTypeEnum. A value matching none of the branches
 				// below leaves oValueEntity null, and the Deserialize call after them then throws.
-				FieldValueTypeEnum oFieldValueType = (FieldValueTypeEnum)oDABColumn.DataType;
+				FieldValueTypeEnum oFieldValueType = oDABColumn.DataType;
 				ISerializable oValueEntity = null;
 				if (oFieldValueType == FieldValueTypeEnum.vtInteger) {
 					oValueEntity =(ISerializable) new CIntegerValue();

@@ -228,7 +228,7 @@ namespace renvevex {
 				}
 				// Setting a new query leaves mbDatasetLoaded unchanged, so a table already loaded
 				// is kept until Load runs again.
-				moQuery = (IQuery)value;
+				moQuery = value;
 			}
 		}
 

@@ -226,7 +226,7 @@ namespace renvevex
                 CColumn loColumnDefinition = ((CLoadViewColumnArgs)poArgument).Column;
                 // The column's position becomes the FieldID, and the alias and column ID become
                 // the name and schema name.
-                moFieldValueBase.FieldID = (int)loColumnDefinition.Position;
+                moFieldValueBase.FieldID = loColumnDefinition.Position;
                 moFieldValueBase.FieldName = loColumnDefinition.Alias;
                 moFieldValueBase.SchemaName = loColumnDefinition.ColumnID;
                 mbMonitorEdit = false;

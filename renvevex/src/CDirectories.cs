@@ -69,7 +69,7 @@ namespace renvevex
 			foLoadArgument.ObjectSpaceID = msObjectSpaceID;
 			foLoadArgument.Fields = oRow;
 			((IPersistData)foDirectory).Load(foLoadArgument);
-			return (CDirectory)foDirectory;
+			return foDirectory;
 		}
 
 		public CDirectory Item(string psIndexKey)

@@ -34,7 +34,7 @@ namespace renvevex
             CLoadAttributeInitArgs loInitArg = new CLoadAttributeInitArgs();
             loInitArg.EditMonitor = moDocBase.EditMonitor;
 
-            foreach (IField loAttr in (CFieldList)poEntity.Attributes)
+            foreach (IField loAttr in poEntity.Attributes)
             {
                 if (!loAttr.IsCustomField || loAttr.IsVirtual)
                 {

@@ -264,7 +264,7 @@ namespace renvevex
 				{	
 					loDB = (CDB) moPersistCtx;
 					loQuery = (CQuery) moQuery;
-					loEntityDef = (CEntity) loDB.Schema.Entities.GetEntityBySchemaName(loQuery.EntityName);
+					loEntityDef = loDB.Schema.Entities.GetEntityBySchemaName(loQuery.EntityName);
 					if (loEntityDef.EntityTypeCode == (int) EntityTypeCodeEnum.GenericDocument)
 					{
 						moDocument = new CDocument();

@@ -838,7 +838,7 @@ namespace renvevex
 
                 ((IPersistData)loObjAccessAce).Load(loLoadArgument);
 
-                return (CEntityAccessAce)loObjAccessAce;
+                return loObjAccessAce;
             }
         }
 
@@ -928,7 +928,7 @@ namespace renvevex
         /// </summary>
         void IObjectRepository.Init(IPersistContext poPersistContext, DependencyTypeEnum peDependencyType, int piReferenceID, bool pbCacheObject, string psObjectSpaceID)
         {
-            moPersistCtx = (IPersistContext)poPersistContext;
+            moPersistCtx = poPersistContext;
             moAce.PersistContext = moPersistCtx;
             meDependencyType = peDependencyType;
             mlReferenceID = piReferenceID;
@@ -989,7 +989,7 @@ namespace renvevex
             }
             else if (mrsAce != null && (mrsAce.Rows.Count >= (miIndex + 1)))
             {
-                IPersistData loAce = (IPersistData)moAce;
+                IPersistData loAce = moAce;
                 moLoadArgument.Fields = mrsAce.Rows[miIndex];
                 loAce.Load(moLoadArgument);
                 ++miIndex;

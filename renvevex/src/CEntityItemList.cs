@@ -120,7 +120,7 @@ namespace renvevex
             if (piIndexKey >= mrsEntityList.Rows.Count)
                 return null;
 
-            int iIndex = (int)piIndexKey;
+            int iIndex = piIndexKey;
             IEntity item = null;
 
             // This retrieval is based on the physical savings point of view
@@ -319,7 +319,7 @@ namespace renvevex
             {
                 //Return the actual item
                 if (this.miIndex == -1) return null;
-                else return (IEntity)this.moEntity;
+                else return this.moEntity;
 
             }
         }
@@ -378,7 +378,7 @@ namespace renvevex
 
         int IEntityIterator.Count
         {
-            get { return (int)this.Count; }
+            get { return this.Count; }
         }
 
         /// <summary>

@@ -44,7 +44,7 @@ namespace renvevex
 
             if ((this.moEntity == null) && (this.mlEntityTypeCode != 0))
             {
-                this.moEntity = moddmsHelper.RetriveEntity((IDB)poDB, mlEntityID.ToString(), mlEntityTypeCode);
+                this.moEntity = moddmsHelper.RetriveEntity(poDB, mlEntityID.ToString(), mlEntityTypeCode);
                 if (this.moEntity != null)
                 {
                     this.msEntityIDName = moEntity.EntityIDName;
@@ -53,7 +53,7 @@ namespace renvevex
                 }
                 else
                 {
-                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_VIEW_RESOURCE, "GetEntity", new string[] { ((IDB)poDB).Schema.Entities.GetEntityByTypeCode(mlEntityTypeCode).Name });
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_VIEW_RESOURCE, "GetEntity", new string[] { poDB.Schema.Entities.GetEntityByTypeCode(mlEntityTypeCode).Name });
                     return oEntity;
                 }
             }

@@ -80,10 +80,10 @@ namespace renvevex
             if (mrsRelationshipMetadata == null)
                 return null;
 
-            if (mrsRelationshipMetadata.Rows.Count < (int)piIndexKey + 1)
+            if (mrsRelationshipMetadata.Rows.Count < piIndexKey + 1)
                 return null;
 
-            System.Data.DataRow rowRelship = mrsRelationshipMetadata.Rows[(int)piIndexKey];
+            System.Data.DataRow rowRelship = mrsRelationshipMetadata.Rows[piIndexKey];
 
             CLoadFromDataset oArgs = new CLoadFromDataset();
             //Create the relship owj
@@ -97,7 +97,7 @@ namespace renvevex
 
             ((IPersistData)relship).Load(oArgs);
 
-            return (CRelationship)relship;
+            return relship;
         }
         /// <summary>
         /// Inserts the key unquoted into a RelationshipId filter and loads only the first match;
@@ -322,7 +322,7 @@ namespace renvevex
             {
                 //Return the actual item
                 if (this.miIndex == -1) return null;
-                else return (CRelationship)this.moObject;
+                else return this.moObject;
 
             }
         }
@@ -338,7 +338,7 @@ namespace renvevex
 
             if (mrsRelationshipMetadata != null)
             {
-                if (mrsRelationshipMetadata.Rows.Count >= (int)miIndex + 1)
+                if (mrsRelationshipMetadata.Rows.Count >= miIndex + 1)
                 {
 
                     CRelationship relship = this.moObject;
@@ -346,7 +346,7 @@ namespace renvevex
                     moLoadArgument.Fields = mrsRelationshipMetadata.Rows[miIndex];
                     ((IPersistData)relship).Load(this.moLoadArgument);
 
-                    miIndex = (int)(miIndex + 1);
+                    miIndex = miIndex + 1;
                 }
                 else
                     miIndex = -1;

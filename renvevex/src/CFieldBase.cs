@@ -2157,61 +2157,61 @@ namespace renvevex
 			// ftIdentity, ftInteger, ftLookup, ftOwner, ftCreator, ftEditor and ftEnumerator all
 			// become dftInteger; ftSmallText and ftPicklist become dftText; ftLargeText becomes
 			// dftMemo.
-			if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftIdentity)
+			if (meFieldType == DBFieldTypeEnum.ftIdentity)
 			{
 				oArgs.FieldType = DBMainFieldTypeEnum.dftInteger;
 			}
 			else
 			{
-				if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftLargeText)
+				if (meFieldType == DBFieldTypeEnum.ftLargeText)
 				{
 					oArgs.FieldType = DBMainFieldTypeEnum.dftMemo;
 				}
 				else
 				{
-					if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftSmallText || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftPicklist)
+					if (meFieldType == DBFieldTypeEnum.ftSmallText || meFieldType == DBFieldTypeEnum.ftPicklist)
 					{
 						oArgs.FieldType = DBMainFieldTypeEnum.dftText;
 					}
 					else
 					{
-						if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftInteger || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftLookup || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftOwner || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftCreator || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftEditor || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftEnumerator)
+						if (meFieldType == DBFieldTypeEnum.ftInteger || meFieldType == DBFieldTypeEnum.ftLookup || meFieldType == DBFieldTypeEnum.ftOwner || meFieldType == DBFieldTypeEnum.ftCreator || meFieldType == DBFieldTypeEnum.ftEditor || meFieldType == DBFieldTypeEnum.ftEnumerator)
 						{
 							oArgs.FieldType = DBMainFieldTypeEnum.dftInteger;
 						}
 						else
 						{
-							if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftCurrency)
+							if (meFieldType == DBFieldTypeEnum.ftCurrency)
 							{
 								oArgs.FieldType = DBMainFieldTypeEnum.dftCurrency;
 							}
 							else
 							{
-								if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftDouble)
+								if (meFieldType == DBFieldTypeEnum.ftDouble)
 								{
 									oArgs.FieldType = DBMainFieldTypeEnum.dftDouble;
 								}
 								else
 								{
-									if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftTime)
+									if (meFieldType == DBFieldTypeEnum.ftTime)
 									{
 										oArgs.FieldType = DBMainFieldTypeEnum.dftTime;
 									}
 									else
 									{
-										if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftDate)
+										if (meFieldType == DBFieldTypeEnum.ftDate)
 										{
 											oArgs.FieldType = DBMainFieldTypeEnum.dftDate;
 										}
 										else
 										{
-											if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftDateTime)
+											if (meFieldType == DBFieldTypeEnum.ftDateTime)
 											{
 												oArgs.FieldType = DBMainFieldTypeEnum.dftDateTime;
 											}
 											else
 											{
-												if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftYesNo)
+												if (meFieldType == DBFieldTypeEnum.ftYesNo)
 												{
 													oArgs.FieldType = DBMainFieldTypeEnum.dftYesNo;
 												}
@@ -2252,61 +2252,61 @@ namespace renvevex
 			oArgs.FieldName = msSchemaName;
 			oArgs.FieldSize = plFieldSize;
 
-			if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftIdentity)
+			if (meFieldType == DBFieldTypeEnum.ftIdentity)
 			{
 				oArgs.FieldType = DBMainFieldTypeEnum.dftInteger;
 			}
 			else
 			{
-				if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftLargeText)
+				if (meFieldType == DBFieldTypeEnum.ftLargeText)
 				{
 					oArgs.FieldType = DBMainFieldTypeEnum.dftMemo;
 				}
 				else
 				{
-					if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftSmallText || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftPicklist)
+					if (meFieldType == DBFieldTypeEnum.ftSmallText || meFieldType == DBFieldTypeEnum.ftPicklist)
 					{
 						oArgs.FieldType = DBMainFieldTypeEnum.dftText;
 					}
 					else
 					{
-						if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftInteger || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftLookup || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftOwner || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftCreator || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftEditor || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftEnumerator)
+						if (meFieldType == DBFieldTypeEnum.ftInteger || meFieldType == DBFieldTypeEnum.ftLookup || meFieldType == DBFieldTypeEnum.ftOwner || meFieldType == DBFieldTypeEnum.ftCreator || meFieldType == DBFieldTypeEnum.ftEditor || meFieldType == DBFieldTypeEnum.ftEnumerator)
 						{
 							oArgs.FieldType = DBMainFieldTypeEnum.dftInteger;
 						}
 						else
 						{
-							if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftCurrency)
+							if (meFieldType == DBFieldTypeEnum.ftCurrency)
 							{
 								oArgs.FieldType = DBMainFieldTypeEnum.dftCurrency;
 							}
 							else
 							{
-								if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftDouble)
+								if (meFieldType == DBFieldTypeEnum.ftDouble)
 								{
 									oArgs.FieldType = DBMainFieldTypeEnum.dftDouble;
 								}
 								else
 								{
-									if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftTime)
+									if (meFieldType == DBFieldTypeEnum.ftTime)
 									{
 										oArgs.FieldType = DBMainFieldTypeEnum.dftTime;
 									}
 									else
 									{
-										if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftDate)
+										if (meFieldType == DBFieldTypeEnum.ftDate)
 										{
 											oArgs.FieldType = DBMainFieldTypeEnum.dftDate;
 										}
 										else
 										{
-											if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftDateTime)
+											if (meFieldType == DBFieldTypeEnum.ftDateTime)
 											{
 												oArgs.FieldType = DBMainFieldTypeEnum.dftDateTime;
 											}
 											else
 											{
-												if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftYesNo)
+												if (meFieldType == DBFieldTypeEnum.ftYesNo)
 												{
 													oArgs.FieldType = DBMainFieldTypeEnum.dftYesNo;
 												}
@@ -2347,61 +2347,61 @@ namespace renvevex
 			oArgs.FieldName = msSchemaName;
 			oArgs.FieldSize = -1;
 
-			if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftIdentity)
+			if (meFieldType == DBFieldTypeEnum.ftIdentity)
 			{
 				oArgs.FieldType = DBMainFieldTypeEnum.dftInteger;
 			}
 			else
 			{
-				if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftLargeText)
+				if (meFieldType == DBFieldTypeEnum.ftLargeText)
 				{
 					oArgs.FieldType = DBMainFieldTypeEnum.dftMemo;
 				}
 				else
 				{
-					if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftSmallText || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftPicklist)
+					if (meFieldType == DBFieldTypeEnum.ftSmallText || meFieldType == DBFieldTypeEnum.ftPicklist)
 					{
 						oArgs.FieldType = DBMainFieldTypeEnum.dftText;
 					}
 					else
 					{
-						if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftInteger || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftLookup || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftOwner || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftCreator || ((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftEditor)
+						if (meFieldType == DBFieldTypeEnum.ftInteger || meFieldType == DBFieldTypeEnum.ftLookup || meFieldType == DBFieldTypeEnum.ftOwner || meFieldType == DBFieldTypeEnum.ftCreator || meFieldType == DBFieldTypeEnum.ftEditor)
 						{
 							oArgs.FieldType = DBMainFieldTypeEnum.dftInteger;
 						}
 						else
 						{
-							if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftCurrency)
+							if (meFieldType == DBFieldTypeEnum.ftCurrency)
 							{
 								oArgs.FieldType = DBMainFieldTypeEnum.dftCurrency;
 							}
 							else
 							{
-								if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftDouble)
+								if (meFieldType == DBFieldTypeEnum.ftDouble)
 								{
 									oArgs.FieldType = DBMainFieldTypeEnum.dftDouble;
 								}
 								else
 								{
-									if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftTime)
+									if (meFieldType == DBFieldTypeEnum.ftTime)
 									{
 										oArgs.FieldType = DBMainFieldTypeEnum.dftTime;
 									}
 									else
 									{
-										if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftDate)
+										if (meFieldType == DBFieldTypeEnum.ftDate)
 										{
 											oArgs.FieldType = DBMainFieldTypeEnum.dftDate;
 										}
 										else
 										{
-											if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftDateTime)
+											if (meFieldType == DBFieldTypeEnum.ftDateTime)
 											{
 												oArgs.FieldType = DBMainFieldTypeEnum.dftDateTime;
 											}
 											else
 											{
-												if (((DBFieldTypeEnum)meFieldType) == DBFieldTypeEnum.ftYesNo)
+												if (meFieldType == DBFieldTypeEnum.ftYesNo)
 												{
 													oArgs.FieldType = DBMainFieldTypeEnum.dftYesNo;
 												}

@@ -150,7 +150,7 @@ namespace renvevex
 						// A non-proxy entity is copied into a fresh proxy on every read, so
 						// repeated reads return different proxy instances.
 						CLoadFromIEntity oLoadArg = new CLoadFromIEntity();
-						oLoadArg.Entity = (IEntity) moBindEntity;
+						oLoadArg.Entity = moBindEntity;
 						((ISerializable) oProxy).Deserialize((IArguments) oLoadArg);
 						retEntityProxy = oProxy;
 					}
@@ -208,7 +208,7 @@ namespace renvevex
 						oQuery.Joins.Add(oJoin);
 					}
 					
-					mcolLinkedFields = (CFieldList) oDB.Schema.BulkRetriveAttribute(oQuery);
+					mcolLinkedFields = oDB.Schema.BulkRetriveAttribute(oQuery);
 				}
 				return mcolLinkedFields;
 			}

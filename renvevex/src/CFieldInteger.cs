@@ -118,7 +118,7 @@ namespace renvevex
 			{
 				// Any assignment, including 0, marks the start value both set and changed, so the
 				// next Update with auto-numbering on rewrites LastGeneratedValue and StepValue.
-				miStartValue = (int)value;
+				miStartValue = value;
 				mbStartValueSet = true;
 				mbStartValueChanged = true;
 			}
@@ -154,7 +154,7 @@ namespace renvevex
 				// Setting only the step leaves mbStartValueChanged alone, so Update writes the
 				// step only together with a start value change, while Insert writes it whenever
 				// auto-numbering is on.
-				miStepValue = (int)value;
+				miStepValue = value;
 			}
 		}
 

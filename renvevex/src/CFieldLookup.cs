@@ -50,14 +50,14 @@ namespace renvevex
         public string Description
         {
             get { return this.moFieldBase.Description; }
-            set { this.moFieldBase.Description = (string)value; }
+            set { this.moFieldBase.Description = value; }
         }
 
        
 
         public int AttributeOf
         {
-            get { return (int)this.moFieldBase.AttributeOf; }
+            get { return this.moFieldBase.AttributeOf; }
         }
 
         public PublishStateEnum PublishState
@@ -68,13 +68,13 @@ namespace renvevex
         public bool IsSearchable
         {
             get { return this.moFieldBase.IsSearchable; }
-            set { this.moFieldBase.IsSearchable = (bool)value; }
+            set { this.moFieldBase.IsSearchable = value; }
         }
 
         public bool IsEditable
         {
             get { return this.moFieldBase.IsEditable; }
-            set { this.moFieldBase.IsEditable = (bool)value; }
+            set { this.moFieldBase.IsEditable = value; }
         }
         public bool IsRecommended
         {
@@ -90,7 +90,7 @@ namespace renvevex
 
         public int FieldPosition
         {
-            get { return (int)this.moFieldBase.FieldPosition; }
+            get { return this.moFieldBase.FieldPosition; }
             set { this.moFieldBase.FieldPosition = (short)value; }
         }
 
@@ -102,7 +102,7 @@ namespace renvevex
         public string FieldName
         {
             get { return this.moFieldBase.FieldName; }
-            set { this.moFieldBase.FieldName = (string)value; }
+            set { this.moFieldBase.FieldName = value; }
         }
 
         public DBFieldTypeEnum FieldType
@@ -117,28 +117,28 @@ namespace renvevex
 
         public bool IsCustomField
         {
-            get { return (bool)this.moFieldBase.IsCustomField; }
+            get { return this.moFieldBase.IsCustomField; }
         }
 
         public int EntityID
         {
-            get { return (int)this.moFieldBase.EntityID; }
+            get { return this.moFieldBase.EntityID; }
         }
 
         public bool IsReferencedEntitySet
         {
-            get { return (bool)this.moFieldBase.IsReferencedEntitySet; }
+            get { return this.moFieldBase.IsReferencedEntitySet; }
         }
 
         public bool IsIndexed
         {
-            get { return (bool)this.moFieldBase.IsIndexed; }
-            set { this.moFieldBase.IsIndexed = (bool)value; }
+            get { return this.moFieldBase.IsIndexed; }
+            set { this.moFieldBase.IsIndexed = value; }
         }
 
         public int ReferencedEntityTypeCode
         {
-            get { return (int)this.moFieldBase.ReferencedEntityTypeCode; }
+            get { return this.moFieldBase.ReferencedEntityTypeCode; }
             // Takes effect only while FieldID is 0; once the field has an ID, the assignment is
             // dropped without error. Clearing FieldTypeMask first means that a type code set after
             // LookupTypeMask = lmCustomEntity leaves the mask at 0, so the two ways of choosing a
@@ -148,7 +148,7 @@ namespace renvevex
                 if (this.moFieldBase.FieldID == 0)
                 {
                     this.moFieldBase.FieldTypeMask = 0;
-                    this.moFieldBase.ReferencedEntityTypeCode = (int)value;
+                    this.moFieldBase.ReferencedEntityTypeCode = value;
                 }
             }
         }
@@ -179,7 +179,7 @@ namespace renvevex
 
         public int DisplayMask
         {
-            get { return (int)this.moFieldBase.DisplayMask;}
+            get { return this.moFieldBase.DisplayMask;}
             set { this.moFieldBase.DisplayMask = value; }
         }
 
@@ -199,7 +199,7 @@ namespace renvevex
         
         string IField.EntityName
         {
-            get { return (string)this.moFieldBase.EntityIDName; }
+            get { return this.moFieldBase.EntityIDName; }
         }
 
         
@@ -210,7 +210,7 @@ namespace renvevex
         /// </summary>
         int renvevex.IField.EntityID
         {
-            get { return (int)this.moFieldBase.EntityID; }
+            get { return this.moFieldBase.EntityID; }
         }
 
         CFieldGroups IField.FieldGroups
@@ -220,7 +220,7 @@ namespace renvevex
 
         int renvevex.IField.AttributeOf
         {
-            get { return (int)this.moFieldBase.AttributeOf; }
+            get { return this.moFieldBase.AttributeOf; }
         }
 
         string IField.Description
@@ -230,22 +230,22 @@ namespace renvevex
 
         int IField.DisplayMask
         {
-            get { return (int)this.moFieldBase.DisplayMask; }
+            get { return this.moFieldBase.DisplayMask; }
         }
 
         int renvevex.IField.FieldID
         {
-            get { return (int)this.moFieldBase.FieldID; }
+            get { return this.moFieldBase.FieldID; }
         }
 
         string IField.FieldName
         {
-            get { return (string)this.moFieldBase.FieldName; }
+            get { return this.moFieldBase.FieldName; }
         }
 
         int renvevex.IField.FieldPosition
         {
-            get { return (int)this.moFieldBase.FieldPosition; }
+            get { return this.moFieldBase.FieldPosition; }
         }
 
         DBFieldTypeEnum IField.FieldType
@@ -255,47 +255,47 @@ namespace renvevex
 
         bool IField.IsFulltextSearchEnabled
         {
-            get { return (bool)this.moFieldBase.IsFulltextSearchEnabled; }
+            get { return this.moFieldBase.IsFulltextSearchEnabled; }
         }
 
         bool IField.IsEditable
         {
-            get { return (bool)this.moFieldBase.IsEditable; }
+            get { return this.moFieldBase.IsEditable; }
         }
 
         bool IField.IsIndexed
         {
-            get { return (bool)this.moFieldBase.IsIndexed; }
+            get { return this.moFieldBase.IsIndexed; }
         }
 
         bool IField.IsInherited
         {
-            get { return (bool)this.moFieldBase.IsInherited; }
+            get { return this.moFieldBase.IsInherited; }
         }
 
         bool IField.IsPrimaryKey
         {
-            get { return (bool)this.moFieldBase.IsPrimaryKey; }
+            get { return this.moFieldBase.IsPrimaryKey; }
         }
 
         bool IField.IsPrimaryNameKey
         {
-            get { return (bool)this.moFieldBase.IsPrimaryNameKey; }
+            get { return this.moFieldBase.IsPrimaryNameKey; }
         }
 
         bool IField.CanModifyData
         {
-            get { return (bool)this.moFieldBase.CanModifyData; }
+            get { return this.moFieldBase.CanModifyData; }
         }
 
         bool IField.CanEnterData
         {
-            get { return (bool)this.moFieldBase.CanEnterData; }
+            get { return this.moFieldBase.CanEnterData; }
         }
 
         bool IField.CanViewData
         {
-            get { return (bool)this.moFieldBase.CanViewData; }
+            get { return this.moFieldBase.CanViewData; }
         }
 
         renvevex.CEntityProxy IField.SecurityLabel
@@ -305,7 +305,7 @@ namespace renvevex
 
         bool IField.IsRecommended
         {
-            get { return (bool)this.moFieldBase.IsRecommended;}
+            get { return this.moFieldBase.IsRecommended;}
         }
 
         bool IField.IsRequired
@@ -367,7 +367,7 @@ namespace renvevex
         /// </summary>
         int renvevex.IEntity.EntityID
         {
-            get { return (int)this.moFieldBase.FieldID; }
+            get { return this.moFieldBase.FieldID; }
         }
 
         string renvevex.IEntity.EntityIDName
@@ -626,7 +626,7 @@ namespace renvevex
         private void CreateRelationship()
         {
             CDB oCDBCtx = (CDB)this.moPersistCtx;
-            CEntity oRelatedEntity = (CEntity)oCDBCtx.Schema.Entities.GetEntityByTypeCode(this.moFieldBase.ReferencedEntityTypeCode);
+            CEntity oRelatedEntity = oCDBCtx.Schema.Entities.GetEntityByTypeCode(this.moFieldBase.ReferencedEntityTypeCode);
             if (oRelatedEntity == null)
             {
                 return;

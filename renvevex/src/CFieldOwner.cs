@@ -74,7 +74,7 @@ namespace renvevex
         public string Description
         {
             get { return this.moFieldBase.Description; }
-            set { this.moFieldBase.Description = (string)value; }
+            set { this.moFieldBase.Description = value; }
         }
 
         
@@ -84,7 +84,7 @@ namespace renvevex
 
         public int AttributeOf
         {
-            get { return (int)this.moFieldBase.AttributeOf; }
+            get { return this.moFieldBase.AttributeOf; }
         }
 
         public PublishStateEnum PublishState
@@ -95,13 +95,13 @@ namespace renvevex
         public bool IsSearchable
         {
             get { return this.moFieldBase.IsSearchable; }
-            set { this.moFieldBase.IsSearchable = (bool)value; }
+            set { this.moFieldBase.IsSearchable = value; }
         }
 
         public bool IsEditable
         {
             get { return this.moFieldBase.IsEditable; }
-            set { this.moFieldBase.IsEditable = (bool)value; }
+            set { this.moFieldBase.IsEditable = value; }
         }
         public bool IsRecommended
         {
@@ -111,7 +111,7 @@ namespace renvevex
 
         public int FieldPosition
         {
-            get { return (int)this.moFieldBase.FieldPosition; }
+            get { return this.moFieldBase.FieldPosition; }
             set { this.moFieldBase.FieldPosition = (short)value; }
         }
 
@@ -123,7 +123,7 @@ namespace renvevex
         public string FieldName
         {
             get { return this.moFieldBase.FieldName; }
-            set { this.moFieldBase.FieldName = (string)value; }
+            set { this.moFieldBase.FieldName = value; }
         }
 
         public DBFieldTypeEnum FieldType
@@ -138,26 +138,26 @@ namespace renvevex
 
         public bool IsCustomField
         {
-            get { return (bool)this.moFieldBase.IsCustomField; }
+            get { return this.moFieldBase.IsCustomField; }
         }
 
         public int EntityID
         {
-            get { return (int)this.moFieldBase.EntityID; }
+            get { return this.moFieldBase.EntityID; }
         }
 
         
 
         public int DisplayMask
         {
-            get { return (int)this.moFieldBase.DisplayMask;}
+            get { return this.moFieldBase.DisplayMask;}
             set { this.moFieldBase.DisplayMask = value; }
         }
 
         public bool IsIndexed
         {
-            get { return (bool)this.moFieldBase.IsIndexed; }
-            set { this.moFieldBase.IsIndexed = (bool)value; }
+            get { return this.moFieldBase.IsIndexed; }
+            set { this.moFieldBase.IsIndexed = value; }
         }
 
         #endregion
@@ -175,7 +175,7 @@ namespace renvevex
         /// </summary>
         int renvevex.IEntity.EntityID
         {
-            get { return (int)this.moFieldBase.FieldID; }
+            get { return this.moFieldBase.FieldID; }
         }
 
         string renvevex.IEntity.EntityIDName
@@ -210,13 +210,13 @@ namespace renvevex
 
         string IField.EntityName
         {
-            get { return (string)this.moFieldBase.EntityIDName; }
+            get { return this.moFieldBase.EntityIDName; }
         }
 
 
         int renvevex.IField.EntityID
         {
-            get { return (int)this.moFieldBase.EntityID; }
+            get { return this.moFieldBase.EntityID; }
         }
 
         CFieldGroups IField.FieldGroups
@@ -231,32 +231,32 @@ namespace renvevex
 
         bool IField.IsIndexed
         {
-            get { return (bool)this.moFieldBase.IsIndexed; }
+            get { return this.moFieldBase.IsIndexed; }
         }
 
         int renvevex.IField.AttributeOf
         {
-            get { return (int)this.moFieldBase.AttributeOf; }
+            get { return this.moFieldBase.AttributeOf; }
         }
 
         int renvevex.IField.DisplayMask
         {
-            get { return (int)this.moFieldBase.DisplayMask; }
+            get { return this.moFieldBase.DisplayMask; }
         }
 
         int renvevex.IField.FieldID
         {
-            get { return (int)this.moFieldBase.FieldID; }
+            get { return this.moFieldBase.FieldID; }
         }
 
         string renvevex.IField.FieldName
         {
-            get { return (string)this.moFieldBase.FieldName; }
+            get { return this.moFieldBase.FieldName; }
         }
 
         int renvevex.IField.FieldPosition
         {
-            get { return (int)this.moFieldBase.FieldPosition; }
+            get { return this.moFieldBase.FieldPosition; }
         }
 
         DBFieldTypeEnum renvevex.IField.FieldType
@@ -266,42 +266,42 @@ namespace renvevex
 
         bool IField.IsFulltextSearchEnabled
         {
-            get { return (bool)this.moFieldBase.IsFulltextSearchEnabled; }
+            get { return this.moFieldBase.IsFulltextSearchEnabled; }
         }
 
         bool IField.IsEditable
         {
-            get { return (bool)this.moFieldBase.IsEditable; }
+            get { return this.moFieldBase.IsEditable; }
         }
 
         bool IField.IsInherited
         {
-            get { return (bool)this.moFieldBase.IsInherited; }
+            get { return this.moFieldBase.IsInherited; }
         }
 
         bool IField.IsPrimaryKey
         {
-            get { return (bool)this.moFieldBase.IsPrimaryKey; }
+            get { return this.moFieldBase.IsPrimaryKey; }
         }
 
         bool IField.IsPrimaryNameKey
         {
-            get { return (bool)this.moFieldBase.IsPrimaryNameKey; }
+            get { return this.moFieldBase.IsPrimaryNameKey; }
         }
 
         bool IField.CanModifyData
         {
-            get { return (bool)this.moFieldBase.CanModifyData; }
+            get { return this.moFieldBase.CanModifyData; }
         }
 
         bool IField.CanEnterData
         {
-            get { return (bool)this.moFieldBase.CanEnterData; }
+            get { return this.moFieldBase.CanEnterData; }
         }
 
         bool IField.CanViewData
         {
-            get { return (bool)this.moFieldBase.CanViewData; }
+            get { return this.moFieldBase.CanViewData; }
         }
 
         renvevex.CEntityProxy IField.SecurityLabel
@@ -311,7 +311,7 @@ namespace renvevex
 
         bool IField.IsRecommended
         {
-            get { return (bool)this.moFieldBase.IsRecommended; }
+            get { return this.moFieldBase.IsRecommended; }
         }
 
         bool IField.IsRequired

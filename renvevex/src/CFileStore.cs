@@ -841,7 +841,7 @@ namespace renvevex
                 // the active directory is used.
                 foreach (CDirectory dir1 in this.Directories)
                 {
-                    dir = (CDirectory)dir1;
+                    dir = dir1;
                     if (dir.RelativePath == psDstDirectory)
                     {
                         id = dir.OID;

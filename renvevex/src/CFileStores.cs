@@ -91,7 +91,7 @@ namespace renvevex
                 return null;
             if (((mrsFileStore.Rows.Count) < (piIndexKey + 1)))
                 return null;
-            System.Data.DataRow loFields = ((System.Data.DataRow)(mrsFileStore.Rows[piIndexKey]));
+            System.Data.DataRow loFields = mrsFileStore.Rows[piIndexKey];
             CLoadFromDataset loLoadArgument = new CLoadFromDataset();
             CFileStore loTempObj = new CFileStore();
             ((IPersistData)(loTempObj)).PersistContext = moPersistCtx;
@@ -259,7 +259,7 @@ namespace renvevex
             if ((mrsFileStore != null) && (mrsFileStore.Rows.Count >= (miIndex + 1)))
             {
                 moLoadArgument.Fields = mrsFileStore.Rows[miIndex];
-                ((IPersistData)(moFileStore)).Load((IArguments)moLoadArgument);
+                moFileStore.Load((IArguments)moLoadArgument);
                 miIndex++;
             }
             else

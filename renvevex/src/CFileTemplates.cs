@@ -86,7 +86,7 @@ namespace renvevex
                 return null;
             if (((mrsFileTemplate.Rows.Count) < (piIndexKey + 1)))
                 return null;
-            System.Data.DataRow loFields = ((System.Data.DataRow)(mrsFileTemplate.Rows[piIndexKey]));
+            System.Data.DataRow loFields = mrsFileTemplate.Rows[piIndexKey];
             CLoadFromDataset loLoadArgument = new CLoadFromDataset();
             CFileTemplate loTempObj = new CFileTemplate();
             ((IPersistData)(loTempObj)).PersistContext = moPersistCtx;
@@ -95,7 +95,7 @@ namespace renvevex
             loLoadArgument.Fields = loFields;
 
             ((IPersistData)(loTempObj)).Load(loLoadArgument);
-            return (CFileTemplate)loTempObj;
+            return loTempObj;
 		}
 
         /// <summary>
@@ -242,7 +242,7 @@ namespace renvevex
             if ((mrsFileTemplate != null) && (mrsFileTemplate.Rows.Count >= (miIndex + 1)))
             {
                 moLoadArgument.Fields = mrsFileTemplate.Rows[miIndex];
-                ((IPersistData)(moFileTemplate)).Load((IArguments)moLoadArgument);
+                moFileTemplate.Load((IArguments)moLoadArgument);
                 miIndex++;
             }
             else

@@ -101,7 +101,7 @@ namespace renvevex
             loArgument.ObjectSpaceID = msObjectSpaceID;
             loArgument.Fields = drFile;
             ((ISerializable)loFile).Deserialize(loArgument);
-            return (CFile)loFile;
+            return loFile;
         }
 
         /// <summary>
@@ -131,7 +131,7 @@ namespace renvevex
                     ((ISerializable)loFile).Deserialize(loArgument);
                 }
             }
-            return (CFile)loFile;
+            return loFile;
         }
 
         public int Count
