@@ -80,11 +80,11 @@ namespace renvevex
             if (!this.mbDatasetLoaded)
                 this.Load();
             if (this.mrsConnector == null)
-                return (CDBConnector)null;
+                return null;
             // Indexes are zero-based. With 3 rows, indexes 0 to 2 load, and index 3 gives null
             // because 3 < 3 + 1.
             if (this.mrsConnector.Rows.Count < piIndexKey + 1)
-                return (CDBConnector)null;
+                return null;
             DataRow piArgument = this.mrsConnector.Rows[piIndexKey];
             // Each call builds its own connector and load argument, so the returned object is
             // independent of the one shared by enumeration.
@@ -102,7 +102,7 @@ namespace renvevex
         {
             if (!this.mbDatasetLoaded)
                 this.Load();
-            IPersistData piEntity = (IPersistData)null;
+            IPersistData piEntity = null;
             if (this.mrsConnector != null && this.mrsConnector.Rows.Count > 0)
             {
                 // The key is quoted into the Select expression. Only the first matching
@@ -172,7 +172,7 @@ namespace renvevex
             set
             {
                 if (this.moQuery != null)
-                    this.moQuery = (IQuery)null;
+                    this.moQuery = null;
                 this.moQuery = value;
             }
         }
@@ -199,7 +199,7 @@ namespace renvevex
             get
             {
                 if (this.miIndex == -1)
-                    return (object)null;
+                    return null;
                 return (object)this.moConnector;
             }
         }

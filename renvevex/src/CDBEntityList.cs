@@ -81,10 +81,10 @@ namespace renvevex
         {
             if (!this.mbDatasetLoaded)
                 this.Load();
-            IPersistData piEntity = (IPersistData)null;
+            IPersistData piEntity = null;
             if (this.mrsDBEntityList != null && this.mrsDBEntityList.Rows.Count > 0)
             {
-                DataRow[] dataRowArray = (DataRow[])null;
+                DataRow[] dataRowArray = null;
                 // Doubles single quotes for string literals in DataTable.Select, so the value A'B
                 // becomes 'A''B'. The type code and ID branches insert psValue unquoted.
                 string sQuotedValue = psValue == null ? null : psValue.Replace("'", "''");
@@ -141,10 +141,10 @@ namespace renvevex
             if (!this.mbDatasetLoaded)
                 this.Load();
             if (this.mrsDBEntityList == null)
-                return (CEntity)null;
+                return null;
             // Indexes are zero-based; an index equal to or above the row count returns null.
             if (piIndexKey >= this.mrsDBEntityList.Rows.Count)
-                return (CEntity)null;
+                return null;
             DataRow piArgument = this.mrsDBEntityList.Rows[piIndexKey];
             CLoadDBEntitySchema oLoadArgument = new CLoadDBEntitySchema();
             CEntity oEntity = new CEntity();
@@ -160,7 +160,7 @@ namespace renvevex
         {
             if (!this.mbDatasetLoaded)
                 this.Load();
-            IPersistData piEntity = (IPersistData)null;
+            IPersistData piEntity = null;
             if (this.mrsDBEntityList != null && this.mrsDBEntityList.Rows.Count > 0)
             {
                 // Selects by EntityId with the key quoted, so Select converts psIndexKey to the
@@ -187,9 +187,9 @@ namespace renvevex
         /// </summary>
         private bool Load()
         {
-            CPassThroughQuery oPassThroughQuery = (CPassThroughQuery)null;
+            CPassThroughQuery oPassThroughQuery = null;
             if (this.mrsDBEntityList != null)
-                this.mrsDBEntityList = (DataTable)null;
+                this.mrsDBEntityList = null;
             if (this.moQuery == null)
             {
                 oPassThroughQuery = new CPassThroughQuery();
@@ -243,7 +243,7 @@ namespace renvevex
             get
             {
                 if (this.miIndex == -1)
-                    return (object)null;
+                    return null;
                 return (object)this.moDBEntity;
             }
         }
@@ -286,7 +286,7 @@ namespace renvevex
             set
             {
                 if (this.moQuery != null)
-                    this.moQuery = (IQuery)null;
+                    this.moQuery = null;
                 this.moQuery = value;
             }
         }
@@ -297,7 +297,7 @@ namespace renvevex
         /// </summary>
         void IObjectRepository.Init(IPersistContext poPersistContext, DependencyTypeEnum peDependencyType, int piReferenceID, bool pbCacheObject, string psObjectSpaceID)
         {
-            ICacheItem oCacheItem = (ICacheItem)null;
+            ICacheItem oCacheItem = null;
             string key1 = string.Empty;
             string key2 = string.Empty;
             this.moPersistCtx = poPersistContext;
@@ -327,7 +327,7 @@ namespace renvevex
                 oCacheItem.Key = key1;
                 if (Session.Add(oCacheItem) > 0)
                     this.moAttributeCache = (CAttributeCache)(object)oCacheItem;
-                oCacheItem = (ICacheItem)null;
+                oCacheItem = null;
             }
             if (Session.Exist(key2))
                 this.moPrivilegeCache = (CPrivilegeCache)(object)Session.GetCacheItem(key2);
@@ -337,7 +337,7 @@ namespace renvevex
                 oCacheItem.Key = key2;
                 if (Session.Add(oCacheItem) > 0)
                     this.moPrivilegeCache = (CPrivilegeCache)(object)oCacheItem;
-                oCacheItem = (ICacheItem)null;
+                oCacheItem = null;
             }
             ((IPersistData)this.moDBEntity).PersistContext = this.moPersistCtx;
             this.meDependencyType = peDependencyType;

@@ -247,8 +247,8 @@ namespace renvevex
       /// </summary>
       private void InitializeVariables()
       {
-         moLinkedTo = (CEntityLinkList)null;
-         moLinkedFrom = (CEntityLinkList)null;
+         moLinkedTo = null;
+         moLinkedFrom = null;
          this.moEditMonitor.ResetDirtyFlag();
          this.moEditMonitor.ChangeLog.Clear();
          this.mlOID = 0;
@@ -540,7 +540,7 @@ namespace renvevex
       private void DataItemOnHoldDetails(CLoadPutOnHoldArgs poArg)
       {
          this.mbOnHold = true;
-         this.moRecordSeries = (CEntityProxy)null;
+         this.moRecordSeries = null;
          this.meObjectStatus = (dmsHelper.ObjectStatus)3;
       }
 
@@ -551,7 +551,7 @@ namespace renvevex
       private void UnMarkAsVital(CLoadUnmarkAsVitalArgs poArg)
       {
          this.mbIsVital = false;
-         this.moRecordSeries = (CEntityProxy)null;
+         this.moRecordSeries = null;
       }
 
       /// <summary>
@@ -561,7 +561,7 @@ namespace renvevex
       private void MarkAsVital(CLoadMarkAsVitalArgs poArg)
       {
          this.mbIsVital = true;
-         this.moRecordSeries = (CEntityProxy)null;
+         this.moRecordSeries = null;
       }
 
       /// <summary>
@@ -634,11 +634,11 @@ namespace renvevex
          // OwningGroup, ModifiedBy and SecurityLabel read null afterwards.
          if (mbIsSecureEntity == false)
          {
-            moOwner = (CSecurityObjectProxy)null;
-            moOwningGroup = (CSecurityObjectProxy)null;
-            moCreator = (CSecurityObjectProxy)null;
-            moModifiedBy = (CSecurityObjectProxy)null;
-            moSecurityLabel = (CEntityProxy)null;
+            moOwner = null;
+            moOwningGroup = null;
+            moCreator = null;
+            moModifiedBy = null;
+            moSecurityLabel = null;
          }
          else
          {
@@ -682,7 +682,7 @@ namespace renvevex
             }
             else
             {
-               this.moSecurityLabel = (CEntityProxy)null;
+               this.moSecurityLabel = null;
             }
          }
 
@@ -700,7 +700,7 @@ namespace renvevex
          }
          else
          {
-            moRecordSeries = (CEntityProxy)null;
+            moRecordSeries = null;
          }
 
          this.mtCreatedDate = Convert.ToDateTime(row[this.mSysColumnLookup.CreatedDate]);
@@ -731,7 +731,7 @@ namespace renvevex
             {
                if (row[oAttr.SchemaName] == DBNull.Value)
                {
-                  oInitArgs.Value = (object)null;
+                  oInitArgs.Value = null;
                   oSerializable.Deserialize((dmsHelper.IArguments)oInitArgs);
                }
                else
@@ -1848,8 +1848,8 @@ namespace renvevex
 
          this.meObjectStatus = (dmsHelper.ObjectStatus)0;
          this.mlOID = 0;
-         this.moSecurityLabel = (CEntityProxy)null;
-         this.moRecordSeries = (CEntityProxy)null;
+         this.moSecurityLabel = null;
+         this.moRecordSeries = null;
 
          moCreator = null;
          moCreator = new CSecurityObjectProxy();
