@@ -118,7 +118,7 @@ namespace renvevex
 				this.moSecurityPrincipal.ID = Convert.ToInt32(fields["PrincipalID"]);
 				CSecurityObjectProxy name = this.moSecurityPrincipal;
 				object item = fields["PrincipalIDName"];
-				name.Name = Convert.ToString((item != null ? item.ToString() : null) ?? "");
+				name.Name = (item != null ? item.ToString() : null) ?? "";
 				this.moSecurityPrincipal.PrincipalType = (SecurityPrincipalTypeEnum)Convert.ToInt32(fields["PrincipalType"]);
 				this.mlPermissionBitMask = (PermissionEnum)Convert.ToInt32(fields["PermissionBitMask"]);
 			}

@@ -125,7 +125,7 @@ namespace renvevex
             // Adds the current user's view-access condition for documents, built from the user,
             // primary group, OU groups, user groups and the document entity's view access level.
             // An empty condition leaves the query unrestricted by access.
-            string sDocumentAccessCondition = oPersistContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moDB.Session.WhoAmI.UserID), moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), Convert.ToInt32(moDB.Schema.Entities.GetEntityByTypeCode((int)EntityTypeEnum.etDocument).UserPrivileges.GetPrivilegeByGroup(PrivilegeGroupEnum.pView).AccessLevel), 4096, "tblDocument", "DocumentID", (int)EntityTypeEnum.etDocument);
+            string sDocumentAccessCondition = oPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), Convert.ToInt32(moDB.Schema.Entities.GetEntityByTypeCode((int)EntityTypeEnum.etDocument).UserPrivileges.GetPrivilegeByGroup(PrivilegeGroupEnum.pView).AccessLevel), 4096, "tblDocument", "DocumentID", (int)EntityTypeEnum.etDocument);
             if (sDocumentAccessCondition.Length > 0)
             {
                 oQuery.SQL = oQuery.SQL + " AND (" + sDocumentAccessCondition + ")";

@@ -75,7 +75,7 @@ public class CCalloutManager : ICacheItem
 					if (loCallout.DBID <= 0) {
 						loCallout.DBGUID = moMasterDB.DBGUID;
 					} else if (cDBs.Exist(loCallout.DBID.ToString())) {
-						loCallout.DBGUID = Convert.ToString(cDBs.Item(loCallout.DBID.ToString()).DBGUID);
+						loCallout.DBGUID = cDBs.Item(loCallout.DBID.ToString()).DBGUID;
 					} 
 					if (loCallout.DBGUID.Length > 0) {
 						moCallouts.Add(loCallout);

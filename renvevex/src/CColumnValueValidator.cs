@@ -121,12 +121,12 @@ namespace renvevex
                         {
                             oCurField = (CFieldCurrency)poField;
                             oCurValue = (CCurrencyValue)poFieldValue;
-                            if ((oCurField.MaxValueSet == true) && (Convert.ToDouble(oCurValue.Value) > oCurField.MaxValue))
+                            if ((oCurField.MaxValueSet == true) && (oCurValue.Value > oCurField.MaxValue))
                             {
                                 modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_ABOVE_MAX_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Max value", oCurField.MaxValue.ToString(), poField.FieldName });
                                 return false;
                             }
-                            if ((oCurField.MinValueSet == true) && (Convert.ToDouble(oCurValue.Value) < oCurField.MinValue))
+                            if ((oCurField.MinValueSet == true) && (oCurValue.Value < oCurField.MinValue))
                             {
                                 modErrorHandling.RaiseError(modErrorNumbers.DMS_VALUE_BELOW_MIN_ALLOWED_RANGE, "CColumnValueValidator:Validate method", new string[] { "Min value", oCurField.MinValue.ToString(), poField.FieldName });
                                 return false;

@@ -74,7 +74,7 @@ namespace renvevex
 			CAuthorizationManager loAuthManager = new CAuthorizationManager();
 			// The parent's type code is reduced to a base type. This decides below whether
 			// tblDocument or the entity's own table is queried, and which audit event is written.
-			EntityTypeCodeEnum meBaseEntityTypeCode = (EntityTypeCodeEnum) moddmsHelper.GetBaseEntityTypeCode(Convert.ToInt32(loCommentObject.Entity.EntityTypeCode));
+			EntityTypeCodeEnum meBaseEntityTypeCode = (EntityTypeCodeEnum) moddmsHelper.GetBaseEntityTypeCode(loCommentObject.Entity.EntityTypeCode);
 
 			// Deleting is allowed to the comment's author, or to anyone for whom AllowAccess with
 			// pDeleteComments returns nonzero. A refusal is audited as permission denied before
@@ -84,8 +84,8 @@ namespace renvevex
 				
 				if ( meBaseEntityTypeCode == EntityTypeCodeEnum.etDocument || meBaseEntityTypeCode == EntityTypeCodeEnum.etDocType)
 				{
-					modAuditTrail.AuditEvent(moDB,5064.ToString(), EventGroupEnum.egModify,(int)meBaseEntityTypeCode, Convert.ToInt32(loCommentObject.Entity.EntityID), EventResultEnum.erPermissionDenied,"",
-						Convert.ToInt32(loCommentObject.Entity.MajorVersion),Convert.ToInt32(loCommentObject.Entity.MinorVersion));
+					modAuditTrail.AuditEvent(moDB,5064.ToString(), EventGroupEnum.egModify,(int)meBaseEntityTypeCode, loCommentObject.Entity.EntityID, EventResultEnum.erPermissionDenied,"",
+						loCommentObject.Entity.MajorVersion,loCommentObject.Entity.MinorVersion);
 				}
 				else
 				{
@@ -95,7 +95,7 @@ namespace renvevex
 					loEntity = moDB.Schema.Entities.GetEntityByTypeCode(loCommentObject.Entity.EntityTypeCode);
 					if (loEntity.IsAudited)
 					{
-						modAuditTrail.AuditEvent(moDB,loEntity.LogicalName + "_deletecomment", EventGroupEnum.egModify, loEntity.EntityTypeCode, Convert.ToInt32(loCommentObject.Entity.EntityID),EventResultEnum.erPermissionDenied,"",Convert.ToInt32(loCommentObject.Entity.MajorVersion),Convert.ToInt32(loCommentObject.Entity.MinorVersion));
+						modAuditTrail.AuditEvent(moDB,loEntity.LogicalName + "_deletecomment", EventGroupEnum.egModify, loEntity.EntityTypeCode, loCommentObject.Entity.EntityID,EventResultEnum.erPermissionDenied,"",loCommentObject.Entity.MajorVersion,loCommentObject.Entity.MinorVersion);
 					}
 				}
 
@@ -146,7 +146,7 @@ namespace renvevex
 
 				// Table and key column come from the schema entry for the parent's type code, and
 				// StackStatus takes the place of DocState here.
-				loPassThruQuery.SQL = " SELECT StackStatus FROM " + loEntity.SchemaName + "  WHERE " + Convert.ToString(loEntity.Attributes.PrimaryKey.SchemaName)	+ " = " + Convert.ToString(loCommentObject.Entity.EntityID) +
+				loPassThruQuery.SQL = " SELECT StackStatus FROM " + loEntity.SchemaName + "  WHERE " + loEntity.Attributes.PrimaryKey.SchemaName	+ " = " + Convert.ToString(loCommentObject.Entity.EntityID) +
 					" AND OnHold = " + loCtx.Adaptor().DBBool(false);
 				meStatus = (DocumentStateEnum)Convert.ToInt32(loCtx.ExecuteScalar(loPassThruQuery, "0"));
 
@@ -184,15 +184,15 @@ namespace renvevex
 			{
 				if (meBaseEntityTypeCode == EntityTypeCodeEnum.etDocument || meBaseEntityTypeCode == EntityTypeCodeEnum.etDocType)
 				{
-					modAuditTrail.AuditEvent(moDB,5064.ToString(), EventGroupEnum.egDelete,(int)meBaseEntityTypeCode, Convert.ToInt32(loCommentObject.Entity.EntityID), EventResultEnum.erSuccess,"",
-						Convert.ToInt32(loCommentObject.Entity.MajorVersion),Convert.ToInt32(loCommentObject.Entity.MinorVersion));
+					modAuditTrail.AuditEvent(moDB,5064.ToString(), EventGroupEnum.egDelete,(int)meBaseEntityTypeCode, loCommentObject.Entity.EntityID, EventResultEnum.erSuccess,"",
+						loCommentObject.Entity.MajorVersion,loCommentObject.Entity.MinorVersion);
 				}
 				else
 				{
 					loEntity = moDB.Schema.Entities.GetEntityByTypeCode(loCommentObject.Entity.EntityTypeCode);
 					if (loEntity.IsAudited)
 					{
-						modAuditTrail.AuditEvent(moDB,loEntity.LogicalName + "_deletecomment", EventGroupEnum.egModify, loEntity.EntityTypeCode, Convert.ToInt32(loCommentObject.Entity.EntityID),EventResultEnum.erSuccess,"",Convert.ToInt32(loCommentObject.Entity.MajorVersion),Convert.ToInt32(loCommentObject.Entity.MinorVersion));
+						modAuditTrail.AuditEvent(moDB,loEntity.LogicalName + "_deletecomment", EventGroupEnum.egModify, loEntity.EntityTypeCode, loCommentObject.Entity.EntityID,EventResultEnum.erSuccess,"",loCommentObject.Entity.MajorVersion,loCommentObject.Entity.MinorVersion);
 					}
 				}
 				lbDeleted = true;
@@ -213,7 +213,7 @@ namespace renvevex
 
 			IPersistData loComment = (IPersistData) poComment;
 
-			EntityTypeCodeEnum meBaseEntityTypeCode = (EntityTypeCodeEnum) Convert.ToInt32 (moddmsHelper.GetBaseEntityTypeCode(Convert.ToInt32(poComment.Entity.EntityTypeCode))); 
+			EntityTypeCodeEnum meBaseEntityTypeCode = (EntityTypeCodeEnum) moddmsHelper.GetBaseEntityTypeCode(poComment.Entity.EntityTypeCode); 
 			CPassThroughQuery loPassThruQuery = new CPassThroughQuery();
 			IPersistContext loCtx = moDB ;
 
@@ -281,7 +281,7 @@ namespace renvevex
 				// lookup must stay ahead of the insert branch.
 				loEntity = moDB.Schema.Entities.GetEntityByTypeCode(poComment.Entity.EntityTypeCode);
 
-				loPassThruQuery.SQL = " SELECT StackStatus FROM " + loEntity.SchemaName + "  WHERE " + Convert.ToString(loEntity.Attributes.PrimaryKey.SchemaName)	+ " = " + Convert.ToString(poComment.Entity.EntityID) +
+				loPassThruQuery.SQL = " SELECT StackStatus FROM " + loEntity.SchemaName + "  WHERE " + loEntity.Attributes.PrimaryKey.SchemaName	+ " = " + Convert.ToString(poComment.Entity.EntityID) +
 					" AND OnHold = " + loCtx.Adaptor().DBBool(false);
 				meStatus = (DocumentStateEnum)Convert.ToInt32(loCtx.ExecuteScalar(loPassThruQuery, "0"));
 
@@ -348,8 +348,8 @@ namespace renvevex
 				loComment.Insert(true);
 				if (meBaseEntityTypeCode == EntityTypeCodeEnum.etDocument || meBaseEntityTypeCode == EntityTypeCodeEnum.etDocType)
 				{
-					modAuditTrail.AuditEvent(moDB,5062.ToString(), EventGroupEnum.egModify,(int)meBaseEntityTypeCode,Convert.ToInt32(poComment.Entity.EntityID), EventResultEnum.erSuccess,"",
-						Convert.ToInt32(poComment.Entity.MajorVersion),Convert.ToInt32(poComment.Entity.MinorVersion));
+					modAuditTrail.AuditEvent(moDB,5062.ToString(), EventGroupEnum.egModify,(int)meBaseEntityTypeCode,poComment.Entity.EntityID, EventResultEnum.erSuccess,"",
+						poComment.Entity.MajorVersion,poComment.Entity.MinorVersion);
 				}
 				else
 				{
@@ -357,7 +357,7 @@ namespace renvevex
 					{
 						// For audited entities the comment text is stored as the event detail,
 						// while the document add event above passes an empty detail.
-						modAuditTrail.AuditEvent(moDB,loEntity.LogicalName + "_addcomment", EventGroupEnum.egAdd, loEntity.EntityTypeCode, Convert.ToInt32(poComment.Entity.EntityID),EventResultEnum.erSuccess, poComment.Comment ,Convert.ToInt32(poComment.Entity.MajorVersion),Convert.ToInt32(poComment.Entity.MinorVersion));
+						modAuditTrail.AuditEvent(moDB,loEntity.LogicalName + "_addcomment", EventGroupEnum.egAdd, loEntity.EntityTypeCode, poComment.Entity.EntityID,EventResultEnum.erSuccess, poComment.Comment ,poComment.Entity.MajorVersion,poComment.Entity.MinorVersion);
 					}
 				}
 
@@ -375,15 +375,15 @@ namespace renvevex
 
 						if (meBaseEntityTypeCode == EntityTypeCodeEnum.etDocument || meBaseEntityTypeCode == EntityTypeCodeEnum.etDocType)
 						{
-							modAuditTrail.AuditEvent(moDB,5063.ToString(), EventGroupEnum.egModify,(int)meBaseEntityTypeCode, Convert.ToInt32(poComment.Entity.EntityID), EventResultEnum.erSuccess, poComment.Comment,
-								Convert.ToInt32(poComment.Entity.MajorVersion),Convert.ToInt32(poComment.Entity.MinorVersion));
+							modAuditTrail.AuditEvent(moDB,5063.ToString(), EventGroupEnum.egModify,(int)meBaseEntityTypeCode, poComment.Entity.EntityID, EventResultEnum.erSuccess, poComment.Comment,
+								poComment.Entity.MajorVersion,poComment.Entity.MinorVersion);
 						}
 						else
 						{
 							loEntity = moDB.Schema.Entities.GetEntityByTypeCode(poComment.Entity.EntityTypeCode);
 							if (loEntity.IsAudited)
 							{
-								modAuditTrail.AuditEvent(moDB,loEntity.LogicalName + "_modifycomment", EventGroupEnum.egModify, loEntity.EntityTypeCode, Convert.ToInt32(poComment.Entity.EntityID),EventResultEnum.erSuccess, poComment.Comment ,Convert.ToInt32(poComment.Entity.MajorVersion),Convert.ToInt32(poComment.Entity.MinorVersion));
+								modAuditTrail.AuditEvent(moDB,loEntity.LogicalName + "_modifycomment", EventGroupEnum.egModify, loEntity.EntityTypeCode, poComment.Entity.EntityID,EventResultEnum.erSuccess, poComment.Comment ,poComment.Entity.MajorVersion,poComment.Entity.MinorVersion);
 							}
 						}
 					}
@@ -393,15 +393,15 @@ namespace renvevex
 						// then error 4125 is raised and 0 returned.
 						if (meBaseEntityTypeCode == EntityTypeCodeEnum.etDocument || meBaseEntityTypeCode == EntityTypeCodeEnum.etDocType)
 						{
-							modAuditTrail.AuditEvent(moDB,5063.ToString(), EventGroupEnum.egModify,(int)meBaseEntityTypeCode, Convert.ToInt32(poComment.Entity.EntityID), EventResultEnum.erPermissionDenied,"",
-								Convert.ToInt32(poComment.Entity.MajorVersion),Convert.ToInt32(poComment.Entity.MinorVersion));
+							modAuditTrail.AuditEvent(moDB,5063.ToString(), EventGroupEnum.egModify,(int)meBaseEntityTypeCode, poComment.Entity.EntityID, EventResultEnum.erPermissionDenied,"",
+								poComment.Entity.MajorVersion,poComment.Entity.MinorVersion);
 						}
 						else
 						{
 							loEntity = moDB.Schema.Entities.GetEntityByTypeCode(poComment.Entity.EntityTypeCode);
 							if (loEntity.IsAudited)
 							{
-								modAuditTrail.AuditEvent(moDB,loEntity.LogicalName + "_modifycomment", EventGroupEnum.egModify, loEntity.EntityTypeCode, Convert.ToInt32(poComment.Entity.EntityID),EventResultEnum.erPermissionDenied,"",Convert.ToInt32(poComment.Entity.MajorVersion),Convert.ToInt32(poComment.Entity.MinorVersion));
+								modAuditTrail.AuditEvent(moDB,loEntity.LogicalName + "_modifycomment", EventGroupEnum.egModify, loEntity.EntityTypeCode, poComment.Entity.EntityID,EventResultEnum.erPermissionDenied,"",poComment.Entity.MajorVersion,poComment.Entity.MinorVersion);
 							}
 						}
 						modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MODIFY_COMMENT, "CCommentManager:Save");

@@ -53,13 +53,13 @@ namespace renvevex
 				// A DBNull ticket or app name becomes an empty string. AppType, LicenseType,
 				// UserID and both dates must hold values, because Convert throws on DBNull for
 				// them.
-				msOID = Convert.ToString(fields["TicketID"]?.ToString() ?? "");
+				msOID = fields["TicketID"]?.ToString() ?? "";
 				meAppType = (AppTypeEnum)Convert.ToInt32(fields["AppType"]);
 				msMachineName = Convert.ToString(fields["MachineName"]);
 				mtSessionStartOn = Convert.ToDateTime(fields["LogonDateTime"]);
 				mtTokenRenewedOn = Convert.ToDateTime(fields["LastAccessedDateTime"]);
 				meAllotedLicenseType = (LicenseTypeEnum)Convert.ToInt32(fields["LicenseType"]);
-				msAppName = Convert.ToString(fields["AppName"]?.ToString() ?? "");
+				msAppName = fields["AppName"]?.ToString() ?? "";
 				// The user proxy is created once and refilled on later loads. A caller holding
 				// LogonUser therefore sees it change when the same instance is reloaded, as the
 				// CConnectedUsers enumerator does.

@@ -1350,7 +1350,7 @@ namespace renvevex
 				}
 				// The current master GUID is always refreshed from the session, even when the
 				// registry has no associated master.
-				msCurrentMasterDBGuid = Convert.ToString(moSessionCtx.MasterDB.DBGUID);
+				msCurrentMasterDBGuid = moSessionCtx.MasterDB.DBGUID;
 				((IPersistContext)this).EndTrans(TransactionEnum.dbtrCommit);
 			}
 			catch (Exception ex)

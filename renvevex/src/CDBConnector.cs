@@ -1500,7 +1500,7 @@ namespace renvevex
                 CMasterDB moMasterDB = (CMasterDB)moPersistCtx;
                 DBLocation = Convert.ToString(moDataRow["DBLocation"] ?? string.Empty);
 
-                DBLocation = DBLocation.Replace("..\\", Convert.ToString(moMasterDB.Session.ConfigFolder).ToLower());
+                DBLocation = DBLocation.Replace("..\\", moMasterDB.Session.ConfigFolder.ToLower());
                 DBLocation = DBLocation.Replace(@".\", moMasterDB.RootDataFolder.ToLower());
 
                 // Puts back the raw column text as the relative location after the setter calls

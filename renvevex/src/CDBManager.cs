@@ -232,7 +232,7 @@ namespace renvevex
 
 		// The clause is built from the user ID, primary group, OU and user groups, and the access
 		// level of privilege group 73; an empty clause adds no restriction.
-		sAccessClause = loContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moMasterDB.Session.WhoAmI.UserID), Convert.ToInt32(moMasterDB.Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(moMasterDB.Session.WhoAmI.OUGroups.GetString()), Convert.ToString(moMasterDB.Session.WhoAmI.UserGroups.GetString()), (int)(moEntityMetadata.UserPrivileges.GetPrivilegeByGroup(73).AccessLevel), 131072, "tblDBList", "DBListID", 35);
+		sAccessClause = loContext.Adaptor().AccessCheckCondition(moMasterDB.Session.WhoAmI.UserID, moMasterDB.Session.WhoAmI.PrimaryGroup.ID, moMasterDB.Session.WhoAmI.OUGroups.GetString(), moMasterDB.Session.WhoAmI.UserGroups.GetString(), (int)(moEntityMetadata.UserPrivileges.GetPrivilegeByGroup(73).AccessLevel), 131072, "tblDBList", "DBListID", 35);
 
 
 		// The clause is wrapped in parentheses, so an OR inside it cannot widen the conditions
@@ -286,7 +286,7 @@ namespace renvevex
 
 		// Uses the access level of privilege group 74 and the value 262144 where DBPutOnHold uses
 		// 73 and 131072.
-		sAccessClause = loContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moMasterDB.Session.WhoAmI.UserID), Convert.ToInt32(moMasterDB.Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(moMasterDB.Session.WhoAmI.OUGroups.GetString()), Convert.ToString(moMasterDB.Session.WhoAmI.UserGroups.GetString()), (int)(moEntityMetadata.UserPrivileges.GetPrivilegeByGroup(74).AccessLevel), 262144, "tblDBList", "DBListID", 35);
+		sAccessClause = loContext.Adaptor().AccessCheckCondition(moMasterDB.Session.WhoAmI.UserID, moMasterDB.Session.WhoAmI.PrimaryGroup.ID, moMasterDB.Session.WhoAmI.OUGroups.GetString(), moMasterDB.Session.WhoAmI.UserGroups.GetString(), (int)(moEntityMetadata.UserPrivileges.GetPrivilegeByGroup(74).AccessLevel), 262144, "tblDBList", "DBListID", 35);
 
 		if (sAccessClause.Length != 0) {
 			loPassThroughQuery.SQL = loPassThroughQuery.SQL + " AND (" + sAccessClause + ")";

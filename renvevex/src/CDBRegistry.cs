@@ -82,7 +82,7 @@ namespace renvevex
 
             // The audit entry and Refresh happen only when the helper returns nonzero. The method
             // still returns true when the helper returns 0.
-            if (moDBRegistry.SetDBRegistryValueForKey(moDB, peRegKey, psKeyValue, Convert.ToInt32(moDB.Session.WhoAmI.UserID)) != 0)
+            if (moDBRegistry.SetDBRegistryValueForKey(moDB, peRegKey, psKeyValue, moDB.Session.WhoAmI.UserID) != 0)
             {
 
                 modAuditTrail.AuditEvent(moDB,

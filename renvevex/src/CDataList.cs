@@ -181,7 +181,7 @@ namespace renvevex
 				}
 				miDataListTypeCode = oEntity.EntityTypeCode;
 				moDataItem = moDataMgr.CreateDataListItem(miDataListTypeCode);
-                msPrimaryKey = Convert.ToString(oEntity.Attributes.PrimaryKey.SchemaName);
+                msPrimaryKey = oEntity.Attributes.PrimaryKey.SchemaName;
                 oEntity = null;
 				oPersistDB = null;
 				moDataItem.PersistContext = moPersistCtx;
@@ -350,7 +350,7 @@ namespace renvevex
                 CEntity oEntity = (moQuery is CPassThroughQuery) ? oPersistDB.Schema.Entities.GetEntityByTypeCode(moQuery.EntityTypeCode) : oPersistDB.Schema.Entities.GetEntityBySchemaName(((CQuery)moQuery).EntityName);
                 miDataListTypeCode = oEntity.EntityTypeCode;
                 moDataItem = moDataMgr.CreateDataListItem(miDataListTypeCode);
-                msPrimaryKey = Convert.ToString(oEntity.Attributes.PrimaryKey.SchemaName);
+                msPrimaryKey = oEntity.Attributes.PrimaryKey.SchemaName;
                 moDataItem.PersistContext = moPersistCtx;
             }
             DataSet loSet = new DataSet();

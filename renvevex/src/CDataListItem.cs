@@ -1196,7 +1196,7 @@ namespace renvevex
             if (oRelEntity.IsSecured)
             {
                string sAccChk = string.Empty;
-               sAccChk = oAdapt.AccessCheckCondition(Convert.ToInt32(((IDB)moPersistCtx).Session.WhoAmI.UserID), Convert.ToInt32(((IDB)moPersistCtx).Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(((IDB)moPersistCtx).Session.WhoAmI.OUGroups.GetString()), Convert.ToString(((IDB)moPersistCtx).Session.WhoAmI.UserGroups.GetString()), Convert.ToInt32(oRelEntity.UserPrivileges.GetPrivilegeByGroup(39).AccessLevel), 8, oRelEntity.SchemaName, mSysColumnLookup.PrimaryKey, oRelEntity.EntityTypeCode);
+               sAccChk = oAdapt.AccessCheckCondition(((IDB)moPersistCtx).Session.WhoAmI.UserID, ((IDB)moPersistCtx).Session.WhoAmI.PrimaryGroup.ID, ((IDB)moPersistCtx).Session.WhoAmI.OUGroups.GetString(), ((IDB)moPersistCtx).Session.WhoAmI.UserGroups.GetString(), Convert.ToInt32(oRelEntity.UserPrivileges.GetPrivilegeByGroup(39).AccessLevel), 8, oRelEntity.SchemaName, mSysColumnLookup.PrimaryKey, oRelEntity.EntityTypeCode);
                if (sAccChk.Length > 0) { oQuery.SQL = oQuery.SQL + " AND (" + sAccChk + ")"; }
             }
 
@@ -1647,7 +1647,7 @@ namespace renvevex
          // unsecured entity zero rows raises nothing.
          if (oEntity.IsSecured)
          {
-            sAcc = oAdapt.AccessCheckCondition(Convert.ToInt32(DB.Session.WhoAmI.UserID), Convert.ToInt32(DB.Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(DB.Session.WhoAmI.OUGroups.GetString()), Convert.ToString(DB.Session.WhoAmI.UserGroups.GetString()), Convert.ToInt32(oEntity.UserPrivileges.GetPrivilegeByGroup(38).AccessLevel), 4, oEntity.SchemaName, mSysColumnLookup.PrimaryKey, oEntity.EntityTypeCode);
+            sAcc = oAdapt.AccessCheckCondition(DB.Session.WhoAmI.UserID, DB.Session.WhoAmI.PrimaryGroup.ID, DB.Session.WhoAmI.OUGroups.GetString(), DB.Session.WhoAmI.UserGroups.GetString(), Convert.ToInt32(oEntity.UserPrivileges.GetPrivilegeByGroup(38).AccessLevel), 4, oEntity.SchemaName, mSysColumnLookup.PrimaryKey, oEntity.EntityTypeCode);
             if (sAcc.Length > 0) { oQuery.SQL = oQuery.SQL + " AND (" + sAcc + ")"; }
          }
          if (moPersistCtx.ExecuteNonQuery((dmsHelper.IQuery)oQuery) <= 0)

@@ -282,7 +282,7 @@ namespace renvevex
 				}
 				// The after-create callout uses the same key scheme with the second number 10 and
 				// runs only after the insert and the audit entry.
-				if (Convert.ToBoolean(calloutManager.Callouts.IsSubscribed((Convert.ToString(moDB.DBConnector.DBGUID) + "::" + 1 + "_" + 10).ToLower(), entityByTypeCode.EntityTypeCode)))
+				if (calloutManager.Callouts.IsSubscribed((moDB.DBConnector.DBGUID + "::" + 1 + "_" + 10).ToLower(), entityByTypeCode.EntityTypeCode))
 				{
 					calloutManager.Callouts.Item((moDB.DBConnector.DBGUID + "::" + 1 + "_" + 10).ToLower()).AfterCreate(moDB, poDataListItem);
 				}
@@ -310,7 +310,7 @@ namespace renvevex
 				// entry.
 				if (calloutManager.Callouts.IsSubscribed((moDB.DBConnector.DBGUID + "::" + 1 + "_" + 2).ToLower(), entityByTypeCode.EntityTypeCode))
 				{
-					if (calloutManager.Callouts.Item((Convert.ToString(moDB.DBConnector.DBGUID) + "::" + 1 + "_" + 2).ToLower()).BeforeUpdate(moDB, poDataListItem) == null)
+					if (calloutManager.Callouts.Item((moDB.DBConnector.DBGUID + "::" + 1 + "_" + 2).ToLower()).BeforeUpdate(moDB, poDataListItem) == null)
 					{
 						return 0;
 					}
@@ -322,7 +322,7 @@ namespace renvevex
 				}
 				if (calloutManager.Callouts.IsSubscribed((moDB.DBConnector.DBGUID + "::" + 1 + "_" + 12).ToLower(), entityByTypeCode.EntityTypeCode))
 				{
-					calloutManager.Callouts.Item((Convert.ToString(moDB.DBConnector.DBGUID) + "::" + 1 + "_" + 12).ToLower()).AfterUpdate(moDB, poDataListItem);
+					calloutManager.Callouts.Item((moDB.DBConnector.DBGUID + "::" + 1 + "_" + 12).ToLower()).AfterUpdate(moDB, poDataListItem);
 				}
 			}
 			return Convert.ToInt32(iPersistData.ID);
@@ -557,8 +557,8 @@ namespace renvevex
 			// Row-level probe: SELECT 1 for this primary key, narrowed by the condition the
 			// adaptor builds from the user's ID, primary group, OU groups, user groups and the
 			// entity's privilege access level. An empty condition leaves the bare key lookup.
-			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID;
-			text = iPersistContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moDB.Session.WhoAmI.UserID), Convert.ToInt32(moDB.Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(moDB.Session.WhoAmI.OUGroups.GetString()), Convert.ToString(moDB.Session.WhoAmI.UserGroups.GetString()), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(76).AccessLevel, 1048576, entityByTypeCode.SchemaName, Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName), entityByTypeCode.EntityTypeCode);
+			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID;
+			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(76).AccessLevel, 1048576, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
 			if (text.Length > 0)
 			{
 				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
@@ -577,7 +577,7 @@ namespace renvevex
 			}
 			// The guards OnHold = false and IsVital = false mean a held or already vital row is
 			// not touched, and the affected-row count tells the code whether anything changed.
-			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET RecordSeriesID = NULL,IsVital = " + iPersistContext.Adaptor().DBBool(true) + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID.ToString() + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false) + " AND IsVital = " + iPersistContext.Adaptor().DBBool(false);
+			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET RecordSeriesID = NULL,IsVital = " + iPersistContext.Adaptor().DBBool(true) + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID.ToString() + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false) + " AND IsVital = " + iPersistContext.Adaptor().DBBool(false);
 			if (iPersistContext.ExecuteNonQuery(cPassThroughQuery) > 0)
 			{
 				// Documents are cascaded only after the item row changed. Load with
@@ -644,10 +644,10 @@ namespace renvevex
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			dmsHelper.IPersistContext iPersistContext = moDB;
-			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID;
+			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID;
 			// Same row-level probe as the mark path, but built from this entity's privilege access
 			// level for the unmark group.
-			text = iPersistContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moDB.Session.WhoAmI.UserID), Convert.ToInt32(moDB.Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(moDB.Session.WhoAmI.OUGroups.GetString()), Convert.ToString(moDB.Session.WhoAmI.UserGroups.GetString()), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(77).AccessLevel, 2097152, entityByTypeCode.SchemaName, Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName), entityByTypeCode.EntityTypeCode);
+			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(77).AccessLevel, 2097152, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
 			if (text.Length > 0)
 			{
 				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
@@ -663,7 +663,7 @@ namespace renvevex
 			}
 			// Guarded by IsVital = true and OnHold = false, so an item that is not vital, or is
 			// held, changes no rows and reaches the diagnostic branch.
-			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET IsVital = " + iPersistContext.Adaptor().DBBool(false) + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID.ToString() + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false) + " AND IsVital = " + iPersistContext.Adaptor().DBBool(true);
+			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET IsVital = " + iPersistContext.Adaptor().DBBool(false) + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID.ToString() + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false) + " AND IsVital = " + iPersistContext.Adaptor().DBBool(true);
 			if (iPersistContext.ExecuteNonQuery(cPassThroughQuery) > 0)
 			{
 				// Only after the item row changed are the documents unmarked, the success event
@@ -729,8 +729,8 @@ namespace renvevex
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			dmsHelper.IPersistContext iPersistContext = moDB;
-			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID;
-			text = iPersistContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moDB.Session.WhoAmI.UserID), Convert.ToInt32(moDB.Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(moDB.Session.WhoAmI.OUGroups.GetString()), Convert.ToString(moDB.Session.WhoAmI.UserGroups.GetString()), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(78).AccessLevel, 4194304, entityByTypeCode.SchemaName, Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName), entityByTypeCode.EntityTypeCode);
+			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID;
+			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(78).AccessLevel, 4194304, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
 			if (text.Length > 0)
 			{
 				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
@@ -746,7 +746,7 @@ namespace renvevex
 			}
 			// Only rows at StackStatus 1 and not on hold are updated. An item already at 4 matches
 			// no rows and lands in the diagnostic branch.
-			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET StackStatus = " + 4 + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID.ToString() + " AND StackStatus = " + 1 + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false);
+			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET StackStatus = " + 4 + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID.ToString() + " AND StackStatus = " + 1 + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false);
 			if (iPersistContext.ExecuteNonQuery(cPassThroughQuery) > 0)
 			{
 				modRetentionHelper.DataListItemDocumentsMarkAsRecord(iPersistContext, poDataListItem);
@@ -813,8 +813,8 @@ namespace renvevex
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			dmsHelper.IPersistContext iPersistContext = moDB;
-			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID;
-			text = iPersistContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moDB.Session.WhoAmI.UserID), Convert.ToInt32(moDB.Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(moDB.Session.WhoAmI.OUGroups.GetString()), Convert.ToString(moDB.Session.WhoAmI.UserGroups.GetString()), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(75).AccessLevel, 524288, entityByTypeCode.SchemaName, Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName), entityByTypeCode.EntityTypeCode);
+			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID;
+			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(75).AccessLevel, 524288, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
 			if (text.Length > 0)
 			{
 				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
@@ -831,7 +831,7 @@ namespace renvevex
 			// Any one of OnHold, IsVital or MarkForDeletion being true blocks the update. Unlike
 			// the record methods, there is no StackStatus precondition, so an item at status 1 or
 			// 4 can be archived.
-			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET StackStatus = " + 6 + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID.ToString() + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false) + " AND IsVital = " + iPersistContext.Adaptor().DBBool(false) + " AND MarkForDeletion = " + iPersistContext.Adaptor().DBBool(false);
+			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET StackStatus = " + 6 + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID.ToString() + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false) + " AND IsVital = " + iPersistContext.Adaptor().DBBool(false) + " AND MarkForDeletion = " + iPersistContext.Adaptor().DBBool(false);
 			if (iPersistContext.ExecuteNonQuery(cPassThroughQuery) > 0)
 			{
 				modRetentionHelper.DataListItemDocumentsMarkAsArchive(iPersistContext, poDataListItem);
@@ -911,8 +911,8 @@ namespace renvevex
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			dmsHelper.IPersistContext iPersistContext = moDB;
-			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID;
-			text = iPersistContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moDB.Session.WhoAmI.UserID), Convert.ToInt32(moDB.Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(moDB.Session.WhoAmI.OUGroups.GetString()), Convert.ToString(moDB.Session.WhoAmI.UserGroups.GetString()), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(79).AccessLevel, 8388608, entityByTypeCode.SchemaName, Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName), entityByTypeCode.EntityTypeCode);
+			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID;
+			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(79).AccessLevel, 8388608, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
 			if (text.Length > 0)
 			{
 				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
@@ -929,20 +929,20 @@ namespace renvevex
 			// Second probe: a result of "1" means the row has a RecordSeriesID. The flag records
 			// this so that the document cascade and the in-memory reload match the UPDATE that was
 			// chosen.
-			cPassThroughQuery.SQL = " SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID.ToString() + " AND RecordSeriesID IS NOT NULL ";
+			cPassThroughQuery.SQL = " SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID.ToString() + " AND RecordSeriesID IS NOT NULL ";
 			if (iPersistContext.ExecuteScalar(cPassThroughQuery, "0") == "1")
 			{
 				flag = true;
 				// Series branch: a single statement clears RecordSeriesID, sets StackStatus 1 and
 				// sets IsVital true, guarded by StackStatus 4 and not on hold.
-				cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET RecordSeriesID = NULL,StackStatus = " + 1 + ",IsVital = " + iPersistContext.Adaptor().DBBool(true) + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + "  WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID.ToString() + " AND StackStatus = " + 4 + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false);
+				cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET RecordSeriesID = NULL,StackStatus = " + 1 + ",IsVital = " + iPersistContext.Adaptor().DBBool(true) + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + "  WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID.ToString() + " AND StackStatus = " + 4 + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false);
 			}
 			else
 			{
 				flag = false;
 				// Plain branch: only StackStatus goes back to 1, under the same StackStatus 4 and
 				// not-on-hold guard.
-				cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET StackStatus = " + 1 + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + "  WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID.ToString() + " AND StackStatus = " + 4 + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false);
+				cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET StackStatus = " + 1 + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + "  WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID.ToString() + " AND StackStatus = " + 4 + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false);
 			}
 			if (iPersistContext.ExecuteNonQuery(cPassThroughQuery) > 0)
 			{
@@ -1021,10 +1021,10 @@ namespace renvevex
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			dmsHelper.IPersistContext iPersistContext = moDB;
-			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + "  WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + "  = " + poDataListItem.EntityID;
+			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + "  WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + "  = " + poDataListItem.EntityID;
 			// The row-level probe uses the base entity's schema, key column and access level for
 			// the put-on-hold privilege group.
-			str = iPersistContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moDB.Session.WhoAmI.UserID), Convert.ToInt32(moDB.Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(moDB.Session.WhoAmI.OUGroups.GetString()), Convert.ToString(moDB.Session.WhoAmI.UserGroups.GetString()), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(73).AccessLevel, 131072, entityByTypeCode.SchemaName, Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName), entityByTypeCode.EntityTypeCode);
+			str = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(73).AccessLevel, 131072, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
 			if (str.Length > 0)
 			{
 				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + str + ")";
@@ -1040,7 +1040,7 @@ namespace renvevex
 			}
 			// Guarded by OnHold = false, so a repeated call changes no rows. The method still
 			// returns true in that case, with no cascade, no audit entry and no error.
-			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + "  SET RecordSeriesID = NULL,OnHold = " + iPersistContext.Adaptor().DBBool(true) + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID.ToString() + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false);
+			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + "  SET RecordSeriesID = NULL,OnHold = " + iPersistContext.Adaptor().DBBool(true) + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID.ToString() + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false);
 			if (iPersistContext.ExecuteNonQuery(cPassThroughQuery) > 0)
 			{
 				modRetentionHelper.DataListItemDocumentsPutOnHold(iPersistContext, poDataListItem);
@@ -1088,8 +1088,8 @@ namespace renvevex
 			}
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			dmsHelper.IPersistContext iPersistContext = moDB;
-			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + "  WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + "  = " + poDataListItem.EntityID;
-			text = iPersistContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moDB.Session.WhoAmI.UserID), Convert.ToInt32(moDB.Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(moDB.Session.WhoAmI.OUGroups.GetString()), Convert.ToString(moDB.Session.WhoAmI.UserGroups.GetString()), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(74).AccessLevel, 262144, entityByTypeCode.SchemaName, Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName), entityByTypeCode.EntityTypeCode);
+			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + "  WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + "  = " + poDataListItem.EntityID;
+			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(74).AccessLevel, 262144, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
 			if (text.Length > 0)
 			{
 				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
@@ -1105,7 +1105,7 @@ namespace renvevex
 			}
 			// Guarded by OnHold = true, so releasing an item that is not held is a no-op that
 			// still returns true.
-			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + "  SET OnHold = " + iPersistContext.Adaptor().DBBool(false) + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + Convert.ToString(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + "  = " + poDataListItem.EntityID.ToString() + " AND OnHold = " + iPersistContext.Adaptor().DBBool(true);
+			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + "  SET OnHold = " + iPersistContext.Adaptor().DBBool(false) + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + "  = " + poDataListItem.EntityID.ToString() + " AND OnHold = " + iPersistContext.Adaptor().DBBool(true);
 			if (iPersistContext.ExecuteNonQuery(cPassThroughQuery) > 0)
 			{
 				modRetentionHelper.ReleaseDataListItemDocumentsPutOnHold(iPersistContext, poDataListItem);
@@ -1588,7 +1588,7 @@ namespace renvevex
 			// still returns true without an audit entry.
 			if (entityByTypeCode.IsSecured)
 			{
-				text = iPersistContext.Adaptor().AccessCheckCondition(Convert.ToInt32(moDB.Session.WhoAmI.UserID), Convert.ToInt32(moDB.Session.WhoAmI.PrimaryGroup.ID), Convert.ToString(moDB.Session.WhoAmI.OUGroups.GetString()), Convert.ToString(moDB.Session.WhoAmI.UserGroups.GetString()), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(38).AccessLevel, 4, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
+				text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(38).AccessLevel, 4, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
 				if (text.Length > 0)
 				{
 					cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";

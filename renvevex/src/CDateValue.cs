@@ -195,9 +195,9 @@ namespace renvevex
                 CLoadAttributeInitArgs loInitArg = (CLoadAttributeInitArgs)poArgument;
                 IField loFieldMeta = loInitArg.AttributeMetadata;
 
-                moFieldValueBase.FieldID = Convert.ToInt32(loFieldMeta.FieldID);
-                moFieldValueBase.FieldName = Convert.ToString(loFieldMeta.FieldName);
-                moFieldValueBase.SchemaName = Convert.ToString(loFieldMeta.SchemaName);
+                moFieldValueBase.FieldID = loFieldMeta.FieldID;
+                moFieldValueBase.FieldName = loFieldMeta.FieldName;
+                moFieldValueBase.SchemaName = loFieldMeta.SchemaName;
                 // Casts the metadata to CFieldDate; metadata of any other IField type throws
                 // InvalidCastException here.
                 CFieldDate loFldDate = (CFieldDate)loInitArg.AttributeMetadata;

@@ -528,10 +528,10 @@ namespace renvevex
 			DataRow loRow = loLoadArgument.Fields;
 
 			miOID = Convert.ToInt32(loRow["DirectoryID"]);
-			msRelativePath = Convert.ToString(loRow["DirectoryPath"] != null ? loRow["DirectoryPath"].ToString() : "");
+			msRelativePath = loRow["DirectoryPath"] != null ? loRow["DirectoryPath"].ToString() : "";
 			msDirectoryName = Convert.ToString(loRow["DirectoryName"]);
 
-			msRootFolderPath = Convert.ToString(loRow["FileStorePath"] != null ? loRow["FileStorePath"].ToString() : "");
+			msRootFolderPath = loRow["FileStorePath"] != null ? loRow["FileStorePath"].ToString() : "";
 			msAdaptorType = Convert.ToString(loRow["AdaptorType"]);
 
 			if (Convert.ToBoolean(loRow["IsReadonly"]))

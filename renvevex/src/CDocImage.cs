@@ -194,13 +194,13 @@ namespace renvevex
             }
             if (loRow.Table.Columns.Contains("VersionComment"))
             {
-                msVersionComment = Convert.ToString(loRow["VersionComment"]?.ToString() ?? "");
+                msVersionComment = loRow["VersionComment"]?.ToString() ?? "";
             }
             if (loRow.Table.Columns.Contains("VersionCreatorID") && loRow["VersionCreatorID"] != DBNull.Value)
             {
                 moVersionCreator = new CSecurityObjectProxy();
                 moVersionCreator.ID = Convert.ToInt32(loRow["VersionCreatorID"]);
-                moVersionCreator.Name = loRow.Table.Columns.Contains("VersionCreatorIDName") ? Convert.ToString(loRow["VersionCreatorIDName"]?.ToString() ?? "") : string.Empty;
+                moVersionCreator.Name = loRow.Table.Columns.Contains("VersionCreatorIDName") ? (loRow["VersionCreatorIDName"]?.ToString() ?? "") : string.Empty;
                 moVersionCreator.PrincipalType = SecurityPrincipalTypeEnum.AuditUser;
             }
             if (loRow.Table.Columns.Contains("VersionCreatedDate") && loRow["VersionCreatedDate"] != DBNull.Value)

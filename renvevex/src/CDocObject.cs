@@ -577,9 +577,9 @@ namespace renvevex
                     loQuery.MaxRows = -1;
                     // Both sides of the join use the primary-key field names read from the schema,
                     // so the table and column names come from metadata rather than from literals.
-                    CJoinExpression loJoin = moddmsHelper.CreateJoin(loTagEntity.Name, Convert.ToString(loTagEntity.Attributes.PrimaryKey.FieldName), loDocEntity.Name, Convert.ToString(loDocEntity.Attributes.PrimaryKey.FieldName));
+                    CJoinExpression loJoin = moddmsHelper.CreateJoin(loTagEntity.Name, loTagEntity.Attributes.PrimaryKey.FieldName, loDocEntity.Name, loDocEntity.Attributes.PrimaryKey.FieldName);
                     loJoin.Criteria = new ConditionExpression();
-                    loJoin.Criteria.Conditions.Add(moddmsHelper.AddCondition(Convert.ToString(loDocEntity.Attributes.PrimaryKey.SchemaName), ConditionOperatorEnum.dcoEqualto, this.mlOID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftIdentity));
+                    loJoin.Criteria.Conditions.Add(moddmsHelper.AddCondition(loDocEntity.Attributes.PrimaryKey.SchemaName, ConditionOperatorEnum.dcoEqualto, this.mlOID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftIdentity));
                     loQuery.Joins.Add(loJoin);
                     this.mcolTags = loManager.BulkRetrive(loQuery);
                 }
@@ -1392,7 +1392,7 @@ namespace renvevex
                 this.moDocTypeCode.Value = Convert.ToInt32(loRow["DocTypeCode"]);
                 // DBNull.ToString() returns an empty string, so a NULL name column gives an empty
                 // label rather than null.
-                this.moDocTypeCode.Label = Convert.ToString(loRow["DocTypeCodeName"]?.ToString() ?? "");
+                this.moDocTypeCode.Label = loRow["DocTypeCodeName"]?.ToString() ?? "";
             }
             else
             {
@@ -1411,7 +1411,7 @@ namespace renvevex
 
                 loEntity = new CEntityProxy();
                 loEntity.EntityID = Convert.ToInt32(loRow["DraftOf"]);
-                loEntity.EntityIDName = Convert.ToString(loRow["DraftOfName"]?.ToString() ?? "");
+                loEntity.EntityIDName = loRow["DraftOfName"]?.ToString() ?? "";
                 loEntity.EntityTypeCode = (int)EntityTypeCodeEnum.etcDocument;
                 loEntity.EntityTypeCodeName = "";
                 this.moDraftOf = loEntity;
@@ -1430,9 +1430,9 @@ namespace renvevex
                 }
 
                 this.moDataEntity.EntityID = Convert.ToInt32(loRow["ParentDataEntityObjectID"]);
-                this.moDataEntity.EntityIDName = Convert.ToString(loRow["ParentDataEntityObjectIDName"]?.ToString() ?? "");
+                this.moDataEntity.EntityIDName = loRow["ParentDataEntityObjectIDName"]?.ToString() ?? "";
                 this.moDataEntity.EntityTypeCode = Convert.ToInt32(loRow["ParentDataEntityTypeCode"]);
-                this.moDataEntity.EntityTypeCodeName = Convert.ToString(loRow["ParentDataEntityTypeCodeName"]?.ToString() ?? "");
+                this.moDataEntity.EntityTypeCodeName = loRow["ParentDataEntityTypeCodeName"]?.ToString() ?? "";
             }
             else
             {
@@ -1448,18 +1448,18 @@ namespace renvevex
             if (loRow["ModifiedByUserID"] != DBNull.Value)
             {
                 this.moModifiedBy.ID = Convert.ToInt32(loRow["ModifiedByUserID"]);
-                this.moModifiedBy.Name = Convert.ToString(loRow["ModifiedByUserIDName"]?.ToString() ?? "");
+                this.moModifiedBy.Name = loRow["ModifiedByUserIDName"]?.ToString() ?? "";
                 this.moModifiedBy.PrincipalType = SecurityPrincipalTypeEnum.AuditUser;
             }
 
             this.moCreator.ID = Convert.ToInt32(loRow["CreatorId"]);
-            this.moCreator.Name = Convert.ToString(loRow["CreatorIDName"]?.ToString() ?? "");
+            this.moCreator.Name = loRow["CreatorIDName"]?.ToString() ?? "";
             this.moCreator.PrincipalType = SecurityPrincipalTypeEnum.AuditUser;
             this.moOwner.ID = Convert.ToInt32(loRow["OwnerID"]);
-            this.moOwner.Name = Convert.ToString(loRow["OwnerIDName"]?.ToString() ?? "");
+            this.moOwner.Name = loRow["OwnerIDName"]?.ToString() ?? "";
             this.moOwner.PrincipalType = SecurityPrincipalTypeEnum.User;
             this.moOwningGroup.ID = Convert.ToInt32(loRow["OwningGroupID"]);
-            this.moOwningGroup.Name = Convert.ToString(loRow["OwningGroupIDName"]?.ToString() ?? "");
+            this.moOwningGroup.Name = loRow["OwningGroupIDName"]?.ToString() ?? "";
             this.moOwningGroup.PrincipalType = SecurityPrincipalTypeEnum.Group;
             // The existing image is reused; it gets the context before Load, so it can read its
             // own columns from the same argument.
@@ -1472,14 +1472,14 @@ namespace renvevex
             ((IPersistData)loDocImg).PersistContext = this.moPersistCtx;
             ((IPersistData)loDocImg).Load(poArgument);
             this.moDocState.Value = Convert.ToInt32(loRow["DocState"]);
-            this.moDocState.Label = Convert.ToString(loRow["DocStateName"]?.ToString() ?? "");
+            this.moDocState.Label = loRow["DocStateName"]?.ToString() ?? "";
             // Lock holder and lock time come only from a non-null LockHolderUserID; otherwise both
             // are cleared.
             if (loRow["LockHolderUserID"] != DBNull.Value)
             {
                 CSecurityObjectProxy loLockHolder = new CSecurityObjectProxy();
                 loLockHolder.ID = Convert.ToInt32(loRow["LockHolderUserID"]);
-                loLockHolder.Name = Convert.ToString(loRow["LockHolderUserIDName"]?.ToString() ?? "");
+                loLockHolder.Name = loRow["LockHolderUserIDName"]?.ToString() ?? "";
                 loLockHolder.PrincipalType = SecurityPrincipalTypeEnum.User;
                 this.moLockHolder = loLockHolder;
                 this.mtLastLockedOn = Convert.ToDateTime(loRow["LockedOn"]);
@@ -1516,7 +1516,7 @@ namespace renvevex
                 }
 
                 this.moSecurityLabel.EntityID = Convert.ToInt32(loRow["SecurityLabelID"]);
-                this.moSecurityLabel.EntityIDName = Convert.ToString(loRow["SecurityLabelIDName"]?.ToString() ?? "");
+                this.moSecurityLabel.EntityIDName = loRow["SecurityLabelIDName"]?.ToString() ?? "";
                 this.moSecurityLabel.EntityTypeCode = (int)EntityTypeCodeEnum.etcSecurityLabel;
                 this.moSecurityLabel.EntityTypeCodeName = null;
             }
@@ -1533,7 +1533,7 @@ namespace renvevex
                 }
 
                 this.moRecordSeries.EntityID = Convert.ToInt32(loRow["RecordSeriesID"]);
-                this.moRecordSeries.EntityIDName = Convert.ToString(loRow["RecordSeriesIDName"]?.ToString() ?? "");
+                this.moRecordSeries.EntityIDName = loRow["RecordSeriesIDName"]?.ToString() ?? "";
                 this.moRecordSeries.EntityTypeCode = (int)EntityTypeCodeEnum.etcArchiveSeries;
                 this.moRecordSeries.EntityTypeCodeName = null;
             }

@@ -182,9 +182,9 @@ namespace renvevex
 
 				// get attribute metadata info
 				IField loFieldMetaData = loArg.AttributeMetadata;
-				this.moFieldValueBase.FieldID = Convert.ToInt32(loFieldMetaData.FieldID);
-				this.moFieldValueBase.FieldName = Convert.ToString(loFieldMetaData.FieldName);
-				this.moFieldValueBase.SchemaName = Convert.ToString(loFieldMetaData.SchemaName);
+				this.moFieldValueBase.FieldID = loFieldMetaData.FieldID;
+				this.moFieldValueBase.FieldName = loFieldMetaData.FieldName;
+				this.moFieldValueBase.SchemaName = loFieldMetaData.SchemaName;
 
 				// The metadata must be a CFieldDouble; the cast throws an InvalidCastException for
 				// any other field type.

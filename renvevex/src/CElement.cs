@@ -234,9 +234,9 @@ namespace renvevex
 				this.mlOID = Convert.ToInt32(loFields["StringDataID"]);
 				// A null column yields DBNull, whose ToString is empty, so null type names and
 				// labels load as empty strings.
-				this.msEnumTypeName = Convert.ToString(loFields["EnumTypeName"]?.ToString()??"");
+				this.msEnumTypeName = loFields["EnumTypeName"]?.ToString()??"";
 				this.mlValue = Convert.ToInt32(loFields["DataValue"]);
-				this.msLabel = Convert.ToString(loFields["DataLabel"]?.ToString()??"");
+				this.msLabel = loFields["DataLabel"]?.ToString()??"";
 				this.mbDeleted = Convert.ToBoolean(loFields["Deleted"]);
 				this.meObjectStatus = ObjectStatus.osReal;
 			}

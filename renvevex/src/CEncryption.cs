@@ -129,9 +129,9 @@ namespace renvevex
             DataRow loRow = loArg.Fields;
 
             miEncryptionID = Convert.ToInt32(loRow["EncryptionID"]);
-            msEncryptionName = Convert.ToString(loRow["EncryptionName"]?.ToString() ?? "");
+            msEncryptionName = loRow["EncryptionName"]?.ToString() ?? "";
             miEncryptionType = Convert.ToInt32(loRow["EncryptionType"]);
-            msKeyPhrase = modEncryptDecryptDocument.DecryptDocumentPassword(Convert.ToString(loRow["KeyPhrase"]?.ToString() ?? ""));
+            msKeyPhrase = modEncryptDecryptDocument.DecryptDocumentPassword(loRow["KeyPhrase"]?.ToString() ?? "");
             mbIsDefault = Convert.ToBoolean(loRow["IsDefault"]);
 
             meObjectStatus = ObjectStatus.osLoaded;

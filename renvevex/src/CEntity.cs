@@ -1892,12 +1892,12 @@ namespace renvevex
                 // A DBNull value is not null, but DBNull.ToString returns an empty string. So a
                 // database NULL in Alias, Description, CollectionName or the name columns still
                 // ends up as empty text.
-                msAlias = Convert.ToString(loFieldSet["Alias"] == null ? "" : loFieldSet["Alias"].ToString());
-                msDescription = Convert.ToString(loFieldSet["Description"] == null ? "" : loFieldSet["Description"].ToString());
+                msAlias = loFieldSet["Alias"] == null ? "" : loFieldSet["Alias"].ToString();
+                msDescription = loFieldSet["Description"] == null ? "" : loFieldSet["Description"].ToString();
                 meEntityType = (EntityTypeEnum)Convert.ToInt32(loFieldSet["EntityType"]);
                 msSchemaName = Convert.ToString(loFieldSet["SchemaName"]);
                 msLogicalName = Convert.ToString(loFieldSet["LogicalName"]);
-                msCollectionName = Convert.ToString(loFieldSet["CollectionName"] == null ? "" : loFieldSet["CollectionName"].ToString());
+                msCollectionName = loFieldSet["CollectionName"] == null ? "" : loFieldSet["CollectionName"].ToString();
                 mePublishState = (PublishStateEnum)Convert.ToInt32(loFieldSet["PublishState"]);
                 mlEntityTypeCode = Convert.ToInt32(loFieldSet["EntityTypeCode"]);
                 // LinkedTo and InheritsFrom map DBNull to 0. Insert writes a LinkedTo of 0 back as
@@ -1929,7 +1929,7 @@ namespace renvevex
                         moRetentionLabel = new CEntityProxy();
                         moRetentionLabel.EntityTypeCode = (int)DBEntityTypeCodeEnum.etRetentionLabel;
                         moRetentionLabel.EntityID = Convert.ToInt32(loFieldSet["RetentionLabelID"]);
-                        moRetentionLabel.EntityIDName = Convert.ToString(loFieldSet["RetentionLabelIDName"] == null ? "" : loFieldSet["RetentionLabelIDName"].ToString());
+                        moRetentionLabel.EntityIDName = loFieldSet["RetentionLabelIDName"] == null ? "" : loFieldSet["RetentionLabelIDName"].ToString();
                     }
                     else 
                     {
@@ -1941,7 +1941,7 @@ namespace renvevex
                 mtCreatedDate = Convert.ToDateTime(loFieldSet["CreatedDate"]);
                 mtModifiedDate = Convert.ToDateTime(loFieldSet["ModifiedDate"]);
                 moCreator.ID = Convert.ToInt32(loFieldSet["CreatorId"]);
-                moCreator.Name = Convert.ToString(loFieldSet["CreatorIDName"] == null ? "" : loFieldSet["CreatorIDName"].ToString());
+                moCreator.Name = loFieldSet["CreatorIDName"] == null ? "" : loFieldSet["CreatorIDName"].ToString();
                 moCreator.PrincipalType = SecurityPrincipalTypeEnum.User;
                 mbIsIntersect = Convert.ToBoolean(loFieldSet["IsIntersect"]);
                 mbIsCustomEntity = Convert.ToBoolean(loFieldSet["IsCustomEntity"]);

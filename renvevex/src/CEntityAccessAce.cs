@@ -417,12 +417,12 @@ namespace renvevex
 					moModifiedBy.ID = Convert.ToInt32(loResult["ModifiedByUserID"]);
                     // A DBNull name becomes an empty string, because DBNull.ToString returns an
                     // empty string; the ?? only applies to a true null.
-                    moModifiedBy.Name = Convert.ToString(loResult["ModifiedByUserIDName"]?.ToString() ?? "");
+                    moModifiedBy.Name = loResult["ModifiedByUserIDName"]?.ToString() ?? "";
 					moModifiedBy.PrincipalType = SecurityPrincipalTypeEnum.AuditUser;
 				}
 
 				moCreator.ID = Convert.ToInt32(loResult["CreatorId"]);
-                moCreator.Name = Convert.ToString(loResult["CreatorIDName"]?.ToString() ?? "");
+                moCreator.Name = loResult["CreatorIDName"]?.ToString() ?? "";
 				moCreator.PrincipalType = SecurityPrincipalTypeEnum.AuditUser;
                 
                 

@@ -268,7 +268,7 @@ namespace renvevex
                 }
                 else
                 {
-                    oEntity = (IEntity)moClassFactory.CreateObject((IPersistContext)poDB, Convert.ToInt32(poDB.Schema.Entities.GetEntityBySchemaName(oCQuery.EntityName).EntityTypeCode));
+                    oEntity = (IEntity)moClassFactory.CreateObject((IPersistContext)poDB, poDB.Schema.Entities.GetEntityBySchemaName(oCQuery.EntityName).EntityTypeCode);
                 }
             }
 

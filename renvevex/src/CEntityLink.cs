@@ -316,7 +316,7 @@ namespace renvevex
                 this.mlOID = Convert.ToInt32(loRs["EntityLinkID"]);
                 // A NULL name becomes an empty string, because DBNull.ToString returns an empty
                 // string.
-                this.msName = Convert.ToString(loRs["LinkName"]?.ToString() ?? "");
+                this.msName = loRs["LinkName"]?.ToString() ?? "";
                 if (loRs["ListOrder"] != DBNull.Value)
                     this.mlListOrder = Convert.ToInt32(loRs["ListOrder"]);
                 else	// Access database can contain NULLS
@@ -327,9 +327,9 @@ namespace renvevex
                 // The numeric end columns have no NULL handling; Convert.ToInt32 throws
                 // InvalidCastException on DBNull, so they must hold values.
                 this.moLinkTo.EntityID = Convert.ToInt32(loRs["LinkToEntityObjectID"]);
-                this.moLinkTo.EntityIDName = Convert.ToString(loRs["LinkToEntityObjectIDName"]?.ToString() ?? "");
+                this.moLinkTo.EntityIDName = loRs["LinkToEntityObjectIDName"]?.ToString() ?? "";
                 this.moLinkTo.EntityTypeCode = Convert.ToInt32(loRs["LinkToEntityTypeCode"]);
-                this.moLinkTo.EntityTypeCodeName = Convert.ToString(loRs["LinkToEntityTypeCodeName"]?.ToString() ?? "");
+                this.moLinkTo.EntityTypeCodeName = loRs["LinkToEntityTypeCodeName"]?.ToString() ?? "";
                 this.moLinkTo.MajorVersion = Convert.ToInt32(loRs["LinkToMajorVersion"]);
                 this.moLinkTo.MinorVersion = Convert.ToInt32(loRs["LinkToMinorVersion"]);
 
@@ -337,9 +337,9 @@ namespace renvevex
                     this.moLinkFrom = new CEntityProxy();
 
                 this.moLinkFrom.EntityID = Convert.ToInt32(loRs["LinkFromEntityObjectID"]);
-                this.moLinkFrom.EntityIDName = Convert.ToString(loRs["LinkFromEntityObjectIDName"]?.ToString() ?? "");
+                this.moLinkFrom.EntityIDName = loRs["LinkFromEntityObjectIDName"]?.ToString() ?? "";
                 this.moLinkFrom.EntityTypeCode = Convert.ToInt32(loRs["LinkFromEntityTypeCode"]);
-                this.moLinkFrom.EntityTypeCodeName = Convert.ToString(loRs["LinkFromEntityTypeCodeName"]?.ToString() ?? "");
+                this.moLinkFrom.EntityTypeCodeName = loRs["LinkFromEntityTypeCodeName"]?.ToString() ?? "";
                 this.moLinkFrom.MajorVersion = Convert.ToInt32(loRs["LinkFromMajorVersion"]);
                 this.moLinkFrom.MinorVersion = Convert.ToInt32(loRs["LinkFromMinorVersion"]);
 

@@ -238,10 +238,10 @@ namespace renvevex
                 {
                     this.mlEntityTypeCode = Convert.ToInt32(rsEntity["EntityTypeCode"]);
                 }
-                this.msEntityTypeCodeName = Convert.ToString((rsEntity["EntityTypeCodeName"] == null) ? "" : rsEntity["EntityTypeCodeName"].ToString());
+                this.msEntityTypeCodeName = (rsEntity["EntityTypeCodeName"] == null) ? "" : rsEntity["EntityTypeCodeName"].ToString();
                 this.mlEntityID = Convert.ToInt32(rsEntity["EntityObjectID"]);
                 this.moEntity = null;
-                this.msEntityIDName = Convert.ToString((rsEntity["EntityObjectIDName"] == null) ? "" : rsEntity["EntityObjectIDName"].ToString());
+                this.msEntityIDName = (rsEntity["EntityObjectIDName"] == null) ? "" : rsEntity["EntityObjectIDName"].ToString();
             }
             else if (poArgument is CLoadFromIEntity)
             {

@@ -349,8 +349,8 @@ namespace renvevex
                 CLoadFromDataset oArg = (CLoadFromDataset)poArgument;
                 var poDataRow = oArg.Fields;                
 				// A null column becomes an empty string.
-				this.msDeviceType = Convert.ToString(poDataRow["DeviceType"]?.ToString() ?? "");
-				this.msDeviceLabel = Convert.ToString(poDataRow["DeviceLabel"]?.ToString() ?? "");
+				this.msDeviceType = poDataRow["DeviceType"]?.ToString() ?? "";
+				this.msDeviceLabel = poDataRow["DeviceLabel"]?.ToString() ?? "";
 				((IXMLSerializer)this.moProperties).Deserialize(Convert.ToString(poDataRow["PropertyBagXML"]) ?? "");
                 return;
             }

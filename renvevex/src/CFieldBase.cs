@@ -502,7 +502,7 @@ namespace renvevex
                         oJoin.Criteria = new ConditionExpression();
 						// The join condition compares the field entity's primary-key column with
 						// mlOID, so only groups linked to this field can be returned.
-						oJoin.Criteria.Conditions.Add(moddmsHelper.AddCondition(System.Convert.ToString(oFieldEntity.Attributes.PrimaryKey.SchemaName), ConditionOperatorEnum.dcoEqualto, mlOID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftIdentity));
+						oJoin.Criteria.Conditions.Add(moddmsHelper.AddCondition(oFieldEntity.Attributes.PrimaryKey.SchemaName, ConditionOperatorEnum.dcoEqualto, mlOID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftIdentity));
 
 						oQuery.Joins.Add(oJoin);
 					}
@@ -2127,7 +2127,7 @@ namespace renvevex
 				oArgs.ColumnName = msSchemaName;
 				// The full-text calls name the gdxCatalog catalogue, this field's table and
 				// column, and the database name from the connector.
-				oArgs.DBName = System.Convert.ToString(oDB.DBConnector.DBName);
+				oArgs.DBName = oDB.DBConnector.DBName;
 
 				if (mbIsFulltextSearchEnabled)
 				{

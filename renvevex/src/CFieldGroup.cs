@@ -449,7 +449,7 @@ namespace renvevex
 			CLoadFromDataset oArguments = (CLoadFromDataset) poArgument;
 			oRow = oArguments.Fields;
 			this.miOID = Convert.ToInt32(oRow["FieldGroupID"]);
-			this.msFieldGroupName = Convert.ToString((oRow["GroupName"]).ToString());
+			this.msFieldGroupName = (oRow["GroupName"]).ToString();
 			this.miPosition = Convert.ToInt32(oRow["ListOrder"]);
 			if (oRow["EntityID"] != DBNull.Value)
 			{
@@ -460,9 +460,9 @@ namespace renvevex
 					this.moEntity = new CEntityProxy();
 				}
 				this.moEntity.EntityID = Convert.ToInt32(oRow["EntityID"]);
-				this.moEntity.EntityIDName = Convert.ToString((oRow["EntityIDName"]).ToString());
+				this.moEntity.EntityIDName = (oRow["EntityIDName"]).ToString();
 				this.moEntity.EntityTypeCode = (int) DMSEntityTypeCodes.ENTITYTYPE_ENTITY;
-				this.moEntity.EntityTypeCodeName = Convert.ToString((oRow["EntityTypeCodeName"]).ToString());
+				this.moEntity.EntityTypeCodeName = (oRow["EntityTypeCodeName"]).ToString();
 			}
 			else
 			{

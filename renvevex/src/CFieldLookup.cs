@@ -640,7 +640,7 @@ namespace renvevex
             oRel.PrimaryEntityID = this.moFieldBase.EntityID;
             oRel.PrimaryEntityAttributeID = this.moFieldBase.FieldID;
             oRel.RelatedEntityID = oRelatedEntity.OID;
-            oRel.RelatedEntityAttributeID = Convert.ToInt32(oRelatedEntity.Attributes.PrimaryKey.FieldID);
+            oRel.RelatedEntityAttributeID = oRelatedEntity.Attributes.PrimaryKey.FieldID;
             oRel.RelationshipType = RelationshipTypeEnum.rtLinked;
             ((IPersistData)oRel).PersistContext = this.moPersistCtx;
             ((IPersistData)oRel).Insert(false);
@@ -654,7 +654,7 @@ namespace renvevex
                 oVoidRel.PrimaryEntityID = -1 * this.moFieldBase.EntityID;
                 oVoidRel.PrimaryEntityAttributeID = this.moFieldBase.FieldID;
                 oVoidRel.RelatedEntityID = oRelatedEntity.OID;
-                oVoidRel.RelatedEntityAttributeID = Convert.ToInt32(oRelatedEntity.Attributes.PrimaryKey.FieldID);
+                oVoidRel.RelatedEntityAttributeID = oRelatedEntity.Attributes.PrimaryKey.FieldID;
                 oVoidRel.RelationshipType = RelationshipTypeEnum.rtLinked;
                 ((IPersistData)oVoidRel).PersistContext = this.moPersistCtx;
                 ((IPersistData)oVoidRel).Insert(false);

@@ -278,7 +278,7 @@ namespace renvevex
                     loEntityProxy = (CEntityProxy)mobjEncryptionDetails;
                 }
                 loEntityProxy.EntityID = Convert.ToInt32(drFile["EncryptionID"]);
-                loEntityProxy.EntityIDName = Convert.ToString(drFile["EncryptionName"].ToString());
+                loEntityProxy.EntityIDName = drFile["EncryptionName"].ToString();
                 loEntityProxy.EntityTypeCode = (int)EntityTypeEnum.etEncryption;
                 loEntityProxy.EntityTypeCodeName = null;
                 mobjEncryptionDetails = loEntityProxy;
@@ -294,12 +294,12 @@ namespace renvevex
                 loEntityProxy = (CEntityProxy)mobjFileStore;
             }
             loEntityProxy.EntityID = Convert.ToInt32(drFile["FileStoreID"]);
-            loEntityProxy.EntityIDName = Convert.ToString(drFile["FileStoreName"].ToString());
+            loEntityProxy.EntityIDName = drFile["FileStoreName"].ToString();
             loEntityProxy.EntityTypeCode = (int)EntityTypeEnum.etFileStore;
             loEntityProxy.EntityTypeCodeName = null;
             // The store path becomes the base folder of AbsoluteFilePath, and the directory path
             // becomes its relative part.
-            msBaseFolderPath = Convert.ToString(drFile["FileStorePath"].ToString());
+            msBaseFolderPath = drFile["FileStorePath"].ToString();
             msAbsoluteFilePath = string.Empty;
             mobjFileStore = loEntityProxy;
 
@@ -312,13 +312,13 @@ namespace renvevex
                 loEntityProxy = (CEntityProxy)mobjDirectory;
             }
             loEntityProxy.EntityID = Convert.ToInt32(drFile["DirectoryID"]);
-            loEntityProxy.EntityIDName = Convert.ToString(drFile["DirectoryName"].ToString());
+            loEntityProxy.EntityIDName = drFile["DirectoryName"].ToString();
             loEntityProxy.EntityTypeCode = (int)EntityTypeEnum.etFSFolder;
             loEntityProxy.EntityTypeCodeName = null;
-            msRelativeFilePath = Convert.ToString(drFile["DirectoryPath"].ToString());
+            msRelativeFilePath = drFile["DirectoryPath"].ToString();
             mobjDirectory = loEntityProxy;
 
-            msCRCCheckSum = Convert.ToString(drFile["CheckSum"].ToString());
+            msCRCCheckSum = drFile["CheckSum"].ToString();
             mlPageCount = Convert.ToInt32(drFile["PageCount"]);
             mdtCreatedDate = Convert.ToDateTime(drFile["FileCreatedDate"]);
             mdtModifiedDate = Convert.ToDateTime(drFile["FileModifiedDate"]);
@@ -377,10 +377,10 @@ namespace renvevex
 
 			// The base folder is the store's storage location path, and the relative part is the
 			// directory's RelativePath.
-			msBaseFolderPath = Convert.ToString(loNewFile.FileStore.StorageLocation.Path);
+			msBaseFolderPath = loNewFile.FileStore.StorageLocation.Path;
 			msAbsoluteFilePath = string.Empty;
 			mobjFileStore = loNewFile.FileStore;
-            msRelativeFilePath = Convert.ToString(loNewFile.Directory.RelativePath);
+            msRelativeFilePath = loNewFile.Directory.RelativePath;
             mobjDirectory = loNewFile.Directory;
 
             mdtCreatedDate = loNewFile.FileCreatedDate;

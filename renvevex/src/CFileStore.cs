@@ -867,7 +867,7 @@ namespace renvevex
             if (poUnmanagedFile.SourceFilePath.Length > 0)
                 origName = basFileManagement.ExtractFileNameWithoutExt(poUnmanagedFile.SourceFilePath);
             else
-                origName = Convert.ToInt32(System.Math.Abs((int)(modDateTime.UTCNow() - dir.CreatedDate).TotalSeconds)).ToString("X");
+                origName = System.Math.Abs((int)(modDateTime.UTCNow() - dir.CreatedDate).TotalSeconds).ToString("X");
 
             if (poUnmanagedFile.SourceFileType.Length > 0)
                 ext = "." + poUnmanagedFile.SourceFileType;
@@ -1466,10 +1466,10 @@ namespace renvevex
                             }
                             else
                                 //check whether the gxdblink file exists gxdblink
-                                if (hdl.FileExists(moNewStorageLocation.PathSeperator + "ID" + moNewStorageLocation.PathSeperator + Convert.ToString(((CDB)moPersistCtx).DBConnector.DBGUID) + ".gxdblink") == 0)
+                                if (hdl.FileExists(moNewStorageLocation.PathSeperator + "ID" + moNewStorageLocation.PathSeperator + ((CDB)moPersistCtx).DBConnector.DBGUID + ".gxdblink") == 0)
                                 {
                                     hdl.Unmount();
-                                    modErrorHandling.RaiseError(modErrorNumbers.ERR_FILE_DOES_NOT_EXIST, "CFileStore:IPersistData_Validate method", Convert.ToString(((CDB)moPersistCtx).DBConnector.DBGUID) + ".gxdblink");
+                                    modErrorHandling.RaiseError(modErrorNumbers.ERR_FILE_DOES_NOT_EXIST, "CFileStore:IPersistData_Validate method", ((CDB)moPersistCtx).DBConnector.DBGUID + ".gxdblink");
                                     return false;
                                 }
                     }

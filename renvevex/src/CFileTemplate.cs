@@ -388,9 +388,9 @@ namespace renvevex
 
                 System.Data.DataRow loRow = loData.Fields;
                 mlOID = Convert.ToInt32(loRow["FileTemplateID"]);
-                msTemplateName = Convert.ToString(loRow["TemplateName"] == null ? "" : loRow["TemplateName"].ToString());
-                msFileType = Convert.ToString(loRow["FileType"] == null ? "" : loRow["FileType"].ToString());
-                msMimeType = Convert.ToString(loRow["MimeType"] == null ? "" : loRow["MimeType"].ToString());
+                msTemplateName = loRow["TemplateName"] == null ? "" : loRow["TemplateName"].ToString();
+                msFileType = loRow["FileType"] == null ? "" : loRow["FileType"].ToString();
+                msMimeType = loRow["MimeType"] == null ? "" : loRow["MimeType"].ToString();
                 miListOrder = Convert.ToInt32(loRow["ListOrder"]);
                 miClientEditMask = Convert.ToInt32(loRow["ClientAttributeMask"]);
                 mtCreatedDate = Convert.ToDateTime(loRow["CreatedDate"]);
