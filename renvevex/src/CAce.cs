@@ -140,8 +140,7 @@ namespace renvevex
 		{
 			// True if any requested bit is present: asking for 0b0011 passes when only 0b0001 is
 			// granted.
-			bool flag = ((int)this.mlPermissionBitMask & (int)pePermission) != 0;
-			return flag;
+			return ((int)this.mlPermissionBitMask & (int)pePermission) != 0;
 		}
 	}
 }

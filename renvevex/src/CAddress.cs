@@ -376,8 +376,7 @@ namespace renvevex
 		}
 		bool IPersistData.Validate()
 		{
-			bool retVal = true;
-			return retVal;
+			return true;
 		}
 
 		private enum AdsObjEditFlags

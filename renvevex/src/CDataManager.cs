@@ -186,8 +186,7 @@ namespace renvevex
 				// Archived items need the global pManageArchived privilege on top of existing; a
 				// result of 0 is a denial, which raises 4244 with the entity name and returns
 				// null.
-				int num = (int)new CAuthorizationManager().AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageArchived);
-				if (num == 0)
+				if ((int)new CAuthorizationManager().AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageArchived) == 0)
 				{
 					modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MANAGE_ARCHIVED_DATALISTITEM, "CDataManager:RetriveDataListItem", moDB.Schema.Entities.GetEntityByTypeCode(plEntityTypeCode).Name);
 					return result;
@@ -252,8 +251,7 @@ namespace renvevex
 					// pAdd is demanded only when the entity type is secured; unsecured types go
 					// straight to the callout. A denial raises 4159 and returns 0 without an audit
 					// entry.
-					int num = (int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pAdd);
-					if (num == 0)
+					if ((int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pAdd) == 0)
 					{
 						modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_ADD_DATALIST, "CDataManager:SaveDataListItem", entityByTypeCode.Name);
 						return 0;
@@ -294,8 +292,7 @@ namespace renvevex
 					// A denied pModify is first audited as erPermissionDenied under the _modify
 					// event when the type is audited, then raises 4157 and returns 0. The add path
 					// raises its error without an audit entry.
-					int num2 = (int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pModify);
-					if (num2 == 0)
+					if ((int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pModify) == 0)
 					{
 						if (entityByTypeCode.IsAudited)
 						{
@@ -542,8 +539,7 @@ namespace renvevex
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
 			// AllowAccessEx returns 0 for a denial. A denial is audited as erPermissionDenied when
 			// the type is audited, raises 4249 and returns false.
-			int num = (int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pMarkAsVital);
-			if (num == 0)
+			if ((int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pMarkAsVital) == 0)
 			{
 				if (entityByTypeCode.IsAudited)
 				{
@@ -632,8 +628,7 @@ namespace renvevex
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
-			int num = (int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pUnMarkAsVital);
-			if (num == 0)
+			if ((int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pUnMarkAsVital) == 0)
 			{
 				if (entityByTypeCode.IsAudited)
 				{
@@ -717,8 +712,7 @@ namespace renvevex
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
-			int num = (int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pMarkAsRecord);
-			if (num == 0)
+			if ((int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pMarkAsRecord) == 0)
 			{
 				if (entityByTypeCode.IsAudited)
 				{
@@ -801,8 +795,7 @@ namespace renvevex
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
-			int num = (int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pMarkAsArchived);
-			if (num == 0)
+			if ((int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pMarkAsArchived) == 0)
 			{
 				if (entityByTypeCode.IsAudited)
 				{
@@ -899,8 +892,7 @@ namespace renvevex
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
-			int num = (int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pUnmarkAsRecord);
-			if (num == 0)
+			if ((int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pUnmarkAsRecord) == 0)
 			{
 				if (entityByTypeCode.IsAudited)
 				{
@@ -1009,8 +1001,7 @@ namespace renvevex
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(baseEntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
-			int num = (int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pPutOnHold);
-			if (num == 0)
+			if ((int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pPutOnHold) == 0)
 			{
 				if (entityByTypeCode.IsAudited)
 				{
@@ -1076,8 +1067,7 @@ namespace renvevex
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(baseEntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
-			int num = (int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pResetOnHold);
-			if (num == 0)
+			if ((int)cAuthorizationManager.AllowAccessEx(moDB.Session.WhoAmI, entityByTypeCode, PrivilegeGroupEnum.pResetOnHold) == 0)
 			{
 				if (entityByTypeCode.IsAudited)
 				{
@@ -1145,8 +1135,7 @@ namespace renvevex
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
-			int num = (int)cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageExpiryDate);
-			if (num == 0)
+			if ((int)cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageExpiryDate) == 0)
 			{
 				if (entityByTypeCode.IsAudited)
 				{
@@ -1253,8 +1242,7 @@ namespace renvevex
 			}
 			CEntity entityByTypeCode = moDB.Schema.Entities.GetEntityByTypeCode(poDataListItem.EntityTypeCode);
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
-			int num = (int)cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pDelete);
-			if (num == 0)
+			if ((int)cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pDelete) == 0)
 			{
 				if (entityByTypeCode.IsAudited)
 				{
@@ -1373,8 +1361,7 @@ namespace renvevex
 			bool result = false;
 			dmsHelper.IPersistContext iPersistContext = moDB;
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
-			int num = (int)cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageExpiryDate);
-			if (num == 0)
+			if ((int)cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageExpiryDate) == 0)
 			{
 				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MANAGE_EXPIRY_DATE, "CDataManager:BulkSetExpiryDate");
 				return false;
@@ -1643,8 +1630,7 @@ namespace renvevex
 				throw new Exception(modErrorHandling.GetString(modErrorNumbers.STDERR_TYPE_MISSMATCH));
 			}
 			CAuthorizationManager cAuthorizationManager = new CAuthorizationManager();
-			int num = (int)cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageArchived);
-			if (num == 0)
+			if ((int)cAuthorizationManager.AllowAccess(moDB.Session.WhoAmI, PrivilegeGroupEnum.pManageArchived) == 0)
 			{
 				modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_MANAGE_ARCHIVED_DATALISTITEM, "CDataManager:BulkSetArchiveDate", entityBySchemaName.Name);
 				return false;

@@ -332,9 +332,8 @@ namespace renvevex
 		{
 			// Returns -1 when no persist context is set; otherwise it returns ExecuteScalar's
 			// result, passing "0" as the default.
-			int num1 = -1;
 			if (moPersistCtx == null)
-				return num1;
+				return -1;
 			CPassThroughQuery passThroughQuery = new CPassThroughQuery
 			{
 				SQL = (" SELECT COUNT(*) FROM tblDocVersions WHERE DirectoryID = " + miOID.ToString())
@@ -405,8 +404,7 @@ namespace renvevex
 			get
 			{
 				// Returns -1 when dirty and 0 otherwise.
-				int num = (meEditFlag & StorageObjEditFlags.efIsDirty) == StorageObjEditFlags.efIsDirty ? -1 : 0;
-				return num;
+				return (meEditFlag & StorageObjEditFlags.efIsDirty) == StorageObjEditFlags.efIsDirty ? -1 : 0;
 			}
 		}
 

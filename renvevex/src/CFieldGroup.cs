@@ -577,8 +577,7 @@ namespace renvevex
 					return false;
 				}
 			}
-			bool bRetVal = true;
-			return bRetVal;
+			return true;
 		}
 		#endregion
 	}
