@@ -304,10 +304,10 @@ namespace renvevex
 			}
 			else
 			{
-				int num = Convert.ToInt32(moConnector.DBVersion);
+				int connectorVersion = Convert.ToInt32(moConnector.DBVersion);
 				// When the connector has a version, an empty registry value makes Convert.ToInt32
 				// throw here before the empty-version check below is reached.
-				if (Convert.ToInt32(dBRegistryValueForKey) < num)
+				if (Convert.ToInt32(dBRegistryValueForKey) < connectorVersion)
 				{
 					CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 					IPersistContext masterDB = moSessionCtx.MasterDB;
@@ -738,10 +738,10 @@ namespace renvevex
 			((IPersistContext)this).Open();
 			DataTable dataTable = new DataTable();
 			modGeneral.Log(LogType.logDebug, null, null, $"User={moSessionCtx.WhoAmI.UserName}|Ticket={moSessionCtx.Ticket.TicketID}|CommandTimeout={miCommandTimeout}");
-			int num = 0;
+			int retryCount = 0;
 			DbDataReader dbDataReader = null;
-			bool flag = true;
-			while (flag)
+			bool retry = true;
+			while (retry)
 			{
 				try
 				{
@@ -754,12 +754,12 @@ namespace renvevex
 					dbDataReader = dbCommand.ExecuteReader();
 					dataTable.Load(dbDataReader);
 					dbDataReader.Close();
-					flag = false;
+					retry = false;
 				}
 				catch (OleDbException ex)
 				{
 					modGeneral.Log(LogType.logFunction, null, null, ex.Message + Environment.NewLine + ex.StackTrace);
-					flag = false;
+					retry = false;
 					// Each error's SQLState is checked in turn. The first record-locked or
 					// database-locked code triggers a retry, and an exception with no such code
 					// closes the connection and is rethrown.
@@ -770,7 +770,7 @@ namespace renvevex
 						{
 							continue;
 						}
-						num++;
+						retryCount++;
 						// The depth is zeroed around Close and Open so the connection is really
 						// closed and reopened through the full path. It is then restored so
 						// enclosing transaction levels keep their count.
@@ -783,12 +783,12 @@ namespace renvevex
 						this.miTransaction = miTransaction;
 						// The wait grows by 500 ms per retry and is capped at 10 seconds: retry 3
 						// waits 1500 ms, and retry 20 and later wait 10000 ms.
-						int num2 = num * 500;
-						num2 = ((num2 > 10000) ? 10000 : num2);
+						int waitMs = retryCount * 500;
+						waitMs = ((waitMs > 10000) ? 10000 : waitMs);
 						// The timer fires on a pool thread, stops itself and sets
 						// moAutoResetEvent, which this thread blocks on. Because the event resets
 						// automatically, it is ready for the next wait.
-						System.Timers.Timer loTimer = new System.Timers.Timer(num2);
+						System.Timers.Timer loTimer = new System.Timers.Timer(waitMs);
 						loTimer.Elapsed += delegate(object sender, ElapsedEventArgs e)
 						{
 							Console.WriteLine(e.SignalTime.ToString());
@@ -799,13 +799,13 @@ namespace renvevex
 						loTimer.Start();
 						moAutoResetEvent.WaitOne();
 						loTimer.Dispose();
-						flag = true;
+						retry = true;
 						break;
 					}
 					// At most 50 retries are made: the 51st lock error closes the connection and
 					// rethrows. In the worst case the waits total 500 ms × (1+…+20) = 105 s, plus
 					// 30 × 10 s = 300 s, about 405 s in all.
-					if (flag && num <= 50)
+					if (retry && retryCount <= 50)
 					{
 						continue;
 					}
@@ -833,31 +833,31 @@ namespace renvevex
 		int IPersistContext.ExecuteNonQuery(IQuery poQuery)
 		{
 			modGeneral.Log(LogType.logFunction, null, null, "BEGIN");
-			int num = 0;
-			string text = string.Empty;
+			int rowsAffected = 0;
+			string readOnlyMessage = string.Empty;
 			if (mbIsReadOnly)
 			{
 				if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsFileMarkedAsReadonly)
 				{
-					text = modErrorHandling.GetString(modErrorNumbers.STR_FILE_MARKED_AS_READONLY);
+					readOnlyMessage = modErrorHandling.GetString(modErrorNumbers.STR_FILE_MARKED_AS_READONLY);
 				}
 				else if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsIncompatableMasterDB)
 				{
-					text = modErrorHandling.GetString(modErrorNumbers.STR_INCOMPATABLE_MASTERDB);
+					readOnlyMessage = modErrorHandling.GetString(modErrorNumbers.STR_INCOMPATABLE_MASTERDB);
 				}
 				else if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsDBPutOnHold)
 				{
-					text = modErrorHandling.GetString(modErrorNumbers.ERR_CANNOT_MODIFY_DB_ONHOLD);
+					readOnlyMessage = modErrorHandling.GetString(modErrorNumbers.ERR_CANNOT_MODIFY_DB_ONHOLD);
 				}
-				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_READONLY, "ExecuteNonQuery", text);
+				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_READONLY, "ExecuteNonQuery", readOnlyMessage);
 				return 0;
 			}
 			string queryString = GetQueryString(poQuery);
 			modGeneral.Log(LogType.logDebug, null, null, "User=" + moSessionCtx.WhoAmI.UserName + "|Ticket=" + moSessionCtx.Ticket.TicketID + "|SQL=" + modGeneral.HexEncodeStr(queryString, " "));
 			((IPersistContext)this).Open();
-			int num2 = 0;
-			bool flag = true;
-			while (flag)
+			int retryCount = 0;
+			bool retry = true;
+			while (retry)
 			{
 				try
 				{
@@ -878,13 +878,13 @@ namespace renvevex
 					modGeneral.BindParameters(dbCommand, poQuery, moConnector.DBType);
 					dbCommand.CommandTimeout = miCommandTimeout;
 					dbCommand.CommandType = CommandType.Text;
-					num = dbCommand.ExecuteNonQuery();
-					flag = false;
+					rowsAffected = dbCommand.ExecuteNonQuery();
+					retry = false;
 				}
 				catch (OleDbException ex)
 				{
 					modGeneral.Log(LogType.logFunction, null, null, ex.Message + Environment.NewLine + ex.StackTrace);
-					flag = false;
+					retry = false;
 					for (int i = 0; i < ex.Errors.Count; i++)
 					{
 						modGeneral.Log(LogType.logFunction, null, null, ex.Errors[i].SQLState);
@@ -895,7 +895,7 @@ namespace renvevex
 						// Same lock retry and backoff as in Execute. Here the field miTransaction
 						// is used directly, because the local copy declared in the try block is
 						// out of scope.
-						num2++;
+						retryCount++;
 						int miTransaction2 = miTransaction;
 						miTransaction = 0;
 						modGeneral.Log(LogType.logFunction, null, null, moDBConn.State.ToString());
@@ -903,9 +903,9 @@ namespace renvevex
 						((IPersistContext)this).Open();
 						modGeneral.Log(LogType.logFunction, null, null, moDBConn.State.ToString());
 						miTransaction = miTransaction2;
-						int num3 = num2 * 500;
-						num3 = ((num3 > 10000) ? 10000 : num3);
-						System.Timers.Timer loTimer = new System.Timers.Timer(num3);
+						int waitMs = retryCount * 500;
+						waitMs = ((waitMs > 10000) ? 10000 : waitMs);
+						System.Timers.Timer loTimer = new System.Timers.Timer(waitMs);
 						loTimer.Elapsed += delegate(object sender, ElapsedEventArgs e)
 						{
 							Console.WriteLine(e.SignalTime.ToString());
@@ -916,10 +916,10 @@ namespace renvevex
 						loTimer.Start();
 						moAutoResetEvent.WaitOne();
 						loTimer.Dispose();
-						flag = true;
+						retry = true;
 						break;
 					}
-					if (flag && num2 <= 50)
+					if (retry && retryCount <= 50)
 					{
 						continue;
 					}
@@ -927,10 +927,10 @@ namespace renvevex
 					throw ex;
 				}
 			}
-			modGeneral.Log(LogType.logDebug, null, null, $"User={moSessionCtx.WhoAmI.UserName}|Ticket={moSessionCtx.Ticket.TicketID}|RowsAffected={num}");
+			modGeneral.Log(LogType.logDebug, null, null, $"User={moSessionCtx.WhoAmI.UserName}|Ticket={moSessionCtx.Ticket.TicketID}|RowsAffected={rowsAffected}");
 			((IPersistContext)this).Close();
 			modGeneral.Log(LogType.logFunction, null, null, "END");
-			return num;
+			return rowsAffected;
 		}
 
 		/// <summary>
@@ -941,14 +941,14 @@ namespace renvevex
 		string IPersistContext.ExecuteScalar(IQuery poQuery, string psDefaultValue)
 		{
 			modGeneral.Log(LogType.logFunction, null, null, "BEGIN");
-			string text = string.Empty;
+			string scalarText = string.Empty;
 			string queryString = GetQueryString(poQuery);
 			modGeneral.Log(LogType.logDebug, null, null, "User=" + moSessionCtx.WhoAmI.UserName + "|Ticket=" + moSessionCtx.Ticket.TicketID + "|SQL=" + modGeneral.HexEncodeStr(queryString, " "));
 			((IPersistContext)this).Open();
 			DataTable dataTable = new DataTable();
-			int num = 0;
-			bool flag = true;
-			while (flag)
+			int retryCount = 0;
+			bool retry = true;
+			while (retry)
 			{
 				try
 				{
@@ -970,12 +970,12 @@ namespace renvevex
 					DbDataAdapter dbDataAdapter = AdoFactoryManager.GetFactory(modGeneral.GetFactoryName(moConnector.DBType)).CreateDataAdapter();
 					dbDataAdapter.SelectCommand = dbCommand;
 					dbDataAdapter.Fill(dataTable);
-					flag = false;
+					retry = false;
 				}
 				catch (OleDbException ex)
 				{
 					modGeneral.Log(LogType.logFunction, null, null, ex.Message + Environment.NewLine + ex.StackTrace);
-					flag = false;
+					retry = false;
 					for (int i = 0; i < ex.Errors.Count; i++)
 					{
 						modGeneral.Log(LogType.logFunction, null, null, ex.Errors[i].SQLState);
@@ -984,7 +984,7 @@ namespace renvevex
 							continue;
 						}
 						// Same lock retry, backoff and 50-retry limit as in Execute.
-						num++;
+						retryCount++;
 						int miTransaction2 = miTransaction;
 						miTransaction = 0;
 						modGeneral.Log(LogType.logFunction, null, null, moDBConn.State.ToString());
@@ -992,9 +992,9 @@ namespace renvevex
 						((IPersistContext)this).Open();
 						modGeneral.Log(LogType.logFunction, null, null, moDBConn.State.ToString());
 						miTransaction = miTransaction2;
-						int num2 = num * 500;
-						num2 = ((num2 > 10000) ? 10000 : num2);
-						System.Timers.Timer loTimer = new System.Timers.Timer(num2);
+						int waitMs = retryCount * 500;
+						waitMs = ((waitMs > 10000) ? 10000 : waitMs);
+						System.Timers.Timer loTimer = new System.Timers.Timer(waitMs);
 						loTimer.Elapsed += delegate(object sender, ElapsedEventArgs e)
 						{
 							Console.WriteLine(e.SignalTime.ToString());
@@ -1005,10 +1005,10 @@ namespace renvevex
 						loTimer.Start();
 						moAutoResetEvent.WaitOne();
 						loTimer.Dispose();
-						flag = true;
+						retry = true;
 						break;
 					}
-					if (flag && num <= 50)
+					if (retry && retryCount <= 50)
 					{
 						continue;
 					}
@@ -1020,18 +1020,18 @@ namespace renvevex
 			modGeneral.Log(LogType.logDebug, null, null, $"User={moSessionCtx.WhoAmI.UserName}|Ticket={moSessionCtx.Ticket.TicketID}|RecordCount={dataTable.Rows.Count}");
 			if (dataTable.Rows.Count > 0)
 			{
-				text = Convert.ToString(dataTable.Rows[0][0]);
-				if (string.IsNullOrEmpty(text))
+				scalarText = Convert.ToString(dataTable.Rows[0][0]);
+				if (string.IsNullOrEmpty(scalarText))
 				{
-					text = psDefaultValue;
+					scalarText = psDefaultValue;
 				}
 			}
 			else
 			{
-				text = psDefaultValue;
+				scalarText = psDefaultValue;
 			}
 			modGeneral.Log(LogType.logFunction, null, null, "END");
-			return text;
+			return scalarText;
 		}
 
 		/// <summary>
@@ -1052,27 +1052,27 @@ namespace renvevex
 			DbDataReader dbDataReader = dbCommand.ExecuteReader();
 			try
 			{
-			int num = 100;
+			int chunkSize = 100;
 			while (dbDataReader.Read())
 			{
-				int num2 = 0;
-				long num3 = 0L;
+				int offset = 0;
+				long readCount = 0L;
 				if (peBlobType == BlobTypeEnum.btObject)
 				{
 					using (MemoryStream memoryStream = new MemoryStream())
 					{
 						using (BinaryWriter binaryWriter = new BinaryWriter(memoryStream))
 						{
-							byte[] array = new byte[num];
-							num3 = dbDataReader.GetBytes(0, num2, array, 0, num);
-							while (num3 == num)
+							byte[] buffer = new byte[chunkSize];
+							readCount = dbDataReader.GetBytes(0, offset, buffer, 0, chunkSize);
+							while (readCount == chunkSize)
 							{
-								binaryWriter.Write(array);
+								binaryWriter.Write(buffer);
 								binaryWriter.Flush();
-								num2 += num;
-								num3 = dbDataReader.GetBytes(0, num2, array, 0, num);
+								offset += chunkSize;
+								readCount = dbDataReader.GetBytes(0, offset, buffer, 0, chunkSize);
 							}
-							binaryWriter.Write(array, 0, (int)num3);
+							binaryWriter.Write(buffer, 0, (int)readCount);
 							binaryWriter.Flush();
 							binaryWriter.Close();
 						}
@@ -1085,18 +1085,18 @@ namespace renvevex
 				{
 					using (StreamWriter streamWriter = new StreamWriter(memoryStream2))
 					{
-						char[] array2 = new char[num];
+						char[] charBuffer = new char[chunkSize];
 						// For text and base64 values, a null column counts as zero length, so
 						// nothing is read.
-						num3 = (dbDataReader.IsDBNull(0) ? 0 : dbDataReader.GetChars(0, num2, array2, 0, num));
-						while (num3 == num)
+						readCount = (dbDataReader.IsDBNull(0) ? 0 : dbDataReader.GetChars(0, offset, charBuffer, 0, chunkSize));
+						while (readCount == chunkSize)
 						{
-							streamWriter.Write(array2);
+							streamWriter.Write(charBuffer);
 							streamWriter.Flush();
-							num2 += num;
-							num3 = dbDataReader.GetChars(0, num2, array2, 0, num);
+							offset += chunkSize;
+							readCount = dbDataReader.GetChars(0, offset, charBuffer, 0, chunkSize);
 						}
-						streamWriter.Write(array2, 0, (int)num3);
+						streamWriter.Write(charBuffer, 0, (int)readCount);
 						streamWriter.Flush();
 						// The writer is flushed and the stream rewound before reading, so the
 						// reader sees every character. Base64 text goes to FromBase64; plain text
@@ -1135,20 +1135,20 @@ namespace renvevex
 		void IPersistContext.SaveBlob(IQuery poQuery, object poBlob, BlobTypeEnum peBlobType)
 		{
 			modGeneral.Log(LogType.logFunction, null, null, "BEGIN");
-			string empty = string.Empty;
+			string readOnlyMessage = string.Empty;
 			// Raises with a message for the file and master reasons; any other read-only reason
 			// raises with an empty message.
 			if (mbIsReadOnly)
 			{
 				if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsFileMarkedAsReadonly)
 				{
-					empty = modErrorHandling.GetString(modErrorNumbers.STR_FILE_MARKED_AS_READONLY);
+					readOnlyMessage = modErrorHandling.GetString(modErrorNumbers.STR_FILE_MARKED_AS_READONLY);
 				}
 				else if (meReadOnlyStatus == modDBSchemaHelper.DBReadOnlyStatusFlag.rsIncompatableMasterDB)
 				{
-					empty = modErrorHandling.GetString(modErrorNumbers.STR_INCOMPATABLE_MASTERDB);
+					readOnlyMessage = modErrorHandling.GetString(modErrorNumbers.STR_INCOMPATABLE_MASTERDB);
 				}
-				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_READONLY, "SaveBlob", empty);
+				modErrorHandling.RaiseError(modErrorNumbers.SYS_DB_IS_READONLY, "SaveBlob", readOnlyMessage);
 				return;
 			}
 			CImage cImage = (CImage)poBlob;
