@@ -244,10 +244,8 @@ namespace renvevex
 			// rather than the current time, and the object keeps that same value.
 			DateTime fromOADate = DateTime.FromOADate(0);
 			string str = " INSERT INTO tblClientCache (CacheItemID,ItemType,ItemID,ItemKey,ItemValue,CreatedDate,ModifiedDate) VALUES (";
-			object[] dBStringW = new object[] { str, nextID, ",", this.moPersistCtx.Adaptor().DBStringW(this.msItemType, false, 255), ",", this.moPersistCtx.Adaptor().DBStringW(this.msItemID, false, 255), ",", this.moPersistCtx.Adaptor().DBStringW(this.msItemKey, false, 255), ",", this.moPersistCtx.Adaptor().DBStringW(this.msItemValue, true, 255), ",", this.moPersistCtx.Adaptor().DBDateTime(fromOADate), "," };
-			str = string.Concat(dBStringW);
-			object[] objArray = new object[] { str, this.moPersistCtx.Adaptor().DBDateTime(fromOADate), ")" };
-			str = string.Concat(objArray);
+			str = string.Concat(new object[] { str, nextID, ",", this.moPersistCtx.Adaptor().DBStringW(this.msItemType, false, 255), ",", this.moPersistCtx.Adaptor().DBStringW(this.msItemID, false, 255), ",", this.moPersistCtx.Adaptor().DBStringW(this.msItemKey, false, 255), ",", this.moPersistCtx.Adaptor().DBStringW(this.msItemValue, true, 255), ",", this.moPersistCtx.Adaptor().DBDateTime(fromOADate), "," });
+			str = string.Concat(new object[] { str, this.moPersistCtx.Adaptor().DBDateTime(fromOADate), ")" });
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			cPassThroughQuery.SQL = str;
 			// The new ID, dates and osSaved status are stored only when the INSERT affects a row;
@@ -300,8 +298,7 @@ namespace renvevex
 			// rewrite all four string columns.
 			if ((this.meEditFlag & CCacheItem.CacheItemObjEditFlags.efIsDirty) == CCacheItem.CacheItemObjEditFlags.efIsDirty)
 			{
-				object[] dBStringW = new object[] { str, ",ItemType = ", this.moPersistCtx.Adaptor().DBStringW(this.msItemType, false, 255), ",ItemID = ", this.moPersistCtx.Adaptor().DBStringW(this.msItemID, false, 255), ",ItemKey = ", this.moPersistCtx.Adaptor().DBStringW(this.msItemKey, false, 255), ",ItemValue = ", this.moPersistCtx.Adaptor().DBStringW(this.msItemValue, true, 255) };
-				str = string.Concat(dBStringW);
+				str = string.Concat(new object[] { str, ",ItemType = ", this.moPersistCtx.Adaptor().DBStringW(this.msItemType, false, 255), ",ItemID = ", this.moPersistCtx.Adaptor().DBStringW(this.msItemID, false, 255), ",ItemKey = ", this.moPersistCtx.Adaptor().DBStringW(this.msItemKey, false, 255), ",ItemValue = ", this.moPersistCtx.Adaptor().DBStringW(this.msItemValue, true, 255) });
 			}
 			str = string.Concat(str, " WHERE CacheItemID = ", this.mlCacheItemID.ToString());
 			cPassThroughQuery = new CPassThroughQuery();
