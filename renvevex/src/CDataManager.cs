@@ -373,8 +373,8 @@ namespace renvevex
 			// select the error. For status 1, a result of 1 raises 4158 and other values raise
 			// 4179. For any other status, 1 raises 4241 and other values raise 4242. Every denial
 			// is audited first under _delete.
-			int num = cAuthorizationManager.EnforceObjectLevelAccess(moDB, poDataListItem, PrivilegeGroupEnum.pDelete, PermissionEnum.pDelete);
-			if (num != 0)
+			int objectAccess = cAuthorizationManager.EnforceObjectLevelAccess(moDB, poDataListItem, PrivilegeGroupEnum.pDelete, PermissionEnum.pDelete);
+			if (objectAccess != 0)
 			{
 				if (entityByTypeCode.IsAudited)
 				{
@@ -382,7 +382,7 @@ namespace renvevex
 				}
 				if (cDataListItem.Status.Value == 1)
 				{
-					if (num == 1)
+					if (objectAccess == 1)
 					{
 						modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_DATALIST, "CDataManager:DeleteDataListItem", entityByTypeCode.Name);
 					}
@@ -391,7 +391,7 @@ namespace renvevex
 						modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_DATALIST, "CDataManager:DeleteDataListItem", entityByTypeCode.Name);
 					}
 				}
-				else if (num == 1)
+				else if (objectAccess == 1)
 				{
 					modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_ARCHIVED_DATALIST, "CDataManager:DeleteDataListItem", entityByTypeCode.Name);
 				}
@@ -418,8 +418,8 @@ namespace renvevex
 			// Audit comment example: ID "42", title "Invoice" and reason "duplicate" give
 			// "duplicate|ID: 42; Title: Invoice". A null or empty reason leaves just "ID: 42;
 			// Title: Invoice".
-			string text = "ID: " + iD + "; Title: " + poDataListItem.EntityIDName;
-			text = ((!string.IsNullOrEmpty(psReason)) ? (psReason + "|" + text) : text);
+			string auditNotes = "ID: " + iD + "; Title: " + poDataListItem.EntityIDName;
+			auditNotes = ((!string.IsNullOrEmpty(psReason)) ? (psReason + "|" + auditNotes) : auditNotes);
 			if (iPersistData.Status == dmsHelper.ObjectStatus.osDeleted)
 			{
 				if (entityByTypeCode.IsAudited)
@@ -428,22 +428,22 @@ namespace renvevex
 					// _deletefromarchive, 4 logs _delete_record and any other value logs _delete.
 					if (cDataListItem.Status.Value == 6)
 					{
-						modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_deletefromarchive", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, text, 0, 0);
+						modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_deletefromarchive", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, auditNotes, 0, 0);
 					}
 					else if (cDataListItem.Status.Value == 4)
 					{
-						modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_delete_record", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, text, 0, 0);
+						modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_delete_record", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, auditNotes, 0, 0);
 					}
 					else
 					{
-						modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_delete", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, text, 0, 0);
+						modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_delete", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, auditNotes, 0, 0);
 					}
 				}
 				result = true;
 			}
 			else if (!isMarkedForDeletion && ((CDataListItem)iPersistData).IsMarkedForDeletion)
 			{
-				modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_markedfordeletion", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, text, 0, 0);
+				modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_markedfordeletion", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, auditNotes, 0, 0);
 				result = true;
 			}
 			return result;
@@ -529,7 +529,7 @@ namespace renvevex
 		public bool MarkDataListItemAsVital(IEntity poDataListItem, string psReason)
 		{
 			CDataListItem cDataListItem = null;
-			string text = string.Empty;
+			string accessCondition = string.Empty;
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
@@ -554,10 +554,10 @@ namespace renvevex
 			// adaptor builds from the user's ID, primary group, OU groups, user groups and the
 			// entity's privilege access level. An empty condition leaves the bare key lookup.
 			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID;
-			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(76).AccessLevel, 1048576, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
-			if (text.Length > 0)
+			accessCondition = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(76).AccessLevel, 1048576, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
+			if (accessCondition.Length > 0)
 			{
-				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
+				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + accessCondition + ")";
 			}
 			// A scalar of "0", the value passed as the second argument, means the row is missing
 			// or not visible to this user. That case is handled as a permission denial, with the
@@ -620,7 +620,7 @@ namespace renvevex
 		public bool UnmarkDataListItemAsVital(IEntity poDataListItem, string psReason)
 		{
 			CDataListItem cDataListItem = null;
-			string text = string.Empty;
+			string accessCondition = string.Empty;
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
@@ -642,10 +642,10 @@ namespace renvevex
 			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID;
 			// Same row-level probe as the mark path, but built from this entity's privilege access
 			// level for the unmark group.
-			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(77).AccessLevel, 2097152, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
-			if (text.Length > 0)
+			accessCondition = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(77).AccessLevel, 2097152, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
+			if (accessCondition.Length > 0)
 			{
-				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
+				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + accessCondition + ")";
 			}
 			if (iPersistContext.ExecuteScalar(cPassThroughQuery, "0") == "0")
 			{
@@ -704,7 +704,7 @@ namespace renvevex
 		public bool MarkDataListItemAsRecord(IEntity poDataListItem, string psReason)
 		{
 			CDataListItem cDataListItem = null;
-			string text = string.Empty;
+			string accessCondition = string.Empty;
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
@@ -724,10 +724,10 @@ namespace renvevex
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			dmsHelper.IPersistContext iPersistContext = moDB;
 			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID;
-			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(78).AccessLevel, 4194304, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
-			if (text.Length > 0)
+			accessCondition = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(78).AccessLevel, 4194304, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
+			if (accessCondition.Length > 0)
 			{
-				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
+				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + accessCondition + ")";
 			}
 			if (iPersistContext.ExecuteScalar(cPassThroughQuery, "0") == "0")
 			{
@@ -787,7 +787,7 @@ namespace renvevex
 		public bool ArchiveDataListItem(IEntity poDataListItem, string psReason)
 		{
 			CDataListItem cDataListItem = null;
-			string text = string.Empty;
+			string accessCondition = string.Empty;
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
@@ -807,10 +807,10 @@ namespace renvevex
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			dmsHelper.IPersistContext iPersistContext = moDB;
 			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID;
-			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(75).AccessLevel, 524288, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
-			if (text.Length > 0)
+			accessCondition = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(75).AccessLevel, 524288, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
+			if (accessCondition.Length > 0)
 			{
-				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
+				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + accessCondition + ")";
 			}
 			if (iPersistContext.ExecuteScalar(cPassThroughQuery, "0") == "0")
 			{
@@ -883,8 +883,8 @@ namespace renvevex
 		{
 			dmsHelper.IPersistData iPersistData = null;
 			CDataListItem cDataListItem = null;
-			bool flag = false;
-			string text = string.Empty;
+			bool hasRecordSeries = false;
+			string accessCondition = string.Empty;
 			moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
@@ -904,10 +904,10 @@ namespace renvevex
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			dmsHelper.IPersistContext iPersistContext = moDB;
 			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID;
-			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(79).AccessLevel, 8388608, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
-			if (text.Length > 0)
+			accessCondition = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(79).AccessLevel, 8388608, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
+			if (accessCondition.Length > 0)
 			{
-				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
+				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + accessCondition + ")";
 			}
 			if (iPersistContext.ExecuteScalar(cPassThroughQuery, "0") == "0")
 			{
@@ -924,14 +924,14 @@ namespace renvevex
 			cPassThroughQuery.SQL = " SELECT 1 FROM " + entityByTypeCode.SchemaName + " WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID.ToString() + " AND RecordSeriesID IS NOT NULL ";
 			if (iPersistContext.ExecuteScalar(cPassThroughQuery, "0") == "1")
 			{
-				flag = true;
+				hasRecordSeries = true;
 				// Series branch: a single statement clears RecordSeriesID, sets StackStatus 1 and
 				// sets IsVital true, guarded by StackStatus 4 and not on hold.
 				cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET RecordSeriesID = NULL,StackStatus = " + 1 + ",IsVital = " + iPersistContext.Adaptor().DBBool(true) + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + "  WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID.ToString() + " AND StackStatus = " + 4 + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false);
 			}
 			else
 			{
-				flag = false;
+				hasRecordSeries = false;
 				// Plain branch: only StackStatus goes back to 1, under the same StackStatus 4 and
 				// not-on-hold guard.
 				cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET StackStatus = " + 1 + ",ModifiedDate = " + iPersistContext.Adaptor().DBDateTime(modDateTime.UTCNow()) + ",ModifiedByUserID = " + iPersistContext.UserAuditID + "  WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + " = " + poDataListItem.EntityID.ToString() + " AND StackStatus = " + 4 + " AND OnHold = " + iPersistContext.Adaptor().DBBool(false);
@@ -941,7 +941,7 @@ namespace renvevex
 				// Documents are first unmarked as records and then, in the series case only,
 				// marked vital, so they end in the same state as the item row.
 				modRetentionHelper.DataListItemDocumentsUnmarkAsRecord(iPersistContext, poDataListItem);
-				if (flag)
+				if (hasRecordSeries)
 				{
 					modRetentionHelper.DataListItemDocumentsMarkAsVital(iPersistContext, poDataListItem);
 				}
@@ -958,7 +958,7 @@ namespace renvevex
 					cLoadRestoreItemArgs.State = 1;
 					cLoadRestoreItemArgs.StateLabel = null;
 					iPersistData.Load(cLoadRestoreItemArgs);
-					if (flag)
+					if (hasRecordSeries)
 					{
 						CLoadMarkAsVitalArgs poArgs = new CLoadMarkAsVitalArgs();
 						iPersistData.Load(poArgs);
@@ -993,7 +993,7 @@ namespace renvevex
 		/// </summary>
 		public bool DataListItemPutOnHold(IEntity poDataListItem, string psReason)
 		{
-			string str = string.Empty;
+			string accessCondition = string.Empty;
 			int baseEntityTypeCode = moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
@@ -1015,10 +1015,10 @@ namespace renvevex
 			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + "  WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + "  = " + poDataListItem.EntityID;
 			// The row-level probe uses the base entity's schema, key column and access level for
 			// the put-on-hold privilege group.
-			str = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(73).AccessLevel, 131072, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
-			if (str.Length > 0)
+			accessCondition = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(73).AccessLevel, 131072, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
+			if (accessCondition.Length > 0)
 			{
-				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + str + ")";
+				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + accessCondition + ")";
 			}
 			if (iPersistContext.ExecuteScalar(cPassThroughQuery, "0") == "0")
 			{
@@ -1059,7 +1059,7 @@ namespace renvevex
 		/// </summary>
 		public bool ReleaseDataListItemOnHold(IEntity poDataListItem, string psReason)
 		{
-			string text = string.Empty;
+			string accessCondition = string.Empty;
 			int baseEntityTypeCode = moddmsHelper.GetBaseEntityTypeCode(poDataListItem.EntityTypeCode);
 			if (poDataListItem.EntityTypeCode < 1000 || poDataListItem.EntityTypeCode >= 2000)
 			{
@@ -1079,10 +1079,10 @@ namespace renvevex
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			dmsHelper.IPersistContext iPersistContext = moDB;
 			cPassThroughQuery.SQL = "SELECT 1 FROM " + entityByTypeCode.SchemaName + "  WHERE " + entityByTypeCode.Attributes.PrimaryKey.SchemaName + "  = " + poDataListItem.EntityID;
-			text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(74).AccessLevel, 262144, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
-			if (text.Length > 0)
+			accessCondition = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(74).AccessLevel, 262144, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
+			if (accessCondition.Length > 0)
 			{
-				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
+				cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + accessCondition + ")";
 			}
 			if (iPersistContext.ExecuteScalar(cPassThroughQuery, "0") == "0")
 			{
@@ -1175,16 +1175,16 @@ namespace renvevex
 				// Audit comment example: entity "Contract", OID 42 and a name field "Title"
 				// holding "Lease" give "Stack Type: Contract; ID: 42; Title: Lease". The cast
 				// requires the primary name column to hold a CStringValue.
-				string text = $"Stack Type: {entityByTypeCode.Name}; ID: {cDataListItem.OID}; {entityByTypeCode.Attributes.PrimaryNameKey.FieldName}: {((CStringValue)cDataListItem.Columns[entityByTypeCode.Attributes.PrimaryNameKey.SchemaName]).Value}";
+				string auditNotes = $"Stack Type: {entityByTypeCode.Name}; ID: {cDataListItem.OID}; {entityByTypeCode.Attributes.PrimaryNameKey.FieldName}: {((CStringValue)cDataListItem.Columns[entityByTypeCode.Attributes.PrimaryNameKey.SchemaName]).Value}";
 				if (entityByTypeCode.IsAudited)
 				{
 					if (pdtExpiryDate == DateTime.FromOADate(0.0))
 					{
-						modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_setexpirydate", EventGroupEnum.egModify, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, "Action: Removed Expiry Date; " + text, 0, 0);
+						modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_setexpirydate", EventGroupEnum.egModify, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, "Action: Removed Expiry Date; " + auditNotes, 0, 0);
 					}
 					else
 					{
-						modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_setexpirydate", EventGroupEnum.egModify, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, "Action: Set Expiry Date; " + text, 0, 0);
+						modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_setexpirydate", EventGroupEnum.egModify, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, "Action: Set Expiry Date; " + auditNotes, 0, 0);
 					}
 				}
 				// The cascade runs only when the item reports associated documents. Two queries
@@ -1266,8 +1266,8 @@ namespace renvevex
 			CDataListItem cDataListItem = (CDataListItem)iPersistData;
 			// Object-level access is checked on the caller's object; a non-zero result is audited
 			// as a denied _undelete before the error is raised.
-			int num2 = cAuthorizationManager.EnforceObjectLevelAccess(moDB, poDataListItem, PrivilegeGroupEnum.pDelete, PermissionEnum.pDelete);
-			if (num2 != 0)
+			int objectAccess = cAuthorizationManager.EnforceObjectLevelAccess(moDB, poDataListItem, PrivilegeGroupEnum.pDelete, PermissionEnum.pDelete);
+			if (objectAccess != 0)
 			{
 				if (entityByTypeCode.IsAudited)
 				{
@@ -1275,7 +1275,7 @@ namespace renvevex
 				}
 				if (cDataListItem.Status.Value == 1)
 				{
-					if (num2 == 1)
+					if (objectAccess == 1)
 					{
 						modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_DATALIST, "CDataManager:UndeleteDataListItem", entityByTypeCode.Name);
 					}
@@ -1284,7 +1284,7 @@ namespace renvevex
 						modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_DELETE_DATALIST, "CDataManager:UndeleteDataListItem", entityByTypeCode.Name);
 					}
 				}
-				else if (num2 == 1)
+				else if (objectAccess == 1)
 				{
 					modErrorHandling.RaiseError(modErrorNumbers.ERR_ACCESS_DENIED_DELETE_ARCHIVED_DATALIST, "CDataManager:UndeleteDataListItem", entityByTypeCode.Name);
 				}
@@ -1306,8 +1306,8 @@ namespace renvevex
 				CQuery cQuery;
 				if (entityByTypeCode.IsAudited)
 				{
-					string text = $"Stack Type: {entityByTypeCode.Name}; ID: {cDataListItem.OID}; {entityByTypeCode.Attributes.PrimaryNameKey.FieldName}: {((CStringValue)cDataListItem.Columns[entityByTypeCode.Attributes.PrimaryNameKey.SchemaName]).Value}";
-					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_undelete", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, text, 0, 0);
+					string auditNotes = $"Stack Type: {entityByTypeCode.Name}; ID: {cDataListItem.OID}; {entityByTypeCode.Attributes.PrimaryNameKey.FieldName}: {((CStringValue)cDataListItem.Columns[entityByTypeCode.Attributes.PrimaryNameKey.SchemaName]).Value}";
+					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_undelete", EventGroupEnum.egDelete, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, auditNotes, 0, 0);
 				}
 				cDocumentManager = new CDocumentManager();
 				cDocumentManager.DB = (CDB)iPersistContext;
@@ -1323,8 +1323,8 @@ namespace renvevex
 				cQuery.Criteria.Conditions.Add(moddmsHelper.AddCondition("ParentDataEntityObjectID", ConditionOperatorEnum.dcoEqualto, poDataListItem.EntityID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftInteger));
 				foreach (CDocument item in cDocumentManager.BulkRetriveDocument(cQuery))
 				{
-					num2 = cAuthorizationManager.EnforceObjectLevelAccess((IDB)iPersistContext, item, PrivilegeGroupEnum.pDelete, PermissionEnum.pDelete);
-					if (num2 == 0)
+					objectAccess = cAuthorizationManager.EnforceObjectLevelAccess((IDB)iPersistContext, item, PrivilegeGroupEnum.pDelete, PermissionEnum.pDelete);
+					if (objectAccess == 0)
 					{
 						cDocumentManager.UndeleteDocument(item);
 					}
@@ -1340,8 +1340,8 @@ namespace renvevex
 				cQuery.Criteria.Conditions.Add(moddmsHelper.AddCondition("ParentDataEntityObjectID", ConditionOperatorEnum.dcoEqualto, poDataListItem.EntityID.ToString(), ConditionFieldValueTypeEnum.dcfvtConstant, DBFieldTypeEnum.ftInteger));
 				foreach (CDocument item2 in cDocumentManager.BulkRetriveDocument(cQuery))
 				{
-					num2 = cAuthorizationManager.EnforceObjectLevelAccess((IDB)iPersistContext, item2, PrivilegeGroupEnum.pDelete, PermissionEnum.pDelete);
-					if (num2 == 0 && !item2.IsVital)
+					objectAccess = cAuthorizationManager.EnforceObjectLevelAccess((IDB)iPersistContext, item2, PrivilegeGroupEnum.pDelete, PermissionEnum.pDelete);
+					if (objectAccess == 0 && !item2.IsVital)
 					{
 						cDocumentManager.UndeleteDocument(item2);
 					}
@@ -1565,20 +1565,20 @@ namespace renvevex
 			modDateTime.UTCNow();
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
 			dmsHelper.IPersistContext iPersistContext = moDB;
-			string str = (DateTime.Compare(pdtArchiveDate, DateTime.FromOADate(0.0)) == 0) ? " NULL " : iPersistContext.Adaptor().DBDateTime(pdtArchiveDate);
+			string archiveDateSql = (DateTime.Compare(pdtArchiveDate, DateTime.FromOADate(0.0)) == 0) ? " NULL " : iPersistContext.Adaptor().DBDateTime(pdtArchiveDate);
 			// Only the archive column is set; ModifiedDate and ModifiedByUserID are left
 			// unchanged, unlike in SetExpiryDate.
-			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET " + field.SchemaName + " = " + str + " WHERE " + iPersistContext.Adaptor().Box(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID.ToString();
-			string text = string.Empty;
+			cPassThroughQuery.SQL = " UPDATE " + entityByTypeCode.SchemaName + " SET " + field.SchemaName + " = " + archiveDateSql + " WHERE " + iPersistContext.Adaptor().Box(entityByTypeCode.Attributes.PrimaryKey.SchemaName) + " = " + poDataListItem.EntityID.ToString();
+			string accessCondition = string.Empty;
 			// For secured types the UPDATE is narrowed by the user's access condition, and zero
 			// affected rows then raises 4180 and returns false. For unsecured types, zero rows
 			// still returns true without an audit entry.
 			if (entityByTypeCode.IsSecured)
 			{
-				text = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(38).AccessLevel, 4, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
-				if (text.Length > 0)
+				accessCondition = iPersistContext.Adaptor().AccessCheckCondition(moDB.Session.WhoAmI.UserID, moDB.Session.WhoAmI.PrimaryGroup.ID, moDB.Session.WhoAmI.OUGroups.GetString(), moDB.Session.WhoAmI.UserGroups.GetString(), (int)entityByTypeCode.UserPrivileges.GetPrivilegeByGroup(38).AccessLevel, 4, entityByTypeCode.SchemaName, entityByTypeCode.Attributes.PrimaryKey.SchemaName, entityByTypeCode.EntityTypeCode);
+				if (accessCondition.Length > 0)
 				{
-					cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + text + ")";
+					cPassThroughQuery.SQL = cPassThroughQuery.SQL + " AND (" + accessCondition + ")";
 				}
 			}
 			int num2 = iPersistContext.ExecuteNonQuery(cPassThroughQuery);
@@ -1592,16 +1592,16 @@ namespace renvevex
 			// Contract; ID: 42; Title: Lease".
 			if (num2 > 0 && entityByTypeCode.IsAudited)
 			{
-				string text2 = $"Stack Type: {entityByTypeCode.Name}; ID: {cDataListItem.OID}; {entityByTypeCode.Attributes.PrimaryNameKey.FieldName}: {((CStringValue)cDataListItem.Columns[entityByTypeCode.Attributes.PrimaryNameKey.SchemaName]).Value}";
+				string auditNotes = $"Stack Type: {entityByTypeCode.Name}; ID: {cDataListItem.OID}; {entityByTypeCode.Attributes.PrimaryNameKey.FieldName}: {((CStringValue)cDataListItem.Columns[entityByTypeCode.Attributes.PrimaryNameKey.SchemaName]).Value}";
 				if (pdtArchiveDate == DateTime.FromOADate(0.0))
 				{
-					text2 = "Action: Remove Archive Date; " + text2;
-					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_modify", EventGroupEnum.egModify, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, text2, 0, 0);
+					auditNotes = "Action: Remove Archive Date; " + auditNotes;
+					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_modify", EventGroupEnum.egModify, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, auditNotes, 0, 0);
 				}
 				else
 				{
-					text2 = "Action: Set Archive Date; " + text2;
-					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_modify", EventGroupEnum.egModify, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, text2, 0, 0);
+					auditNotes = "Action: Set Archive Date; " + auditNotes;
+					modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_modify", EventGroupEnum.egModify, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, auditNotes, 0, 0);
 				}
 			}
 			return true;
@@ -1800,8 +1800,8 @@ namespace renvevex
 			{
 				// The audit comment uses the same "Stack Type; ID; name field" format as
 				// SetExpiryDate, and the cast requires the name column to hold a CStringValue.
-				string text = $"Stack Type: {entityByTypeCode.Name}; ID: {cDataListItem.OID}; {entityByTypeCode.Attributes.PrimaryNameKey.FieldName}: {((CStringValue)cDataListItem.Columns[entityByTypeCode.Attributes.PrimaryNameKey.SchemaName]).Value}";
-				modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_expired", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, text, 0, 0);
+				string auditNotes = $"Stack Type: {entityByTypeCode.Name}; ID: {cDataListItem.OID}; {entityByTypeCode.Attributes.PrimaryNameKey.FieldName}: {((CStringValue)cDataListItem.Columns[entityByTypeCode.Attributes.PrimaryNameKey.SchemaName]).Value}";
+				modAuditTrail.AuditEvent(moDB, entityByTypeCode.LogicalName + "_expired", EventGroupEnum.egOthers, entityByTypeCode.EntityTypeCode, poDataListItem.EntityID, EventResultEnum.erSuccess, auditNotes, 0, 0);
 			}
 			dmsHelper.IPersistContext iPersistContext = moDB;
 			CDocumentManager cDocumentManager = new CDocumentManager();
