@@ -162,10 +162,10 @@ namespace renvevex
 
 		public bool LogFailedLoginAttempts(CUserAccount poUserAccount)
 		{
-			bool flag = false;
+			bool updated = false;
 			if (!this.mbServiceStarted)
 			{
-				return flag;
+				return updated;
 			}
 			CLoadUserLogonAttemptsArg cLoadUserLogonAttemptsArg = null;
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
@@ -192,20 +192,20 @@ namespace renvevex
 			}
 			if (rowsAffected > 0)
 			{
-				flag = true;
+				updated = true;
 				cLoadUserLogonAttemptsArg = new CLoadUserLogonAttemptsArg();
 				cLoadUserLogonAttemptsArg.LogonAttempt = logonAttempts;
 				((ISerializable)poUserAccount).Deserialize(cLoadUserLogonAttemptsArg);
 			}
-			return flag;
+			return updated;
 		}
 
 		public bool LockUserAccount(CUserAccount poUserAccount)
 		{
-			bool flag = false;
+			bool updated = false;
 			if (!this.mbServiceStarted)
 			{
-				return flag;
+				return updated;
 			}
 			CLoadUserAccountStatusArg cLoadUserAccountStatusArg = null;
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
@@ -217,20 +217,20 @@ namespace renvevex
 			// false.
 			if (rowsAffected > 0)
 			{
-				flag = true;
+				updated = true;
 				cLoadUserAccountStatusArg = new CLoadUserAccountStatusArg();
 				cLoadUserAccountStatusArg.Locked = true;
 				((ISerializable)poUserAccount).Deserialize(cLoadUserAccountStatusArg);
 			}
-			return flag;
+			return updated;
 		}
 
 		public bool ResetLoginAttemps(CUserAccount poUserAccount)
 		{
-			bool flag = false;
+			bool updated = false;
 			if (!this.mbServiceStarted)
 			{
-				return flag;
+				return updated;
 			}
 			CLoadUserLogonAttemptsArg cLoadUserLogonAttemptsArg = null;
 			CPassThroughQuery cPassThroughQuery = new CPassThroughQuery();
@@ -241,12 +241,12 @@ namespace renvevex
 			rowsAffected = this.moPersistCtx.ExecuteNonQuery(cPassThroughQuery);
 			if (rowsAffected > 0)
 			{
-				flag = true;
+				updated = true;
 				cLoadUserLogonAttemptsArg = new CLoadUserLogonAttemptsArg();
 				cLoadUserLogonAttemptsArg.LogonAttempt = 0;
 				((ISerializable)poUserAccount).Deserialize(cLoadUserLogonAttemptsArg);
 			}
-			return flag;
+			return updated;
 		}
 	}
 }

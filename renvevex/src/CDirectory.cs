@@ -91,12 +91,12 @@ namespace renvevex
 			}
 			set
 			{
-				bool flag = true;
+				bool hasInvalidCharacter = true;
 				// A name containing any of / " . * : < > | raises an error and leaves the current
 				// name unchanged. A null name throws from Regex.IsMatch.
 				if (!System.Text.RegularExpressions.Regex.IsMatch(value, ".*[\\/\".*:.<>|].*"))
-					flag = false;
-				if (flag)
+					hasInvalidCharacter = false;
+				if (hasInvalidCharacter)
 				{
 					modErrorHandling.RaiseError(modErrorNumbers.DIRECTORY_ERR_INVALID_CHARACTER_IN_NAME, "CDirectory:DirectoryName ");
 					return;
