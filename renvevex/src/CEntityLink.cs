@@ -145,9 +145,7 @@ namespace renvevex
                 // it was and the dirty bit is not set.
                 if (loObj.Status == ObjectStatus.Unset || loObj.Status == ObjectStatus.Deleted)
                 {
-                    int argnum2 = 0;
-                    string[] argString2 = new string[argnum2];
-                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CEntityLink:SetLinkFromEntity", argString2);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CEntityLink:SetLinkFromEntity", new string[0]);
                     return;
                 }
 
@@ -190,9 +188,7 @@ namespace renvevex
                 loObj = (IPersistData)poLinkTo;
                 if (loObj.Status == ObjectStatus.Unset || loObj.Status == ObjectStatus.Deleted)
                 {
-                    int argnum1 = 0;
-                    string[] argString1 = new string[argnum1];
-                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CEntityLink:SetLinkToEntity", argString1);
+                    modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_NOT_REGISTERED, "CEntityLink:SetLinkToEntity", new string[0]);
                     return;
                 }
 
