@@ -590,11 +590,10 @@ namespace renvevex
             }
             else
             {
-                bool foo = false;
                 // When no row was inserted, the physical folder is removed again so that no folder
                 // exists without a directory row.
                 moFSAdaptor.DeleteFolder(moStorageLocation.PathSeperator + foldername);
-                return foo;
+                return false;
             }
             moActiveDirectory = Directories.Item(0);
             return true;
