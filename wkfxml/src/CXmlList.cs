@@ -116,7 +116,6 @@ namespace wkfxml
 		public void Skip(int plSkipCount)
 		{
 			int i = 0;
-			XmlNode oNode = null;
 
 			if(moNodeList==null)
 			{
@@ -125,23 +124,12 @@ namespace wkfxml
 			if(! (moNodeList.Count==0))
 			{
 
-				if(moIterator == null)
-				{
-					moIterator = moNodeList.GetEnumerator();
-				}
 				i = 0;
 				do
 				{
-					oNode = moIterator.MoveNext() ? (XmlNode)(moIterator.Current) : null;
+					GetNext();
 					i++;
-				} while(oNode != null && i < plSkipCount);
-
-				if(oNode != null)
-				{
-					moListItem.Init(oNode);
-				}
-				mbNextItem = (oNode != null);
-				oNode = null;
+				} while(mbNextItem && i < plSkipCount);
 			}
 			else
 			{
