@@ -238,9 +238,6 @@ namespace mrg
 		/// <returns></returns>
 		public string GetString(string psColumnDelimiter, string psRowDelimiter)
 		{
-			msGetString = string.Empty;
-			if (string.IsNullOrEmpty(msGetString))
-			{
 				if (moRSColumns == null || moRSColumns.Rows.Count == 0)
 					msGetString = string.Empty;
 				else
@@ -269,7 +266,6 @@ namespace mrg
 					msGetString = sb.ToString();
 					msGetString = msGetString.Substring(0, msGetString.Length - (psRowDelimiter == null ? 0 : psRowDelimiter.Length));
 				}
-			}
 
 			return msGetString;
 		}
