@@ -60,7 +60,7 @@ namespace mrg
 
 		public int Count { get { return mcolMapExpression.Count; } }
 		public System.Collections.IEnumerator GetEnumerator() 
-        { ((System.Collections.IEnumerator)this).Reset(); return new System.Collections.ArrayList(mcolMapExpression.Values).GetEnumerator(); }
+        { return new System.Collections.ArrayList(mcolMapExpression.Values).GetEnumerator(); }
 
 		object System.Collections.IEnumerator.Current
 		{

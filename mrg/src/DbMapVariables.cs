@@ -55,7 +55,7 @@ namespace mrg
 
 		public int Count { get { return mcolMapVariables.Count; } }
 		public System.Collections.IEnumerator GetEnumerator() 
-        { ((System.Collections.IEnumerator)this).Reset(); return new System.Collections.ArrayList(mcolMapVariables.Values).GetEnumerator(); }
+        { return new System.Collections.ArrayList(mcolMapVariables.Values).GetEnumerator(); }
 
 		public object Current
 		{
