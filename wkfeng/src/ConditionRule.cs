@@ -13,7 +13,6 @@ namespace wkfeng
 
             //value section
             ParseObject loValueToken = (ParseObject)poParser.Data.Pop();
-            string lsNumericString = string.Empty;
             switch (loValueToken.TokenSubType.ToUpper())
             {
                 case "STRING":
@@ -33,9 +32,7 @@ namespace wkfeng
                     loCond.ValueDataType = wkfDataTypeEnum.dtDateTime;
                     break;
                 case "NUMERIC":
-                    lsNumericString = loValueToken.TokenValue.Replace(".", "\u0001").Replace(",", modGeneral.GetThousandSeparator());
-                    lsNumericString = lsNumericString.Replace("\u0001", modGeneral.GetDecimalSeparator());
-                    loCond.Value = decimal.Parse(lsNumericString, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent);
+                    loCond.Value = decimal.Parse(loValueToken.TokenValue, System.Globalization.NumberStyles.Number | System.Globalization.NumberStyles.AllowExponent, System.Globalization.CultureInfo.InvariantCulture);
                     loCond.ValueDataType = wkfDataTypeEnum.dtNumber;
                     break;
 

@@ -1,5 +1,4 @@
 using System;
-using System.Threading;
 
 namespace wkfeng
 {
@@ -11,16 +10,6 @@ namespace wkfeng
         internal static string GetGUID()
         {
             return Guid.NewGuid().ToString();
-        }
-
-        internal static string GetDecimalSeparator()
-        {
-            return Thread.CurrentThread.CurrentCulture.NumberFormat.NumberDecimalSeparator;
-        }
-
-        internal static string GetThousandSeparator()
-        {
-            return Thread.CurrentThread.CurrentCulture.NumberFormat.NumberGroupSeparator;
         }
     }
 }
