@@ -13,7 +13,6 @@ namespace wkfeng
         private IWkfDataHandler moDataHandler;
         private bool mbIsDirty;
         private int mlMessageId;
-        private string msDeleted = string.Empty;
         private Dictionary<string, string> maDeleted;
         private wkfEditModeEnum meEditMode;
         public Recipients()
@@ -74,7 +73,6 @@ namespace wkfeng
             {
                 maDeleted.Add(lsID, Item(piIndexKey).ResourceName);
             }
-            msDeleted = msDeleted + "," + Item(piIndexKey).ResourceName;
             mcolReceipents.RemoveAt(piIndexKey);
             mbIsDirty = true;
         }
@@ -88,7 +86,6 @@ namespace wkfeng
             {
                 maDeleted.Add(lsID, Item(psIndexKey).ResourceName);
             }
-            msDeleted = msDeleted + "," + Item(psIndexKey).ResourceName;
             mcolReceipents.Remove(psIndexKey);
             mbIsDirty = true;
         }
