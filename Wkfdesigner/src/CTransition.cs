@@ -82,8 +82,6 @@ namespace Wkfdesigner
                     if (moConditionExp != null)
                     {
                         moConditionExp.Unregister();
-                        msTransitionCondition = "";
-                        msIntermediateTransitionCondition = "";
                         moConditionExp = null;
 
                     }
@@ -97,7 +95,6 @@ namespace Wkfdesigner
                         msTransitionCondition = moConditionExp.ToStringHashCode(true);
                         msIntermediateTransitionCondition = moConditionExp.ToStringHashCode(false);
                         moConditionExp.Register();
-                        mbIsDirty = true;
                     }
                 }
             }
