@@ -247,23 +247,16 @@ namespace wkfeng
 			Assembly	oAssembly;
 			Type		oDllType;
 
-			try 
-			{
-				oAssembly = Assembly.LoadFrom (psAssembly);
+			oAssembly = Assembly.LoadFrom (psAssembly);
 
-				if (oAssembly != null)
+			if (oAssembly != null)
+			{
+				oDllType = oAssembly.GetType (psClassId);
+
+				if ( oDllType != null) 
 				{
-					oDllType = oAssembly.GetType (psClassId);
-
-					if ( oDllType != null) 
-					{
-						oInstance = Activator.CreateInstance(oDllType) as wkflib.ISubscriber;
-					}
+					oInstance = Activator.CreateInstance(oDllType) as wkflib.ISubscriber;
 				}
-			}
-			catch
-			{
-				throw;
 			}
 
 			return oInstance;
