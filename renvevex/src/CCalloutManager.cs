@@ -3,7 +3,6 @@
  * session's config folder. Callouts builds the list on first read by calling Refresh, and Refresh
  * empties and rebuilds it, so MasterDB must be set before either is used.
  */
-using System;
 using dmsHelper;
 namespace renvevex
 {

@@ -7,7 +7,6 @@
  * custom column sets collect key columns into an extended OID list. A shared counter passed by
  * reference makes the table aliases unique across the whole recursion.
  */
-using System;
 
 using System.Text;
 using dmsHelper;

@@ -7,7 +7,6 @@
  * outer query. For full column sets, the finished select is substituted into the entity view
  * template.
  */
-using System;
 using dmsHelper;
 
 namespace renvevex

@@ -6,7 +6,6 @@
  * row, while Item builds a fresh record per call. The list is its own enumerator, so all walks
  * share one position.
  */
-using System;
 using System.Data;
 using System.IO;
 using dmsHelper;

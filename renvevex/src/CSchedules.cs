@@ -8,7 +8,6 @@
  */
 using dmsHelper;
 using System.Collections;
-using System;
 
 namespace renvevex
 {
