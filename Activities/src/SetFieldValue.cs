@@ -187,7 +187,7 @@ namespace Activities {
                             if (oAttribute.DataType == AttributeDataTypeEnum.DateTime) {
                                 oAttribute.Value = Convert.ToDateTime(poTaskContext.ParameterValues.Item("VALUE").Value);
                             }
-                            else if (oAttribute.DataType == AttributeDataTypeEnum.adtLargeText || oAttribute.DataType == AttributeDataTypeEnum.adtSmallText || oAttribute.DataType == AttributeDataTypeEnum.VarChar) {
+                            else if (oAttribute.DataType == AttributeDataTypeEnum.adtLargeText || oAttribute.DataType == AttributeDataTypeEnum.VarChar) {
                                 oAttribute.Value = Convert.ToString(poTaskContext.ParameterValues.Item("VALUE").Value);
                             }
                             else if (oAttribute.DataType == AttributeDataTypeEnum.Double) {
@@ -278,7 +278,7 @@ namespace Activities {
                             if (oAttribute.DataType == AttributeDataTypeEnum.DateTime) {
                                 oAttribute.Value = Convert.ToDateTime(poTaskContext.ParameterValues.Item("VALUE").Value);
                             }
-                            else if (oAttribute.DataType == AttributeDataTypeEnum.adtLargeText || oAttribute.DataType == AttributeDataTypeEnum.adtSmallText || oAttribute.DataType == AttributeDataTypeEnum.VarChar) {
+                            else if (oAttribute.DataType == AttributeDataTypeEnum.adtLargeText || oAttribute.DataType == AttributeDataTypeEnum.VarChar) {
                                 oAttribute.Value = Convert.ToString(poTaskContext.ParameterValues.Item("VALUE").Value);
                             }
                             else if (oAttribute.DataType == AttributeDataTypeEnum.Double) {
@@ -362,7 +362,7 @@ namespace Activities {
                             if (oAttribute.DataType == AttributeDataTypeEnum.DateTime) {
                                 oAttribute.Value = Convert.ToDateTime(poTaskContext.ParameterValues.Item("VALUE").Value);
                             }
-                            else if (oAttribute.DataType == AttributeDataTypeEnum.adtLargeText || oAttribute.DataType == AttributeDataTypeEnum.adtSmallText || oAttribute.DataType == AttributeDataTypeEnum.VarChar) {
+                            else if (oAttribute.DataType == AttributeDataTypeEnum.adtLargeText || oAttribute.DataType == AttributeDataTypeEnum.VarChar) {
                                 oAttribute.Value = Convert.ToString(poTaskContext.ParameterValues.Item("VALUE").Value);
                             }
                             else if (oAttribute.DataType == AttributeDataTypeEnum.Double) {
@@ -425,7 +425,7 @@ namespace Activities {
                                     if (oAttribute.DataType == AttributeDataTypeEnum.DateTime) {
                                         oAttribute.Value = Convert.ToDateTime(poTaskContext.ParameterValues.Item("VALUE").Value);
                                     }
-                                    else if (oAttribute.DataType == AttributeDataTypeEnum.adtLargeText || oAttribute.DataType == AttributeDataTypeEnum.adtSmallText || oAttribute.DataType == AttributeDataTypeEnum.VarChar) {
+                                    else if (oAttribute.DataType == AttributeDataTypeEnum.adtLargeText || oAttribute.DataType == AttributeDataTypeEnum.VarChar) {
                                         oAttribute.Value = Convert.ToString(poTaskContext.ParameterValues.Item("VALUE").Value);
                                     }
                                     else if (oAttribute.DataType == AttributeDataTypeEnum.Double) {
