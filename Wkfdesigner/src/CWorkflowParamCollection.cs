@@ -81,11 +81,11 @@ namespace Wkfdesigner
 			{
 				if (String.IsNullOrEmpty(this.msDeleted))
 				{
-					this.msDeleted += loParameter.Name;
+					this.msDeleted += loParameter.ID;
 				}
 				else
 				{
-					this.msDeleted = this.msDeleted + "," + loParameter.Name;
+					this.msDeleted = this.msDeleted + "," + loParameter.ID;
 				}
 			}
 			loParameter = null;
@@ -105,11 +105,11 @@ namespace Wkfdesigner
 			{
 				if (String.IsNullOrEmpty(this.msDeleted))
 				{
-					this.msDeleted += loParameter.Name;
+					this.msDeleted += loParameter.ID;
 				}
 				else
 				{
-					this.msDeleted = this.msDeleted + "," + loParameter.Name;
+					this.msDeleted = this.msDeleted + "," + loParameter.ID;
 				}
 			}
 			loParameter = null;

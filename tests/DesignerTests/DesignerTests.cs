@@ -378,6 +378,19 @@ namespace DesignerTests
             loDesigner.DeleteWorkflowDefinition(loDef.ID);
         }
 
+        // A saved process parameter removed is deleted when the definition is saved again.
+        [Fact]
+        public void RemovedParameterIsDeleted()
+        {
+            CWkfDesigner loDesigner = Mount();
+            CWkfDefinition loDef = loDesigner.SaveWorkflowDefinition(NewDefinition(loDesigner, NewName("Unparameterised ")));
+            CWkfDefinition loLoaded = Mount().WorkflowDefinitions().Item(loDef.ID.ToString());
+            loLoaded.Parameters.Remove("Document");
+            loDesigner.SaveWorkflowDefinition(loLoaded);
+            Assert.False(Mount().WorkflowDefinitions().Item(loDef.ID.ToString()).Parameters.Exist("Document"));
+            loDesigner.DeleteWorkflowDefinition(loDef.ID);
+        }
+
         // The condition of a saved transition, removed or changed to one on a date, is saved as it is now.
         [Theory]
         [InlineData("", "Check.Value <= 100")]
