@@ -76,7 +76,7 @@ namespace Wkfdesigner {
                     msDeleted += "," + loProperty.Name;
             }
             loProperty = null;
-            mcolATProperties.Remove(((string)vntindexKey).ToLower());
+            mcolATProperties.Remove(vntindexKey);
             mbIsDirty = true;
         }
 

@@ -391,6 +391,17 @@ namespace DesignerTests
             loDesigner.DeleteWorkflowDefinition(loDef.ID);
         }
 
+        // A property removed from a template (not saved) is no longer in it.
+        [Fact]
+        public void RemovedTemplatePropertyIsGone()
+        {
+            CActivityTemplate loWait = Mount().ActivityTemplateByID("Activities.Wait");
+            int liCount = loWait.Properties.Count;
+            loWait.Properties.Remove("OFFSET");
+            Assert.False(loWait.Properties.Exist("OFFSET"));
+            Assert.Equal(liCount - 1, loWait.Properties.Count);
+        }
+
         // The condition of a saved transition, removed or changed to one on a date, is saved as it is now.
         [Theory]
         [InlineData("", "Check.Value <= 100")]
