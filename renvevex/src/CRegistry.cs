@@ -199,7 +199,7 @@ namespace renvevex
         }
 
         /// <summary>
-        /// Maps a file-registry enum to its config.ini key name. Only these seven values are
+        /// Maps a file-registry enum to its config.ini key name. Only these eight values are
         /// mapped, and every other value yields string.Empty.
         /// </summary>
         private string GetKeyString(RegKeysEnum vKey)
@@ -208,6 +208,11 @@ namespace renvevex
             if (vKey == RegKeysEnum.drkDBTemplateFolderPath)
             {
                 vValue = "TemplateFolderPath";
+            }
+            else
+            if (vKey == RegKeysEnum.drkReadPacketSize)
+            {
+                vValue = "ReadPacketSize";
             }
             else
             if (vKey == RegKeysEnum.drkAutoExtractTextOnMachine)

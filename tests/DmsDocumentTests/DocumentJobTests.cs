@@ -461,6 +461,15 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void ReadPacketSizeFromConfigIni()
+        {
+            string lsFolder = Path.Combine(Path.GetTempPath(), "docP-ini-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(lsFolder);
+            File.WriteAllText(Path.Combine(lsFolder, "config.ini"), "[FullTextSearch]\nReadPacketSize=4096\n");
+            Assert.Equal("4096", new CRegistry().GetValueForKey(RegKeysEnum.drkReadPacketSize, lsFolder));
+        }
+
+        [Fact]
         public void TagAndRelatedDocumentOnADataItem()
         {
             // A data entity of its own (admin's role 1 gets its privileges), seen by a new mount.
