@@ -488,8 +488,8 @@ namespace renvevex
 		/// <summary>
 		/// Writes changes only when the stamp is dirty and, if pbValidate is set, valid. A changed
 		/// image is stored as a new tblSystemDirectory row, and SDID is repointed to it. The UPDATE
-		/// always rewrites the modified date, modifier, IsSystemDefined, SDID and stamp type, but
-		/// rewrites StampLabel only after the label setter was used. The stamp-write access
+		/// always rewrites the modified date, modifier, IsSystemDefined, EditMask, SDID and stamp
+		/// type, but rewrites StampLabel only after the label setter was used. The stamp-write access
 		/// condition narrows the UPDATE. If no row matches, an error is raised.
 		/// </summary>
 		void IPersistData.Update(bool pbValidate)
@@ -524,7 +524,7 @@ namespace renvevex
 				moPersistCtx.SaveBlob(loQuery, moImage, BlobTypeEnum.eBlob);
 			}
 			loQuery = new CPassThroughQuery();
-			lsSQL = " UPDATE tblStamp SET " + " ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(ldtArg) + " ,ModifiedByUserID = " + moPersistCtx.UserAuditID.ToString() + ",IsSystemDefined = " + moPersistCtx.Adaptor().DBBool(mbIsSystemDefined) + ",SDID = " + miSDID.ToString() + ",StampTypeMask = " + ((int) meStampType).ToString();
+			lsSQL = " UPDATE tblStamp SET " + " ModifiedDate = " + moPersistCtx.Adaptor().DBDateTime(ldtArg) + " ,ModifiedByUserID = " + moPersistCtx.UserAuditID.ToString() + ",IsSystemDefined = " + moPersistCtx.Adaptor().DBBool(mbIsSystemDefined) + ",EditMask = " + mlEditMask.ToString() + ",SDID = " + miSDID.ToString() + ",StampTypeMask = " + ((int) meStampType).ToString();
 			if ((meEditFlag & StampObjEditFlags.efLabelChanged) == StampObjEditFlags.efLabelChanged)
 			{
 				lsSQL = lsSQL + ",StampLabel = " + moPersistCtx.Adaptor().DBStringW(msStampLabel, false, 255);
