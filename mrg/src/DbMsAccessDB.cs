@@ -17,6 +17,7 @@ namespace mrg
     {
         #region variables
         DbConnection moDBConn;
+        DbTransaction moDBTrans;
         int mlTransaction;
 
         private string msAttribute = string.Empty;
@@ -98,6 +99,7 @@ namespace mrg
             if (mlTransaction == 0)
             {
                 OpenConnection();
+                moDBTrans = moDBConn.BeginTransaction();
             }
             mlTransaction += 1;
         }
@@ -130,6 +132,7 @@ namespace mrg
                 }
                 moDBConn.Dispose();
                 moDBConn = null;
+                moDBTrans = null;
                 mlTransaction = 0;
             }
             mbIsConnected = false;
@@ -143,6 +146,7 @@ namespace mrg
             }
             else if (mlTransaction == 1)
             {
+                moDBTrans.Commit(); moDBTrans = null;
                 mlTransaction -= 1; CloseConnection();
             }
         }
@@ -166,6 +170,7 @@ namespace mrg
                 loDT = new DataTable();
 
                 DbCommand loCmd = moDBConn.CreateCommand();
+                loCmd.Transaction = moDBTrans;
                 loCmd.CommandText = lsCallSQL;
 
                 DbDataAdapter lodataAdapter = AdoFactoryManager.GetFactory("Access").CreateDataAdapter();
@@ -203,6 +208,7 @@ namespace mrg
                 this.OpenConnection();
                 modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MsAccessDB|Connection Opened.");
                 DbCommand loCmd = moDBConn.CreateCommand();
+                loCmd.Transaction = moDBTrans;
                 loCmd.CommandText = psSQL;
                 modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MsAccessDB|Executing SQL=" + modGeneral.HexEncodeStr(psSQL, " "));
                 llRecords = loCmd.ExecuteNonQuery();
@@ -238,6 +244,7 @@ namespace mrg
                     modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MsAccessDB|Parameters available=true");
 
                     DbCommand loCmd = moDBConn.CreateCommand();
+                    loCmd.Transaction = moDBTrans;
                     loCmd.CommandType = CommandType.Text;
                     loCmd.CommandText = psSQL;
                     modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MsAccessDB|Executing SQL=" + modGeneral.HexEncodeStr(psSQL, " "));
@@ -261,6 +268,7 @@ namespace mrg
                 {
                     modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MsAccessDB|Parameters available=false");
                     DbCommand loCmd = moDBConn.CreateCommand();
+                    loCmd.Transaction = moDBTrans;
                     loCmd.CommandText = psSQL;
                     modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MsAccessDB|Executing SQL=" + modGeneral.HexEncodeStr(psSQL, " "));
                     llAffectedRecord = loCmd.ExecuteNonQuery();
@@ -293,6 +301,7 @@ namespace mrg
                 modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MsAccessDB|Connection Opened.");
                 modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MsAccessDB|Executing SQL=" + modGeneral.HexEncodeStr(psSQL, " "));
                 DbCommand loCmd = moDBConn.CreateCommand();
+                loCmd.Transaction = moDBTrans;
                 loCmd.CommandText = psSQL;
                 loCmd.CommandType = CommandType.Text;
                 loRetValue = loCmd.ExecuteScalar();
@@ -316,6 +325,7 @@ namespace mrg
         {
             if (mlTransaction > 0)
             {
+                moDBTrans.Rollback(); moDBTrans = null;
                 mlTransaction = 0;
                 CloseConnection();
             }

@@ -55,6 +55,7 @@ namespace mrg
 		private const int DEFAULT_MSSQL_PORT = 1433;
 
 		private System.Data.Common.DbConnection moDBConn;
+		private System.Data.Common.DbTransaction moDBTrans;
 		private int mlTransaction;
 		private bool mbIsConnected;
 		private DbMsSQLReader moDBReader;
@@ -183,6 +184,7 @@ namespace mrg
 			{
 				modGeneral.Log(LogHelper.LogType.DBSQL, null, null, "MsSqlDB|BeginTransaction|Opening connection...");
 				OpenConnection();
+				moDBTrans = moDBConn.BeginTransaction();
 			}
 
 			mlTransaction++;
@@ -215,6 +217,7 @@ namespace mrg
 				modGeneral.Log(LogType.DBSQL, null, null, "MsSqlDB|Disconnect|Disposing Connection...");
 				moDBConn.Dispose();
 				moDBConn = null;
+				moDBTrans = null;
 				modGeneral.Log(LogType.DBSQL, null, null, "MsSqlDB|Disconnect|Closed and Disposed");
 
 				mlTransaction = 0;
@@ -231,8 +234,9 @@ namespace mrg
 			{
 				mlTransaction--;
 			}
-			else if (mlTransaction == 1) //mlTransaction is 1, we are at the end of a transaction, decrement transasction and closeconnection.
+			else if (mlTransaction == 1) //mlTransaction is 1, we are at the end of a transaction, commit, decrement transasction and closeconnection.
 			{
+				moDBTrans.Commit(); moDBTrans = null;
 				mlTransaction--;
 
 				modGeneral.Log(LogHelper.LogType.DBSQL, null, null, "MsSqlDB|EndTransaction|Closing Connection...");
@@ -266,6 +270,7 @@ namespace mrg
 
 				//Populate data table
 				System.Data.Common.DbCommand oDBCmd = moDBConn.CreateCommand();
+				oDBCmd.Transaction = moDBTrans;
 				oDBCmd.CommandText = sSQL;
 
 				// For executing SELECT sql, use a DATAADAPTER
@@ -317,6 +322,7 @@ namespace mrg
 
 		        //create the command object and set the attributes.
 		        System.Data.Common.DbCommand oDBCmd = moDBConn.CreateCommand();
+		        oDBCmd.Transaction = moDBTrans;
 		        oDBCmd.CommandText = psSQL;
 
 				modGeneral.Log(LogHelper.LogType.DBSQL, null, null, "MsSqlDB|Executing SQL=" + modGeneral.HexEncodeStr(psSQL, " "));
@@ -357,6 +363,7 @@ namespace mrg
 			    {
 					modGeneral.Log(LogHelper.LogType.DBSQL, null, null, "MsSqlDB|Parameters available=true");
 			        System.Data.Common.DbCommand oDBCmd = moDBConn.CreateCommand();
+			        oDBCmd.Transaction = moDBTrans;
 			        oDBCmd.CommandType = CommandType.Text;
 			        oDBCmd.CommandText = psSQL;
 
@@ -379,6 +386,7 @@ namespace mrg
 			        //create the command object and set the attributes.
 					modGeneral.Log(LogHelper.LogType.DBSQL, null, null, "MsSqlDB|Parameters available=false");
 			        System.Data.Common.DbCommand oDBCmd = moDBConn.CreateCommand();
+			        oDBCmd.Transaction = moDBTrans;
 			        oDBCmd.CommandText = psSQL;
 					modGeneral.Log(LogHelper.LogType.DBSQL, null, null, "MsSqlDB|Executing SQL=" + modGeneral.HexEncodeStr(psSQL, " "));
 			        i = oDBCmd.ExecuteNonQuery();
@@ -424,6 +432,7 @@ namespace mrg
 			    //Create the command object and set the attributes.
 				modGeneral.Log(LogHelper.LogType.DBSQL, null, null, "MsSqlDB|Executing SQL=" + modGeneral.HexEncodeStr(psSQL, " "));
 				System.Data.Common.DbCommand oDBCmd = moDBConn.CreateCommand();
+				oDBCmd.Transaction = moDBTrans;
 			    oDBCmd.CommandText = psSQL;
 			    oDBCmd.CommandType = CommandType.Text;
 
@@ -452,6 +461,7 @@ namespace mrg
 		{
 			if (mlTransaction > 0)
 			{
+				moDBTrans.Rollback(); moDBTrans = null;
 				mlTransaction = 0;
 				CloseConnection();
 			}

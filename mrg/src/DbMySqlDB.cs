@@ -21,6 +21,7 @@ namespace mrg
             npWinRPC
         }
         DbConnection moDBConn;
+        DbTransaction moDBTrans;
         int mlTransaction;
 
         private string msAttribute = string.Empty;
@@ -159,6 +160,7 @@ namespace mrg
             if (mlTransaction == 0)
             {
                 OpenConnection();
+                moDBTrans = moDBConn.BeginTransaction();
             }
             mlTransaction += 1;
         }
@@ -191,6 +193,7 @@ namespace mrg
                 }
                 moDBConn.Dispose();
                 moDBConn = null;
+                moDBTrans = null;
                 mlTransaction = 0;
             }
             mbIsConnected = false;
@@ -204,6 +207,7 @@ namespace mrg
             }
             else if (mlTransaction == 1)
             {
+                moDBTrans.Commit(); moDBTrans = null;
                 mlTransaction -= 1; CloseConnection();
             }
         }
@@ -227,6 +231,7 @@ namespace mrg
                 loDT = new DataTable();
 
                 DbCommand loCmd = moDBConn.CreateCommand();
+                loCmd.Transaction = moDBTrans;
                 loCmd.CommandText = lsCallSQL;
 
                 DbDataAdapter lodataAdapter = AdoFactoryManager.GetFactory("MySQL").CreateDataAdapter();
@@ -264,6 +269,7 @@ namespace mrg
                 this.OpenConnection();
                 modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MySqlDB|Connection Opened.");
                 DbCommand loCmd = moDBConn.CreateCommand();
+                loCmd.Transaction = moDBTrans;
                 loCmd.CommandText = psSQL;
                 modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MySqlDB|Executing SQL=" + modGeneral.HexEncodeStr(psSQL, " "));
                 llRecords = loCmd.ExecuteNonQuery();
@@ -299,6 +305,7 @@ namespace mrg
                     modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MySqlDB|Parameters available=true");
 
                     DbCommand loCmd = moDBConn.CreateCommand();
+                    loCmd.Transaction = moDBTrans;
                     loCmd.CommandType = CommandType.Text;
                     loCmd.CommandText = psSQL;
                     modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MySqlDB|Executing SQL=" + modGeneral.HexEncodeStr(psSQL, " "));
@@ -322,6 +329,7 @@ namespace mrg
                 {
                     modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MySqlDB|Parameters available=false");
                     DbCommand loCmd = moDBConn.CreateCommand();
+                    loCmd.Transaction = moDBTrans;
                     loCmd.CommandText = psSQL;
                     modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MySqlDB|Executing SQL=" + modGeneral.HexEncodeStr(psSQL, " "));
                     llAffectedRecord = loCmd.ExecuteNonQuery();
@@ -354,6 +362,7 @@ namespace mrg
                 modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MySqlDB|Connection Opened.");
                 modGeneral.Log(LogHelper.LogType.DEBUG, null, null, "MySqlDB|Executing SQL=" + modGeneral.HexEncodeStr(psSQL, " "));
                 DbCommand loCmd = moDBConn.CreateCommand();
+                loCmd.Transaction = moDBTrans;
                 loCmd.CommandText = psSQL;
                 loCmd.CommandType = CommandType.Text;
                 loRetValue = loCmd.ExecuteScalar();
@@ -377,6 +386,7 @@ namespace mrg
         {
             if (mlTransaction > 0)
             {
+                moDBTrans.Rollback(); moDBTrans = null;
                 mlTransaction = 0;
                 CloseConnection();
             }

@@ -223,6 +223,24 @@ namespace MrgTests
         }
 
         [Fact]
+        public void RollbackTransaction_UndoesClearAndImport()
+        {
+            DbCatalog loTarget = Open(moDb.Target);
+            MariaDbFixture.Run(moDb.Target, "DELETE FROM tblItem WHERE ItemID = ?", 9);
+            MariaDbFixture.Run(moDb.Target, "INSERT INTO tblItem (ItemID, Name, IsActive) VALUES (?, ?, ?)", 9, "kept", 1);
+
+            // as CDataDBCompact.Resync copies a table and rolls back on an error
+            loTarget.BeginTransaction();
+            loTarget.ClearData("tblItem");
+            loTarget.ImportData("tblItem", Open(moDb.Source).ExportData("tblItem"));
+            loTarget.RollbackTransaction();
+
+            DataTable loRS = MariaDbFixture.Query(moDb.Target, "SELECT Name FROM tblItem WHERE ItemID IN (1, 9)");
+            Assert.Equal(1, loRS.Rows.Count);
+            Assert.Equal("kept", loRS.Rows[0]["Name"]);
+        }
+
+        [Fact]
         public void ExportDataByQuery_IntegerContains_SelectsRowsWithThatBit()
         {
             DbCatalog loSource = Open(moDb.Source);
