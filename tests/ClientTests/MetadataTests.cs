@@ -43,9 +43,9 @@ namespace ClientTests
             Directory.Delete(msDir, true);
         }
 
-        private MetadataManager Manager()
+        private MetadataManager Manager(string psConfig = null)
         {
-            string lsConfig = Path.Combine(msDir, "extractors.xml");
+            string lsConfig = psConfig ?? Path.Combine(msDir, "extractors.xml");
             ExtractorInfo loInfo = new ExtractorInfo
             {
                 Id = "linecounter",
@@ -80,6 +80,22 @@ namespace ClientTests
             Assert.Equal("3", (string)loXml.Element("linecount"));
             Assert.Equal("Indexer", (string)loXml.Element("agent_name"));
             Assert.Equal("docs", (string)loXml.Element("data_source_alias"));
+        }
+
+        [Fact]
+        public void ExtractMetadata_ConfigFileNamedWithoutFolder_UsesRegisteredExtractor()
+        {
+            // a config file name alone stands in the current folder
+            string lsConfig = "extractors-" + Guid.NewGuid().ToString("N") + ".xml";
+            try
+            {
+                MetadataManager loManager = Manager(lsConfig);
+                Assert.Equal("2", (string)XElement.Parse(loManager.ExtractMetadata(WriteFile("two.txt", "a\nb\n"))).Element("linecount"));
+            }
+            finally
+            {
+                File.Delete(lsConfig);
+            }
         }
 
         [Fact]

@@ -91,8 +91,8 @@ namespace Renrato.Extractor.Utilities {
             System.Xml.XmlNode loNodeExtractors = null;
             System.Xml.XmlNode loNodeExtractor = null;
             System.Xml.XmlElement loElement = null;
-            if(!Directory.Exists(Path.GetDirectoryName(msConfigFile))) {
-                Directory.CreateDirectory(Path.GetDirectoryName(msConfigFile));
+            if(!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(msConfigFile)))) {
+                Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(msConfigFile)));
             }
 
             if(File.Exists(msConfigFile)) {
@@ -428,7 +428,7 @@ namespace Renrato.Extractor.Utilities {
 
             moExtractors.Clear();
 
-            if(!Directory.Exists(Path.GetDirectoryName(msConfigFile))) {
+            if(!Directory.Exists(Path.GetDirectoryName(Path.GetFullPath(msConfigFile)))) {
                 return;
             }
 
