@@ -28,10 +28,10 @@ namespace renvevex
     public class CAuthorizationManager
     {
         /// <summary>
-        /// Returns 0 when access is allowed and 1 when the user's level for the group is plNone. It
-        /// returns 5 when a document, doc info or custom data list row is missing, on hold or
-        /// filtered out by the access condition. Any other entity whose row fails the check returns
-        /// 2.
+        /// Returns 0 when access is allowed, at once for an entity that is not secured, and 1 when
+        /// the user's level for the group is plNone. It returns 5 when a document, doc info or
+        /// custom data list row is missing, on hold or filtered out by the access condition. Any
+        /// other entity whose row fails the check returns 2.
         /// </summary>
         public  int EnforceObjectLevelAccess(IDB poDB, IEntity poObject, PrivilegeGroupEnum pePrivilegeGroup, PermissionEnum pePermission)
         {
@@ -41,6 +41,7 @@ namespace renvevex
             if (!loEntity.IsSecured)
             {
                 _functionReturnValue = 0;
+                return _functionReturnValue;
             }
 
             PrivilegeLevelEnum leAccessLevel;

@@ -198,5 +198,30 @@ namespace DmsAdminTests
             loAdminDocs.DB = Docs.MountDataDB(loAdmin);
             Assert.Equal(0, loAdminSec.BulkRetriveShareAce(loAdminDocs.DB, loAdminDocs.RetriveDocument(llDocumentID)).Count);
         }
+
+        /// <summary>A virtual folder is not a secured entity: the object check lets any user link to it.</summary>
+        [Fact]
+        public void An_entity_that_is_not_secured_passes_the_object_check()
+        {
+            CSessionContext loAdmin = Admin.Login();
+            CUserManager loUserMgr = Admin.UserManager(loAdmin);
+            CSecurityManager loSecMgr = new CSecurityManager();
+            loSecMgr.MasterDB = loAdmin.MasterDB;
+            string lsTag = Admin.Tag();
+            CUser loUser = Admin.NewUser(loUserMgr, "u" + lsTag, "Start#123");
+            CRole loRole = Admin.NewRole(loUserMgr, "r" + lsTag);
+            Assert.True(loUserMgr.AddUserRoleLink(loUser, loRole));
+            Grant(loSecMgr, loRole, (int)PrivilegeGroupEnum.pOpenDB, PrivilegeLevelEnum.plOrganization);
+            Grant(loSecMgr, loRole, DB_VIEW_PRIVILEGE, PrivilegeLevelEnum.plOrganization);
+            CVirtualFolderManager loFolderMgr = new CVirtualFolderManager();
+            loFolderMgr.DB = Docs.MountDataDB(loAdmin);
+            CVirtualFolder loFolder = new CVirtualFolder();
+            loFolder.Name = "f" + lsTag;
+            int llFolderID = loFolderMgr.Save(loFolder);
+
+            CDB loDB = Docs.MountDataDB(Admin.Login(loUser.Name, "Start#123"));
+            Assert.False(loDB.Schema.Entities.GetEntityByTypeCode((int)EntityTypeCodeEnum.dmsVirtualFolder).IsSecured);
+            Assert.Equal(0, new CAuthorizationManager().EnforceObjectLevelAccess(loDB, loFolderMgr.Retrive(llFolderID), PrivilegeGroupEnum.pLink, PermissionEnum.pLink));
+        }
     }
 }
