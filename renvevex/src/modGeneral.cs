@@ -34,11 +34,12 @@ namespace renvevex
 		{
 			bool flag = false;
 			// The value is run through binary serialization, and the result is true only when the
-			// second serialized byte is nonzero; fewer than two bytes gives false.
+			// one-byte value, the byte before the closing end-of-stream byte, is nonzero; fewer
+			// than two bytes gives false.
 			byte[] array = modGeneral.ObjectToByteArray(pValue);
 			if (array != null && array.Length >= 2)
 			{
-				flag = (array[1] != 0);
+				flag = (array[array.Length - 2] != 0);
 			}
 			return flag;
 		}
