@@ -61,6 +61,7 @@ namespace renvevex
 			int plEntityTypeCode,
 			int plEntityObjectID,
 			EventResultEnum peEventResult,
+			string psComment,
 			int plMajorVersion,
 			int plMinorVersion,
 			params object[] vParams
@@ -74,9 +75,9 @@ namespace renvevex
 				return 0;
 			}
 
-			// Replace the parameter symbols (%0 %1 %2 e.t.c) with the actual values
+			// Replace the parameter symbols (%0 %1 %2 e.t.c) in the comment with the actual values
 			int i = 0;
-			string tmpComment = string.Empty;
+			string tmpComment = psComment;
             foreach (object item in vParams)
             {
 				tmpComment = tmpComment.Replace("%"+i.ToString(), Convert.ToString(item));
@@ -100,7 +101,7 @@ namespace renvevex
 			tmpAuditRecord.SetEventGroup(peEventGroup);
 			tmpAuditRecord.SetEventResult(peEventResult);
 			tmpAuditRecord.SetAppName(poDB.Session.AppName);
-			tmpAuditRecord.SetComment(null);
+			tmpAuditRecord.SetComment(tmpComment);
 			// The event date comes from the local clock at save time, not from the caller.
 			tmpAuditRecord.SetEventDate(DateTime.Now);
 

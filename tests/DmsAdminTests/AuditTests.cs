@@ -55,6 +55,26 @@ namespace DmsAdminTests
         }
 
         [Fact]
+        public void The_extended_audit_fills_the_callers_values_into_the_comment()
+        {
+            CSessionContext loSession = Admin.Login();
+            CAuditManager loAuditMgr = new CAuditManager();
+            loAuditMgr.DB = loSession.MasterDB;
+            CUser loUser = Admin.NewUser(Admin.UserManager(loSession), "x" + Admin.Tag(), "Start#123");
+            SetAudited(loAuditMgr, USER_ADD_EVENT, true);
+            try
+            {
+                Assert.NotEqual(0, modAuditTrail.AuditEventEx(loSession.MasterDB, "2006", EventGroupEnum.egAdd, (int)ObjectTypeEnum.otUser, loUser.OID, EventResultEnum.erSuccess, "%0 added by %1", 0, 0, loUser.Name, "admin"));
+                CAuditRecord loRecord = loAuditMgr.RetriveAuditRecord(Assert.Single(loAuditMgr.BulkRetriveAuditRecords(TrailOf(loUser.OID)).Cast<CAuditRecord>()).OID);
+                Assert.Equal(loUser.Name + " added by admin", loRecord.Comment);
+            }
+            finally
+            {
+                SetAudited(loAuditMgr, USER_ADD_EVENT, false);
+            }
+        }
+
+        [Fact]
         public void An_event_not_configured_leaves_no_trail()
         {
             CSessionContext loSession = Admin.Login();
