@@ -1376,7 +1376,7 @@ namespace renvevex
         private static readonly string VIEW_USERAUDIT_ALL =
 " SELECT vtblUserAudit.AuditID,vtblUserAudit.UserID,vtblUserAudit.UserFullName,vtblUserAudit.IsActive,vtblUserAudit.CreatedDate,"
 + @"vtblUserAudit.ModifiedDate,tblUsers.UserFullName AS UserIDName "
-+ @" FROM (SELECT tblUserAudit.AuditID,tblUserAudit.UserID,tblUserAudit.UserFullName,tblUserAudit.IsActive,tblUserAudit.CreatedDate,"
++ @" FROM ((SELECT tblUserAudit.AuditID,tblUserAudit.UserID,tblUserAudit.UserFullName,tblUserAudit.IsActive,tblUserAudit.CreatedDate,"
 			+ @"tblUserAudit.ModifiedDate "
 + @"       FROM ((%DERIVED_TABLE_OID) As v_tblUserAudit INNER JOIN tblUserAudit "
 + @"ON (tblUserAudit.AuditID = v_tblUserAudit.OID))) AS vtblUserAudit "
