@@ -732,8 +732,8 @@ namespace renvevex
 		/// with type code, object ID, object name, base type code and major and minor versions.
 		/// Both type-code names are NULL. The trailing "" adds nothing.
 		/// </summary>
-		private static readonly string	VIEW_ENTITYLINK_COMPACT = " SELECT SELECT tblEntityLink.EntityLinkID,tblEntityLink.LinkName,tblEntityLink.LinkToEntityTypeCode,tblEntityLink.LinkToEntityObjectID,tblEntityLink.LinkToEntityObjectIDName,tblEntityLink.LinkToBaseETC,tblEntityLink.LinkToMajorVersion,tblEntityLink.LinkToMinorVersion,tblEntityLink.ListOrder,tblEntityLink.LinkFromEntityTypeCode,tblEntityLink.LinkFromEntityObjectID,tblEntityLink.LinkFromEntityObjectIDName,tblEntityLink.LinkFromBaseETC,tblEntityLink.LinkFromMajorVersion,tblEntityLink.LinkFromMinorVersion,tblEntityLink.CreatedDate,tblEntityLink.ModifiedDate,NULL AS LinkToEntityTypeCodeName,NULL AS LinkFromEntityTypeCodeName" +
-			"        FROM ((%DERIVED_TABLE_OID) As v_tblEntityLink INNER JOIN tblEntityLink ON (tblEntityLink.EntityLinkID = v_tblEntityLink.OID))) " +
+		private static readonly string	VIEW_ENTITYLINK_COMPACT = " SELECT tblEntityLink.EntityLinkID,tblEntityLink.LinkName,tblEntityLink.LinkToEntityTypeCode,tblEntityLink.LinkToEntityObjectID,tblEntityLink.LinkToEntityObjectIDName,tblEntityLink.LinkToBaseETC,tblEntityLink.LinkToMajorVersion,tblEntityLink.LinkToMinorVersion,tblEntityLink.ListOrder,tblEntityLink.LinkFromEntityTypeCode,tblEntityLink.LinkFromEntityObjectID,tblEntityLink.LinkFromEntityObjectIDName,tblEntityLink.LinkFromBaseETC,tblEntityLink.LinkFromMajorVersion,tblEntityLink.LinkFromMinorVersion,tblEntityLink.CreatedDate,tblEntityLink.ModifiedDate,NULL AS LinkToEntityTypeCodeName,NULL AS LinkFromEntityTypeCodeName" +
+			"        FROM ((%DERIVED_TABLE_OID) As v_tblEntityLink INNER JOIN tblEntityLink ON (tblEntityLink.EntityLinkID = v_tblEntityLink.OID)) " +
 			"";
 		/// <summary>
 		/// The full entity-link query joins tblStringData twice, as ltetc and lfetc, to label the
@@ -831,7 +831,7 @@ namespace renvevex
 		/// JobDescription, the same aliases the schedule, callout and retention-label queries give
 		/// these job columns. The trailing "" adds nothing.
 		/// </summary>
-		private static readonly string VIEW_JOBMETADATA_COMPACT = " SELECT SELECT tblJobMetadata.JobMetadataID,tblJobMetadata.JobTypeMask,tblJobMetadata.DisplayName AS JobDisplayName,tblJobMetadata.Description AS JobDescription,tblJobMetadata.JobID,tblJobMetadata.DispatureID,tblJobMetadata.JobMetadataXML,tblJobMetadata.DispatureMetadataXML,tblJobMetadata.CreatedDate AS JobCreatedDate,tblJobMetadata.ModifiedDate AS JobModifiedDate" +
+		private static readonly string VIEW_JOBMETADATA_COMPACT = " SELECT tblJobMetadata.JobMetadataID,tblJobMetadata.JobTypeMask,tblJobMetadata.DisplayName AS JobDisplayName,tblJobMetadata.Description AS JobDescription,tblJobMetadata.JobID,tblJobMetadata.DispatureID,tblJobMetadata.JobMetadataXML,tblJobMetadata.DispatureMetadataXML,tblJobMetadata.CreatedDate AS JobCreatedDate,tblJobMetadata.ModifiedDate AS JobModifiedDate" +
 			"  FROM ((%DERIVED_TABLE_OID) AS v_tblJobMetadata INNER JOIN tblJobMetadata ON (tblJobMetadata.JobMetadataID = v_tblJobMetadata.OID)) " +
 			"";
 		/// <summary>
