@@ -689,7 +689,7 @@ namespace renvevex
 		/// the same as those of every other identity fragment here, and its type code is the
 		/// integer value of ETC_SECURE_ENTITY.
 		/// </summary>
-		private static readonly string VIEW_SECUREENTITY_ATTRIBUTE_IDENTITY = " tblSecureEntity.SecureEntityID AS EntityObjectID,tblDBList.EntityTypeCodeName AS EntityObjectIDName," + ((int)ICEnumerations.ENTITY_TYPE_CODES.ETC_SECURE_ENTITY).ToString() + " AS EntityTypeCode,NULL AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
+		private static readonly string VIEW_SECUREENTITY_ATTRIBUTE_IDENTITY = " tblSecureEntity.SecureEntityID AS EntityObjectID,tblSecureEntity.EntityTypeCodeName AS EntityObjectIDName," + ((int)ICEnumerations.ENTITY_TYPE_CODES.ETC_SECURE_ENTITY).ToString() + " AS EntityTypeCode,NULL AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
 		/// <summary>
 		/// The compact secure-entity query returns the stored columns, including the stored
 		/// EntityTypeCodeName, and sets DBName to NULL.
@@ -825,7 +825,7 @@ namespace renvevex
 			"  FROM (((((%DERIVED_TABLE_OID) AS v_tblSchedule INNER JOIN tblSchedule ON (tblSchedule.ScheduleID = v_tblSchedule.OID)) LEFT JOIN tblJobMetadata ON tblSchedule.JobMetadataID = tblJobMetadata.JobMetadataID)  INNER JOIN tblStringData AS stn ON (stn.EnumTypeName = 'ScheduleTypeEnum' AND stn.DataValue = tblSchedule.ScheduleType))  INNER JOIN tblStringData AS rit ON (rit.EnumTypeName = 'IntervalTypeEnum' AND rit.DataValue = tblSchedule.RepetationIntervalType)) ";
 
 		// View templates for JobMetadata
-		private static readonly string VIEW_JOBMETADATA_ATTRIBUTE_IDENTITY = " tblJobMetadata.JobMetadataID AS EntityObjectID,tblJobMetadata.DispalyName AS EntityObjectIDName," + ((int) ICEnumerations.ENTITY_TYPE_CODES.EPC_JOB_METADATA).ToString() + " AS EntityTypeCode,'' AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
+		private static readonly string VIEW_JOBMETADATA_ATTRIBUTE_IDENTITY = " tblJobMetadata.JobMetadataID AS EntityObjectID,tblJobMetadata.DisplayName AS EntityObjectIDName," + ((int) ICEnumerations.ENTITY_TYPE_CODES.EPC_JOB_METADATA).ToString() + " AS EntityTypeCode,'' AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
 		/// <summary>
 		/// The compact job-metadata query renames DisplayName and Description to JobDisplayName and
 		/// JobDescription, the same aliases the schedule, callout and retention-label queries give
@@ -914,7 +914,7 @@ namespace renvevex
 		/// </summary>
 		private static readonly string	VIEW_USERAUDIT_ALL = " SELECT tblUserAudit.AuditID,tblUserAudit.UserID,tblUserAudit.UserFullName,tblUserAudit.IsActive,tblUserAudit.CreatedDate,tblUserAudit.ModifiedDate,tblUsers.UserFullName AS UserIDName " +
 			"  FROM (((%DERIVED_TABLE_OID) As v_tblUserAudit " +
-			"  INNER JOIN tblUserAudit ON (tblUserAudit.UserAuditID = v_tblUserAudit.OID)) " +
+			"  INNER JOIN tblUserAudit ON (tblUserAudit.AuditID = v_tblUserAudit.OID)) " +
 			"  LEFT JOIN tblUsers ON tblUserAudit.UserID = tblUsers.UserID) ";
 
 		//Template for Custom View
