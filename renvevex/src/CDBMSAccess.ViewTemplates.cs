@@ -238,7 +238,7 @@ namespace renvevex
         private static readonly string VIEW_COMMENTS_ALL =
 @" SELECT vtblComment.CommentID,vtblComment.EntityTypeCode,vtblComment.EntityObjectIDName,vtblComment.EntityObjectID,vtblComment.CreatedDate,"
 + @"vtblComment.ModifiedDate,vtblComment.CommentBy,vtblComment.Comment,vtblComment.MajorVersion,vtblComment.MinorVersion,tblUserAudit.UserFullName AS CommentByName,"
-+ @"tblStringData.DataValue AS EntityTypeCodeName "
++ @"tblStringData.DataLabel AS EntityTypeCodeName "
 + @" FROM (((SELECT tblComment.CommentID,tblComment.EntityTypeCode,tblComment.EntityObjectIDName,tblComment.EntityObjectID,tblComment.CreatedDate,"
 			+ @"tblComment.ModifiedDate,tblComment.CommentBy,tblComment.Comment,tblComment.MajorVersion,tblComment.MinorVersion "
 + @"       FROM ((%DERIVED_TABLE_OID) As v_tblComment INNER JOIN tblComment ON (tblComment.CommentID = v_tblComment.OID))) AS vtblComment "

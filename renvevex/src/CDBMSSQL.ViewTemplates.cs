@@ -209,7 +209,7 @@ namespace renvevex
 		/// comment is left out when its EntityTypeCode has no 'EntityTypeCodeEnum' row or its
 		/// CommentBy has no audit row.
 		/// </summary>
-		private static readonly string VIEW_COMMENTS_ALL = " SELECT tblComment.CommentID,tblComment.EntityTypeCode,tblComment.EntityObjectIDName,tblComment.EntityObjectID,tblComment.CreatedDate,tblComment.ModifiedDate,tblComment.CommentBy,tblComment.Comment,tblComment.MajorVersion,tblComment.MinorVersion,tblUserAudit.UserFullName AS CommentByName,tblStringData.DataValue AS EntityTypeCodeName " +
+		private static readonly string VIEW_COMMENTS_ALL = " SELECT tblComment.CommentID,tblComment.EntityTypeCode,tblComment.EntityObjectIDName,tblComment.EntityObjectID,tblComment.CreatedDate,tblComment.ModifiedDate,tblComment.CommentBy,tblComment.Comment,tblComment.MajorVersion,tblComment.MinorVersion,tblUserAudit.UserFullName AS CommentByName,tblStringData.DataLabel AS EntityTypeCodeName " +
 			"  FROM ((((%DERIVED_TABLE_OID) As v_tblComment " +
 			"  INNER JOIN tblComment ON (tblComment.CommentID = v_tblComment.OID)) " +
 			"  INNER JOIN tblStringData ON (tblStringData.EnumTypeName = 'EntityTypeCodeEnum' AND tblStringData.DataValue = tblComment.EntityTypeCode)) " +

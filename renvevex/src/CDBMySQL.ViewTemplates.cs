@@ -260,7 +260,7 @@ namespace renvevex
         /// type code has no label row or whose author audit row is missing is not returned.
         /// CommentByName is the audit row's UserFullName.
         /// </summary>
-        private static readonly string VIEW_COMMENTS_ALL = " SELECT vtblComment.CommentID,vtblComment.EntityTypeCode,vtblComment.EntityObjectIDName,vtblComment.EntityObjectID,vtblComment.CreatedDate,vtblComment.ModifiedDate,vtblComment.CommentBy,vtblComment.Comment,vtblComment.MajorVersion,vtblComment.MinorVersion,tblUserAudit.UserFullName AS CommentByName,tblStringData.DataValue AS EntityTypeCodeName " +
+        private static readonly string VIEW_COMMENTS_ALL = " SELECT vtblComment.CommentID,vtblComment.EntityTypeCode,vtblComment.EntityObjectIDName,vtblComment.EntityObjectID,vtblComment.CreatedDate,vtblComment.ModifiedDate,vtblComment.CommentBy,vtblComment.Comment,vtblComment.MajorVersion,vtblComment.MinorVersion,tblUserAudit.UserFullName AS CommentByName,tblStringData.DataLabel AS EntityTypeCodeName " +
                                            " FROM (((SELECT tblComment.CommentID,tblComment.EntityTypeCode,tblComment.EntityObjectIDName,tblComment.EntityObjectID,tblComment.CreatedDate,tblComment.ModifiedDate,tblComment.CommentBy,tblComment.Comment,tblComment.MajorVersion,tblComment.MinorVersion " +
                                            "       FROM ((%DERIVED_TABLE_OID) As v_tblComment INNER JOIN tblComment ON (tblComment.CommentID = v_tblComment.OID))) AS vtblComment " +
                                            "  INNER JOIN tblStringData ON (tblStringData.EnumTypeName = 'EntityTypeCodeEnum' AND tblStringData.DataValue = vtblComment.EntityTypeCode)) " +

@@ -407,6 +407,7 @@ namespace DmsDocumentTests
             loComment.Comment = "a comment";
             int liComment = loComments.Save(loComment);
             Assert.Equal("a comment", loComments.Retrive(liComment).Comment);
+            Assert.Equal("Document", loComments.Retrive(liComment).Entity.EntityTypeCodeName);
             Assert.Equal(1, loDocMgr.RetriveDocument(loDoc.OID).Comments.Count);
 
             CTagManager loTags = new CTagManager { DB = moDms.DB };
