@@ -51,7 +51,8 @@ namespace renvevex
                         ".EntityTagLinkID FROM  (SELECT tblEntityTagLink.EntityTagLinkID FROM tblEntityTagLink INNER JOIN tblEntityTagLink AS tblEntityTagLink_Dest " +
                         "ON (tblEntityTagLink.EntityObjectID = tblEntityTagLink_Dest.EntityObjectID AND tblEntityTagLink.EntityTypeCode = tblEntityTagLink_Dest.EntityTypeCode " +
                         "AND tblEntityTagLink.TagID = " + loSrcTag.ID + " AND tblEntityTagLink_Dest.TagID = " + loDestTag.ID + ")) AS ETL)";
-            ((IPersistContext)moDB).ExecuteNonQuery(loCmd);
+            if (loSrcTag.ID != loDestTag.ID)
+                ((IPersistContext)moDB).ExecuteNonQuery(loCmd);
 
             loCmd.SQL = "UPDATE tblEntityTagLink SET TagID = " + loDestTag.ID + " WHERE TagID = " + loSrcTag.ID;
             ((IPersistContext)moDB).ExecuteNonQuery(loCmd);

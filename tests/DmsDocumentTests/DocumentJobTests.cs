@@ -417,6 +417,9 @@ namespace DmsDocumentTests
             CTags loDocTags = loDocMgr.RetriveDocument(loDoc.OID).Tags;
             Assert.Equal(1, loDocTags.Count);
             Assert.Equal(lsTag, loDocTags.Item(0).TagName);
+            // A tag merged with itself keeps its links.
+            Assert.True(loTags.MergeTags(lsTag, lsTag));
+            Assert.Equal(1, loDocMgr.RetriveDocument(loDoc.OID).Tags.Count);
             Assert.True(loTags.RemoveEntityTagLink(lsTag, loDoc));
             Assert.Equal(0, loDocMgr.RetriveDocument(loDoc.OID).Tags.Count);
 
