@@ -134,6 +134,24 @@ namespace WkfProviderTests
         }
 
         [Fact]
+        public void ProcessParameter_KeepsLookupTypeCodeAndListAttributeInTheirColumns()
+        {
+            IWkfDataHandler loProvider = OpenProvider();
+            int liProcessID = AddProcessInstance((IProcInstanceDP)loProvider.GetDataSource(DataSourceEnum.DS_PROCINST), "Lookup", Now());
+            IProcInstanceParamsDP loDP = (IProcInstanceParamsDP)loProvider.GetDataSource(DataSourceEnum.wkfProcInstParams);
+            int liID = loDP.Add(liProcessID, "Customer", "ACME", 1, 0, 0d, 0d, 0, "CUST", "Name", "");
+
+            using (var loConn = new System.Data.Odbc.OdbcConnection("DRIVER={RENRATO-MySQL Unicode};SERVER=127.0.0.1;DATABASE=renrato_wkf;UID=renrato;PWD=renrato"))
+            {
+                loConn.Open();
+                var loReader = new System.Data.Odbc.OdbcCommand("SELECT LookupTypeCode, ListAttribute FROM tblProcInstanceData WHERE ProcInstanceDataID = " + liID, loConn).ExecuteReader();
+                Assert.True(loReader.Read());
+                Assert.Equal("CUST", loReader.GetString(0));
+                Assert.Equal("Name", loReader.GetString(1));
+            }
+        }
+
+        [Fact]
         public void SessionEndedWithoutCommit_KeepsNothingOfItsWrites()
         {
             IWkfDataHandler loProvider = OpenProvider();

@@ -66,7 +66,7 @@ namespace wkfmysql
                         break;
                 }
             }
-            string lsListAttribute = (string)poParams[8];
+            string lsListAttribute = (string)poParams[9];
 
             if (lsListAttribute.Length > 0)
             {
@@ -78,7 +78,7 @@ namespace wkfmysql
                 lsListAttribute = "NULL";
             }
 
-            string lsLookupTypeCode = (string)poParams[9];
+            string lsLookupTypeCode = (string)poParams[8];
             if (lsLookupTypeCode.Length > 0)
             {
                 lsLookupTypeCode = "'" + modGeneral.GetQuotedString(lsLookupTypeCode, true) + "'";
@@ -248,7 +248,7 @@ namespace wkfmysql
                 }
             }
 
-            string lsListAttribute = (string)poParams[8];
+            string lsListAttribute = (string)poParams[9];
             if (lsListAttribute.Length > 0)
             {
                 lsListAttribute = "'" + modGeneral.GetQuotedString(lsListAttribute, true) + "'";
@@ -258,7 +258,7 @@ namespace wkfmysql
                 lsListAttribute = "NULL";
             }
 
-            string lsLookupTypeCode = (string)poParams[9];
+            string lsLookupTypeCode = (string)poParams[8];
             if (lsLookupTypeCode.Length > 0)
             {
                 lsLookupTypeCode = "'" + modGeneral.GetQuotedString(lsLookupTypeCode, true) + "'";
