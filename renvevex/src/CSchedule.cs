@@ -500,6 +500,7 @@ namespace renvevex
                 // conversion, so null names and labels load as empty.
                 msName = loRow["ScheduleName"] + "";
                 mbIsActive = Convert.ToBoolean(loRow["ScheduleIsActive"]);
+                mbIsSystemDefined = Convert.ToBoolean(loRow["ScheduleIsSystemDefined"]);
                 moScheduleType.Value = Convert.ToInt32(loRow["ScheduleType"]);
                 moScheduleType.Label = loRow["ScheduleTypeName"] + "";
                 miOccurenceInterval = Convert.ToInt32(loRow["OccurenceInterval"]);

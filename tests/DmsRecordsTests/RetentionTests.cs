@@ -98,6 +98,33 @@ namespace DmsRecordsTests
             }
         }
 
+        [Fact]
+        public void SystemDefinedSchedule_LoadsAsSystemDefined_AndIsNotDeleted()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CSchedular loScheduler = new CSchedular();
+                loScheduler.MasterDB = loSession.Session.MasterDB;
+                CSchedule loSchedule = new CSchedule();
+                loSchedule.Name = DmsSession.UniqueName("system");
+                loSchedule.SetScheduleType(ScheduleTypeEnum.stDaily);
+                loSchedule.OccurenceInterval = 1;
+                loSchedule.ScheduleStartDate = new DateTime(2031, 1, 1);
+                loSchedule.IsSystemDefined = true;
+                CSchedule loLoaded = loScheduler.RetriveSchedule(loScheduler.SaveSchedule(loSchedule));
+                try
+                {
+                    Assert.True(loLoaded.IsSystemDefined);
+                    Assert.False(loScheduler.DeleteSchedule(loLoaded, "DmsRecordsTests"));
+                }
+                finally
+                {
+                    loLoaded.IsSystemDefined = false;
+                    loScheduler.DeleteSchedule(loLoaded, "DmsRecordsTests");
+                }
+            }
+        }
+
         private static CRLScheduleBasedDisposal DailyDisposal(DmsSession poSession)
         {
             CRLScheduleBasedDisposal loPolicy = new CRLScheduleBasedDisposal();
