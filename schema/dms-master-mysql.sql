@@ -106,6 +106,14 @@ INSERT IGNORE INTO tblPrivileges (PrivilegeID,PrivilegeGroupID,SecureEntityID,Cr
 INSERT IGNORE INTO tblRolePrivilegeLink (RolePrivilegeLinkID,RoleID,PrivilegeID,PrivilegeLevel,CreatedDate,ModifiedDate) VALUES
 (811,1,811,70,NOW(),NOW()),(812,1,812,70,NOW(),NOW()),(813,1,813,70,NOW(),NOW()),(814,1,814,70,NOW(),NOW()),
 (855,1,855,70,NOW(),NOW()),(856,1,856,70,NOW(),NOW()),(857,1,857,70,NOW(),NOW()),(858,1,858,70,NOW(),NOW());
+-- stamps (174) as a secure core entity (CStamp.Update/Delete read the user's level of privilege group 38/39 on
+-- the stamp entity before they write; CAnnotationManager checks add, modify and delete on it); role 1 at plOrganization.
+INSERT IGNORE INTO tblSecureEntity (SecureEntityID,EntityTypeCode,EntityTypeCodeName,DBGUID,IsSystemDefined,CreatedDate,ModifiedDate) VALUES
+(174,174,'Stamp',NULL,1,NOW(),NOW());
+INSERT IGNORE INTO tblPrivileges (PrivilegeID,PrivilegeGroupID,SecureEntityID,CreatedDate,ModifiedDate) VALUES
+(871,36,174,NOW(),NOW()),(872,37,174,NOW(),NOW()),(873,38,174,NOW(),NOW()),(874,39,174,NOW(),NOW());
+INSERT IGNORE INTO tblRolePrivilegeLink (RolePrivilegeLinkID,RoleID,PrivilegeID,PrivilegeLevel,CreatedDate,ModifiedDate) VALUES
+(871,1,871,70,NOW(),NOW()),(872,1,872,70,NOW(),NOW()),(873,1,873,70,NOW(),NOW()),(874,1,874,70,NOW(),NOW());
 -- document types and their drafts as secure entities. CEntity.UserPrivileges reads every document type's
 -- privileges from the secure entity of code etDocType (2000) and every document type draft's from etDocTypeDraft (125),
 -- with the same object privileges as documents (36-50, 53, 73-79); role 1 holds each at 70.

@@ -301,8 +301,8 @@ namespace renvevex
 
     public enum AccessRequestTypeEnum
     {
-        arTokenDelete = 0,
-        arTokenWrite = 1
+        arTokenDelete = PermissionEnum.pDelete,
+        arTokenWrite = PermissionEnum.pModify
     }
 
     public enum ActionCodeEnum
@@ -918,8 +918,8 @@ namespace renvevex
 
     public enum SchemaEntityTypeEnum
     {
-        etSecurityLabel = 0,
-        etStamp = 1,
+        etSecurityLabel = EntityTypeCodeEnum.dmsSecurityLabel,
+        etStamp = EntityTypeCodeEnum.dmsStamp,
         setDocumentType = 2
     }
 
@@ -1000,8 +1000,8 @@ namespace renvevex
 
     public enum SecurityPrivilegeGroupTypeEnum
     {
-        pgStampDelete = 0,
-        pgStampWrite = 1
+        pgStampDelete = PrivilegeGroupEnum.pDelete,
+        pgStampWrite = PrivilegeGroupEnum.pModify
     }
 
     internal static class SessionStateEnum

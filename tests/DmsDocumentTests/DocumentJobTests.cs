@@ -462,6 +462,15 @@ namespace DmsDocumentTests
             int liStamp = loAnnotations.SaveStamp(loStamp);
             Assert.True(liStamp > 0);
             Assert.Equal("stamp", loAnnotations.RetriveStamp(liStamp).Image.ToText());
+            // A loaded stamp, changed and saved again, reads back with the change; deleted, it is gone.
+            CStamp loSaved = loAnnotations.RetriveStamp(liStamp);
+            loSaved.StampLabel = loSaved.StampLabel + "x";
+            loSaved.EditMask = 3;
+            Assert.Equal(liStamp, loAnnotations.SaveStamp(loSaved));
+            Assert.Equal(loSaved.StampLabel, loAnnotations.RetriveStamp(liStamp).StampLabel);
+            Assert.Equal(3, loAnnotations.RetriveStamp(liStamp).EditMask);
+            Assert.True(loAnnotations.DeleteStamp(loSaved, "gone"));
+            Assert.Null(loAnnotations.RetriveStamp(liStamp));
         }
 
         [Fact]
