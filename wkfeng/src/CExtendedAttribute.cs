@@ -81,7 +81,7 @@ namespace wkfeng
                     return;
                 }
                 msValue = value;
-                mbIsDirty = true;
+                mbIsDirty = meEditMode != wkfEditModeEnum.emNotSet;
             }
         }
 
