@@ -126,15 +126,15 @@ namespace wkfeng
             {
                 CLoadFilterArg loFilter = (CLoadFilterArg)poArgument;
 
-                Load(poProvider, loFilter.FilterXML());
                 meEditMode = loFilter.EditMode;
+                Load(poProvider, loFilter.FilterXML());
             }
             else if (poArgument is CLoadFromList)
             {
                 CLoadFromList loLoadFromCurrentList = (CLoadFromList)poArgument;
 
-                LoadList(poProvider, loLoadFromCurrentList.List);
                 meEditMode = loLoadFromCurrentList.EditMode;
+                LoadList(poProvider, loLoadFromCurrentList.List);
             }
         }
 

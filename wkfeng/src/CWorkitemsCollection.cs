@@ -107,14 +107,14 @@ namespace wkfeng
                   if (poArgument is CLoadFilterArg)
                   {
                         CLoadFilterArg oArg = (CLoadFilterArg)poArgument;
-                        Load(poProvider, oArg.FilterXML());
 				meEditMode = oArg.EditMode;
+                        Load(poProvider, oArg.FilterXML());
 
                   } else if (poArgument is CLoadFromList)
                   {
                         CLoadFromList oArg = (CLoadFromList)poArgument;
-                        LoadList(poProvider, oArg.List);
 				meEditMode = oArg.EditMode;
+                        LoadList(poProvider, oArg.List);
                   }
             }
 

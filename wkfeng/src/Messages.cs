@@ -149,14 +149,14 @@ namespace wkfeng
             if (poArgument is CLoadFilterArg)
             {
                 CLoadFilterArg loFilterArg = (CLoadFilterArg)poArgument;
-                Load(poProvider, loFilterArg.FilterXML());
                 meEditMode = loFilterArg.EditMode;
+                Load(poProvider, loFilterArg.FilterXML());
             }
             else if (poArgument is CLoadFromList)
             {
                 CLoadFromList loFromList = (CLoadFromList)poArgument;
-                LoadList(poProvider, loFromList.List);
                 meEditMode = loFromList.EditMode;
+                LoadList(poProvider, loFromList.List);
             }
         }
 
