@@ -83,5 +83,22 @@ namespace WkfProviderTests
                 }
             }
         }
+
+        // A task's property read by its id comes with that task's instance, not with every instance of the activity.
+        [Fact]
+        public void TaskPropertyByIdKeepsToItsTaskInstance()
+        {
+            IWkfDataHandler loSql = new wkfmssql.CMSSqlDP(), loJet = new wkfAccess.CMSAccessDP();
+            loSql.Init(new Connector());
+            loJet.Init(new Connector());
+            lock (CaptureFactory.Commands)
+            {
+                CaptureFactory.Commands.Clear();
+                ((wkfmssql.CAIPropertyDataDP)loSql.GetDataSource(DataSourceEnum.DS_AIPROPERTY)).GetPropertyByID(5);
+                ((wkfAccess.CAIPropertyDataDP)loJet.GetDataSource(DataSourceEnum.DS_AIPROPERTY)).GetPropertyByID(5);
+                Assert.Equal(2, CaptureFactory.Commands.Count);
+                Assert.All(CaptureFactory.Commands, lsSQL => Assert.Contains(" WHERE AIPropertyID = 5 AND (tblActivityInstance.ActivityInstanceID=tblAIPropertyData.FKActivityInstanceID ", lsSQL));
+            }
+        }
     }
 }

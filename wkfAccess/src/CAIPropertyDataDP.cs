@@ -91,7 +91,7 @@ namespace wkfAccess
 			string sSQL = " SELECT tblActivityPropertyBag.ActivityPropertyID,tblActivityPropertyBag.[PropertyName],tblActivityPropertyBag.[DisplayName],tblActivityPropertyBag.PropertyDescription,tblActivityPropertyBag.[Value] AS TemplateValue,tblActivityPropertyBag.[DataType],tblActivityPropertyBag.[Attributes] AS TemplateAttributes,tblActivityPropertyBag.[Min],tblActivityPropertyBag.[Max],tblActivityPropertyBag.ExtendedAttributes,tblActivityPropertyBag.CreatorType,tblActivityPropertyBag.Relevance,tblActivityPropertyBag.LookupTypeCode,tblActivityPropertyBag.ListAttribute,tblActivityPropertyBag.Mapping ";
 			sSQL += ",tblActivityInstance.ActivityInstanceID AS ActivityInstanceID,tblAIPropertyData.[AIPropertyID], tblAIPropertyData.[Value] AS [Value], tblAIPropertyData.Attributes AS Attributes ";
 			sSQL += " FROM (tblActivityPropertyBag INNER JOIN tblActivityInstance ON tblActivityPropertyBag.FKActivityID=tblActivityInstance.FKActivityID) INNER JOIN tblAIPropertyData ON (tblAIPropertyData.PropertyName=tblActivityPropertyBag.PropertyName OR tblAIPropertyData.PropertyName IS NULL) " +
-				" WHERE AIPropertyID = " + piPropertyID.ToString();
+				" WHERE AIPropertyID = " + piPropertyID.ToString() + " AND (tblActivityInstance.ActivityInstanceID=tblAIPropertyData.FKActivityInstanceID OR tblAIPropertyData.FKActivityInstanceID IS NULL)";
 			return moConn.Execute(sSQL);
 		}
 		//// ]]></body>

@@ -51,7 +51,7 @@ namespace wkfmssql
 			string sSQL = " SELECT tblActivityPropertyBag.ActivityPropertyID,tblActivityPropertyBag.[PropertyName],tblActivityPropertyBag.[DisplayName],tblActivityPropertyBag.PropertyDescription,tblActivityPropertyBag.[Value] AS TemplateValue,tblActivityPropertyBag.[DataType],tblActivityPropertyBag.[Attributes] AS TemplateAttributes,tblActivityPropertyBag.[Min],tblActivityPropertyBag.[Max],tblActivityPropertyBag.ExtendedAttributes,tblActivityPropertyBag.CreatorType,tblActivityPropertyBag.Relevance,tblActivityPropertyBag.LookupTypeCode,tblActivityPropertyBag.ListAttribute,tblActivityPropertyBag.Mapping " +
 			",tblActivityInstance.ActivityInstanceID AS ActivityInstanceID,tblAIPropertyData.[AIPropertyID], tblAIPropertyData.[Value] AS [Value], tblAIPropertyData.Attributes AS Attributes " +
 			" FROM (tblActivityPropertyBag INNER JOIN tblActivityInstance ON tblActivityPropertyBag.FKActivityID=tblActivityInstance.FKActivityID) INNER JOIN tblAIPropertyData ON (tblAIPropertyData.PropertyName=tblActivityPropertyBag.PropertyName OR tblAIPropertyData.PropertyName IS NULL) " +
-			" WHERE AIPropertyID = " + PropertyID.ToString();
+			" WHERE AIPropertyID = " + PropertyID.ToString() + " AND (tblActivityInstance.ActivityInstanceID=tblAIPropertyData.FKActivityInstanceID OR tblAIPropertyData.FKActivityInstanceID IS NULL)";
 			
 			return moConn.Execute(sSQL);
 		}
