@@ -318,7 +318,7 @@ namespace Activities
 			if (Convert.ToBoolean(vTaskContext.Properties.Item("COMMENTSASNOTES").Value))
 			{
 				Log(LogType.INFO, null, null, "Add comments as note");
-				sComments = (string)vTaskContext.ParameterValues.Item("COMMENTS").Value;
+				sComments = Convert.ToString(vTaskContext.ParameterValues.Item("COMMENTS").Value);
 				sComments = sComments.Trim();
 
 				if (sComments.Length > 0)

@@ -485,7 +485,7 @@ namespace Activities
 
                 Log(LogHelper.LogType.Debug, null, null, "Add comments as note");
 
-                lsComment = (string)vTaskContext.ParameterValues.Item("COMMENTS").Value;
+                lsComment = Convert.ToString(vTaskContext.ParameterValues.Item("COMMENTS").Value);
 
                 lsComment = lsComment.Trim();
 

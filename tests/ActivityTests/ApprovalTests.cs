@@ -35,5 +35,19 @@ namespace ActivityTests
 
             Assert.Equal("doc21 seen;doc22 seen;", Dms.Output(oTask, "DETAILS"));
         }
+
+        // Comments as notes, and the reviewer or approver left the comment empty: the task goes on without a note.
+        [Fact]
+        public void An_empty_comment_adds_no_note_when_comments_are_notes()
+        {
+            object[] aProps = { "NAME", "check", "DETAIL_FORMAT", "", "COMMENTSASNOTES", true, "AUDIT_ACTIVITY", false };
+            TaskContext oReview = Dms.NewTask(aProps, "REVIEWDATE", "REVIEWER", "DETAILS", "COMMENTS");
+            ((IActivityRuntime)new Review()).Execute(new Runtime(), oReview);
+            TaskContext oApproval = Dms.NewTask(aProps, "APPROVED", "APPROVALDATE", "DETAILS", "COMMENTS");
+            ((IActivityRuntime)new DocApproval()).Execute(new Runtime(), oApproval);
+
+            Assert.Equal("", Dms.Output(oReview, "DETAILS"));
+            Assert.Equal("", Dms.Output(oApproval, "DETAILS"));
+        }
     }
 }
