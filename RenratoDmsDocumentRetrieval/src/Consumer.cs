@@ -237,6 +237,7 @@ namespace Renrato.Dms.DocumentRetrieval
                                                              loItem.DbID, loItem.IsDocVersion ? "dv" : "d", loItem.DocumentID, loItem.DocVersion, loItem.PageNumber);
                                             
                                             if(ConvertPDFFileToImage(lsCacheFile, string.Empty, lsResponsePath, loItem.PageNumber)) loItem.State = RequestState.Success;
+                                            else loItem.State = RequestState.Error;
                                         }
                                         catch (Exception ex)
                                         {
@@ -257,7 +258,10 @@ namespace Renrato.Dms.DocumentRetrieval
                                             if (cadconverterExitcode > 0)
                                                 Helper.Log(LogHelper.LogType.Warning, null, null, "Converting from " + lsCacheFileExtension.ToUpper() + " to Image...SUCCESS");
                                             else
+                                            {
                                                 Helper.Log(LogHelper.LogType.Warning, null, null, "Converting from " + lsCacheFileExtension.ToUpper() + " to Image...FAILED");
+                                                loItem.State = RequestState.Error;
+                                            }
                                         }
                                     }
                                 }
@@ -339,6 +343,7 @@ namespace Renrato.Dms.DocumentRetrieval
                     lbExited = loProcess.WaitForExit(1000);
                     iWaitCounter--;
                 } while (iWaitCounter > 0 && !lbExited);
+                lbExited = lbExited && loProcess.ExitCode == 0;
             }
 
             return lbExited;
