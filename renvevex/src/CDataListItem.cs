@@ -1101,7 +1101,7 @@ namespace renvevex
                IRelationalView oRelView = (IRelationalView)oRel;
                oJoin.Criteria.Conditions.Add(moddmsHelper.AddCondition(oRelView.RelatedAttributeSchemaName, ConditionOperatorEnum.dcoEqualto, mlOID.ToString()));
                oQueryLinked.Joins.Add(oJoin);
-               if (Convert.ToInt32(oQM.ExecuteScalarQuery(oQueryLinked)) > 0) { modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_REFERENCED_IN_A_CHILD_ENTITY, "CDataListItem:Delete", new string[] { oRel.RelatedEntityName }); return; }
+               if (Convert.ToInt32(oQM.ExecuteScalarQuery(oQueryLinked)) > 0) { moPersistCtx.EndTrans((dmsHelper.TransactionEnum)0); modErrorHandling.RaiseError(modErrorNumbers.ERR_ENTITY_REFERENCED_IN_A_CHILD_ENTITY, "CDataListItem:Delete", new string[] { oRel.RelatedEntityName }); return; }
             }
          }
 
@@ -1143,6 +1143,7 @@ namespace renvevex
                      else
                      {
                         //Do nothing: Don't delete data list record. Because retention period is not expired.
+                        moPersistCtx.EndTrans((dmsHelper.TransactionEnum)0);
                         return;
                      }
                   }
@@ -1652,7 +1653,7 @@ namespace renvevex
          }
          if (moPersistCtx.ExecuteNonQuery((dmsHelper.IQuery)oQuery) <= 0)
          {
-            if (oEntity.IsSecured) { modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_MODIFY_DATALIST, "CDataListItem:IPersistData_Update", new string[] { oEntity.Name }); return; }
+            if (oEntity.IsSecured) { moPersistCtx.EndTrans((dmsHelper.TransactionEnum)0); modErrorHandling.RaiseError(modErrorNumbers.ERR_PERMISSION_DENIED_MODIFY_DATALIST, "CDataListItem:IPersistData_Update", new string[] { oEntity.Name }); return; }
          }
          else
          {

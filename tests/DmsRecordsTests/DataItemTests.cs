@@ -130,6 +130,32 @@ namespace DmsRecordsTests
         }
 
         [Fact]
+        public void UpdateOfAnItemRemovedMeanwhile_LeavesNoTransactionOpen()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEntity loEntity = null;
+                try
+                {
+                    loEntity = EntityWithTitle(loSession, "Removed");
+                    CDataManager loDataMgr = new CDataManager();
+                    loDataMgr.DB = loSession.DB;
+                    CDataListItem loItem = loDataMgr.RetriveDataListItem(loEntity.EntityTypeCode, NewItem(loDataMgr, loEntity, "first").OID);
+                    System.Reflection.FieldInfo loDepth = typeof(CDB).GetField("miTransaction", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+                    object loBefore = loDepth.GetValue(loSession.DB);
+                    ((IPersistContext)loSession.DB).ExecuteNonQuery(new CPassThroughQuery { SQL = "DELETE FROM " + loEntity.SchemaName });
+                    ((CStringValue)loItem.Columns["gxTitle"]).Value = "second";
+                    loDataMgr.SaveDataListItem(loItem);
+                    Assert.Equal(loBefore, loDepth.GetValue(loSession.DB));
+                }
+                finally
+                {
+                    loSession.DropEntity(loEntity);
+                }
+            }
+        }
+
+        [Fact]
         public void EntityRenamedToATakenName_KeepsItsOwn()
         {
             using (DmsSession loSession = new DmsSession())
