@@ -176,6 +176,8 @@ namespace renvevex{
         //Persist in the Command Stack
         IPersistContext oPersistCtx = moDB;
         oPersistCtx.BeginTrans();
+        try
+        {
         //The computation of next id that will be used to insert new record
         CAutoValueGenerator oCGenAuto = new CAutoValueGenerator();
         // Next ID for type code 24, used both as ProcessEntityLinkID and as the return value.
@@ -197,6 +199,12 @@ namespace renvevex{
         sSQL = " UPDATE " + moddmsHelper.GetVirtualEntitySchemaName(moDB.Schema.Entities.GetEntityByTypeCode(oBaseEntityTypeCode).SchemaName) + " SET IsInWorkflow = " + oPersistCtx.Adaptor().DBBool(true) + " WHERE " + moDB.Schema.Entities.GetEntityByTypeCode(oBaseEntityTypeCode).Attributes.PrimaryKey.SchemaName + " =  " + poEntity.EntityID.ToString();
         strsql.SQL = sSQL;
         oPersistCtx.ExecuteNonQuery(strsql);
+        }
+        catch
+        {
+            oPersistCtx.EndTrans(TransactionEnum.peRollbackTransaction);
+            throw;
+        }
         oPersistCtx.EndTrans();
 
 

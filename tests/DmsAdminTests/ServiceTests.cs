@@ -144,6 +144,22 @@ namespace DmsAdminTests
             Assert.Null(loLogMgr.RetriveWorkflowInstanceLog(loInstance.ID));
         }
 
+        [Fact]
+        public void A_failed_workflow_link_leaves_no_transaction_open()
+        {
+            CDB loDB = Docs.MountDataDB(Admin.Login());
+            CWorkflowLogManager loLogMgr = new CWorkflowLogManager();
+            loLogMgr.DB = loDB;
+            System.Reflection.FieldInfo loDepth = typeof(CDB).GetField("miTransaction", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            object loBefore = loDepth.GetValue(loDB);
+            // A data item of a type the data DB does not hold: its table is not found.
+            CEntityProxy loItem = new CEntityProxy { EntityID = 1, EntityTypeCode = 1999, EntityIDName = "gone" };
+            CEntityProxy loInstance = new CEntityProxy { EntityID = new Random().Next(100000, int.MaxValue), EntityTypeCode = 23 };
+            Assert.ThrowsAny<Exception>(() => loLogMgr.LinkEntityToWorkflow(loInstance, loItem));
+            Assert.Equal(loBefore, loDepth.GetValue(loDB));
+            ((IPersistContext)loDB).ExecuteNonQuery(new CPassThroughQuery { SQL = "DELETE FROM tblEntityProcessLink WHERE ProcessID = " + loInstance.EntityID });
+        }
+
         /// <summary>A custom data entity named after its one text field, defined through the schema manager.</summary>
         private static CEntity NewEntity(CDB poDB, string psField)
         {
