@@ -138,7 +138,7 @@ namespace renvevex
 		/// Identity fragment for directories, taking the display name from DirectoryName and fixing
 		/// both version columns at 0.
 		/// </summary>
-		private static readonly string VIEW_DIRECTORY_ATTRIBUTE_IDENTITY = " tblDirectory.DirectoryID AS EntityObjectID,tblDirectory.DirectoryName AS EntityObjectIDName," + ((int)EntityType.ETC_DIRECTORY).ToString() + ",0 AS MajorVersion,0 AS MinorVersion";
+		private static readonly string VIEW_DIRECTORY_ATTRIBUTE_IDENTITY = " tblDirectory.DirectoryID AS EntityObjectID,tblDirectory.DirectoryName AS EntityObjectIDName," + ((int)EntityType.ETC_DIRECTORY).ToString() + " AS EntityTypeCode,'' AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
 		/// <summary>
 		/// Returns directories for the listed IDs plus two columns from their file store:
 		/// DeviceType, exposed as AdaptorType, and FileStorePath. The INNER join means a directory

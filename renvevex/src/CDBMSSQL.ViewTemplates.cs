@@ -136,7 +136,7 @@ namespace renvevex
 
 
 		// hard coded template for viewing directory details
-		private static readonly string	VIEW_DIRECTORY_ATTRIBUTE_IDENTITY = " tblDirectory.DirectoryID AS EntityObjectID,tblDirectory.DirectoryName AS EntityObjectIDName," + ((int) ICEnumerations.ENTITY_TYPE_CODES.ETC_DIRECTORY).ToString() + ",0 AS MajorVersion,0 AS MinorVersion";
+		private static readonly string	VIEW_DIRECTORY_ATTRIBUTE_IDENTITY = " tblDirectory.DirectoryID AS EntityObjectID,tblDirectory.DirectoryName AS EntityObjectIDName," + ((int) ICEnumerations.ENTITY_TYPE_CODES.ETC_DIRECTORY).ToString() + " AS EntityTypeCode,'' AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
 		/// <summary>
 		/// The compact directory query returns each listed directory with two columns from its
 		/// store: DeviceType, renamed AdaptorType, and FileStorePath. The INNER join to

@@ -184,7 +184,7 @@ namespace renvevex
         /// display name, the integer of EntityTypeCodes.ETC_DIRECTORY is concatenated in, and both
         /// versions are 0.
         /// </summary>
-        private static readonly string VIEW_DIRECTORY_ATTRIBUTE_IDENTITY = " tblDirectory.DirectoryID AS EntityObjectID,tblDirectory.DirectoryName AS EntityObjectIDName," + (int)EntityTypeCodes.ETC_DIRECTORY + ",0 AS MajorVersion,0 AS MinorVersion";
+        private static readonly string VIEW_DIRECTORY_ATTRIBUTE_IDENTITY = " tblDirectory.DirectoryID AS EntityObjectID,tblDirectory.DirectoryName AS EntityObjectIDName," + (int)EntityTypeCodes.ETC_DIRECTORY + " AS EntityTypeCode,'' AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
         /// <summary>
         /// Loads directories for the %DERIVED_TABLE_OID ids and inner-joins tblFileStore on
         /// FileStoreID, so a directory whose store row is missing is not returned. The store's

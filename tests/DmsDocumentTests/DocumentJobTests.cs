@@ -121,6 +121,17 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void DirectoryIdentityQuery_ReadsItsTypeCode()
+        {
+            moDms.AddDocument("job 1 directory", "in a directory");
+            CQuery loQuery = new CQuery { EntityName = "tblDirectory", ColumnSet = ColumnSetEnum.csIdentity, MaxRows = -1 };
+            System.Collections.IEnumerator loRows = new CQueryManager { DB = moDms.DB }.ExecuteQuery(loQuery);
+            loRows.Reset();
+            Assert.True(loRows.MoveNext());
+            Assert.Equal((int)EntityTypeCodeEnum.eDirectory, ((IEntity)loRows.Current).EntityTypeCode);
+        }
+
+        [Fact]
         public void CheckOutCheckInVersions_UndoCheckOut()
         {
             CDocumentManager loDocMgr = moDms.Docs();
