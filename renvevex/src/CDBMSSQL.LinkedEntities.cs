@@ -46,6 +46,8 @@ namespace renvevex
 			bool vbIncludeVersion = false;
 			string lsExtendedCriteria = string.Empty;
 			string lsColumnsClause = string.Empty;
+			// Alias of the table each join brings in; its child joins hang off it.
+			string lsNextEntityAlias = string.Empty;
 			// Starts as the incoming clause. Each join replaces it with a new builder that puts an
 			// opening parenthesis before all text so far, so joins nest from the left: A becomes
 			// (A INNER JOIN B ...).
@@ -77,6 +79,7 @@ namespace renvevex
 					// tblX with plCtr 3 gives tblX3; the version tables below use the same suffix
 					// (tblDocument3, tblDocVersions3).
 					lsRelSchemName = loRelation.RelatedEntitySchemaName + plCtr.ToString();
+					lsNextEntityAlias = lsRelSchemName;
 					// The entity is looked up in the schema by its numeric ID rendered as text.
 					loRelatedEntity = poDB.Schema.Entities.Item(lRelatedEntityID.ToString());
 					// Only the base type code decides whether the document/image path below is
@@ -414,6 +417,11 @@ namespace renvevex
 							// The second join links the linking table's RIAttribute column to the
 							// related table's attribute.
 							moBuilder = new StringBuilder("(" + moBuilder + " INNER JOIN " + lsFromEntity);
+							lsNextEntityAlias = lsSchemName + plCtr;
+							if ((peColumnset == ColumnSetEnum.csCustom) && loJoin.Columns.Count > 0)
+							{
+								lsColumnsClause = lsNextEntityAlias + "." + loRelatedEntity.Attributes.PrimaryKey.SchemaName + " AS " + loJoin.JoinID + "OID";
+							}
 
 							moBuilder.Append(" ON (" + lsIntersectAlias + "." + loRelation.RIAttributeSchemaName + " = " +
 											loRelation.RelatedEntitySchemaName + plCtr + "." + loRelation.RelatedAttributeSchemaName);
@@ -509,6 +517,7 @@ namespace renvevex
 					lPrimaryEntityID = loRelation.PrimaryEntityID;
 					lsPrimarySchemName = loRelation.PrimaryEntitySchemaName;
 					lsPrimaryEntityCollectionName = loRelation.PrimaryEntitySchemaName + plCtr.ToString();
+					lsNextEntityAlias = lsPrimaryEntityCollectionName;
 					loRelatedEntity = poDB.Schema.Entities.Item(lPrimaryEntityID.ToString());
 					vEntityTypeCode = (EntityTypeCodeEnum)moddmsHelper.GetBaseEntityTypeCode(loRelatedEntity.EntityTypeCode);
 
@@ -798,6 +807,11 @@ namespace renvevex
 							// The second join matches the linking table's PIAttribute to the
 							// primary alias's attribute.
 							moBuilder = new StringBuilder("(" + moBuilder + " INNER JOIN " + lsFromEntity);
+							lsNextEntityAlias = lsPrimarySchemName + plCtr;
+							if ((peColumnset == ColumnSetEnum.csCustom) && loJoin.Columns.Count > 0)
+							{
+								lsColumnsClause = lsNextEntityAlias + "." + loRelatedEntity.Attributes.PrimaryKey.SchemaName + " AS " + loJoin.JoinID + "OID";
+							}
 
 							moBuilder.Append(" ON (" + lsIntersectAlias + "." + loRelation.PIAttributeSchemaName + " = " +
 											loRelation.PrimaryEntitySchemaName + plCtr + "." + loRelation.PrimaryAttributeSchemaName);
@@ -906,9 +920,9 @@ namespace renvevex
 				}
 
 				// The recursion handles this join's child joins, passing the entity resolved here
-				// and lsRelSchemName as their anchor alias. It shares the counter and the outputs,
+				// and that entity's alias as their anchor alias. It shares the counter and the outputs,
 				// and it starts from the current counter value.
-				psFromClause = ProcessLinkedEntitiesEx(poDB, loRelatedEntity, psFromClause, poParameters, peColumnset, lsRelSchemName, loJoin.Joins, ref plCtr,
+				psFromClause = ProcessLinkedEntitiesEx(poDB, loRelatedEntity, psFromClause, poParameters, peColumnset, lsNextEntityAlias, loJoin.Joins, ref plCtr,
 									 ref psExtendedCriteria, ref psExtendedOIDs, ref pbDistinct);
 				moBuilder = new StringBuilder(psFromClause);
 
