@@ -167,6 +167,7 @@ namespace renvevex
 						+ " FROM tblReplicationLog "
 						+ " INNER JOIN " + loEntity.SchemaName 
 						+ " ON  tblReplicationLog.EntityID = " + loEntity.SchemaName + "." + loEntity.Attributes.PrimaryKey.SchemaName
+						+ " AND tblReplicationLog.EntityTypeCode = " + loEntity.EntityTypeCode.ToString()
 						+ " WHERE tblReplicationLog.LoggedOn >= " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
 						+ " AND tblReplicationLog.LoggedOn < " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn)
 						+ " ORDER BY tblReplicationLog.LoggedOn,tblReplicationLog.EventType ";
@@ -222,6 +223,7 @@ namespace renvevex
 						+ " FROM tblReplicationLog "
 						+ " INNER JOIN " + loEntity.SchemaName 
 						+ " ON  tblReplicationLog.EntityID = " + loEntity.SchemaName + "." + loEntity.Attributes.PrimaryKey.SchemaName
+						+ " AND tblReplicationLog.EntityTypeCode = " + loEntity.EntityTypeCode.ToString()
 						+ " WHERE tblReplicationLog.LoggedOn >= " + loSrcCon.Adaptor().DBDateTime(ptTrgLastSyncOn) 
 						+ " AND tblReplicationLog.LoggedOn < " + loSrcCon.Adaptor().DBDateTime(ltSrcDeleteIn)
 						+ " ORDER BY tblReplicationLog.LoggedOn,tblReplicationLog.EventType ";
