@@ -1058,7 +1058,7 @@ namespace renvevex
                         using (BinaryWriter outFile = new BinaryWriter(fs))
                         {
                             byte[] outbyte = new byte[bufferSize];
-                            retval = loReader.GetBytes(0, lpLngStartPointerPosition, outbyte, 0, bufferSize);
+                            retval = loReader.IsDBNull(0) ? 0 : loReader.GetBytes(0, lpLngStartPointerPosition, outbyte, 0, bufferSize);
                             // A chunk shorter than the buffer marks the end of the field, so the
                             // loop keeps appending only while a full 100-byte chunk comes back.
                             while (retval == bufferSize)
