@@ -144,9 +144,7 @@ namespace renvevex
             if (this.mbDatasetLoaded == false)
                 Load();
 
-            // There is no null check on the table here, so a filter must already have produced
-            // rows before this is called.
-            if (this.mrsUserRole.Rows.Count > 0)
+            if (this.mrsUserRole != null && this.mrsUserRole.Rows.Count > 0)
             {
                 // Single quotes are doubled so the name stays one string literal; O'Neil becomes
                 // 'O''Neil'. A null name is treated as empty.

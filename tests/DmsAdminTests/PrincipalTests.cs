@@ -47,6 +47,12 @@ namespace DmsAdminTests
         }
 
         [Fact]
+        public void A_role_looked_up_by_name_before_any_filter_is_not_found()
+        {
+            Assert.Null(new CUserRoles().GetUserRoleByName("Administrators"));
+        }
+
+        [Fact]
         public void A_users_system_privileges_are_walked_row_by_row()
         {
             CSessionContext loSession = Admin.Login();
