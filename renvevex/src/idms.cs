@@ -194,7 +194,7 @@ namespace renvevex
 					}
 				}
 			}
-			return ((CElement)item).Value;
+			return ((CElement)item)?.Value ?? 0;
 		}
 
 		public string GetLabel(int plValue)

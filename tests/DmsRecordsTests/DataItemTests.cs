@@ -32,6 +32,17 @@ namespace DmsRecordsTests
         }
 
         [Fact]
+        public void EnumValueByLabel_ALabelNotThereGivesZero()
+        {
+            using (DmsSession loSession = new DmsSession())
+            {
+                CEnum loGroups = loSession.DB.Schema.BulkRetriveEnumElements("EventGroupEnum");
+                Assert.Equal(4, loGroups.GetValue("Delete"));
+                Assert.Equal(0, loGroups.GetValue("Erase"));
+            }
+        }
+
+        [Fact]
         public void CustomEntityWithFields_DataItemsAddUpdateFindDelete()
         {
             using (DmsSession loSession = new DmsSession())
