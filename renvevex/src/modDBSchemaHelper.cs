@@ -666,7 +666,7 @@ namespace renvevex
 
             //Delete
             if ((peAuditEventFlag & AuditEventFlag.aeDelete) == AuditEventFlag.aeDelete)
-                SaveAuditEventEx(poPersistCtx, psLogicalName + "_delete", modErrorHandling.GetStringEx(0, "Delete %0", new[] { psEntityName }), plEntityID, EventGroupEnum.egModify, true);
+                SaveAuditEventEx(poPersistCtx, psLogicalName + "_delete", modErrorHandling.GetStringEx(0, "Delete %0", new[] { psEntityName }), plEntityID, EventGroupEnum.egDelete, true);
 
             //Assign
             if ((peAuditEventFlag & AuditEventFlag.aeAssign) == AuditEventFlag.aeAssign)

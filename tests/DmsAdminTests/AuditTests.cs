@@ -75,6 +75,24 @@ namespace DmsAdminTests
         }
 
         [Fact]
+        public void An_entitys_delete_event_is_registered_in_the_delete_group()
+        {
+            CSessionContext loSession = Admin.Login();
+            CAuditManager loAuditMgr = new CAuditManager();
+            loAuditMgr.DB = loSession.MasterDB;
+            string lsName = "t" + Admin.Tag();
+            modDBSchemaHelper.RegisterAuditEventsEx(loSession.MasterDB, 0, lsName, "Test", modDBSchemaHelper.AuditEventFlag.aeDelete);
+            CQuery loQuery = new CQuery();
+            loQuery.EntityName = "tblAuditEvent";
+            loQuery.MaxRows = -1;
+            loQuery.Criteria = new ConditionExpression();
+            loQuery.Criteria.Conditions.Add(new Condition() { AttributeName = "SchemaName", Operator = ConditionOperatorEnum.dcoEqualto, Value = lsName + "_delete", ValueType = ConditionFieldValueTypeEnum.dcfvtConstant, AttributeType = DBFieldTypeEnum.ftSmallText });
+            CAuditEvent loEvent = loAuditMgr.BulkRetriveAuditEvent(loQuery).Item(0);
+            Assert.True(loAuditMgr.DeleteAuditEvent(loEvent, "test"));
+            Assert.Equal(EventGroupEnum.egDelete, loEvent.EventGroup);
+        }
+
+        [Fact]
         public void An_event_not_configured_leaves_no_trail()
         {
             CSessionContext loSession = Admin.Login();
