@@ -1064,7 +1064,7 @@ namespace renvevex
 						using (BinaryWriter binaryWriter = new BinaryWriter(memoryStream))
 						{
 							byte[] buffer = new byte[chunkSize];
-							readCount = dbDataReader.GetBytes(0, offset, buffer, 0, chunkSize);
+							readCount = (dbDataReader.IsDBNull(0) ? 0 : dbDataReader.GetBytes(0, offset, buffer, 0, chunkSize));
 							while (readCount == chunkSize)
 							{
 								binaryWriter.Write(buffer);
