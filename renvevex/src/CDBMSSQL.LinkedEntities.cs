@@ -65,9 +65,10 @@ namespace renvevex
 				loRelation = poEntity.Relationship.GetRelationByAttribute(loJoin.PrimaryEntityName, loJoin.PrimaryAttributeName, loJoin.RelatedEntityName,
 					loJoin.RelatedAttributeName, loJoin.PrimaryIntermediateAttributeName);
 
-				// The criteria and the version flag are reset per join so one join's decision
+				// The criteria, the key column and the version flag are reset per join so one join's decision
 				// never carries into the next.
 				lsExtendedCriteria = string.Empty;
+				lsColumnsClause = string.Empty;
 				vbIncludeVersion = false;
 
 				if (poEntity.Name.ToLower() == loJoin.PrimaryEntityName.ToLower())	//indicator that poEntity is the Primary Entity
