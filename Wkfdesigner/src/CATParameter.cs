@@ -8,6 +8,7 @@ namespace Wkfdesigner
 		#region Member Variables
 		private IWkfDataHandler moDataHandler;
 		private string msName = string.Empty;
+		private string msOldName = string.Empty;
 		private string msDisplayName = string.Empty;
 		private wkfDataTypeEnum meDataType;
 		private wkfParameterTypeEnum meParameterType;
@@ -248,7 +249,7 @@ namespace Wkfdesigner
 			}
 			else if (mvValue is DateTime)
 			{
-				if (meDataType != wkfDataTypeEnum.dtDate && meDataType != wkfDataTypeEnum.dtTime)
+				if (meDataType != wkfDataTypeEnum.dtDate && meDataType != wkfDataTypeEnum.dtTime && meDataType != wkfDataTypeEnum.dtDateTime)
 					bad = true;
 			}
 			else if (mvValue is string)
@@ -329,6 +330,7 @@ namespace Wkfdesigner
 				loados = (CLoadFromDataset)poArgument;
 				loListItem = loados.ListItem;
 				msName = (loListItem.GetValue("name") != null) ? loListItem.GetValue("name").ToString() : "";
+				msOldName = msName;
 				msDisplayName = (loListItem.GetValue("displayname") != null) ? loListItem.GetValue("displayname").ToString() : "";
 				msDescription = (loListItem.GetValue("description") != null) ? loListItem.GetValue("description").ToString() : "";
 				switch (((string)loListItem.GetValue("datatype")).ToLower())
@@ -511,12 +513,12 @@ namespace Wkfdesigner
 				}
 				else // Edit Item
 				{
-					loATXML.Update(msName, new object[] {
+					loATXML.Update(msOldName, new object[] {
 						msTemplateNameID, msName, msDisplayName, msDescription, vlDatatype,
 						vlParametertype, mbRequired, mbIsNull, vlDefaultvalue, mdMin, mdMax, msLookupType
 					});
 				}
-
+				msOldName = msName;
 
 				if (pbResetDirtyFlag)
 					ResetDirty();

@@ -402,6 +402,41 @@ namespace DesignerTests
             Assert.Equal(liCount - 1, loWait.Properties.Count);
         }
 
+        // A template parameter of date and time with a default value is saved; renamed, it is saved under its new name.
+        [Fact]
+        public void TemplateDateTimeParameterIsSavedAndRenamed()
+        {
+            CWkfDesigner loDesigner = Mount();
+            string sClassID = NewName("Activities.Test");
+            CActivityTemplate loTemplate = new CActivityTemplate();
+            loTemplate.Name = "Dated step";
+            loTemplate.ClassID = sClassID;
+            loTemplate.Category = "Notification";
+            loDesigner.SaveActivityTemplate(loTemplate);
+            try
+            {
+                loTemplate = loDesigner.ActivityTemplateByID(sClassID);
+                CATParameter loParam = new CATParameter();
+                loParam.Name = "DUE";
+                loParam.Datatype = wkfDataTypeEnum.dtDateTime;
+                loParam.Defaultvalue = new DateTime(2026, 12, 31, 18, 0, 0);
+                loTemplate.Parameters.Add(loParam);
+                loDesigner.SaveActivityTemplate(loTemplate);
+                loTemplate = loDesigner.ActivityTemplateByID(sClassID);
+                Assert.Equal(new DateTime(2026, 12, 31, 18, 0, 0), loTemplate.Parameters.Item("DUE").Defaultvalue);
+
+                loTemplate.Parameters.Item("DUE").Name = "DUEDATE";
+                loDesigner.SaveActivityTemplate(loTemplate);
+                loTemplate = loDesigner.ActivityTemplateByID(sClassID);
+                Assert.False(loTemplate.Parameters.Exist("DUE"));
+                Assert.True(loTemplate.Parameters.Exist("DUEDATE"));
+            }
+            finally
+            {
+                loDesigner.DeleteActivityTemplate(sClassID);
+            }
+        }
+
         // The condition of a saved transition, removed or changed to one on a date, is saved as it is now.
         [Theory]
         [InlineData("", "Check.Value <= 100")]
