@@ -21,6 +21,7 @@ namespace Wkfdesigner
         #region Member Varibles
         private IWkfDataHandler moDataHandler;              // The data handler the property was loaded with
         private string msName = string.Empty;               // The name of the property
+        private string msOldName = string.Empty;            // The name the property is stored under
         private string msDisplayName = string.Empty;        // The display name (caption) of the property
         private string msDescription = string.Empty;        // Property description
         private wkfDataTypeEnum meDataType;    // The data type of the property
@@ -389,7 +390,7 @@ namespace Wkfdesigner
             // Check for the correct datatype
             if (mvValue is DateTime)
             {
-                if ((meDataType != wkfDataTypeEnum.dtDate) && (meDataType != wkfDataTypeEnum.dtTime))
+                if ((meDataType != wkfDataTypeEnum.dtDate) && (meDataType != wkfDataTypeEnum.dtTime) && (meDataType != wkfDataTypeEnum.dtDateTime))
                 {
                     bStatus = true;
                 }
@@ -501,6 +502,7 @@ namespace Wkfdesigner
                 listItem = loLoadFromDataset.ListItem ;
                 
                 msName = listItem.GetValue("name")?.ToString() ?? "";
+                msOldName = msName;
                 msDisplayName = listItem.GetValue("displayname")?.ToString() ?? "";
                 msDescription = listItem.GetValue("description")?.ToString() ?? "";
 
@@ -670,12 +672,13 @@ namespace Wkfdesigner
                 else
                 {
                     // Now add the properties to the dataset
-                    oTemplatePropertyDataSource.Update(msName, new object[] {msTemplateNameID,  msName, msDisplayName, 
+                    oTemplatePropertyDataSource.Update(msOldName, new object[] {msTemplateNameID,  msName, msDisplayName, 
                                                               msDescription,
                                                               sDataType, mbRequired,  mbIsNull, 
                                                               sValue,  mdMin, mdMax,
                                                               msLookupType, mbIsHidden});
                 }
+                msOldName = msName;
                 // Reset the dirty flag
                 if (pbResetDirtyFlag)
                 {

@@ -402,6 +402,32 @@ namespace DesignerTests
             Assert.Equal(liCount - 1, loWait.Properties.Count);
         }
 
+        // A date and time value of a template property is saved; a renamed property is saved under its new name.
+        [Fact]
+        public void TemplatePropertyDateTimeValueAndNewNameAreSaved()
+        {
+            CWkfDesigner loDesigner = Mount();
+            CActivityTemplate loWait = loDesigner.ActivityTemplateByID("Activities.Wait");
+            loWait.Properties.Item("STARTING_FROM").Value = new DateTime(2026, 12, 31, 18, 0, 0);
+            loWait.Properties.Item("OFFSET").Name = "OFFSET_HOURS";
+            loDesigner.SaveActivityTemplate(loWait);
+            try
+            {
+                loWait = loDesigner.ActivityTemplateByID("Activities.Wait");
+                Assert.Equal(new DateTime(2026, 12, 31, 18, 0, 0), loWait.Properties.Item("STARTING_FROM").Value);
+                Assert.False(loWait.Properties.Exist("OFFSET"));
+                Assert.True(loWait.Properties.Exist("OFFSET_HOURS"));
+            }
+            finally
+            {
+                loWait = loDesigner.ActivityTemplateByID("Activities.Wait");
+                loWait.Properties.Item("STARTING_FROM").IsNullValue = true;
+                if (loWait.Properties.Exist("OFFSET_HOURS"))
+                    loWait.Properties.Item("OFFSET_HOURS").Name = "OFFSET";
+                loDesigner.SaveActivityTemplate(loWait);
+            }
+        }
+
         // A template parameter of date and time with a default value is saved; renamed, it is saved under its new name.
         [Fact]
         public void TemplateDateTimeParameterIsSavedAndRenamed()
