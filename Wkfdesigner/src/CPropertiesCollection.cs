@@ -68,7 +68,7 @@ namespace Wkfdesigner {
             if (meEditMode == wkfEditModeEnum.emReadOnly)
                 Renrato.Common.modErrorHandling.RaiseError(8192, "CPropertiesCollection:Remove");
 
-            CATProperty loProperty = (CATProperty)mcolATProperties[vntindexKey];
+            CATProperty loProperty = (CATProperty)(vntindexKey is int ? mcolATProperties[(int)vntindexKey] : mcolATProperties[vntindexKey]);
             if (loProperty.Name.Length != 0) {
                 if (string.IsNullOrEmpty(msDeleted))
                     msDeleted += loProperty.Name;
@@ -76,7 +76,10 @@ namespace Wkfdesigner {
                     msDeleted += "," + loProperty.Name;
             }
             loProperty = null;
-            mcolATProperties.Remove(vntindexKey);
+            if (vntindexKey is int)
+                mcolATProperties.RemoveAt((int)vntindexKey);
+            else
+                mcolATProperties.Remove(vntindexKey);
             mbIsDirty = true;
         }
 
@@ -116,7 +119,7 @@ namespace Wkfdesigner {
         #endregion
         #region Public Members
         public Boolean Exist(int vntindexKey) {
-            return mcolATProperties[vntindexKey] != null;
+            return vntindexKey >= 0 && vntindexKey < mcolATProperties.Count && mcolATProperties[vntindexKey] != null;
         }
         public Boolean Exist(string vntindexKey) {
             return mcolATProperties[vntindexKey] != null;

@@ -402,6 +402,18 @@ namespace DesignerTests
             Assert.Equal(liCount - 1, loWait.Properties.Count);
         }
 
+        // A property removed from a template by its index is no longer in it, nor is an index past the last.
+        [Fact]
+        public void TemplatePropertyRemovedByIndexIsGone()
+        {
+            CActivityTemplate loWait = Mount().ActivityTemplateByID("Activities.Wait");
+            int liCount = loWait.Properties.Count;
+            loWait.Properties.Remove(0);
+            Assert.False(loWait.Properties.Exist("NAME"));
+            Assert.Equal(liCount - 1, loWait.Properties.Count);
+            Assert.False(loWait.Properties.Exist(liCount - 1));
+        }
+
         // A date and time value of a template property is saved; a renamed property is saved under its new name.
         [Fact]
         public void TemplatePropertyDateTimeValueAndNewNameAreSaved()
