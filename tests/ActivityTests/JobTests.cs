@@ -34,5 +34,14 @@ namespace ActivityTests
                 Assert.Equal("1", Dms.Sql("SELECT COUNT(*) FROM tblJobMetadata WHERE DisplayName LIKE 'W" + oJob.ProcessID + "-T%'", "renrato_dms_master"));
             }
         }
+
+        // From the server's start: Wait counts from a stored STARTING_FROM date; a day after a past date is over.
+        [Fact]
+        public void Wait_from_a_past_starting_date_is_over()
+        {
+            using (ServerJob oJob = new ServerJob("acts_wkf_wait_from", "Activities.Wait", Dms.DocumentObject(Dms.NewDocument("actS wait from")),
+                "STARTING_FROM", new DateTime(2020, 3, 5), "INTERVAL", 1, "INTERVAL_TYPE", "4"))
+                Assert.Equal(ServerJob.CLOSE_COMPLETED, oJob.State);
+        }
     }
 }

@@ -617,7 +617,7 @@ namespace wkfeng
                             case EnumDataType.dtTime:
                             case EnumDataType.dtDateTime:
                             DateTime dt;
-                            if(DateTime.TryParseExact(s, "mm/dd/yyyy hh:mm:ss tt", null,System.Globalization.DateTimeStyles.None, out dt))
+                            if(DateTime.TryParse(s, null,System.Globalization.DateTimeStyles.None, out dt))
                                 mvValue=dt;
                                 break;
                             case EnumDataType.dtInteger:
