@@ -30,16 +30,19 @@ namespace WkfEngineTests
             var loWorkitems = new CWorkitemsCollection();
             var loSplits = new CSplitInstanceCollection();
             var loPaths = new CPathInstanceCollection();
+            var loThreads = new CThreadInstanceCollection();
             ((ISerializable)loWorkitems).Deserialize(null, ReadOnlyList());
             ((ISerializable)loSplits).Deserialize(null, ReadOnlyList());
             ((ISerializable)loPaths).Deserialize(null, ReadOnlyList());
+            ((ISerializable)loThreads).Deserialize(null, ReadOnlyList());
 
             Assert.Equal(wkfEditModeEnum.emReadOnly, loWorkitems.Item(0).EditMode);
             Assert.Equal(wkfEditModeEnum.emReadOnly, loSplits.Item(0).EditMode);
             Assert.Equal(wkfEditModeEnum.emReadOnly, loPaths.Item(0).EditMode);
+            Assert.Equal(wkfEditModeEnum.emReadOnly, loThreads.Item(0).EditMode);
         }
 
-        // wkfeng's CLoadFromList in read-only mode over one stored row of a workitem, split and path.
+        // wkfeng's CLoadFromList in read-only mode over one stored row of a workitem, split, path and thread.
         private static IArgument ReadOnlyList()
         {
             Type loType = typeof(CWorkitem).Assembly.GetType("wkfeng.CLoadFromList");
@@ -52,7 +55,7 @@ namespace WkfEngineTests
         private class OneRow : IListIterator, IListItem
         {
             private readonly Dictionary<string, object> mcolValues = new Dictionary<string, object> {
-                { "WorkitemID", 1 }, { "SplitInstanceID", 2 }, { "ParentID", 0 }, { "FKThreadInstanceID", "{T1}" },
+                { "WorkitemID", 1 }, { "SplitInstanceID", 2 }, { "ParentID", 0 }, { "FKThreadInstanceID", "{T1}" }, { "ThreadID", "{T1}" },
                 { "FKPathInstanceID", 0 }, { "FKProcInstanceID", 9 }, { "SplitType", 0 }, { "tblProcSplitInstance_State", 0 },
                 { "PathID", 3 }, { "FKSplitInstanceID", 2 }, { "State", 0 } };
             private int mlPos = -1;

@@ -91,14 +91,14 @@ namespace wkfeng
             if (poArgument is CLoadFilterArg)
             {
                 CLoadFilterArg oLoadArg = (CLoadFilterArg)poArgument;
-                Load(poProvider, oLoadArg.FilterXML());
 				meEditMode = oLoadArg.EditMode;
+                Load(poProvider, oLoadArg.FilterXML());
             }
             else if (poArgument is CLoadFromList)
             {
                 CLoadFromList oLoadArg = (CLoadFromList)poArgument;
-                LoadList(poProvider, oLoadArg.List);
 				meEditMode = oLoadArg.EditMode;
+                LoadList(poProvider, oLoadArg.List);
 			}
         }
 
