@@ -84,7 +84,7 @@ namespace Activities
             oVariables = new CVariable();
             oVariables.Name = oToken.Value;
             oVariables.Position = oToken.ItemIndex;
-            oFormatExpr.Variables.Add(oToken.Value.ToLower(), oVariables);
+            oFormatExpr.Variables.Add(oToken.ItemIndex.ToString(), oVariables);
             oVariables = null;
             break;
           case FORMAT_STRING:

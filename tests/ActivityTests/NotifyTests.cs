@@ -63,6 +63,19 @@ namespace ActivityTests
             }
         }
 
+        // From the server's start: a template that names the same variable twice fills in both places.
+        [Fact]
+        public void A_template_naming_a_variable_twice_fills_both()
+        {
+            using (ServerJob oJob = new ServerJob("acts_wkf_notify_twice", "Activities.Notify", Dms.DocumentObject(), "MODE", "internal",
+                "SUBJECT", "Order arrived", "MESSAGE_BODY", "Order {{\"\\0 or \\1\",processid,ProcessID}}",
+                "SENDER_LIST", "<users><resource><id>5</id><type>dms.user</type><name>ann</name><email>ann@example.org</email></resource></users>"))
+            {
+                Assert.Equal(ServerJob.CLOSE_COMPLETED, oJob.State);
+                Assert.Equal("Order " + oJob.ProcessID + " or " + oJob.ProcessID, Dms.Sql("SELECT DISTINCT Message FROM tblMessages", oJob.DB));
+            }
+        }
+
         // A repeated expression with a count (no loop object) repeats its variables' values in the message.
         [Fact]
         public void A_repeated_expression_with_a_count_fills_its_values()
