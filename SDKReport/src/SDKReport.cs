@@ -114,7 +114,7 @@ namespace SDKReport
 
             QueryXML = ((renvevex.IXMLSerializer)loReport.Report.MasterView).Serialize();
 
-            System.IO.MemoryStream oMemStream = new System.IO.MemoryStream(System.Text.ASCIIEncoding.Default.GetBytes(loReport.Report.ReportLayout));
+            System.IO.MemoryStream oMemStream = new System.IO.MemoryStream(System.Text.Encoding.UTF8.GetBytes(loReport.Report.ReportLayout));
             oMemStream.Position = 0;
             LoadLayout(oMemStream);
 
