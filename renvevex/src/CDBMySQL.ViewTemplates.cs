@@ -881,7 +881,7 @@ namespace renvevex
         /// Identity fragment for registry items; it needs tblRegistry in scope. RegistryKey serves
         /// as the display name, and both versions are 0.
         /// </summary>
-        private static readonly string VIEW_REGISTRY_ATTRIBUTE_IDENTITY = " tblRegistry.RegistryItemID AS EntityObjectID,tblRegistry.RegistryKey AS EntityObjectIDName," + (int)EntityTypeCodes.ETC_REMINDER + " AS EntityTypeCode,NULL AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
+        private static readonly string VIEW_REGISTRY_ATTRIBUTE_IDENTITY = " tblRegistry.RegistryItemID AS EntityObjectID,tblRegistry.RegistryKey AS EntityObjectIDName," + (int)EntityTypeCodeEnum.tcRegistry + " AS EntityTypeCode,NULL AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
         /// <summary>
         /// Compact registry load by RegistryItemID, returning key, value and UserID. UserIDName is
         /// NULL.

@@ -132,6 +132,16 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void RegistryIdentityQuery_ReadsItsTypeCode()
+        {
+            CQuery loQuery = new CQuery { EntityName = "tblRegistry", ColumnSet = ColumnSetEnum.csIdentity, MaxRows = -1 };
+            System.Collections.IEnumerator loRows = new CQueryManager { DB = moDms.DB }.ExecuteQuery(loQuery);
+            loRows.Reset();
+            Assert.True(loRows.MoveNext());
+            Assert.Equal((int)EntityTypeCodeEnum.eRegistry, ((IEntity)loRows.Current).EntityTypeCode);
+        }
+
+        [Fact]
         public void CheckOutCheckInVersions_UndoCheckOut()
         {
             CDocumentManager loDocMgr = moDms.Docs();
