@@ -964,7 +964,7 @@ namespace renvevex
 		/// Identity fragment for registry items, with RegistryKey as the display name and versions
 		/// fixed at 0.
 		/// </summary>
-		private static readonly string VIEW_REGISTRY_ATTRIBUTE_IDENTITY = " tblRegistry.RegistryItemID AS EntityObjectID,tblRegistry.RegistryKey AS EntityObjectIDName," + ((int)EntityType.ETC_REMINDER).ToString() + " AS EntityTypeCode,'' AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
+		private static readonly string VIEW_REGISTRY_ATTRIBUTE_IDENTITY = " tblRegistry.RegistryItemID AS EntityObjectID,tblRegistry.RegistryKey AS EntityObjectIDName," + ((int)EntityTypeCodeEnum.eRegistry).ToString() + " AS EntityTypeCode,'' AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
 		/// <summary>
 		/// Returns registry items (key, value, owning UserID, dates) for the listed IDs with
 		/// UserIDName set to NULL.
