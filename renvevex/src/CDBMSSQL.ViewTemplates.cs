@@ -518,7 +518,7 @@ namespace renvevex
 			"  LEFT JOIN tblGroups AS ParentGroup ON tblGroups.GroupParentID = ParentGroup.GroupID) ";
 
 		// hard coded template for viewing special groups
-		private static readonly string VIEW_SP_GROUP_ATTRIBUTE_IDENTITY = " tblSpecialGroups.SpecialGroupID AS tblSpecialGroups.SpecialGroupName AS EntityObjectIDName," + ((int) ICEnumerations.ENTITY_TYPE_CODES.ETC_SPECIALGROUP).ToString() + " AS EntityTypeCode,NULL AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
+		private static readonly string VIEW_SP_GROUP_ATTRIBUTE_IDENTITY = " tblSpecialGroups.SpecialGroupID AS EntityObjectID,tblSpecialGroups.SpecialGroupName AS EntityObjectIDName," + ((int) ICEnumerations.ENTITY_TYPE_CODES.ETC_SPECIALGROUP).ToString() + " AS EntityTypeCode,NULL AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
 		/// <summary>
 		/// The compact special-group query returns five tblSpecialGroups columns, with Description
 		/// bracketed, and has no lookup columns.
@@ -707,7 +707,7 @@ namespace renvevex
 			"  LEFT JOIN tblDBList ON tblSecureEntity.DBGUID = tblDBList.DBGUID) ";
 
 		// Hard coded JOIN CLAUSE Template to view Registry Items
-		private static readonly string VIEW_REGISTRY_ATTRIBUTE_IDENTITY = " tblRegistry.RegistryItemID AS EntityObjectID,tblRegistry.RegistryKey AS EntityObjectIDName," + ((int)(ICEnumerations.ENTITY_TYPE_CODES.ETC_REMINDER)).ToString() + " AS EntityTypeCode,NULL AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
+		private static readonly string VIEW_REGISTRY_ATTRIBUTE_IDENTITY = " tblRegistry.RegistryItemID AS EntityObjectID,tblRegistry.RegistryKey AS EntityObjectIDName," + ((int)(EntityTypeCodeEnum.idmsRegistry)).ToString() + " AS EntityTypeCode,NULL AS EntityTypeCodeName,0 AS MajorVersion,0 AS MinorVersion";
 
 		/// <summary>
 		/// The compact registry query returns each registry key and value with its UserID, and sets
