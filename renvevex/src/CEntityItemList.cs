@@ -135,7 +135,7 @@ namespace renvevex
         }
         /// <summary>
         /// Finds the entity by ID by loading each row in turn into one new object and stopping when
-        /// its EntityID equals the parsed key.
+        /// its EntityID equals the parsed key; returns null when no row has that ID.
         /// </summary>
         public IEntity Item(string psIndexKey)
         {
@@ -157,10 +157,10 @@ namespace renvevex
                 //Then update its contents
                 InitCurrentItem(item, rowItem);
                 if (item != null && iIndex == item.EntityID)
-                    break;
+                    return item;
             }
 
-            return item;
+            return null;
         }
         /// <summary>
         /// Row count from the last load, or 0 when the query returned no table.

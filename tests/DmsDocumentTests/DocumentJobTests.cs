@@ -142,6 +142,15 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void IdentityList_ItemOfAnIDNoRowHasIsNull()
+        {
+            CQuery loQuery = new CQuery { EntityName = "tblRegistry", ColumnSet = ColumnSetEnum.csIdentity, MaxRows = -1 };
+            CEntityItemList loList = (CEntityItemList)new CQueryManager { DB = moDms.DB }.ExecuteQuery(loQuery);
+            Assert.True(loList.Count > 0);
+            Assert.Null(loList.Item("-1"));
+        }
+
+        [Fact]
         public void CheckOutCheckInVersions_UndoCheckOut()
         {
             CDocumentManager loDocMgr = moDms.Docs();
