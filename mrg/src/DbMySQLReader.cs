@@ -184,7 +184,7 @@ namespace mrg
               moNewRow["index_name"] = loRow["Key_name"];
             }
 
-            moNewRow["primary_key"] = bIsPrimaryKey;
+            moNewRow["primary_key"] = bIsPrimaryKey && Convert.ToString(moNewRow["index_name"]) == "PRIMARY";
 
             if (bIsPrimaryKey == true)
             {
@@ -278,12 +278,12 @@ namespace mrg
       if (int.Parse(lsVersion) >= 5)
       {
         loTR = moDBSession.Execute("SHOW INDEX FROM `" + EscapeIdentifier(psTableName) + "` WHERE Seq_in_index = 1 AND index_type <> 'fulltext'");
-        loRows = loTR.Select();
+        loRows = loTR.Select("Key_name = 'PRIMARY'");
       }
       else
       {
         loTR = moDBSession.Execute("SHOW INDEX FROM `" + EscapeIdentifier(psTableName) + "`");
-        loRows = loTR.Select("Seq_in_index = 1");
+        loRows = loTR.Select("Seq_in_index = 1 AND Key_name = 'PRIMARY'");
       }
       
       
@@ -293,12 +293,12 @@ namespace mrg
         {
           if (loTR.Columns["Key_name"].DataType.GetType() == typeof(Byte[]))
           {
-            lsPrimaryKey = loRow["Column_name"].ToString();
+            lsPrimaryKey = loRow["Key_name"].ToString();
             break;
           }
           else
           {
-            lsPrimaryKey = loRow["Column_name"].ToString();
+            lsPrimaryKey = loRow["Key_name"].ToString();
             break;
           }
         }

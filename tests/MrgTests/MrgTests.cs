@@ -136,6 +136,26 @@ namespace MrgTests
         }
 
         [Fact]
+        public void Init_TableWithoutPrimaryKey_HasNoPrimaryIndexAndKeepsNullableColumn()
+        {
+            string lsDb = "mrgtest_nok_" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            MariaDbFixture.Run(null, "CREATE DATABASE " + lsDb);
+            try
+            {
+                MariaDbFixture.Run(lsDb, "CREATE TABLE tblNote (Code VARCHAR(10) NULL, Body VARCHAR(50) NULL, KEY (Code))");
+                DbTable loTable = Open(lsDb).Tables().Item("tblNote");
+
+                foreach (DbIndex loIndex in loTable.Indexes)
+                    Assert.False(loIndex.PrimaryKey);
+                Assert.Equal(-1, loTable.Columns.Item("Code").IsNullable);
+            }
+            finally
+            {
+                MariaDbFixture.Run(null, "DROP DATABASE IF EXISTS " + lsDb);
+            }
+        }
+
+        [Fact]
         public void ImportTable_CreatesTableWithColumnsAndIndexes()
         {
             DbCatalog loSource = Open(moDb.Source);
