@@ -100,5 +100,22 @@ namespace WkfProviderTests
                 Assert.All(CaptureFactory.Commands, lsSQL => Assert.Contains(" WHERE AIPropertyID = 5 AND (tblActivityInstance.ActivityInstanceID=tblAIPropertyData.FKActivityInstanceID ", lsSQL));
             }
         }
+
+        // A process parameter read by its id comes with its own process instance, not with every instance of the definition.
+        [Fact]
+        public void ProcessParameterByIdKeepsToItsProcessInstance()
+        {
+            lock (CaptureFactory.Commands)
+            {
+                CaptureFactory.Commands.Clear();
+                foreach (IWkfDataHandler loProvider in new IWkfDataHandler[] { new wkfmssql.CMSSqlDP(), new wkfAccess.CMSAccessDP() })
+                {
+                    loProvider.Init(new Connector());
+                    ((IProcInstanceParamsDP)loProvider.GetDataSource(DataSourceEnum.wkfProcInstParams)).GetParameterByID(5);
+                }
+                Assert.Equal(2, CaptureFactory.Commands.Count);
+                Assert.All(CaptureFactory.Commands, lsSQL => Assert.EndsWith(" WHERE ProcInstanceDataID = 5 AND (tblProcessInstance.ProcInstanceID=tblProcInstanceData.FKProcInstanceID)", lsSQL));
+            }
+        }
     }
 }

@@ -152,6 +152,28 @@ namespace WkfProviderTests
         }
 
         [Fact]
+        public void ProcessParameterByID_ComesOnceWithItsOwnInstance()
+        {
+            IWkfDataHandler loProvider = OpenProvider();
+            IProcInstanceDP loProcessDP = (IProcInstanceDP)loProvider.GetDataSource(DataSourceEnum.DS_PROCINST);
+            int liProcDefID = 900000 + new Random().Next(99999);
+            DateTime ldNow = Now();
+            int liFirstID = loProcessDP.Add("First", liProcDefID, ldNow, "u1", ldNow, (int)EnumWorkItemState.WSACTIVE, 0,
+                ldNow, Guid.NewGuid().ToString(), 0, "User", "Administrator", ldNow, ldNow, ldNow, "");
+            loProcessDP.Add("Second", liProcDefID, ldNow, "u1", ldNow, (int)EnumWorkItemState.WSACTIVE, 0,
+                ldNow, Guid.NewGuid().ToString(), 0, "User", "Administrator", ldNow, ldNow, ldNow, "");
+            ((IProcessParamsDP)loProvider.GetDataSource(DataSourceEnum.DS_PROCESSPARAMS)).Add(liProcDefID, "Customer", "", 1, "", 0, 1, 0d, 0d, 0, "", "", "", "");
+            IProcInstanceParamsDP loDP = (IProcInstanceParamsDP)loProvider.GetDataSource(DataSourceEnum.wkfProcInstParams);
+            int liID = loDP.Add(liFirstID, "Customer", "ACME", 1, 0, 0d, 0d, 0, "", "", "");
+
+            IListIterator loList = loDP.GetParameterByID(liID);
+            Assert.Equal(1, loList.Count());
+            loList.Reset();
+            loList.GetNext();
+            Assert.Equal(liFirstID, loList.CurrentItem().GetValue("ProcInstanceID"));
+        }
+
+        [Fact]
         public void SessionEndedWithoutCommit_KeepsNothingOfItsWrites()
         {
             IWkfDataHandler loProvider = OpenProvider();

@@ -139,7 +139,7 @@ namespace wkfAccess
             string lsSQL = "SELECT tblProcessParams.ParameterID,tblProcessParams.FKProcDefID,tblProcessParams.ParameterName,tblProcessParams.DisplayName,tblProcessParams.DataType,tblProcessParams.DefaultValue,tblProcessParams.[Attributes] AS TemplateAttributes,tblProcessParams.ParameterType,tblProcessParams.[Min],tblProcessParams.[Max],tblProcessParams.CreatorType,tblProcessParams.ExtendedAttributes,tblProcessParams.Relevance,tblProcessParams.LookupTypeCode,tblProcessParams.ListAttribute";
             lsSQL +=              ",tblProcessInstance.ProcInstanceID AS ProcInstanceID,tblProcInstanceData.ProcInstanceDataID AS ProcInstanceDataID, tblProcInstanceData.TextValue AS TextValue, tblProcInstanceData.NumericValue AS NumericValue, tblProcInstanceData.[Attributes] AS [Attributes]";
             lsSQL +=       " FROM (tblProcessParams INNER JOIN tblProcessInstance ON tblProcessParams.FKProcDefID=tblProcessInstance.FKProcDefID) INNER JOIN tblProcInstanceData ON (tblProcInstanceData.ParameterName=tblProcessParams.ParameterName) ";
-            lsSQL = lsSQL + " WHERE ProcInstanceDataID = " + piParameterID.ToString();
+            lsSQL = lsSQL + " WHERE ProcInstanceDataID = " + piParameterID.ToString() + " AND (tblProcessInstance.ProcInstanceID=tblProcInstanceData.FKProcInstanceID)";
             return moConn.Execute(lsSQL);
         }
 

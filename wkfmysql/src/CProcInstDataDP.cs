@@ -145,7 +145,7 @@ namespace wkfmysql
             string lsSQLStatement = "SELECT tblProcessParams.ParameterID,tblProcessParams.FKProcDefID,tblProcessParams.ParameterName,tblProcessParams.DisplayName,tblProcessParams.DataType,tblProcessParams.DefaultValue,tblProcessParams.`Attributes` AS TemplateAttributes,tblProcessParams.ParameterType,tblProcessParams.`Min`,tblProcessParams.`Max`,tblProcessParams.CreatorType,tblProcessParams.ExtendedAttributes,tblProcessParams.Relevance,tblProcessParams.LookupTypeCode,tblProcessParams.ListAttribute";
             lsSQLStatement += ",tblProcessInstance.ProcInstanceID AS ProcInstanceID,tblProcInstanceData.ProcInstanceDataID AS ProcInstanceDataID, tblProcInstanceData.TextValue AS TextValue, tblProcInstanceData.NumericValue AS NumericValue, tblProcInstanceData.`Attributes` AS `Attributes`";
             lsSQLStatement += " FROM (tblProcessParams INNER JOIN tblProcessInstance ON tblProcessParams.FKProcDefID=tblProcessInstance.FKProcDefID) INNER JOIN tblProcInstanceData ON (tblProcInstanceData.ParameterName=tblProcessParams.ParameterName) ";
-            lsSQLStatement += " WHERE ProcInstanceDataID = " + piParameterID.ToString();
+            lsSQLStatement += " WHERE ProcInstanceDataID = " + piParameterID.ToString() + " AND (tblProcessInstance.ProcInstanceID=tblProcInstanceData.FKProcInstanceID)";
             return moConn.Execute(lsSQLStatement);
         }
 

@@ -157,7 +157,7 @@ namespace wkfmssql
             SQLCmd += @"tblProcessParams.Relevance,tblProcessParams.LookupTypeCode,tblProcessParams.ListAttribute";
             SQLCmd += @",tblProcessInstance.ProcInstanceID AS ProcInstanceID,tblProcInstanceData.ProcInstanceDataID AS ProcInstanceDataID, tblProcInstanceData.TextValue AS TextValue, tblProcInstanceData.NumericValue AS NumericValue, tblProcInstanceData.[Attributes] AS [Attributes]";
             SQLCmd += @" FROM (tblProcessParams INNER JOIN tblProcessInstance ON tblProcessParams.FKProcDefID=tblProcessInstance.FKProcDefID) INNER JOIN tblProcInstanceData ON (tblProcInstanceData.ParameterName=tblProcessParams.ParameterName) ";
-            SQLCmd = SQLCmd + " WHERE ProcInstanceDataID = " + ParameterID.ToString();
+            SQLCmd = SQLCmd + " WHERE ProcInstanceDataID = " + ParameterID.ToString() + @" AND (tblProcessInstance.ProcInstanceID=tblProcInstanceData.FKProcInstanceID)";
             return moConn.Execute(SQLCmd);
         }
 
