@@ -101,7 +101,7 @@ namespace WkfProviderTests
             }
         }
 
-        // A process parameter read by its id comes with its own process instance, not with every instance of the definition.
+        // A process or task parameter read by its id comes with its own instance, not with every instance of the definition or activity.
         [Fact]
         public void ProcessParameterByIdKeepsToItsProcessInstance()
         {
@@ -112,9 +112,11 @@ namespace WkfProviderTests
                 {
                     loProvider.Init(new Connector());
                     ((IProcInstanceParamsDP)loProvider.GetDataSource(DataSourceEnum.wkfProcInstParams)).GetParameterByID(5);
+                    ((ITaskParamsDP)loProvider.GetDataSource(DataSourceEnum.dsACTIVITY_INSTANCE_DATA)).GetParameterByID(5);
                 }
-                Assert.Equal(2, CaptureFactory.Commands.Count);
-                Assert.All(CaptureFactory.Commands, lsSQL => Assert.EndsWith(" WHERE ProcInstanceDataID = 5 AND (tblProcessInstance.ProcInstanceID=tblProcInstanceData.FKProcInstanceID)", lsSQL));
+                Assert.Equal(4, CaptureFactory.Commands.Count);
+                Assert.All(CaptureFactory.Commands, lsSQL => Assert.True(lsSQL.EndsWith(" WHERE ProcInstanceDataID = 5 AND (tblProcessInstance.ProcInstanceID=tblProcInstanceData.FKProcInstanceID)")
+                    || lsSQL.EndsWith(" WHERE AIParameterID = 5 AND (tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)"), lsSQL));
             }
         }
     }

@@ -195,7 +195,7 @@ namespace wkfAccess
 			string strSQL = " SELECT tblActivityParamBag.ActivityParameterID,tblActivityParamBag.ParameterName,tblActivityParamBag.DisplayName,tblActivityParamBag.[Value] AS TemplateValue,tblActivityParamBag.DataType,tblActivityParamBag.Attributes AS TemplateAttributes,tblActivityParamBag.Min,tblActivityParamBag.Max,tblActivityParamBag.ParameterType,tblActivityParamBag.ExtendedAttributes,tblActivityParamBag.CreatorType,tblActivityParamBag.Mapping,tblActivityParamBag.relevance,tblActivityParamBag.LookupTypeCode,tblActivityParamBag.ListAttribute ";
 			strSQL += ",tblActivityInstance.ActivityInstanceID AS ActivityInstanceID,tblActivityInstanceData.[AIParameterID], tblActivityInstanceData.[TextValue] AS [TextValue],tblActivityInstanceData.[NumericValue] AS [NumericValue], tblActivityInstanceData.Attributes AS Attributes ";
 			strSQL += " FROM (tblActivityParamBag INNER JOIN tblActivityInstance ON tblActivityParamBag.FKActivityID=tblActivityInstance.FKActivityID) INNER JOIN tblActivityInstanceData ON (tblActivityInstanceData.ParameterName=tblActivityParamBag.ParameterName) ";
-			strSQL = strSQL + " WHERE AIParameterID = " + piParameterID.ToString();
+			strSQL = strSQL + " WHERE AIParameterID = " + piParameterID.ToString() + " AND (tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)";
 			
 			return moConn.Execute(strSQL);
 		}

@@ -140,7 +140,7 @@ namespace wkfmysql
             string sql = " SELECT tblActivityParamBag.ActivityParameterID,tblActivityParamBag.ParameterName,tblActivityParamBag.DisplayName,tblActivityParamBag.`Value` AS TemplateValue,tblActivityParamBag.DataType,tblActivityParamBag.Attributes AS TemplateAttributes,tblActivityParamBag.Min,tblActivityParamBag.Max,tblActivityParamBag.ParameterType,tblActivityParamBag.ExtendedAttributes,tblActivityParamBag.CreatorType,tblActivityParamBag.Mapping,tblActivityParamBag.relevance,tblActivityParamBag.LookupTypeCode,tblActivityParamBag.ListAttribute ";
             sql = sql + ",tblActivityInstance.ActivityInstanceID AS ActivityInstanceID,tblActivityInstanceData.`AIParameterID`, tblActivityInstanceData.`TextValue` AS `TextValue`,tblActivityInstanceData.`NumericValue` AS `NumericValue`, tblActivityInstanceData.Attributes AS Attributes ";
             sql = sql + " FROM (tblActivityParamBag INNER JOIN tblActivityInstance ON tblActivityParamBag.FKActivityID=tblActivityInstance.FKActivityID) INNER JOIN tblActivityInstanceData ON (tblActivityInstanceData.ParameterName=tblActivityParamBag.ParameterName) ";
-            sql = sql + " WHERE AIParameterID = " + piParameterID.ToString();
+            sql = sql + " WHERE AIParameterID = " + piParameterID.ToString() + " AND (tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)";
 
             return moConn.Execute(sql);
         }

@@ -148,7 +148,7 @@ namespace wkfmssql
 			sSQLString = " SELECT tblActivityParamBag.ActivityParameterID,tblActivityParamBag.ParameterName,tblActivityParamBag.DisplayName,tblActivityParamBag.[Value] AS TemplateValue,tblActivityParamBag.DataType,tblActivityParamBag.Attributes AS TemplateAttributes,tblActivityParamBag.Min,tblActivityParamBag.Max,tblActivityParamBag.ParameterType,tblActivityParamBag.ExtendedAttributes,tblActivityParamBag.CreatorType,tblActivityParamBag.Mapping,tblActivityParamBag.relevance,tblActivityParamBag.LookupTypeCode,tblActivityParamBag.ListAttribute ";
 			sSQLString = sSQLString + ",tblActivityInstance.ActivityInstanceID AS ActivityInstanceID,tblActivityInstanceData.[AIParameterID], tblActivityInstanceData.[TextValue] AS [TextValue],tblActivityInstanceData.[NumericValue] AS [NumericValue], tblActivityInstanceData.Attributes AS Attributes ";
 			sSQLString = sSQLString + " FROM (tblActivityParamBag INNER JOIN tblActivityInstance ON tblActivityParamBag.FKActivityID=tblActivityInstance.FKActivityID) INNER JOIN tblActivityInstanceData ON (tblActivityInstanceData.ParameterName=tblActivityParamBag.ParameterName) ";
-			sSQLString = sSQLString + " WHERE AIParameterID = " + piParameterID;
+			sSQLString = sSQLString + " WHERE AIParameterID = " + piParameterID + " AND (tblActivityInstance.ActivityInstanceID=tblActivityInstanceData.FKActivityInstanceID)";
 
 			return moConn.Execute(sSQLString);
 		}
