@@ -596,24 +596,24 @@ namespace renvevex
 								{
 									if (loRelatedEntity.EntityTypeCode == 2)
 									{
-										lsFromEntity = lsPrimarySchemName + " AS " + lsPrimaryEntityCollectionName + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsRelSchemName + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr +
-													   ".FileMajorVersion = -1 AND " + lsRelSchemName + ".DocumentID > 0) ";
+										lsFromEntity = lsPrimarySchemName + " AS " + lsPrimaryEntityCollectionName + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsPrimaryEntityCollectionName + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr +
+													   ".FileMajorVersion = -1 AND " + lsPrimaryEntityCollectionName + ".DocumentID > 0) ";
 									}
 									else
 									{
-										lsFromEntity = "((" + lsPrimarySchemName + " AS " + lsPrimaryEntityCollectionName + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelSchemName + "." + loRelatedEntity.Attributes.PrimaryKey.SchemaName +
+										lsFromEntity = "((" + lsPrimarySchemName + " AS " + lsPrimaryEntityCollectionName + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsPrimaryEntityCollectionName + "." + loRelatedEntity.Attributes.PrimaryKey.SchemaName +
 													   " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr +
 													   ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
 									}
 								}
 								else if (loRelatedEntity.EntityTypeCode == -2)
 								{
-									lsFromEntity = lsPrimarySchemName + " AS " + lsPrimaryEntityCollectionName + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsRelSchemName + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr +
-												   ".FileMajorVersion = -1 AND " + lsRelSchemName + ".DocumentID < 0) ";
+									lsFromEntity = lsPrimarySchemName + " AS " + lsPrimaryEntityCollectionName + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsPrimaryEntityCollectionName + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr +
+												   ".FileMajorVersion = -1 AND " + lsPrimaryEntityCollectionName + ".DocumentID < 0) ";
 								}
 								else
 								{
-									lsFromEntity = "((" + lsPrimarySchemName + " AS " + lsPrimaryEntityCollectionName + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelSchemName + "." + loRelatedEntity.Attributes.PrimaryKey.SchemaName +
+									lsFromEntity = "((" + lsPrimarySchemName + " AS " + lsPrimaryEntityCollectionName + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsPrimaryEntityCollectionName + "." + loRelatedEntity.Attributes.PrimaryKey.SchemaName +
 												   " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr +
 												   ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
 								}
@@ -771,13 +771,13 @@ namespace renvevex
 										// primary table aliased by the bumped counter and the code
 										// 2 and -2 shapes wrapped in extra parentheses.
 										lsFromEntity = "(" + lsPrimarySchemName + " AS " + lsPrimarySchemName + plCtr + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr +
-													   " ON (" + lsRelSchemName + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr +
-													   ".FileMajorVersion = -1 AND " + lsRelSchemName + ".DocumentID > 0)) ";
+													   " ON (" + lsPrimarySchemName + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr +
+													   ".FileMajorVersion = -1 AND " + lsPrimarySchemName + plCtr + ".DocumentID > 0)) ";
 									}
 									else
 									{
 										lsFromEntity = "((" + lsPrimarySchemName + " AS " + lsPrimarySchemName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr +
-													   " ON (" + lsRelSchemName + "." + loRelatedEntity.Attributes.PrimaryKey.SchemaName +
+													   " ON (" + lsPrimarySchemName + plCtr + "." + loRelatedEntity.Attributes.PrimaryKey.SchemaName +
 													   " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr +
 													   " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr +
 													   ".FileMajorVersion = -1))";
@@ -786,13 +786,13 @@ namespace renvevex
 								else if (loRelatedEntity.EntityTypeCode == -2)
 								{
 									lsFromEntity = "(" + lsPrimarySchemName + " AS " + lsPrimarySchemName + plCtr + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr +
-												   " ON (" + lsRelSchemName + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr +
-												   ".FileMajorVersion = -1 AND " + lsRelSchemName + ".DocumentID < 0)) ";
+												   " ON (" + lsPrimarySchemName + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr +
+												   ".FileMajorVersion = -1 AND " + lsPrimarySchemName + plCtr + ".DocumentID < 0)) ";
 								}
 								else
 								{
 									lsFromEntity = "((" + lsPrimarySchemName + " AS " + lsPrimarySchemName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr +
-												   " ON (" + lsRelSchemName + "." + loRelatedEntity.Attributes.PrimaryKey.SchemaName +
+												   " ON (" + lsPrimarySchemName + plCtr + "." + loRelatedEntity.Attributes.PrimaryKey.SchemaName +
 												   " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr +
 												   " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr +
 												   ".FileMajorVersion = -1))";
