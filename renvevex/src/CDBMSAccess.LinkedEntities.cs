@@ -536,27 +536,26 @@ namespace renvevex
                                 if (isMD)
                                 {
                                     // The four document shapes are built around the primary table
-                                    // and its counter alias, but the DocumentID and key columns in
-                                    // their inner ON clauses are qualified with
-                                    // lsRelatedEntityAlias.
+                                    // and its counter alias, which qualifies the DocumentID and
+                                    // key columns in their inner ON clauses.
                                     if (entityCode == EntityTypeCodeEnum.etDocument)
                                     {
                                         if (entityObject.EntityTypeCode == (int)EntityTypeCodeEnum.etDocument)
                                         {
-                                            lsFrom = lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsRelatedEntityAlias + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1 AND " + lsRelatedEntityAlias + ".DocumentID > 0) ";
+                                            lsFrom = lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsPrimaryEntityAlias + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1 AND " + lsPrimaryEntityAlias + ".DocumentID > 0) ";
                                         }
                                         else
                                         {
-                                            lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                            lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsPrimaryEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                         }
                                     }
                                     else if (entityObject.EntityTypeCode == (int)EntityTypeCodeEnum.etInvalidDocument)
                                     {
-                                        lsFrom = lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsRelatedEntityAlias + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1 AND " + lsRelatedEntityAlias + ".DocumentID < 0) ";
+                                        lsFrom = lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsPrimaryEntityAlias + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1 AND " + lsPrimaryEntityAlias + ".DocumentID < 0) ";
                                     }
                                     else
                                     {
-                                        lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                        lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityAlias + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsPrimaryEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                     }
                                 }
                                 // The joined group is parenthesised, and the ON clause compares
@@ -700,20 +699,20 @@ namespace renvevex
                                     {
                                         if (entityObject.EntityTypeCode == (int)EntityTypeCodeEnum.etDocument)
                                         {
-                                            lsFrom = "(" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsRelatedEntityAlias + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1 AND " + lsRelatedEntityAlias + ".DocumentID > 0)) ";
+                                            lsFrom = "(" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsPrimaryEntityName + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1 AND " + lsPrimaryEntityName + plCtr + ".DocumentID > 0)) ";
                                         }
                                         else
                                         {
-                                            lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                            lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsPrimaryEntityName + plCtr + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID > 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                         }
                                     }
                                     else if (entityObject.EntityTypeCode == (int)EntityTypeCodeEnum.etInvalidDocument)
                                     {
-                                        lsFrom = "(" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsRelatedEntityAlias + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1 AND " + lsRelatedEntityAlias + ".DocumentID < 0)) ";
+                                        lsFrom = "(" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (" + lsPrimaryEntityName + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1 AND " + lsPrimaryEntityName + plCtr + ".DocumentID < 0)) ";
                                     }
                                     else
                                     {
-                                        lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsRelatedEntityAlias + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
+                                        lsFrom = "((" + lsPrimaryEntityName + " AS " + lsPrimaryEntityName + plCtr + " INNER JOIN tblDocument AS tblDocument" + plCtr + " ON (" + lsPrimaryEntityName + plCtr + "." + entityObject.Attributes.PrimaryKey.SchemaName + " = tblDocument" + plCtr + ".DocumentID AND tblDocument" + plCtr + ".DocumentID < 0)) INNER JOIN tblDocVersions AS tblDocVersions" + plCtr + " ON (tblDocument" + plCtr + ".DocumentID = tblDocVersions" + plCtr + ".DocumentID AND tblDocVersions" + plCtr + ".FileMajorVersion = -1))";
                                     }
                                 }
                                 else
