@@ -267,6 +267,24 @@ namespace DmsDocumentTests
         }
 
         [Fact]
+        public void DocumentTypeCompactQuery_NamesItsEncryptionColumn()
+        {
+            CEntity loType = new CEntity();
+            loType.Name = "docS enc " + Guid.NewGuid().ToString("N").Substring(0, 8);
+            loType.EntityType = EntityTypeEnum.etDocTypeEntity;
+            Assert.True(moDms.DB.Schema.SaveEntity(loType) > 0);
+            try
+            {
+                CQuery loQuery = new CQuery { EntityName = loType.SchemaName, ColumnSet = ColumnSetEnum.csCompact, MaxRows = -1 };
+                Assert.True(((IPersistContext)moDms.DB).Execute(loQuery).Columns.Contains("EncryptionName"));
+            }
+            finally
+            {
+                Assert.True(moDms.DB.Schema.DeleteEntity(moDms.DB.Schema.RetriveEntity(loType.OID), "DmsDocumentTests"));
+            }
+        }
+
+        [Fact]
         public void DocumentType_TagLinksJoinOnTheirKeyFields()
         {
             // A new document type's tag relationships join the tag link table on its object and
