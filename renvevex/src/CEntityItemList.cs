@@ -67,14 +67,14 @@ namespace renvevex
         }
         /// <summary>
         /// Treats the key as a zero-based row position: with 3 rows, keys 0 to 2 give true and 3
-        /// gives false.
+        /// gives false, as does any key when the query returned no table.
         /// </summary>
         public bool Exist(int piIndexKey)
         {
             if (!mbDatasetLoaded)
                 Load();
 
-            if (piIndexKey >= mrsEntityList.Rows.Count)
+            if (mrsEntityList == null || piIndexKey >= mrsEntityList.Rows.Count)
                 return false;
 
             return true;
@@ -135,7 +135,8 @@ namespace renvevex
         }
         /// <summary>
         /// Finds the entity by ID by loading each row in turn into one new object and stopping when
-        /// its EntityID equals the parsed key; returns null when no row has that ID.
+        /// its EntityID equals the parsed key; returns null when no row has that ID or no table
+        /// loaded.
         /// </summary>
         public IEntity Item(string psIndexKey)
         {
@@ -148,6 +149,8 @@ namespace renvevex
 
             // This retrieval is based on the physical savings point of view
             iIndex = Convert.ToInt32(psIndexKey);
+            if (mrsEntityList == null)
+                return null;
             item = (IEntity)moClassFactory.CreateObject(moPersistCtx, mlObjectTypeCode);
             if (item is IPersistData)
                 ((IPersistData)item).PersistContext = moPersistCtx;
