@@ -178,8 +178,8 @@ namespace wkfAccess
 				" ,[Value] = " + sValue +
 				" ,[DataType] = " + lDataType.ToString() +
 				" ,[Attributes] = " + lAttributes.ToString() +
-				" ,[Min] = " + dMin.ToString() +
-				" ,[Max] = " + dMax.ToString() +
+				" ,[Min] = " + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) +
+				" ,[Max] = " + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) +
 				" ,LookupTypeCode = " + sLookupTypeCode +
 				" ,ListAttribute = " + sListAttribute +
 				" ,Relevance = " + sRelevance +
@@ -242,7 +242,7 @@ namespace wkfAccess
 				" [DataType],[Attributes],[Min],[Max],LookupTypeCode,ListAttribute,Relevance)" +
 				" VALUES (" + lAIPropertyID.ToString() + "," + lActivityInstanceID.ToString() +
 				"," + sPropertyName + "," + sValue + "," + lDataType.ToString() +
-				"," + lAttributes.ToString() + "," + dMin.ToString() + "," + dMax.ToString() +
+				"," + lAttributes.ToString() + "," + dMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + dMax.ToString(System.Globalization.CultureInfo.InvariantCulture) +
 				"," + sLookupTypeCode + "," + sListAttribute + "," + sRelevance + ")";
 			if (moConn.ExecuteNonQuery(sSQL) == 0)
 			{

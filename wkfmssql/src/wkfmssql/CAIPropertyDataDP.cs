@@ -139,7 +139,7 @@ namespace wkfmssql
 			}
 #endregion
 			string sSQL = "UPDATE tblAIPropertyData SET " + 
-				" FKActivityInstanceID = " + lTaskId.ToString() + " ,[PropertyName] = " + sPropertyName + " ,[Value] = " + sValue + " ,[DataType] = " + viType.ToString() + " ,[Attributes] = " + mtAtt.ToString() + " ,[Min] = " + mdbMin.ToString() + " ,[Max] = " + mdbMax.ToString() + " ,LookupTypeCode = " + mLookupType + " ,ListAttribute = " + mListAttribute + " ,Relevance = " + Relevance + " WHERE AIPropertyID = " + PropertyID.ToString();
+				" FKActivityInstanceID = " + lTaskId.ToString() + " ,[PropertyName] = " + sPropertyName + " ,[Value] = " + sValue + " ,[DataType] = " + viType.ToString() + " ,[Attributes] = " + mtAtt.ToString() + " ,[Min] = " + mdbMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ,[Max] = " + mdbMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + " ,LookupTypeCode = " + mLookupType + " ,ListAttribute = " + mListAttribute + " ,Relevance = " + Relevance + " WHERE AIPropertyID = " + PropertyID.ToString();
 			
 			if (moConn.ExecuteNonQuery(sSQL) > 0)
 			{
@@ -210,7 +210,7 @@ namespace wkfmssql
 			
 			string sSQL = "INSERT INTO tblAIPropertyData " + 
 				" (AIPropertyID,[FKActivityInstanceID],[PropertyName],[Value], [DataType],[Attributes],[Min],[Max],LookupTypeCode,ListAttribute,Relevance) VALUES (" + 
-				result.ToString() + "," + lTaskId.ToString() + "," + sPropertyName + "," + sValue + "," + viType.ToString() + "," + mtAtt.ToString() + "," + mdbMin.ToString() + "," + mdbMax.ToString() + "," + mLookupType + "," + mListAttribute + "," + Relevance + ")";
+				result.ToString() + "," + lTaskId.ToString() + "," + sPropertyName + "," + sValue + "," + viType.ToString() + "," + mtAtt.ToString() + "," + mdbMin.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + mdbMax.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + mLookupType + "," + mListAttribute + "," + Relevance + ")";
 			
 			if (moConn.ExecuteNonQuery(sSQL) == 0)
 			{
