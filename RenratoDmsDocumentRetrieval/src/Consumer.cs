@@ -343,6 +343,7 @@ namespace Renrato.Dms.DocumentRetrieval
                     lbExited = loProcess.WaitForExit(1000);
                     iWaitCounter--;
                 } while (iWaitCounter > 0 && !lbExited);
+                if (!lbExited) loProcess.Kill();
                 lbExited = lbExited && loProcess.ExitCode == 0;
             }
 
